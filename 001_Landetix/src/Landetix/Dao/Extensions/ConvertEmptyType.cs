@@ -1,0 +1,18 @@
+namespace Landetix.Dao.Extensions
+{
+	/// <summary>
+	/// IDictionaryからvalueを抜き出す際にvalueの値がない場合の割り当て方法
+	/// </summary>
+	public enum ConvertEmptyType
+	{
+		/// <summary>
+		/// valueの型毎の空の値
+		/// </summary>
+		Empty = 1,
+
+		/// <summary>
+		/// null
+		/// </summary>
+		Null
+	}
+}

@@ -1,0 +1,16 @@
+namespace Landetix.TransactionObject
+{
+    /// <summary>
+    /// Values are not contiguous: In_App is 2, and the rest run from 100 to 105.
+    /// </summary>
+    public enum CurrencyID : uint
+    {
+        In_App = 2,
+        Gem = 100,
+        Gold = 101,
+        Ticket = 102,
+        BoxGachaTicket = 103,
+        TimeLimitedTicket = 104,
+        BoxGachaTicket_2nd = 105,
+    }
+}

@@ -1,0 +1,14 @@
+using TeldaRel.Scene;
+
+namespace AssemblyCSharp
+{
+    /// <summary>
+    /// Holds no state or behavior.
+    /// </summary>
+    public class CharacterTraitTransmission
+    {
+        public CharacterTraitTransmission()
+        {
+        }
+    }
+}

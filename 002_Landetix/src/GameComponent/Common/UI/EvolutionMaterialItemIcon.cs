@@ -1,0 +1,115 @@
+using UnityEngine;
+using Landetix.Model.Inventory;
+
+namespace Landetix.GameComponent.Common.UI
+{
+	/// <summary>
+	/// 進化アイテムのアイテムアイコン
+	/// </summary>
+	public class EvolutionMaterialItemIcon : Landetix.GameBehaviour
+	{
+		const string defaultMaskSuffix = "_mask";
+		const string defaultExtension = ".png";
+
+		[SerializeField]
+		private UITexture thumbnailTexture;
+
+		[SerializeField]
+		private UISprite backSprite;
+		
+		///////////////////////////////////////////////////////////////
+		// public function
+		///////////////////////////////////////////////////////////////
+		public void Initialize(IItem itemModel)
+		{
+			this.itemModel = itemModel;
+			SetInitialize();
+		}
+		
+		public void Hide ()
+		{
+			GetComponentInChildren<Animation>().Play("Hide");
+		}
+		
+		public void Open ()
+		{
+			GetComponentInChildren<Animation>().Play("Open");
+		}
+
+		public void SetDepth(int depth)
+		{
+			// do nothing.
+		}
+
+		public void SetScale (float scale)
+		{
+			// This scales the whole component, not a frame child as in the character icon.
+			transform.localScale = new Vector3(scale, scale, 1.0f);
+		}
+
+		///////////////////////////////////////////////////////////////
+		// field
+		///////////////////////////////////////////////////////////////
+		private IItem itemModel;
+
+		///////////////////////////////////////////////////////////////
+		// private function
+		///////////////////////////////////////////////////////////////
+		void SetInitialize()
+		{
+			// サムネイルの設定
+			this.thumbnailTexture.material = ReplaceMaterial(this.thumbnailTexture.material, itemModel.ThumbnailImagePath);
+
+			// 背景スプライトの設定
+			backSprite.spriteName = GetBackSpriteName();
+		}
+
+		string GetBackSpriteName()
+		{
+			// Rarity 2 and below gets copper, 3 silver, 4 gold, and anything above 4 rainbow.
+			var rarity = itemModel.Rarity;
+			if (rarity <= 2)
+				return "item_frame_copper";
+			if (rarity == 3)
+				return "item_frame_silver";
+			if (rarity == 4)
+				return "item_frame_gold";
+			return "item_frame_rainbow";
+		}
+		
+		Material ReplaceMaterial(Material mat, string thumbnailPath)
+		{
+			// The material is copied so that setting textures never changes the shared material of
+			// other icons.
+			Material tmpMat = new Material(mat);
+			if(tmpMat != null)
+			{
+				// ファイル名部分の抜き出し
+				int dotIndex = thumbnailPath.LastIndexOf(".");
+				// "a/b.png" splits into base "a/b" and extension ".png", so the mask is
+				// "a/b_mask.png".
+				string extension    = (dotIndex >= 0) ? thumbnailPath.Substring(dotIndex, thumbnailPath.Length - dotIndex) : defaultExtension;
+				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : string.Empty;
+				string baseName  	= orgBaseName + extension;
+
+				Texture2D tex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(baseName);
+				
+				string maskName  = orgBaseName + defaultMaskSuffix + extension;
+				Texture2D maskTex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(maskName);
+				
+				// On a miss the copied material keeps whatever textures the original had.
+				if(tex != null && maskTex != null) 
+				{
+					tmpMat.SetTexture("_MainTex", tex);
+					tmpMat.SetTexture("_MaskTex", maskTex);
+				}
+				else
+				{
+					Debug.LogError("failed to load assetbundle textue : " + baseName);
+				}
+			}
+			
+			return tmpMat;
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+using System.Collections.Generic;
+using MiniJSON;
+using System.Globalization;
+
+namespace Landetix.GameComponent.Common.UI
+{
+	// 対応文字リストチェッカー
+	public class UnicodeSupportChecker : GameBehaviour
+	{
+		private List<char> supportedUnicodeList = new List<char>();
+	
+		void Awake() {
+			// Expects a JSON array of strings, each made of a two-character prefix followed by hex
+			// digits. Only values that fit in a char, up to FFFF, are meaningful.
+			var json = Resources.Load ("Texts/SupportedUnicode") as TextAsset;
+			var list = MiniJSON.Json.Deserialize (json.text, false) as List<object>;
+
+			foreach (var ob in list) {
+				var str = ob.ToString();
+				str = str.Substring(2);
+
+				int num = int.Parse(str, NumberStyles.AllowHexSpecifier);
+				char c = (char)num;
+				supportedUnicodeList.Add(c);
+			}
+		}
+	
+		void Update () {
+		}
+
+		/// <summary>
+		/// An empty string returns false. Any text element longer than one char, such as a
+		/// surrogate pair or a combining sequence, counts as unsupported.
+		/// </summary>
+		public bool HasUnsupportedString(string target) {
+			var enu = StringInfo.GetTextElementEnumerator(target);
+			while (enu.MoveNext()) {
+				string s = enu.GetTextElement ();
+				if (s.Length > 1) {
+					return true;
+				}
+
+				if (!supportedUnicodeList.Contains (s [0])) {
+					Debug.LogWarning ( string.Format ("error string: {0}", s));
+					return true;
+				}
+			}
+
+			return false;
+		}
+	}
+}

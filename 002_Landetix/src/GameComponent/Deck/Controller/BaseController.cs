@@ -1,0 +1,362 @@
+using Landetix.GameComponent.Common.UI;
+using Landetix.Library;
+using Landetix.Library.Resource;
+using Landetix.Model.Animation;
+using Landetix.Model.Character;
+using Landetix.Model.Deck;
+using Landetix.Model.DeckUnit;
+using RMAsset;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Landetix.GameComponent.Deck.Controller
+{
+	/// <summary>
+	/// Deck のルートコントローラー
+	/// </summary>
+	public class BaseController :
+		GameBehaviour
+	{
+		/// <summary>
+		/// Each event starts with an empty handler, so raising it never needs a null check even
+		/// when no listener has subscribed.
+		/// </summary>
+		public event Action<BaseController, UnitController, UserDeckCharacterController, bool> CharacterPress =
+			(a, b, c, e) => { };
+		public event Action<BaseController, UnitController, UserDeckCharacterController> CharacterTapped =
+			(a, b, c) => { };
+		public event Action<BaseController, UnitController, UserDeckCharacterController> CharacterLongTapped =
+			(a, b, c) => { };
+		public event Action<BaseController, UnitController, UserDeckCharacterController> CharacterBeginSwipe =
+			(a, b, c) => { };
+		public event Action<BaseController, UnitController, UserDeckCharacterController> CharacterDragStarted =
+			(a, b, c) => { };
+		public event Action<BaseController, UnitController, UserDeckCharacterController, Vector2> CharacterDragging =
+			(a, b, c, e) => { };
+		public event Action<BaseController, UnitController, UserDeckCharacterController, GameObject> CharacterDropped =
+			(a, b, c, e) => { };
+
+		/// <summary>
+		/// そのデッキが内部で持っているモデル
+		/// </summary>
+		public IDeck<UserDeckUnitModel, IOrganizedUserCharacter, IUserCharacter> DeckModel { get; private set; }
+
+		/// <summary>
+		/// ロングタップアイコンを出すかどうか
+		/// </summary>
+		public bool IsLongTapIconEnabled {
+			// Setter only: it applies the flag to every unit that exists right now. Units built by
+			// a later initializer do not take on this value.
+			set {
+				foreach (var unitController in unitControllerMap.Values) {
+					unitController.IsLongTapIconEnabled = value;
+				}
+			}
+		}
+
+		[SerializeField]
+		GameObject deckUnitPrefab;
+		/// <summary>
+		/// Keyed by unit ID. It stays null until an initializer coroutine runs, so every method
+		/// that reads it must not be called before initialization starts.
+		/// </summary>
+		IDictionary<byte, UnitController> unitControllerMap;
+
+		void Awake()
+		{
+			// Both this object and the unit prefab must carry a UIWidget before any unit is
+			// instantiated.
+			Validator.HasComponent<UIWidget>(gameObject);
+			Validator.HasComponent<UIWidget>(deckUnitPrefab);
+		}
+
+		/// <summary>
+		/// 初期化を行うイテレータを取得する。
+		/// </summary>
+		/// <param name="resourceCache">リソースのコレクション</param>
+		/// <param name="deckModel">対象のデッキモデル</param>
+		/// <param name="detailLabelTimer">スキル説明ラベルが出現してる残り時間を返す関数</param>
+		/// <param name="timeLine">時間管理モデル</param>
+		public IEnumerator GetInitializer(IResourceCache resourceCache,
+			IDeck<UserDeckUnitModel, IOrganizedUserCharacter, IUserCharacter> deckModel,
+			uint maxCost,
+			TimeLine timeLine,
+			Func<SwitchingTimingInfo> detailLabelTimer = null)
+		{
+			// The model is assigned before the first yield, so DeckModel can be read while loading
+			// is still in progress.
+			DeckModel = deckModel;
+
+			// The shared prefabs are loaded before any unit is built, because building a unit
+			// depends on them.
+			yield return StartCoroutine(StatusLabel.LoadPrefab(resourceCache));
+			yield return StartCoroutine(UserDeckCharacterController.LoadPrefab(resourceCache));
+
+			// Creating a new map discards any units from an earlier run without destroying their
+			// GameObjects.
+			unitControllerMap = new Dictionary<byte, UnitController>(5);
+
+			foreach (var unitID in deckModel.UnitIds)
+			{
+				var unitGameObject = Instantiate(deckUnitPrefab) as GameObject;
+
+				var unit = unitGameObject.GetComponent<UnitController>();
+				// The unit is registered before its own initializer yields, so lookups by ID
+				// succeed during loading. Add throws if UnitIds contains the same ID twice.
+				unitControllerMap.Add(unitID, unit);
+
+				var model = deckModel[unitID];
+				// Units are initialized one at a time, in UnitIds order. Each one finishes before
+				// the next is instantiated.
+				yield return StartCoroutine(unit.GetInitializer(resourceCache, model, maxCost, timeLine, detailLabelTimer));
+
+				// The position is computed but never assigned here.
+				var pos = GetUnitPosition(unitID);
+				unit.Pivot = UIWidget.Pivot.Center;
+				// Every child input event is routed through this controller, which adds itself as
+				// the first argument before re-raising it.
+				unit.SetActionEventDelegate(ChildCharacterTapped,
+					ChildCharacterLongTapped,
+					ChildCharacterBeginSwipe,
+					ChildCharacterDragStarted,
+					ChildCharacterDragging,
+					ChildCharacterPress,
+					ChildCharacterDropped);
+			}
+
+			yield break;
+		}
+
+		/// <summary>
+		/// 数人の制限付き初期化を行うイテレータを取得する。
+		/// </summary>
+		/// <param name="resourceCache">リソースのコレクション</param>
+		/// <param name="deckModel">対象のデッキモデル</param>
+		/// <param name="detailLabelTimer">スキル説明ラベルが出現してる残り時間を返す関数</param>
+		/// <param name="timeLine">時間管理モデル</param>
+		/// <param name="rarityCost">アタッカーを通常にしたいときにだけ入れる</param>
+		public IEnumerator LimitedGetInitializer(IResourceCache resourceCache,
+			IDeck<UserDeckUnitModel, IOrganizedUserCharacter, IUserCharacter> deckModel,
+			uint maxCost,
+			TimeLine timeLine,
+			Func<SwitchingTimingInfo> detailLabelTimer = null,
+			uint? rarityCost = null)
+		{
+			// Same sequence as GetInitializer. The only difference is that rarityCost is passed
+			// down to each unit.
+			DeckModel = deckModel;
+
+			yield return StartCoroutine(StatusLabel.LoadPrefab(resourceCache));
+			yield return StartCoroutine(UserDeckCharacterController.LoadPrefab(resourceCache));
+
+			unitControllerMap = new Dictionary<byte, UnitController>(5);
+
+			// Each unit is registered in the map before its yield, for the same reason as in
+			// GetInitializer.
+			foreach (var unitID in deckModel.UnitIds) {
+				var unitGameObject = Instantiate(deckUnitPrefab) as GameObject;
+
+				var unit = unitGameObject.GetComponent<UnitController>();
+				unitControllerMap.Add(unitID, unit);
+
+				var model = deckModel[unitID];
+				yield return StartCoroutine(unit.LimitedGetInitializer(
+					resourceCache, model, maxCost, timeLine, detailLabelTimer, rarityCost));
+
+				var pos = GetUnitPosition(unitID);
+				unit.Pivot = UIWidget.Pivot.Center;
+				unit.SetActionEventDelegate(ChildCharacterTapped,
+					ChildCharacterLongTapped,
+					ChildCharacterBeginSwipe,
+					ChildCharacterDragStarted,
+					ChildCharacterDragging,
+					ChildCharacterPress,
+					ChildCharacterDropped);
+			}
+			yield break;
+		}
+
+		public void UpdateUserCharacter() {
+			foreach(var unitController in unitControllerMap.Values)
+			{
+				// The cost label is redrawn after the character update, so it reflects the new
+				// character data.
+				unitController.UpdateUserCharacter();
+				unitController.UpdateCostLabel();
+			}
+		}
+
+		/// <summary>
+		/// コストラベルの再描画を行う
+		/// </summary>
+		public void UpdateCostLabel() {
+			foreach (var unitController in unitControllerMap.Values)
+			{
+				unitController.UpdateCostLabel();
+			}
+		}
+
+		/// <summary>
+		/// 全インスタンスに対して処理を行う
+		/// </summary>
+		public void ForEachUnitAndCharacter(Action<UnitController, UserDeckCharacterController> each)
+		{
+			// This walks DeckModel.UnitIds rather than the map, so units are visited in deck
+			// order. The indexer throws for any ID that has no unit yet, for example while
+			// initialization is still partway through.
+			foreach (var unitID in DeckModel.UnitIds)
+			{
+				var unitController = unitControllerMap[unitID];
+				if (unitController == null) {
+					continue;
+				}
+				unitController.ForEachCharacter((slotID, characterController) => {
+					each(unitController, characterController);
+				});
+			}
+		}
+
+		/// <summary>
+		/// ユニットのみ、全インスタンスに対して処理を行う
+		/// </summary>
+		public void ForEachUnit(Action<UnitController> each)
+		{
+			// Same ordering and missing-key behavior as ForEachUnitAndCharacter.
+			foreach (var unitID in DeckModel.UnitIds)
+			{
+				var unitController = unitControllerMap[unitID];
+				if (unitController == null) {
+					continue;
+				}
+				each(unitController);
+			}
+		}
+
+		public UnitController GetUnitController(byte unitID)
+		{
+			// Throws KeyNotFoundException for an unknown unitID.
+			return unitControllerMap[unitID];
+		}
+
+		/// <summary>
+		/// 全ての丸印アニメーションを次のアニメフレームから自動で再生されるようにする
+		/// </summary>
+		public void SyncAllMarkAnimation()
+		{
+			foreach (var unitController in unitControllerMap.Values) {
+				unitController.SyncAllMarkAnimation();
+			}
+		}
+
+		/// <summary>
+		/// 丸印のタイミング修正を行う
+		/// </summary>
+		public void SyncMarkSpriteTiming()
+		{
+			foreach (var unitController in unitControllerMap.Values) {
+				// A null check here skips units whose Unity object has been destroyed.
+				if (unitController == null) {
+					continue;
+				}
+				unitController.SyncMarkSpriteTiming();
+			}
+		}
+
+		/// <summary>
+		/// スキル説明ラベルのタイミング修正を行う
+		/// </summary>
+		public void SyncDetailLabelTiming()
+		{
+			foreach (var unitController in unitControllerMap.Values) {
+				if (unitController == null) {
+					continue;
+				}
+				unitController.SyncDetailLabelTiming();
+			}
+		}
+
+		/// <summary>
+		/// チュートリアル用にキャラクターのコライダーを登録する
+		/// </summary>
+		public void RegisterUnitColliderForTutorial(byte unitID)
+		{
+			// The tutorial always registers slot 3 of the chosen unit.
+			byte slotID = 3;
+			if (unitControllerMap.ContainsKey(unitID)) {
+				unitControllerMap[unitID].RegisterCharacterColliderForTutorial(slotID);
+			} else {
+				// An unknown unitID is reported with an explicit exception instead of being
+				// ignored.
+				throw new KeyNotFoundException("unitID:" + unitID + "is invalid");
+			}
+		}
+
+		/// <summary>
+		/// 子要素がタップされたときにイベントを叩く
+		/// </summary>
+		void ChildCharacterTapped(UnitController unitController,
+			UserDeckCharacterController characterController)
+		{
+			CharacterTapped(this, unitController, characterController);
+		}
+
+		/// <summary>
+		/// 子要素が長押しされたときにイベントを叩く
+		/// </summary>
+		void ChildCharacterLongTapped(UnitController unitController,
+			UserDeckCharacterController characterController)
+		{
+			CharacterLongTapped(this, unitController, characterController);
+		}
+
+		/// <summary>
+		/// 子要素をスワイプしたときにイベントを叩く
+		/// </summary>
+		void ChildCharacterBeginSwipe(UnitController unitController,
+			UserDeckCharacterController characterController)
+		{
+			CharacterBeginSwipe(this, unitController, characterController);
+		}
+
+		/// <summary>
+		/// 子要素のドラッグが始まったときにイベントを叩く
+		/// </summary>
+		void ChildCharacterDragStarted(UnitController unitController,
+			UserDeckCharacterController characterController)
+		{
+			CharacterDragStarted(this, unitController, characterController);
+		}
+
+		/// <summary>
+		/// 子要素をドラッグ中にイベントを叩く
+		/// </summary>
+		void ChildCharacterDragging(UnitController unitController,
+			UserDeckCharacterController characterController, Vector2 delta)
+		{
+			CharacterDragging(this, unitController, characterController, delta);
+		}
+
+		/// <summary>
+		/// 子要素が押されたときにイベントを叩く
+		/// </summary>
+		void ChildCharacterPress(UnitController unitController,
+			UserDeckCharacterController characterController,
+			bool isPressed)
+		{
+			CharacterPress(this, unitController, characterController, isPressed);
+		}
+
+
+		/// <summary>
+		/// 子要素がドロップされたときにイベントを叩く
+		/// </summary>
+		void ChildCharacterDropped(UnitController unitController,
+			UserDeckCharacterController characterController,
+			GameObject dropped)
+		{
+			CharacterDropped(this, unitController, characterController, dropped);
+		}
+	}
+}

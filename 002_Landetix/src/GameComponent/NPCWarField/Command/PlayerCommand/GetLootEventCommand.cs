@@ -1,0 +1,74 @@
+using System.Collections;
+using System.Collections.Generic;
+using TeldaRel;
+using TeldaRel.Transaction;
+using TeldaRel.Localize;
+using TeldaRel.Network;
+using TeldaRel.DeAL;
+using TeldaRel.DeAL.TransactionScenario;
+using TeldaRel.Util;
+using TeldaRel.Scene.Log;
+using TeldaRel.Node;
+using Landetix.GameComponent.Common.Sound;
+using Landetix.GameComponent.NPCWarField.Controller.View;
+using Landetix.GameComponent.NPCWarField.Model;
+using Landetix.GameComponent.NPCWarField.Model.Event;
+using Landetix.GameComponent.NPCWarField.Model.Loot;
+using Landetix.GameComponent.NPCWarField.Types.Prefab;
+using Landetix.GameComponent.NPCWarField.Internal;
+using Landetix.GameComponent.Common.Network;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.EnvData;
+using Landetix.Dao.EnvData.DevOption;
+using Landetix.Model;
+using Landetix.Model.Battle;
+using Landetix.Model.CutScene;
+using Landetix.Model.BattleView;
+using Landetix.Model.Event;
+using Landetix.Model.WarField;
+using Landetix.Model.WarField.Loot;
+using Landetix.Model.WarField.Event;
+using InnerModel = Landetix.GameComponent.NPCWarField.Model;
+using Dn = Landetix.GameComponent.Common.UI.AlertDialog;
+
+namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
+{
+	/// <summary>
+	/// Plays the loot-event cutscenes for the event the player is handling.
+	/// </summary>
+	public class GetLootEventCommand : PlayerCommandBase
+	{
+		public GetLootEventCommand()
+		{
+		}
+
+		public override IEnumerator Execute()
+		{
+			IPlayer player = this.Player;
+			WarFieldEventMasterEntry handlingEventMaster = player.HandlingWarFieldEventMaster;
+		
+			bool isDone = false;
+
+		
+			// Keeps only the cutscenes whose event master ID matches the player's handling event.
+			List<ICutScene> cutScenes = this.WarField.NPCCutScenes.GetCutScenes(WarFieldEventType.GetLoot, (WarFieldEventMasterEntry eventMaster) =>
+			{
+				return eventMaster.ID == handlingEventMaster.ID;
+			});
+
+			WarFieldController.PlayCutScene(cutScenes, delegate()
+			{
+				isDone = true;
+			});
+
+			// The command ends only when PlayCutScene invokes its callback.
+			while (!isDone)
+			{
+				yield return null;
+			}
+
+			yield break;
+		}
+	}
+}

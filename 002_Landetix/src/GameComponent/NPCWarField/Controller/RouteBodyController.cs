@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Landetix.GameComponent.NPCWarField.Controller {
+    public class RouteBodyController : GameBehaviour {
+        /// <summary>
+        /// Share of the route shown as active.
+        /// </summary>
+        [SerializeField]
+        public float ActiveRatio;
+    }
+}

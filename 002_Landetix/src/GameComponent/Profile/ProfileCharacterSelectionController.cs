@@ -1,0 +1,53 @@
+using UnityEngine;
+using TeldaRel;
+using TeldaRel.Key;
+using TeldaRel.Scene;
+using Landetix.Model;
+using Landetix.Model.Utility;
+using Landetix.Model.Cache;
+using Landetix.Model.Auth;
+using Landetix.Model.Character;
+using Landetix.Model.FriendCharacter;
+using Landetix.Model.Item;
+using Landetix.Model.User;
+using Landetix.Model.Profile;
+using Landetix.Model.Network;
+using Landetix.GameAPI;
+using Landetix.GameComponent;
+using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.Network;
+using Landetix.GameComponent.Common.UI;
+using Landetix.GameComponent.Character;
+using Landetix.GameComponent.Friend;
+using Landetix.GameComponent.Profile.FavoriteCharacter;
+using Landetix.GameComponent.SquadEdit;
+using Landetix.GameComponent.BoxAnimation;
+using Landetix.Library.Resource;
+
+namespace Landetix.GameComponent.Profile
+{
+	/// <summary>
+	/// Makes the character button usable only on the viewer's own profile; the object needs a
+	/// UIButton.
+	/// </summary>
+	public class ProfileCharacterSelectionController : MonoBehaviour
+	{
+		public ProfileCharacterSelectionController()
+		{
+		}
+
+		public void Initialize( ProfileUserModel userModel )
+		{
+			if (userModel.IsOwn)
+			{
+				var b = GetComponent<UIButton>();
+				b.isEnabled=true;
+			}
+			else
+			{
+				var b = GetComponent<UIButton>();
+				b.isEnabled=false;
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.GameComponent.WarField.Model.Score;
+using Landetix.GameComponent.WarField.View.ViewController.Chain;
+using Landetix.Model.Battle;
+using Landetix.Model.Evolution;
+
+namespace Landetix.GameComponent.WarField.Model.Chain
+{
+    /// <summary>
+    /// Shown between chain levels; gets life before and after recovery per slot, and the round
+    /// counts, so the changes can be displayed.
+    /// </summary>
+    interface IChainConfirmationHandler
+    {
+        IEnumerator Execute(
+            WarFieldChain warFieldChain, 
+            IPlayer userPlayer, 
+            IWarFieldScore score,
+            Dictionary<byte, uint> lifeBeforeRecoveryBySlotID, 
+            Dictionary<byte, uint> lifeAfterRecoveryBySlotID, 
+            uint currentRemainingRound, 
+            uint nextRemainingRound,
+            IWarFieldChainSetting chainSetting,
+            uint currentChainCount,
+            bool isLastChainLevel);
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections;
+using Landetix.GameComponent.SpecialEffect;
+
+namespace Landetix.GameComponent.WarField.Model.Chain
+{
+    /// <summary>
+    /// Coroutine that applies score changes at a chain step.
+    /// </summary>
+    internal interface IChainUpdateScoreHandler
+    {
+        IEnumerator Execute(WarFieldChain warFieldChain);
+    }
+}

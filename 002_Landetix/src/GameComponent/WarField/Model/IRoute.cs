@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using Landetix.GameComponent.WarField.Model.Graph;
+using UnityEngine;
+
+namespace Landetix.GameComponent.WarField.Model
+{
+    /// <summary>
+    /// Path between two areas, given as graph nodes and edges with the areas at either end.
+    /// </summary>
+    public interface IRoute
+    {
+        uint ID { get; }
+        Node StartNode { get; }
+        Node EndNode { get; }
+        List<Edge> Edges { get; }
+        List<Node> Nodes { get; }
+        Area StartArea { get; }
+        Area EndArea { get; }
+
+        GameObject GetGameObject();
+    }
+}

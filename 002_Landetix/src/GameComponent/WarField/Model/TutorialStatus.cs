@@ -1,0 +1,9 @@
+namespace Landetix.GameComponent.WarField.Model
+{
+    /// <summary>
+    /// チュートリアルフェーズ.
+    /// </summary>
+    public class TutorialStatus : ModelBase
+    {
+    }
+}

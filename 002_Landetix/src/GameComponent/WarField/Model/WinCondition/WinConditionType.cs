@@ -1,0 +1,16 @@
+namespace Landetix.GameComponent.WarField.Model.WinCondition
+{
+    // NOTE: WarFieldEntry.WinConditionTypeと同じ値を使用する
+    public enum WinConditionType : uint
+    {
+        /// <summary>
+        /// Null = 0 means no condition set.
+        /// </summary>
+        Null                  = 0,
+        DefeatMainUnit        = 1,
+        DefeatAll             = 2,
+        RoundLimit            = 3,
+        OccupyHomeArea        = 4,
+        OccupyObjectiveArea   = 5,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Landetix.HadoopLogs
+{
+    internal enum CaptureResult
+    {
+        Success,
+        Fail,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Landetix.Model.AdventCalendar
+{
+    public enum AdventNoticeType : uint
+    {
+        Gacha = 1,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Landetix.Model.Battle
+{
+	public enum AbnormalStateAddCommand
+	{
+		Nothing,
+		Add,
+		Resist,
+	}
+}

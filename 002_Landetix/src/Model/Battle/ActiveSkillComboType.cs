@@ -1,0 +1,9 @@
+namespace Landetix.Model.Battle
+{
+	public enum ActiveSkillComboType
+	{
+		PawnAttribute = 1,
+		BelongingTo   = 2,
+	}
+	
+}

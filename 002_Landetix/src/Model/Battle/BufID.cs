@@ -1,0 +1,11 @@
+namespace Landetix.Model.Battle
+{
+	/// <summary>
+	/// Explicit int IDs; keep them stable.
+	/// </summary>
+	public enum BufID : int
+	{
+		giveDamageUp     = 1,
+		takeDamageDown   = 2,
+	}
+}

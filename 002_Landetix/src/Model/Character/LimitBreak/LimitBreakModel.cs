@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.HadoopLogs;
+
+namespace Landetix.Model.Character.LimitBreak
+{
+	// Token: 0x020006ED RID: 1773
+	public class LimitBreakModel
+	{
+		// Token: 0x060026EE RID: 9966 RVA: 0x000E08AF File Offset: 0x000DEAAF
+		public LimitBreakModel()
+		{
+			this.requiredItemBuilder = new LimitBreakRequiredItemBuilder();
+			this.limitBreakMaster = DaoFacade.GetDao<LimitBreakMaster>();
+		}
+
+		// Token: 0x170009C9 RID: 2505
+		// (get) Token: 0x060026EF RID: 9967 RVA: 0x000E08D1 File Offset: 0x000DEAD1
+		// (set) Token: 0x060026F0 RID: 9968 RVA: 0x000E08D9 File Offset: 0x000DEAD9
+		public IUserCharacter BaseCharacter
+		{
+			get
+			{
+				return this.baseCharacter;
+			}
+			set
+			{
+				// Rebuilds only when the character instance changes; assigning the same one keeps
+				// the current entry.
+				if (value != this.baseCharacter)
+				{
+					this.RebuildByCharacter(value);
+				}
+				this.baseCharacter = value;
+			}
+		}
+
+		// Token: 0x170009CA RID: 2506
+		// (get) Token: 0x060026F1 RID: 9969 RVA: 0x000E08F4 File Offset: 0x000DEAF4
+		public uint ExpectedMaxLv
+		{
+			get
+			{
+				if (this.baseCharacter == null)
+				{
+					// No character gives 0, which the facade compares against the current max
+					// level.
+					return 0u;
+				}
+				if (this.limitBreakMasterEntry == null || this.requiredItemModel == null)
+				{
+					// With no master entry the cap stays at the current max level, so no break is
+					// possible.
+					return this.characterMaxLevel;
+				}
+				// Adds the level gain but clamps to the master cap: 60 + 10 with a cap of 65 gives
+				// 65.
+				return Math.Min(this.characterMaxLevel + this.requiredItemModel.LimitBreakLevelQuantity, this.limitBreakMasterEntry.LimitBreakMaxLevel);
+			}
+		}
+
+		// Token: 0x060026F2 RID: 9970 RVA: 0x000E094C File Offset: 0x000DEB4C
+		public bool ConsumeAllItems()
+		{
+			if (this.requiredItemModel != null)
+			{
+				foreach (UserRequiredLimitBreakMaterialItemModel userRequiredLimitBreakMaterialItemModel in this.requiredItemModel.UserRequiredItem)
+				{
+					// Each item is consumed before its use is logged, so a failed Consume throws
+					// and the item goes unlogged.
+					userRequiredLimitBreakMaterialItemModel.Consume();
+					UseItemLog useItemLog = new UseItemLog(userRequiredLimitBreakMaterialItemModel.InventoryItemType.TypeID, userRequiredLimitBreakMaterialItemModel.ID, UseItemLog.UsePurposeType.OBJ_LIMIT_BREAK, userRequiredLimitBreakMaterialItemModel.Num, 0u, 0, 0, userRequiredLimitBreakMaterialItemModel.Name, string.Empty, string.Empty, 0u, 0);
+					useItemLog.Send();
+				}
+				// True only says items were processed; false means there was no required item set.
+				return true;
+			}
+			return false;
+		}
+
+		// Token: 0x060026F3 RID: 9971 RVA: 0x000E09F0 File Offset: 0x000DEBF0
+		private void RebuildByCharacter(IUserCharacter newCharacter)
+		{
+			if (newCharacter == null)
+			{
+				this.limitBreakMasterEntry = null;
+				this.characterMaxLevel = 0u;
+			}
+			else
+			{
+				this.characterMaxLevel = newCharacter.CharacterMaxLevel;
+				IList<LimitBreakMasterEntry> list = this.limitBreakMaster.FindByFromCharacterID(newCharacter.CharacterID);
+				if (list != null && list.Count > 0)
+				{
+					// Only the first matching master entry is used when several exist.
+					this.limitBreakMasterEntry = list[0];
+				}
+				else
+				{
+					this.limitBreakMasterEntry = null;
+				}
+			}
+			if (this.limitBreakMasterEntry != null)
+			{
+				// The required item set depends on the character's current limit break level
+				// within the group.
+				this.requiredItemModel = this.requiredItemBuilder.BuildByGroupIDAndLimitBreakLevel(this.limitBreakMasterEntry.RequiredItemGroupID, newCharacter.CharacterLimitBreakLevel);
+			}
+			else
+			{
+				this.requiredItemModel = null;
+			}
+		}
+
+		// Token: 0x04001CE5 RID: 7397
+		private readonly LimitBreakRequiredItemBuilder requiredItemBuilder;
+
+		// Token: 0x04001CE6 RID: 7398
+		private readonly LimitBreakMaster limitBreakMaster;
+
+		// Token: 0x04001CE7 RID: 7399
+		private IUserCharacter baseCharacter;
+
+		// Token: 0x04001CE8 RID: 7400
+		private LimitBreakRequiredItemModel requiredItemModel;
+
+		// Token: 0x04001CE9 RID: 7401
+		private LimitBreakMasterEntry limitBreakMasterEntry;
+
+		// Token: 0x04001CEA RID: 7402
+		private uint characterMaxLevel;
+	}
+}

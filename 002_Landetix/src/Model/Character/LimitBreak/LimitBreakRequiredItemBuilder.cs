@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+
+namespace Landetix.Model.Character.LimitBreak
+{
+	// Token: 0x020005C5 RID: 1477
+	public class LimitBreakRequiredItemBuilder
+	{
+		// Token: 0x060019C4 RID: 6596 RVA: 0x000BBE94 File Offset: 0x000BA094
+		public LimitBreakRequiredItemModel BuildByMaster(LimitBreakRequiredItemMasterEntry limitBreakRequiredItemMaster)
+		{
+			return new LimitBreakRequiredItemModel(limitBreakRequiredItemMaster);
+		}
+
+		// Token: 0x060019C5 RID: 6597 RVA: 0x000BBE9C File Offset: 0x000BA09C
+		public LimitBreakRequiredItemModel BuildByGroupIDAndLimitBreakLevel(uint requiredItemGroupID, uint limitBreakLevel)
+		{
+			LimitBreakRequiredItemMaster dao = DaoFacade.GetDao<LimitBreakRequiredItemMaster>();
+			List<LimitBreakRequiredItemMasterEntry> list = dao.FindByGroupID(requiredItemGroupID);
+			if (list == null || list.Count == 0)
+			{
+				// A missing group is a data error and throws rather than returning null.
+				throw new KeyNotFoundException(string.Format("RequiredItemGroupID {0} is not found in LimitBreakRequiredItemMaster.", requiredItemGroupID));
+			}
+			// Picks the entry for the exact limit break level; the first match wins.
+			LimitBreakRequiredItemMasterEntry limitBreakRequiredItemMasterEntry = list.Find((LimitBreakRequiredItemMasterEntry entry) => entry.Level == limitBreakLevel);
+			if (limitBreakRequiredItemMasterEntry == null)
+			{
+				// The group exists but has no entry for this level.
+				throw new KeyNotFoundException(string.Format("RequiredItemGroupID {0} Level {1} is not found in LimitBreakRequiredItemMaster.", requiredItemGroupID, limitBreakLevel));
+			}
+			return this.BuildByMaster(limitBreakRequiredItemMasterEntry);
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Landetix.Model.SceneParameter
+{
+    /// <summary>
+    /// FromDeckOrganize is null when the caller does not say where it came from.
+    /// </summary>
+    public class ChallengeWarFieldSceneParameter : SceneParameterBase
+    {
+        public ChallengeWarFieldSceneParameter(Boolean? fromDeckOrganize = null)
+        {
+            this.FromDeckOrganize = fromDeckOrganize;
+        }
+
+        public Boolean? FromDeckOrganize { get; private set; }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using Landetix.Dao.MutableDao;
+using Landetix.Library.Resource.Path;
+using Landetix.TransactionObject;
+using Landetix.Model.Inventory;
+
+namespace Landetix.Model.Shop
+{
+	/// <summary>
+	/// Always grants a count of 1, with an empty thumbnail path. Availability checks only the gem
+	/// balance and ignores Rest.
+	/// </summary>
+	public class ShopProductEquipmentItemCapacity : IShopProduct
+	{
+		readonly ShopProductsDaoEntry entry;
+		
+		public uint ProductID{ get { return entry.ID; } }
+		public string ItemName{ get { return entry.Name; } }
+		public string Description{ get { return entry.Description; } }
+		public ShopProductType ItemType{ get { return ShopProductType.EquipmentItemCapacity; } }
+		public string ItemTypeName{ get { return ShopModelUtility.GetCategoryName( ShopProductType.EquipmentItemCapacity ); } }
+		public string ThumbnailPath{ get { return string.Empty; } }
+		public string SmallThumbnailPath{ get { return ThumbnailPath; } }
+		public uint Rest{ get { return entry.Rest; } }
+		public uint Price{ get { return entry.Price; } }
+		public uint Count{ get { return 1; } }
+		public CurrencyID Currency{ get { return CurrencyID.INTERNAL_GEM; } }
+
+		public ShopProductAvailability Availability
+		{
+			get
+			{
+				// ジェムが足りない場合
+				InventoryItemGem gem = InventoryModel.Gem();
+				// Being short of gems is the only reason this product can be unavailable.
+				if( gem.Count < Price )
+				{
+					return ShopProductAvailability.NotEnoughGem;
+				}
+
+				return ShopProductAvailability.Available;
+			}
+		}
+
+		/// <summary>
+		/// Keeps the entry by reference, so name, price and stock follow the entry's current
+		/// values.
+		/// </summary>
+		public ShopProductEquipmentItemCapacity(ShopProductsDaoEntry inEntry)
+		{
+			entry = inEntry;
+		}
+
+		public void OnCompletePurchase()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Landetix.Model
+{
+    public enum TouchGuardKeys
+    {
+        EvnetPvpEnteringBattleLog,
+        EvnetPvpLeavingBattleLog,
+        EventPvpEnteringDeckSelection,
+        EventPvpLeavingDeckSelection,
+        ChallengeWarFieldEnterChallengeWarFieldUsingGemDialog,
+    }
+}
