@@ -1,0 +1,11 @@
+// Stand-in for the game engine (UnityEngine): an RGBA colour.
+namespace UnityEngine
+{
+    public struct Color
+    {
+        public float r, g, b, a;
+
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+    }
+}
