@@ -1,0 +1,38 @@
+// Stand-in for the engine's player program. It plays the engine's part and no more: it loads the
+// scene named on the command line (default "Title") through the engine stand-in's scene loading,
+// then steps frames until the loop has nothing left to run, the game quits, or the frame limit
+// passes. The engine's log (Debug) goes to the console.
+// Usage: Player [scene] [--frames N]
+using System;
+using System.Reflection;
+using UnityEngine;
+
+internal static class Program
+{
+    private static int Main(string[] args)
+    {
+        string scene = "Title";
+        int maxFrames = 600;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--frames" && i + 1 < args.Length) maxFrames = int.Parse(args[++i]);
+            else scene = args[i];
+        }
+
+        // The game's assembly holds the scenes' root components; load it so the engine can find them.
+        Assembly.Load("Landetix");
+
+        Application.LoadLevel(scene);
+        int frames = 0;
+        do
+        {
+            PlayerLoop.Step();
+            frames++;
+        }
+        while (frames < maxFrames && !PlayerLoop.IsIdle && !PlayerLoop.QuitRequested);
+
+        Console.WriteLine($"[Player] scene '{Application.loadedLevelName}' after {frames} frames ({Time.time:F2} s of game time)"
+                          + (PlayerLoop.QuitRequested ? ", the game quit." : PlayerLoop.IsIdle ? ", nothing left to run." : ", frame limit reached."));
+        return 0;
+    }
+}

@@ -1,0 +1,134 @@
+// Stand-in for the game engine (UnityEngine): the running player and its scene loading.
+// The game's scenes are not part of the source, so loading a scene makes one root GameObject
+// named after it, carrying the game's component "<name>Root" where the program has one; the
+// objects of the scene before are destroyed, except those kept with DontDestroyOnLoad.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public enum NetworkReachability
+    {
+        NotReachable = 0,
+        ReachableViaCarrierDataNetwork = 1,
+        ReachableViaLocalAreaNetwork = 2
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        private static readonly List<(string name, AsyncOperation op)> s_PendingLoads = new List<(string, AsyncOperation)>();
+        private static LogCallback s_LogCallback;
+        private static bool s_InLogCallback;
+
+        public static bool isPlaying => true;
+
+        public static bool isEditor => false;
+
+        public static int targetFrameRate { get; set; } = -1;
+
+        public static string loadedLevelName { get; private set; } = string.Empty;
+
+        /// <summary>The player runs on this machine's network.</summary>
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        /// <summary>The player's data folder; the environment variable UNITY_PERSISTENT_DATA_PATH moves it.</summary>
+        public static string persistentDataPath => Folder("UNITY_PERSISTENT_DATA_PATH",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Landetix"));
+
+        public static string temporaryCachePath => Folder("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(Path.GetTempPath(), "Landetix"));
+
+        private static string Folder(string variable, string fallback)
+        {
+            var path = Environment.GetEnvironmentVariable(variable);
+            path = string.IsNullOrEmpty(path) ? fallback : path;
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        internal static bool isQuitting { get; private set; }
+
+        /// <summary>The player has no browser; the URL goes to the log.</summary>
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+
+        public static void Quit()
+        {
+            if (isQuitting) return;
+            isQuitting = true;
+            foreach (var mb in Lifecycle.s_Behaviours.ToArray())
+                if (!mb.m_Destroyed) Lifecycle.Call(mb, "OnApplicationQuit");
+        }
+
+        public static void RegisterLogCallback(LogCallback handler) => s_LogCallback = handler;
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            if (s_InLogCallback || s_LogCallback is null) return;
+            s_InLogCallback = true;
+            try { s_LogCallback(condition, stackTrace, type); }
+            catch (Exception e) { Console.WriteLine("Exception in a log callback: " + e); }
+            finally { s_InLogCallback = false; }
+        }
+
+        // ---- scenes ----
+
+        /// <summary>Loads a scene at the start of the next frame, as the engine does.</summary>
+        public static void LoadLevel(string name) => LoadLevelAsync(name);
+
+        public static AsyncOperation LoadLevelAsync(string name)
+        {
+            var op = new AsyncOperation();
+            s_PendingLoads.Add((name, op));
+            return op;
+        }
+
+        internal static bool HasPendingLoad => s_PendingLoads.Count > 0;
+
+        internal static void FinishPendingLoads()
+        {
+            var loads = s_PendingLoads.ToArray();
+            s_PendingLoads.Clear();
+            foreach (var (name, op) in loads)
+            {
+                LoadScene(name);
+                op.Finish();
+            }
+        }
+
+        private static void LoadScene(string name)
+        {
+            foreach (var go in GameObject.Roots())
+                if (!go.m_DontDestroyOnLoad) go.DestroyNow();
+            loadedLevelName = name;
+            var root = new GameObject(name);
+            var rootType = FindRootType(name + "Root");
+            if (rootType is object) root.AddComponent(rootType);
+            else Debug.Log($"Scene '{name}' has no {name}Root component in the program; it is loaded empty.");
+        }
+
+        private static Type FindRootType(string typeName)
+        {
+            var entry = Assembly.GetEntryAssembly();
+            if (entry is object)
+                foreach (var reference in entry.GetReferencedAssemblies())
+                    try { Assembly.Load(reference); } catch (Exception) { }
+            var candidates = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic)
+                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t is object); } })
+                .Where(t => t.Name == typeName && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract)
+                .ToList();
+            return candidates.FirstOrDefault(t => t.Namespace is object && t.Namespace.EndsWith(".SceneRoot")) ?? candidates.FirstOrDefault();
+        }
+
+        internal static void Reset()
+        {
+            s_PendingLoads.Clear();
+            loadedLevelName = string.Empty;
+            isQuitting = false;
+        }
+    }
+}

@@ -1,0 +1,58 @@
+// Stand-in for the game engine (UnityEngine): assets packed into the player. The game's assets
+// (prefabs, art) are not part of the source, so Load answers with a blank placeholder of the asked
+// type: an empty prefab (holding the asked component, if a component is asked), or a blank asset
+// made with the type's own parameterless constructor; nothing where the type has none.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        private static readonly Dictionary<(string, Type), Object> s_Loaded = new Dictionary<(string, Type), Object>();
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path is null) return null;
+            var key = (path, systemTypeInstance);
+            if (s_Loaded.TryGetValue(key, out var asset) && asset) return asset;
+            asset = Placeholder(Path.GetFileName(path), systemTypeInstance);
+            if (asset is object) s_Loaded[key] = asset;
+            return asset;
+        }
+
+        private static Object Placeholder(string name, Type type)
+        {
+            if (type == typeof(Object) || type == typeof(GameObject))
+                return new GameObject(name, true);
+            if (typeof(Component).IsAssignableFrom(type))
+                return type.IsAbstract ? null : new GameObject(name, true).AddComponent(type);
+            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) is null)
+                return null;
+            var blank = (Object)Activator.CreateInstance(type);
+            blank.name = name;
+            return blank;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            var stale = new List<(string, Type)>();
+            foreach (var entry in s_Loaded)
+                if (ReferenceEquals(entry.Value, assetToUnload)) stale.Add(entry.Key);
+            foreach (var key in stale) s_Loaded.Remove(key);
+        }
+
+        /// <summary>Every loaded placeholder stays in use, so nothing goes; a coroutine yielding the answer waits a frame.</summary>
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.Finish();
+            return op;
+        }
+    }
+}
