@@ -5,27 +5,13 @@ using System.Collections.Generic;
 namespace TeldaRel
 {
     /// <summary>
-    /// Runs jobs over the engine's frames. Run starts a job at once, up to its first wait, and
-    /// Update (called once a frame by JobManagerBehaviour) moves every running job on by one frame.
-    /// A job's coroutine may yield null (next frame), another coroutine or job (runs it and waits
-    /// for it) or any other engine object (next frame). An exception ends that job as failed.
+    /// Runs jobs as coroutines of the engine, on JobManagerBehaviour. Run starts a job at once, up to
+    /// its first wait. A job's coroutine may yield another coroutine or a job (run in place and
+    /// waited for) or anything the engine waits on (null, WaitForSeconds...). An exception ends that
+    /// job as failed instead of leaving it unfinished.
     /// </summary>
     public static class JobManager
     {
-        private class Runner
-        {
-            public IJob Job;
-            public Stack<IEnumerator> Stack = new Stack<IEnumerator>();
-        }
-
-        private static readonly List<Runner> runners = new List<Runner>();
-
-        /// <summary> How many jobs are running. </summary>
-        public static int Count
-        {
-            get { return runners.Count; }
-        }
-
         /// <summary>
         /// Starts the job unless it has started already, and returns it, so a coroutine can
         /// yield it to wait for its end.
@@ -36,68 +22,66 @@ namespace TeldaRel
             {
                 return job;
             }
-
-            JobManagerBehaviour.EnsureCreated();
-
-            var runner = new Runner { Job = job };
-            runner.Stack.Push(job.Execute());
-            if (Step(runner))
-            {
-                runners.Add(runner);
-            }
+            JobManagerBehaviour.Instance.StartCoroutine(new Runner(job));
             return job;
         }
 
         /// <summary>
-        /// Moves every running job on by one frame.
+        /// Steps a job's coroutine and the coroutines it yields, and hands the engine what they wait on.
         /// </summary>
-        public static void Update()
+        private class Runner : IEnumerator
         {
-            Runner[] current = runners.ToArray();
-            foreach (Runner runner in current)
-            {
-                if (!Step(runner))
-                {
-                    runners.Remove(runner);
-                }
-            }
-        }
+            private readonly IJob job;
 
-        /// <summary>
-        /// Runs the job's coroutines up to their next wait; false once the job has ended.
-        /// </summary>
-        private static bool Step(Runner runner)
-        {
-            try
-            {
-                while (runner.Stack.Count > 0)
-                {
-                    IEnumerator top = runner.Stack.Peek();
-                    if (!top.MoveNext())
-                    {
-                        runner.Stack.Pop();
-                        continue;
-                    }
+            private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 
-                    var nested = top.Current as IEnumerator;
-                    if (nested == null)
-                    {
-                        return true;
-                    }
-                    var nestedJob = nested as IJob;
-                    if (nestedJob != null && !nestedJob.IsStarted)
-                    {
-                        Run(nestedJob);
-                    }
-                    runner.Stack.Push(nested);
-                }
-            }
-            catch (Exception exception)
+            public Runner(IJob job)
             {
-                runner.Stack.Clear();
-                runner.Job.Abort(exception);
+                this.job = job;
+                this.stack.Push(job.Execute());
             }
-            return false;
+
+            public object Current { get; private set; }
+
+            public bool MoveNext()
+            {
+                this.Current = null;
+                try
+                {
+                    while (this.stack.Count > 0)
+                    {
+                        IEnumerator top = this.stack.Peek();
+                        if (!top.MoveNext())
+                        {
+                            this.stack.Pop();
+                            continue;
+                        }
+
+                        var nested = top.Current as IEnumerator;
+                        if (nested == null)
+                        {
+                            this.Current = top.Current;
+                            return true;
+                        }
+                        var nestedJob = nested as IJob;
+                        if (nestedJob != null && !nestedJob.IsStarted)
+                        {
+                            Run(nestedJob);
+                        }
+                        this.stack.Push(nested);
+                    }
+                }
+                catch (Exception exception)
+                {
+                    this.stack.Clear();
+                    this.job.Abort(exception);
+                }
+                return false;
+            }
+
+            public void Reset()
+            {
+            }
         }
     }
 }

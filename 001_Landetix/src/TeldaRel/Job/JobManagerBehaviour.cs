@@ -1,28 +1,9 @@
-using UnityEngine;
-
 namespace TeldaRel
 {
     /// <summary>
-    /// Drives JobManager: a hidden object that lives across scenes and moves the jobs on each frame.
+    /// The object that JobManager's jobs run on: made on first use and kept across scenes.
     /// </summary>
-    public class JobManagerBehaviour : MonoBehaviour
+    public class JobManagerBehaviour : Singleton<JobManagerBehaviour>
     {
-        private static JobManagerBehaviour instance;
-
-        public static void EnsureCreated()
-        {
-            if (instance != null)
-            {
-                return;
-            }
-            var gameObject = new GameObject("JobManager");
-            Object.DontDestroyOnLoad(gameObject);
-            instance = gameObject.AddComponent<JobManagerBehaviour>();
-        }
-
-        private void Update()
-        {
-            JobManager.Update();
-        }
     }
 }

@@ -1,0 +1,169 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using TeldaRel;
+using TeldaRel.DeAL;
+using TeldaRel.Scene;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+using Text = TeldaRel.Localize.Text;
+
+namespace Landetix.Tests
+{
+    public class FrameworkTeldaRelTests
+    {
+        private static void RunFrames(Func<bool> until, int maxFrames = 100)
+        {
+            for (int i = 0; i < maxFrames && !until(); i++)
+            {
+                PlayerLoop.Step();
+            }
+        }
+
+        private static IEnumerator Record(List<string> log, string name, int frames)
+        {
+            log.Add(name + " start");
+            for (int i = 0; i < frames; i++)
+            {
+                yield return null;
+            }
+            log.Add(name + " end");
+        }
+
+        private static IEnumerator Throw()
+        {
+            yield return null;
+            throw new InvalidOperationException("broken");
+        }
+
+        [Fact]
+        public void SerializeJobRunsInOrderAndStopsAtAFailureExceptForJobsThatRunAfterErrors()
+        {
+            var log = new List<string>();
+            var job = new SerializeJob("serial");
+            job.AddJob(new Job(Record(log, "a", 2), "a"));
+            job.AddJob(new Job(Throw(), "broken"), false);
+            job.AddJob(new Job(Record(log, "skipped", 0), "skipped"), false);
+            job.AddJob(new Job(() => log.Add("error dialog"), "dialog"), true);
+
+            JobManager.Run(job);
+            RunFrames(() => job.IsDone);
+
+            Assert.True(job.IsDone);
+            Assert.False(job.IsSuccess);
+            Assert.Contains("broken", job.ErrorObj.ErrorMessage);
+            Assert.Equal(new[] { "a start", "a end", "error dialog" }, log);
+        }
+
+        [Fact]
+        public void ParallelJobRunsTogetherAndWaitJobFollowsItsTarget()
+        {
+            var log = new List<string>();
+            var parallel = new ParallelJob("parallel");
+            parallel.AddJob(new Job(Record(log, "long", 3), "long"));
+            parallel.AddJob(new Job(Record(log, "short", 1), "short"));
+            var wait = new WaitJob(parallel, "wait");
+
+            JobManager.Run(wait);
+            RunFrames(() => wait.IsDone);
+
+            Assert.True(wait.IsSuccess);
+            Assert.Equal(new[] { "long start", "short start", "short end", "long end" }, log);
+        }
+
+        private class Function : AsyncFunction<AsyncResult>
+        {
+            protected override AsyncResult CallFunction()
+            {
+                var result = new AsyncResult();
+                JobManager.Run(new Job(this.Later(result), "later"));
+                return result;
+            }
+
+            private IEnumerator Later(AsyncResult result)
+            {
+                yield return null;
+                result.Finalized(new TransactionError(TransactionError.ErrorType.Timeout, "late"));
+            }
+        }
+
+        private class FunctionJob : ResultfulJob<AsyncResult>
+        {
+            public FunctionJob()
+            {
+                this.Initialized(new Function(), "function");
+            }
+        }
+
+        [Fact]
+        public void ResultfulJobWaitsForItsResultAndReportsItsError()
+        {
+            var job = new FunctionJob();
+            JobManager.Run(job);
+            Assert.False(job.IsDone);
+
+            RunFrames(() => job.IsDone);
+
+            Assert.False(job.IsSuccess);
+            Assert.Equal(TransactionErrorType.Timeout, job.ErrorObj.TransactionErrorType);
+        }
+
+        [Fact]
+        public void LocalizeFindsAKeyAndFillsItIn()
+        {
+            Assert.True(Text.ContainsKey("number.with_times"));
+            Assert.Equal("3 times", Text.Get("number.with_times", 3));
+            Assert.Equal("no.such.key", Text.Get("no.such.key"));
+        }
+
+        private class Dialog : IBackKeyAcceptable
+        {
+            public int Backs;
+
+            public void Back()
+            {
+                this.Backs++;
+                HistoryManager.PopBackableElem();
+            }
+        }
+
+        [Fact]
+        public void BackKeyClosesTheTopElementFirst()
+        {
+            HistoryManager.PopAllBackableElem();
+            var lower = new Dialog();
+            var upper = new Dialog();
+            HistoryManager.PushBackableElem(lower);
+            HistoryManager.PushBackableElem(upper);
+
+            HistoryManager.ProcessBackKey(SceneSwitchManagerSetting.BackkeyTransitionParameters);
+
+            Assert.Equal(1, upper.Backs);
+            Assert.Equal(0, lower.Backs);
+            Assert.Same(lower, HistoryManager.PeekBackableElem());
+            HistoryManager.PopAllBackableElem();
+        }
+
+        [Fact]
+        public void AudioBankLoadsPlaysToItsEndAndUnloads()
+        {
+            AudioBank bank = AudioControlManager.AudioProject.GetBank("CommonUISE");
+            RunFrames(() => bank.IsEternalStatus);
+            Assert.Equal(AudioPartStatus.READY, bank.Status);
+
+            PlayCompletedAudioNotice notice = null;
+            AudioEvent played = bank.PlayEvent("Select_Normal", n => notice = n);
+            Assert.Null(notice);
+            RunFrames(() => notice != null);
+            Assert.Same(played, notice.AudioEvent);
+            Assert.True(played.IsEternalStatus);
+
+            bank.Unload();
+            Assert.Equal(AudioPartStatus.WillBeRemoved, bank.Status);
+            RunFrames(() => bank.IsEternalStatus);
+            Assert.Null(bank.PlayEvent("Select_Normal"));
+            Assert.NotSame(bank, AudioControlManager.AudioProject.GetBank("CommonUISE"));
+        }
+    }
+}
