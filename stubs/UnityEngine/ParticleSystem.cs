@@ -1,0 +1,167 @@
+// Stand-in for the game engine (UnityEngine): particle systems and trail/line renderers. No particle
+// is simulated or drawn here: a system keeps its settings and its playing state, which ends (for a
+// system that does not loop) when its duration and the last particles' lifetime have run on the game clock.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum ParticleSystemRenderMode
+    {
+        Billboard = 0,
+        Stretch = 1,
+        HorizontalBillboard = 2,
+        VerticalBillboard = 3,
+        Mesh = 4
+    }
+
+    public enum ParticleSystemSimulationSpace
+    {
+        Local = 0,
+        World = 1
+    }
+
+    public class ParticleSystemRenderer : Renderer
+    {
+        public ParticleSystemRenderMode renderMode { get; set; }
+        public float lengthScale { get; set; } = 2f;
+        public float velocityScale { get; set; }
+        public float maxParticleSize { get; set; } = 0.5f;
+        public Mesh mesh { get; set; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public struct Particle
+        {
+            public Vector3 position { get; set; }
+            public Vector3 velocity { get; set; }
+            public float lifetime { get; set; }
+            public float startLifetime { get; set; }
+            public float size { get; set; }
+            public float rotation { get; set; }
+            public Color32 color { get; set; }
+        }
+
+        bool m_Playing, m_Paused;
+        float m_Start, m_PausedAt;
+
+        public float duration { get; set; } = 5f;
+        public bool loop { get; set; } = true;
+        public bool playOnAwake { get; set; } = true;
+        public float startDelay { get; set; }
+        public float startLifetime { get; set; } = 5f;
+        public float startSpeed { get; set; } = 5f;
+        public float startSize { get; set; } = 1f;
+        public float startRotation { get; set; }
+        public Color startColor { get; set; } = Color.white;
+        public float gravityModifier { get; set; }
+        public float playbackSpeed { get; set; } = 1f;
+        public float emissionRate { get; set; } = 10f;
+        public bool enableEmission { get; set; } = true;
+        public int maxParticles { get; set; } = 1000;
+        public uint randomSeed { get; set; }
+        public ParticleSystemSimulationSpace simulationSpace { get; set; }
+        public int particleCount => 0;
+
+        float Elapsed => ((m_Paused ? m_PausedAt : Time.time) - m_Start) * playbackSpeed;
+
+        bool Running => m_Playing && (loop || Elapsed < startDelay + duration);
+
+        public float time
+        {
+            get => m_Playing ? (loop && duration > 0f ? Mathf.Repeat(Elapsed, duration) : Mathf.Min(Elapsed, duration)) : 0f;
+            set => m_Start = Time.time - value / (playbackSpeed != 0f ? playbackSpeed : 1f);
+        }
+
+        public bool isPlaying => Running && !m_Paused;
+        public bool isPaused => Running && m_Paused;
+        public bool isStopped => !IsAlive(false);
+
+        ParticleSystem[] Family(bool withChildren)
+            => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+
+        public void Play() => Play(true);
+
+        public void Play(bool withChildren)
+        {
+            foreach (var ps in Family(withChildren))
+            {
+                if (ps.m_Paused) { ps.m_Start += Time.time - ps.m_PausedAt; ps.m_Paused = false; }
+                else if (!ps.Running) ps.m_Start = Time.time;
+                ps.m_Playing = true;
+            }
+        }
+
+        public void Pause() => Pause(true);
+
+        public void Pause(bool withChildren)
+        {
+            foreach (var ps in Family(withChildren))
+                if (ps.Running && !ps.m_Paused) { ps.m_Paused = true; ps.m_PausedAt = Time.time; }
+        }
+
+        public void Stop() => Stop(true);
+
+        public void Stop(bool withChildren)
+        {
+            foreach (var ps in Family(withChildren)) { ps.m_Playing = false; ps.m_Paused = false; }
+        }
+
+        public void Clear() => Clear(true);
+
+        public void Clear(bool withChildren) { }
+
+        public bool IsAlive() => IsAlive(true);
+
+        public bool IsAlive(bool withChildren) => Family(withChildren).Any(ps => ps.Running);
+
+        public void Simulate(float t) => Simulate(t, true, true);
+
+        public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, true);
+
+        // Moves the system on to time t and leaves it paused there, as the engine does.
+        public void Simulate(float t, bool withChildren, bool restart)
+        {
+            foreach (var ps in Family(withChildren))
+            {
+                float at = restart ? t : ps.Elapsed + t;
+                ps.m_Playing = true;
+                ps.m_Paused = true;
+                ps.m_PausedAt = Time.time;
+                ps.m_Start = Time.time - at / (ps.playbackSpeed != 0f ? ps.playbackSpeed : 1f);
+            }
+        }
+
+        public void Emit(int count) { }
+
+        public int GetParticles(Particle[] particles) => 0;
+
+        public void SetParticles(Particle[] particles, int size) { }
+    }
+
+    public class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public bool autodestruct { get; set; }
+        public float minVertexDistance { get; set; } = 0.1f;
+
+        public void Clear() { }
+    }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] m_Positions = new Vector3[0];
+
+        public bool useWorldSpace { get; set; } = true;
+
+        public void SetVertexCount(int count) => System.Array.Resize(ref m_Positions, count);
+
+        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
+
+        public void SetWidth(float start, float end) { }
+
+        public void SetColors(Color start, Color end) { }
+    }
+}
