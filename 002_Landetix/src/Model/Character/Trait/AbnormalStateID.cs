@@ -8,6 +8,20 @@ using Landetix.Dao.MasterData;
 
 namespace Landetix.Model.Character.Trait
 {
+	// 状態異常ID
+	public enum AbnormalStateID
+	{
+		/// <summary>
+		/// Starts at 1. Later states number up from it.
+		/// </summary>
+		Panic = 1, // 混乱
+		Palalysis, // 麻痺
+		Sleep, // 睡眠
+		Poision, // 毒
+		Weak, // 衰弱
+		Seal, // 封印
+	}
+
 	//Abnormal state ID |
 	public static class AbnormalStateIDUtil
 	{
@@ -65,10 +79,10 @@ namespace Landetix.Model.Character.Trait
 		{
 			if(IsValidAbnormalStateID(stateID))
 			{
-				uint id = (uint)stateID;	// min is 0, so the ID is the index
+				uint id = (uint)stateID - (uint)AbnormalStateIDMin;	// the IDs start at 1, the index at 0
 				if(abnormalStateName[id] == null)
 				{
-					AbnormalStateModel model = AbnormalStateModelBuilder.BuildByAbnormalStateID(id);	
+					AbnormalStateModel model = AbnormalStateModelBuilder.BuildByAbnormalStateID(stateID);	
 					abnormalStateName[id] = String.Copy(model.Name);
 				}
 				return abnormalStateName[id];
