@@ -9,6 +9,9 @@ using UnityEngine;
 using Xunit;
 using Text = TeldaRel.Localize.Text;
 
+// The engine's frame loop is one for the whole process: tests that step it must not run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Landetix.Tests
 {
     public class FrameworkTeldaRelTests
@@ -164,6 +167,31 @@ namespace Landetix.Tests
             RunFrames(() => bank.IsEternalStatus);
             Assert.Null(bank.PlayEvent("Select_Normal"));
             Assert.NotSame(bank, AudioControlManager.AudioProject.GetBank("CommonUISE"));
+        }
+
+        [Fact]
+        public void DaoReadsItsEntriesAndAMutableOneTurnsDirtyWhenChanged()
+        {
+            var json = new ArrayList
+            {
+                new Hashtable { { "friend", new Hashtable { { "target_player_id", "7" }, { "player_id", "1" }, { "created_at", "10" }, { "updated_at", "11" } } }, { "player", new Hashtable { { "updated_at", "12" } } } },
+            };
+            var friends = new Landetix.Dao.ImmutableDao.FriendDao(json);
+            HeapManager.Add(friends.DictionaryKey, friends);
+
+            var found = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.ImmutableDao.FriendDao>();
+            Assert.Same(friends, found);
+            Assert.Equal(1u, ((Landetix.Dao.ImmutableDao.FriendDaoEntry)found.GetEntry("7")).LoginUserPlayerID);
+            Assert.False(HeapManager.IsDirtyDaoExists);
+
+            var results = new Landetix.Dao.MutableDao.GachaResultDao(new ArrayList());
+            HeapManager.Add(results.DictionaryKey, results);
+            results.InsertEntry(new Landetix.Dao.MutableDao.GachaResultDaoEntry(1, 100, true));
+            Assert.True(HeapManager.IsDirtyDaoExists);
+            Assert.Equal(100u, results.GetFirstMatchedEntry<Landetix.Dao.MutableDao.GachaResultDaoEntry>(e => e.IsNew).CharacterID);
+
+            HeapManager.Remove(friends.DictionaryKey);
+            HeapManager.Remove(results.DictionaryKey);
         }
     }
 }

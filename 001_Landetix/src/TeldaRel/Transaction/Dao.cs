@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace TeldaRel.Transaction
+{
+    /// <summary>
+    /// A table of entries, kept in HeapManager under its type's name. A mutable one (player data)
+    /// is marked dirty when it changes, until HeapManager has sent it.
+    /// </summary>
+    public abstract class Dao
+    {
+        protected readonly Dictionary<string, DaoEntry> entryDict = new Dictionary<string, DaoEntry>();
+
+        /// <summary> The key the Dao is kept under in HeapManager: its type's full name. </summary>
+        public string DictionaryKey
+        {
+            get { return this.GetType().ToString(); }
+        }
+
+        /// <summary> True while the Dao has changes that are not yet sent to the server. </summary>
+        public bool IsDirty { get; protected internal set; }
+
+        /// <summary> Called on every change of the entries. </summary>
+        protected virtual void OnChanged()
+        {
+        }
+
+        /// <summary> The Dao of type T in HeapManager, or null when none is loaded. </summary>
+        public static T GetInstance<T>() where T : Dao
+        {
+            return HeapManager.Get(typeof(T).ToString()) as T;
+        }
+
+        public DaoEntry GetEntry(string key)
+        {
+            DaoEntry entry;
+            return key != null && this.entryDict.TryGetValue(key, out entry) ? entry : null;
+        }
+
+        public List<T> Entries<T>() where T : DaoEntry
+        {
+            var result = new List<T>();
+            foreach (DaoEntry entry in this.entryDict.Values)
+            {
+                var typed = entry as T;
+                if (typed != null)
+                {
+                    result.Add(typed);
+                }
+            }
+            return result;
+        }
+
+        public T GetFirstEntry<T>() where T : DaoEntry
+        {
+            return this.GetFirstMatchedEntry<T>(x => true);
+        }
+
+        public T GetFirstMatchedEntry<T>(Func<T, bool> match) where T : DaoEntry
+        {
+            return this.Entries<T>().Find(x => match(x));
+        }
+
+        public T GetLastMatchedEntry<T>(Func<T, bool> match) where T : DaoEntry
+        {
+            return this.Entries<T>().FindLast(x => match(x));
+        }
+
+        public List<T> GetAllMatchedEntry<T>(Func<T, bool> match) where T : DaoEntry
+        {
+            return this.Entries<T>().FindAll(x => match(x));
+        }
+
+        /// <summary> Adds the entry, or puts it in place of the one with its key. </summary>
+        public virtual void InsertEntry(DaoEntry entry)
+        {
+            this.entryDict[entry.DictionaryKey] = entry;
+            this.OnChanged();
+        }
+
+        public void AddEntries(IEnumerable<DaoEntry> entries)
+        {
+            foreach (DaoEntry entry in entries)
+            {
+                this.InsertEntry(entry);
+            }
+        }
+
+        public virtual void RemoveEntry(string key)
+        {
+            if (this.entryDict.Remove(key))
+            {
+                this.OnChanged();
+            }
+        }
+
+        public void RemoveMatchedEntries<T>(Func<T, bool> match) where T : DaoEntry
+        {
+            foreach (T entry in this.GetAllMatchedEntry(match))
+            {
+                this.RemoveEntry(entry.DictionaryKey);
+            }
+        }
+
+        public override string ToString()
+        {
+            return this.GetType().Name + "(" + this.entryDict.Count + " entries)";
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Collections;
+
+namespace TeldaRel.Transaction
+{
+    /// <summary>
+    /// A Dao read from the server's JSON: a list of entry objects, or one object holding the list
+    /// under "data" (or being the only entry).
+    /// </summary>
+    public abstract class ImmutableDaoBase<TEntry> : Dao where TEntry : DaoEntry
+    {
+        protected ImmutableDaoBase()
+        {
+        }
+
+        protected ImmutableDaoBase(IList list)
+        {
+            this.Load(list);
+        }
+
+        protected ImmutableDaoBase(IDictionary dict)
+        {
+            var list = dict != null ? dict["data"] as IList : null;
+            if (list != null)
+            {
+                this.Load(list);
+            }
+            else if (dict != null)
+            {
+                this.Load(new object[] { dict });
+            }
+        }
+
+        private void Load(IList list)
+        {
+            if (list == null)
+            {
+                return;
+            }
+            foreach (object item in list)
+            {
+                // Each entry reads itself in its (IDictionary) constructor.
+                var entry = (TEntry)Activator.CreateInstance(typeof(TEntry), (IDictionary)item);
+                this.entryDict[entry.DictionaryKey] = entry;
+            }
+        }
+    }
+}
