@@ -193,5 +193,62 @@ namespace Landetix.Tests
             HeapManager.Remove(friends.DictionaryKey);
             HeapManager.Remove(results.DictionaryKey);
         }
+        private class Exchange : TeldaRel.Transaction.TransactionObject
+        {
+            public readonly Queue<TransactionStatus> Answers = new Queue<TransactionStatus>();
+            public int Sent;
+            public string Ending;
+
+            protected override void SendRequest()
+            {
+                this.Sent++;
+                TransactionStatus answer = this.Answers.Dequeue();
+                if (answer == TransactionStatus.ERROR)
+                {
+                    this.ErrorObj = new TransactionError(TransactionError.ErrorType.ClientError, "refused");
+                }
+                this.Status = answer;
+            }
+
+            protected override void OnSuccess() { this.Ending = "success"; }
+            protected override void OnError() { this.Ending = "error"; }
+            protected override void OnSwallow() { this.Ending = "swallow"; }
+        }
+
+        [Fact]
+        public void TransactionManagerOffersARetryWhenNoAnswerCameAndSwallowsARefusal()
+        {
+            var retries = new List<TransactionError>();
+            var swallowed = new List<TransactionError>();
+            TransactionManager.PopRetryDialog = (error, onRetry, onGoToTitle) => { retries.Add(error); onRetry(); };
+            TransactionManager.PopSwallowDialog = (error, onConfirm) => { swallowed.Add(error); onConfirm(); };
+            TransactionSetting.Timeout = 0f;
+            try
+            {
+                var timedOut = new Exchange();
+                timedOut.Answers.Enqueue(TransactionStatus.WAITING);
+                timedOut.Answers.Enqueue(TransactionStatus.SUCCESS);
+                var refused = new Exchange();
+                refused.Answers.Enqueue(TransactionStatus.ERROR);
+
+                ITransactionRequest first = TransactionManager.EnqueueAndExec(timedOut);
+                ITransactionRequest second = TransactionManager.EnqueueAndExec(refused);
+                RunFrames(() => first.IsDone && second.IsDone);
+
+                Assert.True(first.IsSuccess);
+                Assert.Equal(2, timedOut.Sent);
+                Assert.Equal("success", timedOut.Ending);
+                Assert.Equal(TransactionErrorType.Timeout, Assert.Single(retries).TransactionErrorType);
+                Assert.False(second.IsSuccess);
+                Assert.Equal("swallow", refused.Ending);
+                Assert.Equal("refused", Assert.Single(swallowed).ErrorMessage);
+            }
+            finally
+            {
+                TransactionManager.PopRetryDialog = null;
+                TransactionManager.PopSwallowDialog = null;
+                TransactionSetting.Timeout = 30f;
+            }
+        }
     }
 }

@@ -57,19 +57,19 @@ namespace TeldaRel.Transaction
             return this.GetFirstMatchedEntry<T>(x => true);
         }
 
-        public T GetFirstMatchedEntry<T>(Func<T, bool> match) where T : DaoEntry
+        public T GetFirstMatchedEntry<T>(Predicate<T> match) where T : DaoEntry
         {
-            return this.Entries<T>().Find(x => match(x));
+            return this.Entries<T>().Find(match);
         }
 
-        public T GetLastMatchedEntry<T>(Func<T, bool> match) where T : DaoEntry
+        public T GetLastMatchedEntry<T>(Predicate<T> match) where T : DaoEntry
         {
-            return this.Entries<T>().FindLast(x => match(x));
+            return this.Entries<T>().FindLast(match);
         }
 
-        public List<T> GetAllMatchedEntry<T>(Func<T, bool> match) where T : DaoEntry
+        public List<T> GetAllMatchedEntry<T>(Predicate<T> match) where T : DaoEntry
         {
-            return this.Entries<T>().FindAll(x => match(x));
+            return this.Entries<T>().FindAll(match);
         }
 
         /// <summary> Adds the entry, or puts it in place of the one with its key. </summary>
@@ -95,7 +95,12 @@ namespace TeldaRel.Transaction
             }
         }
 
-        public void RemoveMatchedEntries<T>(Func<T, bool> match) where T : DaoEntry
+        public void ForEachEntry<T>(Action<T> action) where T : DaoEntry
+        {
+            this.Entries<T>().ForEach(action);
+        }
+
+        public void RemoveMatchedEntries<T>(Predicate<T> match) where T : DaoEntry
         {
             foreach (T entry in this.GetAllMatchedEntry(match))
             {

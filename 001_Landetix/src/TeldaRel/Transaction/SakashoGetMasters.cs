@@ -84,7 +84,7 @@ namespace TeldaRel.Transaction
 			this.AssetVersion = (string)dict [ "SAKASHO_CURRENT_ASSET_REVISION" ];
 			this.MasterVersion = dict [ "SAKASHO_CURRENT_MASTER_REVISION" ].ToString();
 			this.ServerTimestamp = long.Parse( dict [ "SAKASHO_CURRENT_DATE_TIME" ].ToString() );
-			this.ServerTime.Timestamp = ServerTimestamp;
+			ServerTime.Timestamp = ServerTimestamp;
 
 			Debug.Log( "MiniJSON parse finished : " + ( Time.realtimeSinceStartup - startTime ) );
 

@@ -11,6 +11,7 @@ namespace TeldaRel.Transaction
         public TransactionError(SakashoApiCode apiCode, SakashoError error)
             : this(apiCode, error != null ? error.ErrorCode : null)
         {
+            this.ResponseCode = error != null ? error.ResponseCode : 0;
         }
 
         /// <summary> The server's error code as the SDK's error id; 0 when there is none. </summary>

@@ -63,18 +63,21 @@ namespace TeldaRel.Transaction
             this.ErrorHandleStrategy = ErrorHandleStrategy.Default;
         }
 
-        public TransactionErrorType TransactionErrorType { get; private set; }
+        public TransactionErrorType TransactionErrorType { get; protected set; }
 
-        public SakashoApiCode ApiCode { get; private set; }
+        public SakashoApiCode ApiCode { get; protected set; }
 
         /// <summary> The server's error code, its number as text; null for the game's own errors. </summary>
-        public string ErrorCode { get; private set; }
+        public string ErrorCode { get; protected set; }
 
-        public string ErrorMessage { get; private set; }
+        public string ErrorMessage { get; protected set; }
 
-        public ReturnToTitleType ReturnToTitleType { get; private set; }
+        /// <summary> The HTTP status the server answered with; 0 when no answer came. </summary>
+        public int ResponseCode { get; protected set; }
 
-        public ErrorHandleStrategy ErrorHandleStrategy { get; private set; }
+        public ReturnToTitleType ReturnToTitleType { get; protected set; }
+
+        public ErrorHandleStrategy ErrorHandleStrategy { get; protected set; }
 
         public override string ToString()
         {
