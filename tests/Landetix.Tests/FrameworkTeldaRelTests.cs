@@ -250,5 +250,27 @@ namespace Landetix.Tests
                 TransactionSetting.Timeout = 30f;
             }
         }
+        [Fact]
+        public void WebViewDialogHandsItsSchemeToTheGameAndClosesOnTheBackKey()
+        {
+            var dialog = new BridaFen.WebViewPlus.Ui.DashboardDialog("DashboardDialog");
+            var pages = new List<Uri>();
+            BridaFen.WebViewPlus.Ui.WebView shown = null;
+            var calls = new List<string>();
+            int dismissed = 0;
+            dialog.OnPageStarted += (view, uri) => { shown = view; pages.Add(uri); };
+            dialog.OnDismiss += d => dismissed++;
+            dialog.GetJSBridge().AddScheme("landetix", (path, parameters) => calls.Add(path + " " + parameters["id"]));
+
+            dialog.LoadUrl("https://news.example/", true, true);
+            int id = shown.Id;
+            WebViewPlusNative.WebViewPlusHost.Navigate(id, "landetix://open/shop?id=a%20b");
+            WebViewPlusNative.WebViewPlusHost.PressBack(id);
+            WebViewPlusNative.WebViewPlusHost.PressBack(id);
+
+            Assert.Equal(new[] { new Uri("https://news.example/") }, pages);
+            Assert.Equal(new[] { "/open/shop a b" }, calls);
+            Assert.Equal(1, dismissed);
+        }
     }
 }
