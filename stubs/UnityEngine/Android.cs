@@ -1,5 +1,6 @@
 // Stand-in for the game engine (UnityEngine): the bridge to Java on Android. There is no Java VM
-// here: an object or class is a handle to its class name, and every call returns the default value.
+// here: an object or class is a handle to its class name, and every call returns the default value
+// (a blank handle where a Java object is asked for).
 using System;
 
 namespace UnityEngine
@@ -10,13 +11,17 @@ namespace UnityEngine
 
         internal string className { get; }
 
+        // A Java object asked for comes back as a blank handle, so that calls on it go on returning defaults.
+        static T Default<T>(string name)
+            => typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(name) : default(T);
+
         public void Call(string methodName, params object[] args) { }
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) => default(ReturnType);
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) => Default<ReturnType>(methodName);
         public void CallStatic(string methodName, params object[] args) { }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => default(ReturnType);
-        public FieldType Get<FieldType>(string fieldName) => default(FieldType);
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => Default<ReturnType>(methodName);
+        public FieldType Get<FieldType>(string fieldName) => Default<FieldType>(fieldName);
         public void Set<FieldType>(string fieldName, FieldType val) { }
-        public FieldType GetStatic<FieldType>(string fieldName) => default(FieldType);
+        public FieldType GetStatic<FieldType>(string fieldName) => Default<FieldType>(fieldName);
         public void SetStatic<FieldType>(string fieldName, FieldType val) { }
 
         public void Dispose() { }

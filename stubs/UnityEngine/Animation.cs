@@ -79,7 +79,13 @@ namespace UnityEngine
         public void SampleAnimation(GameObject go, float time) { }
     }
 
-    public sealed class AnimationState
+    // A reference the engine tracks; it tests true while it is set.
+    public class TrackedReference
+    {
+        public static implicit operator bool(TrackedReference exists) => exists is object;
+    }
+
+    public sealed class AnimationState : TrackedReference
     {
         float m_Time, m_Anchor, m_Speed = 1f;
         bool m_Enabled;

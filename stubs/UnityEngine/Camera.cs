@@ -143,8 +143,11 @@ namespace UnityEngine
         Soft = 2
     }
 
+    public sealed class Flare : Object { }
+
     public class Light : Behaviour
     {
+        public Flare flare { get; set; }
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;

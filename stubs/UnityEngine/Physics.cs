@@ -43,19 +43,72 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
-        public virtual Bounds bounds => new Bounds(transform.localPosition, Vector3.zero);
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
+        // Casts the ray against this collider alone, ignoring all others.
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            if (!enabled || gameObject == null || !gameObject.activeInHierarchy) return false;
+            return RaycastShape(ray, maxDistance, ref hitInfo);
         }
+
+        // A shape with no geometry here (a mesh, say) is hit by nothing.
+        internal virtual bool RaycastShape(Ray ray, float maxDistance, ref RaycastHit hitInfo) => false;
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 e = Vector3.Scale(size, transform.lossyScale) * 0.5f;
+                Quaternion r = transform.rotation;
+                Vector3 ax = r * new Vector3(e.x, 0f, 0f), ay = r * new Vector3(0f, e.y, 0f), az = r * new Vector3(0f, 0f, e.z);
+                var extents = new Vector3(Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x), Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y), Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
+                return new Bounds(transform.TransformPoint(center), extents * 2f);
+            }
+        }
+
+        // The box in the collider's own space (slab test), the hit given back in world space.
+        internal override bool RaycastShape(Ray ray, float maxDistance, ref RaycastHit hitInfo)
+        {
+            Quaternion toLocal = Quaternion.Inverse(transform.rotation);
+            Vector3 scale = transform.lossyScale;
+            Vector3 o = toLocal * (ray.origin - transform.TransformPoint(center));
+            Vector3 d = toLocal * ray.direction;
+            Vector3 half = Vector3.Scale(size, scale) * 0.5f;
+            half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));
+            float tMin = 0f, tMax = maxDistance;
+            int axis = -1;
+            float sign = 0f;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1E-8f)
+                {
+                    if (o[i] < -half[i] || o[i] > half[i]) return false;
+                    continue;
+                }
+                float t1 = (-half[i] - o[i]) / d[i], t2 = (half[i] - o[i]) / d[i];
+                float near = Mathf.Min(t1, t2), far = Mathf.Max(t1, t2);
+                if (near > tMin) { tMin = near; axis = i; sign = d[i] > 0f ? -1f : 1f; }
+                if (far < tMax) tMax = far;
+                if (tMin > tMax) return false;
+            }
+            // A ray that starts inside the box does not hit it, as in the engine.
+            if (axis < 0) return false;
+            var normal = Vector3.zero;
+            normal[axis] = sign;
+            hitInfo.distance = tMin;
+            hitInfo.point = ray.GetPoint(tMin);
+            hitInfo.normal = transform.rotation * normal;
+            hitInfo.collider = this;
+            return true;
+        }
     }
 
     public class SphereCollider : Collider

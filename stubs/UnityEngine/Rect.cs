@@ -8,6 +8,7 @@ namespace UnityEngine
         float m_XMin, m_YMin, m_Width, m_Height;
 
         public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
+        public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);

@@ -44,6 +44,10 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
+        public int passCount => 1;
+
+        // Readies the pass for drawing on the device: with none, nothing is drawn, and it answers false.
+        public bool SetPass(int pass) => false;
         public string[] shaderKeywords { get => new List<string>(keywords).ToArray(); set { keywords.Clear(); keywords.UnionWith(value); } }
 
         public int renderQueue
@@ -116,7 +120,7 @@ namespace UnityEngine
         public bool receiveShadows { get; set; } = true;
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-        public virtual Bounds bounds => new Bounds(transform.localPosition, Vector3.zero);
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
         public Material sharedMaterial
         {
@@ -187,6 +191,9 @@ namespace UnityEngine
             vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; uv2 = new Vector2[0];
             colors = new Color[0]; colors32 = new Color32[0]; triangles = new int[0]; bounds = default(Bounds);
         }
+
+        // Reordering for the device's caches: nothing to do with none.
+        public void Optimize() { }
 
         public void RecalculateBounds()
         {

@@ -71,6 +71,8 @@ namespace UnityEngine
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
+
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             Resize(width, height, format, mipmap);
