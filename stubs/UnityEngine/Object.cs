@@ -24,7 +24,7 @@ namespace UnityEngine
     public class Object
     {
         private static int s_NextInstanceId;
-        private readonly int m_InstanceId = System.Threading.Interlocked.Decrement(ref s_NextInstanceId);
+        private int m_InstanceId = NewInstanceId();
         private string m_Name = string.Empty;
         internal bool m_Destroyed;
 
@@ -36,6 +36,16 @@ namespace UnityEngine
                 if (this is Component c && c.gameObject is object) c.gameObject.name = value;
                 else m_Name = value;
             }
+        }
+
+        private static int NewInstanceId() => System.Threading.Interlocked.Decrement(ref s_NextInstanceId);
+
+        /// <summary>A copy of an asset: every field shallow, a new identity.</summary>
+        internal Object CopyAsset()
+        {
+            var copy = (Object)MemberwiseClone();
+            copy.m_InstanceId = NewInstanceId();
+            return copy;
         }
 
         public HideFlags hideFlags { get; set; }
