@@ -65,11 +65,11 @@ namespace UnityEngine
 
         public static void RegisterLogCallback(LogCallback handler) => s_LogCallback = handler;
 
-        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        internal static void RaiseLog(string condition, Func<string> stackTrace, LogType type)
         {
             if (s_InLogCallback || s_LogCallback is null) return;
             s_InLogCallback = true;
-            try { s_LogCallback(condition, stackTrace, type); }
+            try { s_LogCallback(condition, stackTrace(), type); }
             catch (Exception e) { Console.WriteLine("Exception in a log callback: " + e); }
             finally { s_InLogCallback = false; }
         }

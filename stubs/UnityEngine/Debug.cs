@@ -34,19 +34,20 @@ namespace UnityEngine
 
         public static void LogException(Exception exception, Object context)
         {
-            Emit(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? string.Empty, context);
+            Emit(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", () => exception.StackTrace ?? string.Empty, context);
         }
 
         /// <summary>Draws in the scene view only; the player has none.</summary>
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
 
         private static void Write(LogType type, object message, Object context) =>
-            Emit(type, message is null ? "Null" : message.ToString(), Environment.StackTrace, context);
+            Emit(type, message is null ? "Null" : message.ToString(), () => Environment.StackTrace, context);
 
-        private static void Emit(LogType type, string condition, string stackTrace, Object context)
+        private static void Emit(LogType type, string condition, Func<string> stackTrace, Object context)
         {
             var prefix = type == LogType.Log ? string.Empty : type + ": ";
             Console.WriteLine(prefix + condition);
+            if (type == LogType.Exception) Console.WriteLine(stackTrace());
             Application.RaiseLog(condition, stackTrace, type);
         }
     }

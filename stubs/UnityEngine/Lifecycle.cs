@@ -30,32 +30,31 @@ namespace UnityEngine
             return s_Methods[(type, name)] = list.ToArray();
         }
 
-        internal static bool Has(MonoBehaviour mb, string name) => Methods(mb.GetType(), name).Any(m => m.GetParameters().Length == 0);
-
-        /// <summary>Calls a message; a returned IEnumerator is handed back, not started.</summary>
-        internal static object Invoke(MonoBehaviour mb, string name, object value)
+        /// <summary>Calls a message: with a value, the form taking one parameter, else the one taking none.
+        /// Answers whether it was called; a returned IEnumerator is handed back in result, not started.</summary>
+        internal static bool Invoke(MonoBehaviour mb, string name, object value, out object result)
         {
+            result = null;
             var methods = Methods(mb.GetType(), name);
-            var m = methods.FirstOrDefault(x => x.GetParameters().Length == (value is null ? 0 : 1))
-                    ?? methods.FirstOrDefault(x => x.GetParameters().Length == 0)
-                    ?? methods.FirstOrDefault(x => x.GetParameters().Length == 1 && !x.GetParameters()[0].ParameterType.IsValueType);
-            if (m is null) return null;
+            var m = (value is null ? null : methods.FirstOrDefault(x => x.GetParameters().Length == 1))
+                    ?? methods.FirstOrDefault(x => x.GetParameters().Length == 0);
+            if (m is null) return false;
             try
             {
-                return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { value });
+                result = m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { value });
             }
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException ?? e, mb);
-                return null;
             }
+            return true;
         }
 
         /// <summary>Calls a message if the script has it; a coroutine it returns is started.</summary>
-        internal static bool Call(MonoBehaviour mb, string name, object value = null, bool withValue = false)
+        internal static bool Call(MonoBehaviour mb, string name, object value = null)
         {
-            if (Methods(mb.GetType(), name).Length == 0) return false;
-            if (Invoke(mb, name, withValue ? value : null) is IEnumerator routine && mb.gameObject.activeInHierarchy)
+            if (!Invoke(mb, name, value, out var result)) return false;
+            if (result is IEnumerator routine && mb.gameObject.activeInHierarchy && !mb.m_Destroyed)
                 PlayerLoop.StartCoroutine(mb, routine, null);
             return true;
         }

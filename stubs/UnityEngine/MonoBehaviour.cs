@@ -32,8 +32,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var routine = Lifecycle.Invoke(this, methodName, value) as IEnumerator;
-            if (routine is null)
+            Lifecycle.Invoke(this, methodName, value, out var result);
+            if (!(result is IEnumerator routine))
             {
                 Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
                 return null;

@@ -250,9 +250,8 @@ namespace UnityEngine
                 if (i.Rate > 0f) i.Due += i.Rate;
                 else s_Invokes.Remove(i);
                 if (i.Owner.m_Destroyed) continue;
-                if (!Lifecycle.Has(i.Owner, i.Method))
+                if (!Lifecycle.Call(i.Owner, i.Method))
                     Debug.LogError($"Trying to Invoke method: {i.Owner.GetType().Name}.{i.Method} couldn't be called.");
-                else Lifecycle.Call(i.Owner, i.Method);
             }
         }
     }
