@@ -1,7 +1,7 @@
 // Stand-in for the engine's player program. It plays the engine's part and no more: it loads the
 // scene named on the command line (default "Title") through the engine stand-in's scene loading,
 // then steps frames until the loop has nothing left to run, the game quits, or the frame limit
-// passes. The engine's log (Debug) goes to the console.
+// passes; then it closes as the engine does (OnApplicationQuit). The engine's log (Debug) goes to the console.
 // Usage: Player [scene] [--frames N]
 using System;
 using System.Reflection;
@@ -31,8 +31,10 @@ internal static class Program
         }
         while (frames < maxFrames && !PlayerLoop.IsIdle && !PlayerLoop.QuitRequested);
 
+        bool quit = PlayerLoop.QuitRequested;
+        Application.Quit(); // the player closes: scripts get OnApplicationQuit
         Console.WriteLine($"[Player] scene '{Application.loadedLevelName}' after {frames} frames ({Time.time:F2} s of game time)"
-                          + (PlayerLoop.QuitRequested ? ", the game quit." : PlayerLoop.IsIdle ? ", nothing left to run." : ", frame limit reached."));
+                          + (quit ? ", the game quit." : PlayerLoop.IsIdle ? ", nothing left to run." : ", frame limit reached."));
         return 0;
     }
 }

@@ -1,10 +1,13 @@
-// Stand-in for the game engine (UnityEngine): assets packed into the player. The game's assets
-// (prefabs, art) are not part of the source, so Load answers with a blank placeholder of the asked
-// type: an empty prefab (holding the asked component, if a component is asked), or a blank asset
-// made with the type's own parameterless constructor; nothing where the type has none.
+// Stand-in for the game engine (UnityEngine): assets packed into the player. A text or data file
+// shipped in a Resources folder (beside the running program, or in a folder that the environment
+// variable UNITY_RESOURCES_PATH lists) loads as a TextAsset. The game's other assets (prefabs, art)
+// are not part of the source, so Load answers with a blank placeholder of the asked type: an empty
+// prefab (holding the asked component, if a component is asked), or a blank asset made with the
+// type's own parameterless constructor; nothing where the type has none.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -21,9 +24,26 @@ namespace UnityEngine
             if (path is null) return null;
             var key = (path, systemTypeInstance);
             if (s_Loaded.TryGetValue(key, out var asset) && asset) return asset;
-            asset = Placeholder(Path.GetFileName(path), systemTypeInstance);
+            asset = (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) ? ShippedText(path) : null)
+                    ?? Placeholder(Path.GetFileName(path), systemTypeInstance);
             if (asset is object) s_Loaded[key] = asset;
             return asset;
+        }
+
+        private static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml" };
+
+        private static TextAsset ShippedText(string path)
+        {
+            var roots = (Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH") ?? string.Empty)
+                .Split(new[] { Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries)
+                .Concat(new[] { Path.Combine(AppContext.BaseDirectory, "Resources") });
+            foreach (var root in roots)
+                foreach (var ext in TextExtensions)
+                {
+                    var file = Path.Combine(root, path + ext);
+                    if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+                }
+            return null;
         }
 
         private static Object Placeholder(string name, Type type)
@@ -31,7 +51,11 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(GameObject))
                 return new GameObject(name, true);
             if (typeof(Component).IsAssignableFrom(type))
-                return type.IsAbstract ? null : new GameObject(name, true).AddComponent(type);
+            {
+                if (type.IsAbstract) return null;
+                var prefab = new GameObject(name, true);
+                return prefab.GetComponent(type) ?? prefab.AddComponent(type);
+            }
             if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) is null)
                 return null;
             var blank = (Object)Activator.CreateInstance(type);
