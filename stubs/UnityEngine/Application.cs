@@ -1,6 +1,7 @@
 // Stand-in for the game engine (UnityEngine): the running player and its scene loading.
 // The game's scenes are not part of the source, so loading a scene makes one root GameObject
-// named after it, carrying the game's component "<name>Root" where the program has one; the
+// named after it, carrying the game's component "<name>Root" where the program has one (the case
+// of the letters may differ, as "NpcWarField" and NPCWarFieldRoot); the
 // objects of the scene before are destroyed, except those kept with DontDestroyOnLoad.
 using System;
 using System.Collections.Generic;
@@ -119,9 +120,10 @@ namespace UnityEngine
             var candidates = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic)
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t is object); } })
-                .Where(t => t.Name == typeName && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract)
+                .Where(t => string.Equals(t.Name, typeName, StringComparison.OrdinalIgnoreCase) && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract)
+                .OrderBy(t => t.Name == typeName ? 0 : 1).ThenBy(t => t.Namespace is object && t.Namespace.EndsWith(".SceneRoot") ? 0 : 1)
                 .ToList();
-            return candidates.FirstOrDefault(t => t.Namespace is object && t.Namespace.EndsWith(".SceneRoot")) ?? candidates.FirstOrDefault();
+            return candidates.FirstOrDefault();
         }
 
         internal static void Reset()
