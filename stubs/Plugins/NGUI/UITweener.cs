@@ -95,7 +95,7 @@ public abstract class UITweener : MonoBehaviour
             }
         }
 
-        if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f))
+        if (style == Style.Once && (duration == 0f || (step > 0f ? mFactor >= 1f : mFactor <= 0f)))
         {
             mFactor = Mathf.Clamp01(mFactor);
             Sample(mFactor, true);
