@@ -21,7 +21,7 @@ namespace Facebook
     }
 }
 
-/// <summary>What a Facebook call answers: the response text, or an error message.</summary>
+/// <summary>What a Facebook call answers: the response text or picture, or an error message.</summary>
 public class FBResult
 {
     public FBResult(string text, string error = null)
@@ -33,6 +33,8 @@ public class FBResult
     public string Error { get; private set; }
 
     public string Text { get; private set; }
+
+    public UnityEngine.Texture2D Texture { get; private set; }
 }
 
 public static class FB
