@@ -1,0 +1,77 @@
+/*
+ * Stand-in for the "sakasho" native library (libsakasho) of the game's server SDK.
+ *
+ * Every API entry point the game's [DllImport("sakasho")] calls reach has the shape
+ * int F(int callbackId, const char *json) and forwards (its own name, callbackId, json) to the ONE
+ * dispatcher a host registers with SakashoShimSetDispatcher (the game server stand-in,
+ * SakashoServer.Install). It returns the dispatcher's result: 0 when the call was taken, -1 when
+ * no dispatcher is registered.
+ *
+ * Answers go the other way: the host calls SakashoShimAnswer(callbackId, isSuccess, json), which
+ * hands them to the receiver that the SDK (SakashoManager.CreateInstance) registered with
+ * SakashoSystemSetAnswerCallback. An answer with no receiver is dropped.
+ */
+typedef int (*sakasho_dispatcher)(const char *name, int callbackId, const char *json);
+typedef void (*sakasho_receiver)(int callbackId, int isSuccess, const char *json);
+
+static sakasho_dispatcher dispatcher;
+static sakasho_receiver receiver;
+
+void SakashoShimSetDispatcher(sakasho_dispatcher d) { dispatcher = d; }
+void SakashoSystemSetAnswerCallback(sakasho_receiver r) { receiver = r; }
+
+void SakashoShimAnswer(int callbackId, int isSuccess, const char *json)
+{
+	if (receiver) receiver(callbackId, isSuccess, json);
+}
+
+#define ENTRY(name) \
+	int name(int callbackId, const char *json) \
+	{ return dispatcher ? dispatcher(#name, callbackId, json ? json : "") : -1; }
+
+ENTRY(SakashoGuildAcceptGuildRequest)
+ENTRY(SakashoGuildArrangeGuildMemberOrder)
+ENTRY(SakashoGuildClaimGuildPoint)
+ENTRY(SakashoGuildCreateGuild)
+ENTRY(SakashoGuildDeleteGuild)
+ENTRY(SakashoGuildDeleteGuildMember)
+ENTRY(SakashoGuildDeleteGuildRequest)
+ENTRY(SakashoGuildDonateGuildPoint)
+ENTRY(SakashoGuildGetGuildMembers)
+ENTRY(SakashoGuildGetGuildPolicyRecords)
+ENTRY(SakashoGuildGetGuildRecord)
+ENTRY(SakashoGuildGetGuildRecords)
+ENTRY(SakashoGuildGetGuildRequests)
+ENTRY(SakashoGuildGetMyGuildMembers)
+ENTRY(SakashoGuildGetMyGuildRecord)
+ENTRY(SakashoGuildGetMyGuildStatus)
+ENTRY(SakashoGuildGetPlayerGuildRecords)
+ENTRY(SakashoGuildLeaveGuild)
+ENTRY(SakashoGuildRejectGuildRequest)
+ENTRY(SakashoGuildRejectGuildRequests)
+ENTRY(SakashoGuildResignGuildMaster)
+ENTRY(SakashoGuildSearchGuilds)
+ENTRY(SakashoGuildSendGuildRequest)
+ENTRY(SakashoGuildSetDenyGuildMasterFlag)
+ENTRY(SakashoGuildUpdateGuild)
+ENTRY(SakashoInformationGetInformation)
+ENTRY(SakashoInformationGetInformationRecord)
+ENTRY(SakashoInformationGetInformationRecords)
+ENTRY(SakashoInviteCodeGetInviteCode)
+ENTRY(SakashoInviteCodeUseInviteCode)
+ENTRY(SakashoMasterGroupGetMasterGroupRecords)
+ENTRY(SakashoMasterGroupGetMasterGroups)
+ENTRY(SakashoMessageQueueDeleteMessageQueues)
+ENTRY(SakashoMessageQueueDeleteMessageQueuesAndSave)
+ENTRY(SakashoMessageQueueGetMessageQueues)
+ENTRY(SakashoMessageQueueSendMessageQueues)
+ENTRY(SakashoMessageQueueSendMessageQueuesAndSave)
+ENTRY(SakashoNormalLotProductGetNormalLotItems)
+ENTRY(SakashoOpinionGetOpinionCategories)
+ENTRY(SakashoOpinionPostOpinion)
+ENTRY(SakashoPassphraseGetPassphrase)
+ENTRY(SakashoVotingGetActiveSchedules)
+ENTRY(SakashoVotingGetActiveSchedulesByKeys)
+ENTRY(SakashoVotingGetMyVoteCounts)
+ENTRY(SakashoVotingGetVoteCounts)
+ENTRY(SakashoVotingVote)
