@@ -1,3 +1,5 @@
+using TeldaRel;
+
 namespace Landetix
 {
 	/// <summary>

@@ -38,7 +38,7 @@ using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.Library.UserAction;
 
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 using Landetix.Model.SceneParameter;
 

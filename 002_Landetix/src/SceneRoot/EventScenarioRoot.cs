@@ -6,7 +6,7 @@ using TeldaRel.DeAL;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Events;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;

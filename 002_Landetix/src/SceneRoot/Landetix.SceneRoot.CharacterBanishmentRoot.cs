@@ -13,7 +13,7 @@ using TeldaRel.Utility;
 using TeldaRel.Scene;
 using TeldaRel.DataManagement;
 using Landetix.Api;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.CharacterBanishment;
 using Landetix.GameComponent.Character;

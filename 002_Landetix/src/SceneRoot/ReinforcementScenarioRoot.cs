@@ -6,7 +6,7 @@ using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using Landetix.CITY.ICON;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Blaze;
 using Landetix.GameComponent.Blaze.InGameNotification;
 using Landetix.GameComponent.Blaze.QestAnnounce;

@@ -3,7 +3,7 @@ using TeldaRel.Scene;
 using TeldaRel.Transaction; 
 using Landetix.Library;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;

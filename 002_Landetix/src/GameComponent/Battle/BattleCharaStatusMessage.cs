@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using TeldaRel.Localize;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model.Battle;
 using Landetix.Model.Character.Trait;
 

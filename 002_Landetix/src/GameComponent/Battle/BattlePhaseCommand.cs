@@ -6,7 +6,7 @@ using UnityEngine;
 
 using Landetix.Model.Battle;
 using Landetix.Model.Character.Trait;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using TeldaRel.Localize;
 using UnityUtil;
 using Landetix.Extension.Localize;

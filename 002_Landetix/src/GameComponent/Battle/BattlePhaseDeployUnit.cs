@@ -2,7 +2,7 @@ namespace Landetix.GameComponent.Battle {
     using TeldaRel;
     using TeldaRel.DeAL;
     using TeldaRel.MileVex;
-    using Landetix.Dao.MasterData.TutorialProcess;
+    using static Landetix.Dao.MasterData.TutorialProcess;
     using Landetix.GameComponent.Common;
     using Landetix.GameComponent.Common.Sound;
     using Landetix.GameComponent.Common.UI;

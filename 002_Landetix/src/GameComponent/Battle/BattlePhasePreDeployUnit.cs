@@ -8,7 +8,7 @@ using DNUnityTween;
 using UnityEngine;
 using Landetix.Model.Battle;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Util;
 using Landetix.GameComponent.Tutorial;
 using TeldaRel.Localize;

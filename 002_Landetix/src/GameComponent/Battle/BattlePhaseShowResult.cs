@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using TeldaRel.Sequence;
 using Landetix.Model.Battle;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using TeldaRel.Sequence;
 using TeldaRel.Transaction;
 using DNUnityExtension;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model.Battle;
 using Landetix.UI.Battle.HUD;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Tutorial;
 
 /// <summary>

@@ -8,7 +8,7 @@ using TeldaRel.Touch;
 using TeldaRel.Transaction;
 using Landetix.Dao;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Dao.PlayerData;
 using Landetix.Events;
 using Landetix.GameComponent.Common;

@@ -7,7 +7,7 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Hud.Header;
 using Landetix.GameComponent.Tutorial;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model;
 using Landetix.Model.City;
 

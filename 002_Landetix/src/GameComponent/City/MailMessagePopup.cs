@@ -9,7 +9,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Inventory;
 using Landetix.GameComponent.Tutorial;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 
 namespace Landetix.GameComponent.City {

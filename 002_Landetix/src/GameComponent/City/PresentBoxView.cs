@@ -3,7 +3,7 @@ using TeldaRel.Localize;
 using TeldaRel.Transaction;
 using Landetix;
 using Landetix.Dao;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Common;

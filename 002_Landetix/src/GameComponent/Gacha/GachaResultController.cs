@@ -18,7 +18,7 @@ using UnityEngine;
 using Landetix.Dao.MasterData;
 using TeldaRel.Scene;
 using TeldaRel.Localize;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 
 namespace Landetix.GameComponent.Gacha

@@ -1,6 +1,6 @@
 using System;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;

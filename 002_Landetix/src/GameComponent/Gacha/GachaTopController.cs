@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.CharacterBanishment;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;

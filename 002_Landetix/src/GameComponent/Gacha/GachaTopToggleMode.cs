@@ -8,7 +8,7 @@ using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
 using Landetix.Model.OriginalUpdate;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Hud;

@@ -1,4 +1,4 @@
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameManager;

@@ -3,7 +3,7 @@ using Landetix.GameComponent.Common;
 using Landetix.Library.Resource;
 using Landetix.Model.Tutorial;
 using TeldaRel;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 namespace Landetix.GameComponent.Tutorial {
 	/// <summary>

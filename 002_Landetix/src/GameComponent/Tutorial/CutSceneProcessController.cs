@@ -7,7 +7,7 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common;
 using Landetix.Library.Resource;
 using Landetix.Model.Tutorial;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 namespace Landetix.GameComponent.Tutorial {
 	public class CutSceneProcessController : TutorialProcessControllerBase, IBackKeyAcceptable {

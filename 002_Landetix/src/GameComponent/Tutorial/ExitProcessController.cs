@@ -1,7 +1,7 @@
 using System;
 using Landetix.Library.Resource;
 using TeldaRel;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model.Tutorial;
 
 namespace Landetix.GameComponent.Tutorial {

@@ -7,7 +7,7 @@ using Landetix.Library.Resource;
 using TeldaRel;
 using Landetix.GameComponent.Common.Sound;
 using TeldaRel.Scene;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model.Tutorial;
 using Landetix.GameComponent.Common.UI;
 

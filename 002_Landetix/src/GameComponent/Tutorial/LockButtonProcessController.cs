@@ -2,7 +2,7 @@ using System;
 using Landetix.Model.Tutorial;
 using Landetix.Library.Resource;
 using TeldaRel;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 namespace Landetix.GameComponent.Tutorial {
 	public class LockButtonProcessController : TutorialProcessControllerBase {

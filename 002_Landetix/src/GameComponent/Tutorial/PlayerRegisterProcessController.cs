@@ -4,7 +4,7 @@ using TeldaRel;
 using TeldaRel.Scene;
 using Landetix.GameComponent.PlayerRegister;
 using Landetix.Model;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Library.Resource;
 using Landetix.Model.Tutorial;
 using Landetix.GameComponent.Tutorial;

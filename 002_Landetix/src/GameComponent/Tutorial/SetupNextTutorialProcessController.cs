@@ -3,7 +3,7 @@ using System;
 using UnityEngine;
 using TeldaRel;
 using TeldaRel.Scene;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library;

@@ -2,7 +2,7 @@ using System;
 using TeldaRel;
 using UnityEngine;
 using TeldaRel.Scene;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;

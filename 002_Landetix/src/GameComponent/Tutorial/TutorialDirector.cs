@@ -6,7 +6,7 @@ using TeldaRel;
 using Landetix.Model;
 using Landetix.Model.Tutorial;
 using Landetix.Model.FeaturedContent;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common;
 using Landetix.Model.WarField;

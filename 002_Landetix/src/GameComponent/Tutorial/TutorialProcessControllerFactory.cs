@@ -2,7 +2,7 @@ using UnityEngine;
 using TeldaRel;
 using DNWarfieldConstants;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.WarField;
 using Landetix.GameComponent.WarField.Command;
 using Landetix.Library.Resource;

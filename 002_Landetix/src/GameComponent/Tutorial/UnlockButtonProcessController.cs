@@ -1,7 +1,7 @@
 using TeldaRel;
 using TeldaRel.Dao;
 using TeldaRel.Scene;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;

@@ -2,7 +2,7 @@ using TeldaRel;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using Landetix.Dao;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.AccessorySelect;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Character.Composite;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.GameComponent.CharacterReinforce.Controller;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.CharacterDetail;
 using Landetix.GameComponent.CharacterReinforce.InnerScene;
 using Landetix.GameComponent.Common.Sound;

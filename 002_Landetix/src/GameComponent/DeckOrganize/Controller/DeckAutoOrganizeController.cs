@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Common.Rootable;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Deck.Controller;

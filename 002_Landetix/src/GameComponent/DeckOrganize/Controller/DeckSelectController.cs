@@ -3,7 +3,7 @@ using TeldaRel.DeAL;
 using TeldaRel.Localize;
 using MateAnimatorExt;
 using Landetix.Dao.MasterData.Common;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;

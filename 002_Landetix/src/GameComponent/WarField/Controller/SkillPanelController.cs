@@ -7,7 +7,7 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.Tutorial;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using TeldaRel.DeAL;
 using TeldaRel.Localize;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaRel.Scene;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.DeckOrganize.Controller;
 using Landetix.GameComponent.Tutorial;
 using Landetix.Library;

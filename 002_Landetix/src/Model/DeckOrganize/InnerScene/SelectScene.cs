@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.DeckOrganize.Controller;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Tutorial;

@@ -1,6 +1,6 @@
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.ChallengeWarField.Controller.Result;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Common;

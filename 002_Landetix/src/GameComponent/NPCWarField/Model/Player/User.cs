@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.NPCWarField.Model.Deck;
 using Landetix.GameComponent.NPCWarField.Model.Loot;

@@ -5,7 +5,7 @@ using DNWarfieldConstants;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Adc;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.AR;

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcEventPeriodData : TeldaRel.Transaction.ImmutableDaoBase<RmcEventPeriodDataEntry>
+	{
+		public RmcEventPeriodData(IList list) : base(list) {}
+		public RmcEventPeriodData(IDictionary dict) : base(dict) {}
+
+	}
+}

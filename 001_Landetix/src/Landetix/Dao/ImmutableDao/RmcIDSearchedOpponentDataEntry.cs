@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcIDSearchedOpponentDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public RmcIDSearchedOpponentDataEntry() {}
+
+		public RmcIDSearchedOpponentDataEntry(IDictionary dict) : base(dict) {}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcLeagueMakingParamData : TeldaRel.Transaction.ImmutableDaoBase<RmcLeagueMakingParamDataEntry>
+	{
+		public RmcLeagueMakingParamData(IList list) : base(list) {}
+		public RmcLeagueMakingParamData(IDictionary dict) : base(dict) {}
+
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcLeagueMemberData : TeldaRel.Transaction.ImmutableDaoBase<RmcLeagueMemberDataEntry>
+	{
+		public RmcLeagueMemberData(IList list) : base(list) {}
+		public RmcLeagueMemberData(IDictionary dict) : base(dict) {}
+
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcLeagueMemberDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public RmcLeagueMemberDataEntry() {}
+
+		public RmcLeagueMemberDataEntry(IDictionary dict) : base(dict) {}
+
+		public int Grade { get; private set; }
+
+		public int LeagueID { get; private set; }
+
+		public List<int> PlayerIDs { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			Grade = Convert.ToInt32(dict["grade"]);
+			LeagueID = Convert.ToInt32(dict["league_id"]);
+		}
+	}
+}

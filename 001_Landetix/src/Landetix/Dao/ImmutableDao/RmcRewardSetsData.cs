@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcRewardSetsData : TeldaRel.Transaction.ImmutableDaoBase<RmcRewardSetsDataEntry>
+	{
+		public RmcRewardSetsData(IList list) : base(list) {}
+		public RmcRewardSetsData(IDictionary dict) : base(dict) {}
+
+	}
+}

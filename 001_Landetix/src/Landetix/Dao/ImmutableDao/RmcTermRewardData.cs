@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcTermRewardData : TeldaRel.Transaction.ImmutableDaoBase<RmcTermRewardDataEntry>
+	{
+		public RmcTermRewardData(IList list) : base(list) {}
+		public RmcTermRewardData(IDictionary dict) : base(dict) {}
+
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class RmcTermRewardDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public RmcTermRewardDataEntry() {}
+
+		public RmcTermRewardDataEntry(IDictionary dict) : base(dict) {}
+
+		public uint RewardSetID { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			RewardSetID = Convert.ToUInt32(dict["reward_set_id"]);
+		}
+	}
+}

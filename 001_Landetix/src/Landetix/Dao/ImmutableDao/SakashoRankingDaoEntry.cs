@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.ImmutableDao
+{
+	public class SakashoRankingDaoEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public SakashoRankingDaoEntry() {}
+
+		public SakashoRankingDaoEntry(IDictionary dict) : base(dict) {}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+		}
+	}
+}

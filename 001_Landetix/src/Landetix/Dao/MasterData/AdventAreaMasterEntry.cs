@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class AdventAreaMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public AdventAreaMasterEntry() {}
+
+		public AdventAreaMasterEntry(IDictionary dict) : base(dict) {}
+
+		public uint AreaID { get; private set; }
+
+		public int BackgroundImageID { get; private set; }
+
+		public uint CampaignID { get; private set; }
+
+		public int CharacterID { get; private set; }
+
+		public long ClosedAt { get; private set; }
+
+		public int CutSceneID { get; private set; }
+
+		public int EventGiftID { get; private set; }
+
+		public string EventText { get; private set; }
+
+		public string EventTitle { get; private set; }
+
+		public int EventType { get; private set; }
+
+		public string EventURL { get; private set; }
+
+		public uint ItemBoxID { get; private set; }
+
+		public long OpenedAt { get; private set; }
+
+		public float PositionX { get; private set; }
+
+		public float PositionY { get; private set; }
+
+		public string Title { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			AreaID = Convert.ToUInt32(dict["area_id"]);
+			BackgroundImageID = Convert.ToInt32(dict["background_image_id"]);
+			CampaignID = Convert.ToUInt32(dict["campaign_id"]);
+			CharacterID = Convert.ToInt32(dict["character_id"]);
+			ClosedAt = Convert.ToInt64(dict["closed_at"]);
+			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
+			EventGiftID = Convert.ToInt32(dict["event_gift_id"]);
+			EventText = dict["event_text"].ToString();
+			EventTitle = dict["event_title"].ToString();
+			EventType = Convert.ToInt32(dict["event_type"]);
+			EventURL = dict["event_url"].ToString();
+			ItemBoxID = Convert.ToUInt32(dict["item_box_id"]);
+			OpenedAt = Convert.ToInt64(dict["opened_at"]);
+			PositionX = Convert.ToSingle(dict["position_x"]);
+			PositionY = Convert.ToSingle(dict["position_y"]);
+			Title = dict["title"].ToString();
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class BattlePassiveSkillMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public BattlePassiveSkillMasterEntry() {}
+
+		public BattlePassiveSkillMasterEntry(IDictionary dict) : base(dict) {}
+
+		public uint AtkUp { get; private set; }
+
+		public string BattleMessage { get; private set; }
+
+		public uint DefUp { get; private set; }
+
+		public string Description { get; private set; }
+
+		public string Name { get; private set; }
+
+		public string Summary { get; private set; }
+
+		public uint TargetBelongingTo { get; private set; }
+
+		public uint WisUp { get; private set; }
+
+		public bool IsValid()
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			AtkUp = Convert.ToUInt32(dict["atk_up"]);
+			BattleMessage = dict["battle_message"].ToString();
+			DefUp = Convert.ToUInt32(dict["def_up"]);
+			Description = dict["description"].ToString();
+			Name = dict["name"].ToString();
+			Summary = dict["summary"].ToString();
+			TargetBelongingTo = Convert.ToUInt32(dict["target_belonging_to"]);
+			WisUp = Convert.ToUInt32(dict["wis_up"]);
+		}
+	}
+}

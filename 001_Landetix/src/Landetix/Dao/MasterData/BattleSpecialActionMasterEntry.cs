@@ -1,0 +1,36 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class BattleSpecialActionMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public BattleSpecialActionMasterEntry() {}
+
+		public BattleSpecialActionMasterEntry(IDictionary dict) : base(dict) {}
+
+		public uint InvokeTiming { get; private set; }
+
+		public string Message { get; private set; }
+
+		public string Name { get; private set; }
+
+		public string PrefabName { get; private set; }
+
+		public bool ShowMessage { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			InvokeTiming = Convert.ToUInt32(dict["invoke_timing"]);
+			Message = dict["message"].ToString();
+			Name = dict["name"].ToString();
+			PrefabName = dict["prefab_name"].ToString();
+			ShowMessage = Convert.ToBoolean(dict["show_message"]);
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class ChallengeWarFieldEnemyTrendMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public ChallengeWarFieldEnemyTrendMasterEntry() {}
+
+		public ChallengeWarFieldEnemyTrendMasterEntry(IDictionary dict) : base(dict) {}
+
+		public string Description { get; private set; }
+
+		public uint Type { get; private set; }
+
+		public uint Value1 { get; private set; }
+
+		public int Value2 { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			Description = dict["description"].ToString();
+			Type = Convert.ToUInt32(dict["type"]);
+			Value1 = Convert.ToUInt32(dict["value1"]);
+			Value2 = Convert.ToInt32(dict["value2"]);
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class ChallengeWarFieldEnterConditionMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public ChallengeWarFieldEnterConditionMasterEntry() {}
+
+		public ChallengeWarFieldEnterConditionMasterEntry(IDictionary dict) : base(dict) {}
+
+		public string Description { get; private set; }
+
+		public int ExtraFeatureList { get; private set; }
+
+		public uint MatchTypeID { get; private set; }
+
+		public uint Type { get; private set; }
+
+		public uint Value1 { get; private set; }
+
+		public uint Value2 { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			Description = dict["description"].ToString();
+			ExtraFeatureList = Convert.ToInt32(dict["extra_feature_list"]);
+			MatchTypeID = Convert.ToUInt32(dict["match_type_id"]);
+			Type = Convert.ToUInt32(dict["type"]);
+			Value1 = Convert.ToUInt32(dict["value1"]);
+			Value2 = Convert.ToUInt32(dict["value2"]);
+		}
+	}
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class ChallengeWarFieldMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public ChallengeWarFieldMasterEntry() {}
+
+		public ChallengeWarFieldMasterEntry(IDictionary dict) : base(dict) {}
+
+		public string BankName { get; private set; }
+
+		public uint ChainConfigID { get; private set; }
+
+		public long ClosedAt { get; private set; }
+
+		public uint Condition { get; private set; }
+
+		public long CountedAt { get; private set; }
+
+		public uint EnemyTrend { get; private set; }
+
+		public string EventName { get; private set; }
+
+		public uint InitialCutSceneID { get; private set; }
+
+		public long OpenedAt { get; private set; }
+
+		public int ScoreUpperLimit { get; private set; }
+
+		public uint SpecialEffect { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			BankName = dict["bank_name"].ToString();
+			ChainConfigID = Convert.ToUInt32(dict["chain_config_id"]);
+			ClosedAt = Convert.ToInt64(dict["closed_at"]);
+			Condition = Convert.ToUInt32(dict["condition"]);
+			CountedAt = Convert.ToInt64(dict["counted_at"]);
+			EnemyTrend = Convert.ToUInt32(dict["enemy_trend"]);
+			EventName = dict["event_name"].ToString();
+			InitialCutSceneID = Convert.ToUInt32(dict["initial_cut_scene_id"]);
+			OpenedAt = Convert.ToInt64(dict["opened_at"]);
+			ScoreUpperLimit = Convert.ToInt32(dict["score_upper_limit"]);
+			SpecialEffect = Convert.ToUInt32(dict["special_effect"]);
+		}
+	}
+}

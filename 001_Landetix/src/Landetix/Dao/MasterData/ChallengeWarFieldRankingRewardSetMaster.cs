@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class ChallengeWarFieldRankingRewardSetMaster : TeldaRel.Transaction.ImmutableDaoBase<ChallengeWarFieldRankingRewardSetMasterEntry>
+	{
+		public ChallengeWarFieldRankingRewardSetMaster(IList list) : base(list) {}
+		public ChallengeWarFieldRankingRewardSetMaster(IDictionary dict) : base(dict) {}
+
+	}
+}

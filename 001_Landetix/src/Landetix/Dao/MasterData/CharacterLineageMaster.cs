@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class CharacterLineageMaster : TeldaRel.Transaction.ImmutableDaoBase<CharacterLineageMasterEntry>
+	{
+		public CharacterLineageMaster(IList list) : base(list) {}
+		public CharacterLineageMaster(IDictionary dict) : base(dict) {}
+
+		public CharacterLineageMasterEntry FindByCharacterID(uint arg0)
+		{
+			return GetFirstMatchedEntry(e => e.CharacterID == arg0);
+		}
+
+		public List<CharacterLineageMasterEntry> FindByLineageID(uint arg0)
+		{
+			return GetAllMatchedEntry(e => e.LineageID == arg0);
+		}
+
+	}
+}

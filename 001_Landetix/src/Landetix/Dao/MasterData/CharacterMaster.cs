@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class CharacterMaster : TeldaRel.Transaction.ImmutableDaoBase<CharacterMasterEntry>
+	{
+		public CharacterMaster(IList list) : base(list) {}
+		public CharacterMaster(IDictionary dict) : base(dict) {}
+
+		public List<CharacterMasterEntry> FindByIDs(IList<uint> arg0)
+		{
+			return GetAllMatchedEntry(e => arg0.Contains(e.ID));
+		}
+
+		public void FindByJobID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class CharacterSpecialFeatureMaster : TeldaRel.Transaction.ImmutableDaoBase<CharacterSpecialFeatureMasterEntry>
+	{
+		public CharacterSpecialFeatureMaster(IList list) : base(list) {}
+		public CharacterSpecialFeatureMaster(IDictionary dict) : base(dict) {}
+
+		public IList<CharacterSpecialFeatureMasterEntry> FindByEventIDAndCharacterID(int arg0, uint arg1)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class CharacterTypeEffectMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public CharacterTypeEffectMasterEntry() {}
+
+		public CharacterTypeEffectMasterEntry(IDictionary dict) : base(dict) {}
+
+		public string BattleMessage { get; private set; }
+
+		public byte ConditionID { get; private set; }
+
+		public string Name { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			BattleMessage = dict["battle_message"].ToString();
+			ConditionID = Convert.ToByte(dict["condition_id"]);
+			Name = dict["name"].ToString();
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class CityBannerMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public CityBannerMasterEntry() {}
+
+		public CityBannerMasterEntry(IDictionary dict) : base(dict) {}
+
+		public uint GachaID { get; private set; }
+
+		public string ImageName { get; private set; }
+
+		public Landetix.Dao.MasterData.CityBannerPopup Popup { get; private set; }
+
+		public Landetix.Dao.MasterData.CityBannerScene Scene { get; private set; }
+
+		public uint SortID { get; private set; }
+
+		public Landetix.GameComponent.Common.ITimeConstraint TimeConstraint { get; private set; }
+
+		public long TimeEnd { get; private set; }
+
+		public long TimeStart { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			GachaID = Convert.ToUInt32(dict["gacha_id"]);
+			ImageName = dict["image_name"].ToString();
+			SortID = Convert.ToUInt32(dict["sort_id"]);
+			TimeEnd = Convert.ToInt64(dict["time_end"]);
+			TimeStart = Convert.ToInt64(dict["time_start"]);
+		}
+	}
+}

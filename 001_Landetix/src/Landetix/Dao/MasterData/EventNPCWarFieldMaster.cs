@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class EventNPCWarFieldMaster : TeldaRel.Transaction.ImmutableDaoBase<EventNPCWarFieldMasterEntry>
+	{
+		public EventNPCWarFieldMaster(IList list) : base(list) {}
+		public EventNPCWarFieldMaster(IDictionary dict) : base(dict) {}
+
+		public void FindByEventID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public EventNPCWarFieldMasterEntry FindByScenarioID(uint arg0)
+		{
+			return GetFirstMatchedEntry(e => e.ScenarioID == arg0);
+		}
+
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class FacilityPanelMaster : TeldaRel.Transaction.ImmutableDaoBase<FacilityPanelMasterEntry>
+	{
+		public FacilityPanelMaster(IList list) : base(list) {}
+		public FacilityPanelMaster(IDictionary dict) : base(dict) {}
+
+		public FacilityPanelMasterEntry FindByIDs(int arg0, int arg1)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

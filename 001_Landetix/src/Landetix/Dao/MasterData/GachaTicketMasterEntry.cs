@@ -1,0 +1,55 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class GachaTicketMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public GachaTicketMasterEntry() {}
+
+		public GachaTicketMasterEntry(IDictionary dict) : base(dict) {}
+
+		public long ClosedAt { get; private set; }
+
+		public string Description { get; private set; }
+
+		public GachaTicketMasterEntry.Type GachaTicketType { get; private set; }
+
+		public uint GroupID { get; private set; }
+
+		public string GroupName { get; private set; }
+
+		public uint ImageID { get; private set; }
+
+		public string Name { get; private set; }
+
+		public long OpenedAt { get; private set; }
+
+		public uint Rarity { get; private set; }
+
+		public string ShortName { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			ClosedAt = Convert.ToInt64(dict["closed_at"]);
+			Description = dict["description"].ToString();
+			GroupID = Convert.ToUInt32(dict["group_id"]);
+			GroupName = dict["group_name"].ToString();
+			ImageID = Convert.ToUInt32(dict["image_id"]);
+			Name = dict["name"].ToString();
+			OpenedAt = Convert.ToInt64(dict["opened_at"]);
+			Rarity = Convert.ToUInt32(dict["rarity"]);
+			ShortName = dict["short_name"].ToString();
+		}
+	
+		public enum Type
+		{
+			TimeLimitedGachaTicket
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class LimitBreakMaster : TeldaRel.Transaction.ImmutableDaoBase<LimitBreakMasterEntry>
+	{
+		public LimitBreakMaster(IList list) : base(list) {}
+		public LimitBreakMaster(IDictionary dict) : base(dict) {}
+
+		public List<LimitBreakMasterEntry> FindByFromCharacterID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class LimitBreakMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public LimitBreakMasterEntry() {}
+
+		public LimitBreakMasterEntry(IDictionary dict) : base(dict) {}
+
+		public int ExpByLimitBreakLevelMax { get; private set; }
+
+		public int ExpByLimitBreakLevelMin { get; private set; }
+
+		public int LimitBreakAttackPMax { get; private set; }
+
+		public int LimitBreakDefensePMax { get; private set; }
+
+		public int LimitBreakLifePMax { get; private set; }
+
+		public uint LimitBreakMaxLevel { get; private set; }
+
+		public int LimitBreakWisdomPMax { get; private set; }
+
+		public uint RequiredItemGroupID { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			ExpByLimitBreakLevelMax = Convert.ToInt32(dict["exp_by_limit_break_level_max"]);
+			ExpByLimitBreakLevelMin = Convert.ToInt32(dict["exp_by_limit_break_level_min"]);
+			LimitBreakAttackPMax = Convert.ToInt32(dict["limit_break_attack_p_max"]);
+			LimitBreakDefensePMax = Convert.ToInt32(dict["limit_break_defense_p_max"]);
+			LimitBreakLifePMax = Convert.ToInt32(dict["limit_break_life_p_max"]);
+			LimitBreakMaxLevel = Convert.ToUInt32(dict["limit_break_max_level"]);
+			LimitBreakWisdomPMax = Convert.ToInt32(dict["limit_break_wisdom_p_max"]);
+			RequiredItemGroupID = Convert.ToUInt32(dict["required_item_group_id"]);
+		}
+	}
+}

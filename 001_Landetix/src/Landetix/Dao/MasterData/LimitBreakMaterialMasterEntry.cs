@@ -1,0 +1,41 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class LimitBreakMaterialMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public LimitBreakMaterialMasterEntry() {}
+
+		public LimitBreakMaterialMasterEntry(IDictionary dict) : base(dict) {}
+
+		public uint ClanID { get; private set; }
+
+		public string Description { get; private set; }
+
+		public string Name { get; private set; }
+
+		public uint Rarity { get; private set; }
+
+		public uint SalesPrice { get; private set; }
+
+		public void GetDisplayImageID()
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			ClanID = Convert.ToUInt32(dict["clan_id"]);
+			Description = dict["description"].ToString();
+			Name = dict["name"].ToString();
+			Rarity = Convert.ToUInt32(dict["rarity"]);
+			SalesPrice = Convert.ToUInt32(dict["sales_price"]);
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class NPCWarFieldAreaRewardMaster : TeldaRel.Transaction.ImmutableDaoBase<NPCWarFieldAreaRewardMasterEntry>
+	{
+		public NPCWarFieldAreaRewardMaster(IList list) : base(list) {}
+		public NPCWarFieldAreaRewardMaster(IDictionary dict) : base(dict) {}
+
+		public List<NPCWarFieldAreaRewardMasterEntry> FindAllByAreaID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

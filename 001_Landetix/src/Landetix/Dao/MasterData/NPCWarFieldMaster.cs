@@ -1,0 +1,36 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class NPCWarFieldMaster : TeldaRel.Transaction.ImmutableDaoBase<NPCWarFieldMasterEntry>
+	{
+		public NPCWarFieldMaster(IList list) : base(list) {}
+		public NPCWarFieldMaster(IDictionary dict) : base(dict) {}
+
+		public List<NPCWarFieldMasterEntry> FindByScenarioIDAndRange(uint arg0, uint arg1)
+		{
+			return GetAllMatchedEntry(e => e.ScenarioID == arg0 && e.Range == arg1);
+		}
+
+		public NPCWarFieldMasterEntry FindByWarFieldID(uint arg0)
+		{
+			return GetFirstMatchedEntry(e => e.WarFieldID == arg0);
+		}
+
+		public NPCWarFieldMasterEntry FindFirstWarFieldByRange(uint arg0, uint arg1)
+		{
+			throw new NotImplementedException();
+		}
+
+		public NPCWarFieldMasterEntry GetFirstWarField()
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class NPCWarFieldRewardMaster : TeldaRel.Transaction.ImmutableDaoBase<NPCWarFieldRewardMasterEntry>
+	{
+		public NPCWarFieldRewardMaster(IList list) : base(list) {}
+		public NPCWarFieldRewardMaster(IDictionary dict) : base(dict) {}
+
+		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldID(uint arg0)
+		{
+			return GetAllMatchedEntry(e => e.WarFieldID == arg0);
+		}
+
+		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldIDs(List<uint> arg0)
+		{
+			return GetAllMatchedEntry(e => arg0.Contains(e.WarFieldID));
+		}
+
+	}
+}

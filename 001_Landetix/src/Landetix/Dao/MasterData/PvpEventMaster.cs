@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class PvpEventMaster : TeldaRel.Transaction.ImmutableDaoBase<PvpEventMasterEntry>
+	{
+		public PvpEventMaster(IList list) : base(list) {}
+		public PvpEventMaster(IDictionary dict) : base(dict) {}
+
+		public PvpEventMasterEntry FindByEventID(int arg0)
+		{
+			return GetFirstMatchedEntry(e => e.EventID == arg0);
+		}
+
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class PvpEventRatingRewardMappingMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public PvpEventRatingRewardMappingMasterEntry() {}
+
+		public PvpEventRatingRewardMappingMasterEntry(IDictionary dict) : base(dict) {}
+
+		public double Money { get; private set; }
+
+		public int Point { get; private set; }
+
+		public string RatingGrade { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			Money = Convert.ToDouble(dict["money"]);
+			Point = Convert.ToInt32(dict["point"]);
+			RatingGrade = dict["rating_grade"].ToString();
+		}
+	}
+}

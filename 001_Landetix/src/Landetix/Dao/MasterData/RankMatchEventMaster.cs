@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class RankMatchEventMaster : TeldaRel.Transaction.ImmutableDaoBase<RankMatchEventMasterEntry>
+	{
+		public RankMatchEventMaster(IList list) : base(list) {}
+		public RankMatchEventMaster(IDictionary dict) : base(dict) {}
+
+		public void FindByEventID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class RankMatchRewardMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public RankMatchRewardMasterEntry() {}
+
+		public RankMatchRewardMasterEntry(IDictionary dict) : base(dict) {}
+
+		public int EventID { get; private set; }
+
+		public uint Grade { get; private set; }
+
+		public int GradeBonus { get; private set; }
+
+		public int LoginBonus { get; private set; }
+
+		public int Trophy { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			EventID = Convert.ToInt32(dict["event_id"]);
+			Grade = Convert.ToUInt32(dict["grade"]);
+			GradeBonus = Convert.ToInt32(dict["grade_bonus"]);
+			LoginBonus = Convert.ToInt32(dict["login_bonus"]);
+			Trophy = Convert.ToInt32(dict["trophy"]);
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class ScenarioCutSceneShotMaster : TeldaRel.Transaction.ImmutableDaoBase<ScenarioCutSceneShotMasterEntry>
+	{
+		public ScenarioCutSceneShotMaster(IList list) : base(list) {}
+		public ScenarioCutSceneShotMaster(IDictionary dict) : base(dict) {}
+
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class ScenarioScheduleMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public ScenarioScheduleMasterEntry() {}
+
+		public ScenarioScheduleMasterEntry(IDictionary dict) : base(dict) {}
+
+		public long EndTime { get; private set; }
+
+		public System.DayOfWeek FromDayOfWeekType { get; private set; }
+
+		public uint ScenarioID { get; private set; }
+
+		public uint StartTime { get; private set; }
+
+		public System.DayOfWeek ToDayOfWeekType { get; private set; }
+
+		public int Type { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			EndTime = Convert.ToInt64(dict["end_time"]);
+			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
+			StartTime = Convert.ToUInt32(dict["start_time"]);
+			Type = Convert.ToInt32(dict["type"]);
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class TipsMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public TipsMasterEntry() {}
+
+		public TipsMasterEntry(IDictionary dict) : base(dict) {}
+
+		public bool HasIllust { get; private set; }
+
+		public string IllustName { get; private set; }
+
+		public int Tips { get; private set; }
+
+		public string Title { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			HasIllust = Convert.ToBoolean(dict["has_illust"]);
+			IllustName = dict["illust_name"].ToString();
+			Tips = Convert.ToInt32(dict["tips"]);
+			Title = dict["title"].ToString();
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class TraitBattleParameterMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public TraitBattleParameterMasterEntry() {}
+
+		public TraitBattleParameterMasterEntry(IDictionary dict) : base(dict) {}
+
+		public List<uint> AttributeIDs { get; private set; }
+
+		public string BattleMessage { get; private set; }
+
+		public string Description { get; private set; }
+
+		public uint DirectionID { get; private set; }
+
+		public bool EffectiveWithNormalAttack { get; private set; }
+
+		public bool EffectiveWithNormalSkill { get; private set; }
+
+		public bool EffectiveWithSuperSkill { get; private set; }
+
+		public Landetix.Dao.MasterData.TraitInvocationType InvocationType { get; private set; }
+
+		public bool IsInheritable { get; private set; }
+
+		public bool IsValid { get; private set; }
+
+		public string Name { get; private set; }
+
+		public List<TraitBattleParameterMasterEntry.Param> Params { get; private set; }
+
+		public float Probability { get; private set; }
+
+		public float RemainingLife { get; private set; }
+
+		public uint? TraitBookID { get; private set; }
+
+		public uint? TransmissionMoney { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			BattleMessage = dict["battle_message"].ToString();
+			Description = dict["description"].ToString();
+			DirectionID = Convert.ToUInt32(dict["direction_id"]);
+			EffectiveWithNormalAttack = Convert.ToBoolean(dict["effective_with_normal_attack"]);
+			EffectiveWithNormalSkill = Convert.ToBoolean(dict["effective_with_normal_skill"]);
+			EffectiveWithSuperSkill = Convert.ToBoolean(dict["effective_with_super_skill"]);
+			IsInheritable = Convert.ToBoolean(dict["is_inheritable"]);
+			IsValid = Convert.ToBoolean(dict["is_valid"]);
+			Name = dict["name"].ToString();
+			Probability = Convert.ToSingle(dict["probability"]);
+			RemainingLife = Convert.ToSingle(dict["remaining_life"]);
+		}
+	
+		public class Param
+		{
+			public int Target { get; set; }
+			public int Value { get; set; }
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class TutorialCutSceneShotMaster : TeldaRel.Transaction.ImmutableDaoBase<TutorialCutSceneShotMasterEntry>
+	{
+		public TutorialCutSceneShotMaster(IList list) : base(list) {}
+		public TutorialCutSceneShotMaster(IDictionary dict) : base(dict) {}
+
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class WarFieldBattleBGMMaster : TeldaRel.Transaction.ImmutableDaoBase<WarFieldBattleBGMMasterEntry>
+	{
+		public WarFieldBattleBGMMaster(IList list) : base(list) {}
+		public WarFieldBattleBGMMaster(IDictionary dict) : base(dict) {}
+
+		public List<WarFieldBattleBGMMasterEntry> FindAllByWarFieldID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

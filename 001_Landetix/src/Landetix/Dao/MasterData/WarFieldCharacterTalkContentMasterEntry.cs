@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class WarFieldCharacterTalkContentMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public WarFieldCharacterTalkContentMasterEntry() {}
+
+		public WarFieldCharacterTalkContentMasterEntry(IDictionary dict) : base(dict) {}
+
+		public int Bank { get; private set; }
+
+		public int PlayOrder { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			Bank = Convert.ToInt32(dict["bank"]);
+			PlayOrder = Convert.ToInt32(dict["play_order"]);
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class WarFieldEventMaster : TeldaRel.Transaction.ImmutableDaoBase<WarFieldEventMasterEntry>
+	{
+		public WarFieldEventMaster(IList list) : base(list) {}
+		public WarFieldEventMaster(IDictionary dict) : base(dict) {}
+
+		public List<WarFieldEventMasterEntry> FindByWarFieldID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

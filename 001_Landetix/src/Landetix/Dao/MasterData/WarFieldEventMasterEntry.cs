@@ -1,0 +1,82 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class WarFieldEventMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public WarFieldEventMasterEntry() {}
+
+		public WarFieldEventMasterEntry(IDictionary dict) : base(dict) {}
+
+		public int CutSceneID { get; private set; }
+
+		public uint ExtendRound { get; private set; }
+
+		public uint LootID { get; private set; }
+
+		public int MoveType { get; private set; }
+
+		public uint OriginEnemyUnitID { get; private set; }
+
+		public int PreLotGroup { get; private set; }
+
+		public float PreLotRate { get; private set; }
+
+		public uint? Rate { get; private set; }
+
+		public float RecoverRatio { get; private set; }
+
+		public int SpecialType { get; private set; }
+
+		public uint TargetAreaID { get; private set; }
+
+		public uint TargetTriggerGroup { get; private set; }
+
+		public int TriggerGroup { get; private set; }
+
+		public uint TriggerInvalidationGroup { get; private set; }
+
+		public int TriggerSide { get; private set; }
+
+		public int TriggerType { get; private set; }
+
+		public int TriggerWeight { get; private set; }
+
+		public uint Turn { get; private set; }
+
+		public uint Type { get; private set; }
+
+		public List<uint> WarFieldAreaIDs { get; private set; }
+
+		public uint WarFieldEnemyUnitID { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
+			ExtendRound = Convert.ToUInt32(dict["extend_round"]);
+			LootID = Convert.ToUInt32(dict["loot_id"]);
+			MoveType = Convert.ToInt32(dict["move_type"]);
+			OriginEnemyUnitID = Convert.ToUInt32(dict["origin_enemy_unit_id"]);
+			PreLotGroup = Convert.ToInt32(dict["pre_lot_group"]);
+			PreLotRate = Convert.ToSingle(dict["pre_lot_rate"]);
+			RecoverRatio = Convert.ToSingle(dict["recover_ratio"]);
+			SpecialType = Convert.ToInt32(dict["special_type"]);
+			TargetAreaID = Convert.ToUInt32(dict["target_area_id"]);
+			TargetTriggerGroup = Convert.ToUInt32(dict["target_trigger_group"]);
+			TriggerGroup = Convert.ToInt32(dict["trigger_group"]);
+			TriggerInvalidationGroup = Convert.ToUInt32(dict["trigger_invalidation_group"]);
+			TriggerSide = Convert.ToInt32(dict["trigger_side"]);
+			TriggerType = Convert.ToInt32(dict["trigger_type"]);
+			TriggerWeight = Convert.ToInt32(dict["trigger_weight"]);
+			Turn = Convert.ToUInt32(dict["turn"]);
+			Type = Convert.ToUInt32(dict["type"]);
+			WarFieldEnemyUnitID = Convert.ToUInt32(dict["war_field_enemy_unit_id"]);
+		}
+	}
+}

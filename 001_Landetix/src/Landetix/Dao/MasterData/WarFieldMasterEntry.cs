@@ -1,0 +1,126 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class WarFieldMasterEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public WarFieldMasterEntry() {}
+
+		public WarFieldMasterEntry(IDictionary dict) : base(dict) {}
+
+		public int ActionCountPerTurn { get; private set; }
+
+		public int ClearReward { get; private set; }
+
+		public int Condition { get; private set; }
+
+		public uint Difficulty { get; private set; }
+
+		public uint Energy { get; private set; }
+
+		public int EvaluationReward { get; private set; }
+
+		public int EventPreLotCount { get; private set; }
+
+		public int FirstTimeClearReward { get; private set; }
+
+		public int FirstTimeSClearReward { get; private set; }
+
+		public uint HonorPoint1 { get; private set; }
+
+		public uint HonorPoint2 { get; private set; }
+
+		public uint LimitTurn { get; private set; }
+
+		public uint LockWarFieldID { get; private set; }
+
+		public int LootCandidates { get; private set; }
+
+		public int LuckBonusNum { get; private set; }
+
+		public int LuckBonusReward { get; private set; }
+
+		public uint ObjectiveAreaID { get; private set; }
+
+		public int RewardExp { get; private set; }
+
+		public uint RewardMaterial { get; private set; }
+
+		public uint RewardMoney { get; private set; }
+
+		public uint ScenarioID { get; private set; }
+
+		public uint ScenarioOpeningID { get; private set; }
+
+		public int SpecialEffect { get; private set; }
+
+		public uint TerrainID { get; private set; }
+
+		public string Title { get; private set; }
+
+		public int UserUnitMax { get; private set; }
+
+		public int WarFieldTicketNum { get; private set; }
+
+		public byte Weather { get; private set; }
+
+		public int WinCondition { get; private set; }
+
+		public string WinConditionText { get; private set; }
+
+		public uint GetObjectiveAreaIDBySide(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public WarFieldMasterEntry.Unit GetUnit(byte arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			ActionCountPerTurn = Convert.ToInt32(dict["action_count_per_turn"]);
+			ClearReward = Convert.ToInt32(dict["clear_reward"]);
+			Condition = Convert.ToInt32(dict["condition"]);
+			Difficulty = Convert.ToUInt32(dict["difficulty"]);
+			Energy = Convert.ToUInt32(dict["energy"]);
+			EvaluationReward = Convert.ToInt32(dict["evaluation_reward"]);
+			EventPreLotCount = Convert.ToInt32(dict["event_pre_lot_count"]);
+			FirstTimeClearReward = Convert.ToInt32(dict["first_time_clear_reward"]);
+			FirstTimeSClearReward = Convert.ToInt32(dict["first_time_s_clear_reward"]);
+			HonorPoint1 = Convert.ToUInt32(dict["honor_point1"]);
+			HonorPoint2 = Convert.ToUInt32(dict["honor_point2"]);
+			LimitTurn = Convert.ToUInt32(dict["limit_turn"]);
+			LockWarFieldID = Convert.ToUInt32(dict["lock_war_field_id"]);
+			LootCandidates = Convert.ToInt32(dict["loot_candidates"]);
+			LuckBonusNum = Convert.ToInt32(dict["luck_bonus_num"]);
+			LuckBonusReward = Convert.ToInt32(dict["luck_bonus_reward"]);
+			ObjectiveAreaID = Convert.ToUInt32(dict["objective_area_id"]);
+			RewardExp = Convert.ToInt32(dict["reward_exp"]);
+			RewardMaterial = Convert.ToUInt32(dict["reward_material"]);
+			RewardMoney = Convert.ToUInt32(dict["reward_money"]);
+			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
+			ScenarioOpeningID = Convert.ToUInt32(dict["scenario_opening_id"]);
+			SpecialEffect = Convert.ToInt32(dict["special_effect"]);
+			TerrainID = Convert.ToUInt32(dict["terrain_id"]);
+			Title = dict["title"].ToString();
+			UserUnitMax = Convert.ToInt32(dict["user_unit_max"]);
+			WarFieldTicketNum = Convert.ToInt32(dict["war_field_ticket_num"]);
+			Weather = Convert.ToByte(dict["weather"]);
+			WinCondition = Convert.ToInt32(dict["win_condition"]);
+			WinConditionText = dict["win_condition_text"].ToString();
+		}
+	
+		public class Unit
+		{
+			public int AreaID { get; set; }
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.MasterData
+{
+	public class WorldMaster : TeldaRel.Transaction.ImmutableDaoBase<WorldMasterEntry>
+	{
+		public WorldMaster(IList list) : base(list) {}
+		public WorldMaster(IDictionary dict) : base(dict) {}
+
+		public void GetAllWorldIDs()
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+
+
+namespace Landetix.Dao.MutableDao
+{
+	public class BbsCommentData : TeldaRel.Transaction.ImmutableDaoBase<BbsCommentDataEntry>
+	{
+		public BbsCommentData(IList list) : base(list) {}
+		public BbsCommentData(IDictionary dict) : base(dict) {}
+
+	}
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+
+
+namespace Landetix.Dao.MutableDao
+{
+	public class BbsCommentDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public BbsCommentDataEntry() {}
+
+		public BbsCommentDataEntry(IDictionary dict) : base(dict) {}
+
+		public int Content { get; private set; }
+
+		public int Index { get; private set; }
+
+		public bool IsSelf { get; private set; }
+
+		public uint ThreadID { get; private set; }
+
+		public uint WriterCharacterCurrentCharacterTypeID { get; private set; }
+
+		public int WriterCharacterExp { get; private set; }
+
+		public uint WriterCharacterID { get; private set; }
+
+		public int WriterCharacterLimitBreakLevel { get; private set; }
+
+		public int WriterCharacterLuck { get; private set; }
+
+		public List<uint> WriterCharacterMaturedCharacterTypeIDs { get; private set; }
+
+		public long WriterID { get; private set; }
+
+		public bool WriterIsFriend { get; private set; }
+
+		public int WriterLastPlayDate { get; private set; }
+
+		public string WriterName { get; private set; }
+
+		public int WriterRank { get; private set; }
+
+		public long WrittenAt { get; private set; }
+
+		public void SetIsFriend()
+		{
+			throw new NotImplementedException();
+		}
+
+		public void SetUserData(string arg0, uint arg1, uint arg2, uint arg3, uint arg4, uint arg5, uint arg6, IList<uint> arg7, long arg8)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			Content = Convert.ToInt32(dict["content"]);
+			Index = Convert.ToInt32(dict["index"]);
+			IsSelf = Convert.ToBoolean(dict["is_self"]);
+			ThreadID = Convert.ToUInt32(dict["thread_id"]);
+			WriterCharacterCurrentCharacterTypeID = Convert.ToUInt32(dict["writer_character_current_character_type_id"]);
+			WriterCharacterExp = Convert.ToInt32(dict["writer_character_exp"]);
+			WriterCharacterID = Convert.ToUInt32(dict["writer_character_id"]);
+			WriterCharacterLimitBreakLevel = Convert.ToInt32(dict["writer_character_limit_break_level"]);
+			WriterCharacterLuck = Convert.ToInt32(dict["writer_character_luck"]);
+			WriterID = Convert.ToInt64(dict["writer_id"]);
+			WriterIsFriend = Convert.ToBoolean(dict["writer_is_friend"]);
+			WriterLastPlayDate = Convert.ToInt32(dict["writer_last_play_date"]);
+			WriterName = dict["writer_name"].ToString();
+			WriterRank = Convert.ToInt32(dict["writer_rank"]);
+			WrittenAt = Convert.ToInt64(dict["written_at"]);
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+
+
+namespace Landetix.Dao.MutableDao
+{
+	public class BbsThreadData : TeldaRel.Transaction.ImmutableDaoBase<BbsThreadDataEntry>
+	{
+		public BbsThreadData(IList list) : base(list) {}
+		public BbsThreadData(IDictionary dict) : base(dict) {}
+
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Dao.ImmutableDao;
+
+
+namespace Landetix.Dao.MutableDao
+{
+	public class BlacklistDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public BlacklistDataEntry() {}
+
+		public BlacklistDataEntry(IDictionary dict) : base(dict) {}
+
+		public int PlayerID { get; private set; }
+
+		public string PlayerName { get; private set; }
+
+		public void SetPlayerName(string arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			PlayerID = Convert.ToInt32(dict["player_id"]);
+			PlayerName = dict["player_name"].ToString();
+		}
+	}
+}

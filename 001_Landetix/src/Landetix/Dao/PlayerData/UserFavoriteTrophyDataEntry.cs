@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserFavoriteTrophyDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserFavoriteTrophyDataEntry() {}
+
+		public UserFavoriteTrophyDataEntry(IDictionary dict) : base(dict) {}
+
+		public byte SlotID { get; set; }
+
+		public uint TrophyID { get; set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			SlotID = Convert.ToByte(dict["slot_id"]);
+			TrophyID = Convert.ToUInt32(dict["trophy_id"]);
+		}
+	}
+}

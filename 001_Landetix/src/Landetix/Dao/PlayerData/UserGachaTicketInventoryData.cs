@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserGachaTicketInventoryData : TeldaRel.Transaction.MutableDaoBase<UserGachaTicketInventoryDataEntry>
+	{
+		public UserGachaTicketInventoryData(IList list) : base(list) {}
+		public UserGachaTicketInventoryData(IDictionary dict) : base(dict) {}
+
+		public void RemoveByInstanceID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public void RemoveEmptyCountEntry()
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserItemCollectionDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserItemCollectionDataEntry() {}
+
+		public UserItemCollectionDataEntry(IDictionary dict) : base(dict) {}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+		}
+	}
+}

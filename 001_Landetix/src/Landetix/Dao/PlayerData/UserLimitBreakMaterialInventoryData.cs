@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserLimitBreakMaterialInventoryData : TeldaRel.Transaction.MutableDaoBase<UserLimitBreakMaterialInventoryDataEntry>
+	{
+		public UserLimitBreakMaterialInventoryData(IList list) : base(list) {}
+		public UserLimitBreakMaterialInventoryData(IDictionary dict) : base(dict) {}
+
+		public void RemoveEmptyCountEntry()
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserMainUnitDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserMainUnitDataEntry() {}
+
+		public UserMainUnitDataEntry(IDictionary dict) : base(dict) {}
+
+		public Dictionary<byte, MinimalCharacterData> Characters { get; set; }
+
+		public int MainUnitStrength { get; set; }
+
+		public int Validate { get; set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			MainUnitStrength = Convert.ToInt32(dict["main_unit_strength"]);
+			Validate = Convert.ToInt32(dict["validate"]);
+		}
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserSettingDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserSettingDataEntry() {}
+
+		public UserSettingDataEntry(IDictionary dict) : base(dict) {}
+
+		public int AutoBanishmentFlag { get; set; }
+
+		public uint AutoBanishmentMaxRarity { get; set; }
+
+		public int BGMVolume { get; set; }
+
+		public bool BuildingPNOn { get; set; }
+
+		public bool IsPlatformGamesSignIn { get; set; }
+
+		public bool LowPowerModeOn { get; set; }
+
+		public bool NotificationPNOn { get; set; }
+
+		public bool PowerPNOn { get; set; }
+
+		public bool ResourcePNOn { get; set; }
+
+		public int SEVolume { get; set; }
+
+		public long SkipInterchangeConfirmationUpdatedAt { get; set; }
+
+		public long SkipShowingAlertApplicationDeletionDialogUpdatedAt { get; set; }
+
+		public long? SkipShowingFacebookConnectionDialogUpdatedAt { get; set; }
+
+		public bool StaminaPNOn { get; set; }
+
+		public int VoiceVolume { get; set; }
+
+		public bool CanChangeNickname(int arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public void IncreaseChangedNicknameCountDuringMonth()
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool IsLastTimeToChangeNicknameNext(int arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool IsSkipShowingAlertApplicationDeletionDialog(long arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool IsSkipShowingFacebookConnectionDialog(long arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			AutoBanishmentFlag = Convert.ToInt32(dict["auto_banishment_flag"]);
+			AutoBanishmentMaxRarity = Convert.ToUInt32(dict["auto_banishment_max_rarity"]);
+			BGMVolume = Convert.ToInt32(dict["bgm_volume"]);
+			BuildingPNOn = Convert.ToBoolean(dict["building_pn_on"]);
+			IsPlatformGamesSignIn = Convert.ToBoolean(dict["is_platform_games_sign_in"]);
+			LowPowerModeOn = Convert.ToBoolean(dict["low_power_mode_on"]);
+			NotificationPNOn = Convert.ToBoolean(dict["notification_pn_on"]);
+			PowerPNOn = Convert.ToBoolean(dict["power_pn_on"]);
+			ResourcePNOn = Convert.ToBoolean(dict["resource_pn_on"]);
+			SEVolume = Convert.ToInt32(dict["se_volume"]);
+			SkipInterchangeConfirmationUpdatedAt = Convert.ToInt64(dict["skip_interchange_confirmation_updated_at"]);
+			SkipShowingAlertApplicationDeletionDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_alert_application_deletion_dialog_updated_at"]);
+			StaminaPNOn = Convert.ToBoolean(dict["stamina_pn_on"]);
+			VoiceVolume = Convert.ToInt32(dict["voice_volume"]);
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserTraitBookInventoryData : TeldaRel.Transaction.MutableDaoBase<UserTraitBookInventoryDataEntry>
+	{
+		public UserTraitBookInventoryData(IList list) : base(list) {}
+		public UserTraitBookInventoryData(IDictionary dict) : base(dict) {}
+
+		public void RemoveByInstanceID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public void RemoveEmptyCountEntry()
+		{
+			throw new NotImplementedException();
+		}
+
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserTutorialDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserTutorialDataEntry() {}
+
+		public UserTutorialDataEntry(IDictionary dict) : base(dict) {}
+
+		public int Count { get; set; }
+
+		public uint Process { get; set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			Count = Convert.ToInt32(dict["count"]);
+			Process = Convert.ToUInt32(dict["process"]);
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserWarFieldChainScoreDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserWarFieldChainScoreDataEntry() {}
+
+		public UserWarFieldChainScoreDataEntry(IDictionary dict) : base(dict) {}
+
+		public int DefeatUnitCount { get; set; }
+
+		public uint HighScore { get; set; }
+
+		public List<byte> RareUnitIDs { get; set; }
+
+		public uint Score { get; set; }
+
+		public void AddOccupiedAreaID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public void ClearOccupiedAreaIDs()
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool HasOccupiedAreaID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			DefeatUnitCount = Convert.ToInt32(dict["defeat_unit_count"]);
+			HighScore = Convert.ToUInt32(dict["high_score"]);
+			Score = Convert.ToUInt32(dict["score"]);
+		}
+	}
+}

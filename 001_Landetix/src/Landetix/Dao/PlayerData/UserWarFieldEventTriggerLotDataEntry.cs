@@ -1,0 +1,30 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserWarFieldEventTriggerLotDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserWarFieldEventTriggerLotDataEntry() {}
+
+		public UserWarFieldEventTriggerLotDataEntry(IDictionary dict) : base(dict) {}
+
+		public uint EventID { get; private set; }
+
+		public int TriggerGroup { get; private set; }
+
+		public int TriggerSide { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			EventID = Convert.ToUInt32(dict["event_id"]);
+			TriggerGroup = Convert.ToInt32(dict["trigger_group"]);
+			TriggerSide = Convert.ToInt32(dict["trigger_side"]);
+		}
+	}
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserWarFieldSessionDataEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserWarFieldSessionDataEntry() {}
+
+		public UserWarFieldSessionDataEntry(IDictionary dict) : base(dict) {}
+
+		public long CreatedAt { get; set; }
+
+		public int FinishStatus { get; set; }
+
+		public int FinishStatusType { get; private set; }
+
+		public List<Dictionary<string, object>> HelperCharacterDataList { get; set; }
+
+		public int Result { get; set; }
+
+		public Dictionary<string, object> SaveData { get; set; }
+
+		public UserWarFieldSessionDataEntry.StatisticData Statistic { get; set; }
+
+		public long UpdatedAt { get; set; }
+
+		public uint WarFieldID { get; set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			CreatedAt = Convert.ToInt64(dict["created_at"]);
+			FinishStatus = Convert.ToInt32(dict["finish_status"]);
+			FinishStatusType = Convert.ToInt32(dict["finish_status_type"]);
+			Result = Convert.ToInt32(dict["result"]);
+			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
+			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
+		}
+	
+		public class StatisticData
+		{
+			public uint? AccomplishedWinConditionType { get; set; }
+			public Dictionary<string, Dictionary<string, object>> AreaVisitCountMap { get; set; }
+			public uint ConsumedGemAmount { get; set; }
+			public uint DeadUnitCount { get; set; }
+			public uint Evaluation { get; set; }
+			public uint ExtendRound { get; set; }
+			public List<Landetix.Dao.PlayerData.UserWarFieldSessionDataEntry.Helper> Helpers { get; set; }
+			public uint HonorAfterResult { get; set; }
+			public uint? HonorBeforeResult { get; set; }
+			public bool IsAlreadyCleared { get; set; }
+			public bool IsAutoUsed { get; set; }
+			public bool IsSkipBattleUsed { get; set; }
+			public uint? Luck { get; set; }
+			public uint MaxRarity { get; set; }
+			public uint OccupatedTargetAreaCount { get; set; }
+			public uint RecoverEmptyLifeWithUnitsAlive { get; set; }
+			public uint RecoverEmptyLifeWithoutUnitsAlive { get; set; }
+			public Dictionary<string, List<object>> ReinforcementsMap { get; set; }
+			public Dictionary<string, object> RemainingLifeMap { get; set; }
+			public uint? RemainingRound { get; set; }
+			public Dictionary<string, object> RemainingUnitCountMap { get; set; }
+			public Dictionary<string, object> SkillInvocationCountMap { get; set; }
+			public uint TargetAreaCount { get; set; }
+			public uint? WinnerSide { get; set; }
+		}
+	
+		public class Helper
+		{
+			public byte SlotID { get; set; }
+
+			public byte UnitID { get; set; }
+
+			public Helper Clone()
+			{
+				return (Helper)MemberwiseClone();
+			}
+		}
+	}
+}

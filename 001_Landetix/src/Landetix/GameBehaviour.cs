@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Landetix
+{
+	/// <summary>
+	/// The base of the game's scripts.
+	/// </summary>
+	public class GameBehaviour : MonoBehaviour
+	{
+		/// <summary>
+		/// The T components on the direct children of the given object (not on itself, not deeper).
+		/// </summary>
+		public static List<T> GetComponentsInItsOwnChildren<T>(GameObject parent) where T : Component
+		{
+			List<T> components = new List<T>();
+			foreach (Transform child in parent.transform)
+			{
+				T component = child.GetComponent<T>();
+				if (component != null)
+				{
+					components.Add(component);
+				}
+			}
+			return components;
+		}
+	}
+}
