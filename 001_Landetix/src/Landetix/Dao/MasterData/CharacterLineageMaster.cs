@@ -14,12 +14,12 @@ namespace Landetix.Dao.MasterData
 
 		public CharacterLineageMasterEntry FindByCharacterID(uint arg0)
 		{
-			return GetFirstMatchedEntry(e => e.CharacterID == arg0);
+			return GetFirstMatchedEntry<CharacterLineageMasterEntry>(e => e.CharacterID == arg0);
 		}
 
 		public List<CharacterLineageMasterEntry> FindByLineageID(uint arg0)
 		{
-			return GetAllMatchedEntry(e => e.LineageID == arg0);
+			return GetAllMatchedEntry<CharacterLineageMasterEntry>(e => e.LineageID == arg0);
 		}
 
 	}

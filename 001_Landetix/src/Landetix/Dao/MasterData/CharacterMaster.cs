@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public List<CharacterMasterEntry> FindByIDs(IList<uint> arg0)
 		{
-			return GetAllMatchedEntry(e => arg0.Contains(e.ID));
+			return GetAllMatchedEntry<CharacterMasterEntry>(e => arg0.Contains(e.ID));
 		}
 
 		public void FindByJobID(uint arg0)

@@ -14,12 +14,12 @@ namespace Landetix.Dao.MasterData
 
 		public IList<CharacterTypeMasterEntry> FindByCategory(CharacterTypeMasterEntry.CharacterTypeCategory arg0)
 		{
-			return GetAllMatchedEntry(e => e.Category == arg0);
+			return GetAllMatchedEntry<CharacterTypeMasterEntry>(e => e.Category == arg0);
 		}
 
 		public IList<CharacterTypeMasterEntry> FindByIDs(IList<uint> arg0)
 		{
-			return GetAllMatchedEntry(e => arg0.Contains(e.ID));
+			return GetAllMatchedEntry<CharacterTypeMasterEntry>(e => arg0.Contains(e.ID));
 		}
 
 	}

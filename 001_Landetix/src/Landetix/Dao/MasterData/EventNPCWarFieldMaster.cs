@@ -19,7 +19,7 @@ namespace Landetix.Dao.MasterData
 
 		public EventNPCWarFieldMasterEntry FindByScenarioID(uint arg0)
 		{
-			return GetFirstMatchedEntry(e => e.ScenarioID == arg0);
+			return GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(e => e.ScenarioID == arg0);
 		}
 
 	}

@@ -14,12 +14,12 @@ namespace Landetix.Dao.MasterData
 
 		public List<NPCWarFieldMasterEntry> FindByScenarioIDAndRange(uint arg0, uint arg1)
 		{
-			return GetAllMatchedEntry(e => e.ScenarioID == arg0 && e.Range == arg1);
+			return GetAllMatchedEntry<NPCWarFieldMasterEntry>(e => e.ScenarioID == arg0 && e.Range == arg1);
 		}
 
 		public NPCWarFieldMasterEntry FindByWarFieldID(uint arg0)
 		{
-			return GetFirstMatchedEntry(e => e.WarFieldID == arg0);
+			return GetFirstMatchedEntry<NPCWarFieldMasterEntry>(e => e.WarFieldID == arg0);
 		}
 
 		public NPCWarFieldMasterEntry FindFirstWarFieldByRange(uint arg0, uint arg1)

@@ -14,12 +14,12 @@ namespace Landetix.Dao.MasterData
 
 		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldID(uint arg0)
 		{
-			return GetAllMatchedEntry(e => e.WarFieldID == arg0);
+			return GetAllMatchedEntry<NPCWarFieldRewardMasterEntry>(e => e.WarFieldID == arg0);
 		}
 
 		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldIDs(List<uint> arg0)
 		{
-			return GetAllMatchedEntry(e => arg0.Contains(e.WarFieldID));
+			return GetAllMatchedEntry<NPCWarFieldRewardMasterEntry>(e => arg0.Contains(e.WarFieldID));
 		}
 
 	}

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public PvpEventMasterEntry FindByEventID(int arg0)
 		{
-			return GetFirstMatchedEntry(e => e.EventID == arg0);
+			return GetFirstMatchedEntry<PvpEventMasterEntry>(e => e.EventID == arg0);
 		}
 
 	}

@@ -29,12 +29,12 @@ namespace Landetix.Dao.MasterData
 
 		public List<ScenarioMasterEntry> GetByScenarioType(Landetix.Dao.MasterData.ScenarioTypeName arg0)
 		{
-			return GetAllMatchedEntry(e => e.ScenarioType == arg0);
+			return GetAllMatchedEntry<ScenarioMasterEntry>(e => e.ScenarioType == arg0);
 		}
 
 		public List<ScenarioMasterEntry> GetByWorldID(uint arg0)
 		{
-			return GetAllMatchedEntry(e => e.WorldID == arg0);
+			return GetAllMatchedEntry<ScenarioMasterEntry>(e => e.WorldID == arg0);
 		}
 
 		public ScenarioMasterEntry GetSmallestScenarioByWorldID(uint arg0)

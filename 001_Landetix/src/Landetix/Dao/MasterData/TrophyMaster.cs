@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public List<TrophyMasterEntry> FindAllByEventID(int arg0)
 		{
-			return GetAllMatchedEntry(e => e.EventID == arg0);
+			return GetAllMatchedEntry<TrophyMasterEntry>(e => e.EventID == arg0);
 		}
 
 	}

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public List<WarFieldEnemyMasterEntry> FindAllByIDs(List<uint> arg0)
 		{
-			return GetAllMatchedEntry(e => arg0.Contains(e.ID));
+			return GetAllMatchedEntry<WarFieldEnemyMasterEntry>(e => arg0.Contains(e.ID));
 		}
 
 	}

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public List<WarFieldEnemyUnitMasterEntry> FindAllByWarFieldID(uint arg0)
 		{
-			return GetAllMatchedEntry(e => e.WarFieldID == arg0);
+			return GetAllMatchedEntry<WarFieldEnemyUnitMasterEntry>(e => e.WarFieldID == arg0);
 		}
 
 	}

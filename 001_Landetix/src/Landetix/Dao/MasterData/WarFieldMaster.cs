@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public List<WarFieldMasterEntry> FindAllByScenarioID(uint arg0)
 		{
-			return GetAllMatchedEntry(e => e.ScenarioID == arg0);
+			return GetAllMatchedEntry<WarFieldMasterEntry>(e => e.ScenarioID == arg0);
 		}
 
 		public WarFieldMasterEntry GetBiggestByScenarioID()

@@ -14,7 +14,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserChallengeWarFieldRankingScoreClaimDataEntry FindByKey(string arg0)
 		{
-			return GetFirstMatchedEntry(e => e.Key == arg0);
+			return GetFirstMatchedEntry<UserChallengeWarFieldRankingScoreClaimDataEntry>(e => e.Key == arg0);
 		}
 
 	}

@@ -14,7 +14,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserEnemyCaptureHistoryDataEntry FindByWarFieldEnemyID(uint arg0)
 		{
-			return GetFirstMatchedEntry(e => e.WarFieldEnemyID == arg0);
+			return GetFirstMatchedEntry<UserEnemyCaptureHistoryDataEntry>(e => e.WarFieldEnemyID == arg0);
 		}
 
 	}

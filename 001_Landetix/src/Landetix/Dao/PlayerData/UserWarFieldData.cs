@@ -14,7 +14,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserWarFieldDataEntry FindByWarFieldID(uint arg0)
 		{
-			return GetFirstMatchedEntry(e => e.WarFieldID == arg0);
+			return GetFirstMatchedEntry<UserWarFieldDataEntry>(e => e.WarFieldID == arg0);
 		}
 
 	}
