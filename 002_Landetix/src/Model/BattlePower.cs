@@ -4,8 +4,9 @@ namespace Landetix.Model
 {
 	/// <summary>
 	/// バトルパワー: the points a player spends to enter a battle. One point comes back each
-	/// RecoverInterval seconds up to MaxValue; the count and the time of the last change are kept
-	/// in the user data, as for stamina.
+	/// RecoverInterval seconds up to MaxValue. The user data keeps the time from which the points
+	/// count up (BattlePowerReferencePointTime: the value was 0 then, so the default 0 means full)
+	/// and the points past MaxValue that recovery items gave (BattlePowerExcessValue).
 	/// </summary>
 	public class BattlePower
 	{
@@ -20,16 +21,16 @@ namespace Landetix.Model
 		}
 
 		/// <summary>
-		/// Only whole intervals count; the rest of the time stays on the clock.
+		/// Points grown back since the reference time, at most MaxValue, with their fraction.
 		/// </summary>
+		private double Recovered(long now)
+		{
+			return System.Math.Min(MaxValue, (double)(now - userData.BattlePowerReferencePointTime) / RecoverInterval);
+		}
+
 		public int Value
 		{
-			get
-			{
-				if (userData.BattlePowerCurrent >= MaxValue) { return userData.BattlePowerCurrent; }
-				long recovered = (DateUtil.UnixTime() - userData.BattlePowerUpdatedAt) / RecoverInterval;
-				return (int)System.Math.Min(MaxValue, userData.BattlePowerCurrent + recovered);
-			}
+			get { return (int)System.Math.Floor(Recovered(DateUtil.UnixTimeAsSecs()) + userData.BattlePowerExcessValue); }
 		}
 
 		public bool IsMax
@@ -44,9 +45,9 @@ namespace Landetix.Model
 		{
 			get
 			{
-				long now = DateUtil.UnixTime();
+				long now = DateUtil.UnixTimeAsSecs();
 				if (IsMax) { return now; }
-				return now + TimeToNextReocover;
+				return userData.BattlePowerReferencePointTime + ((long)System.Math.Floor(Recovered(now)) + 1) * RecoverInterval;
 			}
 		}
 
@@ -55,12 +56,7 @@ namespace Landetix.Model
 		/// </summary>
 		public long TimeToNextReocover
 		{
-			get
-			{
-				if (IsMax) { return -1; }
-				long elapsed = DateUtil.UnixTime() - userData.BattlePowerUpdatedAt;
-				return RecoverInterval - elapsed % RecoverInterval;
-			}
+			get { return IsMax ? -1 : NextRecoverTime - DateUtil.UnixTimeAsSecs(); }
 		}
 
 		/// <summary>
@@ -89,21 +85,21 @@ namespace Landetix.Model
 		}
 
 		/// <summary>
-		/// Keeps the part of an interval already passed, so a change does not reset the clock
-		/// while recovering; from full the clock starts now.
+		/// Keeps the part of an interval already passed, so a change does not reset the clock of
+		/// the next recovery; at or past MaxValue the rest goes to the excess.
 		/// </summary>
 		private void SetValue(int value)
 		{
-			long now = DateUtil.UnixTime();
-			if (IsMax)
+			long now = DateUtil.UnixTimeAsSecs();
+			if (value >= MaxValue)
 			{
-				userData.BattlePowerUpdatedAt = now;
+				userData.BattlePowerReferencePointTime = now - MaxValue * RecoverInterval;
+				userData.BattlePowerExcessValue = value - MaxValue;
+				return;
 			}
-			else
-			{
-				userData.BattlePowerUpdatedAt = now - (now - userData.BattlePowerUpdatedAt) % RecoverInterval;
-			}
-			userData.BattlePowerCurrent = value;
+			long progress = Recovered(now) < MaxValue ? (now - userData.BattlePowerReferencePointTime) % RecoverInterval : 0;
+			userData.BattlePowerReferencePointTime = now - value * RecoverInterval - progress;
+			userData.BattlePowerExcessValue = 0f;
 		}
 
 		public override string ToString()

@@ -566,10 +566,10 @@ namespace Landetix.Model.Character
 
             switch ((MatchType)matchType)
             {
-                case MatchType.ANY:
+                case MatchType.Any:
                     isMatch = CharacterExtraFeatureModel.HasMatchesAny();
                     break;
-                case MatchType.ALL:
+                case MatchType.And:
                     isMatch = CharacterExtraFeatureModel.HasMatchesAll();
                     break;
             }

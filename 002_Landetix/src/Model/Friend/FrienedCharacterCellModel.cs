@@ -11,7 +11,7 @@ namespace Landetix.Model.Friend
         /// <summary>
         /// The relation defaults to None when the caller does not pass one.
         /// </summary>
-        public FrienedCharacterCellModel(FriendCharacterModel friendCharacterModel, FriendRelation friendRelation = FriendRelation.None)
+        public FrienedCharacterCellModel(FriendCharacterModel friendCharacterModel, FriendRelation friendRelation = FriendRelation.Unknown)
         {
             this.friendCharacterModel = friendCharacterModel;
             this.friendRelation = friendRelation;
