@@ -14,10 +14,6 @@ public class EventDelegate
     public class Parameter
     {
         public UnityEngine.Object obj;
-        public string field;
-
-        public Parameter() { }
-        public Parameter(UnityEngine.Object obj, string field) { this.obj = obj; this.field = field; }
 
         public object value => obj;
     }
@@ -34,18 +30,6 @@ public class EventDelegate
     public EventDelegate(Callback call) { Set(call); }
 
     public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
-
-    public MonoBehaviour target
-    {
-        get { return mTarget; }
-        set { mTarget = value; mCallback = null; mParameters = null; }
-    }
-
-    public string methodName
-    {
-        get { return mMethodName; }
-        set { mMethodName = value; mCallback = null; mParameters = null; }
-    }
 
     /// <summary>The arguments of a method called by name, one for each of its parameters.</summary>
     public Parameter[] parameters
@@ -66,16 +50,7 @@ public class EventDelegate
         }
     }
 
-    public bool isValid => mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName));
-
-    public bool isEnabled
-    {
-        get
-        {
-            if (mCallback != null) return true;
-            return mTarget != null && mTarget.enabled;
-        }
-    }
+    private bool isValid => mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName));
 
     public void Set(Callback call)
     {
@@ -97,8 +72,8 @@ public class EventDelegate
     {
         for (Type t = mTarget.GetType(); t != null; t = t.BaseType)
         {
-            MethodInfo m = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (m != null) return m;
+            foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (m.Name == mMethodName) return m;
         }
         return null;
     }
@@ -123,14 +98,6 @@ public class EventDelegate
         for (int i = 0; i < ps.Length; ++i) args[i] = ps[i].value;
         method.Invoke(method.IsStatic ? null : mTarget, args);
         return true;
-    }
-
-    public void Clear()
-    {
-        mCallback = null;
-        mTarget = null;
-        mMethodName = null;
-        mParameters = null;
     }
 
     public override bool Equals(object obj)

@@ -40,7 +40,6 @@ public class TweenAlpha : UITweener
         return comp;
     }
 
-    public override void SetStartToCurrentValue() { from = value; }
     public override void SetEndToCurrentValue() { to = value; }
 }
 
@@ -82,7 +81,6 @@ public class TweenColor : UITweener
         return comp;
     }
 
-    public override void SetStartToCurrentValue() { from = value; }
     public override void SetEndToCurrentValue() { to = value; }
 }
 
@@ -121,7 +119,6 @@ public class TweenPosition : UITweener
         return comp;
     }
 
-    public override void SetStartToCurrentValue() { from = value; }
     public override void SetEndToCurrentValue() { to = value; }
 }
 
@@ -145,7 +142,6 @@ public class TweenRotation : UITweener
             Mathf.Lerp(from.z, to.z, factor));
     }
 
-    public override void SetStartToCurrentValue() { from = value.eulerAngles; }
     public override void SetEndToCurrentValue() { to = value.eulerAngles; }
 }
 
@@ -176,7 +172,6 @@ public class TweenScale : UITweener
         return comp;
     }
 
-    public override void SetStartToCurrentValue() { from = value; }
     public override void SetEndToCurrentValue() { to = value; }
 }
 
@@ -208,6 +203,5 @@ public class TweenHeight : UITweener
         value = Mathf.RoundToInt(from * (1f - factor) + to * factor);
     }
 
-    public override void SetStartToCurrentValue() { from = value; }
     public override void SetEndToCurrentValue() { to = value; }
 }

@@ -56,7 +56,7 @@ public class UIProgressBar : MonoBehaviour
     }
 
     /// <summary>Shows the value: a filled sprite takes it as its fill amount.</summary>
-    public virtual void ForceUpdate()
+    protected void ForceUpdate()
     {
         UIBasicSprite sprite = mFG as UIBasicSprite;
         if (sprite != null && sprite.type == UIBasicSprite.Type.Filled) sprite.fillAmount = value;

@@ -62,7 +62,7 @@ public class UIRoot : MonoBehaviour
     }
 
     /// <summary>Scales the root so that activeHeight virtual pixels span two world units.</summary>
-    public void UpdateScale()
+    private void UpdateScale()
     {
         int h = activeHeight;
         if (h <= 0) return;

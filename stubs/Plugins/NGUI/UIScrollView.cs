@@ -28,8 +28,6 @@ public class UIScrollView : MonoBehaviour
         WhenDragging,
     }
 
-    public delegate void OnDragNotification();
-
     public delegate void OnDragFinished();
 
     public Movement movement = Movement.Horizontal;
@@ -41,7 +39,6 @@ public class UIScrollView : MonoBehaviour
     public UIProgressBar horizontalScrollBar;
     public UIProgressBar verticalScrollBar;
     public ShowCondition showScrollBars = ShowCondition.OnlyIfNeeded;
-    public OnDragNotification onDragStarted;
     public OnDragFinished onDragFinished;
 
     [System.NonSerialized] public Vector3 currentMomentum = Vector3.zero;
@@ -247,11 +244,7 @@ public class UIScrollView : MonoBehaviour
     public void Drag()
     {
         if (!mPressed || UICamera.currentTouch == null) return;
-        if (!mDragStarted)
-        {
-            mDragStarted = true;
-            if (onDragStarted != null) onDragStarted();
-        }
+        mDragStarted = true;
         Vector2 pos = UICamera.currentTouch.pos;
         Vector2 d = new Vector2(pos.x - mLastPos.x, pos.y - mLastPos.y);
         mLastPos = pos;

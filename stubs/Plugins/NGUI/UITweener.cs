@@ -39,7 +39,7 @@ public abstract class UITweener : MonoBehaviour
     private float mAmountPerDelta = 1000f;
     private float mFactor;
 
-    public float amountPerDelta
+    private float amountPerDelta
     {
         get
         {
@@ -222,8 +222,6 @@ public abstract class UITweener : MonoBehaviour
         comp.enabled = true;
         return comp;
     }
-
-    public virtual void SetStartToCurrentValue() { }
 
     public virtual void SetEndToCurrentValue() { }
 }

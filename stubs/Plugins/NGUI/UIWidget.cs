@@ -70,7 +70,7 @@ public class UIWidget : UIRect
     }
 
     /// <summary>The pivot as a fraction of the size: (0,0) bottom-left, (1,1) top-right.</summary>
-    public Vector2 pivotOffset => NGUIMath.GetPivotOffset(mPivot);
+    private Vector2 pivotOffset => NGUIMath.GetPivotOffset(mPivot);
 
     public int width
     {
