@@ -24,33 +24,10 @@ namespace UnityEngine
         StopAll = 4
     }
 
-    public enum QueueMode
-    {
-        CompleteOthers = 0,
-        PlayNow = 2
-    }
-
-    public enum AnimationBlendMode
-    {
-        Blend = 0,
-        Additive = 1
-    }
-
-    public enum AnimationCullingType
-    {
-        AlwaysAnimate = 0,
-        BasedOnRenderers = 1
-    }
-
     public sealed class AnimationEvent
     {
         public string functionName { get; set; } = "";
-        public string stringParameter { get; set; } = "";
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
         public float time { get; set; }
-        public SendMessageOptions messageOptions { get; set; } = SendMessageOptions.RequireReceiver;
         public AnimationState animationState { get; internal set; }
     }
 
@@ -59,9 +36,7 @@ namespace UnityEngine
         readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
 
         public AnimationEvent[] events
         {
@@ -76,7 +51,6 @@ namespace UnityEngine
         }
 
         // Curves pose objects, which nothing does here.
-        public void SampleAnimation(GameObject go, float time) { }
     }
 
     // A reference the engine tracks; it tests true while it is set.
@@ -104,7 +78,6 @@ namespace UnityEngine
         public string name { get; set; }
         public int layer { get; set; }
         public float weight { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length => clip.length;
 
         public WrapMode wrapMode
@@ -174,9 +147,6 @@ namespace UnityEngine
 
         internal bool IsPlaying => enabled;
 
-        public void AddMixingTransform(Transform mix) { }
-        public void AddMixingTransform(Transform mix, bool recursive) { }
-        public void RemoveMixingTransform(Transform mix) { }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
@@ -192,8 +162,6 @@ namespace UnityEngine
 
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
-        public AnimationCullingType cullingType { get; set; }
 
         // The game's clips are art, which is not part of the source: a clip asked for by name that this
         // component does not hold yet is taken as a blank one (no length) of that name.
@@ -212,7 +180,6 @@ namespace UnityEngine
 
         public bool IsPlaying(string name) => m_States.Any(s => s.name == name && s.enabled);
 
-        public int GetClipCount() => m_States.Count;
 
         public AnimationClip GetClip(string name) => this[name]?.clip;
 
@@ -264,15 +231,6 @@ namespace UnityEngine
             if (state == null) return;
             state.weight = targetWeight;
             if (!state.enabled) { state.time = 0f; state.enabled = true; }
-        }
-
-        public AnimationState PlayQueued(string animation) => PlayQueued(animation, QueueMode.CompleteOthers);
-
-        public AnimationState PlayQueued(string animation, QueueMode queue)
-        {
-            var state = this[animation];
-            if (state != null && (queue == QueueMode.PlayNow || !isPlaying)) Play(animation);
-            return state;
         }
 
         public void Stop() { foreach (var s in m_States) Stop(s); }

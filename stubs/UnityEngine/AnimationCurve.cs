@@ -29,17 +29,6 @@ namespace UnityEngine
 
         public Keyframe this[int index] => m_Keys[index];
 
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
-            if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
-            m_Keys.Insert(i, key);
-            return i;
-        }
-
         // Before the first key and after the last the curve holds the end values.
         public float Evaluate(float time)
         {

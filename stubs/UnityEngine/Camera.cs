@@ -28,17 +28,14 @@ namespace UnityEngine
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         public bool useOcclusionCulling { get; set; } = true;
-        public bool hdr { get; set; }
         public RenderTexture targetTexture { get; set; }
 
         // The part of the screen (or target texture) drawn to, from 0 to 1.
@@ -60,8 +57,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
 
         public float aspect
         {
@@ -69,16 +64,13 @@ namespace UnityEngine
             set => m_Aspect = value;
         }
 
-        public void ResetAspect() => m_Aspect = null;
 
         // The first enabled camera tagged "MainCamera".
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
         public static Camera current { get; internal set; }
 
-        public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
 
-        public static int allCamerasCount => allCameras.Length;
 
         // Rendering needs a device; with none the camera draws nothing.
         public void Render() { }
@@ -117,15 +109,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
-            return new Ray(near, far - near);
-        }
-
-        public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
     }
 
     public enum LightType
@@ -152,9 +135,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
         public int cullingMask { get; set; } = -1;
     }
 }

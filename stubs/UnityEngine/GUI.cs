@@ -17,7 +17,6 @@ namespace UnityEngine
             fontSize = other.fontSize;
             fontStyle = other.fontStyle;
             alignment = other.alignment;
-            wordWrap = other.wordWrap;
             richText = other.richText;
             normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
         }
@@ -26,7 +25,6 @@ namespace UnityEngine
         public int fontSize { get; set; }
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool wordWrap { get; set; }
         public bool richText { get; set; } = true;
         public GUIStyleState normal { get; set; } = new GUIStyleState();
 

@@ -24,15 +24,5 @@ namespace UnityEngine
 
         public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
 
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 }

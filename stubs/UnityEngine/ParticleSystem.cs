@@ -1,4 +1,4 @@
-// Stand-in for the game engine (UnityEngine): particle systems and trail/line renderers. No particle
+// Stand-in for the game engine (UnityEngine): particle systems and trail renderers. No particle
 // is simulated or drawn here: a system keeps its settings and its playing state, which ends (for a
 // system that does not loop) when its duration and the last particles' lifetime have run on the game clock.
 using System.Linq;
@@ -14,18 +14,9 @@ namespace UnityEngine
         Mesh = 4
     }
 
-    public enum ParticleSystemSimulationSpace
-    {
-        Local = 0,
-        World = 1
-    }
-
     public class ParticleSystemRenderer : Renderer
     {
         public ParticleSystemRenderMode renderMode { get; set; }
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
         public Mesh mesh { get; set; }
     }
 
@@ -50,18 +41,10 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public float startDelay { get; set; }
         public float startLifetime { get; set; } = 5f;
-        public float startSpeed { get; set; } = 5f;
-        public float startSize { get; set; } = 1f;
         public float startRotation { get; set; }
         public Color startColor { get; set; } = Color.white;
-        public float gravityModifier { get; set; }
         public float playbackSpeed { get; set; } = 1f;
-        public float emissionRate { get; set; } = 10f;
-        public bool enableEmission { get; set; } = true;
-        public int maxParticles { get; set; } = 1000;
         public uint randomSeed { get; set; }
-        public ParticleSystemSimulationSpace simulationSpace { get; set; }
-        public int particleCount => 0;
 
         float Elapsed => ((m_Paused ? m_PausedAt : Time.time) - m_Start) * playbackSpeed;
 
@@ -74,7 +57,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying => Running && !m_Paused;
-        public bool isPaused => Running && m_Paused;
         public bool isStopped => !IsAlive(false);
 
         ParticleSystem[] Family(bool withChildren)
@@ -132,7 +114,6 @@ namespace UnityEngine
             }
         }
 
-        public void Emit(int count) { }
 
         public int GetParticles(Particle[] particles) => 0;
 
@@ -144,24 +125,7 @@ namespace UnityEngine
         public float time { get; set; } = 5f;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public bool autodestruct { get; set; }
-        public float minVertexDistance { get; set; } = 0.1f;
 
         public void Clear() { }
-    }
-
-    public class LineRenderer : Renderer
-    {
-        Vector3[] m_Positions = new Vector3[0];
-
-        public bool useWorldSpace { get; set; } = true;
-
-        public void SetVertexCount(int count) => System.Array.Resize(ref m_Positions, count);
-
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-
-        public void SetWidth(float start, float end) { }
-
-        public void SetColors(Color start, Color end) { }
     }
 }

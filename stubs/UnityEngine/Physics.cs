@@ -1,5 +1,5 @@
 // Stand-in for the game engine (UnityEngine): physics. There is no physics world here: a query of
-// the whole scene hits nothing, and bodies and colliders hold the values set on them.
+// the whole scene hits nothing, bodies hold the values set on them, and a collider answers for its own shape.
 namespace UnityEngine
 {
     public struct RaycastHit
@@ -16,32 +16,20 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
-        public Collider otherCollider { get; set; }
     }
 
     public class Collision
     {
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-        public Vector3 relativeVelocity { get; set; }
         public Collider collider { get; set; }
         public Rigidbody rigidbody => collider?.attachedRigidbody;
         public Transform transform => collider?.transform;
         public GameObject gameObject => collider?.gameObject;
     }
 
-    public enum ForceMode
-    {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
-    }
-
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
@@ -111,12 +99,6 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -128,90 +110,72 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
     }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public float sleepVelocity { get; set; } = 0.14f;
         public float sleepAngularVelocity { get; set; } = 0.14f;
 
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-
-        // With no simulation step, a force changes the velocity by one fixed step (0.02 s) of it.
-        public void AddForce(Vector3 force, ForceMode mode)
+        // With no simulation step, a force changes the velocity by one fixed step of it (for a body of mass 1).
+        public void AddForce(Vector3 force)
         {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * 0.02f; break;
-                case ForceMode.Acceleration: velocity += force * 0.02f; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                case ForceMode.VelocityChange: velocity += force; break;
-            }
+            if (!isKinematic) velocity += force * Time.fixedDeltaTime;
         }
 
         public bool IsSleeping() => isKinematic || velocity.magnitude < sleepVelocity && angularVelocity.magnitude < sleepAngularVelocity;
-
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-    }
-
-    public static class Physics
-    {
-        public const int DefaultRaycastLayers = -5;
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            hitInfo = default(RaycastHit);
-            return false;
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => false;
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => new RaycastHit[0];
     }
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
 
-        public bool OverlapPoint(Vector2 point) => false;
+        // The shape's outline in the collider's own space, before the offset.
+        internal virtual Vector2[] Outline => new Vector2[0];
+
+        // The world-space box around the shape's outline.
+        public Bounds bounds
+        {
+            get
+            {
+                Vector2[] outline = Outline;
+                if (outline.Length == 0) return new Bounds(transform.TransformPoint(offset), Vector3.zero);
+                var b = new Bounds(transform.TransformPoint(offset + outline[0]), Vector3.zero);
+                foreach (var p in outline) b.Encapsulate(transform.TransformPoint(offset + p));
+                return b;
+            }
+        }
+
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public Vector2 offset { get; set; }
-    }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-        public Vector2 offset { get; set; }
+        internal override Vector2[] Outline
+        {
+            get
+            {
+                Vector2 h = size * 0.5f;
+                return new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) };
+            }
+        }
     }
 
     public class PolygonCollider2D : Collider2D
     {
-        public Vector2[] points { get; set; } = new Vector2[0];
-        public int pathCount { get; set; } = 1;
+        public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
 
-        public Vector2[] GetPath(int index) => points;
-        public void SetPath(int index, Vector2[] points) => this.points = points;
+        internal override Vector2[] Outline => points;
     }
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = -5;
 
         public static Collider2D OverlapPoint(Vector2 point) => null;
 

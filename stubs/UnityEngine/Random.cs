@@ -1,4 +1,5 @@
-// Stand-in for the game engine (UnityEngine): the engine's random number source.
+// Stand-in for the game engine (UnityEngine): the engine's random number source; setting seed
+// makes the sequence repeat.
 namespace UnityEngine
 {
     public static class Random
@@ -20,25 +21,5 @@ namespace UnityEngine
 
         // An int in [min, max), max excluded; when max <= min, min is returned.
         public static int Range(int min, int max) => max <= min ? min : source.Next(min, max);
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 v;
-                do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                while (v.sqrMagnitude > 1f);
-                return v;
-            }
-        }
     }
 }

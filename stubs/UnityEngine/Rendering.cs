@@ -9,7 +9,6 @@ namespace UnityEngine
         static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
 
         public int renderQueue { get; set; } = 2000;
-        public bool isSupported => true;
 
         // The shader of that name; every name is taken as one the build holds.
         public static Shader Find(string name) => new Shader { name = name };
@@ -58,8 +57,7 @@ namespace UnityEngine
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
+        public Vector2 mainTextureOffset { get => Get(Shader.PropertyToID("_MainTex_ST.offset"), Vector2.zero); set => SetTextureOffset("_MainTex", value); }
 
         T Get<T>(int id, T fallback) => properties.TryGetValue(id, out object v) && v is T t ? t : fallback;
 
@@ -76,29 +74,20 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => properties[nameID] = value;
 
-        public int GetInt(string name) => (int)GetFloat(name);
-        public void SetInt(string name, int value) => SetFloat(name, value);
 
         public Vector4 GetVector(string name) => Get(Shader.PropertyToID(name), Vector4.zero);
         public void SetVector(string name, Vector4 value) => properties[Shader.PropertyToID(name)] = value;
         public void SetVector(int nameID, Vector4 value) => properties[nameID] = value;
 
-        public Matrix4x4 GetMatrix(string name) => Get(Shader.PropertyToID(name), Matrix4x4.identity);
-        public void SetMatrix(string name, Matrix4x4 value) => properties[Shader.PropertyToID(name)] = value;
 
         public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => Get<Texture>(nameID, null);
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => properties[nameID] = value;
 
-        public Vector2 GetTextureOffset(string name) => Get(Shader.PropertyToID(name + "_ST.offset"), Vector2.zero);
         public void SetTextureOffset(string name, Vector2 value) => properties[Shader.PropertyToID(name + "_ST.offset")] = value;
-        public Vector2 GetTextureScale(string name) => Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one);
         public void SetTextureScale(string name, Vector2 value) => properties[Shader.PropertyToID(name + "_ST.scale")] = value;
 
-        public void EnableKeyword(string keyword) => keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
@@ -114,7 +103,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
         public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public bool castShadows { get; set; } = true;
         public bool receiveShadows { get; set; } = true;
@@ -162,16 +150,12 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class Mesh : Object
@@ -179,17 +163,15 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
         public int[] triangles { get; set; } = new int[0];
         public Bounds bounds { get; set; }
         public int vertexCount => vertices.Length;
 
         public void Clear()
         {
-            vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; uv2 = new Vector2[0];
-            colors = new Color[0]; colors32 = new Color32[0]; triangles = new int[0]; bounds = default(Bounds);
+            vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0];
+            colors = new Color[0]; triangles = new int[0]; bounds = default(Bounds);
         }
 
         // Reordering for the device's caches: nothing to do with none.
@@ -233,8 +215,8 @@ namespace UnityEngine
                 {
                     m_Mesh = new Mesh
                     {
-                        name = m_Mesh.name + " Instance", vertices = m_Mesh.vertices, normals = m_Mesh.normals, uv = m_Mesh.uv, uv2 = m_Mesh.uv2,
-                        colors = m_Mesh.colors, colors32 = m_Mesh.colors32, triangles = m_Mesh.triangles, bounds = m_Mesh.bounds
+                        name = m_Mesh.name + " Instance", vertices = m_Mesh.vertices, normals = m_Mesh.normals, uv = m_Mesh.uv,
+                        colors = m_Mesh.colors, triangles = m_Mesh.triangles, bounds = m_Mesh.bounds
                     };
                     m_Instanced = true;
                 }
@@ -260,15 +242,12 @@ namespace UnityEngine
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300f;
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static Material skybox { get; set; }
     }
 
     public sealed class LightmapData
     {
-        public Texture2D lightmapColor { get; set; }
-        public Texture2D lightmapDir { get; set; }
-        public Texture2D lightmapFar { get => lightmapColor; set => lightmapColor = value; }
-        public Texture2D lightmapNear { get => lightmapDir; set => lightmapDir = value; }
+        public Texture2D lightmapFar { get; set; }
+        public Texture2D lightmapNear { get; set; }
     }
 
     public sealed class LightmapSettings
@@ -292,10 +271,7 @@ namespace UnityEngine
 
     public sealed class GL
     {
-        public const int TRIANGLES = 4;
-        public const int TRIANGLE_STRIP = 5;
         public const int QUADS = 7;
-        public const int LINES = 1;
 
         // Immediate-mode drawing; with no device the calls draw nothing.
         public static void PushMatrix() { }
@@ -306,7 +282,6 @@ namespace UnityEngine
         public static void End() { }
         public static void Vertex3(float x, float y, float z) { }
         public static void TexCoord3(float x, float y, float z) { }
-        public static void TexCoord2(float x, float y) { }
         public static void Color(Color c) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
     }

@@ -1,7 +1,5 @@
 // Stand-in for the game engine (UnityEngine): textures, sprites and fonts. There is no graphics
-// device here: a texture keeps its size, settings and, for Texture2D, its pixels in memory.
-using System;
-
+// device here: a texture keeps its size and settings.
 namespace UnityEngine
 {
     public enum TextureFormat
@@ -61,84 +59,32 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
         public float mipMapBias { get; set; }
     }
 
     public class Texture2D : Texture
     {
-        Color32[] pixels;
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            Resize(width, height, format, mipmap);
-        }
-
-        public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; } = 1;
-
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
             this.width = width;
             this.height = height;
             this.format = format;
-            mipmapCount = hasMipMap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
-            pixels = new Color32[Math.Max(0, width * height)];
-            return true;
         }
 
-        public bool Resize(int width, int height) => Resize(width, height, format, mipmapCount > 1);
-
-        public Color GetPixel(int x, int y)
-        {
-            if (width == 0 || height == 0) return Color.clear;
-            x = wrapMode == TextureWrapMode.Clamp ? Mathf.Clamp(x, 0, width - 1) : ((x % width) + width) % width;
-            y = wrapMode == TextureWrapMode.Clamp ? Mathf.Clamp(y, 0, height - 1) : ((y % height) + height) % height;
-            return pixels[y * width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && x < width && y >= 0 && y < height) pixels[y * width + x] = color;
-        }
-
-        public Color[] GetPixels()
-        {
-            var result = new Color[pixels.Length];
-            for (int i = 0; i < pixels.Length; i++) result[i] = pixels[i];
-            return result;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-            for (int i = 0; i < colors.Length; i++) pixels[i] = colors[i];
-        }
-
-        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-            pixels = (Color32[])colors.Clone();
-        }
+        public TextureFormat format { get; }
 
         // Uploading to the device: nothing to do with none.
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-        // Decoding an image file needs the engine's image codecs, which are not here: the texture is left as it is.
-        public bool LoadImage(byte[] data) => false;
-
+        // Reading back what the device drew: with nothing drawn, the texture is left as it is.
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
-
-        public byte[] EncodeToPNG() => null;
     }
 
     public class RenderTexture : Texture
@@ -155,15 +101,11 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool useMipMap { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public bool isCreated { get; private set; }
-
         public static RenderTexture active { get; set; }
 
-        public bool Create() { isCreated = true; return true; }
-        public void Release() { isCreated = false; }
-        public bool IsCreated() => isCreated;
+        // A render texture's memory is on the device: with none, there is nothing to make or free.
+        public bool Create() => true;
+        public void Release() { }
         public void DiscardContents() { }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
@@ -184,7 +126,7 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
+        float pixelsPerUnit = 100f;
         public Vector4 border { get; private set; }
 
         // In world units, centred on the pivot.
@@ -223,11 +165,7 @@ namespace UnityEngine
     {
         public Material material { get; set; }
         public int fontSize { get; set; }
-        public bool dynamic => true;
 
-        public void RequestCharactersInTexture(string characters) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
-        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
     }
 
     public enum TextAnchor

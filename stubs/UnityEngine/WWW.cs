@@ -19,7 +19,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 
-        public void AddBinaryData(string fieldName, byte[] contents) => fields.Add(new KeyValuePair<string, byte[]>(fieldName, contents));
 
         public Dictionary<string, string> headers
             => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
@@ -46,14 +45,12 @@ namespace UnityEngine
         public string url { get; }
         public bool isDone => true;
         public float progress => 1f;
-        public float uploadProgress => 1f;
         public string error { get; }
         public byte[] bytes => new byte[0];
         public string text => "";
         public Texture2D texture => new Texture2D(2, 2);
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 
-        public void LoadImageIntoTexture(Texture2D tex) { }
 
         public void Dispose() { }
 
@@ -68,6 +65,5 @@ namespace UnityEngine
             return Regex.Replace(encoded, "%[0-9A-F]{2}", m => m.Value.ToLowerInvariant());
         }
 
-        public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
     }
 }
