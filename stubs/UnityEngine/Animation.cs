@@ -88,9 +88,15 @@ namespace UnityEngine
 
         WrapMode EffectiveWrap => m_WrapMode != WrapMode.Default ? m_WrapMode : animation.wrapMode;
 
-        bool Loops => EffectiveWrap == WrapMode.Loop || EffectiveWrap == WrapMode.PingPong;
-
         float Elapsed => m_Enabled ? m_Time + (Time.time - m_Anchor) * m_Speed : m_Time;
+
+        // Bumped whenever the state is started or its time set, so a run of its events knows it is over.
+        internal int m_Generation;
+        internal int m_DrivenGeneration = -1;
+        internal bool Running => m_Enabled;
+        internal bool m_Ended;
+        internal float RawTime => Elapsed;
+        internal bool Loops => EffectiveWrap == WrapMode.Loop || EffectiveWrap == WrapMode.PingPong;
 
         // Stops a state that does not loop once it has run past its end, as the engine does on its next frame.
         bool Expire()
@@ -100,6 +106,7 @@ namespace UnityEngine
             if (m_Speed >= 0f ? t < length : t > 0f) return false;
             m_Enabled = false;
             m_Time = 0f;
+            m_Ended = true;
             return true;
         }
 
@@ -112,6 +119,8 @@ namespace UnityEngine
                 m_Time = Elapsed;
                 m_Anchor = Time.time;
                 m_Enabled = value;
+                m_Generation++;
+                m_Ended = false;
             }
         }
 
@@ -124,7 +133,7 @@ namespace UnityEngine
                 if (EffectiveWrap == WrapMode.ClampForever && length > 0f) t = Mathf.Clamp(t, 0f, length);
                 return t;
             }
-            set { m_Time = value; m_Anchor = Time.time; }
+            set { m_Time = value; m_Anchor = Time.time; m_Generation++; m_Ended = false; }
         }
 
         public float normalizedTime
@@ -214,6 +223,7 @@ namespace UnityEngine
             if (!state.enabled) state.time = state.speed < 0f ? state.length : 0f;
             state.weight = 1f;
             state.enabled = true;
+            DriveEvents(state);
             return true;
         }
 
@@ -231,6 +241,56 @@ namespace UnityEngine
             if (state == null) return;
             state.weight = targetWeight;
             if (!state.enabled) { state.time = 0f; state.enabled = true; }
+            DriveEvents(state);
+        }
+
+        // Sends the clip's events to this GameObject's scripts as the state's time passes them, each
+        // frame of the game loop, until the state stops or is started over.
+        void DriveEvents(AnimationState state)
+        {
+            if (state.clip.events.Length == 0 || state.m_DrivenGeneration == state.m_Generation) return;
+            state.m_DrivenGeneration = state.m_Generation;
+            PlayerLoop.StartCoroutine(null, EventsOf(state, state.m_Generation), null);
+        }
+
+        IEnumerator EventsOf(AnimationState state, int generation)
+        {
+            float from = state.RawTime;
+            while (true)
+            {
+                yield return null;
+                if (!this || state.m_Generation != generation || !state.Running && !state.m_Ended) yield break;
+                if (!isActiveAndEnabled && state.Running) { from = state.RawTime; continue; }
+                float length = state.length, to = state.Running ? state.RawTime : length;
+                bool ended = !state.Loops && to >= length;
+                if (ended) to = length;
+                foreach (var (evt, at) in Passed(state.clip.events, from, to, length, state.Loops, ended))
+                {
+                    evt.animationState = state;
+                    gameObject.SendMessage(evt.functionName, null, SendMessageOptions.RequireReceiver);
+                    if (!this || state.m_Generation != generation) yield break;
+                }
+                from = to;
+                if (ended) yield break;
+            }
+        }
+
+        // The events whose time lies in [from, to) (to included at the clip's end), cycle by cycle for a looping clip.
+        static IEnumerable<(AnimationEvent, float)> Passed(AnimationEvent[] events, float from, float to, float length, bool loops, bool ended)
+        {
+            if (to < from) yield break;
+            if (!loops || length <= 0f)
+            {
+                foreach (var e in events)
+                    if (e.time >= from && (e.time < to || ended && e.time <= to)) yield return (e, e.time);
+                yield break;
+            }
+            for (float cycle = Mathf.Floor(from / length) * length; cycle < to; cycle += length)
+                foreach (var e in events)
+                {
+                    float at = cycle + e.time;
+                    if (at >= from && at < to) yield return (e, at);
+                }
         }
 
         public void Stop() { foreach (var s in m_States) Stop(s); }
