@@ -131,6 +131,7 @@ namespace UnityEngine
             s_PendingLoads.Clear();
             loadedLevelName = string.Empty;
             isQuitting = false;
+            targetFrameRate = -1;
         }
     }
 }

@@ -106,6 +106,11 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj)) return;
+            if ((obj as GameObject ?? (obj as Component)?.gameObject)?.m_IsAsset == true)
+            {
+                Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+                return;
+            }
             PlayerLoop.ScheduleDestroy(obj, t);
         }
 

@@ -29,7 +29,7 @@ namespace UnityEngine
         private static bool s_InEndOfFrame;
         private static int s_FixedStep;
 
-        /// <summary>The length of a frame that Step() without an argument advances time by.</summary>
+        /// <summary>The length of a frame that Step() without an argument advances time by, where the game sets no targetFrameRate.</summary>
         public static float FrameDeltaTime { get; set; } = 1f / 30f;
 
         /// <summary>True when no coroutine, Invoke, Start, Destroy or scene load is waiting to run.</summary>
@@ -39,7 +39,8 @@ namespace UnityEngine
         /// <summary>True once the game has called Application.Quit(); the host stops stepping frames then.</summary>
         public static bool QuitRequested => Application.isQuitting;
 
-        public static void Step() => Step(FrameDeltaTime);
+        /// <summary>Runs one frame, as long as Application.targetFrameRate asks for, else FrameDeltaTime.</summary>
+        public static void Step() => Step(Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : FrameDeltaTime);
 
         public static void Step(float deltaTime)
         {
