@@ -19,28 +19,44 @@ namespace UniRx
 
             public IDisposable Schedule(Action action)
             {
-                return Schedule(TimeSpan.Zero, action);
+                var cancel = new BooleanDisposable();
+                System.Threading.ThreadPool.QueueUserWorkItem(_ => Run(action, cancel));
+                return cancel;
             }
 
             public IDisposable Schedule(TimeSpan dueTime, Action action)
             {
+                if (dueTime <= TimeSpan.Zero)
+                {
+                    return Schedule(action);
+                }
                 var cancel = new BooleanDisposable();
                 Timer timer = null;
                 timer = new Timer(_ =>
                 {
+                    lock (timers) timers.Remove(timer);
                     timer.Dispose();
-                    if (cancel.IsDisposed) return;
-                    try
-                    {
-                        action();
-                    }
-                    catch (Exception error)
-                    {
-                        Debug.LogException(error);
-                    }
+                    Run(action, cancel);
                 }, null, Timeout.Infinite, Timeout.Infinite);
-                timer.Change(dueTime < TimeSpan.Zero ? TimeSpan.Zero : dueTime, Timeout.InfiniteTimeSpan);
+                // Held until it fires, so that the collector does not take the timer first.
+                lock (timers) timers.Add(timer);
+                timer.Change(dueTime, Timeout.InfiniteTimeSpan);
                 return cancel;
+            }
+
+            static readonly System.Collections.Generic.HashSet<Timer> timers = new System.Collections.Generic.HashSet<Timer>();
+
+            static void Run(Action action, BooleanDisposable cancel)
+            {
+                if (cancel.IsDisposed) return;
+                try
+                {
+                    action();
+                }
+                catch (Exception error)
+                {
+                    Debug.LogException(error);
+                }
             }
         }
     }
