@@ -40,9 +40,7 @@ public class FBResult
 public static class FB
 {
     /// <summary>The application's id; this stand-in has none.</summary>
-    public static string AppId { get; set; } = "";
-
-    public static bool IsInitialized { get; private set; }
+    public static string AppId { get; } = "";
 
     /// <summary>False unless a test sets it, with UserId and AccessToken.</summary>
     public static bool IsLoggedIn { get; set; }
@@ -54,7 +52,6 @@ public static class FB
     /// <summary>Initialising needs no server, so it completes at once.</summary>
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
     {
-        IsInitialized = true;
         if (onInitComplete != null)
         {
             onInitComplete();

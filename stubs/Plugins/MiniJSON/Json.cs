@@ -137,17 +137,12 @@ namespace MiniJSON
 
 namespace Facebook.MiniJSON
 {
-    /// <summary>The Facebook SDK's copy of MiniJSON; it reads and writes the same way.</summary>
+    /// <summary>The Facebook SDK's copy of MiniJSON; it reads the same way.</summary>
     public static class Json
     {
         public static object Deserialize(string json)
         {
             return global::MiniJSON.Json.Deserialize(json);
-        }
-
-        public static string Serialize(object obj)
-        {
-            return global::MiniJSON.Json.Serialize(obj);
         }
     }
 }

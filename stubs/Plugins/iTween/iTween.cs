@@ -52,11 +52,6 @@ public class iTween : MonoBehaviour
     public static Hashtable Hash(params object[] args)
     {
         var table = new Hashtable(args.Length / 2);
-        if (args.Length % 2 != 0)
-        {
-            Debug.LogError("Tween Error: Hash requires an even number of arguments!");
-            return null;
-        }
         for (int i = 0; i < args.Length; i += 2)
         {
             table[args[i]] = args[i + 1];
