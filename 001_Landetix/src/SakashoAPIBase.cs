@@ -11,6 +11,14 @@ public class SakashoAPIBase
 	public delegate int NativeFunction(int callbackId, string json);
 
 	/// <summary>
+	/// The SDK's JSON, under the short name the wrappers use. The MiniJSON plug-in's namespace of
+	/// the same name would otherwise take that name in the wrappers, which live in no namespace.
+	/// </summary>
+	protected class MiniJSON : Sakasho.JSON.MiniJSON
+	{
+	}
+
+	/// <summary>
 	/// Sends one request and returns its callback id. When the native function refuses the
 	/// request (a non-zero result), onError gets that result as the error code on the main loop.
 	/// </summary>
