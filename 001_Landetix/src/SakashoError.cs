@@ -1,5 +1,4 @@
 using System.Collections;
-using Sakasho.JSON;
 
 /// <summary>
 /// An error answer of the native side or the server. Its JSON is
@@ -10,7 +9,7 @@ public class SakashoError
 {
 	public SakashoError(string json)
 	{
-		Hashtable answer = MiniJSON.jsonDecode(json) as Hashtable;
+		Hashtable answer = Sakasho.JSON.MiniJSON.jsonDecode(json) as Hashtable;
 		if (answer == null) {
 			// Not an error object: the whole text is the detail, and the id stays UNKNOWN.
 			ErrorCode = ((int)SakashoErrorId.UNKNOWN).ToString();
@@ -19,7 +18,7 @@ public class SakashoError
 		}
 		ResponseCode = answer["responseCode"] == null ? 0 : System.Convert.ToInt32(answer["responseCode"]);
 		ErrorCode = answer["errorCode"] == null ? ((int)SakashoErrorId.UNKNOWN).ToString() : answer["errorCode"].ToString();
-		ErrorDetailJSON = answer["detail"] == null ? string.Empty : MiniJSON.jsonEncode(answer["detail"]);
+		ErrorDetailJSON = answer["detail"] == null ? string.Empty : Sakasho.JSON.MiniJSON.jsonEncode(answer["detail"]);
 	}
 
 	/// <summary>HTTP status of the answer; 0 when no server answered.</summary>
@@ -38,7 +37,7 @@ public class SakashoError
 		answer["responseCode"] = responseCode;
 		answer["errorCode"] = errorCode;
 		answer["detail"] = detail;
-		return MiniJSON.jsonEncode(answer);
+		return Sakasho.JSON.MiniJSON.jsonEncode(answer);
 	}
 
 	public override string ToString()

@@ -42,6 +42,8 @@ public static unsafe class SakashoServer
     {
         string api = Marshal.PtrToStringUTF8((IntPtr)name);
         string request = Marshal.PtrToStringUTF8((IntPtr)json);
+        if (callbackId == 0)
+            return State.Query(api);
         bool isSuccess;
         string reply;
         try

@@ -20,10 +20,22 @@ internal sealed class ServerState
     private readonly Dictionary<string, string> saveData = new Dictionary<string, string>();
     private string saveToken;
     private readonly List<JsonObject> opinions = new List<JsonObject>();
+    private bool pushNotificationsAccepted;
+    private readonly Dictionary<int, long> balances = new Dictionary<int, long>();
+    private readonly List<JsonObject> inventories = new List<JsonObject>();
+    private readonly Dictionary<int, int> boughtCountByGroup = new Dictionary<int, int>();
+    private readonly List<int> blacklist = new List<int>();
+    private readonly List<JsonObject> threads = new List<JsonObject>();
+    private readonly List<JsonObject> comments = new List<JsonObject>();
+    private int lastThreadId;
 
     public ServerState(JsonObject master)
     {
         this.master = master;
+        foreach (var balance in Sakasho("initialBalances").AsObject())
+            balances[int.Parse(balance.Key)] = (long)balance.Value;
+        foreach (var inventory in Sakasho("inventories").AsArray())
+            inventories.Add(inventory.DeepClone().AsObject());
         apis = new Dictionary<string, Func<JsonObject, JsonObject>>
         {
             ["SakashoPassphraseGetPassphrase"] = GetPassphrase,
@@ -40,8 +52,55 @@ internal sealed class ServerState
             ["SakashoInformationGetInformationRecord"] = GetInformationRecord,
             ["SakashoInformationGetInformationRecords"] = GetInformationRecords,
             ["SakashoMasterGetMasters"] = GetMasters,
+            ["SakashoGameServerLinkageGetLinkagePlayerToken"] = r => new JsonObject
+            {
+                ["sakasho_player_game_linkage_token"] = Guid.NewGuid().ToString("N"),
+                ["expired_at"] = Now + 10 * 60,
+            },
+            // No inquiry reaches this server, so there is no reply to count.
+            ["SakashoInquiryGetInquiryResponsesNumber"] = r => new JsonObject { ["num_replies"] = 0 },
+            ["SakashoPushNotificationAcceptPushNotifications"] = r => { pushNotificationsAccepted = true; return new JsonObject(); },
+            ["SakashoPushNotificationBlockPushNotifications"] = r => { pushNotificationsAccepted = false; return new JsonObject(); },
+            ["SakashoPaymentGetRemainingForCurrencyIds"] = GetRemainingForCurrencyIds,
+            ["SakashoPaymentGetProducts"] = GetProducts,
+            ["SakashoPaymentPurchase"] = Purchase,
+            ["SakashoPaymentGetGroupedProductBoughtCount"] = GetGroupedProductBoughtCount,
+            // The app store is not reached from here: nothing was ever charged, so nothing waits.
+            ["SakashoPaymentGetPurchasingStatus"] = r => new JsonObject { ["aborted_transaction_exists"] = false, ["recoverable_products"] = new JsonArray() },
+            ["SakashoPaymentRecover"] = r => new JsonObject { ["success"] = new JsonArray(), ["error"] = new JsonArray() },
+            ["SakashoInventoryReceiveVirtualCurrencyFromInventory"] = ReceiveVirtualCurrencyFromInventory,
+            ["SakashoItemSetGetItemSetRecord"] = r => new JsonObject
+            {
+                ["items"] = (Sakasho("itemSets")[(string)r["itemSetName"] ?? ""] ?? throw new ServerError(404, 0, "no item set " + r["itemSetName"])).DeepClone(),
+            },
+            ["SakashoPlayerDataGetPlayerData"] = GetPlayerData,
+            ["SakashoFriendGetFriends"] = r => new JsonObject { ["friends"] = new JsonArray() },
+            ["SakashoPlayerBlacklistAddToBlacklist"] = AddToBlacklist,
+            ["SakashoPlayerBlacklistRemoveFromBlacklist"] = r =>
+            {
+                foreach (var id in PlayerIds(r)) blacklist.Remove(id);
+                return new JsonObject();
+            },
+            ["SakashoPlayerBlacklistGetBlacklist"] = r => new JsonObject
+            {
+                ["player_blacklist"] = new JsonArray(Page(blacklist, r).Select(id => (JsonNode)new JsonObject { ["player_id"] = id }).ToArray()),
+                ["count"] = blacklist.Count,
+            },
+            ["SakashoPlayerBlacklistIsBlacklisted"] = r => new JsonObject { ["blacklisted"] = blacklist.Contains((int)r["playerId"]) },
+            // The other players' black lists are not on this server; none lists this player.
+            ["SakashoPlayerBlacklistIsOnBlacklistOf"] = r => new JsonObject { ["blacklisted"] = false },
+            ["SakashoBbsCreateThread"] = CreateThread,
+            ["SakashoBbsUpdateThread"] = UpdateThread,
+            ["SakashoBbsDeleteThread"] = DeleteThread,
+            ["SakashoBbsGetThreads"] = GetThreads,
+            ["SakashoBbsCreateThreadComment"] = CreateThreadComment,
+            ["SakashoBbsDeleteThreadComment"] = DeleteThreadComment,
+            ["SakashoBbsGetThreadComments"] = GetThreadComments,
         };
     }
+
+    /// <summary>Answers a call that takes no callback (callback id 0): the player's id.</summary>
+    public int Query(string api) => api == "SakashoLoginSettingGetPlayerId" ? playerId : -1;
 
     public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
@@ -197,6 +256,233 @@ internal sealed class ServerState
             tables[(string)name] = new JsonObject { ["data"] = table.DeepClone() };
         }
         return new JsonObject { ["master"] = tables };
+    }
+
+    private static List<T> Page<T>(List<T> all, JsonObject request)
+    {
+        int page = (int?)request["page"] ?? 1, ipp = (int?)request["ipp"] ?? all.Count;
+        if (page < 1 || ipp < 0)
+            throw new ServerError(400, 0, "page starts at 1 and ipp at 0");
+        return all.Skip((page - 1) * ipp).Take(ipp).ToList();
+    }
+
+    private static IEnumerable<int> PlayerIds(JsonObject request) =>
+        (request["playerIds"] as JsonArray ?? throw new ServerError(400, 0, "playerIds is required")).Select(i => (int)i);
+
+    private JsonObject Balances(IEnumerable<int> currencyIds) => new JsonObject
+    {
+        ["balances"] = new JsonArray(currencyIds.Select(id => (JsonNode)new JsonObject { ["id"] = id, ["total"] = balances.GetValueOrDefault(id) }).ToArray()),
+    };
+
+    private JsonObject GetRemainingForCurrencyIds(JsonObject request) =>
+        Balances((request["currencyIds"] as JsonArray ?? throw new ServerError(400, 0, "currencyIds is required")).Select(i => (int)i));
+
+    private JsonObject GetProducts(JsonObject request)
+    {
+        int? currencyId = (int?)request["currencyId"], label = (int?)request["label"], productType = (int?)request["productType"];
+        var found = Sakasho("products").AsArray().Where(p =>
+            (currencyId == null || (int)p["currency_id"] == currencyId) &&
+            (label == null || (int?)p["label"] == label) &&
+            (productType == null || (int?)p["product_type"] == productType)).ToList();
+        var page = Page(found, request);
+        int pageNumber = (int?)request["page"] ?? 1, ipp = (int?)request["ipp"] ?? found.Count;
+        return new JsonObject
+        {
+            ["products"] = new JsonArray(page.Select(p => p.DeepClone()).ToArray()),
+            ["next_page"] = pageNumber * ipp < found.Count ? pageNumber + 1 : 0,
+        };
+    }
+
+    /// <summary>
+    /// Buys with the player's virtual currency: quantity times the product's price comes off the
+    /// balance of the product's currency, and the product's items are given quantity times.
+    /// </summary>
+    private JsonObject Purchase(JsonObject request)
+    {
+        int productId = (int)request["productId"], quantity = (int)request["quantity"], currencyId = (int)request["currencyId"];
+        var product = Sakasho("products").AsArray().FirstOrDefault(p => (int)p["id"] == productId) ?? throw new ServerError(404, 0, "no product " + productId);
+        if ((int)product["currency_id"] != currencyId)
+            throw new ServerError(400, 0, "product " + productId + " is not sold for currency " + currencyId);
+        if (quantity < 1)
+            throw new ServerError(400, 0, "quantity starts at 1");
+        long cost = (long)product["price"] * quantity;
+        if (balances.GetValueOrDefault(currencyId) < cost)
+            throw new ServerError(400, 300, "the balance of currency " + currencyId + " is below " + cost); // INSUFFICIENT_CURRENCY
+        balances[currencyId] = balances.GetValueOrDefault(currencyId) - cost;
+        if (product["group_key"] != null)
+            boughtCountByGroup[(int)product["group_key"]] = boughtCountByGroup.GetValueOrDefault((int)product["group_key"]) + quantity;
+        var items = (product["items"] as JsonArray ?? new JsonArray()).Select(i =>
+        {
+            var given = i.DeepClone().AsObject();
+            given["item_count"] = (int)i["item_count"] * quantity;
+            return (JsonNode)given;
+        }).ToArray();
+        var reply = Balances(new[] { currencyId });
+        reply["items"] = new JsonArray(items);
+        return reply;
+    }
+
+    private JsonObject GetGroupedProductBoughtCount(JsonObject request) => new JsonObject
+    {
+        ["counts"] = new JsonArray((request["groupKeys"] as JsonArray ?? new JsonArray()).Select(k =>
+            (JsonNode)new JsonObject { ["group_key"] = (int)k, ["bought_count"] = boughtCountByGroup.GetValueOrDefault((int)k) }).ToArray()),
+    };
+
+    /// <summary>
+    /// Moves the currency held in the player's inventory entries into the balances; an id that is
+    /// not in the inventory fails the whole call (INVENTORY_NOT_FOUND) before anything moves.
+    /// </summary>
+    private JsonObject ReceiveVirtualCurrencyFromInventory(JsonObject request)
+    {
+        var ids = (request["ids"] as JsonArray ?? throw new ServerError(400, 0, "ids is required")).Select(i => (int)i).ToList();
+        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id && e["currency_id"] != null)
+            ?? throw new ServerError(404, 304, "no currency in inventory entry " + id)).ToList(); // INVENTORY_NOT_FOUND
+        foreach (var entry in entries)
+        {
+            int currencyId = (int)entry["currency_id"];
+            balances[currencyId] = balances.GetValueOrDefault(currencyId) + (long)entry["amount"];
+            inventories.Remove(entry);
+        }
+        return Balances(entries.Select(e => (int)e["currency_id"]).Distinct());
+    }
+
+    /// <summary>
+    /// The saved data of the players asked for, under the names asked for; players this server
+    /// does not know are left out.
+    /// </summary>
+    private JsonObject GetPlayerData(JsonObject request)
+    {
+        var names = (request["names"] as JsonArray ?? new JsonArray()).Select(n => (string)n).ToList();
+        var players = new JsonArray();
+        foreach (var id in PlayerIds(request).Where(id => id == playerId).Distinct())
+        {
+            var data = new JsonObject();
+            foreach (var name in names.Where(saveData.ContainsKey))
+                data[name] = saveData[name];
+            players.Add(new JsonObject { ["player_id"] = id, ["updated_at"] = Now, ["player_data"] = data });
+        }
+        return new JsonObject { ["players"] = players };
+    }
+
+    private JsonObject AddToBlacklist(JsonObject request)
+    {
+        var ids = PlayerIds(request).Where(id => !blacklist.Contains(id)).Distinct().ToList();
+        if (ids.Contains(playerId))
+            throw new ServerError(400, 0, "a player cannot block itself");
+        if (blacklist.Count + ids.Count > (int)Sakasho("blacklistLimit"))
+            throw new ServerError(400, 605, "the black list is full"); // MIDDLEWARE_SERVER_BLACK_LIST_ADD_COUNT_OVER
+        blacklist.AddRange(ids);
+        return new JsonObject();
+    }
+
+    private JsonObject Thread(JsonObject request) =>
+        threads.FirstOrDefault(t => (int)t["thread_id"] == (int)request["threadId"])
+        ?? throw new ServerError(404, 600, "no thread " + request["threadId"]); // MIDDLEWARE_SERVER_BBS_THREAD_NOT_FOUND_ERROR
+
+    private static void SetThreadInfo(JsonObject thread, JsonObject request)
+    {
+        foreach (var (key, name) in new[] { ("title", "title"), ("detail", "detail"), ("threadGroup", "thread_group"), ("minCommentBytes", "min_comment_bytes"),
+                     ("maxCommentBytes", "max_comment_bytes"), ("maxComments", "max_comments"), ("expireDays", "expire_days"), ("threadScore", "thread_score"),
+                     ("readPlayerIds", "read_player_ids"), ("writePlayerIds", "write_player_ids"), ("updatePlayerIds", "update_player_ids") })
+            thread[name] = request[key]?.DeepClone();
+        thread["apply_owner_blacklist"] = (int?)request["applyOwnerBlacklist"] == 1;
+    }
+
+    private JsonObject CreateThread(JsonObject request)
+    {
+        var thread = new JsonObject { ["thread_id"] = ++lastThreadId, ["thread_owner_id"] = playerId, ["comments_count"] = 0, ["created_at"] = Now };
+        SetThreadInfo(thread, request);
+        threads.Add(thread);
+        return new JsonObject { ["thread_id"] = lastThreadId };
+    }
+
+    private JsonObject UpdateThread(JsonObject request)
+    {
+        var thread = Thread(request);
+        if ((int)thread["thread_owner_id"] != playerId)
+            throw new ServerError(403, 0, "only the thread's owner changes it");
+        SetThreadInfo(thread, request);
+        return new JsonObject { ["thread_id"] = thread["thread_id"].DeepClone() };
+    }
+
+    private JsonObject DeleteThread(JsonObject request)
+    {
+        var thread = Thread(request);
+        if ((int)thread["thread_owner_id"] != playerId)
+            throw new ServerError(403, 0, "only the thread's owner deletes it");
+        threads.Remove(thread);
+        comments.RemoveAll(c => (int)c["thread_id"] == (int)thread["thread_id"]);
+        return new JsonObject();
+    }
+
+    private JsonObject GetThreads(JsonObject request)
+    {
+        int? owner = (int?)request["threadOwnerId"];
+        string group = (string)request["threadGroup"];
+        bool all = ((int?)request["op"] ?? 0) == 0;
+        var found = threads.Where(t =>
+        {
+            var tests = new List<bool>();
+            if (owner != null) tests.Add((int)t["thread_owner_id"] == owner);
+            if (group != null) tests.Add((string)t["thread_group"] == group);
+            return tests.Count == 0 || (all ? tests.All(x => x) : tests.Any(x => x));
+        }).ToList();
+        if ((int?)request["sortOrder"] == 1)
+            found.Reverse();
+        return new JsonObject { ["threads"] = new JsonArray(Page(found, request).Select(t => t.DeepClone()).ToArray()) };
+    }
+
+    /// <summary>
+    /// Writes a comment: its length in bytes within the thread's limits, the thread not full,
+    /// and the writer not on the owner's black list where the thread applies it.
+    /// </summary>
+    private JsonObject CreateThreadComment(JsonObject request)
+    {
+        var thread = Thread(request);
+        string content = (string)request["content"] ?? "";
+        int bytes = System.Text.Encoding.UTF8.GetByteCount(content);
+        if (bytes < (int?)thread["min_comment_bytes"] || bytes > (int?)thread["max_comment_bytes"])
+            throw new ServerError(400, 0, "the comment's length is out of the thread's limits");
+        if ((int)thread["comments_count"] >= ((int?)thread["max_comments"] ?? int.MaxValue))
+            throw new ServerError(400, 603, "the thread is full"); // MIDDLEWARE_SERVER_BBS_MAX_COMMENTS_OVER
+        int index = comments.Where(c => (int)c["thread_id"] == (int)thread["thread_id"]).Select(c => (int)c["comment_index"]).DefaultIfEmpty(0).Max() + 1;
+        comments.Add(new JsonObject
+        {
+            ["thread_id"] = (int)thread["thread_id"], ["thread_owner_id"] = (int)thread["thread_owner_id"], ["comment_index"] = index,
+            ["content"] = content, ["comment_writer_id"] = playerId, ["written_at"] = Now, ["deleted"] = false,
+        });
+        thread["comments_count"] = (int)thread["comments_count"] + 1;
+        return new JsonObject { ["comment_index"] = index };
+    }
+
+    private JsonObject DeleteThreadComment(JsonObject request)
+    {
+        var thread = Thread(request);
+        int index = (int)request["commentIndex"];
+        var comment = comments.FirstOrDefault(c => (int)c["thread_id"] == (int)thread["thread_id"] && (int)c["comment_index"] == index && !(bool)c["deleted"])
+            ?? throw new ServerError(404, 602, "no comment " + index); // MIDDLEWARE_SERVER_BBS_COMMENT_NOT_FOUND_ERROR
+        if ((int)comment["comment_writer_id"] != playerId && (int)thread["thread_owner_id"] != playerId)
+            throw new ServerError(403, 0, "only the comment's writer or the thread's owner deletes it");
+        comment["deleted"] = true;
+        thread["comments_count"] = (int)thread["comments_count"] - 1;
+        return new JsonObject();
+    }
+
+    private JsonObject GetThreadComments(JsonObject request)
+    {
+        var thread = Thread(request);
+        int writer = (int?)request["writerId"] ?? 0;
+        bool excludeDeleted = (bool?)request["excludeDeleted"] ?? false;
+        var found = comments.Where(c => (int)c["thread_id"] == (int)thread["thread_id"] && (writer == 0 || (int)c["comment_writer_id"] == writer) && !(excludeDeleted && (bool)c["deleted"])).ToList();
+        if ((int?)request["sortOrder"] == 1)
+            found.Reverse();
+        return new JsonObject
+        {
+            ["thread"] = thread.DeepClone(),
+            ["thread_id"] = (int)thread["thread_id"],
+            ["thread_owner_id"] = (int)thread["thread_owner_id"],
+            ["comments"] = new JsonArray(Page(found, request).Select(c => c.DeepClone()).ToArray()),
+        };
     }
 }
 
