@@ -8,7 +8,6 @@ using Landetix.Model;
 using Landetix.Model.Scenario;
 using Landetix.Model.WarField;
 using Landetix.Model.WorldMap.Limited;
-using Landetix.Service;
 using System;
 using System.Collections;
 using System.Collections.Generic;

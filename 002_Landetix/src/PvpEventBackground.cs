@@ -2,7 +2,6 @@ using Landetix.Dao.MasterData;
 using Landetix.Events.Common.UserEventData;
 using TeldaRel.Event;
 using TeldaRel.Transaction;
-using Landetix.Persistence;
 using UnityEngine;
 
 namespace Landetix

@@ -2,7 +2,6 @@ using System.Collections;
 using Landetix.Dao.MasterData;
 using TeldaRel.Transaction;
 using System.Runtime.CompilerServices;
-using Landetix.Common;
 
 namespace Landetix.Events {
 public static class EventBuilder

@@ -1,7 +1,6 @@
 using TeldaRel;
 using Landetix.GameComponent.Tutorial;
 using System.Runtime.CompilerServices;
-using Landetix.Common;
 
 namespace Landetix.Events {
 	public class EventUIController : GameBehaviour

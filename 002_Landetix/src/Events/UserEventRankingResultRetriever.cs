@@ -7,7 +7,6 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model.Ranking;
 using Landetix.TransactionObject;
-using Landetix.Utility;
 
 namespace Landetix.Events
 {

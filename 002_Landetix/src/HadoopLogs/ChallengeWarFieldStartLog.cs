@@ -6,7 +6,6 @@ using Landetix.Model.Battle.BattleData;
 using Landetix.Model.City;
 using TeldaRel.Util;
 using TeldaRel.Transaction;
-using Landetix.Util;
 using TeldaRel.Transaction.Query;
 using System.Linq.Expressions;
 using Landetix.Model;

@@ -12,9 +12,7 @@ namespace Landetix.HadoopLogs
     using TeldaRel.HadoopLog;
     using Landetix.Model.Battle;
     using Landetix.Model.Battle.BattleData;
-	using Landetix.Dao.ChapterData;
 	using Landetix.Dao.MasterData;
-	using Landetix.Util;
 	using Landetix.Dao.PlayerData;
 	using Landetix.Model.Deck;
 

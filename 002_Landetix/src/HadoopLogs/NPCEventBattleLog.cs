@@ -6,7 +6,6 @@ using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.Battle;
-using Landetix.Console;
 using Landetix.Model;
 using Landetix.Model.Battle;
 using Landetix.Model.Character;

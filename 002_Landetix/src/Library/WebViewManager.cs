@@ -6,7 +6,6 @@ using TeldaRel;
 using TeldaRel.Localize;
 using TeldaRel.Transaction;
 using BridaFen.WebViewPlus.Ui;
-using Landetix.Type;
 
 namespace Landetix.Library
 {

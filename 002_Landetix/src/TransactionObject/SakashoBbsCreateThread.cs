@@ -4,7 +4,6 @@ using Landetix.Model;
 
 using Landetix.Model.Bbs;
 
-using Landetix.Util;
 
 
 

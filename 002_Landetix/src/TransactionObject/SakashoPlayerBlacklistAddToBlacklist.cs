@@ -4,7 +4,6 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Model;
 using Landetix.Model.Bbs;
-using Landetix.Util;
 using TeldaRel.Transaction;
 
 namespace Landetix.TransactionObject

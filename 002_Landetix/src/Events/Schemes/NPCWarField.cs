@@ -8,7 +8,6 @@ using Landetix.PushStrategy;
 using Landetix.GameComponent.Common;
 using Landetix.Events.Common;
 using System.Runtime.CompilerServices;
-using Landetix.Common;
 
 namespace Landetix.Events.Schemes {
 /// <summary>

@@ -7,7 +7,6 @@ using Landetix.PushStrategy;
 using Landetix.GameComponent.Common;
 using Landetix.Events.Common;
 using System.Runtime.CompilerServices;
-using Landetix.Common;
 
 namespace Landetix.Events.Schemes {
 	public class RankMatch : EventSchemeBase

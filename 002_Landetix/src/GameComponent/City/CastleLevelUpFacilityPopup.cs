@@ -1,6 +1,6 @@
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using System;

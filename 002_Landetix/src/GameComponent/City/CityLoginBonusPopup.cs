@@ -6,7 +6,7 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Inventory;
 
 namespace Landetix.GameComponent.City

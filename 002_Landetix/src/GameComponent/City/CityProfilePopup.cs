@@ -13,7 +13,7 @@ using Landetix.Model.Map;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.MutableDao;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;

@@ -5,7 +5,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common.UI.VC;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model;
 using Landetix.Model.City;
 using System;

@@ -8,7 +8,7 @@ using Landetix.Model;
 using Landetix.Model.Map;
 using Landetix.Data;
 using Landetix.Events;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Deck;
 using Landetix.Model.RankMatch;
 using Landetix.GameComponent.City;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Inventory;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 
 using Landetix.Library.Game;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;

@@ -1,6 +1,6 @@
 using Landetix.Library;
 using Landetix.Library.Resource;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Inventory;
 using System;
 using System.Collections;

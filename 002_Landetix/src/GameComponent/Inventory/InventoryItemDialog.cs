@@ -1,7 +1,7 @@
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Inventory;
 using Landetix.Model.ProductCall;
 using Landetix.Model.Shop;

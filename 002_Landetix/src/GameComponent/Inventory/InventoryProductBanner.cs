@@ -1,5 +1,5 @@
 using Landetix.Library;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Inventory;
 using TeldaRel.Localize;

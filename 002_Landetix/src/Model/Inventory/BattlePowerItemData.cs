@@ -1,5 +1,5 @@
 using Landetix.Dao.MasterData;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using System.Collections.Generic;
 
 namespace Landetix.Model.Inventory

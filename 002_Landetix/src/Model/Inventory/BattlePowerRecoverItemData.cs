@@ -1,6 +1,6 @@
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using System;
 
 namespace Landetix.Model.Inventory

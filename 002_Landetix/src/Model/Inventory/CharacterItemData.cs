@@ -1,5 +1,5 @@
 using TeldaRel.Transaction;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Dao.MasterData;
 using System;
 using Landetix.Model.Character;

@@ -1,7 +1,7 @@
 namespace Landetix.Model.Inventory
 {
     using Landetix.Dao.MasterData;
-    using Landetix.Library.Resource.Path;
+    using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
     using System;
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using Landetix.Dao.MasterData;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 
 namespace Landetix.Model.Inventory
 {

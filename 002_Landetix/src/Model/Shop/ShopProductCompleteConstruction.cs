@@ -1,6 +1,6 @@
 using System;
 using Landetix.Dao.MutableDao;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.TransactionObject;
 using Landetix.Model.Inventory;
 

@@ -1,5 +1,5 @@
 using System;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.TransactionObject;
 using Landetix.Dao.MutableDao;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine;
 using TeldaRel;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
-using Landetix.Common;
 
 namespace Landetix.GameComponent.Friend
 {

@@ -1,12 +1,8 @@
 using UnityEngine;
 using TeldaRel;
 using TeldaRel.Scene;
-using Landetix.System;
-using Landetix.Common.CommonDialog;
 using Landetix.TransactionObject;
-using Landetix.TransactionObject.Event;
 using TeldaRel.Transaction;
-using Landetix.Common;
 
 namespace Landetix.GameComponent.Friend
 {

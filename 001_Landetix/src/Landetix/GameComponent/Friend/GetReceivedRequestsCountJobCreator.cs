@@ -3,7 +3,6 @@ using System.Collections;
 using TeldaRel;
 using TeldaRel.Transaction;
 using TeldaRel.Transaction.Handler;
-using Landetix.CommunicationData;
 using TeldaRel.UI;
 using Landetix.TransactionObject;
 

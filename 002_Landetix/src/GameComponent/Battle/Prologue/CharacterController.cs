@@ -1,5 +1,5 @@
 using Landetix.GameComponent.Common;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using UnityEngine;
 using System.Collections;
 using Landetix.Model.Character;

@@ -1,5 +1,5 @@
 using Landetix.Library;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Battle;
 using Landetix.Model.Character;
 using Landetix.Model.Unit;

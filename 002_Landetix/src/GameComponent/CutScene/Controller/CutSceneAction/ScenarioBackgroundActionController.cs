@@ -1,7 +1,7 @@
 using UnityEngine;
 using Landetix.Model.CutScene;
 using Landetix.GameComponent.Common;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 {

@@ -1,0 +1,39 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Landetix.Dao.MutableDao
+{
+	public class UserPresentBoxEntry : TeldaRel.Transaction.DaoEntry
+	{
+		public UserPresentBoxEntry() {}
+
+		public UserPresentBoxEntry(IDictionary dict) : base(dict) {}
+
+		public int CreatedAt { get; private set; }
+
+		public uint InventoryType { get; private set; }
+
+		public uint ItemCount { get; private set; }
+
+		public string ItemName { get; private set; }
+
+		public int ItemType { get; private set; }
+
+		public int ItemValue { get; private set; }
+
+		public string Message { get; private set; }
+
+		public override void Init(IDictionary dict)
+		{
+			ID = Convert.ToUInt32(dict["id"]);
+			CreatedAt = Convert.ToInt32(dict["created_at"]);
+			InventoryType = Convert.ToUInt32(dict["inventory_type"]);
+			ItemCount = Convert.ToUInt32(dict["item_count"]);
+			ItemName = dict["item_name"].ToString();
+			ItemType = Convert.ToInt32(dict["item_type"]);
+			ItemValue = Convert.ToInt32(dict["item_value"]);
+			Message = dict["message"].ToString();
+		}
+	}
+}

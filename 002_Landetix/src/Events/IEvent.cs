@@ -1,0 +1,7 @@
+namespace Landetix.Events
+{
+	public interface IEvent
+	{
+		bool IsOpen();
+	}
+}
