@@ -286,34 +286,33 @@ namespace Landetix.Model.Battle
 				return abnormalStateProbabilitiesCache[battleParameter];
 			}
 			
-			// The array is sized by the number of AbnormalStateID names and indexed by enum value,
-			// which assumes the enum values run 0..N-1 without gaps.
+			// One slot per AbnormalStateID; the IDs start at 1, so ID n is at index n - 1.
 			int stateNum = Enum.GetNames(typeof(AbnormalStateID)).Length;
 			float[] probabilities = new float[stateNum];			
 			
-			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Provoked))
+			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.PanicProbability))
 			{
-				probabilities[(int)AbnormalStateID.Provoked] = (float)(battleParameter.ParamDict[BattleParameterTarget.Provoked])/1000.0f;
+				probabilities[(int)AbnormalStateID.Panic - 1] = (float)(battleParameter.ParamDict[BattleParameterTarget.PanicProbability])/1000.0f;
 			}
-			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Neutralized))
+			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.ParalysisProbability))
 			{
-				probabilities[(int)AbnormalStateID.Neutralized] = (float)(battleParameter.ParamDict[BattleParameterTarget.Neutralized])/1000.0f;
+				probabilities[(int)AbnormalStateID.Palalysis - 1] = (float)(battleParameter.ParamDict[BattleParameterTarget.ParalysisProbability])/1000.0f;
 			}
-			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Paralyzed))
+			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.SleepProbability))
 			{
-				probabilities[(int)AbnormalStateID.Paralyzed] = (float)(battleParameter.ParamDict[BattleParameterTarget.Paralyzed])/1000.0f;
+				probabilities[(int)AbnormalStateID.Sleep - 1] = (float)(battleParameter.ParamDict[BattleParameterTarget.SleepProbability])/1000.0f;
 			}
-			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Poisoned))
+			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.PoisonProbability))
 			{
-				probabilities[(int)AbnormalStateID.Poisoned] = (float)(battleParameter.ParamDict[BattleParameterTarget.Poisoned])/1000.0f;
+				probabilities[(int)AbnormalStateID.Poision - 1] = (float)(battleParameter.ParamDict[BattleParameterTarget.PoisonProbability])/1000.0f;
 			}
-			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Bound))
+			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.WeakProbability))
 			{
-				probabilities[(int)AbnormalStateID.Bound] = (float)(battleParameter.ParamDict[BattleParameterTarget.Bound])/1000.0f;
+				probabilities[(int)AbnormalStateID.Weak - 1] = (float)(battleParameter.ParamDict[BattleParameterTarget.WeakProbability])/1000.0f;
 			}
-			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Severallyed))
+			if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.SealProbability))
 			{
-				probabilities[(int)AbnormalStateID.Severallyed] = (float)(battleParameter.ParamDict[BattleParameterTarget.Severallyed])/1000.0f;
+				probabilities[(int)AbnormalStateID.Seal - 1] = (float)(battleParameter.ParamDict[BattleParameterTarget.SealProbability])/1000.0f;
 			}
 			abnormalStateProbabilitiesCache.Add(battleParameter, probabilities);
 			return probabilities;

@@ -321,6 +321,10 @@ namespace Landetix.Model.Character.Enhancement
       {
         return this.luck;
       }
+      set
+      {
+        throw new System.NotSupportedException();
+      }
     }
 
     /// <summary>
@@ -1086,6 +1090,61 @@ namespace Landetix.Model.Character.Enhancement
       {
         return this.CharacterModel.CharacterTypeModel;
       }
+    }
+
+    /// <summary>
+    /// The wrapped user character's instance ID.
+    /// </summary>
+    public uint InstanceID
+    {
+      get
+      {
+        return this.userCharacterModel.InstanceID;
+      }
+    }
+
+    /// <summary>
+    /// The preview is read-only, like its slots: the growth methods throw NotSupportedException.
+    /// </summary>
+    public uint AddExp(uint exp)
+    {
+      throw new System.NotSupportedException();
+    }
+
+    public uint AddActiveSkillLevel(uint level)
+    {
+      throw new System.NotSupportedException();
+    }
+
+    public uint AddLuck(uint luck)
+    {
+      throw new System.NotSupportedException();
+    }
+
+    public uint AddCharacterTypeMaturity(uint maturity)
+    {
+      throw new System.NotSupportedException();
+    }
+
+    public IDictionary<uint, uint> GetInheritedTraits()
+    {
+      return this.userCharacterModel.GetInheritedTraits();
+    }
+
+    /// <summary>
+    /// The preview slot with the ID, or null.
+    /// </summary>
+    public IInheritedTraitSlot GetInheritedTraitSlotByID(uint id)
+    {
+      foreach (IInheritedTraitSlot slot in this.inheritedTraitSlots)
+      {
+        if (slot.SlotID == id)
+        {
+          return slot;
+        }
+      }
+
+      return null;
     }
 
     /// <summary>

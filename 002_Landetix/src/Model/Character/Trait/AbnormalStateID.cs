@@ -48,7 +48,7 @@ namespace Landetix.Model.Character.Trait
 		}
 
 		/// <summary>
-		/// Flags are one bit per state ID, e.g. Palsy (3) sets bit 3, giving 8. IDs must stay below
+		/// Flags are one bit per state ID, e.g. Palalysis (2) sets bit 2, giving 4. IDs must stay below
 		/// 32 to fit a uint.
 		/// </summary>
 		public static uint AddAbnormalStateID(AbnormalStateID stateID, uint currentFlags)

@@ -8,21 +8,6 @@ using Landetix.Dao.MasterData;
 
 namespace Landetix.Model.Character.Trait
 {
-	/// <summary>
-	/// Values double as bit positions in the flag helpers and as indexes into the name cache, so
-	/// they must stay contiguous from 0.
-	/// </summary>
-	public enum AbnormalStateID
-	{
-		Panic = 0,		//Panic  |
-		Poison,			//Poison  |
-		Sick,			//Sick  |
-		Palsy,			//Palsy |
-		Sleep,			//Sleep |
-		Numbness,		//Numbness  |
-		Seal,			//Seal |
-	}
-
 	public class AbnormalStateModel
 	{
 		#region fields

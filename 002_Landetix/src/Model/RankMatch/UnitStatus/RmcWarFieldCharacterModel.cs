@@ -10,6 +10,7 @@ using Landetix.Model.Character;
 using Landetix.Model.Character.Trait;
 using Landetix.Model.Clan;
 using Landetix.Model.WarField.Loot;
+using ICharacter = Landetix.GameComponent.WarField.Model.ICharacter;
 
 namespace Landetix.Model.RankMatch.UnitStatus
 {
