@@ -3,13 +3,13 @@ using UnityEngine;
 using System;
 
 using Landetix.Library.Game;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Inventory;
 using Landetix.GameComponent.Tutorial;
-using Landetix.Dao.MasterData.TutorialProcess;
+using static Landetix.Dao.MasterData.TutorialProcess;
 
 
 namespace Landetix.GameComponent.City {

@@ -1,0 +1,22 @@
+using System.Collections;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Wrapper over the native "sakasho" friend list entry point.
+/// </summary>
+public class SakashoFriend : SakashoAPIBase
+{
+	[DllImport("sakasho", EntryPoint = "SakashoFriendGetFriends")]
+	private static extern int SakashoFriendGetFriends(int callbackId, string json);
+
+	/// <summary>
+	/// Gets one page (from 1) of ipp of this player's friends.
+	/// </summary>
+	public static SakashoAPICallContext GetFriends(int page, int ipp, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["page"] = page;
+		hashtable["ipp"] = ipp;
+		return new SakashoAPICallContext(Call(SakashoFriendGetFriends, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+}
