@@ -2,6 +2,7 @@ namespace TeldaRel.Scene
 {
     using System.Collections;
     using UnityEngine;
+    using Landetix;
 
     [RequireComponent(typeof(Camera))]
     public abstract class SceneTransition : GameBehaviour, ISceneTransition
