@@ -272,5 +272,24 @@ namespace Landetix.Tests
             Assert.Equal(new[] { "/open/shop a b" }, calls);
             Assert.Equal(1, dismissed);
         }
+        [Fact]
+        public void LoadPlayerDataJobPutsThePlayersDaosInTheHeapAndRefusesAnUnknownOne()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            const string tickets = "Landetix.Dao.PlayerData.UserGachaTicketInventoryData";
+            var logged = new List<Exception>();
+
+            IJob load = JobManager.Run(HeapManager.CreateLoadPlayerDataJob(new[] { tickets }, "LoadPlayerDao", logged.Add));
+            IJob broken = JobManager.Run(HeapManager.CreateLoadPlayerDataJob(new[] { "Landetix.Dao.PlayerData.NoSuchData" }, "Broken", logged.Add));
+            RunFrames(() => load.IsDone && broken.IsDone);
+
+            Assert.True(load.IsSuccess);
+            Assert.NotNull(HeapManager.Get(tickets));
+            Assert.False(broken.IsSuccess);
+            Assert.IsType<PlayerDataDeserializeException>(Assert.Single(logged));
+            HeapManager.Remove(tickets);
+        }
     }
 }

@@ -6,7 +6,7 @@ namespace TeldaRel.Transaction
     /// The game's store of loaded data, by key: each Dao under its type's name, and any other value
     /// a part of the game keeps for later (a session, the current war field...).
     /// </summary>
-    public static class HeapManager
+    public static partial class HeapManager
     {
         private static readonly Dictionary<string, object> heap = new Dictionary<string, object>();
 
