@@ -57,7 +57,8 @@ namespace TeldaRel.Transaction
 
         /// <summary>
         /// Reads the player's saved data into the named player Daos (full class names), each kept
-        /// in the heap; a Dao with nothing saved starts empty. A Dao that cannot be read is handed
+        /// in the heap; each is read from the save under its class's short name, and one with
+        /// nothing saved starts empty. A Dao that cannot be read is handed
         /// to exceptionLogger and fails the job.
         /// </summary>
         public static IJob CreateLoadPlayerDataJob(string[] playerClassFullNames, string jobName, Action<Exception> exceptionLogger)
@@ -103,8 +104,14 @@ namespace TeldaRel.Transaction
                     try
                     {
                         Type daoType = typeof(HeapManager).Assembly.GetType(this.classFullNames[i], true);
-                        var data = saved != null ? saved[names[i]] as IList : null;
-                        var dao = (Dao)Activator.CreateInstance(daoType, (object)(data ?? new ArrayList()));
+                        // Saved data comes back as the JSON text it was saved as: a list of
+                        // entries, or an object that the Dao reads itself.
+                        object data = saved != null ? saved[names[i]] : null;
+                        if (data is string)
+                        {
+                            data = global::Sakasho.JSON.MiniJSON.jsonDecode((string)data);
+                        }
+                        var dao = (Dao)Activator.CreateInstance(daoType, data is IList || data is IDictionary ? data : new ArrayList());
                         Add(dao.DictionaryKey, dao);
                     }
                     catch (Exception exception)
