@@ -169,9 +169,29 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
+        Vector2[][] m_Paths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 
-        internal override Vector2[] Outline => points;
+        // The first path; reading it gives a copy.
+        public Vector2[] points
+        {
+            get => (Vector2[])m_Paths[0].Clone();
+            set => m_Paths[0] = (Vector2[])value.Clone();
+        }
+
+        public int pathCount
+        {
+            get => m_Paths.Length;
+            set
+            {
+                int old = m_Paths.Length;
+                System.Array.Resize(ref m_Paths, value);
+                for (int i = old; i < value; i++) m_Paths[i] = new Vector2[0];
+            }
+        }
+
+        public void SetPath(int index, Vector2[] points) => m_Paths[index] = (Vector2[])points.Clone();
+
+        internal override Vector2[] Outline => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(m_Paths, p => p));
     }
 
     public static class Physics2D

@@ -163,9 +163,11 @@ namespace UnityEngine
 
     public sealed class Font : Object
     {
+        // A dynamic font draws its glyphs from the system's fonts: every printable character is taken as covered.
+        public bool HasCharacter(char c) => !char.IsControl(c);
+
         public Material material { get; set; }
         public int fontSize { get; set; }
-
     }
 
     public enum TextAnchor
