@@ -10,19 +10,11 @@ namespace UnityEngine
 
         public Transform transform => gameObject?.transform;
 
-        public string tag
-        {
-            get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-        public Component GetComponent(string type) => gameObject.GetComponent(type);
 
         public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
 
@@ -48,23 +40,9 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 
-        public T[] GetComponentsInParent<T>() => gameObject.GetComponentsInParent<T>();
-
-        public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-
-        public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-
         public void SendMessage(string methodName, SendMessageOptions options) => gameObject.SendMessage(methodName, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObject.SendMessage(methodName, value, options);
-
-        public void BroadcastMessage(string methodName) => gameObject.BroadcastMessage(methodName);
-
-        public void BroadcastMessage(string methodName, object parameter) => gameObject.BroadcastMessage(methodName, parameter);
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => gameObject.BroadcastMessage(methodName, options);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => gameObject.BroadcastMessage(methodName, parameter, options);
 
         internal override void DestroyNow()
         {

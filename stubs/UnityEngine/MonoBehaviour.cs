@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public bool useGUILayout { get; set; } = true;
 
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine is null)
