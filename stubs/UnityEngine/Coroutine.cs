@@ -21,7 +21,7 @@ namespace UnityEngine
         internal bool m_Done;
         internal Wait m_Wait;
         internal int m_Frame;
-        internal float m_Until;
+        internal double m_Until;
         internal AsyncOperation m_Operation;
         internal Coroutine m_Child;
 

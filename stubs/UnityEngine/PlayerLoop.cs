@@ -79,18 +79,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Steps frames until the loop is idle or maxFrames have run; answers the frames run.</summary>
-        public static int Run(int maxFrames)
-        {
-            int frames = 0;
-            while (frames < maxFrames && !IsIdle)
-            {
-                Step();
-                frames++;
-            }
-            return frames;
-        }
-
         /// <summary>Destroys every scene object and sets time back to zero, as a fresh start of the player.</summary>
         public static void Reset()
         {
@@ -180,7 +168,7 @@ namespace UnityEngine
             {
                 case WaitForSeconds w:
                     co.m_Wait = Coroutine.Wait.Seconds;
-                    co.m_Until = (float)(Time.s_Time + w.m_Seconds);
+                    co.m_Until = Time.s_Time + w.m_Seconds;
                     break;
                 case WaitForEndOfFrame _:
                     co.m_Wait = Coroutine.Wait.EndOfFrame;
