@@ -246,14 +246,18 @@ internal sealed class ServerState
         return new JsonObject { ["information"] = new JsonArray(OpenInformation().Where(i => keys.Contains((string)i["unique_key"])).Select(i => i.DeepClone()).ToArray()) };
     }
 
-    /// <summary>The named master tables, each as {"data": [rows]}.</summary>
+    /// <summary>
+    /// The named master tables, each as {"data": [rows]}. The master data file holds the rows of
+    /// the tables that have any; every other table the game names has none.
+    /// </summary>
     private JsonObject GetMasters(JsonObject request)
     {
         var tables = new JsonObject();
         foreach (var name in request["names"] as JsonArray ?? throw new ServerError(400, 0, "names is required"))
         {
-            var table = master["master"]?[(string)name] ?? throw new ServerError(404, 0, "no master " + name);
-            tables[(string)name] = new JsonObject { ["data"] = table.DeepClone() };
+            if (string.IsNullOrEmpty((string)name))
+                throw new ServerError(400, 0, "a master table has a name");
+            tables[(string)name] = new JsonObject { ["data"] = master["master"]?[(string)name]?.DeepClone() ?? new JsonArray() };
         }
         return new JsonObject { ["master"] = tables };
     }
