@@ -74,5 +74,22 @@ namespace Landetix.Dao.PlayerData
 			public int RemainingCapacity { get; set; }
 			public uint SkillID { get; set; }
 		}
+	
+		public enum ResultType
+		{
+			WIN,
+			RECORD_OVER,
+			RETIRE,
+			LOST,
+			TIMEOVER,
+			LOSE,
+			Win,
+			Lose,
+			Surrender,
+			Unknown,
+			TimeUp,
+			Defeat,
+			failed
+		}
 	}
 }

@@ -1,0 +1,39 @@
+using System.Collections;
+
+using TeldaRel.Transaction;
+
+namespace Landetix.Library.Boumaru.Transaction
+{
+	/// <summary>
+	/// A transaction with the event server: SendBoumaruRequest sends it.
+	/// </summary>
+	public abstract class BoumaruTransactionObject : TeldaRel.Transaction.TransactionObject
+	{
+		/// <summary>
+		/// Reads a JSON text into a dictionary, off the main thread.
+		/// </summary>
+		public class AsyncJsonParser : IAsyncProcess
+		{
+			private readonly string json;
+
+			public AsyncJsonParser(string json)
+			{
+				this.json = json;
+			}
+
+			public IDictionary ResudltDict { get; private set; }
+
+			public void Process()
+			{
+				this.ResudltDict = global::Sakasho.JSON.MiniJSON.jsonDecode(this.json) as IDictionary;
+			}
+		}
+
+		protected sealed override void SendRequest()
+		{
+			this.SendBoumaruRequest();
+		}
+
+		protected abstract void SendBoumaruRequest();
+	}
+}
