@@ -26,8 +26,8 @@ namespace Landetix.Dao.ImmutableDao
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			MaxCount = Convert.ToUInt32(dict["max_count"]);
-			Name = dict["name"].ToString();
-			NameForApis = dict["name_for_apis"].ToString();
+			Name = Convert.ToString(dict["name"]);
+			NameForApis = Convert.ToString(dict["name_for_apis"]);
 			RepeatWithCount = Convert.ToBoolean(dict["repeat_with_count"]);
 			ResetAt = Convert.ToInt64(dict["reset_at"]);
 			Prizes = new List<LoginBonusPrize>();

@@ -24,7 +24,7 @@ namespace Landetix.Dao.ImmutableDao
 			ID = Convert.ToUInt32(dict["id"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			FromPlayerId = Convert.ToUInt32(dict["from_player_id"]);
-			Message = dict["message"].ToString();
+			Message = Convert.ToString(dict["message"]);
 		}
 	}
 }

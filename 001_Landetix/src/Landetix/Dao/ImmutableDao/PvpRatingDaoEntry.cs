@@ -24,7 +24,7 @@ namespace Landetix.Dao.ImmutableDao
 			ID = Convert.ToUInt32(dict["id"]);
 			InternalRating = Convert.ToInt32(dict["internal_rating"]);
 			Rating = Convert.ToInt32(dict["rating"]);
-			RatingGrade = dict["rating_grade"].ToString();
+			RatingGrade = Convert.ToString(dict["rating_grade"]);
 		}
 	}
 }

@@ -12,24 +12,37 @@ namespace Landetix.Dao.ImmutableDao
 		public RmcMiscData(IList list) : base(list) {}
 		public RmcMiscData(IDictionary dict) : base(dict) {}
 
-		public float GetParamFloat(string arg0)
+		public float GetParamFloat(string key)
 		{
-			throw new NotImplementedException();
+			return float.Parse(GetParam(key), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
-		public int GetParamInt(string arg0)
+		public int GetParamInt(string key)
 		{
-			throw new NotImplementedException();
+			return int.Parse(GetParam(key));
 		}
 
-		public long GetParamLong(string arg0)
+		public long GetParamLong(string key)
 		{
-			throw new NotImplementedException();
+			return long.Parse(GetParam(key));
 		}
 
-		public uint GetParamUint(string arg0)
+		public uint GetParamUint(string key)
 		{
-			throw new NotImplementedException();
+			return uint.Parse(GetParam(key));
+			}
+
+			/// <summary>
+			/// The value stored under the key; an unknown key throws.
+			/// </summary>
+			private string GetParam(string key)
+			{
+				RmcMiscDataEntry entry = GetFirstMatchedEntry<RmcMiscDataEntry>(e => e.Key == key);
+				if (entry == null)
+				{
+					throw new KeyNotFoundException("RmcMiscData has no param " + key);
+				}
+				return entry.Value;
 		}
 
 	}

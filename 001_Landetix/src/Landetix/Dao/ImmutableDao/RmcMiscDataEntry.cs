@@ -13,9 +13,15 @@ namespace Landetix.Dao.ImmutableDao
 
 		public RmcMiscDataEntry(IDictionary dict) : base(dict) {}
 
+		public string Key { get; private set; }
+
+		public string Value { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Value = Convert.ToString(dict["value"]);
+			Key = Convert.ToString(dict["key"]);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public AbnormalStateMasterEntry GetInvalidDataEntry()
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<AbnormalStateMasterEntry>(e => e.IsInvalid);
 		}
 
 	}

@@ -23,15 +23,18 @@ namespace Landetix.Dao.MasterData
 
 		public bool IsValid()
 		{
-			throw new NotImplementedException();
+			return !IsInvalid;
 		}
+
+		public bool IsInvalid { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			IsInvalid = Convert.ToBoolean(dict["is_invalid"]);
 			BattleSpecialActionID = Convert.ToUInt32(dict["battle_special_action_id"]);
-			Description = dict["description"].ToString();
-			Name = dict["name"].ToString();
+			Description = Convert.ToString(dict["description"]);
+			Name = Convert.ToString(dict["name"]);
 		}
 	}
 }

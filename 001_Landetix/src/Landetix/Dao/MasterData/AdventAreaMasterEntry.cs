@@ -55,15 +55,15 @@ namespace Landetix.Dao.MasterData
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
 			EventGiftID = Convert.ToInt32(dict["event_gift_id"]);
-			EventText = dict["event_text"].ToString();
-			EventTitle = dict["event_title"].ToString();
+			EventText = Convert.ToString(dict["event_text"]);
+			EventTitle = Convert.ToString(dict["event_title"]);
 			EventType = Convert.ToInt32(dict["event_type"]);
-			EventURL = dict["event_url"].ToString();
+			EventURL = Convert.ToString(dict["event_url"]);
 			ItemBoxID = Convert.ToUInt32(dict["item_box_id"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			PositionX = Convert.ToSingle(dict["position_x"]);
 			PositionY = Convert.ToSingle(dict["position_y"]);
-			Title = dict["title"].ToString();
+			Title = Convert.ToString(dict["title"]);
 		}
 	}
 }

@@ -37,11 +37,11 @@ namespace Landetix.Dao.MasterData
 			CampaignID = Convert.ToUInt32(dict["campaign_id"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			CutSceneID = Convert.ToUInt32(dict["cut_scene_id"]);
-			HelpText = dict["help_text"].ToString();
-			HelpTitle = dict["help_title"].ToString();
-			Name = dict["name"].ToString();
+			HelpText = Convert.ToString(dict["help_text"]);
+			HelpTitle = Convert.ToString(dict["help_title"]);
+			Name = Convert.ToString(dict["name"]);
 			NoticeOpenedAt = Convert.ToInt64(dict["notice_opened_at"]);
-			NoticeText = dict["notice_text"].ToString();
+			NoticeText = Convert.ToString(dict["notice_text"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 		}
 	}

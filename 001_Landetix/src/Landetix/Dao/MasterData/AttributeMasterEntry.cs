@@ -21,7 +21,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			AllowedToBeInDeck = Convert.ToBoolean(dict["allowed_to_be_in_deck"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			IsSuperSkillUse = Convert.ToInt32(dict["is_super_skill_use"]);
-			PrefabName = dict["prefab_name"].ToString();
+			PrefabName = Convert.ToString(dict["prefab_name"]);
 			RecommendAttributeID = Convert.ToInt32(dict["recommend_attribute_id"]);
 		}
 	}

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public BattleActiveSkillMasterEntry GetInvalidEntry()
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<BattleActiveSkillMasterEntry>(e => e.IsInvalid);
 		}
 
 	}

@@ -53,12 +53,15 @@ namespace Landetix.Dao.MasterData
 
 		public bool IsValid()
 		{
-			throw new NotImplementedException();
+			return !IsInvalid;
 		}
+
+		public bool IsInvalid { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			IsInvalid = Convert.ToBoolean(dict["is_invalid"]);
 			AbnormalStateWorkType = Convert.ToInt32(dict["abnormal_state_work_type"]);
 			AddAbnormalStateID = Convert.ToUInt32(dict["add_abnormal_state_id"]);
 			AddAbnormalStateProb = Convert.ToInt32(dict["add_abnormal_state_prob"]);
@@ -67,13 +70,13 @@ namespace Landetix.Dao.MasterData
 			BufTakeDamageCoeff = Convert.ToInt32(dict["buf_take_damage_coeff"]);
 			DamageCoeff = Convert.ToInt32(dict["damage_coeff"]);
 			DamageType = Convert.ToInt32(dict["damage_type"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			DirectionID = Convert.ToInt32(dict["direction_id"]);
 			DoNormalAttack = Convert.ToInt32(dict["do_normal_attack"]);
 			InvokeTiming = Convert.ToInt32(dict["invoke_timing"]);
 			IsSuperSkill = Convert.ToInt32(dict["is_super_skill"]);
-			Name = dict["name"].ToString();
-			NameWithoutAbnormalState = dict["name_without_abnormal_state"].ToString();
+			Name = Convert.ToString(dict["name"]);
+			NameWithoutAbnormalState = Convert.ToString(dict["name_without_abnormal_state"]);
 			RepairCoeff = Convert.ToInt32(dict["repair_coeff"]);
 			SkillGaugeUpAmount = Convert.ToSingle(dict["skill_gauge_up_amount"]);
 			TargetType = Convert.ToInt32(dict["target_type"]);

@@ -12,14 +12,14 @@ namespace Landetix.Dao.MasterData
 		public BattleLocationSkillMaster(IList list) : base(list) {}
 		public BattleLocationSkillMaster(IDictionary dict) : base(dict) {}
 
-		public BattleLocationSkillMasterEntry FindByAreaType(uint arg0)
+		public BattleLocationSkillMasterEntry FindByAreaType(uint areaType)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<BattleLocationSkillMasterEntry>(e => e.AreaType == areaType);
 		}
 
 		public BattleLocationSkillMasterEntry GetInvalidDataEntry()
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<BattleLocationSkillMasterEntry>(e => e.IsInvalid);
 		}
 
 	}

@@ -25,14 +25,17 @@ namespace Landetix.Dao.MasterData
 
 		public int WisCoeff { get; private set; }
 
+		public uint AreaType { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			AreaType = Convert.ToUInt32(dict["area_type"]);
 			AtkCoeff = Convert.ToInt32(dict["atk_coeff"]);
 			DefCoeff = Convert.ToInt32(dict["def_coeff"]);
 			IsInvalid = Convert.ToBoolean(dict["is_invalid"]);
-			Name = dict["name"].ToString();
-			Summary = dict["summary"].ToString();
+			Name = Convert.ToString(dict["name"]);
+			Summary = Convert.ToString(dict["summary"]);
 			WisCoeff = Convert.ToInt32(dict["wis_coeff"]);
 		}
 	}

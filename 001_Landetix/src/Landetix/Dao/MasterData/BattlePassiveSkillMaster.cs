@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public BattlePassiveSkillMasterEntry GetInvalidDataEntry()
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<BattlePassiveSkillMasterEntry>(e => e.IsInvalid);
 		}
 
 	}

@@ -31,18 +31,21 @@ namespace Landetix.Dao.MasterData
 
 		public bool IsValid()
 		{
-			throw new NotImplementedException();
+			return !IsInvalid;
 		}
+
+		public bool IsInvalid { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			IsInvalid = Convert.ToBoolean(dict["is_invalid"]);
 			AtkUp = Convert.ToUInt32(dict["atk_up"]);
-			BattleMessage = dict["battle_message"].ToString();
+			BattleMessage = Convert.ToString(dict["battle_message"]);
 			DefUp = Convert.ToUInt32(dict["def_up"]);
-			Description = dict["description"].ToString();
-			Name = dict["name"].ToString();
-			Summary = dict["summary"].ToString();
+			Description = Convert.ToString(dict["description"]);
+			Name = Convert.ToString(dict["name"]);
+			Summary = Convert.ToString(dict["summary"]);
 			TargetBelongingTo = Convert.ToUInt32(dict["target_belonging_to"]);
 			WisUp = Convert.ToUInt32(dict["wis_up"]);
 		}

@@ -27,9 +27,9 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			InvokeTiming = Convert.ToUInt32(dict["invoke_timing"]);
-			Message = dict["message"].ToString();
-			Name = dict["name"].ToString();
-			PrefabName = dict["prefab_name"].ToString();
+			Message = Convert.ToString(dict["message"]);
+			Name = Convert.ToString(dict["name"]);
+			PrefabName = Convert.ToString(dict["prefab_name"]);
 			ShowMessage = Convert.ToBoolean(dict["show_message"]);
 		}
 	}

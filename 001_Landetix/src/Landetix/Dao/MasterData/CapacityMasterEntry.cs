@@ -24,9 +24,9 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			MaxCapacity = Convert.ToUInt32(dict["max_capacity"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			PurchaseCountLimit = Convert.ToUInt32(dict["purchase_count_limit"]);
 		}
 	}

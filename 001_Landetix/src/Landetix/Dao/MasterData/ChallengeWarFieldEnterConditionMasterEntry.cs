@@ -28,7 +28,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			ExtraFeatureList = Convert.ToInt32(dict["extra_feature_list"]);
 			MatchTypeID = Convert.ToUInt32(dict["match_type_id"]);
 			Type = Convert.ToUInt32(dict["type"]);

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldMaster(IList list) : base(list) {}
 		public ChallengeWarFieldMaster(IDictionary dict) : base(dict) {}
 
-		public List<ChallengeWarFieldMasterEntry> FindUnendedByTimestamp()
+		public List<ChallengeWarFieldMasterEntry> FindUnendedByTimestamp(long timestamp)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<ChallengeWarFieldMasterEntry>(e => timestamp < e.ClosedAt);
 		}
 
 	}

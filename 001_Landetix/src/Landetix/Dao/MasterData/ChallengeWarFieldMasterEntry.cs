@@ -38,13 +38,13 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BankName = dict["bank_name"].ToString();
+			BankName = Convert.ToString(dict["bank_name"]);
 			ChainConfigID = Convert.ToUInt32(dict["chain_config_id"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			Condition = Convert.ToUInt32(dict["condition"]);
 			CountedAt = Convert.ToInt64(dict["counted_at"]);
 			EnemyTrend = Convert.ToUInt32(dict["enemy_trend"]);
-			EventName = dict["event_name"].ToString();
+			EventName = Convert.ToString(dict["event_name"]);
 			InitialCutSceneID = Convert.ToUInt32(dict["initial_cut_scene_id"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			ScoreUpperLimit = Convert.ToInt32(dict["score_upper_limit"]);

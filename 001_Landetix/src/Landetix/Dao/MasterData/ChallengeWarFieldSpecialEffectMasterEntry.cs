@@ -26,7 +26,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			Type = Convert.ToUInt32(dict["type"]);
 			Value1 = Convert.ToInt32(dict["value1"]);
 			Value2 = Convert.ToInt32(dict["value2"]);

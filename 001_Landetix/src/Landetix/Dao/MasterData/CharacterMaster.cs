@@ -17,9 +17,9 @@ namespace Landetix.Dao.MasterData
 			return GetAllMatchedEntry<CharacterMasterEntry>(e => arg0.Contains(e.ID));
 		}
 
-		public void FindByJobID(uint arg0)
+		public List<CharacterMasterEntry> FindByJobID(uint jobID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<CharacterMasterEntry>(e => e.JobID == jobID);
 		}
 
 	}

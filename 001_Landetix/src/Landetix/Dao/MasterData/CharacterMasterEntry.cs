@@ -102,7 +102,7 @@ namespace Landetix.Dao.MasterData
 			CharacterTypeID = Convert.ToUInt32(dict["character_type_id"]);
 			Cost = Convert.ToUInt32(dict["cost"]);
 			DefensePMin = Convert.ToInt32(dict["defense_p_min"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			EnhancementActiveSkillLevelMax = Convert.ToUInt32(dict["enhancement_active_skill_level_max"]);
 			EnhancementActiveSkillLevelMin = Convert.ToUInt32(dict["enhancement_active_skill_level_min"]);
 			EnhancementAttackPMax = Convert.ToInt32(dict["enhancement_attack_p_max"]);
@@ -118,13 +118,13 @@ namespace Landetix.Dao.MasterData
 			ExpByLevelMin = Convert.ToInt32(dict["exp_by_level_min"]);
 			ExpByLevelType = Convert.ToInt32(dict["exp_by_level_type"]);
 			JobID = Convert.ToUInt32(dict["job_id"]);
-			Kana = dict["kana"].ToString();
+			Kana = Convert.ToString(dict["kana"]);
 			LifePMin = Convert.ToInt32(dict["life_p_min"]);
 			LuckMax = Convert.ToUInt32(dict["luck_max"]);
-			MessageEvolution = dict["message_evolution"].ToString();
-			MessageNew = dict["message_new"].ToString();
-			Name = dict["name"].ToString();
-			Nickname = dict["nickname"].ToString();
+			MessageEvolution = Convert.ToString(dict["message_evolution"]);
+			MessageNew = Convert.ToString(dict["message_new"]);
+			Name = Convert.ToString(dict["name"]);
+			Nickname = Convert.ToString(dict["nickname"]);
 			Rarity = Convert.ToUInt32(dict["rarity"]);
 			SellPriceMax = Convert.ToUInt32(dict["sell_price_max"]);
 			SellPriceMin = Convert.ToUInt32(dict["sell_price_min"]);

@@ -21,7 +21,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			LowerThreshold = Convert.ToUInt32(dict["lower_threshold"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 		}
 	}
 }

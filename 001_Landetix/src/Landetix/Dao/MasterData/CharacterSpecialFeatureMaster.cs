@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public CharacterSpecialFeatureMaster(IList list) : base(list) {}
 		public CharacterSpecialFeatureMaster(IDictionary dict) : base(dict) {}
 
-		public IList<CharacterSpecialFeatureMasterEntry> FindByEventIDAndCharacterID(int arg0, uint arg1)
+		public IList<CharacterSpecialFeatureMasterEntry> FindByEventIDAndCharacterID(int eventID, uint characterID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<CharacterSpecialFeatureMasterEntry>(e => e.EventID == eventID && e.CharacterID == characterID);
 		}
 
 	}

@@ -22,9 +22,9 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BattleMessage = dict["battle_message"].ToString();
+			BattleMessage = Convert.ToString(dict["battle_message"]);
 			ConditionID = Convert.ToByte(dict["condition_id"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 		}
 	}
 }

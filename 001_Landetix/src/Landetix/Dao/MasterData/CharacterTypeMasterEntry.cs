@@ -30,9 +30,9 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Explanation = dict["explanation"].ToString();
+			Explanation = Convert.ToString(dict["explanation"]);
 			MaturityMax = Convert.ToUInt32(dict["maturity_max"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 		}
 	
 		public enum CharacterTypeCategory

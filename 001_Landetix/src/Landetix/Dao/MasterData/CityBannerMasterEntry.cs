@@ -33,7 +33,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			GachaID = Convert.ToUInt32(dict["gacha_id"]);
-			ImageName = dict["image_name"].ToString();
+			ImageName = Convert.ToString(dict["image_name"]);
 			SortID = Convert.ToUInt32(dict["sort_id"]);
 			TimeEnd = Convert.ToInt64(dict["time_end"]);
 			TimeStart = Convert.ToInt64(dict["time_start"]);

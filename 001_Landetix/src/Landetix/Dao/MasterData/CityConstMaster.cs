@@ -12,9 +12,10 @@ namespace Landetix.Dao.MasterData
 		public CityConstMaster(IList list) : base(list) {}
 		public CityConstMaster(IDictionary dict) : base(dict) {}
 
-		public string FindFromKey(string arg0)
+		public string FindFromKey(string key)
 		{
-			throw new NotImplementedException();
+			CityConstMasterEntry entry = GetFirstMatchedEntry<CityConstMasterEntry>(e => e.Key == key);
+			return entry != null ? entry.Value : null;
 		}
 
 	}

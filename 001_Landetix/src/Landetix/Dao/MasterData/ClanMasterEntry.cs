@@ -18,7 +18,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 		}
 	}
 }

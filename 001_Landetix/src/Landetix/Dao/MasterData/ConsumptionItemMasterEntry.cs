@@ -24,8 +24,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Description = dict["description"].ToString();
-			Name = dict["name"].ToString();
+			Description = Convert.ToString(dict["description"]);
+			Name = Convert.ToString(dict["name"]);
 			Value0 = Convert.ToInt32(dict["value0"]);
 			Value2 = Convert.ToInt32(dict["value2"]);
 		}

@@ -22,9 +22,9 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			MaxCount = Convert.ToUInt32(dict["max_count"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 		}
 	}
 }

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public EventNPCWarFieldMaster(IList list) : base(list) {}
 		public EventNPCWarFieldMaster(IDictionary dict) : base(dict) {}
 
-		public void FindByEventID(uint arg0)
+		public EventNPCWarFieldMasterEntry FindByEventID(uint eventID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(e => e.EventID == eventID);
 		}
 
 		public EventNPCWarFieldMasterEntry FindByScenarioID(uint arg0)

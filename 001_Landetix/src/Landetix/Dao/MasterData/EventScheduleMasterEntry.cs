@@ -27,11 +27,16 @@ namespace Landetix.Dao.MasterData
 
 		public long OpenedAt { get; private set; }
 
-		public int Schemes { get; private set; }
+		public List<Scheme> Schemes { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Schemes = new List<Scheme>();
+			foreach (object scheme in (IList)dict["schemes"])
+			{
+				Schemes.Add(new Scheme(scheme));
+			}
 			AnnouncedAt = Convert.ToInt64(dict["announced_at"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
@@ -39,7 +44,20 @@ namespace Landetix.Dao.MasterData
 			HasEventResult = Convert.ToBoolean(dict["has_event_result"]);
 			IsEnabled = Convert.ToBoolean(dict["is_enabled"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
-			Schemes = Convert.ToInt32(dict["schemes"]);
+		}
+	
+		/// <summary>
+		/// One kind of event that the scheduled event holds, named as EventSchemeManager knows it.
+		/// </summary>
+		public class Scheme
+		{
+			public Scheme(object scheme)
+			{
+				IDictionary dict = scheme as IDictionary;
+				Name = dict != null ? Convert.ToString(dict["name"]) : Convert.ToString(scheme);
+			}
+
+			public string Name { get; private set; }
 		}
 	}
 }

@@ -24,8 +24,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Description = dict["description"].ToString();
-			Name = dict["name"].ToString();
+			Description = Convert.ToString(dict["description"]);
+			Name = Convert.ToString(dict["name"]);
 			Rarity = Convert.ToUInt32(dict["rarity"]);
 			SalesPrice = Convert.ToInt32(dict["sales_price"]);
 		}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public FacilityLevelMaster(IList list) : base(list) {}
 		public FacilityLevelMaster(IDictionary dict) : base(dict) {}
 
-		public FacilityLevelMasterEntry FindByIdAndLevel(int arg0, int arg1)
+		public FacilityLevelMasterEntry FindByIdAndLevel(int facilityID, int level)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<FacilityLevelMasterEntry>(e => e.FacilityID == facilityID && e.Level == level);
 		}
 
 	}

@@ -43,9 +43,12 @@ namespace Landetix.Dao.MasterData
 
 		public int TextureIndex { get; private set; }
 
+		public int FacilityID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			FacilityID = Convert.ToInt32(dict["facility_id"]);
 			AddCharacterNum = Convert.ToInt32(dict["add_character_num"]);
 			AddDeckCostMax = Convert.ToInt32(dict["add_deck_cost_max"]);
 			AddItemMax = Convert.ToInt32(dict["add_item_max"]);

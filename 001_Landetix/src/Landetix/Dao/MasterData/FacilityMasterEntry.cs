@@ -32,14 +32,14 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			FacilityID = Convert.ToInt32(dict["facility_id"]);
 			FacilityType = Convert.ToInt32(dict["facility_type"]);
 			IsPowerUpBow = Convert.ToBoolean(dict["is_power_up_bow"]);
 			IsPowerUpGun = Convert.ToBoolean(dict["is_power_up_gun"]);
 			IsPowerUpHorse = Convert.ToBoolean(dict["is_power_up_horse"]);
 			IsPowerUpSpear = Convert.ToBoolean(dict["is_power_up_spear"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 		}
 	}
 }

@@ -52,8 +52,8 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			AppealMessageA = Convert.ToInt32(dict["appeal_message_a"]);
 			AppealMessageB = Convert.ToInt32(dict["appeal_message_b"]);
-			BgmBankName = dict["bgm_bank_name"].ToString();
-			BgmEventName = dict["bgm_event_name"].ToString();
+			BgmBankName = Convert.ToString(dict["bgm_bank_name"]);
+			BgmEventName = Convert.ToString(dict["bgm_event_name"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
 			EffectType = Convert.ToInt32(dict["effect_type"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);

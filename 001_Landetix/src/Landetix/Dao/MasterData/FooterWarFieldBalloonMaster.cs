@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public FooterWarFieldBalloonMaster(IList list) : base(list) {}
 		public FooterWarFieldBalloonMaster(IDictionary dict) : base(dict) {}
 
-		public List<FooterWarFieldBalloonMasterEntry> FindUnendedByTimestamp()
+		public List<FooterWarFieldBalloonMasterEntry> FindUnendedByTimestamp(long timestamp)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<FooterWarFieldBalloonMasterEntry>(e => timestamp < e.EndTime);
 		}
 
 	}

@@ -29,7 +29,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
-			Message = dict["message"].ToString();
+			Message = Convert.ToString(dict["message"]);
 			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
 			StartTime = Convert.ToInt32(dict["start_time"]);
 			SwitchSceneType = Convert.ToInt32(dict["switch_scene_type"]);

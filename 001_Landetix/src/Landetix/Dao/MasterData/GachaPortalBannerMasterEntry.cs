@@ -50,13 +50,13 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			Class = Convert.ToUInt32(dict["class"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
-			FeaturedContentIDs = dict["featured_content_i_ds"].ToString();
-			GachaHeaderMessage = dict["gacha_header_message"].ToString();
-			GlobalMenuMessage = dict["global_menu_message"].ToString();
+			FeaturedContentIDs = Convert.ToString(dict["featured_content_i_ds"]);
+			GachaHeaderMessage = Convert.ToString(dict["gacha_header_message"]);
+			GlobalMenuMessage = Convert.ToString(dict["global_menu_message"]);
 			GroupKey = Convert.ToInt32(dict["group_key"]);
 			ImageID = Convert.ToUInt32(dict["image_id"]);
 			IsValidPeriod = Convert.ToBoolean(dict["is_valid_period"]);
-			Message = dict["message"].ToString();
+			Message = Convert.ToString(dict["message"]);
 			SortID = Convert.ToUInt32(dict["sort_id"]);
 			StartTime = Convert.ToInt32(dict["start_time"]);
 			TicketGroupID = Convert.ToUInt32(dict["ticket_group_id"]);

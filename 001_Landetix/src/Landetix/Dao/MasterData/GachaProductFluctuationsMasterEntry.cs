@@ -39,7 +39,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			ButtonMessage = dict["button_message"].ToString();
+			ButtonMessage = Convert.ToString(dict["button_message"]);
 			Class = Convert.ToUInt32(dict["class"]);
 			Consecutive = Convert.ToInt32(dict["consecutive"]);
 			GroupKey = Convert.ToInt32(dict["group_key"]);

@@ -37,14 +37,14 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			GroupID = Convert.ToUInt32(dict["group_id"]);
-			GroupName = dict["group_name"].ToString();
+			GroupName = Convert.ToString(dict["group_name"]);
 			ImageID = Convert.ToUInt32(dict["image_id"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			Rarity = Convert.ToUInt32(dict["rarity"]);
-			ShortName = dict["short_name"].ToString();
+			ShortName = Convert.ToString(dict["short_name"]);
 		}
 	
 		public enum Type

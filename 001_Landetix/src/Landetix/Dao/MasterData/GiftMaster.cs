@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public GiftMaster(IList list) : base(list) {}
 		public GiftMaster(IDictionary dict) : base(dict) {}
 
-		public List<GiftMasterEntry> FindByGiftIDs(List<uint> arg0)
+		public List<GiftMasterEntry> FindByGiftIDs(List<uint> giftIDs)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<GiftMasterEntry>(e => giftIDs.Contains(e.ID));
 		}
 
 	}

@@ -24,7 +24,7 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			GiftSettings = Convert.ToInt32(dict["gift_settings"]);
 			ItemID = Convert.ToUInt32(dict["item_id"]);
-			ItemTypeID = dict["item_type_id"].ToString();
+			ItemTypeID = Convert.ToString(dict["item_type_id"]);
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Landetix.Dao.MasterData
 			ElementID = Convert.ToUInt32(dict["element_id"]);
 			IsCanBuy = Convert.ToInt32(dict["is_can_buy"]);
 			IsDisplay = Convert.ToInt32(dict["is_display"]);
-			MasterName = dict["master_name"].ToString();
+			MasterName = Convert.ToString(dict["master_name"]);
 			ProductType = Convert.ToInt32(dict["product_type"]);
 		}
 	}

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MasterData
 
 		public KillerMasterEntry GetInvalidDataEntry()
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<KillerMasterEntry>(e => e.IsInvalid);
 		}
 
 	}

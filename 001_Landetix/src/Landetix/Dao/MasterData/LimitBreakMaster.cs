@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public LimitBreakMaster(IList list) : base(list) {}
 		public LimitBreakMaster(IDictionary dict) : base(dict) {}
 
-		public List<LimitBreakMasterEntry> FindByFromCharacterID(uint arg0)
+		public List<LimitBreakMasterEntry> FindByFromCharacterID(uint characterID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<LimitBreakMasterEntry>(e => e.FromCharacterID == characterID);
 		}
 
 	}

@@ -29,9 +29,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint RequiredItemGroupID { get; private set; }
 
+		public uint FromCharacterID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			FromCharacterID = Convert.ToUInt32(dict["from_character_id"]);
 			ExpByLimitBreakLevelMax = Convert.ToInt32(dict["exp_by_limit_break_level_max"]);
 			ExpByLimitBreakLevelMin = Convert.ToInt32(dict["exp_by_limit_break_level_min"]);
 			LimitBreakAttackPMax = Convert.ToInt32(dict["limit_break_attack_p_max"]);

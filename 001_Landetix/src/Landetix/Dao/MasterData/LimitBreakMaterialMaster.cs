@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public LimitBreakMaterialMaster(IList list) : base(list) {}
 		public LimitBreakMaterialMaster(IDictionary dict) : base(dict) {}
 
-		public List<LimitBreakMaterialMasterEntry> FindByClanID()
+		public List<LimitBreakMaterialMasterEntry> FindByClanID(uint clanID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<LimitBreakMaterialMasterEntry>(e => e.ClanID == clanID);
 		}
 
 	}

@@ -32,8 +32,8 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			ClanID = Convert.ToUInt32(dict["clan_id"]);
-			Description = dict["description"].ToString();
-			Name = dict["name"].ToString();
+			Description = Convert.ToString(dict["description"]);
+			Name = Convert.ToString(dict["name"]);
 			Rarity = Convert.ToUInt32(dict["rarity"]);
 			SalesPrice = Convert.ToUInt32(dict["sales_price"]);
 		}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public LimitBreakRequiredItemMaster(IList list) : base(list) {}
 		public LimitBreakRequiredItemMaster(IDictionary dict) : base(dict) {}
 
-		public List<LimitBreakRequiredItemMasterEntry> FindByGroupID(uint arg0)
+		public List<LimitBreakRequiredItemMasterEntry> FindByGroupID(uint groupID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<LimitBreakRequiredItemMasterEntry>(e => e.GroupID == groupID);
 		}
 
 	}

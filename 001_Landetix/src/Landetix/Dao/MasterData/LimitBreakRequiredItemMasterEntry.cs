@@ -19,9 +19,12 @@ namespace Landetix.Dao.MasterData
 
 		public List<RequiredItem> RequiredItems { get; private set; }
 
+		public uint GroupID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			GroupID = Convert.ToUInt32(dict["group_id"]);
 			Level = Convert.ToUInt32(dict["level"]);
 			LimitBreakLevelQuantity = Convert.ToUInt32(dict["limit_break_level_quantity"]);
 		}

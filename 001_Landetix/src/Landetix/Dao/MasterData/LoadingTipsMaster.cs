@@ -12,14 +12,15 @@ namespace Landetix.Dao.MasterData
 		public LoadingTipsMaster(IList list) : base(list) {}
 		public LoadingTipsMaster(IDictionary dict) : base(dict) {}
 
-		public List<LoadingTipsMasterEntry> FindByMonthAndDay(uint arg0, uint arg1)
+		public List<LoadingTipsMasterEntry> FindByMonthAndDay(uint month, uint day)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<LoadingTipsMasterEntry>(e => e.Month == month && e.Day == day);
 		}
 
 		public List<LoadingTipsMasterEntry> FindGeneralText()
 		{
-			throw new NotImplementedException();
+			// A tip with no date is shown on any day.
+			return GetAllMatchedEntry<LoadingTipsMasterEntry>(e => e.Month == 0 && e.Day == 0);
 		}
 
 	}

@@ -15,10 +15,16 @@ namespace Landetix.Dao.MasterData
 
 		public string Text { get; private set; }
 
+		public uint Month { get; private set; }
+
+		public uint Day { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Text = dict["text"].ToString();
+			Day = Convert.ToUInt32(dict["day"]);
+			Month = Convert.ToUInt32(dict["month"]);
+			Text = Convert.ToString(dict["text"]);
 		}
 	}
 }

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public NPCWarFieldAreaRewardMaster(IList list) : base(list) {}
 		public NPCWarFieldAreaRewardMaster(IDictionary dict) : base(dict) {}
 
-		public List<NPCWarFieldAreaRewardMasterEntry> FindAllByAreaID(uint arg0)
+		public List<NPCWarFieldAreaRewardMasterEntry> FindAllByAreaID(uint areaID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<NPCWarFieldAreaRewardMasterEntry>(e => e.AreaID == areaID);
 		}
 
 	}

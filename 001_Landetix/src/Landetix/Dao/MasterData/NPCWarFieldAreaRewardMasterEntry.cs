@@ -15,9 +15,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint GiftID { get; private set; }
 
+		public uint AreaID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			AreaID = Convert.ToUInt32(dict["area_id"]);
 			GiftID = Convert.ToUInt32(dict["gift_id"]);
 		}
 	}

@@ -22,14 +22,24 @@ namespace Landetix.Dao.MasterData
 			return GetFirstMatchedEntry<NPCWarFieldMasterEntry>(e => e.WarFieldID == arg0);
 		}
 
-		public NPCWarFieldMasterEntry FindFirstWarFieldByRange(uint arg0, uint arg1)
+		public NPCWarFieldMasterEntry FindFirstWarFieldByRange(uint scenarioID, uint range)
 		{
-			throw new NotImplementedException();
+			// The first war field of a range is the one no other war field of that range leads to.
+			List<NPCWarFieldMasterEntry> entries = FindByScenarioIDAndRange(scenarioID, range);
+			return entries.Find(e => !entries.Exists(other => other.NextWarFieldID == e.WarFieldID));
 		}
 
-		public NPCWarFieldMasterEntry GetFirstWarField()
+		public NPCWarFieldMasterEntry GetFirstWarField(uint scenarioID)
 		{
-			throw new NotImplementedException();
+			NPCWarFieldMasterEntry first = null;
+			foreach (NPCWarFieldMasterEntry entry in GetAllMatchedEntry<NPCWarFieldMasterEntry>(e => e.ScenarioID == scenarioID))
+			{
+				if (first == null || entry.Range < first.Range)
+				{
+					first = FindFirstWarFieldByRange(scenarioID, entry.Range);
+				}
+			}
+			return first;
 		}
 
 	}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public PvpEventBgMaster(IList list) : base(list) {}
 		public PvpEventBgMaster(IDictionary dict) : base(dict) {}
 
-		public void FindByEventIDAndRange(int arg0, int arg1)
+		public PvpEventBgMasterEntry FindByEventIDAndRange(int eventID, int range)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<PvpEventBgMasterEntry>(e => e.EventID == eventID && e.Range == range);
 		}
 
 	}

@@ -15,9 +15,15 @@ namespace Landetix.Dao.MasterData
 
 		public uint EventTopBgID { get; private set; }
 
+		public int EventID { get; private set; }
+
+		public int Range { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Range = Convert.ToInt32(dict["range"]);
+			EventID = Convert.ToInt32(dict["event_id"]);
 			EventTopBgID = Convert.ToUInt32(dict["event_top_bg_id"]);
 		}
 	}

@@ -24,7 +24,7 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			AvailableBlackList = Convert.ToInt32(dict["available_black_list"]);
 			EventID = Convert.ToUInt32(dict["event_id"]);
-			Title = dict["title"].ToString();
+			Title = Convert.ToString(dict["title"]);
 		}
 	}
 }

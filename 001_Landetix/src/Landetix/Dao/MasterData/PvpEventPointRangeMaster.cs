@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public PvpEventPointRangeMaster(IList list) : base(list) {}
 		public PvpEventPointRangeMaster(IDictionary dict) : base(dict) {}
 
-		public List<PvpEventPointRangeMasterEntry> FindAllByEventID(int arg0)
+		public List<PvpEventPointRangeMasterEntry> FindAllByEventID(int eventID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<PvpEventPointRangeMasterEntry>(e => e.EventID == eventID);
 		}
 
 	}

@@ -19,9 +19,12 @@ namespace Landetix.Dao.MasterData
 
 		public int RewardPoint { get; private set; }
 
+		public int EventID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			EventID = Convert.ToInt32(dict["event_id"]);
 			MinPoint = Convert.ToInt32(dict["min_point"]);
 			RewardPoint = Convert.ToInt32(dict["reward_point"]);
 		}

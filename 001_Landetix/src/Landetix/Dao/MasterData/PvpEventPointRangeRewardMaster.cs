@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public PvpEventPointRangeRewardMaster(IList list) : base(list) {}
 		public PvpEventPointRangeRewardMaster(IDictionary dict) : base(dict) {}
 
-		public List<PvpEventPointRangeRewardMasterEntry> FindAllByEventIDAndRange(int arg0, int arg1)
+		public List<PvpEventPointRangeRewardMasterEntry> FindAllByEventIDAndRange(int eventID, int range)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<PvpEventPointRangeRewardMasterEntry>(e => e.EventID == eventID && e.Range == range);
 		}
 
 	}

@@ -12,14 +12,30 @@ namespace Landetix.Dao.MasterData
 		public PvpEventPointRewardMaster(IList list) : base(list) {}
 		public PvpEventPointRewardMaster(IDictionary dict) : base(dict) {}
 
-		public void FindAllByEventIDAndMinPointAndMaxPoint(int arg0, int arg1, int arg2, List<int> arg3)
+		public List<PvpEventPointRewardMasterEntry> FindAllByEventIDAndMinPointAndMaxPoint(int eventID, int minPoint, int maxPoint, ref List<int> rewardPoints)
 		{
-			throw new NotImplementedException();
+			// The rewards whose point lies in minPoint..maxPoint, both included; their points are added to rewardPoints.
+			List<PvpEventPointRewardMasterEntry> entries = GetAllMatchedEntry<PvpEventPointRewardMasterEntry>(e => e.EventID == eventID && minPoint <= e.Point && e.Point <= maxPoint);
+			entries.Sort((a, b) => a.Point.CompareTo(b.Point));
+			foreach (PvpEventPointRewardMasterEntry entry in entries)
+			{
+				rewardPoints.Add(entry.Point);
+			}
+			return entries;
 		}
 
-		public PvpEventPointRewardMasterEntry FindNextByEventIDAndMinPoint(int arg0, int arg1, int arg2)
+		public PvpEventPointRewardMasterEntry FindNextByEventIDAndMinPoint(int eventID, int minPoint)
 		{
-			throw new NotImplementedException();
+			// The reward with the smallest point at or above minPoint.
+			PvpEventPointRewardMasterEntry next = null;
+			foreach (PvpEventPointRewardMasterEntry entry in GetAllMatchedEntry<PvpEventPointRewardMasterEntry>(e => e.EventID == eventID && minPoint <= e.Point))
+			{
+				if (next == null || entry.Point < next.Point)
+				{
+					next = entry;
+				}
+			}
+			return next;
 		}
 
 	}

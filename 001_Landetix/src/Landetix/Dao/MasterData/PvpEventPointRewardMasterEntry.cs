@@ -15,9 +15,15 @@ namespace Landetix.Dao.MasterData
 
 		public uint GiftID { get; private set; }
 
+		public int EventID { get; private set; }
+
+		public int Point { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Point = Convert.ToInt32(dict["point"]);
+			EventID = Convert.ToInt32(dict["event_id"]);
 			GiftID = Convert.ToUInt32(dict["gift_id"]);
 		}
 	}

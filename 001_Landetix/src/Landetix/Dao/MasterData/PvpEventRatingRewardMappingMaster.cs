@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public PvpEventRatingRewardMappingMaster(IList list) : base(list) {}
 		public PvpEventRatingRewardMappingMaster(IDictionary dict) : base(dict) {}
 
-		public List<PvpEventRatingRewardMappingMasterEntry> FindAllByEventID(int arg0)
+		public List<PvpEventRatingRewardMappingMasterEntry> FindAllByEventID(int eventID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<PvpEventRatingRewardMappingMasterEntry>(e => e.EventID == eventID);
 		}
 
 	}

@@ -19,12 +19,15 @@ namespace Landetix.Dao.MasterData
 
 		public string RatingGrade { get; private set; }
 
+		public int EventID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			EventID = Convert.ToInt32(dict["event_id"]);
 			Money = Convert.ToDouble(dict["money"]);
 			Point = Convert.ToInt32(dict["point"]);
-			RatingGrade = dict["rating_grade"].ToString();
+			RatingGrade = Convert.ToString(dict["rating_grade"]);
 		}
 	}
 }

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public QuestConditionMaster(IList list) : base(list) {}
 		public QuestConditionMaster(IDictionary dict) : base(dict) {}
 
-		public List<QuestConditionMasterEntry> FindByQuestID()
+		public List<QuestConditionMasterEntry> FindByQuestID(uint questID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<QuestConditionMasterEntry>(e => e.QuestID == questID);
 		}
 
 	}

@@ -19,9 +19,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint TargetValue { get; private set; }
 
+		public uint QuestID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			QuestID = Convert.ToUInt32(dict["quest_id"]);
 			ConditionType = Convert.ToInt32(dict["condition_type"]);
 			TargetID = Convert.ToUInt32(dict["target_id"]);
 			TargetValue = Convert.ToUInt32(dict["target_value"]);

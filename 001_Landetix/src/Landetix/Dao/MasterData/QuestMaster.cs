@@ -14,7 +14,8 @@ namespace Landetix.Dao.MasterData
 
 		public List<QuestMasterEntry> FindAllValidQuests()
 		{
-			throw new NotImplementedException();
+			long now = DateUtil.UnixTime();
+			return GetAllMatchedEntry<QuestMasterEntry>(e => e.OpenedAt <= now && now < e.ClosedAt);
 		}
 
 	}

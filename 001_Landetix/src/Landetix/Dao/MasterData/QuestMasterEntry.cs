@@ -17,11 +17,17 @@ namespace Landetix.Dao.MasterData
 
 		public string APIKeyIOS { get; private set; }
 
+		public long OpenedAt { get; private set; }
+
+		public long ClosedAt { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			APIKeyAndroid = dict["api_key_android"].ToString();
-			APIKeyIOS = dict["api_key_ios"].ToString();
+			ClosedAt = Convert.ToInt64(dict["closed_at"]);
+			OpenedAt = Convert.ToInt64(dict["opened_at"]);
+			APIKeyAndroid = Convert.ToString(dict["api_key_android"]);
+			APIKeyIOS = Convert.ToString(dict["api_key_ios"]);
 		}
 	}
 }

@@ -14,14 +14,23 @@ namespace Landetix.Dao.MasterData
 
 		public int MaxRank { get; private set; }
 
-		public RankMasterEntry FindFromHonor(int arg0)
+		public RankMasterEntry FindFromHonor(int honor)
 		{
-			throw new NotImplementedException();
+			// The highest rank whose required honor has been reached.
+			RankMasterEntry found = null;
+			foreach (RankMasterEntry entry in GetAllMatchedEntry<RankMasterEntry>(e => e.RequiredHonor <= honor))
+			{
+				if (found == null || found.Rank < entry.Rank)
+				{
+					found = entry;
+				}
+			}
+			return found;
 		}
 
-		public RankMasterEntry FindFromRank(int arg0)
+		public RankMasterEntry FindFromRank(int rank)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<RankMasterEntry>(e => e.Rank == rank);
 		}
 
 	}

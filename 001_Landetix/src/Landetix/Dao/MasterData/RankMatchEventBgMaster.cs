@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public RankMatchEventBgMaster(IList list) : base(list) {}
 		public RankMatchEventBgMaster(IDictionary dict) : base(dict) {}
 
-		public void FindByEventID(int arg0)
+		public RankMatchEventBgMasterEntry FindByEventID(int eventID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<RankMatchEventBgMasterEntry>(e => e.EventID == eventID);
 		}
 
 	}

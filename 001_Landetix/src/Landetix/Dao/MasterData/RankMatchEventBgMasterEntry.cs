@@ -13,9 +13,12 @@ namespace Landetix.Dao.MasterData
 
 		public RankMatchEventBgMasterEntry(IDictionary dict) : base(dict) {}
 
+		public int EventID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			EventID = Convert.ToInt32(dict["event_id"]);
 		}
 	}
 }

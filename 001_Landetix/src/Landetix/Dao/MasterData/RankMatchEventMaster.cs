@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public RankMatchEventMaster(IList list) : base(list) {}
 		public RankMatchEventMaster(IDictionary dict) : base(dict) {}
 
-		public void FindByEventID(uint arg0)
+		public RankMatchEventMasterEntry FindByEventID(uint eventID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<RankMatchEventMasterEntry>(e => e.EventID == eventID);
 		}
 
 	}

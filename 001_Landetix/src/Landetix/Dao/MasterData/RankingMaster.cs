@@ -12,14 +12,14 @@ namespace Landetix.Dao.MasterData
 		public RankingMaster(IList list) : base(list) {}
 		public RankingMaster(IDictionary dict) : base(dict) {}
 
-		public RankingMasterEntry FindByEventID(int arg0)
+		public RankingMasterEntry FindByEventID(int eventID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<RankingMasterEntry>(e => e.EventID == eventID);
 		}
 
-		public void FindByKey(string arg0)
+		public RankingMasterEntry FindByKey(string key)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<RankingMasterEntry>(e => e.Key == key);
 		}
 
 	}

@@ -17,10 +17,13 @@ namespace Landetix.Dao.MasterData
 
 		public int Mode { get; private set; }
 
+		public int EventID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Key = dict["key"].ToString();
+			EventID = Convert.ToInt32(dict["event_id"]);
+			Key = Convert.ToString(dict["key"]);
 			Mode = Convert.ToInt32(dict["mode"]);
 		}
 	}

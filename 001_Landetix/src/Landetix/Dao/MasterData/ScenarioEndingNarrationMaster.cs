@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public ScenarioEndingNarrationMaster(IList list) : base(list) {}
 		public ScenarioEndingNarrationMaster(IDictionary dict) : base(dict) {}
 
-		public List<ScenarioEndingNarrationMasterEntry> FindFromScenarioEndingID(uint arg0)
+		public List<ScenarioEndingNarrationMasterEntry> FindFromScenarioEndingID(uint scenarioEndingID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<ScenarioEndingNarrationMasterEntry>(e => e.ScenarioEndingID == scenarioEndingID);
 		}
 
 	}

@@ -21,12 +21,15 @@ namespace Landetix.Dao.MasterData
 
 		public float StartTime { get; private set; }
 
+		public uint ScenarioEndingID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BankName = dict["bank_name"].ToString();
+			ScenarioEndingID = Convert.ToUInt32(dict["scenario_ending_id"]);
+			BankName = Convert.ToString(dict["bank_name"]);
 			EndTime = Convert.ToSingle(dict["end_time"]);
-			EventName = dict["event_name"].ToString();
+			EventName = Convert.ToString(dict["event_name"]);
 			StartTime = Convert.ToSingle(dict["start_time"]);
 		}
 	}

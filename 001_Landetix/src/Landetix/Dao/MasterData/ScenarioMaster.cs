@@ -14,32 +14,36 @@ namespace Landetix.Dao.MasterData
 
 		public List<ScenarioMasterEntry> GetAllHasWorldID()
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<ScenarioMasterEntry>(e => e.WorldID != 0);
 		}
 
-		public ScenarioMasterEntry GetBiggestScenarioByWorldID(uint arg0)
+		public ScenarioMasterEntry GetBiggestScenarioByWorldID(uint worldID)
 		{
-			throw new NotImplementedException();
+			List<ScenarioMasterEntry> entries = GetByWorldID(worldID);
+			entries.Sort((a, b) => a.ID.CompareTo(b.ID));
+			return entries.Count > 0 ? entries[entries.Count - 1] : null;
 		}
 
-		public ScenarioMasterEntry GetByScenarioID()
+		public ScenarioMasterEntry GetByScenarioID(uint scenarioID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<ScenarioMasterEntry>(e => e.ID == scenarioID);
 		}
 
-		public List<ScenarioMasterEntry> GetByScenarioType(Landetix.Dao.MasterData.ScenarioTypeName arg0)
+		public List<ScenarioMasterEntry> GetByScenarioType(ScenarioTypeName scenarioType)
 		{
-			return GetAllMatchedEntry<ScenarioMasterEntry>(e => e.ScenarioType == arg0);
+			return GetAllMatchedEntry<ScenarioMasterEntry>(e => e.ScenarioType == scenarioType);
 		}
 
-		public List<ScenarioMasterEntry> GetByWorldID(uint arg0)
+		public List<ScenarioMasterEntry> GetByWorldID(uint worldID)
 		{
-			return GetAllMatchedEntry<ScenarioMasterEntry>(e => e.WorldID == arg0);
+			return GetAllMatchedEntry<ScenarioMasterEntry>(e => e.WorldID == worldID);
 		}
 
-		public ScenarioMasterEntry GetSmallestScenarioByWorldID(uint arg0)
+		public ScenarioMasterEntry GetSmallestScenarioByWorldID(uint worldID)
 		{
-			throw new NotImplementedException();
+			List<ScenarioMasterEntry> entries = GetByWorldID(worldID);
+			entries.Sort((a, b) => a.ID.CompareTo(b.ID));
+			return entries.Count > 0 ? entries[0] : null;
 		}
 
 	}

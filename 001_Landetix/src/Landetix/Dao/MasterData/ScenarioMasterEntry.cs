@@ -41,7 +41,7 @@ namespace Landetix.Dao.MasterData
 
 		public int PosY { get; private set; }
 
-		public int ScenarioType { get; private set; }
+		public ScenarioTypeName ScenarioType { get; private set; }
 
 		public string Title { get; private set; }
 
@@ -55,8 +55,8 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			BannerSubTextureID = Convert.ToUInt32(dict["banner_sub_texture_id"]);
-			BgmBankName = dict["bgm_bank_name"].ToString();
-			BgmEventName = dict["bgm_event_name"].ToString();
+			BgmBankName = Convert.ToString(dict["bgm_bank_name"]);
+			BgmEventName = Convert.ToString(dict["bgm_event_name"]);
 			CameraPosX = Convert.ToSingle(dict["camera_pos_x"]);
 			CameraPosY = Convert.ToSingle(dict["camera_pos_y"]);
 			CameraScale = Convert.ToSingle(dict["camera_scale"]);
@@ -66,11 +66,11 @@ namespace Landetix.Dao.MasterData
 			MarkerPosY = Convert.ToSingle(dict["marker_pos_y"]);
 			PosX = Convert.ToInt32(dict["pos_x"]);
 			PosY = Convert.ToInt32(dict["pos_y"]);
-			ScenarioType = Convert.ToInt32(dict["scenario_type"]);
-			Title = dict["title"].ToString();
+			ScenarioType = (ScenarioTypeName)Convert.ToInt32(dict["scenario_type"]);
+			Title = Convert.ToString(dict["title"]);
 			WillBeAnnounced = Convert.ToBoolean(dict["will_be_announced"]);
 			WorldID = Convert.ToInt32(dict["world_id"]);
-			Year = dict["year"].ToString();
+			Year = Convert.ToString(dict["year"]);
 		}
 	}
 }

@@ -29,6 +29,8 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EndTime = Convert.ToInt64(dict["end_time"]);
+			FromDayOfWeekType = (System.DayOfWeek)Convert.ToInt32(dict["from_day_of_week_type"]);
+			ToDayOfWeekType = (System.DayOfWeek)Convert.ToInt32(dict["to_day_of_week_type"]);
 			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
 			StartTime = Convert.ToUInt32(dict["start_time"]);
 			Type = Convert.ToInt32(dict["type"]);

@@ -34,7 +34,7 @@ namespace Landetix.Dao.MasterData
 			DisplayOrder = Convert.ToInt32(dict["display_order"]);
 			IsComposite = Convert.ToBoolean(dict["is_composite"]);
 			IsEnable = Convert.ToBoolean(dict["is_enable"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			ShopProductType = Convert.ToInt32(dict["shop_product_type"]);
 		}

@@ -23,7 +23,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			RelatedItemElementID = Convert.ToUInt32(dict["related_item_element_id"]);
-			RelatedItemMasterDataName = dict["related_item_master_data_name"].ToString();
+			RelatedItemMasterDataName = Convert.ToString(dict["related_item_master_data_name"]);
 			ShopProductType = Convert.ToInt32(dict["shop_product_type"]);
 		}
 	}

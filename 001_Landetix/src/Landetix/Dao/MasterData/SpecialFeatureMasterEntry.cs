@@ -20,7 +20,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			TypeID = Convert.ToUInt32(dict["type_id"]);
 		}
 	}

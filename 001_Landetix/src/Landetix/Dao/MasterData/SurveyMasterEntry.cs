@@ -20,8 +20,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Message = dict["message"].ToString();
-			URL = dict["url"].ToString();
+			Message = Convert.ToString(dict["message"]);
+			URL = Convert.ToString(dict["url"]);
 		}
 	}
 }

@@ -12,9 +12,18 @@ namespace Landetix.Dao.MasterData
 		public TimeSkipJewelMaster(IList list) : base(list) {}
 		public TimeSkipJewelMaster(IDictionary dict) : base(dict) {}
 
-		public TimeSkipJewelMasterEntry FindByMinutes(int arg0)
+		public TimeSkipJewelMasterEntry FindByMinutes(int minutes)
 		{
-			throw new NotImplementedException();
+			// The entry of the smallest span that covers the minutes left.
+			TimeSkipJewelMasterEntry found = null;
+			foreach (TimeSkipJewelMasterEntry entry in GetAllMatchedEntry<TimeSkipJewelMasterEntry>(e => minutes <= e.Minutes))
+			{
+				if (found == null || entry.Minutes < found.Minutes)
+				{
+					found = entry;
+				}
+			}
+			return found;
 		}
 
 	}

@@ -17,9 +17,12 @@ namespace Landetix.Dao.MasterData
 
 		public int ParamB { get; private set; }
 
+		public int Minutes { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Minutes = Convert.ToInt32(dict["minutes"]);
 			ParamA = Convert.ToInt32(dict["param_a"]);
 			ParamB = Convert.ToInt32(dict["param_b"]);
 		}

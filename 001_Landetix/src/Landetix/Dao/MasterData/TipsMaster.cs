@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public TipsMaster(IList list) : base(list) {}
 		public TipsMaster(IDictionary dict) : base(dict) {}
 
-		public List<TipsMasterEntry> FindAllByTargetSceneName(string arg0)
+		public List<TipsMasterEntry> FindAllByTargetSceneName(string sceneName)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<TipsMasterEntry>(e => e.TargetSceneName == sceneName);
 		}
 
 	}

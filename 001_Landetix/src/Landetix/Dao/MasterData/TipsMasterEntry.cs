@@ -21,13 +21,16 @@ namespace Landetix.Dao.MasterData
 
 		public string Title { get; private set; }
 
+		public string TargetSceneName { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			TargetSceneName = Convert.ToString(dict["target_scene_name"]);
 			HasIllust = Convert.ToBoolean(dict["has_illust"]);
-			IllustName = dict["illust_name"].ToString();
+			IllustName = Convert.ToString(dict["illust_name"]);
 			Tips = Convert.ToInt32(dict["tips"]);
-			Title = dict["title"].ToString();
+			Title = Convert.ToString(dict["title"]);
 		}
 	}
 }

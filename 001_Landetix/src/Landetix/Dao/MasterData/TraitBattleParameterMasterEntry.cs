@@ -48,15 +48,15 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BattleMessage = dict["battle_message"].ToString();
-			Description = dict["description"].ToString();
+			BattleMessage = Convert.ToString(dict["battle_message"]);
+			Description = Convert.ToString(dict["description"]);
 			DirectionID = Convert.ToUInt32(dict["direction_id"]);
 			EffectiveWithNormalAttack = Convert.ToBoolean(dict["effective_with_normal_attack"]);
 			EffectiveWithNormalSkill = Convert.ToBoolean(dict["effective_with_normal_skill"]);
 			EffectiveWithSuperSkill = Convert.ToBoolean(dict["effective_with_super_skill"]);
 			IsInheritable = Convert.ToBoolean(dict["is_inheritable"]);
 			IsValid = Convert.ToBoolean(dict["is_valid"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			Probability = Convert.ToSingle(dict["probability"]);
 			RemainingLife = Convert.ToSingle(dict["remaining_life"]);
 		}

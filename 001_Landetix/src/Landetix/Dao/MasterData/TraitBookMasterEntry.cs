@@ -27,8 +27,8 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CategoryID = Convert.ToUInt32(dict["category_id"]);
-			Description = dict["description"].ToString();
-			Name = dict["name"].ToString();
+			Description = Convert.ToString(dict["description"]);
+			Name = Convert.ToString(dict["name"]);
 			Rarity = Convert.ToUInt32(dict["rarity"]);
 			TraitID = Convert.ToUInt32(dict["trait_id"]);
 		}

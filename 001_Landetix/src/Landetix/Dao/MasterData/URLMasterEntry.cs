@@ -26,9 +26,9 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Faq = dict["faq"].ToString();
+			Faq = Convert.ToString(dict["faq"]);
 			Help = Convert.ToInt32(dict["help"]);
-			HowToPlay = dict["how_to_play"].ToString();
+			HowToPlay = Convert.ToString(dict["how_to_play"]);
 			Lobi = Convert.ToInt32(dict["lobi"]);
 			OfficialSite = Convert.ToInt32(dict["official_site"]);
 		}

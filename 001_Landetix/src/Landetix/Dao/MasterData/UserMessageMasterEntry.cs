@@ -20,7 +20,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Message = dict["message"].ToString();
+			Message = Convert.ToString(dict["message"]);
 			Order = Convert.ToInt32(dict["order"]);
 		}
 	}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldAreaMaster(IList list) : base(list) {}
 		public WarFieldAreaMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldAreaMasterEntry> FindAllByWarFieldID(uint arg0)
+		public List<WarFieldAreaMasterEntry> FindAllByWarFieldID(uint warFieldID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<WarFieldAreaMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 	}

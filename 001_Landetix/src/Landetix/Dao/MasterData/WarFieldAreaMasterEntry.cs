@@ -23,13 +23,16 @@ namespace Landetix.Dao.MasterData
 
 		public uint WeatherType { get; private set; }
 
+		public uint WarFieldID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 			AreaType = Convert.ToUInt32(dict["area_type"]);
 			RouteNodeID = Convert.ToUInt32(dict["route_node_id"]);
 			StageType = Convert.ToUInt32(dict["stage_type"]);
-			Title = dict["title"].ToString();
+			Title = Convert.ToString(dict["title"]);
 			WeatherType = Convert.ToUInt32(dict["weather_type"]);
 		}
 	}

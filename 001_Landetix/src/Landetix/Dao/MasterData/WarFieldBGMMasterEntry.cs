@@ -26,8 +26,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BankName = dict["bank_name"].ToString();
-			SoundEventName = dict["sound_event_name"].ToString();
+			BankName = Convert.ToString(dict["bank_name"]);
+			SoundEventName = Convert.ToString(dict["sound_event_name"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}
 	}

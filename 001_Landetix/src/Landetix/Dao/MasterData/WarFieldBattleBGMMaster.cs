@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldBattleBGMMaster(IList list) : base(list) {}
 		public WarFieldBattleBGMMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldBattleBGMMasterEntry> FindAllByWarFieldID(uint arg0)
+		public List<WarFieldBattleBGMMasterEntry> FindAllByWarFieldID(uint warFieldID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<WarFieldBattleBGMMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 	}

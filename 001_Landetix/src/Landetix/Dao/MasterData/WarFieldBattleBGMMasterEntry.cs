@@ -17,10 +17,13 @@ namespace Landetix.Dao.MasterData
 
 		public uint UnitID { get; private set; }
 
+		public uint WarFieldID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BankName = dict["bank_name"].ToString();
+			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
+			BankName = Convert.ToString(dict["bank_name"]);
 			UnitID = Convert.ToUInt32(dict["unit_id"]);
 		}
 	}

@@ -12,9 +12,18 @@ namespace Landetix.Dao.MasterData
 		public WarFieldCharacterTalkContentMaster(IList list) : base(list) {}
 		public WarFieldCharacterTalkContentMaster(IDictionary dict) : base(dict) {}
 
-		public Dictionary<uint, List<WarFieldCharacterTalkContentMasterEntry>> FindByTalkIDSet(HashSet<uint> arg0)
+		public Dictionary<uint, List<WarFieldCharacterTalkContentMasterEntry>> FindByTalkIDSet(HashSet<uint> talkIDs)
 		{
-			throw new NotImplementedException();
+			var result = new Dictionary<uint, List<WarFieldCharacterTalkContentMasterEntry>>();
+			foreach (WarFieldCharacterTalkContentMasterEntry entry in GetAllMatchedEntry<WarFieldCharacterTalkContentMasterEntry>(e => talkIDs.Contains(e.TalkID)))
+			{
+				if (!result.ContainsKey(entry.TalkID))
+				{
+					result.Add(entry.TalkID, new List<WarFieldCharacterTalkContentMasterEntry>());
+				}
+				result[entry.TalkID].Add(entry);
+			}
+			return result;
 		}
 
 	}

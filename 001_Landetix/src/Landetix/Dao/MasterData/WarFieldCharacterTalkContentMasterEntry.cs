@@ -17,9 +17,12 @@ namespace Landetix.Dao.MasterData
 
 		public int PlayOrder { get; private set; }
 
+		public uint TalkID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			TalkID = Convert.ToUInt32(dict["talk_id"]);
 			Bank = Convert.ToInt32(dict["bank"]);
 			PlayOrder = Convert.ToInt32(dict["play_order"]);
 		}

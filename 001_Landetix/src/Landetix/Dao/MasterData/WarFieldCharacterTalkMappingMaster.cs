@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldCharacterTalkMappingMaster(IList list) : base(list) {}
 		public WarFieldCharacterTalkMappingMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldCharacterTalkMappingMasterEntry> FindAllByCharacterIDSet(HashSet<uint> arg0)
+		public List<WarFieldCharacterTalkMappingMasterEntry> FindAllByCharacterIDSet(HashSet<uint> characterIDs)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<WarFieldCharacterTalkMappingMasterEntry>(e => characterIDs.Contains(e.CharacterID));
 		}
 
 	}

@@ -81,7 +81,7 @@ namespace Landetix.Dao.MasterData
 			LotDropRate = Convert.ToUInt32(dict["lot_drop_rate"]);
 			LotID = Convert.ToUInt32(dict["lot_id"]);
 			LvMax = Convert.ToUInt32(dict["lv_max"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			Rarity = Convert.ToUInt32(dict["rarity"]);
 			WisBase = Convert.ToInt32(dict["wis_base"]);
 			WisMax = Convert.ToInt32(dict["wis_max"]);

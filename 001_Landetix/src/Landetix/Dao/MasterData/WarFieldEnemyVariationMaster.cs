@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldEnemyVariationMaster(IList list) : base(list) {}
 		public WarFieldEnemyVariationMaster(IDictionary dict) : base(dict) {}
 
-		public WarFieldEnemyVariationMasterEntry FindByWarFieldEnemyIDAndLv(uint arg0, uint arg1)
+		public WarFieldEnemyVariationMasterEntry FindByWarFieldEnemyIDAndLv(uint warFieldEnemyID, uint lv)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<WarFieldEnemyVariationMasterEntry>(e => e.WarFieldEnemyID == warFieldEnemyID && e.Lv == lv);
 		}
 
 	}

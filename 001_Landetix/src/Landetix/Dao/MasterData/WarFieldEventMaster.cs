@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldEventMaster(IList list) : base(list) {}
 		public WarFieldEventMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldEventMasterEntry> FindByWarFieldID(uint arg0)
+		public List<WarFieldEventMasterEntry> FindByWarFieldID(uint warFieldID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<WarFieldEventMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 	}

@@ -55,9 +55,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint WarFieldEnemyUnitID { get; private set; }
 
+		public uint WarFieldID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
 			ExtendRound = Convert.ToUInt32(dict["extend_round"]);
 			LootID = Convert.ToUInt32(dict["loot_id"]);

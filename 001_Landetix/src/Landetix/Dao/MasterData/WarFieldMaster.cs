@@ -12,19 +12,23 @@ namespace Landetix.Dao.MasterData
 		public WarFieldMaster(IList list) : base(list) {}
 		public WarFieldMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldMasterEntry> FindAllByScenarioID(uint arg0)
+		public List<WarFieldMasterEntry> FindAllByScenarioID(uint scenarioID)
 		{
-			return GetAllMatchedEntry<WarFieldMasterEntry>(e => e.ScenarioID == arg0);
+			return GetAllMatchedEntry<WarFieldMasterEntry>(e => e.ScenarioID == scenarioID);
 		}
 
-		public WarFieldMasterEntry GetBiggestByScenarioID()
+		public WarFieldMasterEntry GetBiggestByScenarioID(uint scenarioID)
 		{
-			throw new NotImplementedException();
+			List<WarFieldMasterEntry> entries = FindAllByScenarioID(scenarioID);
+			entries.Sort((a, b) => a.ID.CompareTo(b.ID));
+			return entries.Count > 0 ? entries[entries.Count - 1] : null;
 		}
 
-		public WarFieldMasterEntry GetSmallestByScenarioID()
+		public WarFieldMasterEntry GetSmallestByScenarioID(uint scenarioID)
 		{
-			throw new NotImplementedException();
+			List<WarFieldMasterEntry> entries = FindAllByScenarioID(scenarioID);
+			entries.Sort((a, b) => a.ID.CompareTo(b.ID));
+			return entries.Count > 0 ? entries[0] : null;
 		}
 
 	}

@@ -110,12 +110,12 @@ namespace Landetix.Dao.MasterData
 			ScenarioOpeningID = Convert.ToUInt32(dict["scenario_opening_id"]);
 			SpecialEffect = Convert.ToInt32(dict["special_effect"]);
 			TerrainID = Convert.ToUInt32(dict["terrain_id"]);
-			Title = dict["title"].ToString();
+			Title = Convert.ToString(dict["title"]);
 			UserUnitMax = Convert.ToInt32(dict["user_unit_max"]);
 			WarFieldTicketNum = Convert.ToInt32(dict["war_field_ticket_num"]);
 			Weather = Convert.ToByte(dict["weather"]);
 			WinCondition = Convert.ToInt32(dict["win_condition"]);
-			WinConditionText = dict["win_condition_text"].ToString();
+			WinConditionText = Convert.ToString(dict["win_condition_text"]);
 		}
 	
 		public class Unit

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldRouteEdgeMaster(IList list) : base(list) {}
 		public WarFieldRouteEdgeMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldRouteEdgeMasterEntry> FindAllByWarFieldID(uint arg0)
+		public List<WarFieldRouteEdgeMasterEntry> FindAllByWarFieldID(uint warFieldID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<WarFieldRouteEdgeMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 	}

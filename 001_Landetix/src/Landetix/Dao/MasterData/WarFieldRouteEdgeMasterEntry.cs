@@ -19,9 +19,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint StartNodeID { get; private set; }
 
+		public uint WarFieldID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 			EndNodeID = Convert.ToUInt32(dict["end_node_id"]);
 			StartNodeID = Convert.ToUInt32(dict["start_node_id"]);
 		}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldRouteNodeMaster(IList list) : base(list) {}
 		public WarFieldRouteNodeMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldRouteNodeMasterEntry> FindAllByWarFieldID(uint arg0)
+		public List<WarFieldRouteNodeMasterEntry> FindAllByWarFieldID(uint warFieldID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<WarFieldRouteNodeMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 	}

@@ -17,9 +17,12 @@ namespace Landetix.Dao.MasterData
 
 		public byte Row { get; private set; }
 
+		public uint WarFieldID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 			Column = Convert.ToByte(dict["column"]);
 			Row = Convert.ToByte(dict["row"]);
 		}

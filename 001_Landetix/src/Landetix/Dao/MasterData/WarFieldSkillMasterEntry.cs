@@ -37,12 +37,12 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			ActionCount = Convert.ToInt32(dict["action_count"]);
-			Description = dict["description"].ToString();
+			Description = Convert.ToString(dict["description"]);
 			DurationRound = Convert.ToUInt32(dict["duration_round"]);
 			ImageID = Convert.ToUInt32(dict["image_id"]);
 			MaxEffectRate = Convert.ToSingle(dict["max_effect_rate"]);
 			MinEffectRate = Convert.ToSingle(dict["min_effect_rate"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			RequiredRank = Convert.ToInt32(dict["required_rank"]);
 			TargetType = Convert.ToUInt32(dict["target_type"]);
 			Type = Convert.ToUInt32(dict["type"]);

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WorldMaster(IList list) : base(list) {}
 		public WorldMaster(IDictionary dict) : base(dict) {}
 
-		public void GetAllWorldIDs()
+		public List<uint> GetAllWorldIDs()
 		{
-			throw new NotImplementedException();
+			return Entries<WorldMasterEntry>().ConvertAll(e => e.ID);
 		}
 
 	}

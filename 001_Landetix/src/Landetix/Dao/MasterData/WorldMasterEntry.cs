@@ -30,11 +30,11 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BGMBankName = dict["bgm_bank_name"].ToString();
-			BGMEventName = dict["bgm_event_name"].ToString();
+			BGMBankName = Convert.ToString(dict["bgm_bank_name"]);
+			BGMEventName = Convert.ToString(dict["bgm_event_name"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
-			Description = dict["description"].ToString();
-			Title = dict["title"].ToString();
+			Description = Convert.ToString(dict["description"]);
+			Title = Convert.ToString(dict["title"]);
 			TitleOffsetX = Convert.ToInt32(dict["title_offset_x"]);
 		}
 	}

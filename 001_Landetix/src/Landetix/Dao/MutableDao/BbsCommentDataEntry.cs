@@ -71,7 +71,7 @@ namespace Landetix.Dao.MutableDao
 			WriterID = Convert.ToInt64(dict["writer_id"]);
 			WriterIsFriend = Convert.ToBoolean(dict["writer_is_friend"]);
 			WriterLastPlayDate = Convert.ToInt32(dict["writer_last_play_date"]);
-			WriterName = dict["writer_name"].ToString();
+			WriterName = Convert.ToString(dict["writer_name"]);
 			WriterRank = Convert.ToInt32(dict["writer_rank"]);
 			WrittenAt = Convert.ToInt64(dict["written_at"]);
 		}

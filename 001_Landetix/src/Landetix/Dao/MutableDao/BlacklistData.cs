@@ -13,9 +13,9 @@ namespace Landetix.Dao.MutableDao
 		public BlacklistData(IList list) : base(list) {}
 		public BlacklistData(IDictionary dict) : base(dict) {}
 
-		public void AddEntry(BlacklistDataEntry arg0)
+		public void AddEntry(BlacklistDataEntry entry)
 		{
-			throw new NotImplementedException();
+			entryDict[entry.DictionaryKey] = entry;
 		}
 
 	}

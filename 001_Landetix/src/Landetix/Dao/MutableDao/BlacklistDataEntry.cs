@@ -18,16 +18,16 @@ namespace Landetix.Dao.MutableDao
 
 		public string PlayerName { get; private set; }
 
-		public void SetPlayerName(string arg0)
+		public void SetPlayerName(string playerName)
 		{
-			throw new NotImplementedException();
+			PlayerName = playerName;
 		}
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			PlayerID = Convert.ToInt32(dict["player_id"]);
-			PlayerName = dict["player_name"].ToString();
+			PlayerName = Convert.ToString(dict["player_name"]);
 		}
 	}
 }

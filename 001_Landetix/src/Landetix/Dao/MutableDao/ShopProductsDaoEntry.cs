@@ -38,11 +38,11 @@ namespace Landetix.Dao.MutableDao
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
-			CurrencyCode = dict["currency_code"].ToString();
-			Description = dict["description"].ToString();
-			GroupKey = dict["group_key"].ToString();
+			CurrencyCode = Convert.ToString(dict["currency_code"]);
+			Description = Convert.ToString(dict["description"]);
+			GroupKey = Convert.ToString(dict["group_key"]);
 			LimitCount = Convert.ToUInt32(dict["limit_count"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			Price = Convert.ToUInt32(dict["price"]);
 			ProductType = Convert.ToUInt32(dict["product_type"]);

@@ -30,10 +30,10 @@ namespace Landetix.Dao.MutableDao
 			CreatedAt = Convert.ToInt32(dict["created_at"]);
 			InventoryType = Convert.ToUInt32(dict["inventory_type"]);
 			ItemCount = Convert.ToUInt32(dict["item_count"]);
-			ItemName = dict["item_name"].ToString();
+			ItemName = Convert.ToString(dict["item_name"]);
 			ItemType = Convert.ToInt32(dict["item_type"]);
 			ItemValue = Convert.ToInt32(dict["item_value"]);
-			Message = dict["message"].ToString();
+			Message = Convert.ToString(dict["message"]);
 		}
 	}
 }

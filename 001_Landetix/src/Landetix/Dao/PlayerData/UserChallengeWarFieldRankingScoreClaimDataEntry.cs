@@ -21,7 +21,7 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			IsClaimed = Convert.ToBoolean(dict["is_claimed"]);
-			Key = dict["key"].ToString();
+			Key = Convert.ToString(dict["key"]);
 		}
 	}
 }

@@ -132,7 +132,7 @@ namespace Landetix.Dao.PlayerData
 			CharacterRarity = Convert.ToUInt32(dict["character_rarity"]);
 			CurrentDeckID = Convert.ToByte(dict["current_deck_id"]);
 			DeckCostMax = Convert.ToInt32(dict["deck_cost_max"]);
-			FacilityReceivedRewards = dict["facility_received_rewards"].ToString();
+			FacilityReceivedRewards = Convert.ToString(dict["facility_received_rewards"]);
 			FavoriteClanID = Convert.ToUInt32(dict["favorite_clan_id"]);
 			FriendNumber = Convert.ToUInt32(dict["friend_number"]);
 			Grade = Convert.ToUInt32(dict["grade"]);
@@ -154,7 +154,7 @@ namespace Landetix.Dao.PlayerData
 			Material = Convert.ToInt32(dict["material"]);
 			MessageID = Convert.ToUInt32(dict["message_id"]);
 			Money = Convert.ToInt32(dict["money"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			PurchasedCharacterCapacityCount = Convert.ToUInt32(dict["purchased_character_capacity_count"]);
 			Rank = Convert.ToInt32(dict["rank"]);
 			RegisterDateTime = Convert.ToInt64(dict["register_date_time"]);

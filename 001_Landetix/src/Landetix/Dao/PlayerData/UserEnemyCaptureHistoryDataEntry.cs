@@ -21,7 +21,7 @@ namespace Landetix.Dao.PlayerData
 
 		public void ResetFailCount()
 		{
-			throw new NotImplementedException();
+			CaptureFailCount = 0;
 		}
 
 		public override void Init(IDictionary dict)

@@ -14,7 +14,7 @@ namespace Landetix.Dao.PlayerData
 
 		public void RemoveEmptyCountEntry()
 		{
-			throw new NotImplementedException();
+			RemoveMatchedEntries<UserEvolutionMaterialInventoryDataEntry>(e => e.Count <= 0);
 		}
 
 	}

@@ -12,14 +12,14 @@ namespace Landetix.Dao.PlayerData
 		public UserGachaTicketInventoryData(IList list) : base(list) {}
 		public UserGachaTicketInventoryData(IDictionary dict) : base(dict) {}
 
-		public void RemoveByInstanceID(uint arg0)
+		public void RemoveByInstanceID(uint instanceID)
 		{
-			throw new NotImplementedException();
+			RemoveMatchedEntries<UserGachaTicketInventoryDataEntry>(e => e.ID == instanceID);
 		}
 
 		public void RemoveEmptyCountEntry()
 		{
-			throw new NotImplementedException();
+			RemoveMatchedEntries<UserGachaTicketInventoryDataEntry>(e => e.Count <= 0);
 		}
 
 	}

@@ -53,7 +53,7 @@ namespace Landetix.Dao.PlayerData
 			InheritedTraits = Convert.ToInt32(dict["inherited_traits"]);
 			LastPlayTime = Convert.ToInt32(dict["last_play_time"]);
 			PlayerID = Convert.ToUInt32(dict["player_id"]);
-			PlayerName = dict["player_name"].ToString();
+			PlayerName = Convert.ToString(dict["player_name"]);
 			Rank = Convert.ToInt32(dict["rank"]);
 		}
 	}

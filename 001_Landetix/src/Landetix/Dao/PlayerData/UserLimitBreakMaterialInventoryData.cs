@@ -14,7 +14,7 @@ namespace Landetix.Dao.PlayerData
 
 		public void RemoveEmptyCountEntry()
 		{
-			throw new NotImplementedException();
+			RemoveMatchedEntries<UserLimitBreakMaterialInventoryDataEntry>(e => e.Count <= 0);
 		}
 
 	}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserLootData(IList list) : base(list) {}
 		public UserLootData(IDictionary dict) : base(dict) {}
 
-		public List<UserLootDataEntry> FindByEnemyUnitIDAndSlotID(uint arg0, byte arg1)
+		public List<UserLootDataEntry> FindByEnemyUnitIDAndSlotID(uint enemyUnitID, byte slotID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<UserLootDataEntry>(e => e.WarFieldEnemyUnitID == enemyUnitID && e.SlotID == slotID);
 		}
 
 	}

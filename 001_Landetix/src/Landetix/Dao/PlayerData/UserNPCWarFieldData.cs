@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserNPCWarFieldData(IList list) : base(list) {}
 		public UserNPCWarFieldData(IDictionary dict) : base(dict) {}
 
-		public UserNPCWarFieldDataEntry FindByScenarioID(uint arg0)
+		public UserNPCWarFieldDataEntry FindByScenarioID(uint scenarioID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<UserNPCWarFieldDataEntry>(e => e.ScenarioID == scenarioID);
 		}
 
 	}

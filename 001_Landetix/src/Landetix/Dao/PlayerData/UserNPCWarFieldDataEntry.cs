@@ -65,9 +65,12 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
+		public uint ScenarioID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
 			AreaID = Convert.ToInt32(dict["area_id"]);
 			BattleLoseFlag = Convert.ToInt32(dict["battle_lose_flag"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);

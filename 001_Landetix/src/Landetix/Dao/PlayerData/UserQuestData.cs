@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserQuestData(IList list) : base(list) {}
 		public UserQuestData(IDictionary dict) : base(dict) {}
 
-		public UserQuestDataEntry FindByQuestID()
+		public UserQuestDataEntry FindByQuestID(uint questID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<UserQuestDataEntry>(e => e.QuestID == questID);
 		}
 
 	}

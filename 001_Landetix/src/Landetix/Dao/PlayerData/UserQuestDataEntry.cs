@@ -15,9 +15,12 @@ namespace Landetix.Dao.PlayerData
 
 		public bool IsCleared { get; set; }
 
+		public uint QuestID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			QuestID = Convert.ToUInt32(dict["quest_id"]);
 			IsCleared = Convert.ToBoolean(dict["is_cleared"]);
 		}
 	}

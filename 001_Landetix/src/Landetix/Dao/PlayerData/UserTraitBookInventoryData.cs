@@ -12,14 +12,14 @@ namespace Landetix.Dao.PlayerData
 		public UserTraitBookInventoryData(IList list) : base(list) {}
 		public UserTraitBookInventoryData(IDictionary dict) : base(dict) {}
 
-		public void RemoveByInstanceID(uint arg0)
+		public void RemoveByInstanceID(uint instanceID)
 		{
-			throw new NotImplementedException();
+			RemoveMatchedEntries<UserTraitBookInventoryDataEntry>(e => e.ID == instanceID);
 		}
 
 		public void RemoveEmptyCountEntry()
 		{
-			throw new NotImplementedException();
+			RemoveMatchedEntries<UserTraitBookInventoryDataEntry>(e => e.Count <= 0);
 		}
 
 	}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserTutorialData(IList list) : base(list) {}
 		public UserTutorialData(IDictionary dict) : base(dict) {}
 
-		public UserTutorialDataEntry FindByTutorialID(uint arg0)
+		public UserTutorialDataEntry FindByTutorialID(uint tutorialID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<UserTutorialDataEntry>(e => e.TutorialID == tutorialID);
 		}
 
 	}

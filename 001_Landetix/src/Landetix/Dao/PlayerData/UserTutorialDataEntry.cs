@@ -17,9 +17,12 @@ namespace Landetix.Dao.PlayerData
 
 		public uint Process { get; set; }
 
+		public uint TutorialID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			TutorialID = Convert.ToUInt32(dict["tutorial_id"]);
 			Count = Convert.ToInt32(dict["count"]);
 			Process = Convert.ToUInt32(dict["process"]);
 		}

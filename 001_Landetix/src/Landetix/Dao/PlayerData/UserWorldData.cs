@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserWorldData(IList list) : base(list) {}
 		public UserWorldData(IDictionary dict) : base(dict) {}
 
-		public void FindByWorldID(uint arg0)
+		public UserWorldDataEntry FindByWorldID(uint worldID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<UserWorldDataEntry>(e => e.WorldID == worldID);
 		}
 
 	}

@@ -1,0 +1,91 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.MutableDao;
+using Landetix.Events;
+using Landetix.Model.Scenario;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    public class CoreTests
+    {
+        private static long LocalSeconds(int year, int month, int day, int hour)
+        {
+            return DateUtil.DateTimeToUnixTime(new DateTime(year, month, day, hour, 0, 0, DateTimeKind.Local));
+        }
+
+        private static ScenarioScheduleMasterEntry WeekdaySpan(DayOfWeek from, DayOfWeek to)
+        {
+            return new ScenarioScheduleMasterEntry(new Hashtable
+            {
+                { "id", 1 }, { "scenario_id", 10 }, { "type", 0 }, { "start_time", 0 }, { "end_time", 0 },
+                { "from_day_of_week_type", (int)from }, { "to_day_of_week_type", (int)to },
+            });
+        }
+
+        [Fact]
+        public void AGachaProductIsOnSaleOnlyInsideItsPeriod()
+        {
+            long now = DateUtil.UnixTimeAsSecs();
+            Func<long, long, GachaProductDaoEntry> product = (openedAt, closedAt) => new GachaProductDaoEntry(new Hashtable
+            {
+                { "id", 7 }, { "product_type", 0 }, { "label", 1 }, { "name", "gacha" }, { "price", 100 },
+                { "opened_at", openedAt }, { "closed_at", closedAt },
+            });
+
+            Assert.True(product(now - 60, now + 60).IsValidPeriod);
+            Assert.False(product(now - 120, now - 60).IsValidPeriod);
+            Assert.False(product(now + 60, now + 120).IsValidPeriod);
+        }
+
+        [Fact]
+        public void AWeekdayScheduleOpensOnTheDaysOfItsSpanEvenOverTheWeekEnd()
+        {
+            // 2026-12-13 is a Sunday, 2026-12-16 a Wednesday.
+            var fridayToMonday = new DayOfWeekLimitationModel(WeekdaySpan(DayOfWeek.Friday, DayOfWeek.Monday));
+
+            Assert.True(fridayToMonday.IsInTimeLimitation(LocalSeconds(2026, 12, 13, 12)));
+            Assert.False(fridayToMonday.IsInTimeLimitation(LocalSeconds(2026, 12, 16, 12)));
+            // From Sunday noon to the end of Monday.
+            Assert.Equal(TimeSpan.FromHours(36), fridayToMonday.GetRemaining(LocalSeconds(2026, 12, 13, 12)));
+            Assert.Equal(TimeSpan.Zero, fridayToMonday.GetRemaining(LocalSeconds(2026, 12, 16, 12)));
+        }
+
+        [Fact]
+        public void AScheduleMovesFromAnnouncementToOpenToMoratoriumToExpired()
+        {
+            var schedule = new Schedule { AnnouncedAt = 1000, OpenedAt = 2000, ClosedAt = 3000, ExpiredAt = 4000 };
+
+            Assert.True(ScheduleUtil.IsInAnnouncement(schedule, 1000));
+            Assert.False(ScheduleUtil.IsIn(schedule, 1999));
+            Assert.True(ScheduleUtil.IsIn(schedule, 2000));
+            Assert.False(ScheduleUtil.IsIn(schedule, 3000));
+            Assert.True(ScheduleUtil.IsInMoratorium(schedule, 3000));
+            Assert.True(ScheduleUtil.IsAfterClosed(schedule, 3000));
+            Assert.False(ScheduleUtil.IsAfterExpired(schedule, 3999));
+            Assert.True(ScheduleUtil.IsAfterExpired(schedule, 4000));
+        }
+
+        [Fact]
+        public void AWarFieldMasterFindsTheFirstAndLastWarFieldOfAScenario()
+        {
+            Func<int, int, Hashtable> row = (id, scenarioID) => new Hashtable { { "id", id }, { "scenario_id", scenarioID }, { "title", "wf" + id } };
+            var master = new WarFieldMaster(new ArrayList { row(12, 2), row(3, 1), row(10, 2), row(11, 2) });
+
+            Assert.Equal(new uint[] { 10, 11, 12 }, master.FindAllByScenarioID(2).Select(e => e.ID).OrderBy(id => id));
+            Assert.Equal(10u, master.GetSmallestByScenarioID(2).ID);
+            Assert.Equal(12u, master.GetBiggestByScenarioID(2).ID);
+            Assert.Null(master.GetSmallestByScenarioID(5));
+        }
+
+        private class Schedule : ISchedule
+        {
+            public long AnnouncedAt { get; set; }
+            public long OpenedAt { get; set; }
+            public long ClosedAt { get; set; }
+            public long ExpiredAt { get; set; }
+        }
+    }
+}
