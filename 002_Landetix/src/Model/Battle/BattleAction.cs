@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
-using Landetix.Model.Character.AI;
 using Landetix.Model.Character.Trait;
 using SkillParameter = Landetix.Model.Character.Kizuna.SkillInfo.Parameter;
 

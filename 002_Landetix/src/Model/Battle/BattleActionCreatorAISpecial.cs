@@ -1,12 +1,4 @@
 using System;
-using GameDataStore;
-using Landetix.Model.Battl.AI;
-using Landetix.Model.Battle.AI;
-using Landetix.Model.Character.AI;
-using Landetix.Model.Character.Buf;
-using Landetix.Model.Character.Skill;
-using Landetix.Model.Character.SkillRecipe;
-using Landetix.Model.Character.Trait.IndividualTrait;
 using SkillParameter = Landetix.Model.Character.Kizuna.SkillInfo.Parameter;
 
 namespace Landetix.Model.Battle

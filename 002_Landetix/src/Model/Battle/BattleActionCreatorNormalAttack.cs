@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using GameDataStore;
-using Landetix.Model.Battle.AI;
-using Landetix.Model.Character.AI;
 using Landetix.Model.Character;
 using BufParam = Landetix.Model.Character.Buf.BufInfo.Parameter;
 using Landetix.Dao.MasterData;

@@ -7,8 +7,6 @@ using TeldaRel.Transaction;
 using Landetix.Extension;
 using Landetix.Model.Clan;
 using Landetix.Dao.MasterData;
-using Landetix.Model.Party.Character;
-using Landetix.Model.Party.Character.Spec;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.Character.Trait;
 using Landetix.Util;

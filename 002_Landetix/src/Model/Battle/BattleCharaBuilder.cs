@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Landetix.Dao.EntityData;
 using Landetix.Dao.MasterData;
 using TeldaRel.Transaction;
-using Landetix.Model.Party.Character;
-using ResonanceWarFieldServerEngine.RoomModel;
 using UnityEngine;
 
 namespace Landetix.Model.Battle

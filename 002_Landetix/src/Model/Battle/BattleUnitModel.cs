@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Landetix.Library;
-using Landetix.Model.Card;
-using Landetix.Model.Player;
 
 namespace Landetix.Model.Battle {
 	/// <summary>

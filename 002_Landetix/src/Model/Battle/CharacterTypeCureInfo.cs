@@ -1,6 +1,5 @@
 using Landetix.Dao.MasterData;
 using Landetix.Model.Character.CharacterType;
-using Landetix.Model.Character.Skill;
 using Landetix.Model.Character.Trait;
 
 namespace Landetix.Model.Battle

@@ -11,7 +11,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Model.Deck;
 using Landetix.Model.Friend;
 using Landetix.Model.Character;
-using Landetix.Model.Character.CharacterEquipDeck;
 using Landetix.Util;
 using System;
 using System.Collections;

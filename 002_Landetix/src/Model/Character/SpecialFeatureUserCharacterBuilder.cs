@@ -25,7 +25,6 @@ using Landetix.Model.SpecialFeature.Character;
 
 
 
-using Landetix.Model.SpecialFeature.Facility;
 
 
 
@@ -41,7 +40,6 @@ using Landetix.Model.SpecialFeature.Facility;
 
 
 
-using Landetix.Model.SpecialFeature.Raid;
 
 
 
@@ -54,7 +52,6 @@ using Landetix.Model.SpecialFeature.Raid;
 
 
 
-using Landetix.Model.SpecialFeature.WarField;
 
 
 

@@ -11,7 +11,6 @@ using Landetix.Model.Curve;
 using Landetix.Model.Character;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.GameData;
-using Landetix.Model.Battle.Parameter;
 
 
 namespace Landetix.Model.Character

@@ -3,9 +3,6 @@ using Landetix.Model.Character;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.SpecialFeature;
 using Landetix.Model.SpecialFeature.Character;
-using Landetix.Model.SpecialFeature.GroupUnit;
-using Landetix.Model.SpecialFeature.Team;
-using Landetix.Model.Team;
 
 namespace Landetix.Model.DeckCharacter
 {

@@ -2,9 +2,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Dao.SchemeData;
 using Landetix.Model.Character;
 using Landetix.Model.Clan;
-using Landetix.Model.Ingame.CharacterType.ConsumableItem;
-using Landetix.Model.Item.EntryEvaluator;
-using Landetix.Model.Item.Evaluator;
 
 namespace Landetix.Model.DeckCharacter
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Landetix.Model.SpecialFeature.ExtraFeature;
 
 namespace Landetix.Model.DeckOrganize
 {

@@ -1,6 +1,5 @@
 using System;
 using Landetix.Model.Character;
-using Landetix.Model.DeckUnit.Attribute;
 
 namespace Landetix.Model.DeckOrganize
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Landetix.Model.Character;
 using Landetix.Model.Character.CharacterType;
-using Landetix.Model.U33Converter;
 using Landetix.Model.Deck;
 using Landetix.Model.SpecialFeature.Character;
 

@@ -1,4 +1,3 @@
-using Landetix.Model.Battle.Messages;
 using Landetix.Model.Character;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.Character.Trait;

@@ -1,5 +1,4 @@
 using System;
-using Landetix.Model.Common;
 using Landetix.GameComponent.Friend;
 using System.Collections.Generic;
 using Landetix.Model.Character;

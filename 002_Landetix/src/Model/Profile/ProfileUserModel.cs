@@ -12,7 +12,6 @@ using Landetix.Model.Character.Trait;
 using Landetix.Model.Friend;
 using Landetix.Model.Inventory;
 using Landetix.Model.Item;
-using Landetix.Model.Item.ItemList;
 using Landetix.TransactionObject;
 using UnityEngine;
 

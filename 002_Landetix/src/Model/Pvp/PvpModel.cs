@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Landetix.Dao;
 using Landetix.Dao.MasterData;
-using Landetix.Model.Battle.Pvp;
 using Landetix.Model.Character.Trait;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Model.Character.CharacterType;
 using Logger = Landetix.Library.Logger;
 using Landetix.Model.Character;
-using Landetix.Model.Character.ModelAccessor;
 using Landetix.Model.City;
 using Landetix.Model.Clan;
 using Landetix.Dao.PlayerData;
-using Landetix.Model.Player;
 
 namespace Landetix.Model.Pvp
 {	

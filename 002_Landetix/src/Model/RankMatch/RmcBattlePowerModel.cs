@@ -5,9 +5,7 @@ using TeldaRel;
 using Landetix.HadoopLogs;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Inventory;
-using Landetix.Model.Common;
 using Landetix.Model.Battle;
-using Landetix.Model.Union;
 using Landetix.Dao.TransactionHistory;
 
 namespace Landetix.Model.RankMatch

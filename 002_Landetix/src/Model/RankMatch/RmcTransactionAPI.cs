@@ -9,9 +9,7 @@ using Landetix.Dao.MasterData;
 using Landetix.Events;
 using Landetix.Jiro.Log;
 using Landetix.Library.Boumaru.Transaction;
-using Landetix.Model.Rmc.Purchase;
 using Landetix.TransactionObject;
-using SmartSocialAPI;
 
 namespace Landetix.Model.RankMatch
 {

@@ -5,7 +5,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Model.Clan;
 using Landetix.Model.Character;
 using Landetix.Model.Character.CharacterType;
-using Landetix.Model.Character.Item;
 using Landetix.Model.Character.Trait;
 using TeldaRel.Transaction;
 

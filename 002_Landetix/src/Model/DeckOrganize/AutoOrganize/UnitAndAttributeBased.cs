@@ -5,8 +5,6 @@ using Landetix.Model.Deck;
 using Landetix.Model.DeckCharacter;
 using Landetix.Model.DeckUnit;
 using System.Collections;
-using Landetix.Model.DeckUnit.Attribute;
-using Landetix.Model.DeckUnit.Job;
 using Landetix.Model.SpecialFeature.Character;
 
 namespace Landetix.Model.DeckOrganize.AutoOrganize

@@ -4,7 +4,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Model.Item;
 using Landetix.Model.Inventory;
 using Landetix.Model.WarField.Preparation;
-using Landetix.Model.Asset;
 using UnityEngine;
 using Statics = UnityEngine.Object;
 

@@ -3,7 +3,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Model.Item;
 using System;
 using UnityEngine;
-using Landetix.Model.Home;
 using Landetix.HadoopLogs;
 
 namespace Landetix.Model.WarField.Loot {

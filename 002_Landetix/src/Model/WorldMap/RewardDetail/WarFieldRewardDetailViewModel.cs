@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Landetix.Model.WarField;
 using Landetix.Model.Item;
-using Landetix.Model.WarFieldBoss;
 
 namespace Landetix.Model.WorldMap.RewardDetail
 {
