@@ -1,5 +1,11 @@
+using System.Collections;
+using System.Collections.Generic;
 using Landetix.Model.Animation;
+using Landetix.Model.Character.ExtraFeature;
+using Landetix.Model.CutScene;
 using Landetix.Model.Curve;
+using Landetix.Model.DeckOrganize;
+using Landetix.Model.Friend;
 using Landetix.Model.Level;
 using Xunit;
 using Key = Landetix.Model.Level.LevelExpModel.LevelExpMapKey;
@@ -38,6 +44,98 @@ namespace Landetix.Tests
             Assert.Equal(1, suspended);
             Assert.Equal(1, resumed);
             Assert.False(timeLine.IsSuspended);
+        }
+            [Fact]
+        public void ACutScenePlaysItsGroupsInOrderAndItsPlayCountSurvivesTheSaveData()
+        {
+            var first = new List<ICutSceneAction>();
+            var second = new List<ICutSceneAction>();
+            var cutScene = new Landetix.Model.Tutorial.CutScene(5, new List<List<ICutSceneAction>> { first, second });
+
+            IEnumerator groups = cutScene.GetActionsIterator();
+            Assert.True(groups.MoveNext());
+            Assert.Same(first, groups.Current);
+            Assert.True(groups.MoveNext());
+            Assert.Same(second, groups.Current);
+            Assert.False(groups.MoveNext());
+
+            cutScene.IncrementPlayCount();
+            cutScene.IncrementPlayCount();
+            var reloaded = new Landetix.Model.Tutorial.CutScene(5, new List<List<ICutSceneAction>>());
+            reloaded.LoadSaveData(cutScene.ToSaveData());
+
+            Assert.Equal(2u, reloaded.PlayCount);
+            Assert.Equal(5u, uint.Parse(cutScene.ToSaveData()["ID"].ToString()));
+        }
+
+        [Fact]
+        public void ExtraFeaturesMatchAnyOrAllOfTheWantedOnes()
+        {
+            var character = new CharacterExtraFeatureModel(1, 10200022, new List<uint> { 1001 }, null, null, null, null, null,
+                new List<uint> { 5001 }, null);
+
+            character.Initialize(new List<uint?> { 1001, null, 5002 });
+            character.BuildByList();
+            Assert.True(character.HasMatchesAny());
+            Assert.False(character.HasMatchesAll());
+
+            character.ClearAll();
+            character.Initialize(new List<uint?> { 1001, 5001 });
+            character.BuildByList();
+            Assert.True(character.HasMatchesAll());
+
+            character.ClearAll();
+            character.BuildByList();
+            Assert.False(character.HasMatchesAny());
+            Assert.False(character.HasMatchesAll());
+        }
+
+        [Fact]
+        public void AnotherPlayersDataThatIsBrokenOrRefusedGivesTheDummy()
+        {
+            var userData = new Dictionary<string, object>
+            {
+                { "Name", "Player" }, { "Rank", "12" }, { "FavoriteClanID", 3 }, { "CharacterID", 10200022 },
+                { "CharacterExp", 500 }, { "CharacterLuck", 4 }, { "CharacterRarity", 3 },
+                { "CharacterMaturedCharacterTypeIDs", new List<object> { 7 } },
+                { "InheritedTraits", new Dictionary<string, object> { { "1", 42 } } },
+            };
+
+            SearchedPlayerInfomation info = SearchedPlayerInfomation.CreateByDict(userData);
+            Assert.False(info.IsDummy);
+            Assert.Equal(12u, info.Rank);
+            Assert.Equal(0u, info.CharacterLimitBreakLevel);
+            Assert.Equal(new uint[] { 7 }, info.CharacterMaturedCharacterTypeIDs);
+            Assert.Equal(42u, info.InheritedTraits[1]);
+
+            userData["Rank"] = "not a number";
+            Assert.True(SearchedPlayerInfomation.CreateByDict(userData).IsDummy);
+            Assert.True(SearchedPlayerInfomation.CreateByDict("no dictionary").IsDummy);
+
+            userData["Rank"] = 12;
+            SearchedPlayerInfomation.Validate = candidate => candidate.FavoriteClanID != 3;
+            try
+            {
+                Assert.True(SearchedPlayerInfomation.CreateByDict(userData).IsDummy);
+            }
+            finally
+            {
+                SearchedPlayerInfomation.Validate = null;
+            }
+        }
+
+        [Fact]
+        public void AUnitRestrictionHandedInWinsOverOneAddedLater()
+        {
+            var inner = new UnitRestrictions();
+            inner.AddRestriction(1, 1, "inner");
+            var restrictions = new UnitRestrictions(inner);
+            restrictions.AddRestriction(1, 1, "outer");
+            restrictions.AddRestriction(2, 1, "second deck");
+
+            Assert.Equal("inner", restrictions.GetRestriction(1, 1).Message);
+            Assert.Equal("second deck", restrictions.GetRestriction(2).Message);
+            Assert.Null(restrictions.GetRestriction(2, 2));
         }
     }
 }
