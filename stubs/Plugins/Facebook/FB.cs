@@ -21,7 +21,7 @@ namespace Facebook
     }
 }
 
-/// <summary>What a Facebook call answers: the response text, or an error message.</summary>
+/// <summary>What a Facebook call answers: the response text or picture, or an error message.</summary>
 public class FBResult
 {
     public FBResult(string text, string error = null)
@@ -33,14 +33,14 @@ public class FBResult
     public string Error { get; private set; }
 
     public string Text { get; private set; }
+
+    public UnityEngine.Texture2D Texture { get; private set; }
 }
 
 public static class FB
 {
     /// <summary>The application's id; this stand-in has none.</summary>
-    public static string AppId { get; set; } = "";
-
-    public static bool IsInitialized { get; private set; }
+    public static string AppId { get; } = "";
 
     /// <summary>False unless a test sets it, with UserId and AccessToken.</summary>
     public static bool IsLoggedIn { get; set; }
@@ -52,7 +52,6 @@ public static class FB
     /// <summary>Initialising needs no server, so it completes at once.</summary>
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
     {
-        IsInitialized = true;
         if (onInitComplete != null)
         {
             onInitComplete();
