@@ -577,7 +577,7 @@ namespace Landetix.Model.Gacha
             }
 
             // The same array stored in the entry is returned, not a new one.
-            if (gachaProductEntry.CurrencyID != CurrencyID.Ticket && gachaProductEntry.CurrencyID != CurrencyID.SpecialTicket)
+            if (gachaProductEntry.CurrencyID != CurrencyID.Ticket && gachaProductEntry.CurrencyID != CurrencyID.TimeLimitedTicket)
             {
                 return gachaProductEntry.ItemSetName;
             }
@@ -1039,7 +1039,7 @@ namespace Landetix.Model.Gacha
                 GetCardLog.SendOnGachaDone(entry.CharacterID);
                 GetItemLog.SendOnGachaDone(entry.CharacterID, currencyID);
 
-                if (currencyID == CurrencyID.Ticket || currencyID == CurrencyID.SpecialTicket)
+                if (currencyID == CurrencyID.Ticket || currencyID == CurrencyID.TimeLimitedTicket)
                 {
                     UseItemLog.SendOnPurchase(productID);
                 }

@@ -57,7 +57,7 @@ namespace Landetix.Model.Inventory
 
         public void PurchaseGacha(int gachaProductID, int quantity, Action onSuccessCallBack, Action onErrorCallBack = null)
         {
-            GachaPurchaseManager.PurchaseGacha(gachaProductID, CurrencyID.GachaTicket, quantity, onSuccessCallBack, onErrorCallBack, 0);
+            GachaPurchaseManager.PurchaseGacha(gachaProductID, CurrencyID.Ticket, quantity, onSuccessCallBack, onErrorCallBack, 0);
         }
 
         /// <summary>

@@ -186,7 +186,7 @@ namespace Landetix.Model.Inventory
 		/// </summary>
 		public void PurchaseGacha( int gachaProductID, uint ticketGroupID, int quantity, Action onSuccessCallBack, Action onErrorCallBack = null )
 		{
-			GachaPurchaseManager.PurchaseGacha( gachaProductID, CurrencyID.TIME_LIMITED_GACHA_TICKET, quantity, onSuccessCallBack, onErrorCallBack, ticketGroupID );
+			GachaPurchaseManager.PurchaseGacha( gachaProductID, CurrencyID.TimeLimitedTicket, quantity, onSuccessCallBack, onErrorCallBack, ticketGroupID );
 		}
 	}
 }

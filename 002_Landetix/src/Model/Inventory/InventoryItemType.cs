@@ -105,21 +105,21 @@ namespace Landetix.Model.Inventory
 			// codes are mapped, and any other currency or item type throws.
 			switch ((TransactionObject.SakashoItemType)itemType)
 			{
-			case TransactionObject.SakashoItemType.Item:
+			case TransactionObject.SakashoItemType.InGameItem:
 				return Convert (itemName, itemValue);
-			case TransactionObject.SakashoItemType.Currency:
+			case TransactionObject.SakashoItemType.VirtualCurrency:
 				TransactionObject.CurrencyID cur = (TransactionObject.CurrencyID)itemValue;
-				if (cur == TransactionObject.CurrencyID.Mony) {
+				if (cur == TransactionObject.CurrencyID.Gem) {
 					return Gem;
 				}
 				if (cur == TransactionObject.CurrencyID.Gold) {
 					return Gold;
 				}
-				if (cur == TransactionObject.CurrencyID.BoxGachaTicketMoney)
+				if (cur == TransactionObject.CurrencyID.BoxGachaTicket)
 				{
 					return BoxGachaTicket;
 				}
-				if (cur == TransactionObject.CurrencyID.BoxGachaTicketMoney_2nd)
+				if (cur == TransactionObject.CurrencyID.BoxGachaTicket_2nd)
 				{
 					return BoxGachaTicket_2nd;
 				}
@@ -135,21 +135,21 @@ namespace Landetix.Model.Inventory
 		public static uint ConvertToElementID(string itemName ,uint itemValue,uint itemType){
 			switch ((TransactionObject.SakashoItemType)itemType)
 			{
-			case TransactionObject.SakashoItemType.Item:
+			case TransactionObject.SakashoItemType.InGameItem:
 				return itemValue;
-			case TransactionObject.SakashoItemType.Currency:
+			case TransactionObject.SakashoItemType.VirtualCurrency:
 				TransactionObject.CurrencyID cur = (TransactionObject.CurrencyID)itemValue;
-				if (cur == TransactionObject.CurrencyID.Mony) {
+				if (cur == TransactionObject.CurrencyID.Gem) {
 					return Gem.ElementID;
 				}
 				if (cur == TransactionObject.CurrencyID.Gold) {
 					return Gold.ElementID;
 				}
-				if (cur == TransactionObject.CurrencyID.BoxGachaTicketMoney)
+				if (cur == TransactionObject.CurrencyID.BoxGachaTicket)
 				{
 					return BoxGachaTicket.ElementID;
 				}
-				if (cur == TransactionObject.CurrencyID.BoxGachaTicketMoney_2nd)
+				if (cur == TransactionObject.CurrencyID.BoxGachaTicket_2nd)
 				{
 					return BoxGachaTicket_2nd.ElementID;
 				}

@@ -59,8 +59,8 @@ namespace Landetix.Model.Inventory
 				inventories.Add(InventoryItemType.ConsumptionItem, new ConsumptionItemInventory());
 				// Both box gacha types use the same ticket item class and are told apart only by
 				// the currency ID and item type written into their single entry.
-				inventories.Add(InventoryItemType.BoxGachaTicket, GetBoxGachaInstance(Landetix.TransactionObject.CurrencyID.BOX_GACHA_TICKET_ID1, InventoryItemType.BoxGachaTicket));
-				inventories.Add(InventoryItemType.BoxGachaTicket_2nd, GetBoxGachaInstance(Landetix.TransactionObject.CurrencyID.BOX_GACHA_TICKET_ID2, InventoryItemType.BoxGachaTicket_2nd));
+				inventories.Add(InventoryItemType.BoxGachaTicket, GetBoxGachaInstance(Landetix.TransactionObject.CurrencyID.BoxGachaTicket, InventoryItemType.BoxGachaTicket));
+				inventories.Add(InventoryItemType.BoxGachaTicket_2nd, GetBoxGachaInstance(Landetix.TransactionObject.CurrencyID.BoxGachaTicket_2nd, InventoryItemType.BoxGachaTicket_2nd));
 
 				// Set only after every Add succeeds, so an exception part-way leaves the flag
 				// false while some entries already exist; the next attempt would then throw on the

@@ -24,7 +24,7 @@ namespace Landetix.Model.Shop
 		public uint Rest{ get { return entry.Rest; } }
 		public uint Price{ get { return entry.Price; } }
 		public uint Count{ get { return 1; } }
-		public CurrencyID Currency{ get { return CurrencyID.INTERNAL_GEM; } }
+		public CurrencyID Currency{ get { return CurrencyID.Gem; } }
 
 		public ShopProductAvailability Availability
 		{

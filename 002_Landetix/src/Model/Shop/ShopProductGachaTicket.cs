@@ -137,7 +137,7 @@ namespace Landetix.Model.Shop
 		/// <value>商品がもつ通貨.</value>
 		public CurrencyID Currency
 		{
-			get { return CurrencyID.Jewel; }
+			get { return CurrencyID.Gem; }
 		}
 		
 		public ShopProductAvailability Availability

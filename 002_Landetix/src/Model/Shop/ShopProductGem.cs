@@ -37,7 +37,7 @@ namespace Landetix.Model.Shop
 		/// </summary>
 		public uint Rest{ get ; private set; }
 		public uint Price{ get { return entry != null? entry.Price : _debug_Price; } }
-		public CurrencyID Currency{ get { return CurrencyID.GEM_PAID; } }
+		public CurrencyID Currency{ get { return CurrencyID.In_App; } }
 		public uint Count{ get { return TotalCount; } }
 		public string CurrencyCode{ get { return entry != null && !string.IsNullOrEmpty(entry.CurrencyCode) ? entry.CurrencyCode : ShopModel.JapanCurrencyCode; } }
 		readonly uint originalCount;

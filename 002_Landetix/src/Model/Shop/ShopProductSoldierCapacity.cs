@@ -25,7 +25,7 @@ namespace Landetix.Model.Shop
 		public uint Rest{ get { return entry.Rest; } }
 		public uint Price{ get { return entry.Price; } }
 		public uint Count{ get { return capacityCountToGet; } }
-		public CurrencyID Currency{ get { return CurrencyID.INTERNAL_GEM; } }
+		public CurrencyID Currency{ get { return CurrencyID.Gem; } }
 
 		public uint CapacityCountToGet{ get { return capacityCountToGet; } }
 
