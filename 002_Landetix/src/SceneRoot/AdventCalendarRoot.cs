@@ -6,8 +6,6 @@ using Landetix.GameComponent.Battle;
 using Landetix.GameComponent.AdventCalendar;
 using Landetix.GameComponent.Common;
 using Landetix.Model.WarField;
-using Landetix.Model.Quest;
-using Landetix.GameComponent.City.Quest;
 
 namespace Landetix.SceneRoot
 {

@@ -1,17 +1,11 @@
 using System.Collections;
-using DnCache;
-using TeldaRel.Log;
 using TeldaRel.Transaction;
 using UnityEngine;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.ChallengeWarField.Controller;
-using Landetix.GameComponent.ChallengeWarField.Controller.Scene;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Controller.View.Skin;
-using Landetix.GameComponent.Common.Logger;
 using Landetix.GameComponent.Hud;
 using Landetix.Library;
-using Landetix.Protocol.V1;
 
 namespace Landetix.SceneRoot
 {

@@ -6,7 +6,6 @@ using TeldaRel.Scene;
 using TeldaRel.DeAL;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.GameComponent.CharacterDetail;
-using Landetix.GameComponent.CharacterDictionary;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;

@@ -3,24 +3,16 @@ using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Evolution;
 using Landetix.GameComponent.Hud;
-using Landetix.GameComponent.Individuality;
-using Landetix.GameComponent.Individuality.Editor;
 using Landetix.GameComponent.Tutorial;
 using Landetix.Model;
 using Landetix.Model.Animation;
 using Landetix.Model.Character;
 using Landetix.Model.Character.Evolution;
-using Landetix.Model.Individuality;
-using Landetix.Model.Individuality.Editor;
 using Landetix.Model.SceneParameter;
 using TeldaRel;
 using TeldaRel.Scene;
 using Landetix.GameComponent.City;
-using Landetix.Library.UserData;
-using Landetix.Dao.UserData;
-using Landetix.Model.CharacterLimitBreak.Feedback;
 
 namespace Landetix.SceneRoot {
     /// <summary>

@@ -17,7 +17,6 @@ using Landetix.Model.Character.Enhancement;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.Deck;
 using Landetix.Model.DeckOrganize;
-using Landetix.Model.DeckOrganize.InnerScene;
 using Landetix.Model.DeckOrganize.InnerState;
 using Landetix.Model.DeckUnit;
 using Landetix.Model.Inventory;
@@ -30,7 +29,6 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.DeckOrganize.Controller;
 using Landetix.GameComponent.Deck.Controller;
 using Landetix.GameComponent.Hud;
-using Landetix.GameComponent.NPCWarField.Helper;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.WorldMap.Dialog;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Landetix.GameComponent.FeaturedContent;
 using Landetix.Library;
 using Landetix.Library.Resource;
 

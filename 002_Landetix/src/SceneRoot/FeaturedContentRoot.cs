@@ -1,4 +1,3 @@
-using Landetix.GameComponent.FeaturedContent;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.Common.UI;

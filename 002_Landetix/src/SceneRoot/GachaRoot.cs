@@ -1,11 +1,8 @@
 using TeldaRel.Scene;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Gacha;
 using Landetix.GameComponent.Hud;
 using Landetix.Model;
-using Landetix.GameComponent.WorldMap.Cards;
-using Landetix.Model.Gacha;
 using UnityEngine;
 
 namespace Landetix.SceneRoot

@@ -6,7 +6,6 @@ using TeldaRel;
 using TeldaRel.AssetBundle;
 using TeldaRel.DeAL;
 using TeldaRel.Localize;
-using TeldaRel.Touch;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;

@@ -3,14 +3,11 @@ namespace Landetix.SceneRoot
     using System;
     using Landetix.Dao.PlayerData;
     using Landetix.GameComponent.Common;
-    using Landetix.GameComponent.Common.Transition;
     using Landetix.GameComponent.Common.UI;
-    using Landetix.GameComponent.WarField.Data;
     using Landetix.GameComponent.WarField.Model;
     using Landetix.Model;
     using Landetix.Model.WarFieldResult;
     using Landetix.Library;
-    using TeldaRel.Net;
     using TeldaRel;
     using TeldaRel.Transaction;
 

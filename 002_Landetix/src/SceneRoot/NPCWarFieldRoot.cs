@@ -9,7 +9,6 @@ using TeldaRel.DeAL;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Events;
-using Landetix.GameComponent.Assets;
 using Landetix.GameComponent.CharacterBanishment.AutoBanishment;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
@@ -25,7 +24,6 @@ using Landetix.Model;
 using Landetix.Model.Inventory;
 using Landetix.Model.NPCWarField;
 using Landetix.Model.SceneParameter;
-using Landetix.Model.WarField.Loot;
 using UnityEngine;
 
 namespace Landetix.SceneRoot

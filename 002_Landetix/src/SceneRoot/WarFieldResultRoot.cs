@@ -4,38 +4,26 @@ namespace Landetix.SceneRoot
     using System.Collections;
     using System.Collections.Generic;
     using TeldaRel.Localize;
-    using TeldaRel.Net;
     using TeldaRel.Scene;
     using Landetix.Dao.PlayerData;
     using Landetix.GameComponent.Common;
     using Landetix.GameComponent.Common.Sound;
-    using Landetix.GameComponent.Common.State.ResultResource;
-    using Landetix.GameComponent.Common.Transition;
     using Landetix.GameComponent.Common.UI;
     using Landetix.GameComponent.Hud;
     using Landetix.Library;
     using Landetix.Model;
-    using Landetix.Model.ScenarioEnding;
     using Landetix.Model.WarFieldResult;
-    using Landetix.GameComponent.Common.State;
     using Landetix.GameComponent.ScenarioEnding;
     using UnityEngine;
-    using Landetix.GameComponent.WarField.Data;
-    using Landetix.GameComponent.WarField.Scene;
-    using Landetix.GameComponent.WarField.Recommend;
     using Landetix.Dao.MasterData;
     using Landetix.GameComponent.Tutorial;
-    using TeldaRel.EventHandling;
     
     using System.Threading;
 
-    using Landetix.GameComponent.Common.UserActionLog;
-    using Landetix.GameComponent.ScenarioRouting;
     using Landetix.GameComponent.WarFieldResult;
     using Landetix.GameComponent.Friend;
     using Landetix.TransactionObject;
     using Landetix.GameComponent.WarField.Model;
-    using Landetix.GameComponent.WarField.WarFieldModel;
 
     /// <summary>
     /// シーンSceneRootの実装クラス

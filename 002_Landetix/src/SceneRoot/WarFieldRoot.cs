@@ -4,11 +4,8 @@ namespace Landetix.SceneRoot
     using Landetix.Dao.PlayerData;
     using Landetix.Dao.MasterData;
     using Landetix.GameComponent.Common;
-    using Landetix.GameComponent.Common.State.ResultResource;
-    using Landetix.GameComponent.Common.Transition;
     using Landetix.GameComponent.Common.UI;
     using Landetix.GameComponent.WarField.Model;
-    using Landetix.GameComponent.WarField.Scene;
     using Landetix.GameComponent.WarFieldResult;
     using Landetix.Library;
     using Landetix.Model;

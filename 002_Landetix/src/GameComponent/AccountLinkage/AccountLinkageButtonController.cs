@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DeviceKit;
 using Landetix.GameComponent.Common;
 
 

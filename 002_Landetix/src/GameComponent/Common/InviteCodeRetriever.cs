@@ -1,6 +1,4 @@
 using Landetix.Model;
-using Landetix.Model.Note;
-using Landetix.Model.Store;
 using Landetix.TransactionObject;
 using TeldaRel;
 using TeldaRel.Transaction;

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using Landetix.Dao.MasterData;
 using Landetix.Model;
-using Landetix.Model.ManualGrow;
-using Landetix.Model.OriginalUpdate;
 using Landetix.GameComponent;
 
 namespace Landetix.GameComponent.Hud {

@@ -14,7 +14,6 @@ using TeldaRel;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using TeldaRel.DeAL;
-using Landetix.Model.Gacha;
 using Landetix.Dao.MasterData;
 
 using Landetix.GameComponent.Other.OtherView;
@@ -32,11 +31,9 @@ using Landetix.Events;
 
 using Landetix.GameComponent.Tutorial;
 using Landetix.Model.Tutorial;
-using Landetix.Model.Identification;
 using Landetix.Model.Inventory;
 using Landetix.Model.UserSetting;
 using Landetix.Model.Character.Enhancement;
-using Landetix.Json.JsonData;
 using Landetix.Model.SceneParameter;
 
 namespace Landetix.GameComponent.Hud {

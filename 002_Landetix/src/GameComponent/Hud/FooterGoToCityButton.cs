@@ -1,4 +1,3 @@
-using GameDataEditor;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;

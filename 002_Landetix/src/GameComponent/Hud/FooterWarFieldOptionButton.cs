@@ -1,8 +1,6 @@
 using System;
-using Landetix.Dao.MasterData.Scenario;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;
-using Landetix.GameManager;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Hud

@@ -1,7 +1,6 @@
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;
-using Landetix.GameManager;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Hud

@@ -1,25 +1,13 @@
-using TeldaRel.Gateway.Server.Interface;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
-using Landetix.Exchanger;
-using Landetix.Exchanger.ExchangeList;
-using Landetix.Exchanger.ExchangeObject;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.Utility;
-using Landetix.GameComponent.Element;
 using Landetix.GameComponent.City;
 using Landetix.GameComponent.Tutorial;
 using Landetix.Library;
 using Landetix.Model;
-using Landetix.Model.Album;
-using Landetix.Model.Base;
 using Landetix.Model.City;
-using Landetix.Model.ContentsRank;
-using Landetix.Model.MyPage;
-using Landetix.Model.Result;
 using Landetix.Model.Scenario;
-using Landetix.Model.User.Parameter;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Hud

@@ -1,5 +1,4 @@
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Response;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;
 

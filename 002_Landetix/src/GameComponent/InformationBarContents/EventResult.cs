@@ -1,11 +1,9 @@
 using TeldaRel.Scene;
 using TeldaRel.Localize;
 using System;
-using BridaFen.WebViewPlus.Ui;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.Events;
-using Landetix.Events.Ranking;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library.Boumaru;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Landetix.GameComponent.NPCWarField.Controller;
-using Landetix.Model.Gacha;
 using UnityEngine;
 using Landetix.GameComponent.Common;
 using Landetix.Model;

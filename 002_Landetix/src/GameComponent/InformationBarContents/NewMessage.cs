@@ -1,5 +1,4 @@
 using System;
-using Landetix.Events.Server.Data;
 using Landetix.GameComponent.City;
 using UnityEngine;
 using Landetix.GameComponent.Common;

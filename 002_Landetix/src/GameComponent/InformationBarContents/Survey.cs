@@ -3,7 +3,6 @@ using System.Collections;
 using TeldaRel;
 using Landetix.Dao.MasterData;
 using Landetix.Library;
-using Landetix.Model.Survey;
 using Landetix.GameComponent.Common;
 using Landetix.Model;
 

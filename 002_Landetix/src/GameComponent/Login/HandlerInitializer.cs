@@ -7,10 +7,7 @@ using TeldaRel.Scene;
 using TeldaRel.Localize;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using SakashoAPI;
 using Landetix.Model;
-using Landetix.Subsystem.Battle;
-using Landetix.Model.Stage;
 
 namespace Landetix.GameComponent.Login
 {

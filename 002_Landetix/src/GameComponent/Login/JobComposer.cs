@@ -2,19 +2,13 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AssetBundleManager;
 using TeldaRel;
 using TeldaRel.Transaction;
 using TeldaRel.AssetBundle;
-using SakashoAPI;
-using Sakasho.SdkLiteJsonConfig;
 using Landetix.GameComponent.Login;
 using Landetix.Library;
 using Landetix.Dao.MutableDao;
 using Landetix.TransactionObject;
-using Landetix.Utility;
-using Sakasho.LoadingScene;
-using TeldaRel.Loggers;
 
 namespace Landetix.GameComponent.Login
 {

@@ -7,7 +7,6 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Master = Landetix.Dao.MasterData;
 using Landetix.TransactionObject;
-using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
 using Landetix.GameComponent.Login;
 using Landetix.Model;

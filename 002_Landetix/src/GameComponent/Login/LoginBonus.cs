@@ -8,7 +8,6 @@ using TeldaRel.Transaction;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
 using Landetix.TransactionObject;
-using Landetix.Utility;
 
 namespace Landetix.GameComponent.Login
 {

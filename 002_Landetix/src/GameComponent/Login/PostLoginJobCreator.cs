@@ -9,7 +9,6 @@ using Landetix.Model;
 using Landetix.Model.Friend;
 using Landetix.Model.RankMatch;
 using Landetix.Model.Shop;
-using Landetix.Model.User;
 using Landetix.TransactionObject;
 using UnityEngine;
 

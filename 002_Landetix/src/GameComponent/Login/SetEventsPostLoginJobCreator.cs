@@ -6,7 +6,6 @@ using Landetix.GameComponent.Friend;
 using Landetix.Model;
 using Landetix.Model.Friend;
 using Landetix.Model.RankMatch;
-using Landetix.Model.User;
 using Landetix.TransactionObject;
 
 namespace Landetix.GameComponent.Login 

@@ -7,7 +7,6 @@ using Landetix.Dao.MutableDao;
 using Landetix.Dao.ImmutableDao;
 using Landetix.GameComponent.Login;
 using Landetix.TransactionObject;
-using SakashoUnity;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Message {

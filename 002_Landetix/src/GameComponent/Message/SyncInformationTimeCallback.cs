@@ -1,5 +1,3 @@
-using Landetix.Dao.NetworkDispatcher;
-using OblaVex.GameComponent;
 
 namespace Landetix.GameComponent.Message
 {

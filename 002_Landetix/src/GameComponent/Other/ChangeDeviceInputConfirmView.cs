@@ -1,20 +1,14 @@
 using UnityEngine;
 using TeldaRel;
-using TeldaRel.Data;
 using TeldaRel.Transaction;
 using TeldaRel.Scene;
 using Landetix;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.MonoBehaviours;
-using Landetix.GameComponent.Gadget;
 using Landetix.Dao.PlayerData;
 using Landetix.TransactionObject;
 using Landetix.Library;
-using Landetix.GameComponent.Common.Operation;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Common.Wait;
-using TeldaRel.Timing;
 using Landetix.Exceptions;
 
 namespace Landetix.GameComponent.Other

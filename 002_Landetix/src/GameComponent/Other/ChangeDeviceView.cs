@@ -1,13 +1,10 @@
 using UnityEngine;
 using TeldaRel;
-using TeldaRel.Data;
 using TeldaRel.Transaction;
 using TeldaRel.Scene;
 using Landetix;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.MonoBehaviours;
-using Landetix.GameComponent.Gadget;
 using Landetix.Dao.PlayerData;
 using Landetix.TransactionObject;
 using Landetix.Library;

@@ -7,7 +7,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Common.UI;
 using TeldaRel.Scene;
 
-using TeldaRel.PlatformGames;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using TeldaRel;
 using TeldaRel.Transaction;
-using TeldaRel.Timing;
 using Landetix.TransactionObject;
 
 namespace Landetix.GameComponent.Other {

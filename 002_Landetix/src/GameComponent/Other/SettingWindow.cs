@@ -1,17 +1,13 @@
 using TeldaRel;
-using TeldaRel.Data;
 using TeldaRel.Transaction;
 using TeldaRel.DeAL;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Operation;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.Wait;
 using Landetix.Model.UserSetting;
 using System.Collections.Generic;
 using UnityEngine;
-using TeldaRel.Timing;
 using System.Collections;
 using System;
 

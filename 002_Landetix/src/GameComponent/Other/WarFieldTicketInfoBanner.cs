@@ -1,8 +1,6 @@
 using UnityEngine;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.WarField.Common;
-using Landetix.GameComponent.WarField.Hud;
 using Landetix.Model;
 using Landetix.Model.Inventory;
 

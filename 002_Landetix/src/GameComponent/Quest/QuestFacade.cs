@@ -1,12 +1,9 @@
 using System.Collections;
-using TeldaRel.PlatformGames;
 using TeldaRel;
 using Landetix.Library;
 using Landetix.Model;
 using Landetix.Model.Character;
-using Landetix.Model.Quest;
 using Landetix.Model.Scenario;
-using Landetix.Model.World;
 using Landetix.Model.WarField;
 
 namespace Landetix.GameComponent.Quest

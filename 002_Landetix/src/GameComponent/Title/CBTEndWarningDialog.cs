@@ -4,16 +4,12 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;
 using Landetix.SceneRoot;
 using Landetix.Library;
-using Landetix.Model.Mission;
 using Landetix.Model.WarField;
 using TeldaRel;
 using TeldaRel.Localize;
 using TeldaRel.Transaction;
-using TeldaRel.Quest;
 using UnityEngine;
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.Common.UI.Tutorial;
-using BridaFen.WebViewPlus.Ui;
 
 namespace Landetix.GameComponent.Title {
 public class CBTEndWarningDialog : GameDialogBase {

@@ -5,7 +5,6 @@ using Landetix.GameComponent;
 using Landetix.GameComponent.Common.UI;
 using Landetix.SceneRoot;
 using Landetix.Library;
-using Landetix.Model.Title;
 using TeldaRel.Transaction;
 
 namespace Landetix.GameComponent.Title {

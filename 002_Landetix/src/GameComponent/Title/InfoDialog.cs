@@ -3,7 +3,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using BridaFen.WebViewPlus.Ui;
 using TeldaRel;
 using TeldaRel.Transaction;
 using Landetix.Library;

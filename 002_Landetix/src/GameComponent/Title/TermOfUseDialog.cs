@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using BridaFen.WebViewPlus.Ui;
 using TeldaRel;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;

@@ -4,7 +4,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Events;
 using Landetix.Events.Common;
 using Landetix.Events.Common.UserEventData;
-using Landetix.Events.Schemes;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Tutorial;
 

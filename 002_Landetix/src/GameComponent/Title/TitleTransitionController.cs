@@ -3,7 +3,6 @@ using System.Linq;
 using Landetix.GameComponent.Title.HiddenCommand;
 using TeldaRel.Localize;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.GameBaseExtends;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

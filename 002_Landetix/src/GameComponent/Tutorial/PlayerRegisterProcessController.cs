@@ -8,7 +8,6 @@ using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Library.Resource;
 using Landetix.Model.Tutorial;
 using Landetix.GameComponent.Tutorial;
-using Landetix.GameComponent.Adc;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 

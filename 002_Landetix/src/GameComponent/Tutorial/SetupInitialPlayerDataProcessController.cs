@@ -8,7 +8,6 @@ using Landetix.GameComponent.Common;
 using Landetix.Library.Resource;
 using Landetix.Model;
 using Landetix.Model.Tutorial;
-using Landetix.Model.User;
 using TeldaRel.Transaction;
 
 namespace Landetix.GameComponent.Tutorial

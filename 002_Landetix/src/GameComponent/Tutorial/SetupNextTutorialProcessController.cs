@@ -1,4 +1,3 @@
-using TeldaRel.Dao;
 using System;
 using UnityEngine;
 using TeldaRel;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Landetix.GameComponent.Common;
-using TeldaRel.Touch;
 using System.Collections.Generic;
 
 namespace Landetix.GameComponent.Tutorial

@@ -9,18 +9,8 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
 using Landetix.Library.Resource;
 using Landetix.Model.Tutorial;
-using Landetix.Model.User;
-using Landetix.Controller;
-using Landetix.Utility.LifetimeManagement;
-using Landetix.Utility.Command;
 using Landetix.Dao.MasterData;
-using Landetix.Utility.Initializing;
-using Landetix.GameComponent.WarField.Command;
-using DNWarfieldConstants;
 using Landetix.Model;
-using Landetix.Model.Story;
-using Landetix.Model.Quest;
-using Landetix.Model.MasterData;
 
 namespace Landetix.GameComponent.Tutorial
 {

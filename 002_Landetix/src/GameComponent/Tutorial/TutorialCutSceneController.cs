@@ -3,7 +3,6 @@ using System;
 using Landetix.Dao.MasterData;
 using Landetix.Model.CutScene;
 using Landetix.Model.Tutorial;
-using Landetix.Dao.UserData;
 using Landetix.GameComponent.Common;
 
 namespace Landetix.GameComponent.Tutorial

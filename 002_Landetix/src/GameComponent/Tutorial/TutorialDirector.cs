@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using TeldaRel;
 using Landetix.Model;
 using Landetix.Model.Tutorial;
-using Landetix.Model.FeaturedContent;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common;

@@ -1,14 +1,10 @@
 using UnityEngine;
 using TeldaRel;
-using DNWarfieldConstants;
 using Landetix.Dao.MasterData;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.WarField;
-using Landetix.GameComponent.WarField.Command;
 using Landetix.Library.Resource;
 using Landetix.Model;
-using Landetix.Model.Quest;
-using Landetix.Model.Story;
 using Landetix.Model.Tutorial;
 
 namespace Landetix.GameComponent.Tutorial

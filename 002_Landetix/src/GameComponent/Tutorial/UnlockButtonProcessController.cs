@@ -1,5 +1,4 @@
 using TeldaRel;
-using TeldaRel.Dao;
 using TeldaRel.Scene;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Common;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TeldaRel;
-using Landetix.GameComponent.AdventCalendar.CutScene;
 using Landetix.GameComponent.Common;
 using Landetix.Library;
 using Landetix.Library.Resource;

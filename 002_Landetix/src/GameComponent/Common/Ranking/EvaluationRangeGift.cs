@@ -2,7 +2,6 @@ namespace Landetix.GameComponent.Common.Ranking
 {
 	using System.Collections.Generic;
 	using Landetix.Dao.MasterData;
-	using Landetix.Model.Item;
 	
 	public class EvaluationRangeGift : IEvaluationRangeGift
 	{

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common.Ranking;
-using Landetix.Model.Item;
 using Landetix.Model.Ranking;
 
 namespace Landetix.GameComponent.Common.Ranking

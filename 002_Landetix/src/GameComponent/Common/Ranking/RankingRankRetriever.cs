@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using Landetix.TransactionObject;
 using Landetix.Model.Ranking;
 using Landetix.Dao.ImmutableDao;
-using Landetix.GameComponent.Common.Sakasho;
-using Landetix.Model.Chara;
-using Landetix.Sakasho;
 using TeldaRel.Transaction;
 using System.Linq;
 

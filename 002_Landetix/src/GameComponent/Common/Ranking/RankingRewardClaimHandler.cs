@@ -7,12 +7,10 @@ using TeldaRel.Transaction;
 
 using Landetix;
 using Landetix.Dao;
-using Landetix.Dao.Info;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Model;
-using Landetix.Model.Item;
 using Landetix.Model.Ranking;
 using Landetix.TransactionObject;
 

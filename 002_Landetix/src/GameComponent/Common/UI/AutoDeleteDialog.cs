@@ -1,5 +1,4 @@
 using System;
-using TeldaRel.PlatformGames;
 using UnityEngine;
 using Landetix.GameComponent.Common.UI;
 

@@ -8,7 +8,6 @@ using Landetix.GameComponent.Hud;
 using Landetix.Dao.PlayerData;
 using Landetix.Model;
 using Landetix.Model.City;
-using Landetix.Model.ChallengeWarField;
 using Landetix.Model.Inventory;
 
 namespace Landetix.GameComponent.Common.UI

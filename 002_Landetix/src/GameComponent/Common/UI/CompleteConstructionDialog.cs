@@ -7,7 +7,6 @@ using Landetix.GameComponent.City;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Shop;
 using Landetix.Model;
-using Landetix.Model.ChallengeWarField;
 using Landetix.Model.City;
 using Landetix.Model.Inventory;
 

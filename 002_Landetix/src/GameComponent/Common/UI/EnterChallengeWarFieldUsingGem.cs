@@ -6,7 +6,6 @@ using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Shop;
 using Landetix.Model;
-using Landetix.Model.ChallengeWarField;
 using Landetix.Model.City;
 using Landetix.Model.Inventory;
 

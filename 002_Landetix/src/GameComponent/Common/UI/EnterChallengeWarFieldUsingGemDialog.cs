@@ -1,6 +1,5 @@
 using System;
 using TeldaRel.Localize;
-using Landetix.Model.ChallengeWarField;
 using Landetix.Model.Inventory;
 using UnityEngine;
 

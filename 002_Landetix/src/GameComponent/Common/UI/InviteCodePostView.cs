@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using TeldaRel;
 using TeldaRel.Localize;
-using Landetix.GameComponent.Common.HUD;
 using Landetix.Model.Friend;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 namespace Landetix.GameComponent.Common.UI
 {
 	using UnityEngine;
-	using TeldaRel.Auxiliary;
 	using Landetix.Dao.MasterData;
 	using Landetix.Dao.PlayerData;
 	using Landetix.GameComponent.City;

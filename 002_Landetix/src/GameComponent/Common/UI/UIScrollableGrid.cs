@@ -7,7 +7,6 @@ using UnityEngine;
 using Landetix;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Library.NGUIExtensions;
 using System.Linq;
 
 namespace Landetix.GameComponent.Common.UI

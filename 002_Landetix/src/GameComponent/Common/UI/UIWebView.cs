@@ -1,4 +1,3 @@
-using BridaFen.WebViewPlus.Ui;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Common.UI

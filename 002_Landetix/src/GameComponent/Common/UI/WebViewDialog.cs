@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Landetix.GameComponent.Common.GameColor;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Common.UI

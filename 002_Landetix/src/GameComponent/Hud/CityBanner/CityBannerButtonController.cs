@@ -1,10 +1,6 @@
 using UnityEngine;
 using System;
-using Landetix.Dao.MasterData.CityBanner;
-using Landetix.Dao.Session.CityBanner;
-using Landetix.Dao.Persistence;
 using Landetix.Model.City.CityBanner;
-using TeldaRel.Event;
 using Landetix.GameComponent.Common;
 
 using Object = UnityEngine.Object;

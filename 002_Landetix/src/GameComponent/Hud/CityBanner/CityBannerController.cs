@@ -9,7 +9,6 @@ using Landetix.GameComponent.Tutorial;
 using Landetix.Model;
 using Landetix.Model.SceneParameter;
 using Landetix.Model.City.CityBanner;
-using Landetix.Model.Gacha;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Hud.CityBanner

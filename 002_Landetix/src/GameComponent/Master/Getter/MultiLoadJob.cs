@@ -1,6 +1,5 @@
 using TeldaRel;
 using TeldaRel.Transaction;
-using TeldaRel.Util;
 using Landetix.Dao;
 using Landetix.Model;
 using Landetix.TransactionObject;

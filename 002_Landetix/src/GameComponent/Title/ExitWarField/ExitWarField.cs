@@ -1,6 +1,5 @@
 using System.Collections;
 using TeldaRel.Transaction;
-using TeldaRel.FileSystem;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.MasterData;
 using Landetix.Dao;

@@ -1,4 +1,3 @@
-using Landetix.Library.DeviceInformation;
 using Landetix.Dao.PlayerData;
 
 

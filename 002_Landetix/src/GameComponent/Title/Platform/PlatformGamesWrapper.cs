@@ -1,5 +1,4 @@
 using TeldaRel;
-using TeldaRel.PlatformGames;
 
 namespace Landetix.GameComponent.Title.Platform {
 	/// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using TeldaRel;
-using TeldaRel.Debugger;
 
 namespace Landetix.GameComponent.Title.Platform
 {

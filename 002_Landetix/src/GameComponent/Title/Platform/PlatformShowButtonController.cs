@@ -1,7 +1,6 @@
 using System.Collections;
 
 using TeldaRel;
-using TeldaRel.Debugger;
 
 namespace Landetix.GameComponent.Title.Platform
 {

@@ -1,0 +1,11 @@
+namespace Landetix.GameComponent.Common.UI
+{
+	public enum CanNotConstructStatus
+	{
+		None,
+		NoLeisureCarpenter,
+		NotEnoughMoney,
+		NotEnoughMaterial,
+		NotEnoughMoneyAndMateiral,
+	}
+}

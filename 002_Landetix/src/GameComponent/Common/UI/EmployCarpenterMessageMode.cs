@@ -1,0 +1,8 @@
+namespace Landetix.GameComponent.Common.UI
+{
+	public enum EmployCarpenterMessageMode
+	{
+		Normal,
+		NotEnoughCarpenter,
+	}
+}

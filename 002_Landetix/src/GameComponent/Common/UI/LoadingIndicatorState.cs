@@ -1,0 +1,9 @@
+namespace Landetix.GameComponent.Common.UI
+{
+	public enum LoadingIndicatorState
+	{
+		Opened,
+		Closing,
+		Closed,
+	}
+}

@@ -1,0 +1,9 @@
+namespace Landetix.GameComponent.Common.UI
+{
+	public enum RecoverStaminaStatus
+	{
+		Possible,
+		NotEnoughGem,
+		StaminaMax,
+	}
+}
