@@ -36,7 +36,7 @@ namespace Landetix.GameComponent.Common.UI
 		/// <summary> Called once when the running close animation ends. </summary>
 		protected Action OnCloseAnimationFinish;
 
-		public bool IsOpen { get; private set; }
+		public bool IsOpen { get; protected set; }
 
 		public bool IsBackKeyAcceptable { get; set; } = true;
 
