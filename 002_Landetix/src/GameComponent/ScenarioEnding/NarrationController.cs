@@ -12,6 +12,7 @@ using TeldaRel.DeAL;
 
 namespace Landetix.GameComponent.ScenarioEnding
 {
+	using MiniJSON = Sakasho.JSON.MiniJSON;
 	/// <summary>
 	/// Plays narration clips as a normalized progress value passes each entry's time window.
 	/// </summary>

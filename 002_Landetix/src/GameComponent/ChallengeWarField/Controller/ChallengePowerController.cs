@@ -32,7 +32,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
         #region Private Field
 
         private Dao.MasterData.ChallengeWarFieldMasterEntry challengeWarFieldMaster;
-        private Model.ChallengeWarField.UserChallengeWarFieldModel userChallegeWarFieldModel;   //!< ユーザーモデル
+        private Landetix.Model.ChallengeWarField.UserChallengeWarFieldModel userChallegeWarFieldModel;   //!< ユーザーモデル
 
         #endregion
 
@@ -47,7 +47,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
         #region Public Method
 
         public void Initialize(Dao.MasterData.ChallengeWarFieldMasterEntry challengeWarFieldMaster,
-                               Model.ChallengeWarField.UserChallengeWarFieldModel userChallegeWarFieldModel,
+                               Landetix.Model.ChallengeWarField.UserChallengeWarFieldModel userChallegeWarFieldModel,
                                bool isCounting)
         {
             this.challengeWarFieldMaster = challengeWarFieldMaster;

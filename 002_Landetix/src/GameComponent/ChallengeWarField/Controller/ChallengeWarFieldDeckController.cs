@@ -110,9 +110,9 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
         /// Throws if called before Initialize, since unitController is still null; empty slots are
         /// skipped, so the list may be shorter than the unit's slot count.
         /// </summary>
-        public List<Model.Character.IUserCharacter> GetCharacterBoostModel()
+        public List<Landetix.Model.Character.IUserCharacter> GetCharacterBoostModel()
         {
-            var list = new List<Model.Character.IUserCharacter>();
+            var list = new List<Landetix.Model.Character.IUserCharacter>();
             foreach (var character in this.unitController.DeckUnitModel.Characters)
             {
                 if (character != null)

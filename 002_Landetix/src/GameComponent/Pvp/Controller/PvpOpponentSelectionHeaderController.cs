@@ -3,7 +3,6 @@ using System.Collections;
 using TeldaRel.Localize;
 using Landetix.GameComponent.InformationBarContents;
 using Landetix.GameComponent.Pvp.Model;
-using Spine.Unity;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Pvp.Controller

@@ -422,7 +422,7 @@ namespace Landetix.GameComponent.WorldMap.Regular
         /// </summary>
         private void ResizeCellLayout(Vector3 center)
         {
-            UIRect snapTarget = null;
+            RegularScenarioCellController snapTarget = null;
             var griddedRect = this.GetGriddedRects(this.uiGridGameObject);
 
             uint index = 0;

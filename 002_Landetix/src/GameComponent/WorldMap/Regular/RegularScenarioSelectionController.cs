@@ -8,7 +8,6 @@ using Landetix.GameComponent.Common.UXKit;
 using Landetix.GameComponent.Common.Notification;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Hud;
-using HOTween = Holoville.HOTween.HOTween;
 using System.Collections;
 using System;
 using UnityEngine;
