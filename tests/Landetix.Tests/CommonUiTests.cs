@@ -69,7 +69,7 @@ namespace Landetix.Tests
             var param = new SceneParam();
 
             SceneSwitcher.SwitchScene(Scenes.Title, param, string.Empty);
-            PlayerLoop.Run(20);
+            for (var frame = 0; frame < 20; frame++) PlayerLoop.Step();
 
             Assert.Equal("Title", Application.loadedLevelName);
             Assert.Same(param, SceneSwitcher.GetAndDestroyParam<SceneParam>());
