@@ -295,5 +295,35 @@ namespace Landetix.Tests
             Assert.IsType<PlayerDataDeserializeException>(Assert.Single(logged));
             HeapManager.Remove(tickets);
         }
+        [Fact]
+        public void SceneSwitchLoadsTheSceneAndTheBackKeyReturnsToTheOneBefore()
+        {
+            PlayerLoop.Reset();
+            HistoryManager.PopAllBackableElem();
+            int completed = 0;
+            SceneSwitchManager.OnSceneSwitchComplete = () => completed++;
+            try
+            {
+                SceneSwitchManager.SwitchToScene("SceneA", null, null);
+                RunFrames(() => !SceneSwitchManager.IsSceneSwitching);
+                SceneSwitchManager.SwitchToScene("SceneB", null, null);
+                Assert.True(SceneSwitchManager.IsSceneSwitching);
+                SceneSwitchManager.SwitchToScene("Ignored", null, null);
+                RunFrames(() => !SceneSwitchManager.IsSceneSwitching);
+                Assert.Equal("SceneB", Application.loadedLevelName);
+                Assert.Equal("SceneA", HistoryManager.PeekLevel());
+
+                HistoryManager.ProcessBackKey(SceneSwitchManagerSetting.BackkeyTransitionParameters);
+                RunFrames(() => !SceneSwitchManager.IsSceneSwitching);
+
+                Assert.Equal("SceneA", Application.loadedLevelName);
+                Assert.Equal(3, completed);
+            }
+            finally
+            {
+                SceneSwitchManager.OnSceneSwitchComplete = null;
+                while (HistoryManager.PopLevel() != string.Empty) { }
+            }
+        }
     }
 }

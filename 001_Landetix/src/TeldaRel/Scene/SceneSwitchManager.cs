@@ -55,6 +55,11 @@ namespace TeldaRel.Scene
             GameObject prefab = string.IsNullOrEmpty(prefabName) ? null : Resources.Load(prefabName) as GameObject;
             GameObject transitionObject = prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab) : null;
             TransitionObject = transitionObject != null ? transitionObject.GetComponent(typeof(ISceneTransition)) as ISceneTransition : null;
+            if (TransitionObject == null && transitionObject != null)
+            {
+                // Not a transition: the scene is loaded without one.
+                UnityEngine.Object.Destroy(transitionObject);
+            }
 
             if (TransitionObject != null)
             {
