@@ -52,14 +52,7 @@ namespace UnityEngine
 
         public override Bounds bounds
         {
-            get
-            {
-                Vector3 e = Vector3.Scale(size, transform.lossyScale) * 0.5f;
-                Quaternion r = transform.rotation;
-                Vector3 ax = r * new Vector3(e.x, 0f, 0f), ay = r * new Vector3(0f, e.y, 0f), az = r * new Vector3(0f, 0f, e.z);
-                var extents = new Vector3(Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x), Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y), Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
-                return new Bounds(transform.TransformPoint(center), extents * 2f);
-            }
+            get { return new Bounds(center, size).ToWorld(transform); }
         }
 
         // The box in the collider's own space (slab test), the hit given back in world space.

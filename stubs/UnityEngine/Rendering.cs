@@ -108,7 +108,10 @@ namespace UnityEngine
         public bool receiveShadows { get; set; } = true;
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        // The world-space box around what the renderer draws, in its own space.
+        public Bounds bounds => LocalBounds.ToWorld(transform);
+
+        internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.zero);
 
         public Material sharedMaterial
         {
@@ -144,18 +147,24 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer { }
+    public class MeshRenderer : Renderer
+    {
+        internal override Bounds LocalBounds => GetComponent<MeshFilter>()?.sharedMesh?.bounds ?? base.LocalBounds;
+    }
 
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
+
+        internal override Bounds LocalBounds => sharedMesh != null ? sharedMesh.bounds : base.LocalBounds;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
+
+        internal override Bounds LocalBounds => sprite != null ? sprite.bounds : base.LocalBounds;
     }
 
     public class Mesh : Object
