@@ -11,13 +11,6 @@ namespace UnityEngine
     public enum HideFlags
     {
         None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 
@@ -106,6 +99,11 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj)) return;
+            if ((obj as GameObject ?? (obj as Component)?.gameObject)?.m_IsAsset == true)
+            {
+                Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+                return;
+            }
             PlayerLoop.ScheduleDestroy(obj, t);
         }
 

@@ -29,7 +29,7 @@ namespace UnityEngine
         private static bool s_InEndOfFrame;
         private static int s_FixedStep;
 
-        /// <summary>The length of a frame that Step() without an argument advances time by.</summary>
+        /// <summary>The length of a frame that Step() without an argument advances time by, where the game sets no targetFrameRate.</summary>
         public static float FrameDeltaTime { get; set; } = 1f / 30f;
 
         /// <summary>True when no coroutine, Invoke, Start, Destroy or scene load is waiting to run.</summary>
@@ -39,7 +39,8 @@ namespace UnityEngine
         /// <summary>True once the game has called Application.Quit(); the host stops stepping frames then.</summary>
         public static bool QuitRequested => Application.isQuitting;
 
-        public static void Step() => Step(FrameDeltaTime);
+        /// <summary>Runs one frame, as long as Application.targetFrameRate asks for, else FrameDeltaTime.</summary>
+        public static void Step() => Step(Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : FrameDeltaTime);
 
         public static void Step(float deltaTime)
         {
@@ -76,18 +77,6 @@ namespace UnityEngine
                 s_Destroys.Remove(d);
                 if (d.obj) d.obj.DestroyNow();
             }
-        }
-
-        /// <summary>Steps frames until the loop is idle or maxFrames have run; answers the frames run.</summary>
-        public static int Run(int maxFrames)
-        {
-            int frames = 0;
-            while (frames < maxFrames && !IsIdle)
-            {
-                Step();
-                frames++;
-            }
-            return frames;
         }
 
         /// <summary>Destroys every scene object and sets time back to zero, as a fresh start of the player.</summary>
@@ -179,7 +168,7 @@ namespace UnityEngine
             {
                 case WaitForSeconds w:
                     co.m_Wait = Coroutine.Wait.Seconds;
-                    co.m_Until = (float)(Time.s_Time + w.m_Seconds);
+                    co.m_Until = Time.s_Time + w.m_Seconds;
                     break;
                 case WaitForEndOfFrame _:
                     co.m_Wait = Coroutine.Wait.EndOfFrame;

@@ -1,5 +1,5 @@
 using System;
-using Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.TransactionObject;
 using Landetix.Dao.MutableDao;
 using UnityEngine;
@@ -37,7 +37,7 @@ namespace Landetix.Model.Shop
 		/// </summary>
 		public uint Rest{ get ; private set; }
 		public uint Price{ get { return entry != null? entry.Price : _debug_Price; } }
-		public CurrencyID Currency{ get { return CurrencyID.GEM_PAID; } }
+		public CurrencyID Currency{ get { return CurrencyID.In_App; } }
 		public uint Count{ get { return TotalCount; } }
 		public string CurrencyCode{ get { return entry != null && !string.IsNullOrEmpty(entry.CurrencyCode) ? entry.CurrencyCode : ShopModel.JapanCurrencyCode; } }
 		readonly uint originalCount;
