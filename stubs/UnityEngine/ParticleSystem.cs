@@ -1,6 +1,6 @@
 // Stand-in for the game engine (UnityEngine): particle systems and trail renderers. No particle
 // is simulated or drawn here: a system keeps its settings and its playing state, which ends (for a
-// system that does not loop) when its duration and the last particles' lifetime have run on the game clock.
+// system that does not loop) when its duration has run on the game clock.
 using System.Linq;
 
 namespace UnityEngine
@@ -24,12 +24,6 @@ namespace UnityEngine
     {
         public struct Particle
         {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float lifetime { get; set; }
-            public float startLifetime { get; set; }
-            public float size { get; set; }
-            public float rotation { get; set; }
             public Color32 color { get; set; }
         }
 
@@ -40,20 +34,18 @@ namespace UnityEngine
         public bool loop { get; set; } = true;
         public bool playOnAwake { get; set; } = true;
         public float startDelay { get; set; }
-        public float startLifetime { get; set; } = 5f;
         public float startRotation { get; set; }
         public Color startColor { get; set; } = Color.white;
-        public float playbackSpeed { get; set; } = 1f;
         public uint randomSeed { get; set; }
 
-        float Elapsed => ((m_Paused ? m_PausedAt : Time.time) - m_Start) * playbackSpeed;
+        float Elapsed => (m_Paused ? m_PausedAt : Time.time) - m_Start;
 
         bool Running => m_Playing && (loop || Elapsed < startDelay + duration);
 
         public float time
         {
             get => m_Playing ? (loop && duration > 0f ? Mathf.Repeat(Elapsed, duration) : Mathf.Min(Elapsed, duration)) : 0f;
-            set => m_Start = Time.time - value / (playbackSpeed != 0f ? playbackSpeed : 1f);
+            set => m_Start = Time.time - value;
         }
 
         public bool isPlaying => Running && !m_Paused;
@@ -110,7 +102,7 @@ namespace UnityEngine
                 ps.m_Playing = true;
                 ps.m_Paused = true;
                 ps.m_PausedAt = Time.time;
-                ps.m_Start = Time.time - at / (ps.playbackSpeed != 0f ? ps.playbackSpeed : 1f);
+                ps.m_Start = Time.time - at;
             }
         }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<int, object> properties = new Dictionary<int, object>();
-        readonly HashSet<string> keywords = new HashSet<string>();
         int m_RenderQueue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
@@ -39,7 +38,6 @@ namespace UnityEngine
             name = source.name;
             m_RenderQueue = source.m_RenderQueue;
             foreach (var p in source.properties) properties[p.Key] = p.Value;
-            keywords.UnionWith(source.keywords);
         }
 
         public Shader shader { get; set; }
@@ -47,7 +45,6 @@ namespace UnityEngine
 
         // Readies the pass for drawing on the device: with none, nothing is drawn, and it answers false.
         public bool SetPass(int pass) => false;
-        public string[] shaderKeywords { get => new List<string>(keywords).ToArray(); set { keywords.Clear(); keywords.UnionWith(value); } }
 
         public int renderQueue
         {
