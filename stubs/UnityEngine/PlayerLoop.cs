@@ -79,6 +79,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Steps frames until the loop is idle or maxFrames have run; answers the frames run.</summary>
+        public static int Run(int maxFrames)
+        {
+            int frames = 0;
+            while (frames < maxFrames && !IsIdle)
+            {
+                Step();
+                frames++;
+            }
+            return frames;
+        }
+
         /// <summary>Destroys every scene object and sets time back to zero, as a fresh start of the player.</summary>
         public static void Reset()
         {

@@ -10,7 +10,6 @@ using Xunit;
 namespace Landetix.Tests
 {
     // The game's scripts run by the engine stand-in's loop: lifecycle, coroutines, Instantiate.
-    // The loop is one for the process: tests that step it share this collection, so they run one at a time.
     [Collection("Engine loop")]
     public class EngineCoreTests
     {
