@@ -1,4 +1,6 @@
 using System.Collections;
+using Landetix.TransactionObject;
+using TeldaRel.Transaction;
 using UnityEngine;
 using Xunit;
 
@@ -18,23 +20,24 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void AnAnswerComesBackToOnSuccessOnTheNextFrame()
+        public void AGameTransactionGetsItsAnswerFromTheServerState()
         {
             StartGame();
-            int me = SakashoLoginSetting.PlayerId;
-            string sent = null, received = null;
-            SakashoError error = null;
+            var codes = new System.Collections.Generic.List<string>();
+            long expireAt = 0;
 
-            SakashoMessageQueue.SendMessageQueues(new[] { me }, "hello", null, false, json => sent = json, e => error = e);
-            Assert.Null(sent);
-            PlayerLoop.Step();
-            Assert.NotNull(sent);
+            for (int call = 0; call < 2; call++)
+            {
+                TransactionManager.EnqueueAndExec(new SakashoPassPhrase((code, expire) => { codes.Add(code); expireAt = expire; }));
+                Assert.Equal(call, codes.Count);
+                for (int frame = 0; frame < 10 && codes.Count == call; frame++) PlayerLoop.Step();
+            }
 
-            SakashoMessageQueue.GetMessageQueues(10, json => received = json, e => error = e);
-            PlayerLoop.Step();
-            Assert.Null(error);
-            var messages = (ArrayList)((Hashtable)MiniJSON.jsonDecode(received))["messages"];
-            Assert.Equal("hello", ((Hashtable)Assert.Single(messages))["message"]);
+            // The server keeps the player's passphrase until it expires.
+            Assert.Equal(2, codes.Count);
+            Assert.Matches("^[A-Z2-9]{12}$", codes[0]);
+            Assert.Equal(codes[0], codes[1]);
+            Assert.True(expireAt > System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
         }
 
         [Fact]
