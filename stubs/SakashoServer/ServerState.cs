@@ -12,7 +12,9 @@ internal sealed class ServerState
     private readonly Dictionary<string, Func<JsonObject, JsonObject>> apis;
     private readonly Random random = new Random();
 
-    private readonly int playerId = 1;
+    // The player this device is logged in as; -1 until CreatePlayer.
+    private int playerId = -1;
+    private int lastPlayerId;
     private string passphrase;
     private long passphraseExpiredAt;
     private readonly List<JsonObject> messages = new List<JsonObject>();
@@ -38,6 +40,8 @@ internal sealed class ServerState
             inventories.Add(inventory.DeepClone().AsObject());
         apis = new Dictionary<string, Func<JsonObject, JsonObject>>
         {
+            ["SakashoPlayerCreatePlayer"] = CreatePlayer,
+            ["SakashoPlayerGetPlayerStatus"] = r => new JsonObject { ["player_id"] = playerId },
             ["SakashoPassphraseGetPassphrase"] = GetPassphrase,
             ["SakashoInviteCodeGetInviteCode"] = r => new JsonObject { ["inviteCode"] = InviteCodeOf(playerId) },
             ["SakashoInviteCodeUseInviteCode"] = UseInviteCode,
@@ -99,6 +103,21 @@ internal sealed class ServerState
         };
     }
 
+    /// <summary>The APIs a device with no player may call.</summary>
+    private static readonly HashSet<string> PlayerFreeApis = new HashSet<string>
+    {
+        "SakashoPlayerCreatePlayer", "SakashoPlayerGetPlayerStatus", "SakashoMasterGetMasters", "SakashoOpinionGetOpinionCategories",
+        "SakashoInformationGetInformation", "SakashoInformationGetInformationRecord", "SakashoInformationGetInformationRecords",
+    };
+
+    private JsonObject CreatePlayer(JsonObject request)
+    {
+        if (playerId > 0)
+            throw new ServerError(400, 0, "this device is already logged in as player " + playerId);
+        playerId = ++lastPlayerId;
+        return new JsonObject { ["player_id"] = playerId };
+    }
+
     /// <summary>Answers a call that takes no callback (callback id 0): the player's id.</summary>
     public int Query(string api) => api == "SakashoLoginSettingGetPlayerId" ? playerId : -1;
 
@@ -113,6 +132,8 @@ internal sealed class ServerState
         isSuccess = false;
         if (!apis.TryGetValue(api, out var handler))
             return ServerError.Encode(501, 0, api + " is not served by this server");
+        if (playerId <= 0 && !PlayerFreeApis.Contains(api))
+            return ServerError.Encode(401, 0, "no player is logged in on this device");
         JsonObject request = string.IsNullOrEmpty(json) ? new JsonObject() : JsonNode.Parse(json)?.AsObject() ?? new JsonObject();
         JsonObject reply;
         try

@@ -17,6 +17,10 @@ namespace Landetix.Tests
             PlayerLoop.Reset();
             SakashoServer.Install();
             SakashoManager.CreateInstance();
+            Assert.Equal(-1, SakashoLoginSetting.PlayerId);
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            Assert.True(SakashoLoginSetting.PlayerId > 0);
         }
 
         [Fact]
