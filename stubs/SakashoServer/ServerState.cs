@@ -30,6 +30,7 @@ internal sealed class ServerState
     private readonly List<JsonObject> threads = new List<JsonObject>();
     private readonly List<JsonObject> comments = new List<JsonObject>();
     private int lastThreadId;
+    private readonly Dictionary<int, JsonObject> loginBonusStatuses = new Dictionary<int, JsonObject>();
 
     public ServerState(JsonObject master)
     {
@@ -73,6 +74,13 @@ internal sealed class ServerState
             ["SakashoPaymentGetPurchasingStatus"] = r => new JsonObject { ["aborted_transaction_exists"] = false, ["recoverable_products"] = new JsonArray() },
             ["SakashoPaymentRecover"] = r => new JsonObject { ["success"] = new JsonArray(), ["error"] = new JsonArray() },
             ["SakashoInventoryReceiveVirtualCurrencyFromInventory"] = ReceiveVirtualCurrencyFromInventory,
+            ["SakashoInventoryGetInventories"] = GetInventories,
+            ["SakashoLoginBonusGetLoginBonuses"] = GetLoginBonuses,
+            ["SakashoLoginBonusGetLoginBonusStatuses"] = r => new JsonObject
+            {
+                ["statuses"] = new JsonArray(LoginBonusIds(r).Select(id => (JsonNode)LoginBonusStatus(id).DeepClone()).ToArray()),
+            },
+            ["SakashoLoginBonusIncrementLoginCount"] = IncrementLoginCount,
             ["SakashoItemSetGetItemSetRecord"] = r => new JsonObject
             {
                 ["items"] = (Sakasho("itemSets")[(string)r["itemSetName"] ?? ""] ?? throw new ServerError(404, 0, "no item set " + r["itemSetName"])).DeepClone(),
@@ -355,20 +363,95 @@ internal sealed class ServerState
 
     /// <summary>
     /// Moves the currency held in the player's inventory entries into the balances; an id that is
-    /// not in the inventory fails the whole call (INVENTORY_NOT_FOUND) before anything moves.
+    /// not in the inventory, or received already, fails the whole call (INVENTORY_NOT_FOUND)
+    /// before anything moves.
     /// </summary>
     private JsonObject ReceiveVirtualCurrencyFromInventory(JsonObject request)
     {
         var ids = (request["ids"] as JsonArray ?? throw new ServerError(400, 0, "ids is required")).Select(i => (int)i).ToList();
-        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id && e["currency_id"] != null)
-            ?? throw new ServerError(404, 304, "no currency in inventory entry " + id)).ToList(); // INVENTORY_NOT_FOUND
+        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id && e["currency_id"] != null && !((bool?)e["received"] ?? false))
+            ?? throw new ServerError(404, 304, "no unreceived currency in inventory entry " + id)).ToList(); // INVENTORY_NOT_FOUND
         foreach (var entry in entries)
         {
             int currencyId = (int)entry["currency_id"];
             balances[currencyId] = balances.GetValueOrDefault(currencyId) + (long)entry["amount"];
-            inventories.Remove(entry);
+            entry["received"] = true;
         }
         return Balances(entries.Select(e => (int)e["currency_id"]).Distinct());
+    }
+
+    /// <summary>
+    /// One page of the player's inventory entries (the present box), optionally only those not
+    /// received yet, of the item type asked for.
+    /// </summary>
+    private JsonObject GetInventories(JsonObject request)
+    {
+        bool onlyUnreceived = (bool?)request["onlyUnreceived"] ?? false;
+        int? itemType = (int?)request["itemType"];
+        var found = inventories.Where(e => (!onlyUnreceived || !((bool?)e["received"] ?? false)) && (itemType == null || (int?)e["item_type"] == itemType)).ToList();
+        int page = (int?)request["page"] ?? 1, ipp = (int?)request["ipp"] ?? found.Count;
+        return new JsonObject
+        {
+            ["inventories"] = new JsonArray(Page(found, request).Select(e => e.DeepClone()).ToArray()),
+            ["previous_page"] = page > 1 ? page - 1 : 0,
+            ["current_page"] = page,
+            ["next_page"] = page * ipp < found.Count ? page + 1 : 0,
+        };
+    }
+
+    private IEnumerable<JsonNode> OpenLoginBonuses() =>
+        Sakasho("loginBonuses").AsArray().Where(b => (long)b["open_at"] <= Now && Now < (long)b["close_at"]);
+
+    private JsonObject GetLoginBonuses(JsonObject request)
+    {
+        var open = OpenLoginBonuses().ToList();
+        int page = (int?)request["page"] ?? 1, ipp = (int?)request["ipp"] ?? open.Count;
+        return new JsonObject
+        {
+            ["login_bonuses"] = new JsonArray(Page(open, request).Select(b => b.DeepClone()).ToArray()),
+            ["next_page"] = page * ipp < open.Count ? page + 1 : 0,
+        };
+    }
+
+    private static IEnumerable<int> LoginBonusIds(JsonObject request) =>
+        (request["loginBonusIds"] as JsonArray ?? throw new ServerError(400, 0, "loginBonusIds is required")).Select(i => (int)i);
+
+    private JsonObject LoginBonusStatus(int id)
+    {
+        if (!loginBonusStatuses.TryGetValue(id, out var status))
+            loginBonusStatuses[id] = status = new JsonObject { ["login_bonus_id"] = id, ["login_count"] = 0, ["last_counted_at"] = 0L };
+        return status;
+    }
+
+    /// <summary>
+    /// Counts today's login (UTC days) once in each open login bonus asked for; the items of the
+    /// day the count reaches go to the player's inventory, and come back in the answer.
+    /// </summary>
+    private JsonObject IncrementLoginCount(JsonObject request)
+    {
+        var given = new JsonArray();
+        var statuses = new JsonArray();
+        foreach (int id in LoginBonusIds(request).Distinct())
+        {
+            var bonus = OpenLoginBonuses().FirstOrDefault(b => (int)b["id"] == id) ?? throw new ServerError(404, 0, "no open login bonus " + id);
+            var status = LoginBonusStatus(id);
+            if ((long)status["last_counted_at"] / 86400 < Now / 86400)
+            {
+                status["login_count"] = (int)status["login_count"] + 1;
+                status["last_counted_at"] = Now;
+                var reward = (bonus["rewards"] as JsonArray ?? new JsonArray()).FirstOrDefault(r => (int)r["day"] == (int)status["login_count"]);
+                foreach (var item in reward?["items"] as JsonArray ?? new JsonArray())
+                {
+                    var entry = item.DeepClone().AsObject();
+                    entry["id"] = inventories.Select(e => (int)e["id"]).DefaultIfEmpty(0).Max() + 1;
+                    entry["received"] = false;
+                    inventories.Add(entry);
+                    given.Add(entry.DeepClone());
+                }
+            }
+            statuses.Add(status.DeepClone());
+        }
+        return new JsonObject { ["statuses"] = statuses, ["items"] = given };
     }
 
     /// <summary>
