@@ -52,14 +52,7 @@ namespace UnityEngine
 
         public override Bounds bounds
         {
-            get
-            {
-                Vector3 e = Vector3.Scale(size, transform.lossyScale) * 0.5f;
-                Quaternion r = transform.rotation;
-                Vector3 ax = r * new Vector3(e.x, 0f, 0f), ay = r * new Vector3(0f, e.y, 0f), az = r * new Vector3(0f, 0f, e.z);
-                var extents = new Vector3(Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x), Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y), Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
-                return new Bounds(transform.TransformPoint(center), extents * 2f);
-            }
+            get { return new Bounds(center, size).ToWorld(transform); }
         }
 
         // The box in the collider's own space (slab test), the hit given back in world space.
@@ -169,9 +162,29 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
+        Vector2[][] m_Paths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 
-        internal override Vector2[] Outline => points;
+        // The first path; reading it gives a copy.
+        public Vector2[] points
+        {
+            get => (Vector2[])m_Paths[0].Clone();
+            set => m_Paths[0] = (Vector2[])value.Clone();
+        }
+
+        public int pathCount
+        {
+            get => m_Paths.Length;
+            set
+            {
+                int old = m_Paths.Length;
+                System.Array.Resize(ref m_Paths, value);
+                for (int i = old; i < value; i++) m_Paths[i] = new Vector2[0];
+            }
+        }
+
+        public void SetPath(int index, Vector2[] points) => m_Paths[index] = (Vector2[])points.Clone();
+
+        internal override Vector2[] Outline => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(m_Paths, p => p));
     }
 
     public static class Physics2D
