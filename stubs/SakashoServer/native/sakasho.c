@@ -7,6 +7,9 @@
  * SakashoServer.Install). It returns the dispatcher's result: 0 when the call was taken, -1 when
  * no dispatcher is registered.
  *
+ * SakashoLoginSettingGetPlayerId() asks the dispatcher the same way with callback id 0, and the
+ * dispatcher's result is the answer.
+ *
  * Answers go the other way: the host calls SakashoShimAnswer(callbackId, isSuccess, json), which
  * hands them to the receiver that the SDK (SakashoManager.CreateInstance) registered with
  * SakashoSystemSetAnswerCallback. An answer with no receiver is dropped.
@@ -29,6 +32,20 @@ void SakashoShimAnswer(int callbackId, int isSuccess, const char *json)
 	int name(int callbackId, const char *json) \
 	{ return dispatcher ? dispatcher(#name, callbackId, json ? json : "") : -1; }
 
+int SakashoLoginSettingGetPlayerId(void)
+{
+	return dispatcher ? dispatcher("SakashoLoginSettingGetPlayerId", 0, "") : -1;
+}
+
+ENTRY(SakashoBbsCreateThread)
+ENTRY(SakashoBbsCreateThreadComment)
+ENTRY(SakashoBbsDeleteThread)
+ENTRY(SakashoBbsDeleteThreadComment)
+ENTRY(SakashoBbsGetThreadComments)
+ENTRY(SakashoBbsGetThreads)
+ENTRY(SakashoBbsUpdateThread)
+ENTRY(SakashoFriendGetFriends)
+ENTRY(SakashoGameServerLinkageGetLinkagePlayerToken)
 ENTRY(SakashoGuildAcceptGuildRequest)
 ENTRY(SakashoGuildArrangeGuildMemberOrder)
 ENTRY(SakashoGuildClaimGuildPoint)
@@ -57,8 +74,12 @@ ENTRY(SakashoGuildUpdateGuild)
 ENTRY(SakashoInformationGetInformation)
 ENTRY(SakashoInformationGetInformationRecord)
 ENTRY(SakashoInformationGetInformationRecords)
+ENTRY(SakashoInquiryGetInquiryResponsesNumber)
+ENTRY(SakashoInventoryReceiveVirtualCurrencyFromInventory)
 ENTRY(SakashoInviteCodeGetInviteCode)
 ENTRY(SakashoInviteCodeUseInviteCode)
+ENTRY(SakashoItemSetGetItemSetRecord)
+ENTRY(SakashoMasterGetMasters)
 ENTRY(SakashoMasterGroupGetMasterGroupRecords)
 ENTRY(SakashoMasterGroupGetMasterGroups)
 ENTRY(SakashoMessageQueueDeleteMessageQueues)
@@ -70,6 +91,22 @@ ENTRY(SakashoNormalLotProductGetNormalLotItems)
 ENTRY(SakashoOpinionGetOpinionCategories)
 ENTRY(SakashoOpinionPostOpinion)
 ENTRY(SakashoPassphraseGetPassphrase)
+ENTRY(SakashoPaymentGetGroupedProductBoughtCount)
+ENTRY(SakashoPaymentGetLotBoxForPlayer)
+ENTRY(SakashoPaymentGetLotBoxMaster)
+ENTRY(SakashoPaymentGetProducts)
+ENTRY(SakashoPaymentGetPurchasingStatus)
+ENTRY(SakashoPaymentGetRemainingForCurrencyIds)
+ENTRY(SakashoPaymentPurchase)
+ENTRY(SakashoPaymentRecover)
+ENTRY(SakashoPlayerBlacklistAddToBlacklist)
+ENTRY(SakashoPlayerBlacklistGetBlacklist)
+ENTRY(SakashoPlayerBlacklistIsBlacklisted)
+ENTRY(SakashoPlayerBlacklistIsOnBlacklistOf)
+ENTRY(SakashoPlayerBlacklistRemoveFromBlacklist)
+ENTRY(SakashoPlayerDataGetPlayerData)
+ENTRY(SakashoPushNotificationAcceptPushNotifications)
+ENTRY(SakashoPushNotificationBlockPushNotifications)
 ENTRY(SakashoVotingGetActiveSchedules)
 ENTRY(SakashoVotingGetActiveSchedulesByKeys)
 ENTRY(SakashoVotingGetMyVoteCounts)

@@ -17,9 +17,12 @@ namespace Landetix.Dao.ImmutableDao
 
 		public int Weight { get; private set; }
 
+		public uint Position { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Position = Convert.ToUInt32(dict["position"]);
 			Spot = Convert.ToInt32(dict["spot"]);
 			Weight = Convert.ToInt32(dict["weight"]);
 		}

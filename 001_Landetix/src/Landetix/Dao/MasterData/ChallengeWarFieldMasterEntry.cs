@@ -35,9 +35,15 @@ namespace Landetix.Dao.MasterData
 
 		public uint SpecialEffect { get; private set; }
 
+		public long RewardClosedAt { get; private set; }
+
+		public long RewardOpenedAt { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			RewardClosedAt = Convert.ToInt64(dict["reward_closed_at"]);
+			RewardOpenedAt = Convert.ToInt64(dict["reward_opened_at"]);
 			BankName = Convert.ToString(dict["bank_name"]);
 			ChainConfigID = Convert.ToUInt32(dict["chain_config_id"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);

@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldRankingRewardMaster(IList list) : base(list) {}
 		public ChallengeWarFieldRankingRewardMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public bool FindAllByGroupID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldRankingRewardSetMaster(IList list) : base(list) {}
 		public ChallengeWarFieldRankingRewardSetMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public bool FindAllBySetID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

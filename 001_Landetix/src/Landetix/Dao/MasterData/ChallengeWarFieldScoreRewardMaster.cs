@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldScoreRewardMaster(IList list) : base(list) {}
 		public ChallengeWarFieldScoreRewardMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<Landetix.Dao.MasterData.ChallengeWarFieldScoreRewardMasterEntry> FindAllByGroupID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldScoreRewardSetMaster(IList list) : base(list) {}
 		public ChallengeWarFieldScoreRewardSetMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<Landetix.Dao.MasterData.ChallengeWarFieldScoreRewardSetMasterEntry> FindAllBySetID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

@@ -12,5 +12,16 @@ namespace Landetix.Dao.MasterData
 		public CharacterDictionaryMaster(IList list) : base(list) {}
 		public CharacterDictionaryMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public bool FindByCharacterID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool FindByDictNo(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

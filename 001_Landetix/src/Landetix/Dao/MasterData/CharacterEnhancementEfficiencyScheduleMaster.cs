@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public CharacterEnhancementEfficiencyScheduleMaster(IList list) : base(list) {}
 		public CharacterEnhancementEfficiencyScheduleMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public bool FindByTimestamp(long arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

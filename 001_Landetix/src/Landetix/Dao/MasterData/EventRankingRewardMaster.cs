@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public EventRankingRewardMaster(IList list) : base(list) {}
 		public EventRankingRewardMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public bool FindAllByEventID(int arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public EventRankingRewardSetMaster(IList list) : base(list) {}
 		public EventRankingRewardSetMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public bool FindAllBySetID(uint arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

@@ -17,5 +17,12 @@ namespace Landetix.Dao.MasterData
 			return GetAllMatchedEntry<WarFieldEventMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
+	
+
+
+		public enum WarFieldEventType
+		{
+			GetLoot
+		}
 	}
 }

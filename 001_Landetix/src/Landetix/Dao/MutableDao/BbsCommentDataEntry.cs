@@ -56,6 +56,8 @@ namespace Landetix.Dao.MutableDao
 			throw new NotImplementedException();
 		}
 
+		public const long oneSencond = 1000;
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);

@@ -14,6 +14,8 @@ namespace Landetix.Dao.MutableDao
 
 		public int GroupKey { get; private set; }
 
+		public Landetix.Dao.MasterData.CurrencyType CurrencyType { get; set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);

@@ -13,9 +13,12 @@ namespace Landetix.Dao.PlayerData
 
 		public UserChallengeWarFieldRankingResultDataEntry(IDictionary dict) : base(dict) {}
 
+		public string Key { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Key = dict["key"].ToString();
 		}
 	}
 }

@@ -17,5 +17,7 @@ namespace Landetix.Dao.PlayerData
 			return GetAllMatchedEntry<UserLootDataEntry>(e => e.WarFieldEnemyUnitID == enemyUnitID && e.SlotID == slotID);
 		}
 
-	}
+	
+
+}
 }

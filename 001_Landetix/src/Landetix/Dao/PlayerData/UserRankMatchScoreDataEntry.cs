@@ -49,6 +49,11 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
+		public bool Clone()
+		{
+			throw new NotImplementedException();
+		}
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);

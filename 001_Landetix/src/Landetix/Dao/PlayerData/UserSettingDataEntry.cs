@@ -68,9 +68,15 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
+		public long LastOpenedBbsTime { get; set; }
+
+		public long SkipShowingBbsWarningDialogUpdatedAt { get; set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			LastOpenedBbsTime = Convert.ToInt64(dict["last_opened_bbs_time"]);
+			SkipShowingBbsWarningDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_bbs_warning_dialog_updated_at"]);
 			AutoBanishmentFlag = Convert.ToInt32(dict["auto_banishment_flag"]);
 			AutoBanishmentMaxRarity = Convert.ToUInt32(dict["auto_banishment_max_rarity"]);
 			BGMVolume = Convert.ToInt32(dict["bgm_volume"]);

@@ -12,5 +12,7 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldChainData(IList list) : base(list) {}
 		public UserWarFieldChainData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+}
 }

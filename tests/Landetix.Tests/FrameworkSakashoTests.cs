@@ -1,0 +1,82 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    using MiniJSON = Sakasho.JSON.MiniJSON;
+
+    // The Sakasho SDK's calls, through the native library stand-in to the game server stand-in and
+    // back to the callbacks on the engine's main loop.
+    public class FrameworkSakashoTests
+    {
+        private static void StartGame()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+        }
+
+        [Fact]
+        public void AnAnswerComesBackToOnSuccessOnTheNextFrame()
+        {
+            StartGame();
+            int me = SakashoLoginSetting.PlayerId;
+            string sent = null, received = null;
+            SakashoError error = null;
+
+            SakashoMessageQueue.SendMessageQueues(new[] { me }, "hello", null, false, json => sent = json, e => error = e);
+            Assert.Null(sent);
+            PlayerLoop.Step();
+            Assert.NotNull(sent);
+
+            SakashoMessageQueue.GetMessageQueues(10, json => received = json, e => error = e);
+            PlayerLoop.Step();
+            Assert.Null(error);
+            var messages = (ArrayList)((Hashtable)MiniJSON.jsonDecode(received))["messages"];
+            Assert.Equal("hello", ((Hashtable)Assert.Single(messages))["message"]);
+        }
+
+        [Fact]
+        public void AServerErrorComesBackToOnErrorWithItsId()
+        {
+            StartGame();
+            var ids = new int[31];
+            for (int i = 0; i < ids.Length; i++) ids[i] = 1000 + i;
+            bool succeeded = false;
+            SakashoError error = null;
+
+            SakashoPlayerBlacklist.AddToBlacklist(ids, json => succeeded = true, e => error = e);
+            PlayerLoop.Step();
+
+            Assert.False(succeeded);
+            Assert.Equal(400, error.ResponseCode);
+            Assert.Equal(((int)SakashoErrorId.MIDDLEWARE_SERVER_BLACK_LIST_ADD_COUNT_OVER).ToString(), error.ErrorCode);
+            Assert.Contains("full", error.ErrorDetailJSON);
+        }
+
+        [Fact]
+        public void MiniJsonReadsAndWritesTheSdkShapes()
+        {
+            var decoded = (Hashtable)MiniJSON.jsonDecode("{\"a\": [1, -2.5e1, \"x\\\"\\u00e9\\n\", true, null], \"b\": {}}");
+            var list = (ArrayList)decoded["a"];
+            Assert.Equal(1L, list[0]);
+            Assert.Equal(-25.0, list[1]);
+            Assert.Equal("x\"\u00e9\n", list[2]);
+            Assert.Equal(true, list[3]);
+            Assert.Null(list[4]);
+            Assert.Empty((Hashtable)decoded["b"]);
+
+            Assert.Null(MiniJSON.jsonDecode("{\"a\": 1"));
+            Assert.False(MiniJSON.lastDecodeSuccessful);
+            Assert.Null(MiniJSON.jsonDecode("[1] 2"));
+
+            var request = new Hashtable { ["id"] = (int?)7, ["names"] = new ArrayList { "a\tb" }, ["none"] = null, ["rate"] = 0.5f };
+            var again = (Hashtable)MiniJSON.jsonDecode(MiniJSON.jsonEncode(request));
+            Assert.Equal(7L, again["id"]);
+            Assert.Equal("a\tb", ((ArrayList)again["names"])[0]);
+            Assert.True(again.ContainsKey("none"));
+            Assert.Equal(0.5, again["rate"]);
+        }
+    }
+}
