@@ -14,9 +14,9 @@ namespace Landetix.Dao.MasterData
 
 	
 
-		public bool FindAllByGroupID(uint arg0)
+		public List<ChallengeWarFieldRankingRewardMasterEntry> FindAllByGroupID(uint groupID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<ChallengeWarFieldRankingRewardMasterEntry>(e => e.GroupID == groupID);
 		}
 }
 }

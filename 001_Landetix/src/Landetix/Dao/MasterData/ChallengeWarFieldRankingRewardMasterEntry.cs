@@ -15,9 +15,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint RewardSetID { get; private set; }
 
+		public uint GroupID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			GroupID = Convert.ToUInt32(dict["group_id"]);
 			RewardSetID = Convert.ToUInt32(dict["reward_set_id"]);
 		}
 	}

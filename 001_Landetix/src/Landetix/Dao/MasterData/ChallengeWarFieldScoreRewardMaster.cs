@@ -14,9 +14,9 @@ namespace Landetix.Dao.MasterData
 
 	
 
-		public List<Landetix.Dao.MasterData.ChallengeWarFieldScoreRewardMasterEntry> FindAllByGroupID(uint arg0)
+		public List<ChallengeWarFieldScoreRewardMasterEntry> FindAllByGroupID(uint groupID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<ChallengeWarFieldScoreRewardMasterEntry>(e => e.GroupID == groupID);
 		}
 }
 }

@@ -14,9 +14,9 @@ namespace Landetix.Dao.MasterData
 
 	
 
-		public List<Landetix.Dao.MasterData.ChallengeWarFieldScoreRewardSetMasterEntry> FindAllBySetID(uint arg0)
+		public List<ChallengeWarFieldScoreRewardSetMasterEntry> FindAllBySetID(uint setID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<ChallengeWarFieldScoreRewardSetMasterEntry>(e => e.SetID == setID);
 		}
 }
 }

@@ -14,14 +14,14 @@ namespace Landetix.Dao.MasterData
 
 	
 
-		public bool FindByCharacterID(uint arg0)
+		public CharacterDictionaryMasterEntry FindByCharacterID(uint characterID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<CharacterDictionaryMasterEntry>(e => e.CharacterID == characterID);
 		}
 
-		public bool FindByDictNo(uint arg0)
+		public List<CharacterDictionaryMasterEntry> FindByDictNo(uint dictNo)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<CharacterDictionaryMasterEntry>(e => e.DictNo == dictNo);
 		}
 }
 }

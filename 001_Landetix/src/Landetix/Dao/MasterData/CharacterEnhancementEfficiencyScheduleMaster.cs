@@ -14,9 +14,10 @@ namespace Landetix.Dao.MasterData
 
 	
 
-		public bool FindByTimestamp(long arg0)
+		public CharacterEnhancementEfficiencyScheduleMasterEntry FindByTimestamp(long timestamp)
 		{
-			throw new NotImplementedException();
+			// Times in seconds; the start is included, the end is not.
+			return GetFirstMatchedEntry<CharacterEnhancementEfficiencyScheduleMasterEntry>(e => e.StartAt <= timestamp && timestamp < e.EndAt);
 		}
 }
 }

@@ -31,9 +31,15 @@ namespace Landetix.Dao.MasterData
 
 		public int Type3Weight { get; private set; }
 
+		public long StartAt { get; private set; }
+
+		public long EndAt { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			EndAt = Convert.ToInt64(dict["end_at"]);
+			StartAt = Convert.ToInt64(dict["start_at"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			Notification = Convert.ToBoolean(dict["notification"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);

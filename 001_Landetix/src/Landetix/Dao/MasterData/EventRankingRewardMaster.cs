@@ -14,9 +14,9 @@ namespace Landetix.Dao.MasterData
 
 	
 
-		public bool FindAllByEventID(int arg0)
+		public List<EventRankingRewardMasterEntry> FindAllByEventID(int eventID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<EventRankingRewardMasterEntry>(e => e.EventID == eventID);
 		}
 }
 }

@@ -19,9 +19,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint RewardSetID { get; private set; }
 
+		public int EventID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			EventID = Convert.ToInt32(dict["event_id"]);
 			MaxRank = Convert.ToInt32(dict["max_rank"]);
 			MinRank = Convert.ToInt32(dict["min_rank"]);
 			RewardSetID = Convert.ToUInt32(dict["reward_set_id"]);

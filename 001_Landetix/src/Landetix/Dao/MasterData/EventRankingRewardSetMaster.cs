@@ -14,9 +14,9 @@ namespace Landetix.Dao.MasterData
 
 	
 
-		public bool FindAllBySetID(uint arg0)
+		public List<EventRankingRewardSetMasterEntry> FindAllBySetID(uint setID)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<EventRankingRewardSetMasterEntry>(e => e.SetID == setID);
 		}
 }
 }

@@ -13,9 +13,12 @@ namespace Landetix.Dao.MasterData
 
 		public EventRankingRewardSetMasterEntry(IDictionary dict) : base(dict) {}
 
+		public uint SetID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			SetID = Convert.ToUInt32(dict["set_id"]);
 		}
 	}
 }

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public FacilityMaster(IList list) : base(list) {}
 		public FacilityMaster(IDictionary dict) : base(dict) {}
 
-		public FacilityMasterEntry Find(int arg0)
+		public FacilityMasterEntry Find(int facilityID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<FacilityMasterEntry>(e => e.ID == facilityID);
 		}
 
 	}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public FacilityPanelMaster(IList list) : base(list) {}
 		public FacilityPanelMaster(IDictionary dict) : base(dict) {}
 
-		public FacilityPanelMasterEntry FindByIDs(int arg0, int arg1)
+		public FacilityPanelMasterEntry FindByIDs(int territoryID, int panelID)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<FacilityPanelMasterEntry>(e => e.TerritoryID == territoryID && e.PanelID == panelID);
 		}
 
 	}

@@ -15,9 +15,15 @@ namespace Landetix.Dao.MasterData
 
 		public int RequiredRank { get; private set; }
 
+		public int TerritoryID { get; private set; }
+
+		public int PanelID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			PanelID = Convert.ToInt32(dict["panel_id"]);
+			TerritoryID = Convert.ToInt32(dict["territory_id"]);
 			RequiredRank = Convert.ToInt32(dict["required_rank"]);
 		}
 	}

@@ -31,14 +31,21 @@ namespace Landetix.Dao.MasterData
 
 		public int SakashoProductLabel { get; private set; }
 
-		public bool IsValid(int arg0)
+		public bool IsValid(int purchaseTimes)
 		{
-			throw new NotImplementedException();
+			// A row applies from its first purchase count on; a repeating row has no upper bound.
+			return MinPurchaseTimes <= purchaseTimes && (IsRepeat || purchaseTimes <= MaxPurchaseTimes);
 		}
+
+		public int MinPurchaseTimes { get; private set; }
+
+		public int MaxPurchaseTimes { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			MaxPurchaseTimes = Convert.ToInt32(dict["max_purchase_times"]);
+			MinPurchaseTimes = Convert.ToInt32(dict["min_purchase_times"]);
 			ButtonMessage = Convert.ToString(dict["button_message"]);
 			Class = Convert.ToUInt32(dict["class"]);
 			Consecutive = Convert.ToInt32(dict["consecutive"]);

@@ -23,14 +23,18 @@ namespace Landetix.Dao.MasterData
 
 		public uint SalesPrice { get; private set; }
 
-		public void GetDisplayImageID()
+		public uint GetDisplayImageID()
 		{
-			throw new NotImplementedException();
+			// A material without an image of its own shows the image of its ID.
+			return ImageID != 0 ? ImageID : ID;
 		}
+
+		public uint ImageID { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			ImageID = Convert.ToUInt32(dict["image_id"]);
 			ClanID = Convert.ToUInt32(dict["clan_id"]);
 			Description = Convert.ToString(dict["description"]);
 			Name = Convert.ToString(dict["name"]);

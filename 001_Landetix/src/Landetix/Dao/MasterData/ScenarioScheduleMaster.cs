@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public ScenarioScheduleMaster(IList list) : base(list) {}
 		public ScenarioScheduleMaster(IDictionary dict) : base(dict) {}
 
-		public List<ScenarioScheduleMasterEntry> FindByScenarioIDAndScheduleTarget(uint arg0, Landetix.Dao.MasterData.ScheduleTarget arg1)
+		public List<ScenarioScheduleMasterEntry> FindByScenarioIDAndScheduleTarget(uint scenarioID, ScheduleTarget target)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<ScenarioScheduleMasterEntry>(e => e.ScenarioID == scenarioID && e.ScheduleTarget == (int)target);
 		}
 
 	}

@@ -25,9 +25,12 @@ namespace Landetix.Dao.MasterData
 
 		public int Type { get; private set; }
 
+		public int ScheduleTarget { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			ScheduleTarget = Convert.ToInt32(dict["schedule_target"]);
 			EndTime = Convert.ToInt64(dict["end_time"]);
 			FromDayOfWeekType = (System.DayOfWeek)Convert.ToInt32(dict["from_day_of_week_type"]);
 			ToDayOfWeekType = (System.DayOfWeek)Convert.ToInt32(dict["to_day_of_week_type"]);

@@ -73,19 +73,34 @@ namespace Landetix.Dao.MasterData
 
 		public string WinConditionText { get; private set; }
 
-		public uint GetObjectiveAreaIDBySide(uint arg0)
+		public uint GetObjectiveAreaIDBySide(uint side)
 		{
-			throw new NotImplementedException();
+			// Side 1 attacks the objective area; the other side defends its own main quarter.
+			return side == 1 ? ObjectiveAreaID : DefenseAreaID;
 		}
 
-		public WarFieldMasterEntry.Unit GetUnit(byte arg0)
+		public WarFieldMasterEntry.Unit GetUnit(byte unitID)
 		{
-			throw new NotImplementedException();
+			Unit unit;
+			return Units != null && Units.TryGetValue(unitID, out unit) ? unit : null;
 		}
+
+		public uint DefenseAreaID { get; private set; }
+
+		public Dictionary<byte, Unit> Units { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Units = new Dictionary<byte, Unit>();
+			if (dict["units"] is IList)
+			{
+				foreach (IDictionary unit in (IList)dict["units"])
+				{
+					Units[Convert.ToByte(unit["unit_id"])] = new Unit { AreaID = Convert.ToInt32(unit["area_id"]) };
+				}
+			}
+			DefenseAreaID = Convert.ToUInt32(dict["defense_area_id"]);
 			ActionCountPerTurn = Convert.ToInt32(dict["action_count_per_turn"]);
 			ClearReward = Convert.ToInt32(dict["clear_reward"]);
 			Condition = Convert.ToInt32(dict["condition"]);

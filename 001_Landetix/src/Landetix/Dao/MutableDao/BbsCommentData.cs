@@ -15,9 +15,9 @@ namespace Landetix.Dao.MutableDao
 
 	
 
-		public void AddEntry(Landetix.Dao.MutableDao.BbsCommentDataEntry arg0)
+		public void AddEntry(BbsCommentDataEntry entry)
 		{
-			throw new NotImplementedException();
+			entryDict[entry.DictionaryKey] = entry;
 		}
 }
 }

@@ -15,9 +15,9 @@ namespace Landetix.Dao.MutableDao
 
 	
 
-		public void AddEntry(Landetix.Dao.MutableDao.BbsThreadDataEntry arg0)
+		public void AddEntry(BbsThreadDataEntry entry)
 		{
-			throw new NotImplementedException();
+			entryDict[entry.DictionaryKey] = entry;
 		}
 }
 }

@@ -15,10 +15,5 @@ namespace Landetix.Dao.MutableDao
 
 		public string DictionaryKey { get; private set; }
 
-		public void AddEntries()
-		{
-			throw new NotImplementedException();
-		}
-
 	}
 }

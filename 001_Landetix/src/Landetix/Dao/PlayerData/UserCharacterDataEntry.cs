@@ -25,10 +25,15 @@ namespace Landetix.Dao.PlayerData
 
 		public uint Luck { get; set; }
 
-		public void AddMaturedCharacterType(uint arg0)
+		public void AddMaturedCharacterType(uint characterTypeID)
 		{
-			throw new NotImplementedException();
+			if (!MaturedCharacterTypeIDs.Contains(characterTypeID))
+			{
+				MaturedCharacterTypeIDs.Add(characterTypeID);
+			}
 		}
+
+		public IList<uint> MaturedCharacterTypeIDs { get; private set; } = new List<uint>();
 
 		public override void Init(IDictionary dict)
 		{

@@ -19,40 +19,53 @@ namespace Landetix.Dao.PlayerData
 
 		public long LastRoundWinTime { get; set; }
 
-		public uint GetDayTotalPoint(int arg0)
+		public uint GetDayTotalPoint(int day)
 		{
-			throw new NotImplementedException();
+			uint point;
+			return DayTotalPoints.TryGetValue(day, out point) ? point : 0;
 		}
 
-		public long GetFirstBattleTime(int arg0)
+		public long GetFirstBattleTime(int day)
 		{
-			throw new NotImplementedException();
+			long time;
+			return FirstBattleTimes.TryGetValue(day, out time) ? time : 0;
 		}
 
-		public uint GetTermTotalPoint(int arg0)
+		public uint GetTermTotalPoint(int termID)
 		{
-			throw new NotImplementedException();
+			uint point;
+			return TermTotalPoints.TryGetValue(termID, out point) ? point : 0;
 		}
 
-		public void SetDayTotalPoint(int arg0)
+		public void SetDayTotalPoint(int day, uint point)
 		{
-			throw new NotImplementedException();
+			DayTotalPoints[day] = point;
 		}
 
-		public void SetFirstBattleTime(int arg0, long arg1)
+		public void SetFirstBattleTime(int day, long time)
 		{
-			throw new NotImplementedException();
+			FirstBattleTimes[day] = time;
 		}
 
-		public void SetTermTotalPoint(int arg0, uint arg1)
+		public void SetTermTotalPoint(int termID, uint point)
 		{
-			throw new NotImplementedException();
+			TermTotalPoints[termID] = point;
 		}
 
-		public bool Clone()
+		public UserRankMatchScoreDataEntry Clone()
 		{
-			throw new NotImplementedException();
+			UserRankMatchScoreDataEntry clone = (UserRankMatchScoreDataEntry)MemberwiseClone();
+			clone.DayTotalPoints = new Dictionary<int, uint>(DayTotalPoints);
+			clone.TermTotalPoints = new Dictionary<int, uint>(TermTotalPoints);
+			clone.FirstBattleTimes = new Dictionary<int, long>(FirstBattleTimes);
+			return clone;
 		}
+
+		public Dictionary<int, uint> DayTotalPoints { get; private set; } = new Dictionary<int, uint>();
+
+		public Dictionary<int, uint> TermTotalPoints { get; private set; } = new Dictionary<int, uint>();
+
+		public Dictionary<int, long> FirstBattleTimes { get; private set; } = new Dictionary<int, long>();
 
 		public override void Init(IDictionary dict)
 		{

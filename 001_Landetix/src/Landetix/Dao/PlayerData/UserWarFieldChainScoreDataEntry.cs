@@ -21,20 +21,25 @@ namespace Landetix.Dao.PlayerData
 
 		public uint Score { get; set; }
 
-		public void AddOccupiedAreaID(uint arg0)
+		public void AddOccupiedAreaID(uint areaID)
 		{
-			throw new NotImplementedException();
+			if (!OccupiedAreaIDs.Contains(areaID))
+			{
+				OccupiedAreaIDs.Add(areaID);
+			}
 		}
 
 		public void ClearOccupiedAreaIDs()
 		{
-			throw new NotImplementedException();
+			OccupiedAreaIDs.Clear();
 		}
 
-		public bool HasOccupiedAreaID(uint arg0)
+		public bool HasOccupiedAreaID(uint areaID)
 		{
-			throw new NotImplementedException();
+			return OccupiedAreaIDs.Contains(areaID);
 		}
+
+		public List<uint> OccupiedAreaIDs { get; private set; } = new List<uint>();
 
 		public override void Init(IDictionary dict)
 		{
