@@ -46,14 +46,22 @@ namespace Landetix.Dao.MutableDao
 
 		public long WrittenAt { get; private set; }
 
-		public void SetIsFriend()
+		public void SetIsFriend(bool isFriend)
 		{
-			throw new NotImplementedException();
+			WriterIsFriend = isFriend;
 		}
 
-		public void SetUserData(string arg0, uint arg1, uint arg2, uint arg3, uint arg4, uint arg5, uint arg6, IList<uint> arg7, long arg8)
+		public void SetUserData(string name, uint rank, uint characterID, uint characterExp, uint characterLuck, uint characterLimitBreakLevel, uint characterTypeID, IList<uint> maturedCharacterTypeIDs, long lastPlayDate)
 		{
-			throw new NotImplementedException();
+			WriterName = name;
+			WriterRank = (int)rank;
+			WriterCharacterID = characterID;
+			WriterCharacterExp = (int)characterExp;
+			WriterCharacterLuck = (int)characterLuck;
+			WriterCharacterLimitBreakLevel = (int)characterLimitBreakLevel;
+			WriterCharacterCurrentCharacterTypeID = characterTypeID;
+			WriterCharacterMaturedCharacterTypeIDs = new List<uint>(maturedCharacterTypeIDs);
+			WriterLastPlayDate = (int)lastPlayDate;
 		}
 
 		public const long oneSencond = 1000;

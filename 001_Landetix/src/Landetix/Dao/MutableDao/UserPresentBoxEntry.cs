@@ -33,8 +33,9 @@ namespace Landetix.Dao.MutableDao
 
 		public void Receive()
 		{
-			throw new NotImplementedException();
+			IsReceived = true;
 		}
+
 
 		public override void Init(IDictionary dict)
 		{

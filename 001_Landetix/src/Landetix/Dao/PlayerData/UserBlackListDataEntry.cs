@@ -13,14 +13,21 @@ namespace Landetix.Dao.PlayerData
 
 		public UserBlackListDataEntry(IDictionary dict) : base(dict) {}
 
-		public void ResetStatus(long arg0, int arg1)
+		public void ResetStatus(long updatedAt, int sendStatus)
 		{
-			throw new NotImplementedException();
+			UpdatedAt = updatedAt;
+			SendStatus = sendStatus;
 		}
+
+		public long UpdatedAt { get; private set; }
+
+		public int SendStatus { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			SendStatus = Convert.ToInt32(dict["send_status"]);
+			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
 		}
 	}
 }

@@ -25,40 +25,67 @@ namespace Landetix.Dao.PlayerData
 
 		public int ParticipateEventHistory { get; private set; }
 
-		public void AddCompletedTutorialType(int arg0)
+		public void AddCompletedTutorialType(int tutorialType)
 		{
-			throw new NotImplementedException();
+			if (!CompletedTutorialTypeList.Contains(tutorialType))
+			{
+				CompletedTutorialTypeList.Add(tutorialType);
+			}
 		}
 
-		public void AddDecideGradeAvailableTime(int arg0)
+		public void AddDecideGradeAvailableTime(int eventID, long time)
 		{
-			throw new NotImplementedException();
+			DecideGradeAvailableTimes[eventID] = time;
 		}
 
-		public void AddToDecideGradeHistory(int arg0)
+		public void AddToDecideGradeHistory(int eventID)
 		{
-			throw new NotImplementedException();
+			if (!DecideGradeEventIDs.Contains(eventID))
+			{
+				DecideGradeEventIDs.Add(eventID);
+			}
 		}
 
-		public void AddToParticipatedEventHistory(int arg0)
+		public void AddToParticipatedEventHistory(int eventID)
 		{
-			throw new NotImplementedException();
+			if (!ParticipatedEventIDs.Contains(eventID))
+			{
+				ParticipatedEventIDs.Add(eventID);
+			}
 		}
 
-		public long GetDecideGradeAvailableTime(int arg0)
+		public long GetDecideGradeAvailableTime(int eventID)
 		{
-			throw new NotImplementedException();
+			long time;
+			return DecideGradeAvailableTimes.TryGetValue(eventID, out time) ? time : 0;
 		}
 
-		public int GetRewardHistory(int arg0)
+		public int GetRewardHistory(int eventID, int termID)
 		{
-			throw new NotImplementedException();
+			// 1 when the term's reward was got, 0 when getting it failed, -1 when it was never tried.
+			int got;
+			return RewardHistories.TryGetValue(RewardHistoryKey(eventID, termID), out got) ? got : -1;
+			}
+
+			private static string RewardHistoryKey(int eventID, int termID)
+			{
+				return eventID + ":" + termID;
 		}
 
-		public void SetRewardHistory(int arg0, int arg1, bool arg2)
+		public void SetRewardHistory(int eventID, int termID, bool got)
 		{
-			throw new NotImplementedException();
+			RewardHistories[RewardHistoryKey(eventID, termID)] = got ? 1 : 0;
 		}
+
+		public List<int> CompletedTutorialTypeList { get; private set; } = new List<int>();
+
+		public List<int> DecideGradeEventIDs { get; private set; } = new List<int>();
+
+		public List<int> ParticipatedEventIDs { get; private set; } = new List<int>();
+
+		public Dictionary<int, long> DecideGradeAvailableTimes { get; private set; } = new Dictionary<int, long>();
+
+		public Dictionary<string, int> RewardHistories { get; private set; } = new Dictionary<string, int>();
 
 		public override void Init(IDictionary dict)
 		{

@@ -43,38 +43,56 @@ namespace Landetix.Dao.PlayerData
 
 		public int VoiceVolume { get; set; }
 
-		public bool CanChangeNickname(int arg0)
+		public bool CanChangeNickname(long now, int maxCountDuringMonth)
 		{
-			throw new NotImplementedException();
+			return ChangedNicknameCountDuringMonth(now) < maxCountDuringMonth;
 		}
 
-		public void IncreaseChangedNicknameCountDuringMonth()
+		public void IncreaseChangedNicknameCountDuringMonth(long now)
 		{
-			throw new NotImplementedException();
+			ChangedNicknameCount = ChangedNicknameCountDuringMonth(now) + 1;
+			LastChangedNicknameAt = now;
+			}
+
+			/// <summary>
+			/// The changes counted so far in the local month of now; a change in an earlier month counts none.
+			/// </summary>
+			private int ChangedNicknameCountDuringMonth(long now)
+			{
+				DateTime last = DateUtil.UnixTimeToLocalDateTime(LastChangedNicknameAt / 1000);
+				DateTime current = DateUtil.UnixTimeToLocalDateTime(now / 1000);
+				return (last.Year == current.Year && last.Month == current.Month) ? ChangedNicknameCount : 0;
 		}
 
-		public bool IsLastTimeToChangeNicknameNext(int arg0)
+		public bool IsLastTimeToChangeNicknameNext(long now, int maxCountDuringMonth)
 		{
-			throw new NotImplementedException();
+			return ChangedNicknameCountDuringMonth(now) == maxCountDuringMonth - 1;
 		}
 
-		public bool IsSkipShowingAlertApplicationDeletionDialog(long arg0)
+		public bool IsSkipShowingAlertApplicationDeletionDialog(long now, long duration)
 		{
-			throw new NotImplementedException();
+			// The skip chosen in the dialog holds for the duration (milliseconds) from when it was chosen.
+			return SkipShowingAlertApplicationDeletionDialogUpdatedAt != 0 && now < SkipShowingAlertApplicationDeletionDialogUpdatedAt + duration;
 		}
 
-		public bool IsSkipShowingFacebookConnectionDialog(long arg0)
+		public bool IsSkipShowingFacebookConnectionDialog(long now, long duration)
 		{
-			throw new NotImplementedException();
+			return SkipShowingFacebookConnectionDialogUpdatedAt.HasValue && now < SkipShowingFacebookConnectionDialogUpdatedAt.Value + duration;
 		}
 
 		public long LastOpenedBbsTime { get; set; }
 
 		public long SkipShowingBbsWarningDialogUpdatedAt { get; set; }
 
+		public int ChangedNicknameCount { get; private set; }
+
+		public long LastChangedNicknameAt { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			LastChangedNicknameAt = Convert.ToInt64(dict["last_changed_nickname_at"]);
+			ChangedNicknameCount = Convert.ToInt32(dict["changed_nickname_count"]);
 			LastOpenedBbsTime = Convert.ToInt64(dict["last_opened_bbs_time"]);
 			SkipShowingBbsWarningDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_bbs_warning_dialog_updated_at"]);
 			AutoBanishmentFlag = Convert.ToInt32(dict["auto_banishment_flag"]);
