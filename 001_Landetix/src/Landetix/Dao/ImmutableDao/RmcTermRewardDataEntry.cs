@@ -15,9 +15,15 @@ namespace Landetix.Dao.ImmutableDao
 
 		public uint RewardSetID { get; private set; }
 
+		public uint Grade { get; private set; }
+
+		public int TermID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Grade = Convert.ToUInt32(dict["grade"]);
+			TermID = Convert.ToInt32(dict["term_id"]);
 			RewardSetID = Convert.ToUInt32(dict["reward_set_id"]);
 		}
 	}

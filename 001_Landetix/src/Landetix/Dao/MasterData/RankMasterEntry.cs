@@ -21,9 +21,12 @@ namespace Landetix.Dao.MasterData
 
 		public int RequiredHonor { get; private set; }
 
+		public uint RewardGiftID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			RewardGiftID = Convert.ToUInt32(dict["reward_gift_id"]);
 			FriendsLimit = Convert.ToInt32(dict["friends_limit"]);
 			IsUnlock = Convert.ToBoolean(dict["is_unlock"]);
 			Rank = Convert.ToInt32(dict["rank"]);

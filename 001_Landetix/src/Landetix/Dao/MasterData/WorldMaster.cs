@@ -17,5 +17,9 @@ namespace Landetix.Dao.MasterData
 			return Entries<WorldMasterEntry>().ConvertAll(e => e.ID);
 		}
 
-	}
+	
+
+		/// <summary>The ID the master data gives the Oda mode world, which is left out of world checks.</summary>
+		public const uint OdaWorldID = 99;
+}
 }

@@ -13,5 +13,11 @@ namespace Landetix.Dao.MutableDao
 		public BbsCommentData(IList list) : base(list) {}
 		public BbsCommentData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public void AddEntry(BbsCommentDataEntry entry)
+		{
+			entryDict[entry.DictionaryKey] = entry;
+		}
+}
 }

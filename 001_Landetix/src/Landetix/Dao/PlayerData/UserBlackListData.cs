@@ -22,5 +22,16 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
-	}
+	
+
+		public Landetix.Dao.PlayerData.UserBlackListDataEntry FindByEventUserData(uint arg0, uint arg1)
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool IsCurrentContainsPlayer(uint arg0, uint arg1)
+		{
+			throw new NotImplementedException();
+		}
+}
 }

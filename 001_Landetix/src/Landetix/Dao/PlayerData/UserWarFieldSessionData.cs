@@ -12,5 +12,7 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldSessionData(IList list) : base(list) {}
 		public UserWarFieldSessionData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+}
 }
