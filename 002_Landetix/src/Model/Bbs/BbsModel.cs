@@ -52,7 +52,7 @@ namespace Landetix.Model.Bbs
 		/// </summary>
 		public int SelfThreadID
 		{
-			get { return GetThreadByOwnerID(SakashoLoginSetting.PlayerId).ThreadID; }
+			get { return (int)GetThreadByOwnerID(SakashoLoginSetting.PlayerId).ThreadID; }
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace Landetix.Model.Bbs
 		/// Replaces the cached board of the owner with the threads in the list; an empty list
 		/// only forgets it.
 		/// </summary>
-		public void CacheBbsThreadData(IList threads, int threadOwnerID)
+		public void CacheBbsThreadData(IList threads, long threadOwnerID)
 		{
 			BbsThreadData dao = Dao.GetInstance<BbsThreadData>();
 			if (dao == null)
@@ -174,12 +174,12 @@ namespace Landetix.Model.Bbs
 			return dao == null ? null : dao.Entries<BlacklistDataEntry>();
 		}
 
-		public BbsThreadDataEntry GetThreadByOwnerID(int threadOwnerID)
+		public BbsThreadDataEntry GetThreadByOwnerID(long threadOwnerID)
 		{
 			return Threads.FirstOrDefault(thread => thread.ThreadOwnerID == threadOwnerID);
 		}
 
-		public BbsThreadDataEntry GetThread(int threadID)
+		public BbsThreadDataEntry GetThread(long threadID)
 		{
 			return Threads.FirstOrDefault(thread => thread.ThreadID == threadID);
 		}
@@ -187,7 +187,7 @@ namespace Landetix.Model.Bbs
 		/// <summary>
 		/// Counts a comment the player just wrote, without fetching the board again.
 		/// </summary>
-		public void IncrementCommentsCount(int threadID)
+		public void IncrementCommentsCount(long threadID)
 		{
 			BbsThreadDataEntry thread = GetThread(threadID);
 			if (thread != null) { thread.CommentsCount++; }
@@ -196,17 +196,17 @@ namespace Landetix.Model.Bbs
 		/// <summary>
 		/// The cached comments of the thread, newest first.
 		/// </summary>
-		public List<BbsCommentDataEntry> GetAllComments(int threadID)
+		public List<BbsCommentDataEntry> GetAllComments(long threadID)
 		{
 			return Comments.Where(comment => comment.ThreadID == threadID).OrderByDescending(comment => comment.Index).ToList();
 		}
 
-		public BbsCommentDataEntry GetComment(int threadID, int commentIndex)
+		public BbsCommentDataEntry GetComment(long threadID, int commentIndex)
 		{
 			return Comments.FirstOrDefault(comment => comment.ThreadID == threadID && comment.Index == commentIndex);
 		}
 
-		public bool IsCommentExist(int threadID)
+		public bool IsCommentExist(long threadID)
 		{
 			return Comments.Any(comment => comment.ThreadID == threadID);
 		}
@@ -214,9 +214,9 @@ namespace Landetix.Model.Bbs
 		/// <summary>
 		/// Each writer of the thread's cached comments once.
 		/// </summary>
-		public int[] GetPlayerIDsInAllComments(int threadID)
+		public int[] GetPlayerIDsInAllComments(long threadID)
 		{
-			return GetAllComments(threadID).Select(comment => comment.WriterID).Distinct().ToArray();
+			return GetAllComments(threadID).Select(comment => (int)comment.WriterID).Distinct().ToArray();
 		}
 
 		private IEnumerable<BbsThreadDataEntry> Threads

@@ -25,6 +25,43 @@ namespace Landetix.Model.DeckUnit
         }
 
         /// <summary>
+        /// Totals of the current slots, as in SpecialFeatureUserDeckUnitModel: a level-cap feature
+        /// gives its own value in place of the character's, and empty slots add nothing.
+        /// </summary>
+        public uint TotalLifeWithSpecialFeature
+        {
+            get { return SumWithSpecialFeature(c => c.Life, (f, c) => f.AffectedCharacterLife(c, CharacterTypeEffectApplicationModel)); }
+        }
+
+        public uint TotalAttackWithSpecialFeature
+        {
+            get { return SumWithSpecialFeature(c => c.Attack, (f, c) => f.AffectedCharacterAttack(c, CharacterTypeEffectApplicationModel)); }
+        }
+
+        public uint TotalDefenseWithSpecialFeature
+        {
+            get { return SumWithSpecialFeature(c => c.Defense, (f, c) => f.AffectedCharacterDefense(c, CharacterTypeEffectApplicationModel)); }
+        }
+
+        public uint TotalWisdomWithSpecialFeature
+        {
+            get { return SumWithSpecialFeature(c => c.Wisdom, (f, c) => f.AffectedCharacterWisdom(c, CharacterTypeEffectApplicationModel)); }
+        }
+
+        private uint SumWithSpecialFeature(Func<IOrganizedSpecialFeatureUserCharacter, uint> plain, Func<LevelMaxModel, IOrganizedSpecialFeatureUserCharacter, uint> affected)
+        {
+            uint total = 0;
+            foreach (IOrganizedSpecialFeatureUserCharacter character in Characters)
+            {
+                if (character == null) { continue; }
+                total += character.HasSpecialFeatureAcrossContexts<LevelMaxModel>()
+                    ? affected(character.GetSpecialFeatureAcrossContexts<LevelMaxModel>(), character)
+                    : plain(character);
+            }
+            return total;
+        }
+
+        /// <summary>
         /// Lazily built and cached; cleared whenever the candidate or any slot changes.
         /// </summary>
         public IList<ISpecialFeatureUserCharacter> ProspectedCharacters

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.HadoopLogs;
+using Landetix.Model.Character.Evolution;
 
 namespace Landetix.Model.Character.LimitBreak
 {
@@ -77,6 +78,22 @@ namespace Landetix.Model.Character.LimitBreak
 				return true;
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Fills the list with the items the base character's next limit break needs; it is left
+		/// empty when there is no break to make.
+		/// </summary>
+		public void RetrieveRequiredItems(IList<IUserRequiredItem> userRequiredItems)
+		{
+			userRequiredItems.Clear();
+			if (this.requiredItemModel != null)
+			{
+				foreach (UserRequiredLimitBreakMaterialItemModel item in this.requiredItemModel.UserRequiredItem)
+				{
+					userRequiredItems.Add(item);
+				}
+			}
 		}
 
 		// Token: 0x060026F3 RID: 9971 RVA: 0x000E09F0 File Offset: 0x000DEBF0

@@ -6,6 +6,8 @@ using Landetix.Model.Battle;
 
 namespace Landetix.Model.Character.Trait
 {
+    using BattleActiveSkillModel = Landetix.Model.Battle.BattleActiveSkillModel;
+
     public class ActiveSkillInfoRetrieverBuilder
     {
         public ActiveSkillInfoRetrieverBuilder()

@@ -31,7 +31,7 @@ namespace Landetix.Model.Character.Trait
                 return 0;
             }
 
-            return GetResistsValue(model.ID);
+            return GetResistsValue((AbnormalStateID)model.ID);
         }
 
         public uint GetResistsValue(AbnormalStateID stateID)
@@ -153,7 +153,7 @@ namespace Landetix.Model.Character.Trait
                 return 0;
             }
             
-            return GetResistsValue(model.ID);
+            return GetResistsValue((AbnormalStateID)model.ID);
         }
 
         #endregion IResistance メンバ
@@ -189,7 +189,7 @@ namespace Landetix.Model.Character.Trait
                 return 0;
             }
             
-            return GetResistsValue(model.ID);
+            return GetResistsValue((AbnormalStateID)model.ID);
         }
 
         #endregion IResistance メンバ

@@ -24,13 +24,13 @@ namespace Landetix.Model.Character.Trait
 
 			if (slot.TraitID != null)
 			{
-				// An open slot with no trait keeps trait null, so the getters below return Invalid
+				// An open slot with no trait keeps trait null, so the getters below return Unavailable
 				// or empty strings.
 				this.trait = TraitModelBuilder.BuildTraitByTraitID(slot.TraitID.Value);
 			}
 		}
 
-		public TraitType TraitType { get { return this.trait == null ? TraitType.Invalid : this.trait.TraitType; } }
+		public TraitType TraitType { get { return this.trait == null ? TraitType.Unavailable : this.trait.TraitType; } }
 
 		public string Name { get { return this.trait == null ? string.Empty : this.trait.Name; } }
 

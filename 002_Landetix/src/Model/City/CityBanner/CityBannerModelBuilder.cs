@@ -38,9 +38,9 @@ namespace Landetix.Model.City.CityBanner
 						continue;
 					}
 					
-					// Webview banners are hidden during inspection or when the invite button is
-					// hidden; the check order means a Webview popup wins over its scene rules.
-					if (entry.Popup == CityBannerPopup.Webview) {
+					// Invite code banners are hidden during inspection or when the invite button is
+					// hidden; the check order means an invite code popup wins over its scene rules.
+					if (entry.Popup == CityBannerPopup.InviteCode) {
 						if (!GlobalConfig.IsUnderInspection && !GlobalConfig.HideInviteButton) {
 							models.Add(new CityBannerModel(entry));
 						} 

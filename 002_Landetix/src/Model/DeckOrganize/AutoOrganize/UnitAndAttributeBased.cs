@@ -59,7 +59,7 @@ namespace Landetix.Model.DeckOrganize.AutoOrganize
 		public System.Collections.IEnumerator AutoOrganize (IDeck<TmpSpecialFeatureUserDeckUnitModel, IOrganizedSpecialFeatureUserCharacter, ISpecialFeatureUserCharacter> deck, IList<ISpecialFeatureUserCharacter> characters, uint allowedCost)
 		{
 			var usedJobs = new Dictionary<uint, bool>();	
-			var units = deck.GetUnits();
+			var units = deck.DeckUnits;
 			var unitFinished = new Dictionary<byte, bool>();
 			
 			foreach (var unit in units) {
