@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Character.Trait;
-using SkillParameter = Landetix.Model.Character.Kizuna.SkillInfo.Parameter;
 
 namespace Landetix.Model.Battle
 {

@@ -1,5 +1,4 @@
 using System;
-using SkillParameter = Landetix.Model.Character.Kizuna.SkillInfo.Parameter;
 
 namespace Landetix.Model.Battle
 {

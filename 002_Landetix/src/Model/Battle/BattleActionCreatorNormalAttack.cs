@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Landetix.Model.Character;
-using BufParam = Landetix.Model.Character.Buf.BufInfo.Parameter;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Character.Trait;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Landetix.Model.Character.Trait;
 
 namespace Landetix.Model.Battle
 {

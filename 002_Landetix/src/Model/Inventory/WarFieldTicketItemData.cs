@@ -4,7 +4,7 @@ using System.IO;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using Landetix.Exceptions;
-using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path;
 using Landetix.Model.Inventory;
 using UnityEngine;
 using Path = Landetix.Library.Resource.Path;

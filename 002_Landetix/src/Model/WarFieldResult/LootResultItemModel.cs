@@ -1,4 +1,4 @@
-using Landetix.Dao.MasterData.LootMasterEntry;
+using static Landetix.Dao.MasterData.LootMasterEntry;
 using Landetix.Model.Inventory;
 
 namespace Landetix.Model.WarFieldResult
