@@ -1,5 +1,7 @@
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
+using TeldaRel;
 using TeldaRel.Scene;
 using UnityEngine;
 using Xunit;
@@ -74,6 +76,52 @@ namespace Landetix.Tests
             Assert.Equal("Title", Application.loadedLevelName);
             Assert.Same(param, SceneSwitcher.GetAndDestroyParam<SceneParam>());
             Assert.Null(SceneSwitcher.GetAndDestroyParam<SceneParam>());
+        }
+            [Fact]
+        public void SoundBankLoadsPlaysAndUnloadsThroughTheAudioProject()
+        {
+            PlayerLoop.Reset();
+            var audio = Singleton<DeALAudio>.Instance;
+
+            audio.LoadBank("CommonUiTestSE");
+            PlayerLoop.Run(10);
+            Assert.True(audio.IsBankLoaded("CommonUiTestSE"));
+            Assert.NotNull(audio.Play("CommonUiTestSE", "Okay"));
+
+            audio.UnloadBank("CommonUiTestSE");
+            Assert.False(audio.IsBankLoaded("CommonUiTestSE"));
+            Assert.False(audio.IsBankLoaded("NeverLoaded"));
+        }
+
+        [Fact]
+        public void AsynchronousResourceRequestsWaitWhileLoadingIsSuspendedAndAreDroppedWithTheQueue()
+        {
+            PlayerLoop.Reset();
+            var manager = Singleton<CachedResourceManager>.Instance;
+            var cache = manager.ResourceCache;
+            cache.SetResouce("Texts/Kept.json", "kept");
+            int calls = 0;
+
+            manager.SuspendLoading();
+            cache.GetResourceAsync<object>("Textures/Waiting.png", _ => calls++);
+            PlayerLoop.Step();
+            Assert.Equal(0, calls);
+            manager.ResumeLoading();
+            PlayerLoop.Step();
+            Assert.Equal(1, calls);
+
+            manager.SuspendLoading();
+            cache.GetResourceAsync<object>("Textures/Dropped.png", _ => calls++);
+            manager.DisposeAllQueue();
+            manager.ResumeLoading();
+            PlayerLoop.Step();
+            Assert.Equal(1, calls);
+
+            string kept = null;
+            cache.GetResourceAsync<string>("Texts/Kept.json", r => kept = r);
+            Assert.Equal("kept", kept);
+            manager.DisposeResource("Texts/Kept.json");
+            Assert.False(cache.HasCacheOf("Texts/Kept.json"));
         }
     }
 }

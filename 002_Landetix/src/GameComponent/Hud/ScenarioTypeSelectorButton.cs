@@ -1,6 +1,5 @@
 using Landetix.GameComponent.Tutorial;
 using UnityEngine;
-using UIButton = UIButton;
 
 namespace Landetix.GameComponent.Hud
 {
