@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Landetix.GameComponent.Common.Sound;
 using TeldaRel.DeAL;
-using Landetix.GameComponent.Card;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Common;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Landetix.GameComponent.RankMatch;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.RankMatch;
-using Landetix.Model.GameMaster;
 using Landetix.Dao.ImmutableDao;
 
 namespace Landetix.GameComponent.RankMatch {

@@ -6,7 +6,6 @@ using UnityEngine;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
-using Landetix.Library.Log;
 using TeldaRel.Localize;
 
 namespace Landetix.GameComponent.RankMatch

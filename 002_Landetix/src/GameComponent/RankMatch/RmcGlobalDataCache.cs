@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 using Landetix.Model;
 using Landetix.Model.RankMatch;
-using Landetix.Model.MatchingTable.Dao;
 using Landetix.Library.Resource;
-using Landetix.Library.Log;
 using TeldaRel.Localize;
 using Landetix.GameComponent;
 

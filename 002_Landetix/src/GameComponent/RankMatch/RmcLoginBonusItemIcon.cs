@@ -7,7 +7,6 @@ using Landetix.Model.Inventory;
 using Landetix.Model.Unit;
 
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Unit;
 using Landetix.GameComponent.Common.UI;
 using TeldaRel.Localize;
 using Landetix.Model.RankMatch;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Landetix.Model.RankMatch;
 using Landetix.Library.Resource;
 using Landetix.Library;
-using Landetix.Common.Extension;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;

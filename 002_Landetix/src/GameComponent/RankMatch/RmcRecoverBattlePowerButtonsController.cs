@@ -5,7 +5,6 @@ using Landetix.Library;
 using Landetix.Model;
 using Landetix.Model.RankMatch;
 using UnityEngine;
-using DxLibrary;
 
 namespace Landetix.GameComponent.RankMatch
 {

@@ -9,7 +9,6 @@ using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using Landetix.Dao.ImmutableDao;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.StateMachine;
 using Landetix.Model;
 using Landetix.Model.RankMatch;
 using Landetix.Model.SceneParameter;

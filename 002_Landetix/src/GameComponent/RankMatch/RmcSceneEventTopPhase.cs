@@ -13,7 +13,6 @@ using Landetix.Model.RankMatch;
 using Landetix.Model.Tutorial;
 using Landetix.GameComponent.RankMatch;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Input;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
 

@@ -1,10 +1,7 @@
-using Landetix.Battle.DataStructure;
 using Landetix.GameComponent.Battle;
 using UnityEngine;
 using UI;
 using Landetix.GameComponent.Common;
-using Landetix.Battle.LiveData;
-using SplineBullet;
 using Landetix.Library.Extension;
 using Landetix.GameComponent.Common.Sound;
 using TeldaRel;

@@ -10,7 +10,6 @@ using Landetix.Model;
 using Landetix.Model.Deck;
 using Landetix.Model.RankMatch;
 using UnityEngine;
-using DxLibrary;
 using Landetix.Model.SceneParameter;
 
 namespace Landetix.GameComponent.RankMatch

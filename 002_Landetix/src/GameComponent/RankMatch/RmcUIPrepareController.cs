@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.Common;
-using Landetix.Gameparameter.RankMatch;
 using Landetix.Library;
 using Landetix.Library.Audio;
 using Landetix.Library.Resource;

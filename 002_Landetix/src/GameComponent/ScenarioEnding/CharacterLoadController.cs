@@ -1,10 +1,7 @@
-using Landetix.GameComponent.Common.Extensions;
 using Landetix.Library.Resource;
 using UnityEngine;
 using Landetix.Model.ScenarioEnding;
 using Landetix.GameComponent.Common;
-using Landetix.Library.Resource.Loader;
-using Landetix.Library.Assert;
 
 namespace Landetix.GameComponent.ScenarioEnding
 {

@@ -1,6 +1,5 @@
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Common.Extensions;
 using Landetix.Library.Resource;
 using System.Collections;
 using System.Collections.Generic;

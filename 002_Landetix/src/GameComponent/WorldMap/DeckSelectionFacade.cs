@@ -19,7 +19,6 @@ using Landetix.Model.SceneParameter;
 using Landetix.GameComponent.CharacterDetail;
 using Landetix.Model.Character;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Scenario.Part;
 using Landetix.Dao.MasterData;
 using Landetix.Library;
 using Landetix.Model.ChallengeWarField;

@@ -6,7 +6,6 @@ using Landetix.Model.WorldMap.RewardDetail;
 using Landetix.GameComponent.WorldMap.RewardDetail;
 using Landetix.Model.WarField;
 using Landetix.GameComponent.WorldMap.EnemyUnitsDetail;
-using Landetix.Model.WarField.EnemyUnitsDetail;
 using Landetix.GameComponent.Deck.Controller;
 using Landetix.GameComponent.Friend;
 using Landetix.Model.Deck;

@@ -10,7 +10,6 @@ using Landetix.Events.Ranking;
 using TeldaRel.Scene;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.WorldMap.TopPage.EventBanner;
 
 namespace Landetix.GameComponent.WorldMap
 {

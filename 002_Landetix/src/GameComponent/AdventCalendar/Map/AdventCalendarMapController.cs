@@ -6,7 +6,6 @@ using TeldaRel.Touch;
 using Landetix.GameComponent.AdventCalendar.Popup;
 using Landetix.GameComponent.AdventCalendar.State;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Popup;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.AdventCalendar;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Landetix.WebAPI.Response;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.ChallengeWarField.Model;

@@ -1,17 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DefineData;
 using Landetix.GameComponent;
-using Landetix.GameComponent.AssetHandling;
-using Landetix.GameComponent.Battle.UI;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Item;
-using Landetix.Model.Pvp.Value.User.Data;
-using Landetix.Resource;
 using UnityEngine;
 using TeldaRel.Scene;
 using TeldaRel;

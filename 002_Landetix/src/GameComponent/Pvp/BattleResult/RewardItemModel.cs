@@ -1,7 +1,5 @@
-using Landetix.Context.Reward;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Inventory;
-using Landetix.Model.Reward;
 
 namespace Landetix.GameComponent.Pvp.BattleResult
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DefineData;
 using TeldaRel.Localize;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Common;

@@ -1,13 +1,9 @@
 using System;
 using System.Collections;
 using TeldaRel;
-using Landetix.Facade.Paramater;
-using Landetix.GameComponent.Battle.Sound;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Pvp.Model;
-using Landetix.GameComponent.Pvp.Model.Raid;
 using Landetix.GameComponent.Sound;
-using Landetix.Resource;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Pvp.Controller

@@ -1,8 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TeldaRel.Actor;
-using TeldaRel.Extensions.System;
-using Landetix.Model.AssetBundle;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Pvp.Model;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TeldaRel.Actor;
 
 namespace Landetix.GameComponent.Pvp.Controller {
 	public class PvpCharacterAttributeController : GameBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TeldaRel.Actor;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using TeldaRel.Actor;
-using TeldaRel.Extensions.System;
 using Landetix.Model.Character;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.CharacterDetail;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TeldaRel.Actor;
 using Landetix.Model.Character;
 using Landetix.GameComponent.Pvp.Model;
 

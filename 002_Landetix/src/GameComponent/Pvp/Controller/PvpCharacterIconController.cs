@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TeldaRel.Actor;
 using Landetix.Library.Resource;
 using Landetix.Model.Character;
-using Landetix.Model.AssetBundle;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.CharacterDetail;

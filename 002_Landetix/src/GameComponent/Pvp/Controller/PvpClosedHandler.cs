@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TeldaRel.Actor;
 using Landetix.Library.Boumaru;
 using Landetix.GameComponent.Pvp.Model;
 using Landetix.GameComponent.Common;

@@ -1,5 +1,4 @@
 using System;
-using Landetix.Boundary.Boumaru;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Pvp.Model;
 using Landetix.Library.Boumaru;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Pvp.Model;
-using TeldaRel.Audio;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Pvp.Controller

@@ -5,6 +5,7 @@ using System;
 
 namespace Landetix.GameComponent.Pvp.Model
 {
+    using BattleResult = Landetix.Model.Battle.BattleResult;
     /// <summary>
     /// Drives the ranked player-versus-player flow: choosing an opponent, spending battle power,
     /// the battle, the result, the battle log and deck picking. The bool methods report whether the

@@ -6,8 +6,6 @@ using Landetix.Events.Common.UserEventData;
 using Landetix.Events.Common.UserEventResultData;
 using Landetix.Model;
 using Landetix.Model.Ranking;
-using Landetix.Persistence;
-using TeldaRel.HadoopLogs;
 using Landetix.HadoopLogs;
 using Landetix.GameComponent.Pvp.Model.HadoopLog;
 

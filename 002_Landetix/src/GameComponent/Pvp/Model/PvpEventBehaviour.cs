@@ -1,14 +1,10 @@
 using TeldaRel;
-using TeldaRel.ResourceManager;
 using TeldaRel.Transaction;
-using Landetix.Constants.Specifications.StaticScheme;
 using Landetix.Events.Common;
 using Landetix.Events.Common.UserEventData;
 using Landetix.Events.Common.UserEventResultData;
 using Landetix.Events.Ranking;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.ModalWindow;
-using Landetix.GameComponent.Common.TransactionHandler;
 using Landetix.GameComponent.Pvp.Model.HadoopLog;
 using Landetix.HadoopLogs;
 using Landetix.Model;
@@ -17,11 +13,6 @@ using Landetix.Model.Character;
 using Landetix.Model.Deck;
 using Landetix.Model.DeckUnit;
 using Landetix.Model.SceneParameter;
-using Landetix.StaticDataLoader.Base.StaticData.SpecDataInterface;
-using Landetix.StaticDataLoader.Special.StaticData;
-using Landetix.StaticDataLoader.Special.StaticData.PvpLaunchTextDataHandler;
-using Landetix.StaticDataLoader.Special.StaticData.PvpResultTextDataHandler;
-using Sakasho.Client;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,6 +20,7 @@ using UnityEngine;
 
 namespace Landetix.GameComponent.Pvp.Model
 {
+	using BattleResult = Landetix.Model.Battle.BattleResult;
 	public class PvpEventBehaviour : GameBehaviour, IPvpBehaviour
 	{
 		private IPvpUser user;

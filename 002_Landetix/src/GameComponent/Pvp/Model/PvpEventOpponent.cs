@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Miscellaneous;
 using Landetix.Dao.MasterData;
 
 namespace Landetix.GameComponent.Pvp.Model

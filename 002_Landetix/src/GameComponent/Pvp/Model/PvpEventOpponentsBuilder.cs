@@ -8,14 +8,11 @@ using Landetix.Dao;
 using Landetix.Dao.PlayerData;
 using Landetix.Events.Common.UserEventData;
 using TeldaRel.Transaction;
-using Landetix.Transaction;
 using Landetix.Common;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Events.Common.UserEventResultData;
-using Landetix.GameComponent.CommonParts;
 using Landetix.GameComponent.Pvp.Model;
 using Landetix.Model.City;
-using Landetix.Model.City.CityModel;
 using Landetix.Model.Pvp;
 
 namespace Landetix.GameComponent.Pvp.Model

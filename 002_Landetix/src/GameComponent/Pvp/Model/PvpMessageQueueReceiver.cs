@@ -1,8 +1,6 @@
 using TeldaRel.Transaction;
-using MessagePackData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.PlayerData;
-using Landetix.GameComponent.BoumaruApi;
 using Landetix.Model;
 using Landetix.TransactionObject;
 using System;

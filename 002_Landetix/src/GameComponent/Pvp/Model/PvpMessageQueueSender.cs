@@ -1,6 +1,4 @@
 using TeldaRel.Transaction;
-using MessagePackData;
-using Landetix.GameComponent.BoumaruApi;
 using Landetix.TransactionObject;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Events.Common.UserEventResultData;
 using Landetix.Library.Boumaru.Transaction;
 using Landetix.Model;
-using Landetix.Model.Option;
 using Landetix.Model.Pvp;
 using Landetix.TransactionObject;
 using System;

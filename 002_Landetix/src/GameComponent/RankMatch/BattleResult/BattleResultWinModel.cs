@@ -1,6 +1,5 @@
 namespace Landetix.GameComponent.RankMatch.BattleResult
 {
-	using Landetix.Library.DrawUI;
 	using Landetix.Model.RankMatch;
 	
 	/// <summary>

@@ -1,22 +1,15 @@
 using Landetix.Library;
-using Landetix.Library.Sound;
 using Landetix.Library.Resource;
-using Landetix.Library.Network.API;
-using Landetix.Library.WorldMap;
 using Landetix.Model;
-using Landetix.Model.Context;
 using Landetix.Model.WorldMap;
 using Landetix.Utility;
-using Landetix.GameComponent.PlayerLevel;
 using Landetix.GameComponent.WorldMap.RewardDetail;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.Window;
-using Landetix.GameComponent.Common.Navigation;
 
-using SakashoAPI.Json;
 
 using System;
 using System.Collections;

@@ -1,11 +1,6 @@
-using Landetix.Library.WorldMap;
 using Landetix.Library.Resource;
 using Landetix.Model.WorldMap;
-using Landetix.Model.Context;
-using Landetix.GameComponent.PlayerLevel;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.UXKit;
-using Landetix.GameComponent.Common.Notification;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Hud;
 using System.Collections;

@@ -1,8 +1,5 @@
 using Landetix.Model.WorldMap;
-using Landetix.Model.Context;
 using Landetix.Utility;
-using Landetix.GameComponent.Common.UXKit;
-using Suits.Collection;
 
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using Landetix.Model.WorldMap.RewardDetail;
-using Landetix.GameComponent.Common.UXKit;
-using Landetix.GameComponent.Equipment.ViewBuilder;
 using Landetix.GameComponent.Hud;
 
 using System;

@@ -5,7 +5,6 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Item;
 using Landetix.Model.WorldMap.RewardDetail;
-using Landetix.Model.Domain;
 
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Landetix.GameComponent.Common;
 using Landetix.Model.Item;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Model.Domain;
 
 /// <summary>
 /// 戦場放浪記戦場報酬ビュー　

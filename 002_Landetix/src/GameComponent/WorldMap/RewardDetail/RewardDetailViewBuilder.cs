@@ -2,15 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Landetix.Model.EventStage;
-using Landetix.Model.EventStage.RewardDetail;
 using Landetix.Model.Item;
-using Landetix.Model.WarField.RewardDetail;
 using Landetix.Model.WorldMap.RewardDetail;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Util;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.GeneralView;
 
 namespace Landetix.GameComponent.WorldMap.RewardDetail {
     /// <summary>

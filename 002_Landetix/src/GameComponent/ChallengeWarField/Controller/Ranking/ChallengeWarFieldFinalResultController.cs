@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using TeldaRel.Transaction;
-using TeldaRel.Transaction.DataSource;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.ChallengeWarField.Model;

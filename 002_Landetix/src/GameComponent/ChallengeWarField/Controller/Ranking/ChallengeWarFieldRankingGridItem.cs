@@ -11,12 +11,10 @@ using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common.UI;
 
 using Landetix.GameComponent.ChallengeWarField.Controller;
-using Landetix.GameComponent.ChallengeWarField.Model.Rule;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Friend;
 using Landetix.Library;
 using Landetix.Model.Inventory;
-using Landetix.Serialize.SakashoAPI;
 
 namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
 {

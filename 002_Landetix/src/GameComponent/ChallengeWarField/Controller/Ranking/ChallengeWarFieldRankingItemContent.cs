@@ -10,9 +10,7 @@ using Landetix.Library;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Inventory;
 using Landetix.GameComponent.Friend;
-using Landetix.GameComponent.FriendRequest;
 using Landetix.GameComponent.ChallengeWarField.Controller;
-using Landetix.GameComponent.ChallengeWarField.Model.Rule;
 
 namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
 {

@@ -1,5 +1,4 @@
 using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
-using Landetix.Serialize.SakashoAPI;
 
 namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
 {

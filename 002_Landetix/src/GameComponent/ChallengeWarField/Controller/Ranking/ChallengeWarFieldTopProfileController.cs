@@ -6,7 +6,6 @@ using UnityEngine;
 using TeldaRel.Transaction;
 
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Friend.Controller.ButtonStepChange;
 using Landetix.GameComponent.Profile;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.Character.Trait;

@@ -13,8 +13,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Model;
 using Landetix.Model.Character;
 using Landetix.Model.Inventory;
-using Landetix.Model.Loot;
-using Landetix.Model.Page;
 using Landetix.Model.WarField.Loot;
 using Landetix.Model.WarFieldResult;
 using Landetix.GameComponent.CharacterDetail;

@@ -3,7 +3,6 @@ using System.Collections;
 using TeldaRel;
 using TeldaRel.Scene;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.ModalMenu;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;

@@ -1,6 +1,5 @@
 using TeldaRel;
 using TeldaRel.Scene;
-using Landetix.GameComponent.ChallengeWarField.Model.Calc;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.WarField.Controller.Chain;

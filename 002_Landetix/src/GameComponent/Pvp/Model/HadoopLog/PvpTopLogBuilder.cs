@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Landetix.Events.Common.UserEventData;
 using Landetix.HadoopLogs;
-using Landetix.IoCServices;
 
 namespace Landetix.GameComponent.Pvp.Model.HadoopLog
 {
