@@ -278,6 +278,8 @@ namespace Landetix.Tests
             PlayerLoop.Reset();
             SakashoServer.Install();
             SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
             const string tickets = "Landetix.Dao.PlayerData.UserGachaTicketInventoryData";
             var logged = new List<Exception>();
 
