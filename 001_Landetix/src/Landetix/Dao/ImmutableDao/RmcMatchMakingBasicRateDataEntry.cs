@@ -15,9 +15,12 @@ namespace Landetix.Dao.ImmutableDao
 
 		public uint BasicRate { get; private set; }
 
+		public uint Grade { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Grade = Convert.ToUInt32(dict["grade"]);
 			BasicRate = Convert.ToUInt32(dict["basic_rate"]);
 		}
 	}

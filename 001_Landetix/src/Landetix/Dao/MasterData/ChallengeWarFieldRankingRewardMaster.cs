@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldRankingRewardMaster(IList list) : base(list) {}
 		public ChallengeWarFieldRankingRewardMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<ChallengeWarFieldRankingRewardMasterEntry> FindAllByGroupID(uint groupID)
+		{
+			return GetAllMatchedEntry<ChallengeWarFieldRankingRewardMasterEntry>(e => e.GroupID == groupID);
+		}
+}
 }

@@ -17,9 +17,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint TrophyID { get; private set; }
 
+		public string RankingScoreKey { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			RankingScoreKey = dict["ranking_score_key"].ToString();
 			Score = Convert.ToInt32(dict["score"]);
 			TrophyID = Convert.ToUInt32(dict["trophy_id"]);
 		}

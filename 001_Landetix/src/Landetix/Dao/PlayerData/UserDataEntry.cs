@@ -119,9 +119,20 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
+		public float BattlePowerExcessValue { get; set; }
+
+		public long BattlePowerReferencePointTime { get; set; }
+
+		public bool Clone()
+		{
+			throw new NotImplementedException();
+		}
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			BattlePowerExcessValue = Convert.ToSingle(dict["battle_power_excess_value"]);
+			BattlePowerReferencePointTime = Convert.ToInt64(dict["battle_power_reference_point_time"]);
 			BeforeCurrentDeckID = Convert.ToByte(dict["before_current_deck_id"]);
 			CharacterCurrentCharacterTypeID = Convert.ToUInt32(dict["character_current_character_type_id"]);
 			CharacterExp = Convert.ToUInt32(dict["character_exp"]);

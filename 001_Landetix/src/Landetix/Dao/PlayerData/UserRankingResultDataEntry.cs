@@ -19,9 +19,12 @@ namespace Landetix.Dao.PlayerData
 
 		public Landetix.Dao.PlayerData.UserRankingRankStatusType? Status { get; set; }
 
+		public string Key { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Key = dict["key"].ToString();
 			IsClaimed = Convert.ToBoolean(dict["is_claimed"]);
 			Rank = Convert.ToInt32(dict["rank"]);
 		}

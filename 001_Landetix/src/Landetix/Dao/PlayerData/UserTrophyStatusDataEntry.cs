@@ -13,9 +13,12 @@ namespace Landetix.Dao.PlayerData
 
 		public UserTrophyStatusDataEntry(IDictionary dict) : base(dict) {}
 
+		public bool IsInitialized { get; set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			IsInitialized = Convert.ToBoolean(dict["is_initialized"]);
 		}
 	}
 }

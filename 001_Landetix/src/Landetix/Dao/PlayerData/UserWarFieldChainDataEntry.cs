@@ -91,5 +91,13 @@ namespace Landetix.Dao.PlayerData
 			Defeat,
 			failed
 		}
+	
+		public enum StatusType
+		{
+			FINISHED,
+			Playing,
+			Ready,
+			After
+		}
 	}
 }

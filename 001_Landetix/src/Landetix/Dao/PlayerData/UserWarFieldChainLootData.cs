@@ -12,5 +12,7 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldChainLootData(IList list) : base(list) {}
 		public UserWarFieldChainLootData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+}
 }

@@ -17,5 +17,7 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
-	}
+	
+
+}
 }

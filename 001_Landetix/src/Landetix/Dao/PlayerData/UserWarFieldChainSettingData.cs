@@ -12,5 +12,7 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldChainSettingData(IList list) : base(list) {}
 		public UserWarFieldChainSettingData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+}
 }
