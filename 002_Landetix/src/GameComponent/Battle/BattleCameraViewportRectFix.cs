@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using TeldaRel.CameraController;
 
 namespace Landetix.GameComponent.Battle {
     /// <summary>

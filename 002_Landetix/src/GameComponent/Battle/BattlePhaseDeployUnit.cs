@@ -1,7 +1,6 @@
 namespace Landetix.GameComponent.Battle {
     using TeldaRel;
     using TeldaRel.DeAL;
-    using TeldaRel.MileVex;
     using static Landetix.Dao.MasterData.TutorialProcess;
     using Landetix.GameComponent.Common;
     using Landetix.GameComponent.Common.Sound;

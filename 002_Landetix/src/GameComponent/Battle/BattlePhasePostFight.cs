@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TeldaRel.Sequence;
 using UnityEngine;
 using DNCommon.Definitions;
 using Landetix.Model.Battle;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TeldaRel.Sequence;
 using Landetix.Model.Battle;
 using static Landetix.Dao.MasterData.TutorialProcess;
 

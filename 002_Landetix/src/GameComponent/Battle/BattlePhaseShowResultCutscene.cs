@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TeldaRel.Sequence;
 using TeldaRel.Transaction;
 using DNUnityExtension;
 using static Landetix.Dao.MasterData.TutorialProcess;

@@ -2,7 +2,6 @@ using UnityEngine;
 using TeldaRel.DeAL;
 using System;
 using Landetix.Model.Battle;
-using Holoville.HOTween;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using Landetix.DnSys.API;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using TeldaRel.FrameWork;
 using TeldaRel.Transaction;
 
 namespace Landetix.GameComponent.CharacterDetail

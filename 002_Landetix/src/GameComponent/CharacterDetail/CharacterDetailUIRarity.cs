@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TeldaRel.FrameWork;
 using UnityEngine;
 
 namespace Landetix.GameComponent.CharacterDetail

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using TeldaRel.DeOL;
 using Landetix.Model.Character;
 using Landetix.GameComponent.Common;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
-using TeldaRel.CameraController;
 using TeldaRel.Touch;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BridaFen.WebViewPlus.Ui;
-using TeldaRel.AppStore;
 using TeldaRel.Transaction;
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.Common;

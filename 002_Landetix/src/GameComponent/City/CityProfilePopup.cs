@@ -4,7 +4,6 @@ using UnityEngine;
 using TeldaRel;
 using TeldaRel.Localize;
 using TeldaRel.Transaction;
-using TeldaRel.Util;
 
 using Landetix.Model;
 using Landetix.Model.City;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using TeldaRel;
-using TeldaRel.Key;
 using TeldaRel.Scene;
 using Landetix.Model;
 using Landetix.Model.Utility;

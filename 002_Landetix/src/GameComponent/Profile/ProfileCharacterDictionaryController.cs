@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using TeldaRel;
-using TeldaRel.Key;
 using TeldaRel.Scene;
-using TeldaRel.Scene.Popup;
 using DnCore.Util;
 using Landetix.Model;
 using Landetix.Model.Utility;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TeldaRel;
-using TeldaRel.Key;
 using TeldaRel.Scene;
 using Landetix.Model;
 using Landetix.Model.Utility;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
-using TeldaRel.Key;
 using TeldaRel.Scene;
 using TeldaRel.Localize;
 using Landetix.Model;

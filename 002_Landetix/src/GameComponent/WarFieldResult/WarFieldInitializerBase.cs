@@ -19,10 +19,8 @@ using Landetix.Model.WarField.Loot;
 using Landetix.Model.WarFieldResult;
 using UnityEngine;
 using TeldaRel;
-using TeldaRel.Utility;
 using TeldaRel.Transaction;
 using TeldaRel.Scene;
-using TeldaRel.Resource;
 
 namespace Landetix.GameComponent.WarFieldResult
 {

@@ -4,7 +4,6 @@ namespace Landetix.GameComponent.CharacterEvolution.InnerScene
     using TeldaRel.DeAL;
     using TeldaRel.Localize;
     using TeldaRel.Scene;
-    using TeldaRel.TweenUtility;
     using MateAnimatorExt;
     using Landetix.Dao.MasterData;
     using Landetix.GameComponent.Character;

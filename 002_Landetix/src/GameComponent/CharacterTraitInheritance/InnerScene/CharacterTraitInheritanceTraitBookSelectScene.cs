@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TeldaRel.Scene;
 using MateAnimatorExt;
-using ModestTree;
 using Landetix.GameComponent.CharacterReinforce.InnerScene;
 using Landetix.GameComponent.CharacterTraitInheritance.Controller;
 using Landetix.GameComponent.Common.UI;

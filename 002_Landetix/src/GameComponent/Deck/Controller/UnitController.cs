@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TeldaRel.Helper;
 using Landetix.Helper;
 using Landetix.Library;
 using Landetix.Library.Resource;

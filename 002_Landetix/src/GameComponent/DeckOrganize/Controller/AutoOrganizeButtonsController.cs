@@ -4,7 +4,6 @@ using Landetix.Helper;
 using Landetix.Library;
 using Landetix.Library.Concurrent;
 using Landetix.Library.Resource;
-using TeldaRel.Helper;
 using TeldaRel.Localize;
 
 namespace Landetix.GameComponent.DeckOrganize.Controller {

@@ -1,4 +1,3 @@
-using TeldaRel.Helper;
 using TeldaRel.Localize;
 using Landetix.Controller;
 using Landetix.GameComponent.Common.Sound;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TeldaRel.Util;
 
 namespace Landetix.GameComponent.NPCWarField.BattleResult{
 	//勝利演出の文字＆フラッシュコントローラー担当クラス

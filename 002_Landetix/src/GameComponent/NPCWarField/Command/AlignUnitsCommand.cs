@@ -9,9 +9,7 @@ using Landetix.GameComponent.NPCWarField.Controller;
 using Landetix.Model.Item;
 using Landetix.Model.NPCWarField;
 using Landetix.Model.Item.ItemUseMasters;
-using TeldaRel.TextFileParsing;
 
-using TeldaRel.Util;
 
 
 using Quanedex.GuiComponent.Event;

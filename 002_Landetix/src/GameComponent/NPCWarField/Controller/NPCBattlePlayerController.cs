@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BridaFen.Sussex.SDELivesDefence.Core;
 using TeldaRel;
 using TeldaRel.DeAL;
 using Landetix.Dao.PlayerData;

@@ -1,4 +1,3 @@
-using TeldaRel.ResourceManagement;
 using UnityEngine;
 using Landetix.Dao.PlayerData;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using TeldaRel.Transaction;
-using TeldaRel.ResourceManagement;
 using TeldaRel.Touch;
 using Landetix.Dao.PlayerData;
 

@@ -1,4 +1,3 @@
-using TeldaRel.ResourceManagement;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

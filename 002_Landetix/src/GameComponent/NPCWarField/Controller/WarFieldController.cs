@@ -1,5 +1,4 @@
 using TeldaRel;
-using TeldaRel.CameraController;
 using TeldaRel.Scene;
 using System;
 using System.Collections;

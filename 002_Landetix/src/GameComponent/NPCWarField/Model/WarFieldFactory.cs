@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TeldaRel;
-using TeldaRel.Controller;
 using TeldaRel.Transaction;
 using Landetix.Command.Component;
 using Landetix.Command.WarField;

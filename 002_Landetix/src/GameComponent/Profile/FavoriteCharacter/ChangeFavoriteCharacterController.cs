@@ -1,5 +1,4 @@
 using TeldaRel.DeAL;
-using TeldaRel.DeAL.View;
 using TeldaRel.Scene;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Character.Controller;

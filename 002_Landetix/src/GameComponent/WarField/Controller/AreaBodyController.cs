@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMPro;
 using Ikuzo2Core.Database.Json;
 using Ikuzo2Core.EventDispatcher;
 using Landetix.GameComponent.WarField.Constants;

@@ -6,7 +6,6 @@ namespace Landetix.GameComponent.WarField.Controller
 	using UnityEngine;
 
 	using Sora;
-	using SakashoAPI;
 
 	using Landetix.GameComponent.Common;
 	using Landetix.GameComponent.WarField.Model;

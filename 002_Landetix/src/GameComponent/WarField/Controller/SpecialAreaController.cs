@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using TeldaRel.Profile;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.WarField.Model;
-using TeldaRel.DataCache;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

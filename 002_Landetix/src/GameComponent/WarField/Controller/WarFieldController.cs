@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TeldaRel.CameraController;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.UI;

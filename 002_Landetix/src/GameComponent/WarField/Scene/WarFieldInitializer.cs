@@ -12,10 +12,8 @@ using Landetix.Model.Friend;
 using Landetix.Model.WarField.Loot;
 using UnityEngine;
 using TeldaRel;
-using TeldaRel.Utility;
 using TeldaRel.Transaction;
 using TeldaRel.Scene;
-using TeldaRel.Resource;
 
 namespace Landetix.GameComponent.WarField.Scene
 {

@@ -15,7 +15,6 @@ using Landetix.Model.Friend;
 using Landetix.Model.WarField.Loot;
 using UnityEngine;
 using TeldaRel;
-using TeldaRel.Utility;
 using TeldaRel.Transaction;
 
 namespace Landetix.GameComponent.WarField.Scene

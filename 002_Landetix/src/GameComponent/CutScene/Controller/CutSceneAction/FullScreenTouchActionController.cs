@@ -3,8 +3,6 @@ using Landetix.GameComponent.Common.UI;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using BridaFen.Another.ScenarioScript.Interpreter;
-using BridaFen.Another.ScenarioScript.Model;
 using Landetix.GameComponent.Common.Kaisyaku;
 using Landetix.Model.CutScene;
 

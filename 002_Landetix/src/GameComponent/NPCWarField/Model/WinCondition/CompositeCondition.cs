@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TeldaRel.Sound;
 using Landetix.Command.Sound;
 using Landetix.GameComponent.WarField.Event;
 

@@ -1,4 +1,3 @@
-using TeldaRel.Controller;
 using UnityEngine;
 
 namespace Landetix.GameComponent.NPCWarField.Model.WinCondition

@@ -1,6 +1,5 @@
 using TeldaRel.Transaction;
 using Landetix.Camelot;
-using UniLinq;
 
 namespace Landetix.GameComponent.WarField.Model.Setting
 {
