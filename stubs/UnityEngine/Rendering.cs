@@ -28,7 +28,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<int, object> properties = new Dictionary<int, object>();
-        readonly HashSet<string> keywords = new HashSet<string>();
         int m_RenderQueue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
@@ -39,7 +38,6 @@ namespace UnityEngine
             name = source.name;
             m_RenderQueue = source.m_RenderQueue;
             foreach (var p in source.properties) properties[p.Key] = p.Value;
-            keywords.UnionWith(source.keywords);
         }
 
         public Shader shader { get; set; }
@@ -47,7 +45,6 @@ namespace UnityEngine
 
         // Readies the pass for drawing on the device: with none, nothing is drawn, and it answers false.
         public bool SetPass(int pass) => false;
-        public string[] shaderKeywords { get => new List<string>(keywords).ToArray(); set { keywords.Clear(); keywords.UnionWith(value); } }
 
         public int renderQueue
         {
@@ -108,7 +105,10 @@ namespace UnityEngine
         public bool receiveShadows { get; set; } = true;
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        // The world-space box around what the renderer draws, in its own space.
+        public Bounds bounds => LocalBounds.ToWorld(transform);
+
+        internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.zero);
 
         public Material sharedMaterial
         {
@@ -144,18 +144,24 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer { }
+    public class MeshRenderer : Renderer
+    {
+        internal override Bounds LocalBounds => GetComponent<MeshFilter>()?.sharedMesh?.bounds ?? base.LocalBounds;
+    }
 
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
+
+        internal override Bounds LocalBounds => sharedMesh != null ? sharedMesh.bounds : base.LocalBounds;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
+
+        internal override Bounds LocalBounds => sprite != null ? sprite.bounds : base.LocalBounds;
     }
 
     public class Mesh : Object

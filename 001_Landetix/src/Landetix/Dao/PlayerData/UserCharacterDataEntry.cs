@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserCharacterDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserCharacterDataEntry : TeldaRel.Transaction.DaoEntry, IUserCharacterDataEntry
 	{
 		public UserCharacterDataEntry() {}
 
@@ -35,6 +35,36 @@ namespace Landetix.Dao.PlayerData
 
 		public IList<uint> MaturedCharacterTypeIDs { get; private set; } = new List<uint>();
 
+		public uint ActiveSkillLevel { get; set; }
+
+		public bool IsEvolved { get; set; }
+
+		public bool IsProtected { get; set; }
+
+		public bool IsDisposed { get; private set; }
+
+		public uint CurrentCharacterTypeID { get; set; }
+
+		public uint LastMaturingCharacterTypeID { get; set; }
+
+		public uint CharacterTypeMaturity { get; set; }
+
+		/// <summary>
+		/// The trait inherited into each slot; a slot set to null holds no trait.
+		/// </summary>
+		public Dictionary<uint, uint?> InheritedTraits { get; private set; } = new Dictionary<uint, uint?>();
+
+		public void SetInheritedTrait(uint slotID, uint? traitID)
+		{
+			InheritedTraits[slotID] = traitID;
+		}
+
+		public uint? GetInheritedTrait(uint slotID)
+		{
+			uint? traitID;
+			return InheritedTraits.TryGetValue(slotID, out traitID) ? traitID : null;
+		}
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
@@ -44,6 +74,20 @@ namespace Landetix.Dao.PlayerData
 			IsNew = Convert.ToBoolean(dict["is_new"]);
 			LimitBreakLevel = Convert.ToUInt32(dict["limit_break_level"]);
 			Luck = Convert.ToUInt32(dict["luck"]);
+			ActiveSkillLevel = Convert.ToUInt32(dict["active_skill_level"]);
+			IsEvolved = Convert.ToBoolean(dict["is_evolved"]);
+			IsProtected = Convert.ToBoolean(dict["is_protected"]);
+			IsDisposed = Convert.ToBoolean(dict["is_disposed"]);
+			CurrentCharacterTypeID = Convert.ToUInt32(dict["current_character_type_id"]);
+			LastMaturingCharacterTypeID = Convert.ToUInt32(dict["last_maturing_character_type_id"]);
+			CharacterTypeMaturity = Convert.ToUInt32(dict["character_type_maturity"]);
+			if (dict["matured_character_type_ids"] is IList)
+			{
+				foreach (object characterTypeID in (IList)dict["matured_character_type_ids"])
+				{
+					AddMaturedCharacterType(Convert.ToUInt32(characterTypeID));
+				}
+			}
 		}
 	}
 }
