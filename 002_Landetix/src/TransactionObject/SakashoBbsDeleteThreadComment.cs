@@ -1,6 +1,7 @@
 using UnityEngine;
 using Json = System.Collections;
 using TeldaRel.Transaction;
+using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Model.Bbs;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Json = System.Collections;
 
 using TeldaRel.Transaction;
+using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.MasterData;
 using Landetix.Model;

@@ -3,6 +3,7 @@ using System.Collections;
 using Json = System.Collections;
 
 using TeldaRel.Transaction;
+using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MutableDao;
 
 namespace Landetix.TransactionObject

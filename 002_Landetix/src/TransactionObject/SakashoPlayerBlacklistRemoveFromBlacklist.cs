@@ -1,5 +1,6 @@
 using System;
 using TeldaRel.Transaction;
+using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MutableDao;
 using Landetix.Model;
 using Landetix.Model.Bbs;

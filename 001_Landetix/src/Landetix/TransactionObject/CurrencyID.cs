@@ -12,5 +12,10 @@ namespace Landetix.TransactionObject
         BoxGachaTicket = 103,
         TimeLimitedTicket = 104,
         BoxGachaTicket_2nd = 105,
+        // No currency set yet.
+        Unknown = 0,
+        // The same currencies under the names other callers give them.
+        GEM = Gem,
+        GACHA_TICKET = Ticket,
     }
 }

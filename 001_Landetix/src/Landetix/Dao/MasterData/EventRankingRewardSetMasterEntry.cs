@@ -15,9 +15,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint SetID { get; private set; }
 
+		public uint GiftID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			GiftID = Convert.ToUInt32(dict["gift_id"]);
 			SetID = Convert.ToUInt32(dict["set_id"]);
 		}
 	}

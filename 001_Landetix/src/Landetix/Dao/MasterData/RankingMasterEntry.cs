@@ -19,9 +19,15 @@ namespace Landetix.Dao.MasterData
 
 		public int EventID { get; private set; }
 
+		public long OpenedAt { get; private set; }
+
+		public long ClosedAt { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			ClosedAt = Convert.ToInt64(dict["closed_at"]);
+			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
 			Key = Convert.ToString(dict["key"]);
 			Mode = Convert.ToInt32(dict["mode"]);

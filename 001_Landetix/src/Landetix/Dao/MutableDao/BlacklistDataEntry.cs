@@ -14,6 +14,16 @@ namespace Landetix.Dao.MutableDao
 
 		public BlacklistDataEntry(IDictionary dict) : base(dict) {}
 
+		public BlacklistDataEntry(uint id, int playerID, string playerName, long createdAt)
+		{
+			ID = id;
+			PlayerID = playerID;
+			PlayerName = playerName;
+			CreatedAt = createdAt;
+		}
+
+		public long CreatedAt { get; private set; }
+
 		public int PlayerID { get; private set; }
 
 		public string PlayerName { get; private set; }
@@ -26,6 +36,7 @@ namespace Landetix.Dao.MutableDao
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			PlayerID = Convert.ToInt32(dict["player_id"]);
 			PlayerName = Convert.ToString(dict["player_name"]);
 		}

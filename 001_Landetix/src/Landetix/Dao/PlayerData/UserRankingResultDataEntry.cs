@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserRankingResultDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserRankingResultDataEntry : TeldaRel.Transaction.DaoEntry, IUserRankingRank
 	{
 		public UserRankingResultDataEntry() {}
 
@@ -19,7 +19,16 @@ namespace Landetix.Dao.PlayerData
 
 		public Landetix.Dao.PlayerData.UserRankingRankStatusType? Status { get; set; }
 
-		public string Key { get; private set; }
+		public string Key { get; set; }
+
+		/// <summary>
+		/// A rank with no status yet reads as zero through the interface.
+		/// </summary>
+		UserRankingRankStatusType IUserRankingRank.Status
+		{
+			get { return Status.GetValueOrDefault(); }
+			set { Status = value; }
+		}
 
 		public override void Init(IDictionary dict)
 		{
