@@ -17,5 +17,6 @@ namespace Landetix.TransactionObject
         // The same currencies under the names other callers give them.
         GEM = Gem,
         GACHA_TICKET = Ticket,
+        TIME_LIMITED_GACHA_TICKET = TimeLimitedTicket,
     }
 }

@@ -15,7 +15,7 @@ namespace Landetix.Dao.MasterData
 
 		public string Key { get; private set; }
 
-		public int Mode { get; private set; }
+		public RankingModeType Mode { get; private set; }
 
 		public int EventID { get; private set; }
 
@@ -30,7 +30,7 @@ namespace Landetix.Dao.MasterData
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
 			Key = Convert.ToString(dict["key"]);
-			Mode = Convert.ToInt32(dict["mode"]);
+			Mode = (RankingModeType)Convert.ToInt32(dict["mode"]);
 		}
 	}
 }

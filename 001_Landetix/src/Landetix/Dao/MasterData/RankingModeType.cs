@@ -8,6 +8,9 @@ namespace Landetix.Dao.MasterData
 		/// <summary>
 		/// 通常
 		/// </summary>
+		// The event has no ranking.
+		None = -1,
+
 		Default = 0,
 
 		/// <summary>
