@@ -109,6 +109,14 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
+
+        // From the near plane through the screen point: along the view for an orthographic camera, from the eye otherwise.
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 viewport = ScreenToViewportPoint(position);
+            Vector3 near = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, nearClipPlane));
+            return new Ray(near, orthographic ? transform.forward : near - transform.position);
+        }
     }
 
     public enum LightType

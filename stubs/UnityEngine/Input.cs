@@ -2,9 +2,20 @@
 // no finger is down and no key is pressed.
 namespace UnityEngine
 {
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
     public struct Touch
     {
+        public int fingerId { get; set; }
         public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode
