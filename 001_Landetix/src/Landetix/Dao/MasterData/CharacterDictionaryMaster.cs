@@ -12,5 +12,16 @@ namespace Landetix.Dao.MasterData
 		public CharacterDictionaryMaster(IList list) : base(list) {}
 		public CharacterDictionaryMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public CharacterDictionaryMasterEntry FindByCharacterID(uint characterID)
+		{
+			return GetFirstMatchedEntry<CharacterDictionaryMasterEntry>(e => e.CharacterID == characterID);
+		}
+
+		public List<CharacterDictionaryMasterEntry> FindByDictNo(uint dictNo)
+		{
+			return GetAllMatchedEntry<CharacterDictionaryMasterEntry>(e => e.DictNo == dictNo);
+		}
+}
 }

@@ -18,9 +18,12 @@ namespace Landetix.Dao.MutableDao
 
 		public uint ThreadOwnerID { get; private set; }
 
+		public int CommentsCount { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			CommentsCount = Convert.ToInt32(dict["comments_count"]);
 			ThreadID = Convert.ToUInt32(dict["thread_id"]);
 			ThreadOwnerID = Convert.ToUInt32(dict["thread_owner_id"]);
 		}

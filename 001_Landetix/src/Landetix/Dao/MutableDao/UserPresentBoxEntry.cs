@@ -24,9 +24,23 @@ namespace Landetix.Dao.MutableDao
 
 		public string Message { get; private set; }
 
+		public bool Clone()
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool IsReceived { get; private set; }
+
+		public void Receive()
+		{
+			IsReceived = true;
+		}
+
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			IsReceived = Convert.ToBoolean(dict["is_received"]);
 			CreatedAt = Convert.ToInt32(dict["created_at"]);
 			InventoryType = Convert.ToUInt32(dict["inventory_type"]);
 			ItemCount = Convert.ToUInt32(dict["item_count"]);

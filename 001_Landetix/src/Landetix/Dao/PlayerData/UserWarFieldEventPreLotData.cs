@@ -12,5 +12,7 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldEventPreLotData(IList list) : base(list) {}
 		public UserWarFieldEventPreLotData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+}
 }

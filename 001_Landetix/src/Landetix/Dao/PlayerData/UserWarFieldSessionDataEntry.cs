@@ -17,8 +17,6 @@ namespace Landetix.Dao.PlayerData
 
 		public int FinishStatus { get; set; }
 
-		public int FinishStatusType { get; private set; }
-
 		public List<Dictionary<string, object>> HelperCharacterDataList { get; set; }
 
 		public int Result { get; set; }
@@ -36,7 +34,6 @@ namespace Landetix.Dao.PlayerData
 			ID = Convert.ToUInt32(dict["id"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			FinishStatus = Convert.ToInt32(dict["finish_status"]);
-			FinishStatusType = Convert.ToInt32(dict["finish_status_type"]);
 			Result = Convert.ToInt32(dict["result"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
@@ -80,6 +77,35 @@ namespace Landetix.Dao.PlayerData
 			{
 				return (Helper)MemberwiseClone();
 			}
+		}
+	
+		public enum FinishStatusType
+		{
+			AlreadyCleared,
+			UnFinished,
+			RUNNING,
+			PLAY_OUT,
+			FriendEnabled,
+			Initial,
+			Discarded,
+			Finalizing,
+			Finalized,
+			UNFINISH,
+			FINISH,
+			None,
+			NotFinalized
+		}
+	
+		public enum ResultType
+		{
+			Unfinished,
+			Retired,
+			Win,
+			Lose,
+			ExitFromWarFiled,
+			RESULT_ABANDON,
+			None,
+			Timeout
 		}
 	}
 }
