@@ -1,6 +1,7 @@
 // Stand-in for the game engine (UnityEngine): the legacy animation component, its states and clips.
 // Nothing is posed here: each state keeps its play time, which runs with the game clock (Time.time)
 // while the state is playing, and a state that does not loop stops when its clip's length is reached.
+// A clip's events are sent to the GameObject's scripts as the play time passes them, frame by frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
