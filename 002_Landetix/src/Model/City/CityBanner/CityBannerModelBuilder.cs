@@ -62,7 +62,7 @@ namespace Landetix.Model.City.CityBanner
 						continue;
 					}
 					
-					if (entry.Scene == CityBannerScene.BeginnercGacha) {
+					if (entry.Scene == CityBannerScene.BeginnerGacha) {
 						if (IsBeginnerGachaOpening()) {
 							models.Add(new CityBannerModel(entry));
 						}
@@ -94,7 +94,7 @@ namespace Landetix.Model.City.CityBanner
 					List<CityBannerModel> gemBannerList = new List<CityBannerModel>();
 					List<CityBannerModel> otherBannerList = new List<CityBannerModel>();
 					models.ForEach(delegate(CityBannerModel cityBannerModel) {
-						if (cityBannerModel.Popup == CityBannerPopup.DiaSHop) {
+						if (cityBannerModel.Popup == CityBannerPopup.GemShop) {
 							gemBannerList.Add(cityBannerModel);
 						}
 						else {
@@ -113,7 +113,7 @@ namespace Landetix.Model.City.CityBanner
         private bool IsReinforcementScenarioOpening()
         {
             ScenarioMaster scenarioMaster = (ScenarioMaster)HeapManager.Get(typeof(ScenarioMaster).ToString());
-            List<ScenarioMasterEntry> scenarioMasterEntryList = scenarioMaster.GetByScenarioType(ScenarioTypeName.Event);
+            List<ScenarioMasterEntry> scenarioMasterEntryList = scenarioMaster.GetByScenarioType(ScenarioTypeName.ReinforcementScenario);
             if (scenarioMasterEntryList != null && scenarioMasterEntryList.Count > 0) {
                 // Divides the millisecond clock value by 1000 to get seconds for the time limit
                 // check.

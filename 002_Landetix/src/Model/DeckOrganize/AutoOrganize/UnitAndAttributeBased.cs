@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Model.Character;
 using Landetix.Model.Deck;
 using Landetix.Model.DeckCharacter;
@@ -84,7 +85,7 @@ namespace Landetix.Model.DeckOrganize.AutoOrganize
 				
 				//各ユニットの条件を順番にチェック
 				foreach (var currentUnit in units) {
-					var currentCost = deck.GetUnitCost(currentUnit.UnitID);
+					var currentCost = deck.GetDeckUnit(currentUnit.UnitID).TotalCost;
 
 					// lastUnit falls back to the unit with the highest ID. It is replaced by the
 					// current round-robin unit only if the character still fits under allowedCost
@@ -100,12 +101,12 @@ namespace Landetix.Model.DeckOrganize.AutoOrganize
 					}
 				}
 
-				cost = deck.GetUnitCost(lastUnit.UnitID) + nextCharacter.Cost;
+				cost = deck.GetDeckUnit(lastUnit.UnitID).TotalCost + nextCharacter.Cost;
 
 				// When the cost does not fit, nothing is recorded, so the same character is tried
 				// again on the next unit.
 				if (cost <= allowedCost) {
-					deck.AddCharacter(lastUnit.UnitID, nextCharacter.InstanceID);
+					deck.SetCharacter(lastUnit.UnitID, lastUnit.SlotIds.First(slotID => !lastUnit.IsSlotFilled(slotID)), nextCharacter);
 					// Recording the job here keeps GetNextCharacter from picking a second
 					// character with the same job.
 					usedJobs.Add(nextCharacter.JobID, true);	
@@ -118,7 +119,7 @@ namespace Landetix.Model.DeckOrganize.AutoOrganize
 		/// Loops over the units endlessly, wrapping the index and skipping finished ones, until
 		/// every flag in isFinished is true. Null or empty units end it at once.
 		/// </summary>
-		private IEnumerator<TmpSpecialFeatureUserDeckUnitModel> GetUnitEnumerator(IList<TmpSpecialFeatureUserDeckUnitModel> units, IDictionary<byte, bool> isFinished ) {
+		private IEnumerable<TmpSpecialFeatureUserDeckUnitModel> GetUnitEnumerator(IList<TmpSpecialFeatureUserDeckUnitModel> units, IDictionary<byte, bool> isFinished ) {
 			if (units == null || units.Count == 0) {
 				yield break;
 			}
