@@ -93,10 +93,10 @@ namespace Landetix.Model.Gacha
             {
                 foreach (GachaPortalBannerMasterEntry entry in entries)
                 {
-                    // Only the first GoldGachaFluctuations row per class is used, and its
+                    // Only the first GoldFluctuation row per class is used, and its
                     // PurchaseTimes becomes the cycle length for that class.
                     GachaProductFluctuationsMasterEntry productEntry = this.gachaProductFluctuationsMaster.GetFirstMatchedEntry<GachaProductFluctuationsMasterEntry>(
-                        delegate(GachaProductFluctuationsMasterEntry obj) { return (obj.Class == entry.Class && obj.ProductLabel == ProductLabel.GoldGachaFluctuations); });
+                        delegate(GachaProductFluctuationsMasterEntry obj) { return (obj.Class == entry.Class && obj.ProductLabel == ProductLabel.GoldFluctuation); });
 
                     if (productEntry != null)
                     {

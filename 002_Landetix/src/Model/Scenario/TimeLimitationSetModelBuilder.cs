@@ -26,8 +26,8 @@ namespace Landetix.Model.Scenario
             HashSet<AbstractTimeLimitationModel> timeLimitationMasters = new HashSet<AbstractTimeLimitationModel>();
             ScenarioScheduleMaster scenarioScheduleMaster = (ScenarioScheduleMaster)TeldaRel.Transaction.HeapManager.Get(typeof(ScenarioScheduleMaster).ToString());
             // War field ticket entry reads the WarFieldTicket schedules; every other resource
-            // reads the Scenario schedules.
-            ScheduleTarget target = warFieldEntranceResource == WarFieldEntranceResource.WarFieldTicket ? ScheduleTarget.WarFieldTicket : ScheduleTarget.Scenario;
+            // reads the Normal schedules.
+            ScheduleTarget target = warFieldEntranceResource == WarFieldEntranceResource.WarFieldTicket ? ScheduleTarget.WarFieldTicket : ScheduleTarget.Normal;
             List<ScenarioScheduleMasterEntry> masters = scenarioScheduleMaster.FindByScenarioIDAndScheduleTarget(scenarioID, target);
             // No entries give an empty set, and an empty set counts as having no limitation, so
             // the scenario is open.

@@ -82,7 +82,7 @@ namespace Landetix.Model.Shop
                         // available, or limited in the editor. Its hidden products are still kept
                         // in the list.
                         IShopProduct preferredDisplayProduct = discountEntryProducts.Find((shopProduct) => {
-                            return shopProduct.Availability == ShopProductAvailability.VisibleAndAvailable ||
+                            return shopProduct.Availability == ShopProductAvailability.Available ||
                                 shopProduct.Availability == ShopProductAvailability.LimitedInEditor;
                         });
 

@@ -18,7 +18,7 @@ namespace Landetix.Model.WarField {
         /// and the master's area becomes the starting area.
         /// </summary>
         public EnemyUnit(WarFieldEnemyUnitMasterEntry warFieldEnemyUnitMaster, bool isProbabilistic = false) :
-            this(new WarFieldEnemyUnitSet.ContentEnemyUnit(warFieldEnemyUnitMaster.UnitID, warFieldEnemyUnitMaster, warFieldEnemyUnitMaster.BossFlg == 1, warFieldEnemyUnitMaster.WarFieldAreaID), isProbabilistic) {
+            this(new WarFieldEnemyUnitSet.ContentEnemyUnit(warFieldEnemyUnitMaster.UnitID, warFieldEnemyUnitMaster, warFieldEnemyUnitMaster.BossFlg == 1, warFieldEnemyUnitMaster.WarFieldAreaID, null, null), isProbabilistic) {
         }
 
         /// <summary>
