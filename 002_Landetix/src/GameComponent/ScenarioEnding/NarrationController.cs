@@ -1,6 +1,5 @@
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Common.Extensions;
 using Landetix.Library.Resource;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +11,7 @@ using TeldaRel.DeAL;
 
 namespace Landetix.GameComponent.ScenarioEnding
 {
+	using MiniJSON = Sakasho.JSON.MiniJSON;
 	/// <summary>
 	/// Plays narration clips as a normalized progress value passes each entry's time window.
 	/// </summary>

@@ -19,9 +19,12 @@ namespace Landetix.Dao.ImmutableDao
 
 		public List<int> PlayerIDs { get; private set; }
 
+		public int Day { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Day = Convert.ToInt32(dict["day"]);
 			Grade = Convert.ToInt32(dict["grade"]);
 			LeagueID = Convert.ToInt32(dict["league_id"]);
 		}

@@ -12,10 +12,14 @@ namespace Landetix.Dao.MasterData
 		public WorldMaster(IList list) : base(list) {}
 		public WorldMaster(IDictionary dict) : base(dict) {}
 
-		public void GetAllWorldIDs()
+		public List<uint> GetAllWorldIDs()
 		{
-			throw new NotImplementedException();
+			return Entries<WorldMasterEntry>().ConvertAll(e => e.ID);
 		}
 
-	}
+	
+
+		/// <summary>The ID the master data gives the Oda mode world, which is left out of world checks.</summary>
+		public const uint OdaWorldID = 99;
+}
 }

@@ -46,15 +46,25 @@ namespace Landetix.Dao.MutableDao
 
 		public long WrittenAt { get; private set; }
 
-		public void SetIsFriend()
+		public void SetIsFriend(bool isFriend)
 		{
-			throw new NotImplementedException();
+			WriterIsFriend = isFriend;
 		}
 
-		public void SetUserData(string arg0, uint arg1, uint arg2, uint arg3, uint arg4, uint arg5, uint arg6, IList<uint> arg7, long arg8)
+		public void SetUserData(string name, uint rank, uint characterID, uint characterExp, uint characterLuck, uint characterLimitBreakLevel, uint characterTypeID, IList<uint> maturedCharacterTypeIDs, long lastPlayDate)
 		{
-			throw new NotImplementedException();
+			WriterName = name;
+			WriterRank = (int)rank;
+			WriterCharacterID = characterID;
+			WriterCharacterExp = (int)characterExp;
+			WriterCharacterLuck = (int)characterLuck;
+			WriterCharacterLimitBreakLevel = (int)characterLimitBreakLevel;
+			WriterCharacterCurrentCharacterTypeID = characterTypeID;
+			WriterCharacterMaturedCharacterTypeIDs = new List<uint>(maturedCharacterTypeIDs);
+			WriterLastPlayDate = (int)lastPlayDate;
 		}
+
+		public const long oneSencond = 1000;
 
 		public override void Init(IDictionary dict)
 		{
@@ -71,7 +81,7 @@ namespace Landetix.Dao.MutableDao
 			WriterID = Convert.ToInt64(dict["writer_id"]);
 			WriterIsFriend = Convert.ToBoolean(dict["writer_is_friend"]);
 			WriterLastPlayDate = Convert.ToInt32(dict["writer_last_play_date"]);
-			WriterName = dict["writer_name"].ToString();
+			WriterName = Convert.ToString(dict["writer_name"]);
 			WriterRank = Convert.ToInt32(dict["writer_rank"]);
 			WrittenAt = Convert.ToInt64(dict["written_at"]);
 		}

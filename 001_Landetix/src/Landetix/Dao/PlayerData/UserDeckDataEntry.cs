@@ -13,9 +13,12 @@ namespace Landetix.Dao.PlayerData
 
 		public UserDeckDataEntry(IDictionary dict) : base(dict) {}
 
+		public string Name { get; set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Name = dict["name"].ToString();
 		}
 	}
 }

@@ -58,5 +58,11 @@ namespace Landetix.Dao.PlayerData
 			Evaluation,
 			LuckBonus
 		}
+	
+		public enum LootIDType
+		{
+			Character,
+			Master
+		}
 	}
 }

@@ -12,5 +12,11 @@ namespace Landetix.Dao.PlayerData
 		public UserRankingResultData(IList list) : base(list) {}
 		public UserRankingResultData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public Landetix.Dao.PlayerData.UserRankingResultDataEntry FindByKey(string arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }
