@@ -23,7 +23,7 @@ namespace Landetix.GameComponent.Common.Sound
 		/// <summary> Plays the event of the bank; null when the bank is not loaded (yet) or has no such event. </summary>
 		public AudioEvent Play(string bankName, string eventName)
 		{
-			return Play(bankName, eventName, (Action<PlayCompletedAudioNotice>)null);
+			return Play(bankName, eventName, null);
 		}
 
 		public AudioEvent Play(string bankName, string eventName, Action<PlayCompletedAudioNotice> onCompleted)
@@ -34,11 +34,6 @@ namespace Landetix.GameComponent.Common.Sound
 			}
 			loadedBankNames.Add(bankName);
 			return AudioControlManager.AudioProject.GetBank(bankName).PlayEvent(eventName, onCompleted);
-		}
-
-		public AudioEvent Play(string bankName, string eventName, Action onFinished)
-		{
-			return Play(bankName, eventName, onFinished == null ? null : new Action<PlayCompletedAudioNotice>(notice => onFinished()));
 		}
 
 		public void LoadBank(string bankName)

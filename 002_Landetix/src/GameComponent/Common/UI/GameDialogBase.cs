@@ -38,8 +38,6 @@ namespace Landetix.GameComponent.Common.UI
 
 		public bool IsOpen { get; protected set; }
 
-		public bool IsBackKeyAcceptable { get; set; } = true;
-
 		public string OpenAnimationName
 		{
 			get { return openAnimationName; }
@@ -83,6 +81,16 @@ namespace Landetix.GameComponent.Common.UI
 		protected string CloseTouchGuardKey
 		{
 			get { return GetType().Name + GetInstanceID() + ".Close"; }
+		}
+
+		/// <summary> Stretches the dialog's root widget over the target, so it follows the target's size. </summary>
+		public void SetAnchor(Transform target)
+		{
+			UIRect rect = GetComponent<UIRect>();
+			if (rect != null)
+			{
+				rect.SetAnchor(target);
+			}
 		}
 
 		protected virtual void Awake()
@@ -137,10 +145,7 @@ namespace Landetix.GameComponent.Common.UI
 
 		public virtual void Back()
 		{
-			if (IsBackKeyAcceptable)
-			{
-				Cancel();
-			}
+			Cancel();
 		}
 
 		public virtual void Cancel()
