@@ -1,6 +1,8 @@
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
+using Landetix.GameComponent.Hud;
+using Landetix.GameComponent.InformationBarContents;
 using TeldaRel;
 using TeldaRel.Scene;
 using UnityEngine;
@@ -122,6 +124,27 @@ namespace Landetix.Tests
             Assert.Equal("kept", kept);
             manager.DisposeResource("Texts/Kept.json");
             Assert.False(cache.HasCacheOf("Texts/Kept.json"));
+        }
+            [Fact]
+        public void InformationBarShowsTheFirstPriorityAndDropsAContentThatDisposesItself()
+        {
+            PlayerLoop.Reset();
+            var manager = new InformationBarContentManager();
+            var later = new PvpOpponentsUpdated("later");
+            var first = new PvpOpponentsUpdated("first");
+            manager.Add(2, later);
+            manager.Add(1, first);
+            Assert.Same(first, manager.GetMostHighPriorityActiveContent());
+
+            for (int i = 0; i < 200 && manager.GetMostHighPriorityActiveContent() == first; i++)
+            {
+                PlayerLoop.Step();
+                first.Update();
+            }
+            Assert.Same(later, manager.GetMostHighPriorityActiveContent());
+
+            manager.RemoveAll();
+            Assert.Null(manager.GetMostHighPriorityActiveContent());
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Landetix.GameComponent.InformationBarContents
 		{
 			get
 			{
-				return Localize.Text.Get("information_bar.app_review_prompt");
+				return TeldaRel.Localize.Text.Get("information_bar.app_review_prompt");
 			}
 		}
 	

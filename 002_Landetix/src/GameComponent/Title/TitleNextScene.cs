@@ -23,7 +23,7 @@ namespace Landetix.GameComponent.Title
         {
             // Treats a scheme as player-versus-player only when it is a Pvp instance; a null
             // scheme also yields false.
-            return (null != scheme as Pvp);
+            return (null != scheme as global::Pvp);
         };
 
         /// <summary>
