@@ -180,7 +180,7 @@ namespace UnityEngine
             {
                 case WaitForSeconds w:
                     co.m_Wait = Coroutine.Wait.Seconds;
-                    co.m_Until = (float)(Time.s_Time + w.m_Seconds);
+                    co.m_Until = Time.s_Time + w.m_Seconds;
                     break;
                 case WaitForEndOfFrame _:
                     co.m_Wait = Coroutine.Wait.EndOfFrame;

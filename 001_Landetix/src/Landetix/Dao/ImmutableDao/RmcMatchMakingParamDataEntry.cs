@@ -19,9 +19,12 @@ namespace Landetix.Dao.ImmutableDao
 
 		public int Spot { get; private set; }
 
+		public uint Grade { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Grade = Convert.ToUInt32(dict["grade"]);
 			Max = Convert.ToSingle(dict["max"]);
 			Min = Convert.ToSingle(dict["min"]);
 			Spot = Convert.ToInt32(dict["spot"]);

@@ -17,9 +17,12 @@ namespace Landetix.Dao.ImmutableDao
 
 		public int GradeChange { get; private set; }
 
+		public int RewardSetID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			RewardSetID = Convert.ToInt32(dict["reward_set_id"]);
 			GiftMasterID = Convert.ToUInt32(dict["gift_master_id"]);
 			GradeChange = Convert.ToInt32(dict["grade_change"]);
 		}

@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldRankingRewardSetMaster(IList list) : base(list) {}
 		public ChallengeWarFieldRankingRewardSetMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<ChallengeWarFieldRankingRewardSetMasterEntry> FindAllBySetID(uint setID)
+		{
+			return GetAllMatchedEntry<ChallengeWarFieldRankingRewardSetMasterEntry>(e => e.SetID == setID);
+		}
+}
 }

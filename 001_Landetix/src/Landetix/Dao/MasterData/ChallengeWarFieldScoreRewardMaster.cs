@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldScoreRewardMaster(IList list) : base(list) {}
 		public ChallengeWarFieldScoreRewardMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<ChallengeWarFieldScoreRewardMasterEntry> FindAllByGroupID(uint groupID)
+		{
+			return GetAllMatchedEntry<ChallengeWarFieldScoreRewardMasterEntry>(e => e.GroupID == groupID);
+		}
+}
 }

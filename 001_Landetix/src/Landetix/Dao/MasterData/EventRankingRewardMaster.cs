@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public EventRankingRewardMaster(IList list) : base(list) {}
 		public EventRankingRewardMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<EventRankingRewardMasterEntry> FindAllByEventID(int eventID)
+		{
+			return GetAllMatchedEntry<EventRankingRewardMasterEntry>(e => e.EventID == eventID);
+		}
+}
 }

@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public EventRankingRewardSetMaster(IList list) : base(list) {}
 		public EventRankingRewardSetMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<EventRankingRewardSetMasterEntry> FindAllBySetID(uint setID)
+		{
+			return GetAllMatchedEntry<EventRankingRewardSetMasterEntry>(e => e.SetID == setID);
+		}
+}
 }

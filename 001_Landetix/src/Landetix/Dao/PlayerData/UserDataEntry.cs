@@ -119,9 +119,20 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
+		public float BattlePowerExcessValue { get; set; }
+
+		public long BattlePowerReferencePointTime { get; set; }
+
+		public bool Clone()
+		{
+			throw new NotImplementedException();
+		}
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			BattlePowerExcessValue = Convert.ToSingle(dict["battle_power_excess_value"]);
+			BattlePowerReferencePointTime = Convert.ToInt64(dict["battle_power_reference_point_time"]);
 			BeforeCurrentDeckID = Convert.ToByte(dict["before_current_deck_id"]);
 			CharacterCurrentCharacterTypeID = Convert.ToUInt32(dict["character_current_character_type_id"]);
 			CharacterExp = Convert.ToUInt32(dict["character_exp"]);
@@ -132,7 +143,7 @@ namespace Landetix.Dao.PlayerData
 			CharacterRarity = Convert.ToUInt32(dict["character_rarity"]);
 			CurrentDeckID = Convert.ToByte(dict["current_deck_id"]);
 			DeckCostMax = Convert.ToInt32(dict["deck_cost_max"]);
-			FacilityReceivedRewards = dict["facility_received_rewards"].ToString();
+			FacilityReceivedRewards = Convert.ToString(dict["facility_received_rewards"]);
 			FavoriteClanID = Convert.ToUInt32(dict["favorite_clan_id"]);
 			FriendNumber = Convert.ToUInt32(dict["friend_number"]);
 			Grade = Convert.ToUInt32(dict["grade"]);
@@ -154,7 +165,7 @@ namespace Landetix.Dao.PlayerData
 			Material = Convert.ToInt32(dict["material"]);
 			MessageID = Convert.ToUInt32(dict["message_id"]);
 			Money = Convert.ToInt32(dict["money"]);
-			Name = dict["name"].ToString();
+			Name = Convert.ToString(dict["name"]);
 			PurchasedCharacterCapacityCount = Convert.ToUInt32(dict["purchased_character_capacity_count"]);
 			Rank = Convert.ToInt32(dict["rank"]);
 			RegisterDateTime = Convert.ToInt64(dict["register_date_time"]);

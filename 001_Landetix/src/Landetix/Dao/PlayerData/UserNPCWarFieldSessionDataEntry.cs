@@ -79,5 +79,22 @@ namespace Landetix.Dao.PlayerData
 			BATTLE,
 			BeforeGo
 		}
+	
+		public enum FinishStatusType
+		{
+			Continue,
+			None,
+			Confirm,
+			NO_FINISH,
+			FINISH
+		}
+	
+		public enum ResultType
+		{
+			Playing,
+			Win,
+			Lose,
+			Finished
+		}
 	}
 }

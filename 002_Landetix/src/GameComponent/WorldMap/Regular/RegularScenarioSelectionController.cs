@@ -1,14 +1,8 @@
-using Landetix.Library.WorldMap;
 using Landetix.Library.Resource;
 using Landetix.Model.WorldMap;
-using Landetix.Model.Context;
-using Landetix.GameComponent.PlayerLevel;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.UXKit;
-using Landetix.GameComponent.Common.Notification;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Hud;
-using HOTween = Holoville.HOTween.HOTween;
 using System.Collections;
 using System;
 using UnityEngine;

@@ -5,8 +5,6 @@ using Landetix.Model.Deck;
 using Landetix.Model.DeckCharacter;
 using Landetix.Model.DeckUnit;
 using System.Collections;
-using Landetix.Model.DeckUnit.Attribute;
-using Landetix.Model.DeckUnit.Job;
 using Landetix.Model.SpecialFeature.Character;
 
 namespace Landetix.Model.DeckOrganize.AutoOrganize
@@ -61,7 +59,7 @@ namespace Landetix.Model.DeckOrganize.AutoOrganize
 		public System.Collections.IEnumerator AutoOrganize (IDeck<TmpSpecialFeatureUserDeckUnitModel, IOrganizedSpecialFeatureUserCharacter, ISpecialFeatureUserCharacter> deck, IList<ISpecialFeatureUserCharacter> characters, uint allowedCost)
 		{
 			var usedJobs = new Dictionary<uint, bool>();	
-			var units = deck.GetUnits();
+			var units = deck.DeckUnits;
 			var unitFinished = new Dictionary<byte, bool>();
 			
 			foreach (var unit in units) {
