@@ -8,7 +8,6 @@ using Landetix.Model.AdventCalendar;
 namespace Landetix.GameComponent.AdventCalendar
 {
 	using AdventCalendar.Map;
-	using AdventCalendar.Populate;
 	using AdventCalendar.State;
 	using AdventCalendar.UI;
 	using AdventCalendar.CutScene;

@@ -7,7 +7,6 @@ using Landetix.Model.Shop;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Shop;
-using UI;
 using UnityEngine;
 
 namespace Landetix.GameComponent.RankMatch

@@ -8,7 +8,6 @@ using Landetix.Model.Unit;
 using Landetix.Model.RankMatch;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using UI;
 using UnityEngine;
 
 namespace Landetix.GameComponent.RankMatch

@@ -1,6 +1,5 @@
 using Landetix.GameComponent.Battle;
 using UnityEngine;
-using UI;
 using Landetix.GameComponent.Common;
 using Landetix.Library.Extension;
 using Landetix.GameComponent.Common.Sound;

@@ -1,0 +1,116 @@
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.GameComponent.AdventCalendar.State;
+using Landetix.GameComponent.Common;
+using Landetix.GameComponent.RankMatch;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The events: the advent calendar's state machine, the rank match camera moving between its preset points.
+    [Collection("Engine loop")]
+    public class EventsTests
+    {
+        private sealed class RecordingState : GameBehaviour, IState<AdventCalendarState>
+        {
+            public AdventCalendarState Value;
+            public List<string> Log;
+            public int Updates;
+
+            public AdventCalendarState State => Value;
+
+            public void Initialize(IStateManager<AdventCalendarState> stateManager) { }
+
+            public IEnumerator OnEnter()
+            {
+                Log.Add("enter " + Value);
+                yield return null;
+            }
+
+            public void OnUpdate() => Updates++;
+
+            public IEnumerator OnExit()
+            {
+                Log.Add("exit " + Value);
+                yield return null;
+            }
+        }
+
+        private static void Steps(int n)
+        {
+            for (int i = 0; i < n; i++) PlayerLoop.Step();
+        }
+
+        [Fact]
+        public void CalendarStateMachineLeavesTheOldStateBeforeEnteringTheNewOneUnderATouchGuard()
+        {
+            PlayerLoop.Reset();
+            var log = new List<string>();
+            var go = new GameObject("AdventCalendar");
+            var machine = go.AddComponent<AdventCalendarStateController>();
+            var open = go.AddComponent<RecordingState>();
+            open.Value = AdventCalendarState.Open;
+            open.Log = log;
+            var wait = go.AddComponent<RecordingState>();
+            wait.Value = AdventCalendarState.WaitInput;
+            wait.Log = log;
+
+            machine.Initialize();
+            machine.Open();
+            Steps(2);
+            Assert.Equal(AdventCalendarState.Open, machine.State);
+            Assert.Same(wait, machine.GetStateController(AdventCalendarState.WaitInput));
+
+            machine.Change(AdventCalendarState.WaitInput);
+            Assert.True(TouchGuardManager.IsNGUIGuarded);
+            int openUpdates = open.Updates;
+            Steps(4);
+            Assert.Equal(new[] { "enter Open", "exit Open", "enter WaitInput" }, log);
+            Assert.Equal(AdventCalendarState.WaitInput, machine.State);
+            Assert.False(TouchGuardManager.IsNGUIGuarded);
+            Assert.Equal(openUpdates, open.Updates);
+            Assert.True(wait.Updates > 0);
+
+            // A state with no component is ignored.
+            machine.Change(AdventCalendarState.ShowHelp);
+            Steps(2);
+            Assert.Equal(AdventCalendarState.WaitInput, machine.State);
+            Assert.Null(machine.GetStateController(AdventCalendarState.ShowHelp));
+            Assert.Equal(3, log.Count);
+        }
+
+        [Fact]
+        public void RankMatchCameraEasesToThePresetPointAndIgnoresAnUnknownIndex()
+        {
+            PlayerLoop.Reset();
+            var go = new GameObject("Rmc3DCamera");
+            var player = go.AddComponent<Rmc3DCameraAnimePlayer>();
+            var camera = go.GetComponent<Camera>();
+            camera.transform.position = Vector3.zero;
+            camera.fieldOfView = 60f;
+            player.Initialize(new[]
+            {
+                new Rmc3DCameraPoint { index = 1, position = new Vector3(0f, 10f, 0f), fov = 30f },
+                new Rmc3DCameraPoint { index = 2, position = new Vector3(5f, 0f, 0f), fov = 40f },
+            });
+
+            player.Play(1, 0.3f);
+            Steps(2);
+            Assert.InRange(camera.transform.position.y, 0.01f, 9.99f);
+            Assert.InRange(camera.fieldOfView, 30.01f, 59.99f);
+            Steps(12);
+            Assert.Equal(new Vector3(0f, 10f, 0f), camera.transform.position);
+            Assert.Equal(30f, camera.fieldOfView);
+
+            player.Play(99);
+            Steps(3);
+            Assert.Equal(new Vector3(0f, 10f, 0f), camera.transform.position);
+
+            player.Play(2, 0f);
+            Steps(1);
+            Assert.Equal(new Vector3(5f, 0f, 0f), camera.transform.position);
+            Assert.Equal(40f, camera.fieldOfView);
+        }
+    }
+}
