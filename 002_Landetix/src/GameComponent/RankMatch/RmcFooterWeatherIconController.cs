@@ -142,7 +142,7 @@ namespace Landetix.GameComponent.RankMatch
 
         private string GetIconName(RmcFeverState weather)
         {
-            if (weather == RmcFeverState.None)
+            if (weather == RmcFeverState.Normal)
             {
                 return "IconWeatherSunny";
             }

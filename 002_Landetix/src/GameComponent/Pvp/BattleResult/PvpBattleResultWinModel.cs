@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Landetix.Dao.MasterData.LootMasterEntry;
+using static Landetix.Dao.MasterData.LootMasterEntry;
 using Landetix.Model.Item;
 using Landetix.Model.Inventory;
 

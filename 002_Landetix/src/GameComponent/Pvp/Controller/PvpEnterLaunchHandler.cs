@@ -176,7 +176,7 @@ namespace Landetix.GameComponent.Pvp.Controller
 			
 			//	バトル準備の対戦相手
 			var selectedOpponentController = GetComponentInChildren(typeof(PvpSelectedOpponentController)) as PvpSelectedOpponentController;
-			selectedOpponentController.Initialize(status:userStatus, resourceCache:resourceCache);
+			selectedOpponentController.Initialize(userStatus:userStatus, resourceCache:resourceCache);
 			
 			//	バトル準備の自分
 			var userUnitController = GetComponentInChildren(typeof(PvpUserUnitController)) as PvpUserUnitController;

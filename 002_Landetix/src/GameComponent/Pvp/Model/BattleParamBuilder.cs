@@ -8,7 +8,6 @@ using Landetix.Model.Battle;
 using Landetix.Model.City;
 using Landetix.Model.SpecialFeature;
 using Landetix.Model.SpecialFeature.Character;
-using Debug = UnityEngine.Debug;
 using System;
 
 namespace Landetix.GameComponent.Pvp.Model

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Debug = UnityEngine.Debug;
 using Landetix.HadoopLogs;
 using Landetix.Model;
 using Landetix.Model.Inventory;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Landetix.Events.Common.UserEventData;
 using Landetix.Events.Common.UserEventResultData;
 using Landetix.HadoopLogs;
-using Debug = UnityEngine.Debug;
 using Landetix.Model.Item;
 
 namespace Landetix.GameComponent.Pvp.Model.HadoopLog
