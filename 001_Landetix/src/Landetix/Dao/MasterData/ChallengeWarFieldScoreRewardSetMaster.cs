@@ -12,5 +12,11 @@ namespace Landetix.Dao.MasterData
 		public ChallengeWarFieldScoreRewardSetMaster(IList list) : base(list) {}
 		public ChallengeWarFieldScoreRewardSetMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public List<ChallengeWarFieldScoreRewardSetMasterEntry> FindAllBySetID(uint setID)
+		{
+			return GetAllMatchedEntry<ChallengeWarFieldScoreRewardSetMasterEntry>(e => e.SetID == setID);
+		}
+}
 }

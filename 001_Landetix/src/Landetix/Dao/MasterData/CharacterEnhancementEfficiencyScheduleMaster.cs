@@ -12,5 +12,12 @@ namespace Landetix.Dao.MasterData
 		public CharacterEnhancementEfficiencyScheduleMaster(IList list) : base(list) {}
 		public CharacterEnhancementEfficiencyScheduleMaster(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public CharacterEnhancementEfficiencyScheduleMasterEntry FindByTimestamp(long timestamp)
+		{
+			// Times in seconds; the start is included, the end is not.
+			return GetFirstMatchedEntry<CharacterEnhancementEfficiencyScheduleMasterEntry>(e => e.StartAt <= timestamp && timestamp < e.EndAt);
+		}
+}
 }

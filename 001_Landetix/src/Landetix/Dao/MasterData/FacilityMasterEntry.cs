@@ -29,9 +29,12 @@ namespace Landetix.Dao.MasterData
 
 		public string Name { get; private set; }
 
+		public int Type { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Type = Convert.ToInt32(dict["type"]);
 			Description = Convert.ToString(dict["description"]);
 			FacilityID = Convert.ToInt32(dict["facility_id"]);
 			FacilityType = Convert.ToInt32(dict["facility_type"]);

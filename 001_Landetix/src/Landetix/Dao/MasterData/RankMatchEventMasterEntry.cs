@@ -15,9 +15,12 @@ namespace Landetix.Dao.MasterData
 
 		public uint EventID { get; private set; }
 
+		public uint ScenarioID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
 			EventID = Convert.ToUInt32(dict["event_id"]);
 		}
 	}

@@ -13,5 +13,11 @@ namespace Landetix.Dao.MutableDao
 		public BbsThreadData(IList list) : base(list) {}
 		public BbsThreadData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public void AddEntry(BbsThreadDataEntry entry)
+		{
+			entryDict[entry.DictionaryKey] = entry;
+		}
+}
 }

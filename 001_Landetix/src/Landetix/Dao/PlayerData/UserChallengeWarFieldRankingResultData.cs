@@ -12,5 +12,11 @@ namespace Landetix.Dao.PlayerData
 		public UserChallengeWarFieldRankingResultData(IList list) : base(list) {}
 		public UserChallengeWarFieldRankingResultData(IDictionary dict) : base(dict) {}
 
-	}
+	
+
+		public Landetix.Dao.PlayerData.IUserRankingRankClaim FindByKey(string arg0)
+		{
+			throw new NotImplementedException();
+		}
+}
 }
