@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Facebook;
 using Facebook.MiniJSON;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// FacebookのSDK機能を組み合わせたFacade

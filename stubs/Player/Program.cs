@@ -22,6 +22,9 @@ internal static class Program
         // The game's assembly holds the scenes' root components; load it so the engine can find them.
         Assembly.Load("Landetix");
 
+        // The game server answers the SDK's native calls from here on.
+        SakashoServer.Install();
+
         Application.LoadLevel(scene);
         int frames = 0;
         do

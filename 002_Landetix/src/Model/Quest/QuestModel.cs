@@ -4,7 +4,7 @@ using Landetix.Library;
 using Landetix.Dao.MasterData;
 
 using Landetix.Dao.PlayerData;
-using Landetix.Library.DeviceInformation;
+using static Landetix.Library.DeviceInformation;
 
 namespace Landetix.Model.Quest
 {

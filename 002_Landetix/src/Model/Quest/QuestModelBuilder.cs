@@ -3,7 +3,7 @@ using Landetix.Dao.MasterData;
 using TeldaRel.Transaction;
 
 using Landetix.Dao.PlayerData;
-using Landetix.Library.DeviceInformation;
+using static Landetix.Library.DeviceInformation;
 
 namespace Landetix.Model.Quest
 {

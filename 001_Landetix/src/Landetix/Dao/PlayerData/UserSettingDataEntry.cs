@@ -21,7 +21,7 @@ namespace Landetix.Dao.PlayerData
 
 		public bool BuildingPNOn { get; set; }
 
-		public bool IsPlatformGamesSignIn { get; set; }
+		public bool? IsPlatformGamesSignIn { get; set; }
 
 		public bool LowPowerModeOn { get; set; }
 
