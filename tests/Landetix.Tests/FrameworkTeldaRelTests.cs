@@ -41,22 +41,26 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void SerializeJobRunsInOrderAndStopsAtAFailureExceptForJobsThatRunAfterErrors()
+        public void SerializeJobRunsInOrderAndStopsAtAFailureButStillRunsTheErrorDialogJob()
         {
             var log = new List<string>();
-            var job = new SerializeJob("serial");
-            job.AddJob(new Job(Record(log, "a", 2), "a"));
-            job.AddJob(new Job(Throw(), "broken"), false);
-            job.AddJob(new Job(Record(log, "skipped", 0), "skipped"), false);
-            job.AddJob(new Job(() => log.Add("error dialog"), "dialog"), true);
+            var titleJob = new SerializeJob("TitleJob");
+            titleJob.AddJob(new Job(Record(log, "a", 2), "a"));
+            titleJob.AddJob(new Job(Throw(), "broken"), false);
+            titleJob.AddJob(new Job(Record(log, "skipped", 0), "skipped"), false);
+            var failures = new List<TransactionError>();
+            var toTitle = new TransactionCommunication(null, null, failures.Add, null, null, null);
+            var titleLoadJob = new SerializeJob("TitleLoadJob");
+            titleLoadJob.AddJob(titleJob, false);
+            titleLoadJob.AddJob(new AsyncErrorTransactionJob(titleJob, "TitleErrorDialogJob", toTitle, e => log.Add("logged")), true);
 
-            JobManager.Run(job);
-            RunFrames(() => job.IsDone);
+            JobManager.Run(titleLoadJob);
+            RunFrames(() => titleLoadJob.IsDone);
 
-            Assert.True(job.IsDone);
-            Assert.False(job.IsSuccess);
-            Assert.Contains("broken", job.ErrorObj.ErrorMessage);
-            Assert.Equal(new[] { "a start", "a end", "error dialog" }, log);
+            Assert.False(titleLoadJob.IsSuccess);
+            Assert.Contains("broken", titleLoadJob.ErrorObj.ErrorMessage);
+            Assert.Same(titleJob.ErrorObj, Assert.Single(failures));
+            Assert.Equal(new[] { "a start", "a end", "logged" }, log);
         }
 
         [Fact]
@@ -292,6 +296,36 @@ namespace Landetix.Tests
             Assert.False(broken.IsSuccess);
             Assert.IsType<PlayerDataDeserializeException>(Assert.Single(logged));
             HeapManager.Remove(tickets);
+        }
+        [Fact]
+        public void SceneSwitchLoadsTheSceneAndTheBackKeyReturnsToTheOneBefore()
+        {
+            PlayerLoop.Reset();
+            HistoryManager.PopAllBackableElem();
+            int completed = 0;
+            SceneSwitchManager.OnSceneSwitchComplete = () => completed++;
+            try
+            {
+                SceneSwitchManager.SwitchToScene("SceneA", null, null);
+                RunFrames(() => !SceneSwitchManager.IsSceneSwitching);
+                SceneSwitchManager.SwitchToScene("SceneB", null, null);
+                Assert.True(SceneSwitchManager.IsSceneSwitching);
+                SceneSwitchManager.SwitchToScene("Ignored", null, null);
+                RunFrames(() => !SceneSwitchManager.IsSceneSwitching);
+                Assert.Equal("SceneB", Application.loadedLevelName);
+                Assert.Equal("SceneA", HistoryManager.PeekLevel());
+
+                HistoryManager.ProcessBackKey(SceneSwitchManagerSetting.BackkeyTransitionParameters);
+                RunFrames(() => !SceneSwitchManager.IsSceneSwitching);
+
+                Assert.Equal("SceneA", Application.loadedLevelName);
+                Assert.Equal(3, completed);
+            }
+            finally
+            {
+                SceneSwitchManager.OnSceneSwitchComplete = null;
+                while (HistoryManager.PopLevel() != string.Empty) { }
+            }
         }
     }
 }
