@@ -4,9 +4,9 @@ using UnityEngine;
 namespace Landetix.GameComponent.Common.UI
 {
 	/// <summary>
-	/// The "loading" / "communicating" mark shown while the game waits. Open puts one up (from its
-	/// prefab, under the parent or the visible UI); Close plays its close animation and then removes
-	/// it, and InterruptClose, during that animation, keeps it up instead.
+	/// The "loading" / "communicating" mark shown while the game waits. Open puts one up from its
+	/// prefab, under the parent (at the top of the scene without one); Close plays its close
+	/// animation and then removes it, and InterruptClose, during that animation, keeps it up.
 	/// </summary>
 	public class LoadingIndicator : GameBehaviour
 	{
@@ -44,10 +44,6 @@ namespace Landetix.GameComponent.Common.UI
 
 		private static LoadingIndicator Open(Transform parent, bool showMask, LoadingIndicatorTextType textType, LoadingIndicatorAnchorPos anchorPos, GameObject container)
 		{
-			if (parent == null)
-			{
-				parent = UIMisc.GetVisibleUITransform();
-			}
 			GameObject prefab = Resources.Load(PrefabName, typeof(GameObject)) as GameObject;
 			GameObject go = prefab != null ? NGUITools.AddChild(parent != null ? parent.gameObject : null, prefab) : new GameObject("LoadingIndicator");
 			if (prefab == null && parent != null)
