@@ -1,10 +1,11 @@
 namespace Landetix.GameComponent.Pvp.BattleResult
 {
     /// <summary>
-    /// Values start at 1, so zero matches no member of this enum.
+    /// Range0 stands for no range.
     /// </summary>
     public enum RoundRangeType
     {
+        Range0 = 0,
         Range1 = 1,
         Range2 = 2,
         Range3 = 3,
