@@ -2,6 +2,7 @@ using System.Collections;
 
 using TeldaRel;
 using TeldaRel.AssetBundle;
+using TeldaRel.Transaction;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.TabletBackground;

@@ -19,6 +19,9 @@ namespace TeldaRel
 
         public T AsyncResult { get; private set; }
 
+        /// <summary>The job has started its work and waits on it.</summary>
+        public bool IsBusy { get { return this.IsStarted && !this.IsDone && this.AsyncResult != null; } }
+
         protected override IEnumerator Process()
         {
             this.AsyncResult = this.function();
