@@ -3,6 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)]
+    // As the engine's own, it may stand on any member (the engine reads it on fields only).
     public sealed class SerializeField : Attribute { }
 }
