@@ -204,7 +204,7 @@ namespace Landetix.Model.Gacha
                 // entry per class the one that counts, whether or not it is added.
                 if (entry.IsValidPeriod && addedClass.Add(entry.Class))
                 {
-                    if (entry.Identification == Identification.None)
+                    if (entry.Identification == Identification.Normal)
                     {
                         entries.Add(entry);
                     }
@@ -366,7 +366,7 @@ namespace Landetix.Model.Gacha
             }
 
 
-            if (identification == Identification.None)
+            if (identification == Identification.Normal)
             {
                 return true;
             }
@@ -391,7 +391,7 @@ namespace Landetix.Model.Gacha
         public GachaPortalBannerMasterEntry GetBoxGachaPortalBannerByClass(uint gachaClass)
         {
             GachaPortalBannerMasterEntry entry = this.gachaPortalBannerMaster.GetFirstMatchedEntry<GachaPortalBannerMasterEntry>(
-                delegate(GachaPortalBannerMasterEntry obj) { return (obj.IsValidPeriod && obj.ProductType == ProductType.Item && obj.Class == gachaClass); });
+                delegate(GachaPortalBannerMasterEntry obj) { return (obj.IsValidPeriod && obj.ProductType == ProductType.Box && obj.Class == gachaClass); });
 
             return entry;
         }
@@ -432,30 +432,30 @@ namespace Landetix.Model.Gacha
 
         /// <summary>
         /// Gem banners use the multi-draw label when one resolves for this class, and the plain gem
-        /// gacha otherwise. Currencies not listed keep the GemGacha default.
+        /// gacha otherwise. Currencies not listed keep the GemOne default.
         /// </summary>
         public int GetSakashoProductLabel(GachaPortalBannerMasterEntry portalBannerEntry)
         {
-            GachaType gachaType = GachaType.GemGacha;
+            GachaType gachaType = GachaType.GemOne;
             if (portalBannerEntry.CurrencyType == CurrencyType.Gem)
             {
-                var productLabel = GetProductLabel(portalBannerEntry.Class, GachaType.GemMultiGacha);
+                var productLabel = GetProductLabel(portalBannerEntry.Class, GachaType.GemTen);
                 if (productLabel == (ProductLabel)(-1))
                 {
-                    gachaType = GachaType.GemGacha;
+                    gachaType = GachaType.GemOne;
                 }
                 else
                 {
-                    gachaType = GachaType.GemMultiGacha;
+                    gachaType = GachaType.GemTen;
                 }
             }
             else if (portalBannerEntry.CurrencyType == CurrencyType.Gold)
             {
-                gachaType = GachaType.GoldGacha;
+                gachaType = GachaType.Gold;
             }
-            else if (portalBannerEntry.CurrencyType == CurrencyType.Ticket || portalBannerEntry.CurrencyType == CurrencyType.SpecialTicket)
+            else if (portalBannerEntry.CurrencyType == CurrencyType.Ticket || portalBannerEntry.CurrencyType == CurrencyType.TimeLimitedTicket)
             {
-                gachaType = GachaType.TicketGacha;
+                gachaType = GachaType.Ticket;
             }
 
 
@@ -671,12 +671,12 @@ namespace Landetix.Model.Gacha
                     // the previous iteration's match in place.
                     foreach (var gachaProductEntry in gachaProductEntrys)
                     {
-                        if (entry.ProductType == ProductType.LotItem)
+                        if (entry.ProductType == ProductType.Normal)
                         {
                             gachaProductCacheEntry = gachaProductMaster.GetFirstMatchedEntry<GachaProductDaoEntry>(
                                 delegate(GachaProductDaoEntry obj) { return obj.GroupKey == entry.GroupKey && obj.SakashoProductLabel == gachaProductEntry.SakashoProductLabel; });
                         }
-                        else if (entry.ProductType == ProductType.Item)
+                        else if (entry.ProductType == ProductType.Box)
                         {
                             gachaProductCacheEntry = gachaProductMaster.GetFirstMatchedEntry<GachaProductDaoEntry>(
                                 delegate(GachaProductDaoEntry obj) { return obj.SakashoProductLabel == gachaProductEntry.SakashoProductLabel; });
@@ -1020,11 +1020,11 @@ namespace Landetix.Model.Gacha
             GachaPortalBannerMasterEntry bannerEntry = null;
             // The banner is found by group key for lot products, and by the box banner of the
             // product's class for item products.
-            if (gachaEntry.ProductType == ProductType.LotItem)
+            if (gachaEntry.ProductType == ProductType.Normal)
             {
                 bannerEntry = GetPortalBannerByGroupKey(gachaEntry.GroupKey);
             }
-            else if (gachaEntry.ProductType == ProductType.Item)
+            else if (gachaEntry.ProductType == ProductType.Box)
             {
                 var gachaProductEntry = this.GetProduct(gachaEntry.SakashoProductLabel);
                 bannerEntry = GetBoxGachaPortalBannerByClass(gachaProductEntry.Class);
@@ -1403,7 +1403,7 @@ namespace Landetix.Model.Gacha
         /// <param name="bannerEntry">ガチャバナー「GachaPortalBanner」のエントリー。getGachaPortalBannerで取得</param>
         public long GetGachaPeriod(GachaPortalBannerMasterEntry bannerEntry)
         {
-            if (bannerEntry.Identification == Identification.None)
+            if (bannerEntry.Identification == Identification.Normal)
             {
                 return bannerEntry.EndTime / 1000;
             }

@@ -55,7 +55,7 @@ namespace Landetix.Model.Identification
 				// Returns None if the master table has no entries at all, even when the stored
 				// dates would qualify.
 				if (GetValidIdentification () == null || GetValidIdentification ().Count == 0) {
-					return Landetix.Dao.MasterData.Identification.None;
+					return Landetix.Dao.MasterData.Identification.Normal;
 				}
 				if (IsBeginner) {
 					return Landetix.Dao.MasterData.Identification.Beginner;
@@ -63,7 +63,7 @@ namespace Landetix.Model.Identification
 				if (IsReturner) {
 					return Landetix.Dao.MasterData.Identification.Returner;
 				}
-				return Landetix.Dao.MasterData.Identification.None;
+				return Landetix.Dao.MasterData.Identification.Normal;
 			}
 		}
 
