@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Landetix.TeldaRel;
-using Landetix.TeldaRel.Transaction;
-using Landetix.TeldaRel.DebugTool;
+using TeldaRel;
+using TeldaRel.Transaction;
 using Landetix.Dao;
 using Landetix.Dao.Csv;
 using Landetix.Data;

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Landetix;
-using Landetix.TeldaRel;
+using TeldaRel;
 using Landetix.GameComponent.Friend;
 using Landetix.Model;
 using Landetix.TransactionObject;
 using Landetix.DebugTool;
-using Landetix.TeldaRel.Transaction;
+using TeldaRel.Transaction;
 using Landetix.Dao;
 using Landetix.Dao.PlayerData;
 using FriendEntry = Landetix.Dao.PlayerData.FriendDaoEntry;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Landetix.TeldaRel;
-using Landetix.TeldaRel.Transaction;
+using TeldaRel;
+using TeldaRel.Transaction;
 using Landetix.Dao;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Friend;

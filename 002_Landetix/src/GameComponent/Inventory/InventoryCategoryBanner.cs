@@ -1,7 +1,6 @@
 using System;
 using Landetix.GameComponent.Common.UI;
 using UnityEngine;
-using UIButton = UIButton;
 
 namespace Landetix.GameComponent.Inventory
 {

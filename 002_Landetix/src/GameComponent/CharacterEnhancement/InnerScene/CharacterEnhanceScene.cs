@@ -159,10 +159,10 @@ namespace Landetix.GameComponent.CharacterEnhancement.InnerScene
 			// keep their current layout and stop re-anchoring every frame.
 			charactersGridPanel.ResetAnchors();
 			charactersGridPanel.UpdateAnchors();
-			charactersGridPanel.SetAnchor(null);
+			charactersGridPanel.SetAnchor((Transform)null);
 			charactersGrid.gameObject.GetComponent<UIWidget>().ResetAnchors();
 			charactersGrid.gameObject.GetComponent<UIWidget>().UpdateAnchors();
-			charactersGrid.gameObject.GetComponent<UIWidget>().SetAnchor(null);			
+			charactersGrid.gameObject.GetComponent<UIWidget>().SetAnchor((Transform)null);			
 			charactersGrid.onDragFinished += OnDragFinished;
 
 			IEnumerator materialsInitializer = materialsCharacterController.GetInitializer(resourceCache, this.timeLine, enhancementFacade.GetLuckAsMaterialCharacter, IsLuckMax);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using TeldaRel;
 using System;
 using System.Collections;
