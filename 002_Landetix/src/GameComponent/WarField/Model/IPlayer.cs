@@ -5,7 +5,6 @@ using Landetix.Dao.MasterData;
 using Landetix.GameComponent.WarField.Model.Chain;
 using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.WarField.Model.WinCondition;
-using Landetix.Model.AI.CharacterType;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
 using UnityEngine;

@@ -46,7 +46,7 @@ namespace Landetix.GameComponent.WarField.Model
         IPlayer WinnerPlayer { get; }
         IUnit CurrentMovingUnit { get; }
         bool IsCurrentMovingUnitMovingBack { get; }
-        Battle CurrentBattle { get; }
+        Battle.Battle CurrentBattle { get; }
         IUnit AttackingUnit { get; }
         IUnit DefendingUnit { get; }
         bool IsBeforeFirstRound { get; }

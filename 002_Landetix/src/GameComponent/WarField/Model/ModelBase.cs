@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace Landetix.GameComponent.WarField.Model
+{
+	/// <summary>
+	/// Base of the war field's models (areas, units, players...): a game component that also
+	/// answers IModelBase through its Unity members.
+	/// </summary>
+	public abstract class ModelBase : GameBehaviour, IModelBase
+	{
+		protected ModelBase()
+		{
+		}
+
+		Component IModelBase.GetComponent(System.Type type)
+		{
+			return base.GetComponent(type);
+		}
+
+		GameObject IModelBase.gameObject
+		{
+			get { return base.gameObject; }
+		}
+	}
+}
