@@ -1,7 +1,6 @@
 using Landetix.GameComponent.Common.Scene;
 using Landetix.Model.WorldMap.RewardDetail;
 using Landetix.GameComponent.WorldMap.RewardDetail;
-using UIPanel = global::UIPanel;
 using System.Collections;
 using System;
 using Landetix.GameComponent.NPCWarField.Model;

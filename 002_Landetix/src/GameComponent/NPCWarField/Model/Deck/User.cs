@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections.Generic;
 using Landetix.GameComponent.NPCWarField.Model.Player;
 using Landetix.GameComponent.NPCWarField.Model.Unit;
