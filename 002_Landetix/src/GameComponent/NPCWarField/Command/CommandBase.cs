@@ -3,6 +3,7 @@ using Landetix.GameComponent.NPCWarField.Controller;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.WarField.Model;
+using IWarField = Landetix.GameComponent.NPCWarField.Model.IWarField;
 
 namespace Landetix.GameComponent.NPCWarField.Command
 {
