@@ -17,7 +17,6 @@ using Landetix.GameComponent.NPCWarField.Command.PlayerCommand;
 using Landetix.GameComponent.NPCWarField.Command.UnitCommand;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.NPCWarField.Command.OutGameCommand;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.WarField.Command.Dao;
