@@ -9,6 +9,9 @@ public class SakashoFriend : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoFriendGetFriends")]
 	private static extern int SakashoFriendGetFriends(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoFriendGetReceivedRequests")]
+	private static extern int SakashoFriendGetReceivedRequests(int callbackId, string json);
+
 	/// <summary>
 	/// Gets one page (from 1) of ipp of this player's friends.
 	/// </summary>
@@ -18,5 +21,17 @@ public class SakashoFriend : SakashoAPIBase
 		hashtable["page"] = page;
 		hashtable["ipp"] = ipp;
 		return new SakashoAPICallContext(Call(SakashoFriendGetFriends, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Gets one page (from 1) of ipp of the friend requests this player has received; the answer
+	/// holds them, their "count" and the page numbers.
+	/// </summary>
+	public static SakashoAPICallContext GetReceivedRequests(int page, int ipp, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["page"] = page;
+		hashtable["ipp"] = ipp;
+		return new SakashoAPICallContext(Call(SakashoFriendGetReceivedRequests, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 }

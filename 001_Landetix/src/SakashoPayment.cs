@@ -11,6 +11,9 @@ public class SakashoPayment : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoPaymentGetProducts")]
 	private static extern int SakashoPaymentGetProducts(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoPaymentPurchaseAndSave")]
+	private static extern int SakashoPaymentPurchaseAndSave(int callbackId, string json);
+
 	[DllImport("sakasho", EntryPoint = "SakashoPaymentPurchase")]
 	private static extern int SakashoPaymentPurchase(int callbackId, string json);
 
@@ -62,6 +65,24 @@ public class SakashoPayment : SakashoAPIBase
 		hashtable["quantity"] = quantity;
 		hashtable["currencyId"] = currencyId;
 		return new SakashoAPICallContext(Call(SakashoPaymentPurchase, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Purchase, and in the same request keeps playerSaveData (a JSON object by name) under names,
+	/// as the message queues' AndSave calls do.
+	/// </summary>
+	public static SakashoAPICallContext PurchaseAndSave(int productId, int quantity, int currencyId, string[] names, string playerSaveData, string token, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["productId"] = productId;
+		hashtable["quantity"] = quantity;
+		hashtable["currencyId"] = currencyId;
+		hashtable["names"] = new ArrayList(names);
+		hashtable["playerSaveData"] = playerSaveData;
+		if (token != null) {
+			hashtable["token"] = token;
+		}
+		return new SakashoAPICallContext(Call(SakashoPaymentPurchaseAndSave, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 
 	public static SakashoAPICallContext Recover(SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)

@@ -16,6 +16,9 @@ public class SakashoPlayerData : SakashoAPIBase
 		MAINUNIT_STRENGTH_DESC,
 	}
 
+	[DllImport("sakasho", EntryPoint = "SakashoPlayerDataSavePlayerData")]
+	private static extern int SakashoPlayerDataSavePlayerData(int callbackId, string json);
+
 	[DllImport("sakasho", EntryPoint = "SakashoPlayerDataGetPlayerData")]
 	private static extern int SakashoPlayerDataGetPlayerData(int callbackId, string json);
 
@@ -28,5 +31,24 @@ public class SakashoPlayerData : SakashoAPIBase
 		hashtable["playerIds"] = playerIds == null ? null : new ArrayList(playerIds);
 		hashtable["names"] = names == null ? null : new ArrayList(names);
 		return new SakashoAPICallContext(Call(SakashoPlayerDataGetPlayerData, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Keeps playerSaveData (a JSON object by name) under names. In the same request the inventory
+	/// entries inventoryIds are marked received, and withCleanup drops the received entries from
+	/// the inventory. The token of the last save (null: none) must come back; the answer carries
+	/// the next "token".
+	/// </summary>
+	public static SakashoAPICallContext SavePlayerData(string[] names, string playerSaveData, int[] inventoryIds, bool withCleanup, string token, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["names"] = new ArrayList(names);
+		hashtable["playerSaveData"] = playerSaveData;
+		hashtable["inventoryIds"] = inventoryIds == null ? new ArrayList() : new ArrayList(inventoryIds);
+		hashtable["withCleanup"] = withCleanup;
+		if (token != null) {
+			hashtable["token"] = token;
+		}
+		return new SakashoAPICallContext(Call(SakashoPlayerDataSavePlayerData, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 }

@@ -1,6 +1,5 @@
 using Landetix.Dao.MasterData;
 using Landetix.Events.Common.UserEventData;
-using TeldaRel.Event;
 using TeldaRel.Transaction;
 using UnityEngine;
 

@@ -21,7 +21,9 @@ internal sealed class ServerState
     private int lastMessageId;
     private readonly Dictionary<string, string> saveData = new Dictionary<string, string>();
     private string saveToken;
+    private long firstSavedAt;
     private readonly List<JsonObject> opinions = new List<JsonObject>();
+    private readonly List<JsonObject> logs = new List<JsonObject>();
     private bool pushNotificationsAccepted;
     private readonly Dictionary<int, long> balances = new Dictionary<int, long>();
     private readonly List<JsonObject> inventories = new List<JsonObject>();
@@ -53,6 +55,11 @@ internal sealed class ServerState
             ["SakashoMessageQueueDeleteMessageQueuesAndSave"] = r => Save(r, DeleteMessageQueues(r)),
             ["SakashoOpinionGetOpinionCategories"] = r => new JsonObject { ["categories"] = Sakasho("opinionCategories").DeepClone() },
             ["SakashoOpinionPostOpinion"] = PostOpinion,
+            ["SakashoLogSendLog"] = r =>
+            {
+                logs.Add(new JsonObject { ["player_id"] = playerId, ["label"] = (string)r["label"] ?? throw new ServerError(400, 0, "label is required"), ["log"] = r["log"]?.DeepClone(), ["logged_at"] = Now });
+                return new JsonObject();
+            },
             ["SakashoInformationGetInformation"] = GetInformation,
             ["SakashoInformationGetInformationRecord"] = GetInformationRecord,
             ["SakashoInformationGetInformationRecords"] = GetInformationRecords,
@@ -69,6 +76,7 @@ internal sealed class ServerState
             ["SakashoPaymentGetRemainingForCurrencyIds"] = GetRemainingForCurrencyIds,
             ["SakashoPaymentGetProducts"] = GetProducts,
             ["SakashoPaymentPurchase"] = Purchase,
+            ["SakashoPaymentPurchaseAndSave"] = r => Save(r, Purchase(r)),
             ["SakashoPaymentGetGroupedProductBoughtCount"] = GetGroupedProductBoughtCount,
             // The app store is not reached from here: nothing was ever charged, so nothing waits.
             ["SakashoPaymentGetPurchasingStatus"] = r => new JsonObject { ["aborted_transaction_exists"] = false, ["recoverable_products"] = new JsonArray() },
@@ -86,7 +94,10 @@ internal sealed class ServerState
                 ["items"] = (Sakasho("itemSets")[(string)r["itemSetName"] ?? ""] ?? throw new ServerError(404, 0, "no item set " + r["itemSetName"])).DeepClone(),
             },
             ["SakashoPlayerDataGetPlayerData"] = GetPlayerData,
-            ["SakashoFriendGetFriends"] = r => new JsonObject { ["friends"] = new JsonArray() },
+            ["SakashoPlayerDataSavePlayerData"] = SavePlayerData,
+            // No other player is on this server, so the player has no friends and no friend requests.
+            ["SakashoFriendGetFriends"] = r => Pages(new JsonObject { ["friends"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
             ["SakashoPlayerBlacklistAddToBlacklist"] = AddToBlacklist,
             ["SakashoPlayerBlacklistRemoveFromBlacklist"] = r =>
             {
@@ -101,6 +112,13 @@ internal sealed class ServerState
             ["SakashoPlayerBlacklistIsBlacklisted"] = r => new JsonObject { ["blacklisted"] = blacklist.Contains((int)r["playerId"]) },
             // The other players' black lists are not on this server; none lists this player.
             ["SakashoPlayerBlacklistIsOnBlacklistOf"] = r => new JsonObject { ["blacklisted"] = false },
+            // Facebook and Twitter are sign-in services that this server does not reach, so no
+            // login can be verified or linked.
+            ["SakashoFacebookLinkWithFacebook"] = VerifyFacebookToken,
+            ["SakashoFacebookCreatePlayerFromFacebookToken"] = VerifyFacebookToken,
+            ["SakashoTwitterLinkWithTwitter"] = r => throw new ServerError(401, 0, "no Twitter sign-in is reached from this server"),
+            ["SakashoTwitterCreatePlayerFromTwitter"] = r => throw new ServerError(401, 0, "no Twitter sign-in is reached from this server"),
+            ["SakashoTwitterUnlinkTwitter"] = r => throw new ServerError(400, 0, "this player is not linked with Twitter"),
             ["SakashoBbsCreateThread"] = CreateThread,
             ["SakashoBbsUpdateThread"] = UpdateThread,
             ["SakashoBbsDeleteThread"] = DeleteThread,
@@ -116,7 +134,13 @@ internal sealed class ServerState
     {
         "SakashoPlayerCreatePlayer", "SakashoPlayerGetPlayerStatus", "SakashoMasterGetMasters", "SakashoOpinionGetOpinionCategories",
         "SakashoInformationGetInformation", "SakashoInformationGetInformationRecord", "SakashoInformationGetInformationRecords",
+        "SakashoFacebookCreatePlayerFromFacebookToken", "SakashoTwitterCreatePlayerFromTwitter",
     };
+
+    private static JsonObject VerifyFacebookToken(JsonObject request) =>
+        string.IsNullOrEmpty((string)request["accessToken"])
+            ? throw new ServerError(400, 0, "accessToken is required")
+            : throw new ServerError(401, 0, "the Facebook token cannot be verified: no sign-in service is reached from this server");
 
     private JsonObject CreatePlayer(JsonObject request)
     {
@@ -222,18 +246,42 @@ internal sealed class ServerState
     }
 
     /// <summary>
-    /// Keeps playerSaveData under each of names. The token of the last save must come back with
-    /// the next one; the answer carries the new token.
+    /// Keeps playerSaveData under each of names: its part under that name when it is a JSON object
+    /// holding the name, else the whole. The token of the last save must come back with the next
+    /// one; the answer carries the new token and the times of the first and this save.
     /// </summary>
     private JsonObject Save(JsonObject request, JsonObject reply)
     {
         string token = (string)request["token"];
         if (saveToken != null && token != null && token != saveToken)
             throw new ServerError(409, 0, "the save data changed since the token was given");
+        string text = (string)request["playerSaveData"];
+        var byName = text != null && text.TrimStart().StartsWith("{") ? JsonNode.Parse(text) as JsonObject : null;
         foreach (var name in request["names"] as JsonArray ?? new JsonArray())
-            saveData[(string)name] = (string)request["playerSaveData"];
+            saveData[(string)name] = byName?[(string)name] is JsonNode part ? (part is JsonValue v && v.TryGetValue(out string s) ? s : part.ToJsonString()) : text;
         saveToken = Guid.NewGuid().ToString("N");
+        firstSavedAt = firstSavedAt == 0 ? Now : firstSavedAt;
         reply["token"] = saveToken;
+        reply["created_at"] = firstSavedAt;
+        reply["updated_at"] = Now;
+        reply["data_status"] = 0;
+        return reply;
+    }
+
+    /// <summary>
+    /// A save that also marks the inventory entries inventoryIds received and, withCleanup, drops
+    /// the received entries from the inventory.
+    /// </summary>
+    private JsonObject SavePlayerData(JsonObject request)
+    {
+        var ids = (request["inventoryIds"] as JsonArray ?? new JsonArray()).Select(i => (int)i).ToList();
+        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id)
+            ?? throw new ServerError(404, 304, "no inventory entry " + id)).ToList(); // INVENTORY_NOT_FOUND
+        var reply = Save(request, new JsonObject());
+        foreach (var entry in entries)
+            entry["is_received"] = true;
+        if ((bool?)request["withCleanup"] ?? false)
+            inventories.RemoveAll(e => (bool?)e["is_received"] ?? false);
         return reply;
     }
 
@@ -255,11 +303,11 @@ internal sealed class ServerState
         if (page < 1 || ipp < 1)
             throw new ServerError(400, 0, "page and ipp start at 1");
         var open = OpenInformation().ToList();
-        return new JsonObject
+        return Pages(new JsonObject
         {
             ["information"] = new JsonArray(open.Skip((page - 1) * ipp).Take(ipp).Select(i => i.DeepClone()).ToArray()),
             ["total"] = open.Count,
-        };
+        }, request, open.Count);
     }
 
     private JsonObject GetInformationRecord(JsonObject request)
@@ -297,6 +345,16 @@ internal sealed class ServerState
         if (page < 1 || ipp < 0)
             throw new ServerError(400, 0, "page starts at 1 and ipp at 0");
         return all.Skip((page - 1) * ipp).Take(ipp).ToList();
+    }
+
+    /// <summary>Adds the page numbers of a paged answer to reply: the previous, this and the next (0: none).</summary>
+    private static JsonObject Pages(JsonObject reply, JsonObject request, int total)
+    {
+        int page = (int?)request["page"] ?? 1, ipp = (int?)request["ipp"] ?? total;
+        reply["previous_page"] = page > 1 ? page - 1 : 0;
+        reply["current_page"] = page;
+        reply["next_page"] = page * ipp < total ? page + 1 : 0;
+        return reply;
     }
 
     private static IEnumerable<int> PlayerIds(JsonObject request) =>
@@ -369,13 +427,13 @@ internal sealed class ServerState
     private JsonObject ReceiveVirtualCurrencyFromInventory(JsonObject request)
     {
         var ids = (request["ids"] as JsonArray ?? throw new ServerError(400, 0, "ids is required")).Select(i => (int)i).ToList();
-        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id && e["currency_id"] != null && !((bool?)e["received"] ?? false))
+        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id && e["currency_id"] != null && !((bool?)e["is_received"] ?? false))
             ?? throw new ServerError(404, 304, "no unreceived currency in inventory entry " + id)).ToList(); // INVENTORY_NOT_FOUND
         foreach (var entry in entries)
         {
             int currencyId = (int)entry["currency_id"];
             balances[currencyId] = balances.GetValueOrDefault(currencyId) + (long)entry["amount"];
-            entry["received"] = true;
+            entry["is_received"] = true;
         }
         return Balances(entries.Select(e => (int)e["currency_id"]).Distinct());
     }
@@ -388,15 +446,8 @@ internal sealed class ServerState
     {
         bool onlyUnreceived = (bool?)request["onlyUnreceived"] ?? false;
         int? itemType = (int?)request["itemType"];
-        var found = inventories.Where(e => (!onlyUnreceived || !((bool?)e["received"] ?? false)) && (itemType == null || (int?)e["item_type"] == itemType)).ToList();
-        int page = (int?)request["page"] ?? 1, ipp = (int?)request["ipp"] ?? found.Count;
-        return new JsonObject
-        {
-            ["inventories"] = new JsonArray(Page(found, request).Select(e => e.DeepClone()).ToArray()),
-            ["previous_page"] = page > 1 ? page - 1 : 0,
-            ["current_page"] = page,
-            ["next_page"] = page * ipp < found.Count ? page + 1 : 0,
-        };
+        var found = inventories.Where(e => (!onlyUnreceived || !((bool?)e["is_received"] ?? false)) && (itemType == null || (int?)e["item_type"] == itemType)).ToList();
+        return Pages(new JsonObject { ["inventories"] = new JsonArray(Page(found, request).Select(e => e.DeepClone()).ToArray()) }, request, found.Count);
     }
 
     private IEnumerable<JsonNode> OpenLoginBonuses() =>
@@ -416,16 +467,19 @@ internal sealed class ServerState
     private static IEnumerable<int> LoginBonusIds(JsonObject request) =>
         (request["loginBonusIds"] as JsonArray ?? throw new ServerError(400, 0, "loginBonusIds is required")).Select(i => (int)i);
 
+    /// <summary>The player's status in the login bonus: its count and when it was last counted.</summary>
     private JsonObject LoginBonusStatus(int id)
     {
         if (!loginBonusStatuses.TryGetValue(id, out var status))
-            loginBonusStatuses[id] = status = new JsonObject { ["login_bonus_id"] = id, ["login_count"] = 0, ["last_counted_at"] = 0L };
+            loginBonusStatuses[id] = status = new JsonObject { ["id"] = id, ["count"] = 0, ["last_received_at"] = 0L };
+        // One count a day (UTC days).
+        status["can_receive_next"] = (long)status["last_received_at"] / 86400 < Now / 86400;
         return status;
     }
 
     /// <summary>
-    /// Counts today's login (UTC days) once in each open login bonus asked for; the items of the
-    /// day the count reaches go to the player's inventory, and come back in the answer.
+    /// Counts today's login once in each open login bonus asked for; the items of the prize whose
+    /// required count is reached go to the player's inventory, and come back in the answer.
     /// </summary>
     private JsonObject IncrementLoginCount(JsonObject request)
     {
@@ -435,21 +489,23 @@ internal sealed class ServerState
         {
             var bonus = OpenLoginBonuses().FirstOrDefault(b => (int)b["id"] == id) ?? throw new ServerError(404, 0, "no open login bonus " + id);
             var status = LoginBonusStatus(id);
-            if ((long)status["last_counted_at"] / 86400 < Now / 86400)
+            if ((bool)status["can_receive_next"])
             {
-                status["login_count"] = (int)status["login_count"] + 1;
-                status["last_counted_at"] = Now;
-                var reward = (bonus["rewards"] as JsonArray ?? new JsonArray()).FirstOrDefault(r => (int)r["day"] == (int)status["login_count"]);
-                foreach (var item in reward?["items"] as JsonArray ?? new JsonArray())
+                status["count"] = (int)status["count"] + 1;
+                status["last_received_at"] = Now;
+                var prize = (bonus["prizes"] as JsonArray ?? new JsonArray()).FirstOrDefault(r => (int)r["required_count"] == (int)status["count"]);
+                foreach (var item in prize?["items"] as JsonArray ?? new JsonArray())
                 {
                     var entry = item.DeepClone().AsObject();
                     entry["id"] = inventories.Select(e => (int)e["id"]).DefaultIfEmpty(0).Max() + 1;
-                    entry["received"] = false;
+                    entry["is_received"] = false;
+                    entry["created_at"] = Now;
+                    entry["message"] = (string)prize["inventory_message"];
                     inventories.Add(entry);
                     given.Add(entry.DeepClone());
                 }
             }
-            statuses.Add(status.DeepClone());
+            statuses.Add(LoginBonusStatus(id).DeepClone());
         }
         return new JsonObject { ["statuses"] = statuses, ["items"] = given };
     }

@@ -298,6 +298,47 @@ namespace Landetix.Tests
             HeapManager.Remove(tickets);
         }
         [Fact]
+        public void UpdateDirtyDaoSavesTheChangedDaosForTheNextLoadAndKeepsThemDirtyWhenRefused()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            const string calendar = "Landetix.Dao.PlayerData.UserAdventCalendarData";
+            var dao = new Landetix.Dao.PlayerData.UserAdventCalendarData(new ArrayList
+            {
+                new Hashtable { { "id", 3 }, { "area_id", 5 }, { "campaign_id", 7 }, { "is_opened", false }, { "is_played_cut_scene", false } },
+            });
+            HeapManager.Add(dao.DictionaryKey, dao);
+            var entry = (Landetix.Dao.PlayerData.UserAdventCalendarDataEntry)dao.GetEntry("3");
+            entry.IsOpened = true;
+            dao.InsertEntry(entry);
+
+            ITransactionRequest save = HeapManager.UpdateDirtyDao();
+            RunFrames(() => save.IsDone);
+            Assert.True(save.IsSuccess);
+            Assert.False(HeapManager.IsDirtyDaoExists);
+
+            HeapManager.Remove(calendar);
+            IJob load = JobManager.Run(HeapManager.CreateLoadPlayerDataJob(new[] { calendar }, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+            RunFrames(() => load.IsDone);
+            var loaded = (Landetix.Dao.PlayerData.UserAdventCalendarDataEntry)((TeldaRel.Transaction.Dao)HeapManager.Get(calendar)).GetEntry("3");
+            Assert.True(loaded.IsOpened);
+            Assert.Equal(5u, loaded.AreaID);
+
+            // A server with no player logged in refuses the save: the Dao stays dirty for the next.
+            SakashoServer.Install();
+            loaded.IsPlayedCutScene = true;
+            ((TeldaRel.Transaction.Dao)HeapManager.Get(calendar)).InsertEntry(loaded);
+            save = HeapManager.UpdateDirtyDao(false);
+            RunFrames(() => save.IsDone);
+            Assert.False(save.IsSuccess);
+            Assert.True(HeapManager.IsDirtyDaoExists);
+            HeapManager.Remove(calendar);
+        }
+
+        [Fact]
         public void SceneSwitchLoadsTheSceneAndTheBackKeyReturnsToTheOneBefore()
         {
             PlayerLoop.Reset();

@@ -4,7 +4,7 @@ namespace TeldaRel
 {
     /// <summary>
     /// A behaviour of which the game holds one: Instance gives the one that exists, or makes it on
-    /// its own object, kept across scenes, the first time it is asked for. A second one that wakes
+    /// its own object under SingletonManager's, kept across scenes, the first time it is asked for. A second one that wakes
     /// up next to it removes itself.
     /// </summary>
     public class Singleton<T> : MonoBehaviour where T : Singleton<T>
@@ -26,7 +26,7 @@ namespace TeldaRel
                     if (found == null)
                     {
                         var gameObject = new GameObject(typeof(T).Name);
-                        Object.DontDestroyOnLoad(gameObject);
+                        gameObject.transform.SetParent(SingletonManager.Root, false);
                         found = gameObject.AddComponent<T>();
                     }
                     instance = found;

@@ -1,4 +1,3 @@
-using TeldaRel.Facade;
 using TeldaRel.Transaction;
 
 namespace Landetix.Events {

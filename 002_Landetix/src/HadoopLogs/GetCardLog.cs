@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using TeldaRel.DetectTime;
 using TeldaRel.Transaction;
 
 using Landetix.Model.Character;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using TeldaRel.DetectTime;
 
 namespace Landetix.HadoopLogs
 {

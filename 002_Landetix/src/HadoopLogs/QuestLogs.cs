@@ -5,8 +5,6 @@ using Landetix.GameComponent.WarField.Model;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.MasterData;
 using TeldaRel.Transaction;
-using TeldaRel.API;
-using SakashoAPI;
 
 namespace Landetix.HadoopLogs {
 

@@ -108,6 +108,17 @@ namespace TeldaRel.Transaction
             }
         }
 
+        /// <summary> The entries as JSON objects, for the save data. </summary>
+        internal ArrayList ToSaveData()
+        {
+            var list = new ArrayList();
+            foreach (DaoEntry entry in this.entryDict.Values)
+            {
+                list.Add(entry.ToSaveData());
+            }
+            return list;
+        }
+
         public override string ToString()
         {
             return this.GetType().Name + "(" + this.entryDict.Count + " entries)";

@@ -1,4 +1,7 @@
+using System;
 using System.Collections;
+using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace TeldaRel.Transaction
 {
@@ -14,8 +17,12 @@ namespace TeldaRel.Transaction
 
         protected DaoEntry(IDictionary dict)
         {
+            this.source = dict;
             this.Init(dict);
         }
+
+        /// <summary> The JSON object the entry was read from, if any. </summary>
+        private readonly IDictionary source;
 
         public uint ID { get; protected set; }
 
@@ -28,5 +35,28 @@ namespace TeldaRel.Transaction
         public virtual void Init(IDictionary dict)
         {
         }
+
+        /// <summary>
+        /// The entry as a JSON object for the save data, in the shape Init reads: the object it
+        /// was read from, with each data property (one with a setter) written over it under its
+        /// name in snake case (AreaID as "area_id").
+        /// </summary>
+        internal Hashtable ToSaveData()
+        {
+            var dict = this.source != null ? new Hashtable(this.source) : new Hashtable();
+            foreach (PropertyInfo property in this.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
+                    && (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)))
+                {
+                    object value = property.GetValue(this, null);
+                    dict[SnakeCase.Replace(property.Name, "_").ToLowerInvariant()] = value != null && type.IsEnum ? Convert.ToInt64(value) : value;
+                }
+            }
+            return dict;
+        }
+
+        private static readonly Regex SnakeCase = new Regex("(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])");
     }
 }

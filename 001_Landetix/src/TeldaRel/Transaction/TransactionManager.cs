@@ -67,8 +67,8 @@ namespace TeldaRel.Transaction
         private static IEnumerator Execute(TransactionObject transaction, TransactionCommunication communication)
         {
             var option = new TransactionOption(transaction);
-            Action<TransactionOption> begin = communication != null ? communication.BeginCommunication : BeginCommunication;
-            Action<TransactionOption> end = communication != null ? communication.EndCommunication : EndCommunication;
+            Action<TransactionOption> begin = !transaction.ShowsIndicator ? null : communication != null ? communication.BeginCommunication : BeginCommunication;
+            Action<TransactionOption> end = !transaction.ShowsIndicator ? null : communication != null ? communication.EndCommunication : EndCommunication;
 
             while (true)
             {

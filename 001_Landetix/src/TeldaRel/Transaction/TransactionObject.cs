@@ -45,6 +45,9 @@ namespace TeldaRel.Transaction
         /// <summary> The server's time in the answer (Unix seconds). </summary>
         public long ServerTimestamp { get; protected set; }
 
+        /// <summary> False: the communication hooks are not called for this transaction. </summary>
+        internal bool ShowsIndicator { get; set; } = true;
+
         /// <summary> Game time (Time.time) when the transaction was made. </summary>
         protected float TransactionStartProcessTime { get; private set; }
 

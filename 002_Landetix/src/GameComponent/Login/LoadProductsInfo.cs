@@ -89,7 +89,7 @@ namespace Landetix.GameComponent.Login
                 // STORE_SERVER_ERROR.
                 var errorMessage = Text.Get("shop.getproduct_STORE_SERVER_ERROR_GooglePlay");
 
-                if (transactionError.ApiCode == ApiCode.SHOP_PRODUCTS_GET &&
+                if (transactionError.ApiCode == SakashoApiCode.SHOP_PRODUCTS_GET &&
                     transactionError.ErrorId == SakashoErrorId.STORE_SERVER_ERROR)
                 {
                     //GPS表示

@@ -1,11 +1,4 @@
-using TeldaRel.CharacterExtraFeature;
-using TeldaRel.Const;
-using TeldaRel.Exceptions;
-using TeldaRel.Facades;
 using TeldaRel.Localize;
-using TeldaRel.Pagers;
-using TeldaRel.Social;
-using TeldaRel.Util;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model.Deck;

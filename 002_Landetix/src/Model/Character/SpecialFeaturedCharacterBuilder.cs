@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using SakashoLibrary.Apollo.Json.Data;
-using SakashoLibrary.Apollo.Json;
 
 using Landetix.Model.SpecialFeature;
 using Landetix.Model.SpecialFeature.Character;

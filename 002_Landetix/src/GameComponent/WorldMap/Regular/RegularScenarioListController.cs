@@ -377,7 +377,7 @@ namespace Landetix.GameComponent.WorldMap.Regular
                 
                 // isSnapping is cleared only when the ease finishes, so Update cannot start
                 // another snap until then.
-                UIScrollViewEaseController.Begin(this.scrollView.gameObject, new Vector3(diff.x, diff.y, d.z), EasingType.easeOutCirc, duration).onFinished = delegate{
+                UIScrollViewEaseController.Begin(this.scrollView.gameObject, new Vector3(diff.x, diff.y, d.z), EasingType.EaseOutCirc, duration).onFinished = delegate{
                     DeALAudio.Instance.Play("CommonUISE", "Scroll", null);
                     this.isSnapping = false;
                 };
