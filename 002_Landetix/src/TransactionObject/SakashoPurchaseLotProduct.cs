@@ -10,6 +10,8 @@ using Landetix.HadoopLogs;
 
 namespace Landetix.TransactionObject
 {
+	using Dao = TeldaRel.Transaction.Dao;
+
 	/// <summary>
 	/// アイテム購入（複数購入可能）
 	/// </summary>

@@ -17,14 +17,15 @@ namespace Landetix.Dao.ImmutableDao
 
 		public uint FromPlayerId { get; private set; }
 
-		public string Message { get; private set; }
+		/// <summary> The message's keys and values (sent as a JSON object). </summary>
+		public IDictionary Message { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			FromPlayerId = Convert.ToUInt32(dict["from_player_id"]);
-			Message = Convert.ToString(dict["message"]);
+			Message = dict["message"] as IDictionary ?? MiniJSON.Json.Deserialize(Convert.ToString(dict["message"])) as IDictionary;
 		}
 	}
 }

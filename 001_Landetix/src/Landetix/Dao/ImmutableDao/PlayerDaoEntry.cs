@@ -17,7 +17,7 @@ namespace Landetix.Dao.ImmutableDao
 
 		public UserDataEntry User { get; private set; }
 
-		public int UserChallengeWarFieldRankingScores { get; private set; }
+		public List<UserChallengeWarFieldRankingScoreDataEntry> UserChallengeWarFieldRankingScores { get; private set; }
 
 		public List<UserCharacterDataEntry> UserCharacters { get; private set; }
 
@@ -25,16 +25,42 @@ namespace Landetix.Dao.ImmutableDao
 
 		public List<UserFacilityDataEntry> UserFacilities { get; private set; }
 
-		public void FindEventResultDataByEventID(int arg0)
+		public List<UserEventResultDataEntry> UserEventResults { get; private set; }
+
+		/// <summary> The player's result in the event; null when the player has none. </summary>
+		public UserEventResultDataEntry FindEventResultDataByEventID(int eventID)
 		{
-			throw new NotImplementedException();
+			return UserEventResults.Find(e => e.EventID == eventID);
 		}
 
+		/// <summary>
+		/// Reads another player's data: its player_id, and in player_data each player Dao's rows
+		/// under the Dao's class name.
+		/// </summary>
 		public override void Init(IDictionary dict)
 		{
-			ID = Convert.ToUInt32(dict["id"]);
+			ID = Convert.ToUInt32(dict["player_id"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
-			UserChallengeWarFieldRankingScores = Convert.ToInt32(dict["user_challenge_war_field_ranking_scores"]);
+			IDictionary playerData = (dict["player_data"] as IDictionary) ?? new Hashtable();
+			User = Rows(playerData, "UserData").ConvertAll(row => new UserDataEntry(row)).Find(e => true);
+			UserCharacters = Rows(playerData, "UserCharacterData").ConvertAll(row => new UserCharacterDataEntry(row));
+			UserDeckCharacters = Rows(playerData, "UserDeckCharacterData").ConvertAll(row => new UserDeckCharacterDataEntry(row));
+			UserFacilities = Rows(playerData, "UserFacilityData").ConvertAll(row => new UserFacilityDataEntry(row));
+			UserEventResults = Rows(playerData, "UserEventResultData").ConvertAll(row => new UserEventResultDataEntry(row));
+			UserChallengeWarFieldRankingScores = Rows(playerData, "UserChallengeWarFieldRankingScoreData").ConvertAll(row => new UserChallengeWarFieldRankingScoreDataEntry(row));
+		}
+
+		/// <summary> A Dao's rows: a list, an object holding them under "data", or one row. </summary>
+		private static List<IDictionary> Rows(IDictionary playerData, string daoName)
+		{
+			object value = playerData[daoName];
+			IList list = value as IList ?? ((value as IDictionary)?["data"] as IList) ?? (value is IDictionary ? new object[] { value } : new object[0]);
+			List<IDictionary> rows = new List<IDictionary>();
+			foreach (object row in list)
+			{
+				rows.Add((IDictionary)row);
+			}
+			return rows;
 		}
 	}
 }

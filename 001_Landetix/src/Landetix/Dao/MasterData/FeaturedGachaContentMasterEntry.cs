@@ -13,9 +13,9 @@ namespace Landetix.Dao.MasterData
 
 		public FeaturedGachaContentMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int AppealMessageA { get; private set; }
+		public string AppealMessageA { get; private set; }
 
-		public int AppealMessageB { get; private set; }
+		public string AppealMessageB { get; private set; }
 
 		public string BgmBankName { get; private set; }
 
@@ -50,8 +50,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			AppealMessageA = Convert.ToInt32(dict["appeal_message_a"]);
-			AppealMessageB = Convert.ToInt32(dict["appeal_message_b"]);
+			AppealMessageA = Convert.ToString(dict["appeal_message_a"]);
+			AppealMessageB = Convert.ToString(dict["appeal_message_b"]);
 			BgmBankName = Convert.ToString(dict["bgm_bank_name"]);
 			BgmEventName = Convert.ToString(dict["bgm_event_name"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);

@@ -5,17 +5,24 @@ namespace Landetix.Dao.MasterData
 	/// </summary>
 	public enum RankingModeType
 	{
-		/// <summary>
-		/// 通常
-		/// </summary>
 		// The event has no ranking.
 		None = -1,
 
+		/// <summary>
+		/// 通常
+		/// </summary>
 		Default = 0,
+
+		Normal = Default,
 
 		/// <summary>
 		/// 拮抗回避モード
 		/// </summary>
-		AvoidTie = 1
+		AvoidTie = 1,
+
+		// The challenge war field's rankings: by accuracy, and by the first term.
+		Accuracy = 2,
+
+		Term1 = 3
 	}
 }

@@ -9,14 +9,15 @@ namespace Landetix.Dao.MutableDao
 		public UserPresentBox(IList list) : base(list) {}
 		public UserPresentBox(IDictionary dict) : base(dict) {}
 
-		public void Merge()
+		/// <summary> Takes in the entries (a later page of the box); one with a held key replaces it. </summary>
+		public void Merge(List<UserPresentBoxEntry> entries)
 		{
-			throw new NotImplementedException();
+			AddEntries(entries.ConvertAll(e => (TeldaRel.Transaction.DaoEntry)e));
 		}
 
-		public void ToList()
+		public List<UserPresentBoxEntry> ToList()
 		{
-			throw new NotImplementedException();
+			return Entries<UserPresentBoxEntry>();
 		}
 
 	}

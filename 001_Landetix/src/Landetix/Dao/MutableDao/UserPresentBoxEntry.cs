@@ -24,9 +24,9 @@ namespace Landetix.Dao.MutableDao
 
 		public string Message { get; private set; }
 
-		public bool Clone()
+		public UserPresentBoxEntry Clone()
 		{
-			throw new NotImplementedException();
+			return (UserPresentBoxEntry)MemberwiseClone();
 		}
 
 		public bool IsReceived { get; private set; }

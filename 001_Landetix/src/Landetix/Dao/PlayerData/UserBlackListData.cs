@@ -12,26 +12,33 @@ namespace Landetix.Dao.PlayerData
 		public UserBlackListData(IList list) : base(list) {}
 		public UserBlackListData(IDictionary dict) : base(dict) {}
 
-		public List<uint> GetCurrentEventUserIDList(uint arg0, bool arg1)
+		/// <summary>
+		/// The players listed for the event whose listing was sent to the server (send status not 0)
+		/// or, with isSent false, not yet sent.
+		/// </summary>
+		public List<uint> GetCurrentEventUserIDList(uint eventID, bool isSent)
 		{
-			throw new NotImplementedException();
+			return GetAllMatchedEntry<UserBlackListDataEntry>(e => e.EventID == eventID && (e.SendStatus != 0) == isSent).ConvertAll(e => e.ID);
 		}
 
-		public void SetAllDirtySendStatus(uint arg0, int arg1)
+		/// <summary> Gives every entry of the event not yet sent (send status 0) the send status. </summary>
+		public void SetAllDirtySendStatus(uint eventID, int sendStatus)
 		{
-			throw new NotImplementedException();
+			foreach (UserBlackListDataEntry entry in GetAllMatchedEntry<UserBlackListDataEntry>(e => e.EventID == eventID && e.SendStatus == 0))
+			{
+				entry.ResetStatus(entry.UpdatedAt, sendStatus);
+				InsertEntry(entry);
+			}
 		}
 
-	
-
-		public Landetix.Dao.PlayerData.UserBlackListDataEntry FindByEventUserData(uint arg0, uint arg1)
+		public UserBlackListDataEntry FindByEventUserData(uint eventID, uint userID)
 		{
-			throw new NotImplementedException();
+			return GetEntry(UserBlackListDataEntry.Key(eventID, userID)) as UserBlackListDataEntry;
 		}
 
-		public bool IsCurrentContainsPlayer(uint arg0, uint arg1)
+		public bool IsCurrentContainsPlayer(uint eventID, uint userID)
 		{
-			throw new NotImplementedException();
+			return FindByEventUserData(eventID, userID) != null;
 		}
-}
+	}
 }

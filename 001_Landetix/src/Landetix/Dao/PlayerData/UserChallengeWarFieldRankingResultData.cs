@@ -12,11 +12,11 @@ namespace Landetix.Dao.PlayerData
 		public UserChallengeWarFieldRankingResultData(IList list) : base(list) {}
 		public UserChallengeWarFieldRankingResultData(IDictionary dict) : base(dict) {}
 
-	
 
-		public Landetix.Dao.PlayerData.IUserRankingRankClaim FindByKey(string arg0)
+		/// <summary> The result of the ranking with the key; null when there is none. </summary>
+		public Landetix.Dao.PlayerData.IUserRankingRankClaim FindByKey(string key)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<UserChallengeWarFieldRankingResultDataEntry>(e => e.Key == key);
 		}
-}
+	}
 }

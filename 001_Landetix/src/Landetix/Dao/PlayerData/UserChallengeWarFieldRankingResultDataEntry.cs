@@ -7,18 +7,10 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserChallengeWarFieldRankingResultDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserChallengeWarFieldRankingResultDataEntry : UserRankingResultDataEntryBase
 	{
 		public UserChallengeWarFieldRankingResultDataEntry() {}
 
 		public UserChallengeWarFieldRankingResultDataEntry(IDictionary dict) : base(dict) {}
-
-		public string Key { get; private set; }
-
-		public override void Init(IDictionary dict)
-		{
-			ID = Convert.ToUInt32(dict["id"]);
-			Key = dict["key"].ToString();
-		}
 	}
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserConsumptionItemInventoryData : TeldaRel.Transaction.MutableDaoBase<UserConsumptionItemInventoryDataEntry>
+	public class UserConsumptionItemInventoryData : InventoryDataBase<UserConsumptionItemInventoryDataEntry>
 	{
 		public UserConsumptionItemInventoryData(IList list) : base(list) {}
 		public UserConsumptionItemInventoryData(IDictionary dict) : base(dict) {}

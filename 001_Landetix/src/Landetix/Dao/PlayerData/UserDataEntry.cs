@@ -109,23 +109,43 @@ namespace Landetix.Dao.PlayerData
 
 		public int Validate { get; set; }
 
-		public Landetix.Dao.PlayerData.UserDataEntry CreateWithValidation(object arg0)
+		/// <summary> The entry read from the data; null when the data is not a readable entry. </summary>
+		public static UserDataEntry CreateWithValidation(object data)
 		{
-			throw new NotImplementedException();
+			IDictionary dict = data as IDictionary;
+			if (dict == null)
+			{
+				return null;
+			}
+			try
+			{
+				return new UserDataEntry(dict);
+			}
+			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+			{
+				return null;
+			}
 		}
 
-		public void ReplaceAllDataWithAnotherEntry(UserDataEntry arg0)
+		/// <summary> Takes every value of the other entry but the ID. </summary>
+		public void ReplaceAllDataWithAnotherEntry(UserDataEntry other)
 		{
-			throw new NotImplementedException();
+			foreach (System.Reflection.PropertyInfo property in typeof(UserDataEntry).GetProperties())
+			{
+				if (property.DeclaringType == typeof(UserDataEntry) && property.CanWrite)
+				{
+					property.SetValue(this, property.GetValue(other, null), null);
+				}
+			}
 		}
 
 		public float BattlePowerExcessValue { get; set; }
 
 		public long BattlePowerReferencePointTime { get; set; }
 
-		public bool Clone()
+		public UserDataEntry Clone()
 		{
-			throw new NotImplementedException();
+			return (UserDataEntry)MemberwiseClone();
 		}
 
 		public override void Init(IDictionary dict)

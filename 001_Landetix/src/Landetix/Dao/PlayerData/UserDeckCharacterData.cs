@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
@@ -12,9 +13,19 @@ namespace Landetix.Dao.PlayerData
 		public UserDeckCharacterData(IList list) : base(list) {}
 		public UserDeckCharacterData(IDictionary dict) : base(dict) {}
 
-		public UserDeckCharacterDataEntry GetOrInit(byte arg0, byte arg1, byte arg2)
+		/// <summary>
+		/// The entry of the deck's unit's slot; a slot with none gets a new, empty one (character 0).
+		/// </summary>
+		public UserDeckCharacterDataEntry GetOrInit(byte deckID, byte unitID, byte slotID)
 		{
-			throw new NotImplementedException();
+			UserDeckCharacterDataEntry entry = GetFirstMatchedEntry<UserDeckCharacterDataEntry>(e => e.DeckID == deckID && e.UnitID == unitID && e.SlotID == slotID);
+			if (entry == null)
+			{
+				uint id = (uint)(Entries<UserDeckCharacterDataEntry>().Select(e => (long)e.ID).DefaultIfEmpty(0).Max() + 1);
+				entry = new UserDeckCharacterDataEntry(id) { DeckID = deckID, UnitID = unitID, SlotID = slotID };
+				InsertEntry(entry);
+			}
+			return entry;
 		}
 
 	}

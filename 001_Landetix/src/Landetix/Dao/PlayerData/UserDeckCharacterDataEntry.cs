@@ -13,6 +13,11 @@ namespace Landetix.Dao.PlayerData
 
 		public UserDeckCharacterDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserDeckCharacterDataEntry(uint id)
+		{
+			ID = id;
+		}
+
 		public byte DeckID { get; set; }
 
 		public byte SlotID { get; set; }

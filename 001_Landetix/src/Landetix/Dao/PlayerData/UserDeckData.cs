@@ -12,9 +12,16 @@ namespace Landetix.Dao.PlayerData
 		public UserDeckData(IList list) : base(list) {}
 		public UserDeckData(IDictionary dict) : base(dict) {}
 
-		public UserDeckDataEntry FindOrInit(byte arg0)
+		/// <summary> The deck's entry; a deck with none gets a new one with no name. </summary>
+		public UserDeckDataEntry FindOrInit(byte deckID)
 		{
-			throw new NotImplementedException();
+			UserDeckDataEntry entry = GetEntry(deckID.ToString()) as UserDeckDataEntry;
+			if (entry == null)
+			{
+				entry = new UserDeckDataEntry(deckID);
+				InsertEntry(entry);
+			}
+			return entry;
 		}
 
 	}

@@ -13,6 +13,12 @@ namespace Landetix.Dao.PlayerData
 
 		public UserDeckDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserDeckDataEntry(byte deckID)
+		{
+			ID = deckID;
+			Name = string.Empty;
+		}
+
 		public string Name { get; set; }
 
 		public override void Init(IDictionary dict)

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserEvolutionMaterialInventoryData : TeldaRel.Transaction.MutableDaoBase<UserEvolutionMaterialInventoryDataEntry>
+	public class UserEvolutionMaterialInventoryData : InventoryDataBase<UserEvolutionMaterialInventoryDataEntry>
 	{
 		public UserEvolutionMaterialInventoryData(IList list) : base(list) {}
 		public UserEvolutionMaterialInventoryData(IDictionary dict) : base(dict) {}

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserGachaTicketInventoryData : TeldaRel.Transaction.MutableDaoBase<UserGachaTicketInventoryDataEntry>
+	public class UserGachaTicketInventoryData : InventoryDataBase<UserGachaTicketInventoryDataEntry>
 	{
 		public UserGachaTicketInventoryData(IList list) : base(list) {}
 		public UserGachaTicketInventoryData(IDictionary dict) : base(dict) {}

@@ -12,19 +12,44 @@ namespace Landetix.Dao.PlayerData
 		public UserItemCollectionData(IList list) : base(list) {}
 		public UserItemCollectionData(IDictionary dict) : base(dict) {}
 
-		public void FindAllRecords()
+		/// <summary> The player's collection: the one entry, made on first need. </summary>
+		private UserItemCollectionDataEntry Collection
 		{
-			throw new NotImplementedException();
+			get
+			{
+				UserItemCollectionDataEntry entry = GetFirstEntry<UserItemCollectionDataEntry>();
+				if (entry == null)
+				{
+					entry = new UserItemCollectionDataEntry(1);
+					InsertEntry(entry);
+				}
+				entry.OnChanged = () => InsertEntry(entry);
+				return entry;
+			}
 		}
 
-		public void FindRecord(string arg0, uint arg1, bool arg2)
+		public List<UserItemCollectionDataEntry.Record> FindAllRecords()
 		{
-			throw new NotImplementedException();
+			return new List<UserItemCollectionDataEntry.Record>(Collection.Records);
 		}
 
-		public void FindRecordsOfType(string arg0)
+		/// <summary> The record of the item; null when there is none and create is false. </summary>
+		public UserItemCollectionDataEntry.Record FindRecord(string itemTypeID, uint elementID, bool create)
 		{
-			throw new NotImplementedException();
+			UserItemCollectionDataEntry collection = Collection;
+			UserItemCollectionDataEntry.Record record = collection.Records.Find(r => r.ItemTypeID == itemTypeID && r.ElementID == elementID);
+			if (record == null && create)
+			{
+				record = new UserItemCollectionDataEntry.Record(collection, itemTypeID, elementID);
+				collection.Records.Add(record);
+				InsertEntry(collection);
+			}
+			return record;
+		}
+
+		public List<UserItemCollectionDataEntry.Record> FindRecordsOfType(string itemTypeID)
+		{
+			return Collection.Records.FindAll(r => r.ItemTypeID == itemTypeID);
 		}
 
 	}

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserLimitBreakMaterialInventoryData : TeldaRel.Transaction.MutableDaoBase<UserLimitBreakMaterialInventoryDataEntry>
+	public class UserLimitBreakMaterialInventoryData : InventoryDataBase<UserLimitBreakMaterialInventoryDataEntry>
 	{
 		public UserLimitBreakMaterialInventoryData(IList list) : base(list) {}
 		public UserLimitBreakMaterialInventoryData(IDictionary dict) : base(dict) {}

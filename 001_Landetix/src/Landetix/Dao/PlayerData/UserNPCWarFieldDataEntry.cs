@@ -13,9 +13,12 @@ namespace Landetix.Dao.PlayerData
 
 		public UserNPCWarFieldDataEntry(IDictionary dict) : base(dict) {}
 
-		public int AreaID { get; set; }
+		public uint AreaID { get; set; }
 
-		public int BattleLoseFlag { get; private set; }
+		public int BattleLoseFlag { get; set; }
+
+		/// <summary> Battles tried in the current area since it was last cleared. </summary>
+		public int TryCount { get; set; }
 
 		public long CreatedAt { get; private set; }
 
@@ -35,34 +38,55 @@ namespace Landetix.Dao.PlayerData
 
 		public uint WarFieldID { get; set; }
 
-		public void GetCurrentAreaIDByRange()
+		/// <summary>
+		/// The saved place in each range: "WarFieldID", "AreaID", "TotalClearCount" and "IsCleared"
+		/// (1 when the range's last map is cleared).
+		/// </summary>
+		public Dictionary<uint, Dictionary<string, uint>> ProgressMap { get; private set; } = new Dictionary<uint, Dictionary<string, uint>>();
+
+		public uint GetCurrentAreaIDByRange(uint range)
 		{
-			throw new NotImplementedException();
+			return GetProgress(range, "AreaID");
 		}
 
-		public uint GetCurrentClearCountByRange(uint arg0)
+		public uint GetCurrentClearCountByRange(uint range)
 		{
-			throw new NotImplementedException();
+			return GetProgress(range, "TotalClearCount");
 		}
 
-		public void GetCurrentWarFieldIDByRange(uint arg0)
+		public uint GetCurrentWarFieldIDByRange(uint range)
 		{
-			throw new NotImplementedException();
+			return GetProgress(range, "WarFieldID");
 		}
 
-		public Dictionary<string, uint> GetProgressByRange(uint arg0)
+		/// <summary> The range's saved place; null when the range has none. </summary>
+		public Dictionary<string, uint> GetProgressByRange(uint range)
 		{
-			throw new NotImplementedException();
+			Dictionary<string, uint> progress;
+			return ProgressMap.TryGetValue(range, out progress) ? progress : null;
 		}
 
-		public bool IsRangeCleared(uint arg0)
+		public bool IsRangeCleared(uint range)
 		{
-			throw new NotImplementedException();
+			return GetProgress(range, "IsCleared") != 0;
 		}
 
-		public void SetCurrentProgressMap(int arg0)
+		public void SetCurrentProgressMap(uint range, uint warFieldID, uint areaID, uint totalClearCount, uint isCleared)
 		{
-			throw new NotImplementedException();
+			ProgressMap[range] = new Dictionary<string, uint>
+			{
+				{ "WarFieldID", warFieldID },
+				{ "AreaID", areaID },
+				{ "TotalClearCount", totalClearCount },
+				{ "IsCleared", isCleared },
+			};
+		}
+
+		private uint GetProgress(uint range, string key)
+		{
+			Dictionary<string, uint> progress = GetProgressByRange(range);
+			uint value;
+			return progress != null && progress.TryGetValue(key, out value) ? value : 0;
 		}
 
 		public uint ScenarioID { get; private set; }
@@ -71,7 +95,7 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
-			AreaID = Convert.ToInt32(dict["area_id"]);
+			AreaID = Convert.ToUInt32(dict["area_id"]);
 			BattleLoseFlag = Convert.ToInt32(dict["battle_lose_flag"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			IsSkipBattle = Convert.ToBoolean(dict["is_skip_battle"]);
@@ -82,6 +106,16 @@ namespace Landetix.Dao.PlayerData
 			TotalClearArea = Convert.ToUInt32(dict["total_clear_area"]);
 			TutorialFinished = Convert.ToBoolean(dict["tutorial_finished"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
+			TryCount = Convert.ToInt32(dict["try_count"]);
+			foreach (DictionaryEntry range in (dict["progress_map"] as IDictionary) ?? new Hashtable())
+			{
+				Dictionary<string, uint> progress = new Dictionary<string, uint>();
+				foreach (DictionaryEntry value in (IDictionary)range.Value)
+				{
+					progress[(string)value.Key] = Convert.ToUInt32(value.Value);
+				}
+				ProgressMap[Convert.ToUInt32(range.Key)] = progress;
+			}
 		}
 	}
 }

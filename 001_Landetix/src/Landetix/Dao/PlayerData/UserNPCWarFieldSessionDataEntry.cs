@@ -42,9 +42,14 @@ namespace Landetix.Dao.PlayerData
 			throw new NotImplementedException();
 		}
 
-		public void SetHelperInfo(string arg0, uint arg1)
+		/// <summary> Sets one value of the helper the session plays with. </summary>
+		public void SetHelperInfo(string key, uint value)
 		{
-			throw new NotImplementedException();
+			if (HelperInfoMap == null)
+			{
+				HelperInfoMap = new Dictionary<string, object>();
+			}
+			HelperInfoMap[key] = value;
 		}
 
 		public override void Init(IDictionary dict)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
@@ -12,21 +13,30 @@ namespace Landetix.Dao.PlayerData
 		public UserPvpBattleLogData(IList list) : base(list) {}
 		public UserPvpBattleLogData(IDictionary dict) : base(dict) {}
 
-	
-
 		public bool HasEntry()
 		{
-			throw new NotImplementedException();
+			return entryDict.Count > 0;
 		}
 
-		public void Insert(int arg0, int? arg1, int arg2, bool arg3, long arg4)
+		public void Insert(int opponentPlayerID, int? ratingDiff, int result, bool exceededDispMaximumRating, long createdAt)
 		{
-			throw new NotImplementedException();
+			uint id = (uint)(Entries<UserPvpBattleLogDataEntry>().Select(e => (long)e.ID).DefaultIfEmpty(0).Max() + 1);
+			InsertEntry(new UserPvpBattleLogDataEntry(id, opponentPlayerID, ratingDiff, result, exceededDispMaximumRating, createdAt));
 		}
 
-		public void Purge(uint arg0, long? arg1)
+		/// <summary>
+		/// Drops the logs made before threshold (when one is given), then all but the newest maxLogs.
+		/// </summary>
+		public void Purge(uint maxLogs, long? threshold)
 		{
-			throw new NotImplementedException();
+			List<UserPvpBattleLogDataEntry> logs = Entries<UserPvpBattleLogDataEntry>().OrderByDescending(e => e.CreatedAt).ThenByDescending(e => e.ID).ToList();
+			for (int i = 0; i < logs.Count; i++)
+			{
+				if (i >= maxLogs || (threshold.HasValue && logs[i].CreatedAt < threshold.Value))
+				{
+					RemoveEntry(logs[i].DictionaryKey);
+				}
+			}
 		}
-}
+	}
 }

@@ -13,6 +13,16 @@ namespace Landetix.Dao.PlayerData
 
 		public UserPvpBattleLogDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserPvpBattleLogDataEntry(uint id, int opponentPlayerID, int? ratingDiff, int result, bool exceededDispMaximumRating, long createdAt)
+		{
+			ID = id;
+			OpponentPlayerID = opponentPlayerID;
+			RatingDiff = ratingDiff;
+			Result = result;
+			ExceededDispMaximumRating = exceededDispMaximumRating;
+			CreatedAt = createdAt;
+		}
+
 		public long CreatedAt { get; private set; }
 
 		public bool ExceededDispMaximumRating { get; private set; }
@@ -29,6 +39,7 @@ namespace Landetix.Dao.PlayerData
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			ExceededDispMaximumRating = Convert.ToBoolean(dict["exceeded_disp_maximum_rating"]);
 			OpponentPlayerID = Convert.ToInt32(dict["opponent_player_id"]);
+			RatingDiff = dict["rating_diff"] == null ? (int?)null : Convert.ToInt32(dict["rating_diff"]);
 			Result = Convert.ToInt32(dict["result"]);
 		}
 	}

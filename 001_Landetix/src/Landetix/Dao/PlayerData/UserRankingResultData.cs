@@ -12,11 +12,11 @@ namespace Landetix.Dao.PlayerData
 		public UserRankingResultData(IList list) : base(list) {}
 		public UserRankingResultData(IDictionary dict) : base(dict) {}
 
-	
 
-		public Landetix.Dao.PlayerData.UserRankingResultDataEntry FindByKey(string arg0)
+		/// <summary> The result of the ranking with the key; null when there is none. </summary>
+		public Landetix.Dao.PlayerData.UserRankingResultDataEntry FindByKey(string key)
 		{
-			throw new NotImplementedException();
+			return GetFirstMatchedEntry<UserRankingResultDataEntry>(e => e.Key == key);
 		}
-}
+	}
 }

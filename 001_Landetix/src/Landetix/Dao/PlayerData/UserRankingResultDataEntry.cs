@@ -7,35 +7,10 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserRankingResultDataEntry : TeldaRel.Transaction.DaoEntry, IUserRankingRank
+	public class UserRankingResultDataEntry : UserRankingResultDataEntryBase
 	{
 		public UserRankingResultDataEntry() {}
 
 		public UserRankingResultDataEntry(IDictionary dict) : base(dict) {}
-
-		public bool IsClaimed { get; set; }
-
-		public int Rank { get; set; }
-
-		public Landetix.Dao.PlayerData.UserRankingRankStatusType? Status { get; set; }
-
-		public string Key { get; set; }
-
-		/// <summary>
-		/// A rank with no status yet reads as zero through the interface.
-		/// </summary>
-		UserRankingRankStatusType IUserRankingRank.Status
-		{
-			get { return Status.GetValueOrDefault(); }
-			set { Status = value; }
-		}
-
-		public override void Init(IDictionary dict)
-		{
-			ID = Convert.ToUInt32(dict["id"]);
-			Key = dict["key"].ToString();
-			IsClaimed = Convert.ToBoolean(dict["is_claimed"]);
-			Rank = Convert.ToInt32(dict["rank"]);
-		}
 	}
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserTraitBookInventoryData : TeldaRel.Transaction.MutableDaoBase<UserTraitBookInventoryDataEntry>
+	public class UserTraitBookInventoryData : InventoryDataBase<UserTraitBookInventoryDataEntry>
 	{
 		public UserTraitBookInventoryData(IList list) : base(list) {}
 		public UserTraitBookInventoryData(IDictionary dict) : base(dict) {}

@@ -12,12 +12,5 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldChainScoreData(IList list) : base(list) {}
 		public UserWarFieldChainScoreData(IDictionary dict) : base(dict) {}
 
-		public UserWarFieldChainScoreDataEntry GetFirstEntry<UserWarFieldChainScoreDataEntry>()
-		{
-			throw new NotImplementedException();
-		}
-
-	
-
-}
+	}
 }
