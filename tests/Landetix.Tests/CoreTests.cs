@@ -3,8 +3,11 @@ using System.Collections;
 using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
+using Landetix.Dao.PlayerData;
 using Landetix.Events;
 using Landetix.Model.Scenario;
+using Landetix.Model.ScenarioEnding;
+using TeldaRel.Transaction;
 using Xunit;
 
 namespace Landetix.Tests
@@ -78,6 +81,61 @@ namespace Landetix.Tests
             Assert.Equal(10u, master.GetSmallestByScenarioID(2).ID);
             Assert.Equal(12u, master.GetBiggestByScenarioID(2).ID);
             Assert.Null(master.GetSmallestByScenarioID(5));
+        }
+
+        private static IEnumerator Frames(int count)
+        {
+            for (int i = 0; i < count; i++) yield return null;
+        }
+
+        private static IEnumerator Nested()
+        {
+            yield return Frames(2);
+            yield return null;
+        }
+
+        [Fact]
+        public void ParallelizedCoroutinesTakeAsManyFramesAsTheLongestOne()
+        {
+            IEnumerator parallel = Library.Enumerator.GetParallelized(new System.Collections.Generic.List<IEnumerator> { Frames(2), Nested(), Frames(1) });
+            int frames = 0;
+            while (parallel.MoveNext()) frames++;
+
+            Assert.Equal(3, frames);
+        }
+
+        [Fact]
+        public void PvpBattleLogsKeepTheNewestOnesWithinTheThreshold()
+        {
+            var logs = new UserPvpBattleLogData(new ArrayList());
+            Assert.False(logs.HasEntry());
+            for (int i = 1; i <= 5; i++) logs.Insert(100 + i, i, 1, false, i * 10);
+
+            logs.Purge(4, 25);
+            Assert.Equal(new long[] { 30, 40, 50 }, logs.Entries<UserPvpBattleLogDataEntry>().Select(e => e.CreatedAt).OrderBy(t => t));
+            logs.Purge(2, null);
+            Assert.Equal(new long[] { 40, 50 }, logs.Entries<UserPvpBattleLogDataEntry>().Select(e => e.CreatedAt).OrderBy(t => t));
+            Assert.True(logs.IsDirty);
+        }
+
+        [Fact]
+        public void AWonWarFieldFindsItsScenarioEndingAndItsCharacters()
+        {
+            var endings = new ScenarioEndingMaster(new ArrayList { new Hashtable { { "id", 4 }, { "war_field_id", 30 }, { "world_id", 2 } } });
+            var characters = new ScenarioEndingCharacterMaster(new ArrayList
+            {
+                new Hashtable { { "id", 1 }, { "scenario_ending_id", 4 }, { "character_id", 10 } },
+                new Hashtable { { "id", 2 }, { "scenario_ending_id", 5 }, { "character_id", 11 } },
+            });
+            HeapManager.Add(endings.DictionaryKey, endings);
+            HeapManager.Add(characters.DictionaryKey, characters);
+
+            ScenarioEndingModel ending = new ScenarioEndingBuilder().BuildByWarFieldID(30);
+            Assert.Equal(2u, ending.WorldID);
+            Assert.Equal(new uint[] { 10 }, ending.CharacterList.Select(c => c.ID));
+            Assert.Null(new ScenarioEndingBuilder().BuildByWarFieldID(31));
+            HeapManager.Remove(endings.DictionaryKey);
+            HeapManager.Remove(characters.DictionaryKey);
         }
 
         private class Schedule : ISchedule

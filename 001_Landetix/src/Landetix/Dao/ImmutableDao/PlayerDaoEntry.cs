@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.MutableDao;
@@ -50,13 +51,26 @@ namespace Landetix.Dao.ImmutableDao
 			UserChallengeWarFieldRankingScores = Rows(playerData, "UserChallengeWarFieldRankingScoreData").ConvertAll(row => new UserChallengeWarFieldRankingScoreDataEntry(row));
 		}
 
-		/// <summary> A Dao's rows: a list, an object holding them under "data", or one row. </summary>
+		/// <summary>
+		/// A Dao's rows (or their JSON text): a list, an object holding them under "data", an object of rows by their
+		/// keys, or one row.
+		/// </summary>
 		private static List<IDictionary> Rows(IDictionary playerData, string daoName)
 		{
 			object value = playerData[daoName];
-			IList list = value as IList ?? ((value as IDictionary)?["data"] as IList) ?? (value is IDictionary ? new object[] { value } : new object[0]);
+			// Saved data comes back as the JSON text it was saved as.
+			if (value is string)
+			{
+				value = Sakasho.JSON.MiniJSON.jsonDecode((string)value);
+			}
+			IDictionary dict = value as IDictionary;
+			IList list = value as IList ?? (dict?["data"] as IList);
+			if (list == null && dict != null)
+			{
+				list = dict.Values.Cast<object>().All(row => row is IDictionary) && dict.Count > 0 ? dict.Values.Cast<object>().ToList() : (IList)new object[] { dict };
+			}
 			List<IDictionary> rows = new List<IDictionary>();
-			foreach (object row in list)
+			foreach (object row in list ?? new object[0])
 			{
 				rows.Add((IDictionary)row);
 			}

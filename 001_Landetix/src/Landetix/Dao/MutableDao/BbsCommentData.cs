@@ -19,5 +19,10 @@ namespace Landetix.Dao.MutableDao
 		{
 			entryDict[entry.DictionaryKey] = entry;
 		}
-}
+
+		public void DeleteEntry(BbsCommentDataEntry entry)
+		{
+			RemoveEntry(entry.DictionaryKey);
+		}
+	}
 }

@@ -19,5 +19,16 @@ namespace Landetix.Dao.MutableDao
 		{
 			entryDict[entry.DictionaryKey] = entry;
 		}
-}
+
+		public void DeleteEntry(BbsThreadDataEntry entry)
+		{
+			RemoveEntry(entry.DictionaryKey);
+		}
+
+		/// <summary> The thread of the player's own board; null when it is not cached. </summary>
+		public BbsThreadDataEntry SelfEntry
+		{
+			get { return GetFirstMatchedEntry<BbsThreadDataEntry>(e => e.ThreadOwnerID == SakashoLoginSetting.PlayerId); }
+		}
+	}
 }

@@ -18,5 +18,10 @@ namespace Landetix.Dao.MutableDao
 			entryDict[entry.DictionaryKey] = entry;
 		}
 
+		public void DeleteEntry(int playerID)
+		{
+			RemoveEntry(playerID.ToString());
+		}
+
 	}
 }

@@ -22,6 +22,12 @@ namespace Landetix.Dao.MutableDao
 			CreatedAt = createdAt;
 		}
 
+		/// <summary> The list holds a player once: it is kept by the player's ID. </summary>
+		public override string DictionaryKey
+		{
+			get { return PlayerID.ToString(); }
+		}
+
 		public long CreatedAt { get; private set; }
 
 		public int PlayerID { get; private set; }

@@ -15,12 +15,13 @@ namespace Landetix.Dao.PlayerData
 
 		public Dictionary<string, object> Data { get; set; }
 
-		public int EventID { get; private set; }
+		public int EventID { get; set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
+			Data = (dict["data"] as Dictionary<string, object>) ?? new Dictionary<string, object>();
 		}
 	}
 }
