@@ -1,6 +1,5 @@
 using UnityEngine;
 using Landetix.Model.WarField;
-using Landetix.GameSetting;
 using TeldaRel;
 
 namespace Landetix.Model

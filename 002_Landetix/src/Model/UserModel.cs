@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
-using Landetix.AppConsts;
 using Landetix.Model.Inventory;
 using Landetix.Model.Character;
 using Landetix.Model.Character.Trait;

@@ -102,7 +102,7 @@ namespace Landetix.Model.Battle
                     GetUnit(Side.A).InvalidateAI();
                     GetUnit(Side.B).InvalidateAI();
                     GetPlayer(Side.A).LotInitialialSkillGaugeRate(Rand);
-                    overridingWetherType = Rand.Range(0, 100) < 50 ? WeatherType.Sun : WeatherType.Rain;
+                    overridingWetherType = Rand.Range(0, 100) < 50 ? WeatherType.Sunny : WeatherType.Stormy;
                     break;
                 case BattleType.RankMatch:
                     GetUnit(Side.A).InvalidateAI();

@@ -19,7 +19,7 @@ namespace Landetix.Model.Battle
 		public override PrioritizeAction CreateAction(DeploymentInfo act, bool isAttackingSide, OneTurnCharaOrder attackerUnit,OneTurnCharaOrder defenderUnit)
 		{
 			var actChara = act.Chara;
-			var priority = ActionPriorityCalcurator.CalcPriority((int)ActionType.NormalAttack, isAttackingSide, act.PositionIndex, actChara);
+			var priority = ActionPriorityCalcurator.CalcPriority((int)BattleActionType.NormalAttack, isAttackingSide, act.PositionIndex, actChara);
 			var priorityAction = new PrioritizeAction(priority, delegate(ActionOptionParameter actionOptionParameter) {
 				BattleSpecialActionModel abnormalSpecialActionModel;
 				// The ailment check happens at run time; a forced move replaces the attack, and no

@@ -92,7 +92,7 @@ namespace Landetix.Model.Battle
 			BattleAction skillAction = new BattleAction (skillInvokedChara);
 			skillAction.SetSkillInfo(skill);
 			
-			BattleActionType skillActionType = skill.IsSuperSkill() ? BattleActionType.SuperActiveSkill : BattleActionType.ActiveSkill;
+			BattleActionType skillActionType = skill.IsSuperSkill() ? BattleActionType.SuperSkill : BattleActionType.NormalSkill;
 			TraitBattleParamData.ParamTargetValidType validType = GetSkillTraitValidType(skill);
 			// Trait parameters are gathered once per skill use and shared by every repetition and
 			// every target below.

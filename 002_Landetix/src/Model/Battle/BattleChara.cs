@@ -4,12 +4,10 @@ using System.Text;
 using System.Collections.Generic;
 using TeldaRel.Localize;
 using TeldaRel.Transaction;
-using Landetix.Extension;
 using Landetix.Model.Clan;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.Character.Trait;
-using Landetix.Util;
 
 namespace Landetix.Model.Battle
 {
@@ -478,7 +476,7 @@ namespace Landetix.Model.Battle
 				if (battle != null && GetHp() < GetHpMax())
 				{
 					var side = this.GetSide();
-					if (side != Side.Enemy)
+					if (side != Side.B)
 					{
 						var amountRate = CharacterTypeReviser.GetCureCoeff(CureModel.TimingType.AfterEndOfTurn);
 						// The self-heal and the heal for front-row allies happen only when a cure

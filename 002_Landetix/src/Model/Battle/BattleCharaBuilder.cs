@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Landetix.Dao.EntityData;
 using Landetix.Dao.MasterData;
 using TeldaRel.Transaction;
 using UnityEngine;

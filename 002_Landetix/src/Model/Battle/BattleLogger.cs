@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Landetix.Battle;
 using Landetix.Model;
 using Landetix.Model.Character.Trait;
 

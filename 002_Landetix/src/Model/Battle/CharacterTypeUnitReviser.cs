@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterTable;
 using Landetix.Model.Character;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.Character.Trait;

@@ -1,5 +1,4 @@
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterTable;
 using Landetix.Model.Character.CharacterType;
 using Landetix.Model.Character.Trait;
 

@@ -1,17 +1,9 @@
-using TeldaRel.CharacterExtraFeature;
-using TeldaRel.Const;
-using TeldaRel.Exceptions;
-using TeldaRel.Facades;
 using TeldaRel.Localize;
-using TeldaRel.Pagers;
-using TeldaRel.Social;
-using TeldaRel.Util;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model.Deck;
 using Landetix.Model.Friend;
 using Landetix.Model.Character;
-using Landetix.Util;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using Landetix.Model.Clan;
 using Landetix.Model.Curve;
 using Landetix.Model.Character;
 using Landetix.Dao.PlayerData;
-using Landetix.Dao.GameData;
 
 
 namespace Landetix.Model.Character

@@ -1,17 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using SakashoLibrary.Apollo.Json.Data;
-using SakashoLibrary.Apollo.Json;
 
 using Landetix.Model.SpecialFeature;
 using Landetix.Model.SpecialFeature.Character;
 
 using Landetix.Model.Character.Trait;
 
-using Landetix.Dao.GameData;
-using Landetix.Dao.UserData;
-using Landetix.Dao.SpecialFeature.Character;
 
 namespace Landetix.Model.Character
 {

@@ -34,6 +34,18 @@ namespace Landetix.Model.Character
 		}
 
 		/// <summary>
+		/// One model for each ID, in the order of the IDs.
+		/// </summary>
+		public IList<UserCharacterModel> BuildByIds(IList<uint> ids)
+		{
+			List<UserCharacterModel> models = new List<UserCharacterModel>();
+			foreach (uint id in ids) {
+				models.Add(BuildByID(id));
+			}
+			return models;
+		}
+
+		/// <summary>
 		/// Reuses an already built model when its entry has the same ID, so callers can compare
 		/// models by reference; the lookup is a linear scan over every cached model.
 		/// </summary>

@@ -1,7 +1,6 @@
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.HadoopLogs;
-using Landetix.Home;
 using Landetix.Model.Shop;
 using Landetix.PushStrategy;
 using Landetix.Unit;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Landetix.Dao.PlayerData;
-using Landetix.Dao.SchemeData;
 
 namespace Landetix.Model.DeckCharacter
 {

@@ -1,5 +1,4 @@
 using Landetix.Dao.PlayerData;
-using Landetix.Dao.SchemeData;
 using Landetix.Model.Character;
 using Landetix.Model.Clan;
 

@@ -3,8 +3,6 @@ using Landetix.Model.Animation;
 using Landetix.Model.Character;
 using Landetix.Model.SpecialFeature.Character;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.DeckOrganize.View;
-using Landetix.Library.Logging;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.DeckOrganize.Controller;

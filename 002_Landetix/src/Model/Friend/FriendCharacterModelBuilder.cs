@@ -31,7 +31,7 @@ namespace Landetix.Model.Friend
             return new FriendCharacterModel(
                 friendCellModel.ID,
                 friendCellModel.Name,
-                friendCellModel.FriendRelation == FriendRelation.CanRequest,
+                friendCellModel.FriendRelation == FriendRelation.Unrelated,
                 friendCellModel.Rank,
                 friendCellModel.LastPlayTime,
                 friendCellModel.CharacterID,
@@ -65,7 +65,7 @@ namespace Landetix.Model.Friend
             return new FriendCharacterModel(
                 userHelperDataEntry.PlayerID, //フレンドデータ通常フィールド
                 searchedPlayerModel.Name, //フレンドデータ通常フィールド
-                userHelperDataEntry.FriendRelation == FriendRelation.CanRequest, //フレンドデータ通常フィールド
+                userHelperDataEntry.FriendRelation == FriendRelation.Unrelated, //フレンドデータ通常フィールド
                 searchedPlayerModel.Rank, //フレンドデータ通常フィールド
                 searchedPlayerModel.LastPlayTime, //フレンドデータ通常フィールド
                 searchedPlayerModel.CharacterID, //キャラクター情報フィールド
@@ -101,7 +101,7 @@ namespace Landetix.Model.Friend
             return new FriendCharacterModel(
                 userHelperDataEntry.PlayerID, //フレンドヘルパーデータ通常フィールド
                 searchedPlayerModel.Name, //検索用データ通常フィールド
-                userHelperDataEntry.FriendRelation == FriendRelation.CanRequest, //フレンドヘルパーデータ通常フィールド
+                userHelperDataEntry.FriendRelation == FriendRelation.Unrelated, //フレンドヘルパーデータ通常フィールド
                 searchedPlayerModel.Rank, //検索用データ通常フィールド
                 searchedPlayerModel.LastPlayTime, //検索用データ通常フィールド
                 userHelperDataEntry.CharacterID, 
@@ -136,7 +136,7 @@ namespace Landetix.Model.Friend
             return new FriendCharacterModel(
                 userHelperDataEntry.PlayerID, //フレンドヘルパーデータ通常フィールド
                 userHelperDataEntry.PlayerName,
-                userHelperDataEntry.FriendRelation == FriendRelation.CanRequest, //フレンドヘルパーデータ通常フィールド
+                userHelperDataEntry.FriendRelation == FriendRelation.Unrelated, //フレンドヘルパーデータ通常フィールド
                 userHelperDataEntry.Rank, //フレンドヘルパーデータ通常フィールド
                 userHelperDataEntry.LastPlayTime, //フレンドヘルパーデータ通常フィールド
                 userHelperDataEntry.CharacterID, //キャラクター情報フィールド

@@ -33,17 +33,17 @@ namespace Landetix.Model.Friend
 			{
 				lastComparer = value;
 				
-				sortingFunctions[FriendSortType.Rank][Order.ASC] = new DefaultComparer(
+				sortingFunctions[FriendSortType.Rank][Order.Asc] = new DefaultComparer(
 												  new RankAscComparer(), lastComparer);
 							
-				sortingFunctions[FriendSortType.Rank][Order.DESC] = new DefaultComparer(
+				sortingFunctions[FriendSortType.Rank][Order.Desc] = new DefaultComparer(
 												  new RankDescComparer(), lastComparer);
 
 				
-				sortingFunctions[FriendSortType.LastPlay][Order.ASC] = new DefaultComparer(
+				sortingFunctions[FriendSortType.LastPlay][Order.Asc] = new DefaultComparer(
 												  new LastPlayAscComparer(),  lastComparer);
 				
-				sortingFunctions[FriendSortType.LastPlay][Order.DESC] = new DefaultComparer(
+				sortingFunctions[FriendSortType.LastPlay][Order.Desc] = new DefaultComparer(
 												  new LastPlayDescComparer(), lastComparer);
 			}
 		}
@@ -65,17 +65,17 @@ namespace Landetix.Model.Friend
 			
 			
 			// Starts with no tie-breaker, so equal keys compare as 0 until LastComparer is set.
-			sortingFunctions[FriendSortType.Rank][Order.ASC] = new DefaultComparer(
+			sortingFunctions[FriendSortType.Rank][Order.Asc] = new DefaultComparer(
 												  new RankAscComparer(), null);
 			
-			sortingFunctions[FriendSortType.Rank][Order.DESC] = new DefaultComparer(
+			sortingFunctions[FriendSortType.Rank][Order.Desc] = new DefaultComparer(
 												  new RankDescComparer(), null);
 
 			
-			sortingFunctions[FriendSortType.LastPlay][Order.ASC] = new DefaultComparer(
+			sortingFunctions[FriendSortType.LastPlay][Order.Asc] = new DefaultComparer(
 												  new LastPlayAscComparer(),  null );
 			
-			sortingFunctions[FriendSortType.LastPlay][Order.DESC] = new DefaultComparer(
+			sortingFunctions[FriendSortType.LastPlay][Order.Desc] = new DefaultComparer(
 												  new LastPlayDescComparer(), null);
 		}
 		

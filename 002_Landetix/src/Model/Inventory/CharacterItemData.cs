@@ -3,7 +3,6 @@ using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resou
 using Landetix.Dao.MasterData;
 using System;
 using Landetix.Model.Character;
-using TeldaRel.Utility;
 
 namespace Landetix.Model.Inventory
 {

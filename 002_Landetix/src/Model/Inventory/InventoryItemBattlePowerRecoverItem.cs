@@ -1,5 +1,4 @@
 using Landetix.Dao.PlayerData;
-using Landetix.GameComponent.User;
 
 namespace Landetix.Model.Inventory
 {

@@ -496,6 +496,14 @@ namespace Landetix.Model.Inventory
 		}
 
 		/// <summary>
+		/// The loaded Dao of the type, or null when none is loaded.
+		/// </summary>
+		public static DaoType GetDao<DaoType>() where DaoType : TeldaRel.Transaction.Dao
+		{
+			return TeldaRel.Transaction.Dao.GetInstance<DaoType>();
+		}
+
+		/// <summary>
 		/// Returns null when the dao is unavailable, and logs when no entry has the ID.
 		/// </summary>
 		public static DaoEntryType GetDaoEntry<DaoType, DaoEntryType>(uint ID)

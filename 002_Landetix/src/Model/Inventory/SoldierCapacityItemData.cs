@@ -34,11 +34,11 @@ namespace Landetix.Model.Inventory
         public string ThumbnailImagePath
         {
             // Icon paths come from a shared helper and do not depend on the entry.
-            get { return Item.CharacterCapacityIconPath(Item.IconType.Thumbnail); }
+            get { return Path.Item.CharacterCapacityIconPath(Path.Item.IconType.Thumbnail); }
         }
         public string IconImagePath
         {
-            get { return Item.CharacterCapacityIconPath(Item.IconType.Normal); }
+            get { return Path.Item.CharacterCapacityIconPath(Path.Item.IconType.Normal); }
         }
         #endregion
 

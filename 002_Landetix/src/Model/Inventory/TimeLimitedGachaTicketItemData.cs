@@ -32,11 +32,11 @@ namespace Landetix.Model.Inventory
         public string ThumbnailImagePath
         {
             // Thumbnail and icon use the same image ID at different icon sizes.
-            get { return Item.TimeLimitedGachaTicketIconPath(this.ImageID, Item.IconType.Thumb100); }
+            get { return Path.Item.TimeLimitedGachaTicketIconPath(this.ImageID, Path.Item.IconType.Thumb100); }
         }
         public string IconImagePath
         {
-            get { return Item.TimeLimitedGachaTicketIconPath(this.ImageID, Item.IconType.Thumbnail); }
+            get { return Path.Item.TimeLimitedGachaTicketIconPath(this.ImageID, Path.Item.IconType.Thumbnail); }
         }
 
 

@@ -1,7 +1,6 @@
 namespace Landetix.Model.Item
 {
     using TeldaRel;
-    using TeldaRel.Entry;
     using TeldaRel.Transaction;
     using Landetix.Dao.MasterData;
     using Landetix.GameComponent;

@@ -1,11 +1,9 @@
-using Landetix.Dao.MasterData.Constant;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Item;
 using Landetix.Model.NPCWarField;
 using Landetix.Model.Scenario;
 using Landetix.Model.Inventory;
-using Landetix.GameComponent.Utility;
 using Landetix.HadoopLogs;
 using TeldaRel.Transaction;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Landetix.HadoopLogs;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Inventory;
 using Landetix.Model.Battle;
-using Landetix.Dao.TransactionHistory;
 
 namespace Landetix.Model.RankMatch
 {

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System;
 using Landetix;
-using Landetix.Common;
 using Landetix.Dao;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.UserPreferenceData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model.City;
 using Landetix.Model.Character;

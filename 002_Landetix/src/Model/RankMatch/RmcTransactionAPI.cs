@@ -7,7 +7,6 @@ using MiniJSON;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MasterData;
 using Landetix.Events;
-using Landetix.Jiro.Log;
 using Landetix.Library.Boumaru.Transaction;
 using Landetix.TransactionObject;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent;
+using Common = Landetix.GameComponent.Common;
 
 namespace Landetix.Model.SceneParameter
 {

@@ -1,7 +1,6 @@
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent;
-using Landetix.Pvp;
 
 namespace Landetix.Model.SceneParameter
 {

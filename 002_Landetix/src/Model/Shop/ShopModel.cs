@@ -6,7 +6,6 @@ using TeldaRel.Transaction;
 using UnityEngine;
 using Landetix.Model.Inventory;
 using Landetix.Dao.MutableDao;
-using Landetix.View.Parts.Shop.ProductList;
 
 namespace Landetix.Model.Shop
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.OperationData;
 using Landetix.Dao.PlayerData;
 using TeldaRel.Transaction;
 

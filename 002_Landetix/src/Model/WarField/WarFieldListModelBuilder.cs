@@ -1,4 +1,3 @@
-using TeldaRel.Resource;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;

@@ -1,4 +1,3 @@
-using TeldaRel.Resource;
 using Landetix.Dao.MasterData;
 using Landetix.Model.ChallengeWarField;
 using Landetix.Model.Inventory;

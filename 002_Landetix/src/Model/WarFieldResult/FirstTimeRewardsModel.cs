@@ -27,13 +27,13 @@ namespace Landetix.Model.WarFieldResult
 		{
 			foreach (var pair in firstTimeRewardGifts) {
 				GetItemLog.ItemFromType from = GetItemLog.ItemFromType.UNKNOWN;
-				if(pair.Key == (uint)FirstTimeRewardType.FIRST_CLEAR) {
+				if(pair.Key == (uint)FirstTimeRewardType.WarFieldClear) {
 					from = GetItemLog.ItemFromType.FIRST_WARFIELD_CLEAR;
-				} else if (pair.Key == (uint)FirstTimeRewardType.FIRST_SHELTER_CLEAR_WITH_SS_EVAL) {
+				} else if (pair.Key == (uint)FirstTimeRewardType.SEvaluation) {
 					from = GetItemLog.ItemFromType.FIRST_S_EVALUATION;
-				} else if (pair.Key == (uint)FirstTimeRewardType.FIRST_SCENARIO_CLEAR) {
+				} else if (pair.Key == (uint)FirstTimeRewardType.ScenarioClear) {
 					from = GetItemLog.ItemFromType.FIRST_SCENARIO_CLEAR;
-				} else if (pair.Key == (uint)FirstTimeRewardType.FIRST_WORLD_CLEAR) {
+				} else if (pair.Key == (uint)FirstTimeRewardType.WorldClear) {
 					from = GetItemLog.ItemFromType.FIRST_WORLD_CLEAR;
 				}
 

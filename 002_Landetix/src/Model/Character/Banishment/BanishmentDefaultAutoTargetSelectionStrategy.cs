@@ -1,4 +1,3 @@
-using TeldaRel.Pagers;
 using Landetix.GameComponent.CharacterBanishment.AutoBanishment;
 using System.Collections;
 using System.Collections.Generic;

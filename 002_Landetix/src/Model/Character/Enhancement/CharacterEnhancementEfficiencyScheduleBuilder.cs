@@ -1,8 +1,5 @@
 using Landetix.Dao.MasterData;
-using TeldaRel.Sender;
 using TeldaRel.Transaction;
-using TeldaRel.Transaction.Filter;
-using TeldaRel.Transaction.FilterBuilding;
 
 namespace Landetix.Model.Character.Enhancement
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
-using TeldaRel.Sender;
 using TeldaRel.Transaction;
-using TeldaRel.Transaction.Filter;
-using TeldaRel.Transaction.FilterBuilding;
 
 namespace Landetix.Model.Character.Enhancement
 {

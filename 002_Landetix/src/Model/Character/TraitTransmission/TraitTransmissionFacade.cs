@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
-using Landetix.Datastore;
 using Landetix.HadoopLogs;
 using Landetix.Model.Inventory;
 
