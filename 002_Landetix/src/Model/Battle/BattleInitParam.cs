@@ -282,7 +282,7 @@ namespace Landetix.Model.Battle
 		/// Side 1 or 3 counts as the user's side, so the user's unit always becomes PlayerA and the
 		/// opponent PlayerB, whichever unit is attacking.
 		/// </summary>
-		public static BattleInitParam Build( string initialKey, UnitData attackingUnitData, UnitData defendingUnitData, uint firstAttackSide, BGParam bgParam, int randomSeed, Dictionary<uint, uint> droppedLootCountMap, CharacterData replacingLeaderImageCharacterData, string bgmBankName ) {
+		public static BattleInitParam Build( string initialKey, UnitData attackingUnitData, UnitData defendingUnitData, uint firstAttackSide, BGParam bgParam, int randomSeed, Dictionary<uint, uint> droppedLootCountMap = null, CharacterData replacingLeaderImageCharacterData = null, string bgmBankName = null ) {
 			BattleUnitModel attackingUnitModel = BattleInitParam.BuildBattleUnit( attackingUnitData);
 			BattleUnitModel defendingUnitModel = BattleInitParam.BuildBattleUnit( defendingUnitData);
 			Side sideA = Side.A;

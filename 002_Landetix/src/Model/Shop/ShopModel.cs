@@ -43,7 +43,7 @@ public class ShopModel
 		List<ShopProductsDaoEntry> shopAllProducts = shopProductsDao.Entries<ShopProductsDaoEntry>();
 		foreach( ShopProductsDaoEntry entry in shopAllProducts )
 		{
-			switch ( entry.ProductType )
+			switch ( (ShopProductType)entry.ProductType )
 			{
 				case ShopProductType.Gem:
 						List<IShopProduct> gemList = GetProducts(ShopProductType.Gem);
@@ -101,11 +101,11 @@ public class ShopModel
 						wftl.Add(ShopModelUtility.GetShopProduct(entry));
 					break;
 
-				case ShopProductType.GetSinbuGachaTicket_01:
-				case ShopProductType.GetSinbuGachaTicket_02:
-				case ShopProductType.GetSinbuGachaTicket_03:
-				case ShopProductType.GetSinbuGachaTicket_04:
-				case ShopProductType.GetSinbuGachaTicket_05:
+				case ShopProductType.GachaTicket3:
+				case ShopProductType.GachaTicket4:
+				case ShopProductType.GachaTicket5:
+				case ShopProductType.GachaTicket6:
+				case ShopProductType.GachaTicket7:
 						// Gacha ticket types are regrouped by a mapped type, so several entry
 						// types can share one list.
 						List<IShopProduct> ssgtl = GetProducts(ShopModelUtility.GetGachaTicketProductType(entry.ProductType));

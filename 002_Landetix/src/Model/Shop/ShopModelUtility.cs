@@ -95,7 +95,7 @@ namespace Landetix.Model.Shop
 		/// 入力は「ジェム100」「ジェム２００(＋５００)」など.
 		/// 
 		/// </summary>
-		public static bool GetGemCount( string productName, ref int originalCount, ref int additionalCount, ref bool isDiscount )
+		public static bool GetGemCount( string productName, out int originalCount, out int additionalCount, out bool isDiscount )
 		{
 			isDiscount = false;
 			originalCount = 0;

@@ -60,7 +60,7 @@ namespace Landetix.Model.Shop
 			int tempCount = 0;
 			// Unlike soldier capacity, a name with no number only logs a warning and grants 1
 			// item, so the catalog rebuild continues.
-			if( !ShopModelUtility.GetFirstNumeric( entry.Name, out tempCount ) )
+			if( !ShopModelUtility.GetFirstNumeric( entry.Name, ref tempCount ) )
 			{
 				Debug.LogWarning( "BattlePowerRecoverItem product name must have at least one numeric substring in the name." );
 				tempCount = 1;

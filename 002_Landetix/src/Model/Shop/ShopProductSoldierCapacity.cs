@@ -60,7 +60,7 @@ namespace Landetix.Model.Shop
 			// アイテム名から武将保持上限数を取り出す.
 			int tempCount = 0;
 			// A name with no number makes construction throw, which aborts UpdateProductList.
-			if( !ShopModelUtility.GetFirstNumeric( entry.Name, out tempCount ) )
+			if( !ShopModelUtility.GetFirstNumeric( entry.Name, ref tempCount ) )
 			{
 				throw new Exception( "Character capacity product name must have at least one numeric substring in the name." );
 			}

@@ -138,13 +138,13 @@ namespace Landetix.Model.City.CityBanner
         private bool IsBeginnerGachaOpening()
         {
 			GachaModel gachaModel = ModelFacade.Get<GachaModel>();
-			return gachaModel.IsGachaInThePeriod(Identification.Newbie);
+			return gachaModel.IsGachaInThePeriod(Landetix.Dao.MasterData.Identification.Beginner);
         }
         
         private bool IsReturnerGachaOpening()
         {
 			GachaModel gachaModel = ModelFacade.Get<GachaModel>();
-			return gachaModel.IsGachaInThePeriod(Identification.Returner);
+			return gachaModel.IsGachaInThePeriod(Landetix.Dao.MasterData.Identification.Returner);
         }
     }
 }
