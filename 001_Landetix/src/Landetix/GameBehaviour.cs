@@ -24,5 +24,14 @@ namespace Landetix
 			}
 			return components;
 		}
+
+		/// <summary>
+		/// The first T component on the direct children of the given object, or null.
+		/// </summary>
+		public static T GetComponentInItsOwnChildren<T>(GameObject parent) where T : Component
+		{
+			List<T> components = GetComponentsInItsOwnChildren<T>(parent);
+			return components.Count > 0 ? components[0] : null;
+		}
 	}
 }

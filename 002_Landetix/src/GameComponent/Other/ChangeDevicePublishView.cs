@@ -93,7 +93,7 @@ namespace Landetix.GameComponent.Other
 				/// </summary>
 				/// <param name="code">キー</param>
 				/// <param name="expireAt">期限</param>
-				private void GetPassPhraseCallback(string code,int expireAt){
+				private void GetPassPhraseCallback(string code,long expireAt){
 						this.code = code;
 						this.condition = LoadingCondition.Available;
 				}

@@ -60,7 +60,7 @@ namespace Landetix.GameComponent.Tutorial
 			this.rootObject = rootObject;
 			this.rootObject.gameObject.layer = this.layer;
 			TurnOffNGUITouch();
-			TouchManager.IsEnabled = true;
+			TeldaRel.Touch.TouchManager.IsEnabled = true;
 			// Only polygon and box colliders are handled; any other type creates no mask.
 			switch(collider2D.GetType().Name)
 			{

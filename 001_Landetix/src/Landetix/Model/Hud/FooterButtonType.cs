@@ -7,6 +7,6 @@ namespace Landetix.Model.Hud
     {
         Castle = 1,
         Battle = 2,
-        OptionButton = 3,
+        Option = 3,
     }
 }

@@ -33,6 +33,11 @@ namespace Landetix.GameComponent.Common.UI
 			get { return GetComponent<UIWidget>(); }
 		}
 
+		protected UIButton Button
+		{
+			get { return GetComponent<UIButton>(); }
+		}
+
 		protected virtual void OnEnable()
 		{
 		}

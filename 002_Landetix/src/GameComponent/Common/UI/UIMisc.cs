@@ -6,7 +6,7 @@ namespace Landetix.GameComponent.Common.UI
     /// <summary>
     /// UI開発週り（NGUI）のユーティリティクラス
     /// </summary>
-    public class UIMisc
+    public static class UIMisc
     {
         private delegate UIRoot SearchFunc(Transform t);
 
@@ -151,7 +151,7 @@ namespace Landetix.GameComponent.Common.UI
             return panels;
         }
 
-        public static UIPanel GetParentPanel(GameObject obj, bool bIgnoreSelf = false)
+        public static UIPanel GetParentPanel(this GameObject obj, bool bIgnoreSelf = false)
         {
             UIPanel panel = null;
             if (!bIgnoreSelf)
@@ -317,7 +317,7 @@ namespace Landetix.GameComponent.Common.UI
             return deepestDepth;
         }
 
-        public static GameObject ToForefront(GameObject obj, bool arrangeSortingOrderOfChildPanels = false)
+        public static GameObject ToForefront(this GameObject obj, bool arrangeSortingOrderOfChildPanels = false)
         {
             int maxPanelSortingOrder = Int32.MinValue;
 
@@ -470,7 +470,7 @@ namespace Landetix.GameComponent.Common.UI
         }
 
         #region AddChild
-        public static GameObject AddChild(GameObject parent, GameObject prefab)
+        public static GameObject AddChild(this GameObject parent, GameObject prefab)
         {            
             GameObject gameObject = NGUITools.AddChild(parent, prefab);
 

@@ -98,7 +98,7 @@ namespace Landetix.GameComponent.Common.UI
 			{
 			case 1:
 				DialogButton button = oneButton.gameObject.GetComponentsInChildren<DialogButton>(true)[0];
-				oneButton.gameObject.GetComponentsInChildren<UILabel>(true)[0].text = "[" + Hex.White + "]" + labels[0] + "[-]";
+				oneButton.gameObject.GetComponentsInChildren<UILabel>(true)[0].text = "[" + GameColor.Hex.White + "]" + labels[0] + "[-]";
 				button.onClickHandler = action;
 
 				if (imageNames != null)
@@ -119,7 +119,7 @@ namespace Landetix.GameComponent.Common.UI
 					DialogButton b = buttons.transform.GetChild(i).gameObject.GetComponent<DialogButton>();
 					// Labels are looked up by buttonId, so each button's id must be a valid index
 					// into labels.
-					buttons.transform.GetChild(i).gameObject.GetComponentsInChildren<UILabel>(true)[0].text = "[" + Hex.White + "]" + labels[b.buttonId] + "[-]";
+					buttons.transform.GetChild(i).gameObject.GetComponentsInChildren<UILabel>(true)[0].text = "[" + GameColor.Hex.White + "]" + labels[b.buttonId] + "[-]";
 					b.onClickHandler = action;
 
 					if (imageNames != null)
