@@ -1,3 +1,4 @@
+using System.Reflection;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
@@ -145,6 +146,43 @@ namespace Landetix.Tests
 
             manager.RemoveAll();
             Assert.Null(manager.GetMostHighPriorityActiveContent());
+        }
+
+        [Fact]
+        public void CommonButtonTakesTheSpriteOfItsType()
+        {
+            PlayerLoop.Reset();
+            var go = new GameObject("Button");
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<UISprite>();
+            go.AddComponent<UIButton>();
+            var button = go.AddComponent<UICommonButton>();
+
+            button.Type = UICommonButton.ButtonType.Close;
+            Assert.Equal("ButtonClose", go.GetComponent<UIButton>().normalSprite);
+        }
+
+        [Fact]
+        public void SystemMessagePlaysItsSpriteFramesThenFadesItsTextInAndCallsBack()
+        {
+            PlayerLoop.Reset();
+            var label = new GameObject("Text").AddComponent<UILabel>();
+            var go = new GameObject("SystemMessage");
+            var sprite = go.AddComponent<UISprite>();
+            var animation = go.AddComponent<SpriteAnimationController>();
+            typeof(SpriteAnimationController).GetField("spriteNames", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(animation, new[] { "Open1", "Open2" });
+            var message = go.AddComponent<SystemMessageController>();
+            typeof(SystemMessageController).GetField("textLabel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(message, label);
+            bool shown = false;
+
+            message.Initialize(new GameObject("Anchor"), "Tap here", SystemMessageController.PositionType.Top);
+            Assert.Equal("Tap here", label.text);
+            message.Show(() => shown = true);
+            PlayerLoop.Run(120);
+
+            Assert.True(shown);
+            Assert.Equal("Open2", sprite.spriteName);
+            Assert.Equal(1f, label.alpha, 2);
         }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BridaFen.WebViewPlus.Ui;
 
 namespace Landetix.GameComponent.Common.UI
 {
