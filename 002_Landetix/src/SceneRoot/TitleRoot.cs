@@ -12,6 +12,7 @@ using TeldaRel.Localize;
 using Landetix.GameComponent.AccountLinkage;
 using Landetix.GameComponent.Login;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.TabletBackground;
 using Landetix.GameComponent.Title;
 using Landetix.GameComponent.Title.Platform;
 using Landetix.GameComponent.Title.ProgressBar;
@@ -448,9 +449,9 @@ namespace Landetix.SceneRoot
 			
 			// These two streams run side by side. The WhenAll subscription only logs, so the flow
 			// below waits on TitleLoadJob and not on them.
-			IObservable<Unit> progressStream = Observable.FromCoroutine(() => this.loginJobComposer.GetStartProgressEnumerator());
+			UniRx.IObservable<Unit> progressStream = Observable.FromCoroutine(() => this.loginJobComposer.GetStartProgressEnumerator());
 			
-			IObservable<Unit> effectStream = Observable.FromCoroutine(() => this.transitionController.LoadingEffect()).Take(1);
+			UniRx.IObservable<Unit> effectStream = Observable.FromCoroutine(() => this.transitionController.LoadingEffect()).Take(1);
 			
 			Observable.WhenAll(
 				progressStream,

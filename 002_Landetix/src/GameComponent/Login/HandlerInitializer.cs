@@ -2,6 +2,7 @@ using Landetix.Dao.MasterData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using TeldaRel;
 using TeldaRel.Transaction;
 using TeldaRel.Scene;
 using TeldaRel.Localize;

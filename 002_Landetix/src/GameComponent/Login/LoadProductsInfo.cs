@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
 using TeldaRel.Transaction;
+using TeldaRel.Localize;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Master = Landetix.Dao.MasterData;

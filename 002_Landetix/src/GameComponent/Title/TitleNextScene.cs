@@ -23,7 +23,7 @@ namespace Landetix.GameComponent.Title
         {
             // Treats a scheme as player-versus-player only when it is a Pvp instance; a null
             // scheme also yields false.
-            return (null != scheme as global::Pvp);
+            return (null != scheme as Landetix.Events.Schemes.Pvp);
         };
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Landetix.GameComponent.Title
                 var models = new UserEventDataModelCollection();
                 var model = models.FindByEventID(schedule.EventID, false);
                 if (null == model) { continue; }
-                var mod = model.GetUserEventSchemeData<Pvp, PvpUserEventSchemeDataModel>();
+                var mod = model.GetUserEventSchemeData<Landetix.Events.Schemes.Pvp, PvpUserEventSchemeDataModel>();
                 if (null == mod) { continue; }
                 // A Pvp event counts only when its battle state is something other than None; the
                 // first such schedule wins.
