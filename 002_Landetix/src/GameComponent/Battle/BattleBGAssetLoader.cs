@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using TeldaRel.AssetBundle;
-using Landetix.Utility;
 using Landetix.Model.WarField;
 using Landetix.Model.Battle;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Landetix.GameComponent.Common.ImageEffect;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -3,10 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model;
 using Landetix.Model.Battle;
-using Landetix.Model.MasterData;
 using Landetix.Model.Character.Trait;
-using Landetix.Model.Character.Skill;
-using Landetix.GameComponent.Battle.Data;
 using Landetix.GameComponent.Common.UI;
 
 namespace Landetix.GameComponent.Battle

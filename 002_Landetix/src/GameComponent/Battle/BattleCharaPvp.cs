@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Landetix.Model;
 using Landetix.Model.Battle;
-using Landetix.Model.Consts;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Battle

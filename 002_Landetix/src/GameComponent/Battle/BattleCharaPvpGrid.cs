@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.Model.Battle;
-using Landetix.Model.Consts;
 using UnityEngine;
  
 

@@ -9,7 +9,6 @@ using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model.Battle;
 using Landetix.Model.Character.Trait;
 
-using DebugUtil;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
-using GalnoVel.Extension;
 
 using Landetix.GameComponent;
-using Landetix.GameComponent.Battle.BattleCutInElement;
 
 using Landetix.Model.Battle;
 

@@ -5,7 +5,6 @@ namespace Landetix.GameComponent.Battle
     using System.Collections;
     using Landetix.Library.Resource;
     using Landetix.Model.Battle;
-    using Landetix.Model.Common;
     using Landetix.GameComponent.Common;
     using Debug = global::Debug;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Landetix.Model.Battle;
 using Landetix.Dao.MasterData;
-using GalnoVel.Sound;
 
 namespace Landetix.GameComponent.Battle
 {

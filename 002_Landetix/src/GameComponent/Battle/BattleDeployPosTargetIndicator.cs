@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Landetix.Model.Battle;
-using DebugUtil;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -1,7 +1,5 @@
 using System;
 
-using UnityUtil;
-using DebugUtil;
 using Landetix.Model.Battle;
 
 /// <summary>

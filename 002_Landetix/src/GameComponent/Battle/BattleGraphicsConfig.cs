@@ -1,5 +1,4 @@
 using UnityEngine;
-using Landetix.GameComponent.Common.ImageEffect;
 using Landetix.GameComponent.Common;
 
 namespace Landetix.GameComponent.Battle

@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix;
-using Landetix.Service.Battle.Flow;
-using Landetix.Service.Battle.Flow.Command;
 using Landetix;
 using Landetix.Model.Battle;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Landetix;
-using Landetix.Service.Battle;
 using Landetix.Model.Battle;
 
 namespace Landetix.GameComponent.Battle

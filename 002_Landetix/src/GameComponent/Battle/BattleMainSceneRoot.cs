@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.Battle;
-using UnityUtility;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.Model.Battle;
 

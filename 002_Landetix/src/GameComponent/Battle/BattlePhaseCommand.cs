@@ -8,10 +8,6 @@ using Landetix.Model.Battle;
 using Landetix.Model.Character.Trait;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using TeldaRel.Localize;
-using UnityUtil;
-using Landetix.Extension.Localize;
-using Landetix.Dao.MasterData.LootMasterEntry;
-using DebugUtil;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -5,7 +5,6 @@ namespace Landetix.GameComponent.Battle {
     using Landetix.GameComponent.Common;
     using Landetix.GameComponent.Common.Sound;
     using Landetix.GameComponent.Common.UI;
-    using Landetix.Helper;
     using Landetix.Model.Battle;
     using System;
     using System.Collections;

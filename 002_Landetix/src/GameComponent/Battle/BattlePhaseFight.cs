@@ -2,10 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.Model.Battle;
-using Landetix.GameComponent.BattleAudio;
-using Landetix.GameComponent.Battle.Utility;
 using Landetix.GameComponent.Common;
-using Landetix.Library.Debug;
 
 namespace Landetix.GameComponent.Battle
 {

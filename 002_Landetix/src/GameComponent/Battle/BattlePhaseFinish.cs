@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Landetix.Model.Battle;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.BattleAudio;
-using Landetix.Library.Debug;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -2,13 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.ImageEffect;
-using Landetix.Model.Master;
 using Landetix.Model.Battle;
-using Landetix.Model.Client;
-using Landetix.Library.Master;
-using Landetix.GameComponent.Battle.CutScene;
-using Landetix.Library.Debug;
 using Landetix.Library.Resource;
 using ResourcePath = Landetix.Library.Resource.Path;
 

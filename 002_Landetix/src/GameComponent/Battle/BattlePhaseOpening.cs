@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Landetix.Model.Battle;
-using Landetix.GameComponent.Battle.BattleEventListener;
 
 
 namespace Landetix.GameComponent.Battle

@@ -1,12 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DNCommon.Definitions;
 using Landetix.Model.Battle;
 using Landetix.Dao.MasterData;
-using Landetix.Util;
-using Landetix.GameComponent.Battle.BattleEventListener;
-using Landetix.Dao.MasterData.SideJobBonus.Reviser;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -2,21 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DNCommon.Definitions;
-using DNUnityTween;
 using UnityEngine;
 using Landetix.Model.Battle;
 using Landetix.Dao.MasterData;
 using static Landetix.Dao.MasterData.TutorialProcess;
-using Landetix.Util;
 using Landetix.GameComponent.Tutorial;
 using TeldaRel.Localize;
-using Landetix.Dao.MasterData.SideJobBonus;
-using Landetix.Dao.MasterData.SideJobBonus.Reviser;
-using Landetix.UI.Battle.HUD;
-using Landetix.GameComponent.Battle.BattleEventListener;
 using TeldaRel.Transaction;
-using DNStateMachineTrace;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -1,10 +1,8 @@
 using System.Collections;
 using UnityEngine;
 using TeldaRel.Transaction;
-using DNUnityExtension;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model.Battle;
-using Landetix.UI.Battle.HUD;
 
 namespace Landetix.GameComponent.Battle
 {

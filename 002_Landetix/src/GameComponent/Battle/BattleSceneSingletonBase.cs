@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityUtility;
 
 namespace Landetix.GameComponent.Battle
 {

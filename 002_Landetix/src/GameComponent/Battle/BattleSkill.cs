@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.Battle;
 
-using Landetix.GameComponent.Util;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Landetix.Utility;
 using Landetix.Model.Battle;
 using Landetix.GameComponent.Common.Sound;
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System;
 using UnityEngine;
-using QUANEDEX.Battle;
-using QUANEDEX.GameCore;
 using Landetix.GameComponent.Common;
 using Landetix.Library.Resource;
 

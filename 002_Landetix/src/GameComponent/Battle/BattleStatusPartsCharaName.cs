@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QUANEDEX.Battle;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.Model.Battle;
 using Landetix.Model.Character.CharacterType;

@@ -1,4 +1,3 @@
-using QUANEDEX.Battle;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.Model.Battle;
 using Landetix.Model.Character.CharacterType;

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QUANEDEX.Battle;
-using QUANEDEX.GameCore;
-using QUANEDEX.Generation;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Battle

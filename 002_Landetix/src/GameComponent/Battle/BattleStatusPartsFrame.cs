@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Landetix.Model.Battle;
-using Landetix.Model.Consts;
 using Landetix.GameComponent.Common;
 using Landetix.Model;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Landetix.Model.Consts;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Battle

@@ -1,12 +1,10 @@
 using TeldaRel;
 using TeldaRel.DeAL;
 using TeldaRel.Localize;
-using Landetix.Dao.MasterData.LootMasterEntry;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Overlay.Prefab;
 using Landetix.GameComponent.WorldMap;
 using Landetix.Model.Character;
 using Landetix.Model.Inventory;

@@ -4,7 +4,6 @@ using TeldaRel.Scene;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Roulette;
 using Landetix.GameComponent.WarFieldResult;
 using Landetix.Model.WarFieldResult;
 using System;

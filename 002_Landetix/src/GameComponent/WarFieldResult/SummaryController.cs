@@ -6,7 +6,6 @@ using Landetix.Model.WarFieldResult;
 using Landetix.GameComponent.Common.Sound;
 
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.UserResult;
 using TeldaRel.Scene;
 
 namespace Landetix.GameComponent.WarFieldResult

@@ -7,7 +7,6 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Lock;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Hud;
 using Landetix.Library;

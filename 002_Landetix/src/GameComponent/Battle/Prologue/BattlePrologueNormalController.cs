@@ -4,15 +4,10 @@ using Landetix.Library.Resource;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.Particle;
-using Landetix.GameComponent.Battle.Simulator;
 using Landetix.Model;
 using TeldaRel;
-using Landetix.Model.Ability;
 using Landetix.Model.Battle;
 using Landetix.Model.Character;
-using Landetix.Model.Master;
-using Landetix.Services;
-using Landetix.Services.Character;
 using UnityEngine;
 using ResourcePath = Landetix.Library.Resource.Path;
 

@@ -2,7 +2,6 @@ using Landetix.Library;
 using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Battle;
 using Landetix.Model.Character;
-using Landetix.Model.Unit;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Landetix.Model.PlayerData;
 
 namespace Landetix.GameComponent.NPCWarField.BattleResult
 {

@@ -4,14 +4,8 @@ using System.Collections;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Client.Api;
 
-using Landetix.Dao.ApiDao.WareInventory.FusionWeapon;
-using Landetix.Dao.ApiDao.General.List;
-using Landetix.Dao.MasterData.WeaponLevelUpMaterialMasterEntry;
 using Landetix.Model.Inventory;
-using Landetix.Dao.ApiDao.WareInventory.ListWeapon;
-using Landetix.Dao.MasterData.GeneralLevelEntry;
 using TeldaRel.Scene;
 
 

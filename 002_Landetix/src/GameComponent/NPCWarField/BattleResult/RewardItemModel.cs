@@ -1,5 +1,4 @@
 using Landetix.Model.Inventory;
-using Landetix.Dao.MasterData.LootMasterEntry;
 
 namespace Landetix.GameComponent.NPCWarField.BattleResult
 {

@@ -2,17 +2,13 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using Landetix.Model.Inventory;
-using Landetix.GameComponent.NPCWarField.PercentageCalc;
-using Landetix.GameComponent.NPCWarField.Common;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Controller;
 using Landetix.Model.Item;
 using Landetix.Model.NPCWarField;
-using Landetix.Model.Item.ItemUseMasters;
 
 
 
-using Quanedex.GuiComponent.Event;
 
 using ActionDispatchManager = Landetix.GameComponent.NPCWarField.Controller.ActionDispatchManager;
 using ActionButton = Landetix.GameComponent.NPCWarField.Controller.ActionButton;

@@ -1,10 +1,8 @@
 using System.Collections;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.NPCWarField.Controller.View;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.Model;
 using TeldaRel;
-using Landetix.GameComponent.Common.Network;
 using TeldaRel.Localize;
 using Dn = Landetix.GameComponent.Common.UI.AlertDialog;
 using Landetix.SceneRoot;

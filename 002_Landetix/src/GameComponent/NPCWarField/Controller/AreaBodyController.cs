@@ -1,5 +1,4 @@
 using Landetix.GameComponent.NPCWarField.Model;
-using Gear;
 using Landetix.GameComponent.WarField.Model;
 using UnityEngine;
 

@@ -11,13 +11,9 @@ using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.NPCWarField.Controller.ParticleEffect;
-using Landetix.GameComponent.NPCWarField.Event.UI;
-using Landetix.GameComponent.NPCWarField.DataStore;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.WinCondition;
-using Landetix.GameComponent.NPCWarField.Util;
 using Landetix.GameComponent.NPCWarField.Model.Graph;
-using Landetix.GameComponent.NPCWarField.Controller.CreateManager;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {

@@ -5,7 +5,6 @@ using TeldaRel.Touch;
 using Landetix.Dao.PlayerData;
 
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.NPCWarField.Core;
 using Landetix.GameComponent.Hud;
 using NWF = Landetix.GameComponent.NPCWarField.Model;
 

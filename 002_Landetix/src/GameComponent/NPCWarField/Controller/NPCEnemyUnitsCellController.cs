@@ -5,11 +5,9 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.Model;
 using Landetix.Model.Character.Trait;
 using Landetix.Model.WarField;
-using Landetix.GameComponent.Common.Dialog;
 
 using TeldaRel.Localize;
 using TaskAssignControlTypeID = Landetix.Model.TaskAssignControlTypeID;
-using Landetix.LocalizeDefine;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {

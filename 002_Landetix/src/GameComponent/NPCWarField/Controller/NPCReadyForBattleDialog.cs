@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaRel.Localize;
-using Landetix.GameComponent.Battle.Movie;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.GameComponent.CharacterDetail;

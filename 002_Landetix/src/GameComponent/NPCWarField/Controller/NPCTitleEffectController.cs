@@ -1,23 +1,12 @@
 using UnityEngine;
 using TeldaRel;
 using TeldaRel.Transaction;
-using Landetix.Common;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.OrmLite;
-using Landetix.GameComponent.Battle.UI.Skill;
 using Landetix.GameComponent.Battle;
-using Landetix.GameComponent.Battle.Model; 
-using Landetix.GameComponent.Chapter.Controller;
-using Landetix.GameComponent.Chapter.Model;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Core.Layout;
-using Landetix.GameComponent.Core;
-using Landetix.GameComponent.MissionMap.Controller.Model;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.Unit;
-using Landetix.GameComponent.NPCWarField.WarEntryConditionChecker;
-using Landetix.GameComponent.Popup;
 using Landetix.Dao;
 
 namespace Landetix.GameComponent.NPCWarField.Controller

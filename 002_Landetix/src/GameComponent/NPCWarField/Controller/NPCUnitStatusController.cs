@@ -1,26 +1,16 @@
 using UnityEngine;
 using System.Collections;
-using Landetix.GameComponent.Battle.UI.Skill;
-using Landetix.GameComponent.Battle.Model;
 using TeldaRel;
-using Landetix.GameComponent.MissionMap.Controller.Model;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.NPCWarField.Model;
-using Landetix.GameComponent.NPCWarField.WarEntryConditionChecker;
 using System;
 using Landetix.Model.WarField; 
 using Landetix.GameComponent.Character.Controller;
 using System.Collections.Generic;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Chapter.Model;
-using Landetix.GameComponent.Chapter.Controller;
-using Landetix.GameComponent.Popup;
 using Landetix.Model.DeckCharacter;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Deck.Controller;
-using Landetix.GameComponent.Common.UI.TweenControll.SinMobPos;
-using Landetix.GameComponent.NPCWarField.Controller.DialogUtility;
-using Landetix.Dao.OrmLite;
 using Landetix.GameComponent.NPCWarField.Controller.UnitDetail;
 
 namespace Landetix.GameComponent.NPCWarField.Controller

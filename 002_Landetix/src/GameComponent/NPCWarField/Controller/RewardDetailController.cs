@@ -1,4 +1,3 @@
-using Landetix.GameComponent.Common.Scene;
 using Landetix.Model.WorldMap.RewardDetail;
 using Landetix.GameComponent.WorldMap.RewardDetail;
 using System.Collections;

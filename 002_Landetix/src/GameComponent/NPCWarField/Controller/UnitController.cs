@@ -7,7 +7,6 @@ using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Resolution;
 
 namespace Landetix.GameComponent.NPCWarField.Controller {
 	/// <summary>

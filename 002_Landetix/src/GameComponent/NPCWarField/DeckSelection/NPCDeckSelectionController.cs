@@ -8,10 +8,8 @@ using Landetix.Library.Resource;
 using Landetix.Model.Character;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Character.Controller;
-using Landetix.GameComponent.Character.Scene.View;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Deck.Controller;
-using Landetix.GameComponent.Scene;
 using Landetix.Model.WorldMap;
 
 namespace Landetix.GameComponent.NPCWarField.DeckSelection {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Landetix.GameComponent.Character.Scene.View;
 using Landetix.Library.Resource;
 
 namespace Landetix.GameComponent.NPCWarField.Helper {

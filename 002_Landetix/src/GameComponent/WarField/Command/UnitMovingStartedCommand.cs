@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using Landetix.GameComponent.WarField.Constants;
 using Landetix.GameComponent.WarField.Controller;
-using Landetix.GameComponent.WarField.Data;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Planning;
-using Landetix.GameComponent.WarField.Model.Writable;
-using Landetix.GameComponent.WarField.Model.Valuable;
 
 namespace Landetix.GameComponent.WarField.Command
 {

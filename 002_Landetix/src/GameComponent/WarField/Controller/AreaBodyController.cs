@@ -1,11 +1,5 @@
 using UnityEngine;
-using Ikuzo2Core.Database.Json;
-using Ikuzo2Core.EventDispatcher;
-using Landetix.GameComponent.WarField.Constants;
-using Landetix.GameComponent.WarField.Data;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Writable;
-using Landetix.GameComponent.WarField.Model.Valuable;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -13,7 +13,6 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.WarField;
 using Landetix.GameComponent.WarField.Controller.ParticleEffect;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Graph;
 using Landetix.GameComponent.WarField.Model.WinCondition;
 
 namespace Landetix.GameComponent.WarField.Controller

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Character;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.WarField.Helper;
 using UnityEngine;
 
 namespace Landetix.GameComponent.WarField.Controller

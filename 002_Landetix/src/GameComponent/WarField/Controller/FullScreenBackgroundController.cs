@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.WarField.Helper;
 using UnityEngine;
 
 namespace Landetix.GameComponent.WarField.Controller

@@ -6,13 +6,11 @@ namespace Landetix.GameComponent.WarField.Controller
 
 	using UnityEngine;
 
-    using Sora;
 
 	using Landetix.GameComponent.Common;
 	using Landetix.GameComponent.WarField.Model;
 	using Landetix.GameComponent.WarField.Model.Chain;
 	using Landetix.GameComponent.WarField.Model.Player;
-	using Landetix.GameComponent.WarField.Model.Player.Deck;
 	using Landetix.GameComponent.WarField.Model.Score;
 
 	/// <summary>

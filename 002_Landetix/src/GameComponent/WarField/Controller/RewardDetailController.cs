@@ -5,7 +5,6 @@ namespace Landetix.GameComponent.WarField.Controller
 
 	using UnityEngine;
 
-	using Sora;
 
 	using Landetix.GameComponent.Common;
 	using Landetix.GameComponent.WarField.Model;

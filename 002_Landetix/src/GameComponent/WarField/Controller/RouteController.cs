@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Landetix.GameComponent.WarField.Common;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Graph;
 using Landetix.GameComponent.WarField.Model.Algorithm;
 
 /// <summary>

@@ -2,12 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Landetix.SocialGameCore;
 using Landetix.GameComponent.WarField.Controller.UnitDetail;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Factory;
-using Landetix.GameComponent.WarField.Common.Gui;
-using Landetix.GameComponent.WarField.Model.Instruction;
 
 /// <summary>
 /// 連戦選択コントローラ

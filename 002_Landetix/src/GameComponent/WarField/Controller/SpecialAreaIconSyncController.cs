@@ -4,7 +4,6 @@ using UnityEngine;
 using TeldaRel;
 using TeldaRel.DeAL;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Common.Sound.Player;
 
 namespace Landetix.GameComponent.WarField.Controller {
     

@@ -4,7 +4,6 @@ using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.WarField.Controller.SkillEffect.Vfx;
 using System.Collections;
-using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

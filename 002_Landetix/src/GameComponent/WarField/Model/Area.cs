@@ -1,6 +1,4 @@
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.WarField.Model.Deck;
-using Landetix.GameComponent.WarField.Model.Graph;
 using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Model.WarField;
 using System.Collections;

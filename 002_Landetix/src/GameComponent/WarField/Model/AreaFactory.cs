@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
-using Landetix.WarField;
-using Landetix.GameComponent.WarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model {
 	/// <summary>

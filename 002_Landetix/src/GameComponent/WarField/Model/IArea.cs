@@ -1,5 +1,4 @@
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.WarField.Model.Graph;
 using Landetix.Model.WarField;
 using System.Collections;
 using System.Collections.Generic;

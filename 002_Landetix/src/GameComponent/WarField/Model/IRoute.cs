@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Landetix.GameComponent.WarField.Model.Graph;
 using UnityEngine;
 
 namespace Landetix.GameComponent.WarField.Model

@@ -10,7 +10,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.HadoopLogs;
 using Landetix.Model;
 using Landetix.Model.Inventory;
-using Landetix.Model.Purchases;
 using Landetix.Model.Scenario;
 using Landetix.Model.Shop;
 using Landetix.TransactionObject;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.WarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model
 {

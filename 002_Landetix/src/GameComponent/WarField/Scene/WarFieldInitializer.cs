@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Lock;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Hud;
 using Landetix.Library;

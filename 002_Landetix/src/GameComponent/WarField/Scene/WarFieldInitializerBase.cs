@@ -5,7 +5,6 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Model.Lock;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Hud;
 using Landetix.Library;

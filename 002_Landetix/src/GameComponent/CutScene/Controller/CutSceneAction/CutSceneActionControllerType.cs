@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Landetix.GameComponent.Common.GameKeyboard;
 using Landetix.Model.CutScene;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Landetix.Model;
 using Landetix.Model.CutScene;
-using Landetix.View.HomeScene;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 {

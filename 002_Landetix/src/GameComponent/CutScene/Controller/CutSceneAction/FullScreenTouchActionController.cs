@@ -3,7 +3,6 @@ using Landetix.GameComponent.Common.UI;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using Landetix.GameComponent.Common.Kaisyaku;
 using Landetix.Model.CutScene;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Landetix.Model.CutScene;
-using Landetix.Model.CutScene.Action.CutSceneAction;
 using Landetix.GameComponent.Common.Sound;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction

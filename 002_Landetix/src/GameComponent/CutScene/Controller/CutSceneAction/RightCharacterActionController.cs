@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.CutScene;
-using Landetix.Model.CutScene.Action.CutSceneAction;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.GameComponent.Common;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction

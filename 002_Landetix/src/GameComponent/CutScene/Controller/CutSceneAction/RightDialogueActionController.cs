@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.CutScene;
-using Landetix.Model.CutScene.Action.CutSceneAction;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Landetix.GameComponent.Widgets;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 {

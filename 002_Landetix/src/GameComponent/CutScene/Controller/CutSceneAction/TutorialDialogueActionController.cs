@@ -3,7 +3,6 @@ using TeldaRel.DeAL;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.Cache;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model;

@@ -1,6 +1,5 @@
 using Landetix.GameComponent.NPCWarField.Controller;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.Util;
 
 namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Landetix.GameComponent.NPCWarField.Model.WarField.AI.NonUser;
 
 namespace Landetix.GameComponent.NPCWarField.Model.Character
 {

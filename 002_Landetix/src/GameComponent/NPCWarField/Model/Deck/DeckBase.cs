@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
-using Landetix.Util;
 
 namespace Landetix.GameComponent.NPCWarField.Model.Deck
 {

@@ -5,14 +5,11 @@ using Landetix.Dao.PlayerData;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.NPCWarField.Model.Player;
 using Landetix.GameComponent.NPCWarField.Model.Unit;
-using Landetix.Chat.ConversationLoader;
-using Landetix.GameComponent.Util;
 using Landetix.Model.Event;
 using Landetix.Model.Friend;
 using Landetix.Model.User;
 using Landetix.GameComponent.Friend;
 using Landetix.Model.NPCWarField;
-using Landetix.EventData;
 
 namespace Landetix.GameComponent.NPCWarField.Model.Deck
 {

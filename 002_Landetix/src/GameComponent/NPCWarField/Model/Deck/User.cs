@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Landetix.GameComponent.NPCWarField.Model.Player;
 using Landetix.GameComponent.NPCWarField.Model.Unit;
-using Landetix.GameComponent.Util;
 
 namespace Landetix.GameComponent.NPCWarField.Model.Deck
 {

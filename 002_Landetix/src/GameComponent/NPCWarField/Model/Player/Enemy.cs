@@ -5,12 +5,7 @@ using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.NPCWarField.Model.Deck;
 using Landetix.GameComponent.NPCWarField.Model.Unit;
 using Landetix.GameComponent.NPCWarField.Model.WinCondition;
-using Landetix.MasterDatAdapter;
-using Landetix.Model.WarField.General;
-using Landetix.Model.WarField.Formation;
-using Landetix.Model.WarField.Item;
 using TeldaRel;
-using Lune.Core.Msg;
 
 namespace Landetix.GameComponent.NPCWarField.Model.Player
 {

@@ -6,8 +6,6 @@ using Landetix.GameComponent.NPCWarField.Model.Algorithm;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.NPCWarField.Model.Deck;
 using Landetix.GameComponent.NPCWarField.Model.Unit;
-using Landetix.MasterDatAdapter;
-using Landetix.Model.WarField.General;
 using Landetix.Model.WarField.Loot;
 using TeldaRel;
 

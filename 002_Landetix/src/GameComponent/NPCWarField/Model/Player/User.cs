@@ -6,7 +6,6 @@ using Landetix.Dao.MasterData;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.NPCWarField.Model.Deck;
-using Landetix.GameComponent.NPCWarField.Model.Loot;
 using Landetix.GameComponent.NPCWarField.Model.WinCondition;
 using Landetix.GameComponent.Tutorial;
 using Landetix.Model.WarField;

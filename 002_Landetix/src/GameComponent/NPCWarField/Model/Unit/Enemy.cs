@@ -5,7 +5,6 @@ using Landetix.GameComponent.NPCWarField.Model.Deck;
 using Landetix.GameComponent.NPCWarField.Model.Player;
 using Landetix.Model.Character.Trait;
 using Landetix.Model.WarField;
-using Landetix.Model.WarField.Unit;
 namespace Landetix.GameComponent.NPCWarField.Model.Unit
 {
 	/// <summary>

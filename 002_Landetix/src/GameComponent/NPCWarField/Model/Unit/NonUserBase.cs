@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.NPCWarField.Model.Player;
 using Landetix.Model.WarField;
-using Landetix.Model.WarField.Unit;
 using UnityEngine;
 namespace Landetix.GameComponent.NPCWarField.Model.Unit
 {

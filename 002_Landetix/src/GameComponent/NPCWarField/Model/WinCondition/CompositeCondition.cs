@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Landetix.Command.Sound;
-using Landetix.GameComponent.WarField.Event;
 
 namespace Landetix.GameComponent.NPCWarField.Model.WinCondition
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Landetix.GameComponent.NPCWarField.Model.Api;
 
 namespace Landetix.GameComponent.NPCWarField.Model.WinCondition
 {

@@ -1,4 +1,3 @@
-using Landetix.GameComponent.NPCWarField.Model.Api;
 
 namespace Landetix.GameComponent.NPCWarField.Model.WinCondition
 {

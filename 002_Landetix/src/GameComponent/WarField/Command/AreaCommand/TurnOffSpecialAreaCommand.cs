@@ -2,14 +2,10 @@ using TeldaRel;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Landetix.GameComponent.Common.AR;
-using Landetix.GameComponent.Common.Database;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.Utility.Initializing;
-using Landetix.Utility.LifetimeManagement;
 
 namespace Landetix.GameComponent.WarField.Command.AreaCommand
 {

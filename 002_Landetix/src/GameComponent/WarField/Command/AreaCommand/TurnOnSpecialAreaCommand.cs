@@ -1,28 +1,18 @@
 using TeldaRel;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
-using DNWarfieldConstants;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using static Landetix.Dao.MasterData.TutorialProcess;
-using Landetix.GameComponent.Adc;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.AR;
-using Landetix.GameComponent.Common.Database;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.Utility.Initializing;
-using Landetix.Utility.LifetimeManagement;
 using Landetix.Model;
-using Landetix.Model.Quest.Transaction;
-using Landetix.Model.Session;
-using Landetix.Dao.MasterData.AreaReward;
 using Landetix.Model.Tutorial;
-using Landetix.Utility.Command;
 using Landetix.GameComponent.Tutorial;
 
 namespace Landetix.GameComponent.WarField.Command.AreaCommand

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Bridafen.Coreext;
 using TeldaRel.DeAL;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common.Sound;
@@ -10,7 +9,6 @@ using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.Model.CutScene;
 using Landetix.Model.WarField;
 using UnityEngine;
-using SA;
 using TeldaRel;
 
 namespace Landetix.GameComponent.WarField.Command.PlayerCommand

@@ -4,18 +4,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.Common.Character;
-using Landetix.GameComponent.Common.Const;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Common.Status;
 using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Battle;
-using Landetix.GameComponent.WarField.Model.Handler;
 using Landetix.GameComponent.WarField.Model.Player;
 using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.WarField.Model.Unit;
-using Landetix.GameComponent.WarField.View.Animation;
 using Landetix.Model.CutScene;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using TeldaRel; 
 
-using Landetix.GameComponent.Common.Audio;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Model.Player;
-using Landetix.GameComponent.WarField.View.Animation;
-using Landetix.Model.Area.Harvest;
 using Landetix.Model.WarField;
 using Landetix.Model.CutScene;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Landetix.GameComponent.Common.Audio;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Controller.Chain;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Landetix.GameComponent.WarField.Helper;
-using Landetix.Library.IO;
 using Landetix.Model.Character.Trait;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {

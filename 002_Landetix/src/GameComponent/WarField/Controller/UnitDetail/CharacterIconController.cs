@@ -1,5 +1,4 @@
 using UnityEngine;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.Library.Resource;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {

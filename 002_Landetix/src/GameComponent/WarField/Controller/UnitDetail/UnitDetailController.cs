@@ -1,7 +1,6 @@
 using UnityEngine;
 using Landetix.Model.Character.Trait;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.Library.Resource;
 using System.Collections.Generic;
 

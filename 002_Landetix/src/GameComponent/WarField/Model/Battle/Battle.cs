@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Landetix.Model.Battle;
-using Landetix.WarField;
 
 namespace Landetix.GameComponent.WarField.Model.Battle {
 	/// <summary>

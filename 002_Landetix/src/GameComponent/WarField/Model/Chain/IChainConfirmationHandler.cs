@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.WarField.Model.Score;
-using Landetix.GameComponent.WarField.View.ViewController.Chain;
 using Landetix.Model.Battle;
-using Landetix.Model.Evolution;
 
 namespace Landetix.GameComponent.WarField.Model.Chain
 {

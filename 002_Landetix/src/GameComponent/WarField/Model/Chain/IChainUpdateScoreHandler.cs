@@ -1,5 +1,4 @@
 using System.Collections;
-using Landetix.GameComponent.SpecialEffect;
 
 namespace Landetix.GameComponent.WarField.Model.Chain
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.WarField.Model.Score;
 using Landetix.GameComponent.WarField.Model.WinCondition;
-using Landetix.Model.Chain;
 
 namespace Landetix.GameComponent.WarField.Model.Chain
 {

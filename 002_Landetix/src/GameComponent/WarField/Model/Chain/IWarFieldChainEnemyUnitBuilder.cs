@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MiniJSON;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
-using Landetix.GameComponent.SkillEffect.AttributeEffect;
 using Landetix.Model;
 using Object = System.Object;
 using Landetix.Model.WarField;

@@ -1,7 +1,6 @@
 using System;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
-using Landetix.GameComponent.SkillEffect.AttributeEffect;
 using Landetix.Model;
 using Object = System.Object;
 using Math = System.Math;

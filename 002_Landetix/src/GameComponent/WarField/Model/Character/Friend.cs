@@ -1,5 +1,4 @@
 using Landetix.GameComponent.WarField.Model.Chain;
-using Landetix.GameComponent.WarField.Model.Deck;
 using Landetix.GameComponent.WarField.Model.Player;
 using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Model.Character.Trait;

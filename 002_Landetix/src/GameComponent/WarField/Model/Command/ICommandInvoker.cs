@@ -1,5 +1,4 @@
 using System;
-using Landetix.GameComponent.WarField.Model.Command.Globals;
 
 namespace Landetix.GameComponent.WarField.Model.Command
 {

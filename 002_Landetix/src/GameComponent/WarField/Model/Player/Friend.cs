@@ -8,7 +8,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.WarField.Model.Chain;
 using Landetix.Model.WarField;
 using Landetix.GameComponent.WarField.Model.Algorithm;
-using Landetix.GameComponent.WarField.Model.Deck;
 using Landetix.GameComponent.WarField.Model.WinCondition;
 
 namespace Landetix.GameComponent.WarField.Model.Player {

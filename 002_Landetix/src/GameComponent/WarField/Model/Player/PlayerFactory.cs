@@ -7,7 +7,6 @@ using Landetix.Model.City;
 using Landetix.Model.Friend;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
-using Landetix.GameComponent.WarField.Model.Deck;
 using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.GameComponent.WarField.Model.Skill;
 

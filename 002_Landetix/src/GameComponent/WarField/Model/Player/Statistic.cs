@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.WarField.Model.Character;
-using Landetix.GameComponent.WarField.Model.Deck;
 using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Dao.PlayerData;
 

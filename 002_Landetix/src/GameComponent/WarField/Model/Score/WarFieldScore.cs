@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
-using Landetix.DataModel;
 using Landetix.GameComponent.WarField.Model.Unit;
 
 namespace Landetix.GameComponent.WarField.Model.Score

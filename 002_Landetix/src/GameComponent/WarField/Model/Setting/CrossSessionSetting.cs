@@ -1,5 +1,4 @@
 using TeldaRel.Transaction;
-using Landetix.Camelot;
 
 namespace Landetix.GameComponent.WarField.Model.Setting
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Landetix.GameComponent.WarField.Model.Player;
-using Landetix.GameComponent.WarField.Model.Deck;
 using Landetix.GameComponent.WarField.Model.Chain;
 using Landetix.Model.WarField;
 using Landetix.GameComponent.WarField.Model.Character;

@@ -1,9 +1,6 @@
 using TeldaRel.Localize;
-using Landetix.GameComponent.WarField.Model.Area;
 using Landetix.GameComponent.WarField.Model.Player;
-using Landetix.GameComponent.WarField.Model.Player.Factory;
 using Landetix.GameComponent.WarField.Model.Unit;
-using Landetix.GameComponent.WarField.Model.Unit.Coordinate;
 
 namespace Landetix.GameComponent.WarField.Model.WinCondition
 {

@@ -1,5 +1,4 @@
 using TeldaRel.Localize;
-using Landetix.GameComponent.WarField.Model.Area;
 using Landetix.GameComponent.WarField.Model.Player;
 using Landetix.GameComponent.WarField.Model.Unit;
 

@@ -1,7 +1,5 @@
 using TeldaRel;
 using TeldaRel.Localize;
-using Landetix.GameComponent.WarField.Constant.Parameter;
-using Landetix.GameComponent.WarField.Model.Area;
 using Landetix.GameComponent.WarField.Model.Player;
 using Landetix.GameComponent.WarField.Model.Unit;
 

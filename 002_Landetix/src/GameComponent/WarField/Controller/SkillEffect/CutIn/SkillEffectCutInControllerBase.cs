@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.Library.Resource;
 using TeldaRel.Scene;
 using TeldaRel.DeAL;

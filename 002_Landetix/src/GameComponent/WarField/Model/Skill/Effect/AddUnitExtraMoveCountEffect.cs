@@ -1,7 +1,6 @@
 using System;
 using Landetix.GameComponent.WarField.Model.Unit;
 using System.Collections.Generic;
-using Landetix.GameComponent.WarField.Model.Event;
 
 namespace Landetix.GameComponent.WarField.Model.Skill.Effect
 {

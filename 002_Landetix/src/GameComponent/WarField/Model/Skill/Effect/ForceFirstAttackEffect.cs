@@ -1,5 +1,4 @@
 using System;
-using Landetix.GameComponent.WarField.Model.Event;
 using Landetix.GameComponent.WarField.Model.Unit;
 using System.Collections.Generic;
 

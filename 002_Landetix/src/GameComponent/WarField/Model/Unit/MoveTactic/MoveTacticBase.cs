@@ -1,6 +1,5 @@
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.WarField.Model.Algorithm;
-using Landetix.GameComponent.WarField.Model.TacticEvent;
 using Landetix.Model.WarField;
 
 namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic

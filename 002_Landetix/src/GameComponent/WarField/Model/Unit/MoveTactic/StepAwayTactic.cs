@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.WarField.Model.TacticEvent;
 using Landetix.Model.WarField;
 
 namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
