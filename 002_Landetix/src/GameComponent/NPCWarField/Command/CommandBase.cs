@@ -4,6 +4,7 @@ using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.WarField.Model;
 using IWarField = Landetix.GameComponent.NPCWarField.Model.IWarField;
+using ModelBase = Landetix.GameComponent.NPCWarField.Model.ModelBase;
 
 namespace Landetix.GameComponent.NPCWarField.Command
 {

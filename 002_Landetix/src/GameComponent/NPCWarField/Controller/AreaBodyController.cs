@@ -1,6 +1,7 @@
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.WarField.Model;
 using UnityEngine;
+using IArea = Landetix.GameComponent.NPCWarField.Model.IArea;
 
 namespace Landetix.GameComponent.NPCWarField.Controller {
 	/// <summary>

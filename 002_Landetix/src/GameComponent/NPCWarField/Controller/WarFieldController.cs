@@ -23,6 +23,8 @@ using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.Character;
 using Landetix.GameComponent.Hud;
 using TeldaRel.Transaction;
+using IArea = Landetix.GameComponent.NPCWarField.Model.IArea;
+using IUnit = Landetix.GameComponent.NPCWarField.Model.IUnit;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {

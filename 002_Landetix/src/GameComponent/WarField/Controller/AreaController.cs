@@ -14,6 +14,7 @@ using Landetix.GameComponent.WarField;
 using Landetix.GameComponent.WarField.Controller.ParticleEffect;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.WinCondition;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

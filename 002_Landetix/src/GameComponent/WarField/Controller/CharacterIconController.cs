@@ -6,6 +6,7 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Character;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using Landetix.GameComponent.Common;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Algorithm;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 /// <summary>
 /// ルートの表示

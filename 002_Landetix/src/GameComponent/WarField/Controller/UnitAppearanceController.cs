@@ -4,6 +4,7 @@ using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.WarField.Controller.SkillEffect.Vfx;
 using System.Collections;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using Landetix.GameComponent.WarField.Model;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

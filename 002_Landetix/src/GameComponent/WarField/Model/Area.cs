@@ -4,6 +4,7 @@ using Landetix.Model.WarField;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model
 {

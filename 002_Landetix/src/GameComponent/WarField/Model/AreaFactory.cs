@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model {
 	/// <summary>

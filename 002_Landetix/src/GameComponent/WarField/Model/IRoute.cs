@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.CutScene;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 {

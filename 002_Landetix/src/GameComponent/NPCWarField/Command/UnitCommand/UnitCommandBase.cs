@@ -1,6 +1,7 @@
 using Landetix.GameComponent.NPCWarField.Controller;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.WarField.Model;
+using IUnit = Landetix.GameComponent.NPCWarField.Model.IUnit;
 
 namespace Landetix.GameComponent.NPCWarField.Command.UnitCommand {
 	/// <summary>

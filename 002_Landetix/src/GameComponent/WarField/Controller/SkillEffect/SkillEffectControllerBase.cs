@@ -8,6 +8,7 @@ using Landetix.GameComponent.WarField.Controller.SkillEffect.CutIn;
 using Landetix.GameComponent.Common.Sound;
 using TeldaRel.DeAL;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.SkillEffect
 {

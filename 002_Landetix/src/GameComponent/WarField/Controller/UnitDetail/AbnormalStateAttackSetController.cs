@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.Character.Trait;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Landetix.Library.Resource;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>

@@ -3,6 +3,7 @@ using Landetix.Model.Character.Trait;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.Library.Resource;
 using System.Collections.Generic;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>

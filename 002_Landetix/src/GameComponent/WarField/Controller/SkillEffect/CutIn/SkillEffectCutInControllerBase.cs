@@ -6,6 +6,7 @@ using Landetix.Library.Resource;
 using TeldaRel.Scene;
 using TeldaRel.DeAL;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.SkillEffect.CutIn
 {
