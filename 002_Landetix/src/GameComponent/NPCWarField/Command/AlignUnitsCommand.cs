@@ -10,9 +10,6 @@ using Landetix.Model.NPCWarField;
 
 
 
-using ActionDispatchManager = Landetix.GameComponent.NPCWarField.Controller.ActionDispatchManager;
-using ActionButton = Landetix.GameComponent.NPCWarField.Controller.ActionButton;
-using TurnUtility = Landetix.GameComponent.NPCWarField.Common.TurnUtility;
 
 namespace Landetix.GameComponent.NPCWarField.Command
 {

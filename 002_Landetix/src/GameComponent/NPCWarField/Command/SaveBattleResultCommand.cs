@@ -19,6 +19,7 @@ using Landetix.Model.Event;
 
 namespace Landetix.GameComponent.NPCWarField.Command
 {
+	using BattleResult = Landetix.Model.Battle.BattleResult;
 	/// <summary>
 	/// 戦闘結果保存コマンド
 	///

@@ -7,7 +7,6 @@ using Landetix.Model.Character.Trait;
 using Landetix.Model.WarField;
 
 using TeldaRel.Localize;
-using TaskAssignControlTypeID = Landetix.Model.TaskAssignControlTypeID;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {

@@ -13,7 +13,7 @@ namespace Landetix.GameComponent.NPCWarField.DeckSelection {
 	/// <summary>
 	/// Creates the deck selection screen and its deck carousel child, then wires them together.
 	/// </summary>
-	public class NPCDeckSelectionViewBuilder : Landetix.GameComponent.GameBehaviour {
+	public class NPCDeckSelectionViewBuilder : GameBehaviour {
 		[SerializeField] GameObject deckSelectionPrefab;
 		[SerializeField] GameObject simpleDeckSelectPrefab;
 		GameObject baseGameObject;

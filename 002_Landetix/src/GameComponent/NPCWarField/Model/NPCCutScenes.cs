@@ -8,6 +8,7 @@ using Landetix.Model.WarField;
 
 namespace Landetix.GameComponent.NPCWarField.Model
 {
+    using CutScene = Landetix.Model.WarField.CutScene;
     /// <summary>
     /// Keeps cutscenes by ID and lists those that match an event type and have not been played.
     /// </summary>

@@ -26,6 +26,7 @@ using Landetix.Model.Deck;
 
 namespace Landetix.GameComponent.NPCWarField.Model
 {
+    using BattleResult = Landetix.Model.Battle.BattleResult;
     public class WarField : global::Landetix.GameComponent.NPCWarField.Model.ModelBase, IWarField, global::Landetix.GameComponent.WarField.Model.IModelBase
     {
         public enum State

@@ -28,6 +28,7 @@ using Landetix.Model;
 
 namespace Landetix.GameComponent.WarField.Model
 {
+    using CutScene = Landetix.Model.WarField.CutScene;
     public class WarField : ModelBase, IWarField
     {
         public enum State

@@ -5,6 +5,7 @@ using Landetix.Model.Battle;
 using Landetix.GameComponent.NPCWarField.Model.Character;
 
 namespace Landetix.GameComponent.NPCWarField.Model.Battle {
+    using BattleResult = Landetix.Model.Battle.BattleResult;
     public class Battle {
         public IUnit AttackingUnit {
             get; private set;

@@ -103,7 +103,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit {
             moveArea.Select();
         }
 
-        public override System.Collections.IEnumerator ProcessEndingOfUnitAction(Unit.IUnit currentUnit) {
+        public override System.Collections.IEnumerator ProcessEndingOfUnitAction(IUnit currentUnit) {
             var baseRoutine = base.ProcessEndingOfUnitAction(currentUnit);
             while (baseRoutine.MoveNext()) {
                 yield return null;
@@ -112,7 +112,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit {
             this.ChangeMoveTacticOnEndingOfUnitAction(currentUnit);
         }
 
-        protected virtual void ChangeMoveTacticOnEndingOfUnitAction(Unit.IUnit unit) {
+        protected virtual void ChangeMoveTacticOnEndingOfUnitAction(IUnit unit) {
             if (unit == null) {
                 return;
             }
@@ -157,7 +157,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit {
         /// The player argument is not used here; the unit joins the area without changing the
         /// area's owner.
         /// </summary>
-        public void SpawnReinforcement(Player.IPlayer player, Area.IArea area) {
+        public void SpawnReinforcement(IPlayer player, IArea area) {
             area.AddUnit(this);
             this.CurrentArea = area;
             var moveTacticFactory = new Landetix.GameComponent.WarField.Model.Unit.MoveTactic.MoveTacticFactory(this.warField);
