@@ -9,6 +9,7 @@ using Random=UnityEngine.Random;
 
 namespace Landetix.GameComponent.WarField.Model.Chain
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// Map selector for chained battles that draws its candidate maps from every entry of the chain
     /// map master data.

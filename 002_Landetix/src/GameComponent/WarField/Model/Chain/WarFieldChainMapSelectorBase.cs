@@ -10,6 +10,7 @@ using Random=UnityEngine.Random;
 
 namespace Landetix.GameComponent.WarField.Model.Chain
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// Picks the next map of a chain: it draws a weather for the next battle, keeps only maps of
     /// that weather, then draws one of them by weight.

@@ -10,6 +10,7 @@ using Landetix.Library;
 
 namespace Landetix.GameComponent.WarField.Model.Chain
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// Chain settings combined from the player's saved chain data and the chain config master entry
     /// found by its config ID.

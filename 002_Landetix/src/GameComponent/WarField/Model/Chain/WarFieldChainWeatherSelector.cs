@@ -10,6 +10,7 @@ using Random=UnityEngine.Random;
 
 namespace Landetix.GameComponent.WarField.Model.Chain
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// Draws the weather of the next chain battle from transition weights keyed by weather group,
     /// map group and current weather.

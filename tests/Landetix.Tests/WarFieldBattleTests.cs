@@ -1,0 +1,61 @@
+using System.Collections;
+using Landetix.GameComponent.NPCWarField.Model;
+using Landetix.GameComponent.NPCWarField.Model.Command;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The war field's phases: the dispatcher runs a phase's commands through the invoker.
+    [Collection("Engine loop")]
+    public class WarFieldBattleTests
+    {
+        private sealed class FramesCommand : ModelBase, ICommand
+        {
+            public int Frames;
+            public bool IsProcessing { get; private set; }
+
+            public IEnumerator Process()
+            {
+                IsProcessing = true;
+                for (int i = 0; i < Frames; i++) yield return null;
+                IsProcessing = false;
+            }
+        }
+
+        private static FramesCommand Command(int frames)
+        {
+            var command = new GameObject("Command").AddComponent<FramesCommand>();
+            command.Frames = frames;
+            return command;
+        }
+
+        [Fact]
+        public void APhaseRunsItsCommandsTogetherAndCallsBackWhenTheLastEnds()
+        {
+            PlayerLoop.Reset();
+            var dispatcherObject = new GameObject("CommandDispatcher");
+            var invoker = dispatcherObject.AddComponent<CommandInvoker>();
+            invoker.Initialize();
+            var dispatcher = dispatcherObject.AddComponent<CommandDispatcher>();
+            dispatcher.Initialize(invoker);
+            FramesCommand quick = Command(1), slow = Command(4);
+            dispatcher.RegisterCommand(CommandType.BeginTurn, subject => quick);
+            dispatcher.RegisterCommand(CommandType.BeginTurn, subject => slow);
+
+            int turns = 0, mains = 0;
+            dispatcher.Dispatch(CommandType.BeginTurn, null, () => turns++);
+            dispatcher.Dispatch(CommandType.BeginMain, null, () => mains++);
+            for (int i = 0; i < 3; i++) PlayerLoop.Step();
+            Assert.Equal(1, mains);
+            Assert.Equal(0, turns);
+            Assert.False(quick.IsProcessing);
+            Assert.True(slow.IsProcessing);
+
+            for (int i = 0; i < 4; i++) PlayerLoop.Step();
+            Assert.Equal(1, turns);
+            Assert.False(quick);
+            Assert.False(slow);
+        }
+    }
+}
