@@ -112,7 +112,7 @@ namespace Landetix.GameComponent.Battle {
 		private void Start() {
 
 			if (fadePanel == null) {
-				Renderer render = Landetix.Library.UtilFunc.CreateFadeRenderer( GetComponent<Camera>() );
+				Renderer render = UtilFunc.CreateFadeRenderer( GetComponent<Camera>() );
 				if (render != null){
 					fadePanel = render.gameObject;
 					if( BattleGraphicsConfig.Instance.IsDisableBloomFade && BloomComponent != null){
