@@ -1,5 +1,4 @@
 using UnityEngine;
-using TeldaRel.Sound;
 using TeldaRel.Localize;
 using TeldaRel.Scene;
 using Landetix.Library;

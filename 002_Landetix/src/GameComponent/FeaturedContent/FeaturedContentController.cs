@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TeldaRel.Scene;
-using Landetix.GameComponent.Character.View;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Common;

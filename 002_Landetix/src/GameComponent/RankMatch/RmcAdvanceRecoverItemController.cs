@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Landetix.Library;
-using Landetix.Library.Extension;
 using Landetix.Model.RankMatch;
 using Landetix.Model.Shop;
 using Landetix.GameComponent.Common.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using TeldaRel;
 using Landetix.Library;
-using Landetix.Library.Extension;
 using Landetix.Library.Resource;
 using Landetix.Model.Unit;
 using Landetix.Model.RankMatch;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Landetix.Library;
-using Landetix.GameComponent.Common.Utility;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Model.RankMatch;
 

@@ -1,12 +1,10 @@
 using Landetix.GameComponent.Battle;
 using UnityEngine;
 using Landetix.GameComponent.Common;
-using Landetix.Library.Extension;
 using Landetix.GameComponent.Common.Sound;
 using TeldaRel;
 using TeldaRel.DeAL;
 using Landetix.GameComponent.Hud;
-using Landetix.Battle;
 
 namespace Landetix.GameComponent.RankMatch
 {

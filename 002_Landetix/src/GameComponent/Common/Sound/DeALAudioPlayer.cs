@@ -17,7 +17,7 @@ namespace Landetix.GameComponent.Common.Sound
 		protected string soundEventName;
 
 		[SerializeField]
-		private bool playOnStart = false;
+		public bool playOnStart = false;
 
 		public string BankName
 		{

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using Landetix.GameComponent.RankMatch.BattleResult;
 
 namespace Landetix.GameComponent.Pvp.BattleResult
 {

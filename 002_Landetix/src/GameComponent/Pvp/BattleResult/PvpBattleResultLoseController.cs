@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using TeldaRel.DeAL;
 using TeldaRel.Scene;
-using TeldaRel.UI;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;

@@ -4,7 +4,6 @@ using TeldaRel.Localize;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.View;
 using Landetix.GameComponent.Pvp.Controller;
 using Landetix.Model.Item;
 using UnityEngine;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using TeldaRel;
+using DeAL = TeldaRel.DeAL;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Pvp.Model;
-using Landetix.GameComponent.Sound;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Pvp.Controller

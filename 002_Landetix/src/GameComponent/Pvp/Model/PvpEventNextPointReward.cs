@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TeldaRel.Log;
 using TeldaRel.Transaction;
 using TeldaRel.Localize;
 using Landetix.Dao;

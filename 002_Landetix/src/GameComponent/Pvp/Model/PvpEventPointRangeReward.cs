@@ -9,7 +9,6 @@ using Landetix.Model.Item;
 using Landetix.Model.Scenario;
 using System;
 using System.Collections.Generic;
-using TeldaRel.Utility;
 using TeldaRel.Transaction;
 using Landetix.HadoopLogs;
 using UnityEngine;

@@ -8,7 +8,6 @@ using Landetix.Model.Deck;
 using Landetix.Model.Item;
 using Landetix.Model.Scenario;
 using System.Collections.Generic;
-using TeldaRel.Utility;
 using TeldaRel.Transaction;
 using UnityEngine;
 using Landetix.HadoopLogs;

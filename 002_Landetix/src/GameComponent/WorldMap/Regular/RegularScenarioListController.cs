@@ -2,13 +2,11 @@ using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.Model;
 using Landetix.Model.WorldMap;
-using Landetix.Utility;
 using Landetix.GameComponent.WorldMap.RewardDetail;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Common.Window;
 
 
 using System;

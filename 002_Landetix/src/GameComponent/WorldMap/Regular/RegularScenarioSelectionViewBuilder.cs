@@ -1,5 +1,4 @@
 using Landetix.Model.WorldMap;
-using Landetix.Utility;
 
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using TeldaRel.Transaction;
 using Landetix.Common;
-using GetBy = Landetix.GameComponent.Common.UI.NGUIGetComponentWrapper.GetBy;
 
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common.UI;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using TeldaRel.Transaction;
 using Landetix.Common;
-using GetBy = Landetix.GameComponent.Common.UI.NGUIGetComponentWrapper.GetBy;
 
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library;

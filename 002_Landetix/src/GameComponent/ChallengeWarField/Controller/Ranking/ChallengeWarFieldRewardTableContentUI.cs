@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TeldaRel.Extension;
 using Landetix.Model.Inventory;
 using Landetix.Model.Item;
 using Landetix.GameComponent.Common.Ranking;
