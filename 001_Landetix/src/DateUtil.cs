@@ -21,9 +21,9 @@ public static class DateUtil
 	/// <summary>
 	/// Now, in seconds since the epoch.
 	/// </summary>
-	public static long UnixTimeAsSecs()
+	public static int UnixTimeAsSecs()
 	{
-		return UnixTime() / 1000L;
+		return (int)(UnixTime() / 1000L);
 	}
 
 	/// <summary>

@@ -62,7 +62,7 @@ namespace Landetix.GameComponent.RankMatch
 		}
 		
 		//! リセット
-		public void ResetBattlePowerTick( RmcBattlePowerModel _rmcBattlePowerModel )
+		public void ResetBattlePowerTick( RmcBattlePowerModel _rmcBattlePowerModel = null )
 		{
 			// Always unsubscribes from the old model before subscribing, so calling this twice
 			// with the same model does not add a duplicate handler.

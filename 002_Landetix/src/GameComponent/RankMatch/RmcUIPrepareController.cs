@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.Common;
 using Landetix.Library;
-using Landetix.Library.Audio;
 using Landetix.Library.Resource;
 using Landetix.Model.RankMatch;
 using TeldaRel.Scene;
