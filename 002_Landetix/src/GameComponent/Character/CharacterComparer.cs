@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Landetix.GameComponent.CharacterEnhancement.Controller;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.Model.DeckOrganize;
-using Landetix.Common.GameMath;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Character;
 

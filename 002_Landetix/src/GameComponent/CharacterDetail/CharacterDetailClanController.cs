@@ -1,10 +1,8 @@
 using UnityEngine;
 using TeldaRel.Scene;
-using Landetix.DnSys.API;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.CharacterDetail;
-using Landetix.DnSys.Logger;
 using Landetix.Model.Character;
 
 namespace Landetix.GameComponent.CharacterDetail {

@@ -8,7 +8,6 @@ using Landetix.Model.CharacterDetail;
 using Landetix.Model.Friend;
 using UnityEngine;
 using System.Collections.Generic;
-using Landetix.DnSys.API;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using TeldaRel.Transaction;

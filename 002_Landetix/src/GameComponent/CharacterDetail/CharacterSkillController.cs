@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using Landetix.Model;
 using Landetix.Model.Battle;
-using Landetix.Model.Battle.Skill;
 using Landetix.Model.Character;
 
 namespace Landetix.GameComponent.CharacterDetail

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Landetix.Library.Extension;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Character;
-using Landetix.Model.Card;
 
 namespace Landetix.GameComponent.CharacterDictionary
 {

@@ -3,10 +3,7 @@ using System;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Character.Controller;
-using Landetix.GameComponent.Card.Controller;
-using Landetix.GameComponent.PanelManager;
 using Landetix.Library.Resource;
-using Landetix.Library.Extension;
 using Landetix.Model.Character;
 
 namespace Landetix.GameComponent.CharacterDictionary

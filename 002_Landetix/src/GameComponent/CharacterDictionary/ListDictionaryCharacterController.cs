@@ -1,13 +1,9 @@
 using UnityEngine;
 using Landetix.GameComponent.Character.Controller;
-using Landetix.GameComponent.Character.Effect;
 using Landetix.Model.Character;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Panel;
-using Landetix.GameComponent.PanelManager;
 using Landetix.Library.Resource;
-using Landetix.Library.Extension;
 
 namespace Landetix.GameComponent.CharacterDictionary
 {

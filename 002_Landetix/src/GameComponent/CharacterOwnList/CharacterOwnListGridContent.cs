@@ -12,25 +12,12 @@ namespace Landetix.GameComponent.CharacterOwnList
 	using Landetix.GameComponent.Character.Controller;
 	using Landetix.GameComponent.Common;
 	using Landetix.GameComponent.Hud;
-	using Landetix.GameComponent.Sound;
-	using Landetix.GameComponent.LoginBonusDialog;
-	using Landetix.GameComponent.Dialog;
 	using Landetix.GameComponent.Tutorial;
-	using Landetix.GameComponent.AdventureTutorial;
-	using Landetix.GameComponent.SoundEffect;
 	using Landetix.Model;
-	using Landetix.Model.Character.Reinforce;
 	using Landetix.Model.Character;
-	using Landetix.Model.Beginners;
-	using Landetix.Model.Common.Repository;
 	using Landetix.Model.Deck;
 	using Landetix.Model.Tutorial;
-	using Landetix.Model.Users;
-	using Landetix.Model.Teams;
-	using Landetix.GameComponent.AdventureMap;
 	using Landetix.GameComponent.Common.UI;
-	using Landetix.Serializer.Api;
-	using Landetix.Model.Common.Setting;
 
 	/// <summary>
 	/// Grid entry that wraps one owned character for the scrollable list. The sort and filter

@@ -1,5 +1,4 @@
 using TeldaRel.Touch;
-using Landetix.GameComponent.Facility;
 using UnityEngine;
 
 namespace Landetix.GameComponent.City

@@ -3,7 +3,6 @@ using TeldaRel.Localize;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.UI.VC;
 using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Inventory;
 using Landetix.Model.Item;

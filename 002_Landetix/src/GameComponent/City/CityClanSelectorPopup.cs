@@ -3,7 +3,6 @@ using TeldaRel.Localize;
 
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Library.Util;
 
 namespace Landetix.GameComponent.City
 {

@@ -8,7 +8,6 @@ using TeldaRel.Transaction;
 using Landetix.Model;
 using Landetix.Model.City;
 using Landetix.Model.Deck;
-using Landetix.Model.Map;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.MutableDao;

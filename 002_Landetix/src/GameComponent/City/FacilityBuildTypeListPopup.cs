@@ -1,10 +1,8 @@
 using System;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Dialog;
 using Landetix.GameComponent.Hud;
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.Hud.Header;
 using Landetix.GameComponent.Tutorial;
 using Landetix.Model;
 using Landetix.Model.City;

@@ -4,7 +4,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.UI.VC;
 using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model;
 using Landetix.Model.City;

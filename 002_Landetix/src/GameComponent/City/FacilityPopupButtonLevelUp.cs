@@ -7,7 +7,6 @@ using Landetix.Model.City;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.City;
 using Landetix.GameComponent.Hud;
-using Landetix.GameComponent.Hud.Header;
 
 namespace Landetix.GameComponent.City
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using TeldaRel;
-using Landetix.Model.Model;
 using Landetix.Model.City;
 using Landetix.Model;
 using Landetix.Dao.PlayerData;
@@ -11,7 +10,6 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Battle;
 using Landetix.GameComponent.UI;
 using Landetix.Dao;
-using Landetix.GameComponent.SkippableAnimation;
 using Landetix.GameComponent.Tutorial;
 
 namespace Landetix.GameComponent.City

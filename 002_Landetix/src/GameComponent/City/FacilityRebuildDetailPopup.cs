@@ -2,7 +2,6 @@ using UnityEngine;
 using TeldaRel.Localize;
 using Landetix.GameComponent.Common;
 using Landetix.Model.City;
-using Landetix.Library.Constant.Facility;
 using Landetix.Model;
 
 namespace Landetix.GameComponent.City

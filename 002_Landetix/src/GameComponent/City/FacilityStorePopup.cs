@@ -5,8 +5,6 @@ using TeldaRel;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model;
-using Landetix.Model.Map;
-using Landetix.Data;
 using Landetix.Events;
 using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Deck;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System;
 
-using Landetix.Library.Game;
 using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.Common;

@@ -7,12 +7,8 @@ using Landetix.GameComponent;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Message;
 using Landetix.Dao.MasterData;
-using Landetix.Library.Game;
 using Landetix.Model;
 using Landetix.Model.Inventory;
-using Landetix.Model.Mailbox;
-using Landetix.Config;
-using Landetix.GameComponent.SpriteAnimation;
 using Landetix.GameComponent.Tutorial;
 
 

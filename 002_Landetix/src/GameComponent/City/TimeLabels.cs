@@ -1,4 +1,3 @@
-using DnUtil;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -7,7 +7,6 @@ using TeldaRel;
 using TeldaRel.Transaction;
 using Landetix.GameComponent.Friend;
 using Landetix.Model;
-using Landetix.Network;
 using Landetix.TransactionObject;
 using Landetix.Dao.PlayerData;
 

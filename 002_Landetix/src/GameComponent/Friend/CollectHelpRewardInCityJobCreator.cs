@@ -4,13 +4,11 @@ using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
 using TeldaRel.Transaction;
-using Landetix.Network;
 using Landetix.TransactionObject;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Friend;
 using Landetix.Model;
-using Landetix.TransactionObject.Experimental;
 using Landetix.Dao;
 
 namespace Landetix.GameComponent.Friend {

@@ -3,7 +3,6 @@ using System.Collections;
 using TeldaRel.Transaction;
 using Landetix.GameComponent.Common;
 using Landetix.Library.Resource;
-using Landetix.Serialization.Master;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Friend

@@ -6,7 +6,6 @@ using Landetix.GameComponent;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Battle;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Model.Party;
 using Landetix.Model.Animation;
 
 namespace Landetix.GameComponent.Friend

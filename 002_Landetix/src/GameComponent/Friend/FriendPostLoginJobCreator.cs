@@ -3,16 +3,11 @@ using UnityEngine;
 using TeldaRel;
 using TeldaRel.Transaction;
 using Landetix.Dao;
-using Landetix.Dao.Csv;
-using Landetix.Data;
 using Landetix.Dao.PlayerData;
 using Landetix.Model;
-using Landetix.Network;
 using Landetix.TransactionObject;
 using Landetix.GameComponent.Friend;
 using Landetix.Dao.ImmutableDao;
-using Landetix.TransactionObject.Experimental;
-using Landetix.Util;
 namespace Landetix.GameComponent.Friend {
 	/// <summary>
 	/// FriendPostLoginJobCreator

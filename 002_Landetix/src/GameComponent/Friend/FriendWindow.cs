@@ -7,7 +7,6 @@ using TeldaRel.Transaction;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Friend;
-using Landetix.GameComponent.Menu.Event;
 using Landetix.Model.Friend;
 using UnityEngine;
 

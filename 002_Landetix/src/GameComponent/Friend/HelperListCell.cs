@@ -4,7 +4,6 @@ using Landetix.Model.Friend;
 using Landetix.Model.Character;
 using Landetix.Model.Clan;
 using Landetix.Library.Resource;
-using Landetix.GameComponent.Preloader;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common.Sound;

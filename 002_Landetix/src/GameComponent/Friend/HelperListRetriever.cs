@@ -8,7 +8,6 @@ using Landetix.Model.Friend;
 using Landetix.Model.ChallengeWarField;
 using Landetix.Model.WarField;
 using Landetix.TransactionObject;
-using Landetix.GameSetting;
 using TeldaRel;
 using System;
 

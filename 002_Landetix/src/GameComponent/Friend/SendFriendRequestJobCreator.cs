@@ -5,7 +5,6 @@ using TeldaRel;
 using Landetix.GameComponent.Friend;
 using Landetix.Model;
 using Landetix.TransactionObject;
-using Landetix.DebugTool;
 using TeldaRel.Transaction;
 using Landetix.Dao;
 using Landetix.Dao.PlayerData;

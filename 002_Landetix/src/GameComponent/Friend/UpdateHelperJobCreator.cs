@@ -2,8 +2,6 @@ using TeldaRel;
 using TeldaRel.Transaction;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.PlayerData;
-using Landetix.Dao.ScenarioDao;
-using Landetix.Dao.StaticData;
 using Landetix.TransactionObject;
 using System;
 using System.Collections;

@@ -2,7 +2,6 @@ using TeldaRel;
 using TeldaRel.Localize;
 using TeldaRel.Scene;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.UserData.Simple.City;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;

@@ -10,7 +10,6 @@ using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library.Resource;
-using Landetix.Library.Solid;
 using Landetix.Model;
 using Landetix.Model.Character;
 using Landetix.Model.Gacha;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Library.Solid;
 using Landetix.Model;
 using Landetix.Model.Gacha;
 using TeldaRel.Localize;

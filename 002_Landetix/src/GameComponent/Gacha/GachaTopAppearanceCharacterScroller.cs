@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using TeldaRel.Localize;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
-using Landetix.Dao.MutableDao.MasterData;
-using Landetix.Database;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.RichLabel;
 using Landetix.Model;
 using Landetix.Model.Character;
 using Landetix.Model.Gacha;
-using Landetix.Model.Special;
-using Landetix.Util;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Gacha

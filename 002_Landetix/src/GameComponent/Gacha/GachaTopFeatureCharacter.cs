@@ -7,7 +7,6 @@ using Landetix.GameComponent.Hud;
 using Landetix.Model;
 using Landetix.Model.Character;
 using Landetix.Model.Gacha;
-using Landetix.Util;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Gacha

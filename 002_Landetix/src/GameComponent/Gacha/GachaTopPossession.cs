@@ -3,7 +3,6 @@ using Landetix.Dao.MasterData;
 using Landetix.Model;
 using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
-using Landetix.Model.OriginalUpdate;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Hud;
 

@@ -6,7 +6,6 @@ using TeldaRel.Localize;
 using Landetix.Model;
 using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
-using Landetix.Model.OriginalUpdate;
 using Landetix.Dao.MasterData;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.Tutorial;

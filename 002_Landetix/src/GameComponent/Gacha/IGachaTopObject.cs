@@ -1,5 +1,4 @@
 using UnityEngine;
-using Landetix.GachaSystem;
 using Landetix.Dao.MasterData;
 
 namespace Landetix.GameComponent.Gacha

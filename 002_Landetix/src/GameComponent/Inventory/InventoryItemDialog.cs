@@ -3,7 +3,6 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.Library;
 using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
 using Landetix.Model.Inventory;
-using Landetix.Model.ProductCall;
 using Landetix.Model.Shop;
 using TeldaRel.Transaction;
 using TeldaRel.Localize;

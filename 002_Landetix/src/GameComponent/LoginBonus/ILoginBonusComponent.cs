@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Landetix.Model.LoginBonus;
-using Landetix.UserInterface.Dialog;
 
 namespace Landetix.GameComponent.LoginBonus
 {

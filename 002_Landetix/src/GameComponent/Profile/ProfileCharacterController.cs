@@ -3,25 +3,16 @@ using System;
 using TeldaRel;
 using TeldaRel.Scene;
 using Landetix.Model;
-using Landetix.Model.Utility;
-using Landetix.Model.Cache;
-using Landetix.Model.Auth;
 using Landetix.Model.Character;
-using Landetix.Model.FriendCharacter;
 using Landetix.Model.Item;
 using Landetix.Model.User;
 using Landetix.Model.Profile;
-using Landetix.Model.Network;
-using Landetix.GameAPI;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Network;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Friend;
 using Landetix.GameComponent.Profile.FavoriteCharacter;
-using Landetix.GameComponent.SquadEdit;
-using Landetix.GameComponent.BoxAnimation;
 using Landetix.Library.Resource;
 
 namespace Landetix.GameComponent.Profile

@@ -2,30 +2,17 @@ using UnityEngine;
 using System;
 using TeldaRel;
 using TeldaRel.Scene;
-using DnCore.Util;
 using Landetix.Model;
-using Landetix.Model.Utility;
-using Landetix.Model.Cache;
-using Landetix.Model.Auth;
 using Landetix.Model.Character;
-using Landetix.Model.Dictionary;
-using Landetix.Model.FriendCharacter;
 using Landetix.Model.Item;
 using Landetix.Model.User;
 using Landetix.Model.Profile;
-using Landetix.Model.Network;
-using Landetix.Library.Status;
-using Landetix.Library.Collection;
-using Landetix.GameAPI;
 using Landetix.GameComponent;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.Network;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Friend;
 using Landetix.GameComponent.Profile.FavoriteCharacter;
-using Landetix.GameComponent.SquadEdit;
-using Landetix.GameComponent.BoxAnimation;
 
 namespace Landetix.GameComponent.Profile
 {

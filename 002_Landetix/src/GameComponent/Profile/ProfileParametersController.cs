@@ -2,14 +2,12 @@ using UnityEngine;
 using Landetix.Model.Character;
 using System.Collections.Generic;
 using Landetix.Model.Character.CharacterType;
-using Landetix.Model.Game;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.GameComponent.CharacterDetail;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Friend;
 using Landetix.Library.Resource;
-using Landetix.Model.Character.CharacterType.CharacterSkin;
 
 namespace Landetix.GameComponent.Profile
 {

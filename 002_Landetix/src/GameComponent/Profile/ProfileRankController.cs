@@ -1,10 +1,7 @@
 using UnityEngine;
-using Landetix.Model.Mail;
-using Landetix.Model.Game;
 using Landetix.Model.Profile;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Internal.Misc;
 
 namespace Landetix.GameComponent.Profile
 {

@@ -6,10 +6,7 @@ using Landetix.Model;
 using Landetix.Model.Shop;
 using Landetix.Model.Identification;
 using Landetix.Model.Inventory;
-using Landetix.GameComponent.Audio;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.System;
-using Landetix.GameComponent.Network;
 using Landetix.GameComponent.UI;
 
 namespace Landetix.GameComponent.Shop

@@ -4,22 +4,13 @@ using System.Collections.Generic;
 using TeldaRel;
 using TeldaRel.Localize;
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.Audio;
-using Landetix.GameComponent.UI.Mission;
-using Landetix.GameComponent.UI.NPC;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.DataExtractor;
-using Landetix.GameComponent.Network;
 using Landetix.Model;
 using Landetix.Model.Inventory;
-using Landetix.Model.Mission;
 using Landetix.Model.Shop;
-using Landetix.Model.TutorialChecklist04;
 using Landetix.Model.Tutorial;
-using Landetix.Service.Banner;
 using Landetix.Library;
-using Landetix.Model.Network;
 
 namespace Landetix.GameComponent.Shop
 {

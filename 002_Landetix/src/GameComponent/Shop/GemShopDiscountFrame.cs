@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using TeldaRel.Localize;
 using Landetix.Dao.MasterData;
-using Landetix.Dao.MasterData.Sprite.Shop.Discount;
 using Landetix.GameComponent.Common;
 using Landetix.Model;
 using Landetix.Model.Shop;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Landetix.Model;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.WebView;
 using Landetix.Library;
 
 namespace Landetix.GameComponent.Shop

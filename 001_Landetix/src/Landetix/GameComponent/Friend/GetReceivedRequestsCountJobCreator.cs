@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using TeldaRel;
 using TeldaRel.Transaction;
-using TeldaRel.Transaction.Handler;
-using TeldaRel.UI;
 using Landetix.TransactionObject;
 
 namespace Landetix.GameComponent.Friend

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Character;
 using Landetix.Model.Animation;
-using Landetix.Util;
 using TeldaRel.Localize;
 
 namespace Landetix.GameComponent.Character.Controller {

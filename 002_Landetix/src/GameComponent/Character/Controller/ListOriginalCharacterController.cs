@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Landetix.Library.Resource;
 using Landetix.Model.Character;
-using Landetix.Service.Character;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Character.Controller

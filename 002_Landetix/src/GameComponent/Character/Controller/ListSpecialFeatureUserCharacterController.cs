@@ -6,7 +6,6 @@ using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.Model.Character;
 using Landetix.Model.Animation;
-using Landetix.GameComponent.Character.Attachment;
 using Landetix.GameComponent.Common.UI;
 
 namespace Landetix.GameComponent.Character.Controller

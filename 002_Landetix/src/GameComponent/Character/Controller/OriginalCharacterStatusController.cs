@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 using Landetix.GameComponent.Common.UI;
-using Landetix.Library.Character;
 using Landetix.Model.Character;
 using UnityEngine;
 

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections;
-using Landetix.Library.Character;
 using Landetix.Library.Resource;
 using Landetix.Model.Character;
 using UnityEngine;

@@ -2,7 +2,6 @@
 
 using System;
 using Landetix.GameComponent.Common.UI;
-using Landetix.Library.Character;
 using Landetix.Model.Character;
 using UnityEngine;
 

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Landetix.Library.Extension;
-using Landetix.Library.Util;
-using Landetix.GameComponent.Panel.Operation;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library.Resource;

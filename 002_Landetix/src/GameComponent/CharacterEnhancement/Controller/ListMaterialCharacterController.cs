@@ -3,7 +3,6 @@ using System.Collections;
 using Landetix.GameComponent.CharacterEnhancement.Controller;
 using System;
 using Landetix.Model.Animation;
-using Landetix.GameComponent.EnhancementJudge.Controller;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library;
 using MateAnimatorExt;

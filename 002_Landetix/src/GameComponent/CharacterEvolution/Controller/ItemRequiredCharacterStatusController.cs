@@ -2,12 +2,9 @@ namespace Landetix.GameComponent.CharacterEvolution.Controller
 {
     using System.Collections;
     using System.Collections.Generic;
-    using Landetix.GameComponent.CharacterEvolution.Service;
     using Landetix.GameComponent.Character.Controller;
-    using Landetix.Library.Data;
     using Landetix.Model.Character;
     using Landetix.Model.Character.Evolution;
-    using Landetix.Model.Master;
     using Types;
     using UnityEngine;
     using Landetix.Library.Resource;

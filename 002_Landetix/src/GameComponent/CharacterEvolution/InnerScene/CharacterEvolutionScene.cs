@@ -11,39 +11,19 @@ namespace Landetix.GameComponent.CharacterEvolution.InnerScene
 	using UnityEngine;
 	using Landetix.Library;
 	using Landetix.Library.Resource;
-	using Landetix.Library.Scene;
 	using Landetix.Model;
-	using Landetix.Model.Collection;
-	using Landetix.Model.CollectionMessage;
-	using Landetix.Model.Adventure.Stage;
 	using Landetix.Model.Character;
 	using Landetix.Model.Character.Evolution;
 	using Landetix.Model.Character.LimitBreak;
-	using Landetix.Model.Character.Reinforce;
-	using Landetix.Model.Common.Repository;
-	using Landetix.Model.Consumable;
 	using Landetix.Model.Deck;
-	using Landetix.Model.ItemMaterial;
-	using Landetix.Model.Missions;
-	using Landetix.Model.Users;
-	using Landetix.Model.Stage;
-	using Landetix.Model.Support;
 	using Landetix.Model.Animation;
-	using Landetix.Model.Common.Setting;
 	using Landetix.GameComponent.Common;
 	using Landetix.GameComponent.Character;
 	using Landetix.GameComponent.Character.Controller;
-	using Landetix.GameComponent.Consumable;
 	using Landetix.GameComponent.CharacterReinforce.InnerScene;
-	using Landetix.GameComponent.CharacterReinforceSelect.InnerScene;
-	using Landetix.GameComponent.CharacterReinforceEffect.InnerScene;
 	using Landetix.GameComponent.CharacterEvolution.InnerScene;
 	using Landetix.GameComponent.CharacterEvolution.Controller;
-	using Landetix.GameComponent.CharacterEvolutionEffect.InnerScene;
-	using Landetix.GameComponent.SoundEffect;
-	using Landetix.GameComponent.AdventureMap;
 	using Landetix.GameComponent.Common.UI;
-	using Landetix.Serializer.Api;
 
 	/// <summary>
 	/// Inner scene that confirms either an evolution or a limit break of one owned character,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UIButtonExt;
 
 namespace Landetix.GameComponent.CharacterTraitTransmission.Controller
 {

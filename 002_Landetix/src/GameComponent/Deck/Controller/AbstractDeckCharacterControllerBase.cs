@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Project.Library.Resource;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library;
@@ -9,7 +8,6 @@ using Landetix.Library.Resource;
 using Landetix.Model.Animation;
 using Landetix.Model.Character;
 using Landetix.Model.DeckCharacter;
-using Landetix.Model.ItemArea;
 using UnityEngine;
 
 namespace Landetix.GameComponent.Deck.Controller

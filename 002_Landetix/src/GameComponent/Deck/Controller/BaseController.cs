@@ -5,7 +5,6 @@ using Landetix.Model.Animation;
 using Landetix.Model.Character;
 using Landetix.Model.Deck;
 using Landetix.Model.DeckUnit;
-using RMAsset;
 using System;
 using System.Collections;
 using System.Collections.Generic;

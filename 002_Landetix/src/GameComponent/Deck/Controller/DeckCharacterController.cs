@@ -1,12 +1,5 @@
 using System;
 using Landetix.GameComponent.Character;
-using Landetix.GameComponent.Common.Window;
-using Landetix.GameComponent.Deck.View;
-using Landetix.GameComponent.Helper;
-using Landetix.GameComponent.SelfDriver;
-using Landetix.GameComponent.Window;
-using Landetix.Global;
-using Landetix.Library.Audio;
 using Landetix.Library.Resource;
 using Landetix.Model.Animation;
 using Landetix.Model.Character;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Landetix.Core;
-using Landetix.Core.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library.Resource;
 using Landetix.Model.Character;

@@ -6,12 +6,8 @@ using System.Collections.Generic;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Animation;
 using Landetix.Model.DeckUnit;
-using Landetix.Model.Trace;
 using Landetix.Model;
 using Landetix.Model.Deck;
-using Landetix.GameComponent.WarField.Animation.Module;
-using Landetix.GameComponent.WarField.Utility;
-using Landetix.GameComponent.Deck.Module;
 using Landetix.GameComponent.Tutorial;
 using Landetix.Library.Resource;
 using Landetix.Library;
@@ -19,8 +15,6 @@ using Landetix.Library;
 using Landetix.Model.DeckCharacter;
 using Landetix.Model.Character;
 
-using Landetix.GameComponent.Annotation.FireAndForget.External;
-using Landetix.GameComponent.Annotation.CopyDataMembers;
 
 namespace Landetix.GameComponent.Deck.Controller
 {

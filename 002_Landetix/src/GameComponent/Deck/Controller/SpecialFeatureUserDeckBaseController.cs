@@ -8,7 +8,6 @@ using Landetix.Model.Animation;
 using Landetix.Model.Character;
 using Landetix.Model.DeckUnit;
 using Landetix.Library.Resource;
-using Landetix.Library.Tutorial;
 
 using Landetix.Model.Deck;
 using Landetix.Model.Animation;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
 using TeldaRel.Localize;
-using Landetix.GameComponent.Animation;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Tutorial;

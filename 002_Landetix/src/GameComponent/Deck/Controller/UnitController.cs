@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
-using Landetix.Helper;
 using Landetix.Library;
 using Landetix.Library.Resource;
 using System;
 using MateAnimatorExt;
-using CartoonBlade;
 using Landetix.Model.Character;
 using Landetix.Model.DeckUnit;
 using Landetix.Model.Animation;
@@ -13,7 +11,6 @@ using System.Collections.Generic;
 using Landetix.Model.DeckCharacter;
 using Landetix.GameComponent.Common.UI;
 using TeldaRel.Localize;
-using Landetix.GameComponent.Common.Sprite;
 using Landetix.GameComponent.Tutorial;
 
 namespace Landetix.GameComponent.Deck.Controller {

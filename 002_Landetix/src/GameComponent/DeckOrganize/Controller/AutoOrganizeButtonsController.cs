@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Landetix.Helper;
 using Landetix.Library;
-using Landetix.Library.Concurrent;
 using Landetix.Library.Resource;
 using TeldaRel.Localize;
 

@@ -1,9 +1,6 @@
 using TeldaRel.Localize;
-using Landetix.Controller;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Deck.Controller;
-using Landetix.Helper;
-using Landetix.Library.Concurrent;
 using Landetix.Library.Resource;
 using Landetix.Model.Character;
 using Landetix.Model.DeckUnit;

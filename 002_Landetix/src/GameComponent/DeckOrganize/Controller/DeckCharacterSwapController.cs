@@ -18,7 +18,6 @@ using Landetix.GameComponent.Deck.Controller;
 using Landetix.GameComponent.DeckOrganize;
 using Landetix.Library;
 using Landetix.Library.Resource;
-using Landetix.Service;
 using Landetix.Model.Animation;
 using Landetix.Model.Character;
 using Landetix.Model.Character.CharacterType;

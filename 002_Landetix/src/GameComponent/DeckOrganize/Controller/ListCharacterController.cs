@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Landetix.Library.Extension;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Common.UI;

@@ -1,14 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.Character;
-using Landetix.Model.Game;
 using Landetix.Model.Inventory;
 using Landetix.Library.Resource;
 using Landetix.Dao.PlayerData;
 using System;
 using Landetix.GameComponent.Common;
 using Landetix.Library;
-using Landetix.Model.Trophy;
 using Path = Landetix.Library.Resource.Path;
 
 namespace Landetix.GameComponent.Profile.Controller

@@ -1,5 +1,4 @@
 using System;
-using Landetix.GameComponent.Common.GameBaseExtends;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Inventory;
 using UniRx.Triggers;

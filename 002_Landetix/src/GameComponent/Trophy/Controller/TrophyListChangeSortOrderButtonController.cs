@@ -1,5 +1,4 @@
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.Common.GameBaseExtends;
 using Landetix.GameComponent.Trophy.UI;
 using Landetix.Model.Inventory;
 using System.Collections;

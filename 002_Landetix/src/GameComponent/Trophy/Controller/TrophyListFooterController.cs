@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
-using Landetix.Common;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Events;

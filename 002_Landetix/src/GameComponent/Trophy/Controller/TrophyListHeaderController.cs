@@ -5,7 +5,6 @@ using UnityEngine;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using Landetix.Events;
-using Landetix.Events.SchemeDefine.EditData;
 using Landetix.Model;
 using Landetix.Model.Inventory;
 using Landetix.GameComponent.Common;
