@@ -38,6 +38,15 @@ namespace Landetix.Model.Gacha
         /// </summary>
         public const string NoFeaturedContentID = "0";
 
+        /// <summary>
+        /// The lot product types asked of the server; each product read back carries it as its ProductType.
+        /// </summary>
+        public enum ProductTypeID
+        {
+            BOX_GACHA = ProductType.Box,
+            GACHA = ProductType.Normal,
+        }
+
         private struct MovieLotteryData
         {
             public uint rarity;
