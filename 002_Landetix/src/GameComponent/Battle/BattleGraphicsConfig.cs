@@ -1,4 +1,5 @@
 using UnityEngine;
+using Landetix.GameComponent.Common.ImageEffect;
 using Landetix.GameComponent.Common;
 
 namespace Landetix.GameComponent.Battle

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Landetix.GameComponent.Common.ImageEffect;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.Common;
