@@ -7,6 +7,9 @@ using Landetix.Model.Curve;
 using Landetix.Model.DeckOrganize;
 using Landetix.Model.Friend;
 using Landetix.Model.Level;
+using Landetix.Model.Character;
+using Landetix.GameComponent.Common.UI;
+using Landetix.GameComponent.Friend;
 using Xunit;
 using Key = Landetix.Model.Level.LevelExpModel.LevelExpMapKey;
 
@@ -136,6 +139,20 @@ namespace Landetix.Tests
             Assert.Equal("inner", restrictions.GetRestriction(1, 1).Message);
             Assert.Equal("second deck", restrictions.GetRestriction(2).Message);
             Assert.Null(restrictions.GetRestriction(2, 2));
+        }
+
+        [Fact]
+        public void FriendsSortByRankAndTiesFallToTheTieBreaker()
+        {
+            FriendListGridContent Friend(uint id, uint rank, long lastPlay) => new FriendListGridContent(null,
+                new SearchedPlayerModel(id, "", rank, 0, 0, 0, 0, 0, 0, null, null, 0, lastPlay, FriendRelation.Friend), 0, null);
+            var comparer = new FriendComparer();
+            comparer.LastComparer = comparer.GetComparer(FriendSortType.LastPlay, Order.Asc);
+            var friends = new List<IScrollableGridContent> { Friend(1, 10, 100), Friend(2, 30, 100), Friend(3, 10, 300) };
+
+            friends.Sort(comparer.GetComparer(FriendSortType.Rank, Order.Desc));
+
+            Assert.Equal(new uint[] { 2, 3, 1 }, friends.ConvertAll(f => ((FriendListGridContent)f).FriendCellModel.ID));
         }
     }
 }
