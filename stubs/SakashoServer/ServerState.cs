@@ -46,7 +46,8 @@ internal sealed class ServerState
             ["SakashoPlayerCreatePlayer"] = CreatePlayer,
             ["SakashoPlayerGetPlayerStatus"] = r => new JsonObject { ["player_id"] = playerId },
             ["SakashoPassphraseGetPassphrase"] = GetPassphrase,
-            ["SakashoInviteCodeGetInviteCode"] = r => new JsonObject { ["inviteCode"] = InviteCodeOf(playerId) },
+            // No other player is on this server to use the code.
+            ["SakashoInviteCodeGetInviteCode"] = r => new JsonObject { ["inviteCode"] = InviteCodeOf(playerId), ["used_count"] = 0, ["max_invite_count"] = (int)Sakasho("inviteCodeLimit") },
             ["SakashoInviteCodeUseInviteCode"] = UseInviteCode,
             ["SakashoMessageQueueSendMessageQueues"] = SendMessageQueues,
             ["SakashoMessageQueueSendMessageQueuesAndSave"] = r => Save(r, SendMessageQueues(r)),

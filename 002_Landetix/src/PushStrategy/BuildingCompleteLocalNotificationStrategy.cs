@@ -1,5 +1,4 @@
 using System;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Library;
@@ -9,6 +8,7 @@ using Landetix.Dao;
 
 namespace Landetix.PushStrategy
 {
+	using Dao = TeldaRel.Transaction.Dao;
 	/// <summary>
 	/// Builds the construction-finished reminder for one facility; the key embeds the facility
 	/// entry ID, so each upgrading facility keeps its own reminder.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Library;
 using TeldaRel.Transaction;
 using Landetix.Model;
@@ -10,6 +9,7 @@ using Landetix.Model.City;
 
 namespace Landetix.PushStrategy
 {
+	using Dao = TeldaRel.Transaction.Dao;
 	public class FacilityRefStrategyCreator
 	{
 	    public FacilityRefStrategyCreator()

@@ -1,5 +1,4 @@
 using System;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Library;
@@ -9,6 +8,7 @@ using Landetix.Dao;
 
 namespace Landetix.PushStrategy
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// Reminder sent when a production facility's storage becomes full; there is one per facility
     /// entry ID.

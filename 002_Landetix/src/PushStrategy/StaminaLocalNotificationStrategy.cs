@@ -1,5 +1,4 @@
 using System;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Library;
@@ -9,6 +8,7 @@ using Landetix.Dao;
 
 namespace Landetix.PushStrategy
 {
+	using Dao = TeldaRel.Transaction.Dao;
 	/// <summary>
 	/// Reminder for the moment stamina is fully recovered. There is only one, under the fixed key
 	/// "Stamina".

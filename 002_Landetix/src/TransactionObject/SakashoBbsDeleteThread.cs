@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Json = System.Collections;
 using TeldaRel.Transaction;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Model.Bbs;
@@ -10,6 +9,7 @@ using Landetix.Model;
 
 namespace Landetix.TransactionObject
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// A class to send sakasho-request : 掲示板スレッド削除
     /// </summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Json = System.Collections;
 using TeldaRel.Transaction;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Model.Bbs;
@@ -9,6 +8,7 @@ using Landetix.Model;
 
 namespace Landetix.TransactionObject
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// A class to send sakasho-request : 掲示板コメント削除
     /// </summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Json = System.Collections;
 
 using TeldaRel.Transaction;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.MasterData;
 using Landetix.Model;
@@ -12,6 +11,7 @@ using Landetix.Model.Gacha;
 
 namespace Landetix.TransactionObject
 {
+    using Dao = TeldaRel.Transaction.Dao;
 
     /// <summary>
     /// A class to send sakasho-request : リストキー指定で購入数をプレイヤーごとに取得

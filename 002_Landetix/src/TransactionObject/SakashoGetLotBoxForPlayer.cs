@@ -3,11 +3,11 @@ using System.Collections;
 using Json = System.Collections;
 
 using TeldaRel.Transaction;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MutableDao;
 
 namespace Landetix.TransactionObject
 {
+    using Dao = TeldaRel.Transaction.Dao;
 
     /// <summary>
     /// A class to send sakasho-request : ボックス内のセグメントを取得

@@ -3,12 +3,12 @@ using System.Collections;
 using Json = System.Collections;
 
 using TeldaRel.Transaction;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MutableDao;
 using Landetix.Model;
 
 namespace Landetix.TransactionObject
 {
+    using Dao = TeldaRel.Transaction.Dao;
 
     /// <summary>
     /// A class to send sakasho-request (1) : ボックス・マスター情報を取得

@@ -1,6 +1,5 @@
 using System;
 using TeldaRel.Transaction;
-using Dao = TeldaRel.Transaction.Dao;
 using Landetix.Dao.MutableDao;
 using Landetix.Model;
 using Landetix.Model.Bbs;
@@ -8,6 +7,7 @@ using Landetix.Model.Gacha;
 
 namespace Landetix.TransactionObject
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// ブラックリストから解除
     /// </summary>

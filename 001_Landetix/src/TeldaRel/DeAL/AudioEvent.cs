@@ -30,10 +30,32 @@ namespace TeldaRel.DeAL
         /// <summary> True once the sound has ended. </summary>
         public bool IsEternalStatus { get; private set; }
 
+        /// <summary> True while the sound has not ended. </summary>
+        public bool IsAvailable
+        {
+            get { return !this.IsEternalStatus; }
+        }
+
         public void Stop()
         {
             DeALNative.Stop(this.voice);
             this.Complete(true);
+        }
+
+        /// <summary> Fades the sound out over fadeTime seconds of game time, then stops it. </summary>
+        public void Stop(float fadeTime)
+        {
+            JobManager.Run(new Job(this.FadeOutRoutine(fadeTime), "AudioEvent fade " + this.BankName + "/" + this.EventName));
+        }
+
+        private IEnumerator FadeOutRoutine(float fadeTime)
+        {
+            float end = UnityEngine.Time.time + fadeTime;
+            while (!this.IsEternalStatus && UnityEngine.Time.time < end)
+            {
+                yield return null;
+            }
+            this.Stop();
         }
 
         public void Pause()

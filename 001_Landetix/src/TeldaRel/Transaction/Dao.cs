@@ -21,9 +21,31 @@ namespace TeldaRel.Transaction
         /// <summary> True while the Dao has changes that are not yet sent to the server. </summary>
         public bool IsDirty { get; protected internal set; }
 
+        private bool changed;
+
+        /// <summary>
+        /// True when the entries changed since this was last read: the one reader that keeps a
+        /// view of the entries rebuilds it then.
+        /// </summary>
+        public bool IsChanged
+        {
+            get
+            {
+                bool wasChanged = this.changed;
+                this.changed = false;
+                return wasChanged;
+            }
+        }
+
         /// <summary> Called on every change of the entries. </summary>
         protected virtual void OnChanged()
         {
+        }
+
+        private void Changed()
+        {
+            this.changed = true;
+            this.OnChanged();
         }
 
         /// <summary> The Dao of type T in HeapManager, or null when none is loaded. </summary>
@@ -76,7 +98,7 @@ namespace TeldaRel.Transaction
         public virtual void InsertEntry(DaoEntry entry)
         {
             this.entryDict[entry.DictionaryKey] = entry;
-            this.OnChanged();
+            this.Changed();
         }
 
         public void AddEntries(IEnumerable<DaoEntry> entries)
@@ -91,13 +113,18 @@ namespace TeldaRel.Transaction
         {
             if (this.entryDict.Remove(key))
             {
-                this.OnChanged();
+                this.Changed();
             }
         }
 
         public void ForEachEntry<T>(Action<T> action) where T : DaoEntry
         {
             this.Entries<T>().ForEach(action);
+        }
+
+        public void RemoveAllEntries<T>() where T : DaoEntry
+        {
+            this.RemoveMatchedEntries<T>(x => true);
         }
 
         public void RemoveMatchedEntries<T>(Predicate<T> match) where T : DaoEntry
