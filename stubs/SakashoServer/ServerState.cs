@@ -22,6 +22,8 @@ internal sealed class ServerState
     private readonly Dictionary<string, string> saveData = new Dictionary<string, string>();
     private string saveToken;
     private long firstSavedAt;
+    private int friendsLimit;
+    private readonly HashSet<int> receivedAchievements = new HashSet<int>();
     private readonly List<JsonObject> opinions = new List<JsonObject>();
     private readonly List<JsonObject> logs = new List<JsonObject>();
     private bool pushNotificationsAccepted;
@@ -98,6 +100,23 @@ internal sealed class ServerState
             ["SakashoPlayerDataSavePlayerData"] = SavePlayerData,
             // No other player is on this server, so the player has no friends and no friend requests.
             ["SakashoFriendGetFriends"] = r => Pages(new JsonObject { ["friends"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoFriendSetFriendsLimit"] = r =>
+            {
+                friendsLimit = (int?)r["friendsLimit"] ?? throw new ServerError(400, 0, "friendsLimit is required");
+                return new JsonObject { ["friends_limit"] = friendsLimit, ["updated_at"] = Now };
+            },
+            ["SakashoAchievementGetAchievements"] = r => new JsonObject
+            {
+                ["achievements"] = new JsonArray(Sakasho("achievements").AsArray().Select(a =>
+                {
+                    var achievement = a.DeepClone().AsObject();
+                    achievement["is_received"] = receivedAchievements.Contains((int)a["id"]);
+                    return (JsonNode)achievement;
+                }).ToArray()),
+            },
+            ["SakashoValidationValidate"] = Validate,
+            // No API posts a score to this server, so every ranking is empty.
+            ["SakashoRankingGetRanksAroundSelf"] = r => new JsonObject { ["ranks"] = new JsonArray() },
             ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
             ["SakashoPlayerBlacklistAddToBlacklist"] = AddToBlacklist,
             ["SakashoPlayerBlacklistRemoveFromBlacklist"] = r =>
@@ -137,6 +156,21 @@ internal sealed class ServerState
         "SakashoInformationGetInformation", "SakashoInformationGetInformationRecord", "SakashoInformationGetInformationRecords",
         "SakashoFacebookCreatePlayerFromFacebookToken", "SakashoTwitterCreatePlayerFromTwitter",
     };
+
+    /// <summary>
+    /// Refuses texts that hold a word of the master data's list (SakashoErrorId
+    /// ErrorValidationCorrectionRequired), naming their fields in the detail.
+    /// </summary>
+    private JsonObject Validate(JsonObject request)
+    {
+        var words = Sakasho("ngWords").AsArray().Select(w => (string)w).ToList();
+        var refused = (request["texts"] as JsonObject ?? new JsonObject())
+            .Where(text => words.Any(word => ((string)text.Value ?? "").Contains(word, StringComparison.OrdinalIgnoreCase)))
+            .Select(text => text.Key).ToList();
+        if (refused.Count > 0)
+            throw new ServerError(400, 200, "to be corrected: " + string.Join(", ", refused));
+        return new JsonObject();
+    }
 
     private static JsonObject VerifyFacebookToken(JsonObject request) =>
         string.IsNullOrEmpty((string)request["accessToken"])

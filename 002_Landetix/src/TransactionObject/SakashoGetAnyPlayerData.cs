@@ -4,8 +4,8 @@ using TeldaRel.Transaction;
 namespace Landetix.TransactionObject
 {
 	/// <summary>
-	/// Gets the data players saved under names; the callback gets one JSON object a player, its
-	/// "id" and "updated_at" with the saved data under each name. A refusal calls onFailed.
+	/// Gets the data players saved under names; the callback gets the answer's players, each with
+	/// its "player_data" read from the saved text into JSON objects. A refusal calls onFailed.
 	/// </summary>
 	public class SakashoGetAnyPlayerData : SakashoTransactionObject
 	{
@@ -15,7 +15,7 @@ namespace Landetix.TransactionObject
 		private SakashoGetAnyPlayerDataSwallowCallback onFailed;
 		private IList players;
 
-		public SakashoGetAnyPlayerData(int[] playerIds, string[] names, SakashoGetAnyPlayerDataCallback callback, SakashoGetAnyPlayerDataSwallowCallback onFailed)
+		public SakashoGetAnyPlayerData(int[] playerIds, string[] names, SakashoGetAnyPlayerDataCallback callback, SakashoGetAnyPlayerDataSwallowCallback onFailed = null)
 		{
 			this.playerIds = playerIds;
 			this.names = names;
@@ -30,7 +30,28 @@ namespace Landetix.TransactionObject
 
 		protected override void Deserialize(string json)
 		{
-			players = SakashoGetPlayerData.Players(ParseSakashoResponseCommon(json));
+			players = Players(ParseSakashoResponseCommon(json));
+		}
+
+		/// <summary> The answer's players, the saved text of their "player_data" read into JSON objects. </summary>
+		internal static IList Players(IDictionary answer)
+		{
+			var players = (IList)answer["players"];
+			foreach (IDictionary player in players)
+			{
+				var saved = player["player_data"] as IDictionary;
+				if (saved != null)
+				{
+					foreach (object name in new ArrayList(saved.Keys))
+					{
+						if (saved[name] is string)
+						{
+							saved[name] = global::Sakasho.JSON.MiniJSON.jsonDecode((string)saved[name]);
+						}
+					}
+				}
+			}
+			return players;
 		}
 
 		protected override void OnSuccess()

@@ -11,7 +11,8 @@ using Landetix.Model.Gacha;
 
 namespace Landetix.TransactionObject
 {
-    using Dao = TeldaRel.Transaction.Dao;
+	using Dao = TeldaRel.Transaction.Dao;
+
 
     /// <summary>
     /// A class to send sakasho-request : リストキー指定で購入数をプレイヤーごとに取得

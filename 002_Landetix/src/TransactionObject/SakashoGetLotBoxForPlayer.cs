@@ -7,7 +7,8 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.TransactionObject
 {
-    using Dao = TeldaRel.Transaction.Dao;
+	using Dao = TeldaRel.Transaction.Dao;
+
 
     /// <summary>
     /// A class to send sakasho-request : ボックス内のセグメントを取得

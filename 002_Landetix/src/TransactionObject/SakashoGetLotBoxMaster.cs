@@ -8,7 +8,8 @@ using Landetix.Model;
 
 namespace Landetix.TransactionObject
 {
-    using Dao = TeldaRel.Transaction.Dao;
+	using Dao = TeldaRel.Transaction.Dao;
+
 
     /// <summary>
     /// A class to send sakasho-request (1) : ボックス・マスター情報を取得

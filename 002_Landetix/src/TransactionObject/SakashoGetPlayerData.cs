@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using TeldaRel.Transaction;
 using Landetix.Dao.ImmutableDao;
@@ -5,75 +6,55 @@ using Landetix.Dao.ImmutableDao;
 namespace Landetix.TransactionObject
 {
 	/// <summary>
-	/// Gets the data other players saved under names, as a PlayerDao: one entry a player, its id
-	/// and time with the saved data under each name. A refusal is swallowed and onFailed called.
+	/// Fetches other players' saved data, the named player Daos of each, as a PlayerDao (one
+	/// entry a player).
 	/// </summary>
 	public class SakashoGetPlayerData : SakashoTransactionObject
 	{
-		private int[] playerIds;
-		private string[] names;
-		private SakashoGetPlayerDataCallback callback;
-		private SakashoGetPlayerDataSwallowCallback onFailed;
+		private readonly int[] playerIDs;
+		private readonly string[] names;
+		private readonly SakashoGetPlayerDataCallback onSuccessCallBack;
+		private readonly Action onErrorCallBack;
+		private PlayerDao playerDao;
 
-		public SakashoGetPlayerData(int[] playerIds, string[] names, SakashoGetPlayerDataCallback callback, SakashoGetPlayerDataSwallowCallback onFailed)
+		public SakashoGetPlayerData(int[] playerIDs, string[] names, SakashoGetPlayerDataCallback onSuccessCallBack = null, Action onErrorCallBack = null)
 		{
-			this.playerIds = playerIds;
+			this.playerIDs = playerIDs;
 			this.names = names;
-			this.callback = callback;
-			this.onFailed = onFailed;
+			this.onSuccessCallBack = onSuccessCallBack;
+			this.onErrorCallBack = onErrorCallBack;
 		}
 
 		protected override void SendSakashoRequest()
 		{
-			SakashoPlayerData.GetPlayerData(playerIds, names, SakashoSuccessCallback, SakashoErrorCallback);
+			SakashoPlayerData.GetPlayerData(playerIDs, names, SakashoSuccessCallback, SakashoErrorCallback);
 		}
 
-		protected override void Deserialize(string json)
+		protected override void SetSakashoError(SakashoError error)
 		{
-			daoList.Add(new PlayerDao(Players(ParseSakashoResponseCommon(json))));
-		}
-
-		/// <summary> The answer's players, each as one object of its id, time and saved data. </summary>
-		internal static ArrayList Players(IDictionary answer)
-		{
-			var players = new ArrayList();
-			foreach (IDictionary player in (IList)answer["players"])
-			{
-				var entry = new Hashtable();
-				var saved = player["player_data"] as IDictionary;
-				if (saved != null)
-				{
-					foreach (DictionaryEntry data in saved)
-					{
-						entry[data.Key] = data.Value is string ? global::Sakasho.JSON.MiniJSON.jsonDecode((string)data.Value) ?? data.Value : data.Value;
-					}
-				}
-				entry["id"] = player["player_id"];
-				entry["updated_at"] = player["updated_at"];
-				players.Add(entry);
-			}
-			return players;
+			ErrorObj = new TransactionError(SakashoApiCode.FAILED_TO_GET_PLAYER_DATA, error);
 		}
 
 		protected override void OnSuccess()
 		{
-			if (callback != null)
+			if (onSuccessCallBack != null)
 			{
-				callback((PlayerDao)daoList[0]);
-			}
-		}
-
-		protected override void OnSwallow()
-		{
-			if (onFailed != null)
-			{
-				onFailed();
+				onSuccessCallBack(playerDao);
 			}
 		}
 
 		protected override void OnError()
 		{
-			OnSwallow();
+			if (onErrorCallBack != null)
+			{
+				onErrorCallBack();
+			}
+		}
+
+		protected override void Deserialize(string json)
+		{
+			IDictionary dict = ParseSakashoResponseCommon(json);
+			playerDao = new PlayerDao((dict["players"] as IList) ?? new ArrayList());
 		}
 	}
 }

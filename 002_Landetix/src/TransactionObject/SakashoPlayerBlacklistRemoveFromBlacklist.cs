@@ -7,7 +7,8 @@ using Landetix.Model.Gacha;
 
 namespace Landetix.TransactionObject
 {
-    using Dao = TeldaRel.Transaction.Dao;
+	using Dao = TeldaRel.Transaction.Dao;
+
     /// <summary>
     /// ブラックリストから解除
     /// </summary>

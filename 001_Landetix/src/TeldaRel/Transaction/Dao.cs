@@ -135,15 +135,20 @@ namespace TeldaRel.Transaction
             }
         }
 
-        /// <summary> The entries as JSON objects, for the save data. </summary>
-        internal ArrayList ToSaveData()
+        /// <summary>
+        /// The Dao as the save data keeps it: its entries as JSON objects under "data", the shape
+        /// ImmutableDaoBase reads back.
+        /// </summary>
+        internal Hashtable ToSaveData()
         {
             var list = new ArrayList();
             foreach (DaoEntry entry in this.entryDict.Values)
             {
                 list.Add(entry.ToSaveData());
             }
-            return list;
+            var data = new Hashtable();
+            data["data"] = list;
+            return data;
         }
 
         public override string ToString()

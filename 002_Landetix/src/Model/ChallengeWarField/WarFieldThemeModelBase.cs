@@ -4,7 +4,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Model.Deck;
 using Landetix.Model.Friend;
 using Landetix.Model.Character;
-using Landetix.Util;
 using System;
 using System.Collections;
 using System.Collections.Generic;

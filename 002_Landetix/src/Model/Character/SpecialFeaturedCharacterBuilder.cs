@@ -7,9 +7,6 @@ using Landetix.Model.SpecialFeature.Character;
 
 using Landetix.Model.Character.Trait;
 
-using Landetix.Dao.GameData;
-using Landetix.Dao.UserData;
-using Landetix.Dao.SpecialFeature.Character;
 
 namespace Landetix.Model.Character
 {

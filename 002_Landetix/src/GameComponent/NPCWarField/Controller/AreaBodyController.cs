@@ -1,7 +1,7 @@
 using Landetix.GameComponent.NPCWarField.Model;
-using Gear;
 using Landetix.GameComponent.WarField.Model;
 using UnityEngine;
+using IArea = Landetix.GameComponent.NPCWarField.Model.IArea;
 
 namespace Landetix.GameComponent.NPCWarField.Controller {
 	/// <summary>

@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.WarField.Helper;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

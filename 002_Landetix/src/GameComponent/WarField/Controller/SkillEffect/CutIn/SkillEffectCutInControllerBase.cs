@@ -2,11 +2,11 @@ using System;
 using System.Collections;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.Library.Resource;
 using TeldaRel.Scene;
 using TeldaRel.DeAL;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.SkillEffect.CutIn
 {
