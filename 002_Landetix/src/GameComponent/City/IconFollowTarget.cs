@@ -43,7 +43,7 @@ namespace Landetix.GameComponent.City
 			gameCamera = GetWorldCamera();
 			uiCamera = GetNGUICamera();
 			
-			baseSize = gameCamera.GetComponent<TeldaRel.CameraController.CameraController>().BaseOrthoGraphicSize;
+			baseSize = gameCamera.GetComponent<TeldaRel.CameraController>().BaseOrthoGraphicSize;
 		}
 		
 		void LateUpdate()
