@@ -8,24 +8,12 @@ using Landetix.Model.Clan;
 using Landetix.Model.Pvp;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Character;
-using Landetix.Model.CharacterPower;
 using Landetix.Model.DeckUnit;
 using Landetix.GameComponent;
 using Landetix.Dao.PlayerData;
-using Landetix.Model.ActiveEffect;
 using Landetix.Dao.MasterData;
 using TeldaRel.Transaction;
-using Landetix.Model.Experience;
-using Landetix.Model.CharacterTrainingPoint;
-using Landetix.GameComponent.WarField.Model.ActiveEffect.Character.DetailInformation;
-using Landetix.Model.Ability;
-using Landetix.Model.Character.Ability;
 using Landetix.Model.Battle;
-using Landetix.Model.Skill;
-using Landetix.GameComponent.Battle.Model;
-using Landetix.Model.Battle.Skill;
-using Landetix.Model.Battle.LifeSteal;
-using Landetix.Model.Battle.HealingSteal;
 using Landetix.Model.Character.CharacterType;
 
 namespace Landetix

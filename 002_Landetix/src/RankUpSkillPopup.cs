@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix
 {

@@ -9,7 +9,6 @@ using Landetix.Model.WorldMap;
 using Landetix.GameComponent.CutScene.Controller;
 using Landetix.GameComponent.CutScene.Controller.CutSceneAction;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Shader;
 
 namespace Landetix
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.MasterData;
 using Landetix.Model.Battle;
-using Landetix.Model.Battle.BattleData;
 using Landetix.Model.City;
 using TeldaRel.Util;
 using TeldaRel.Transaction;

@@ -11,7 +11,6 @@ namespace Landetix.HadoopLogs
     using Landetix.Model;
     using TeldaRel.HadoopLog;
     using Landetix.Model.Battle;
-    using Landetix.Model.Battle.BattleData;
 	using Landetix.Dao.MasterData;
 	using Landetix.Dao.PlayerData;
 	using Landetix.Model.Deck;

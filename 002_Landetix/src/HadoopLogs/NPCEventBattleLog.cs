@@ -15,6 +15,7 @@ using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
 using Landetix.Model.Item;
 using Landetix.Model.Shop;
+using Battle = Landetix.GameComponent.NPCWarField.Model.Battle.Battle;
 
 namespace Landetix.HadoopLogs
 {

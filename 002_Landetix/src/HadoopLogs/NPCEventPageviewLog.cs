@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Landetix.Dao.PlayerData;
-using Landetix.Model.DataEntry;
 
 namespace Landetix.HadoopLogs
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Landetix.Model.Core;
 
 namespace Landetix.HadoopLogs
 {

@@ -24,5 +24,13 @@ namespace Landetix.Dao.MutableDao
 		{
 			RemoveEntry(entry.DictionaryKey);
 		}
+
+		public void DeleteEntries(IEnumerable<BbsCommentDataEntry> entries)
+		{
+			foreach (BbsCommentDataEntry entry in entries)
+			{
+				DeleteEntry(entry);
+			}
+		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Landetix.Dao.MutableDao
 
 		public uint ThreadOwnerID { get; private set; }
 
-		public int CommentsCount { get; private set; }
+		public int CommentsCount { get; set; }
 
 		public override void Init(IDictionary dict)
 		{

@@ -15,46 +15,66 @@ namespace Landetix.Dao.PlayerData
 
 		public uint CharacterCurrentCharacterTypeID { get; private set; }
 
-		public int CharacterExp { get; private set; }
+		public uint CharacterExp { get; private set; }
 
 		public uint CharacterID { get; private set; }
 
-		public int CharacterLimitBreakLevel { get; private set; }
+		public uint CharacterLimitBreakLevel { get; private set; }
 
-		public int CharacterLuck { get; private set; }
+		public uint CharacterLuck { get; private set; }
 
-		public List<uint> CharacterMaturedCharacterTypeIDs { get; private set; }
+		public IList<uint> CharacterMaturedCharacterTypeIDs { get; private set; }
 
 		public Landetix.Model.Friend.FriendRelation FriendRelation { get; private set; }
 
-		public int InheritedTraits { get; private set; }
+		public IDictionary<uint, uint> InheritedTraits { get; private set; }
 
-		public int LastPlayTime { get; private set; }
+		public long LastPlayTime { get; private set; }
 
 		public uint PlayerID { get; private set; }
 
 		public string PlayerName { get; private set; }
 
-		public int Rank { get; private set; }
+		public uint Rank { get; private set; }
 
-		public void UpdateBySearchedPlayerModel(Landetix.Model.Friend.SearchedPlayerModel arg0)
+		/// <summary> Takes the helper's player's current name, rank, character and relation. </summary>
+		public void UpdateBySearchedPlayerModel(Landetix.Model.Friend.SearchedPlayerModel player)
 		{
-			throw new NotImplementedException();
+			PlayerName = player.Name;
+			Rank = player.Rank;
+			LastPlayTime = player.LastPlayTime;
+			CharacterID = player.CharacterID;
+			CharacterExp = player.CharacterExp;
+			CharacterLuck = player.CharacterLuck;
+			CharacterLimitBreakLevel = player.CharacterLimitBreakLevel;
+			CharacterCurrentCharacterTypeID = player.CharacterCurrentCharacterTypeID;
+			CharacterMaturedCharacterTypeIDs = player.CharacterMaturedCharacterTypeIDs;
+			InheritedTraits = player.InheritedTraits;
+			FriendRelation = player.FriendRelation;
 		}
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CharacterCurrentCharacterTypeID = Convert.ToUInt32(dict["character_current_character_type_id"]);
-			CharacterExp = Convert.ToInt32(dict["character_exp"]);
+			CharacterExp = Convert.ToUInt32(dict["character_exp"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
-			CharacterLimitBreakLevel = Convert.ToInt32(dict["character_limit_break_level"]);
-			CharacterLuck = Convert.ToInt32(dict["character_luck"]);
-			InheritedTraits = Convert.ToInt32(dict["inherited_traits"]);
-			LastPlayTime = Convert.ToInt32(dict["last_play_time"]);
+			CharacterLimitBreakLevel = Convert.ToUInt32(dict["character_limit_break_level"]);
+			CharacterLuck = Convert.ToUInt32(dict["character_luck"]);
+			CharacterMaturedCharacterTypeIDs = new List<uint>();
+			foreach (object id in (dict["character_matured_character_type_ids"] as IList) ?? new object[0])
+			{
+				CharacterMaturedCharacterTypeIDs.Add(Convert.ToUInt32(id));
+			}
+			InheritedTraits = new Dictionary<uint, uint>();
+			foreach (DictionaryEntry trait in (dict["inherited_traits"] as IDictionary) ?? new Hashtable())
+			{
+				InheritedTraits[Convert.ToUInt32(trait.Key)] = Convert.ToUInt32(trait.Value);
+			}
+			LastPlayTime = Convert.ToInt64(dict["last_play_time"]);
 			PlayerID = Convert.ToUInt32(dict["player_id"]);
 			PlayerName = Convert.ToString(dict["player_name"]);
-			Rank = Convert.ToInt32(dict["rank"]);
+			Rank = Convert.ToUInt32(dict["rank"]);
 		}
 	}
 }

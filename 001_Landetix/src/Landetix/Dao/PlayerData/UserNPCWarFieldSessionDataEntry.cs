@@ -37,9 +37,38 @@ namespace Landetix.Dao.PlayerData
 
 		public uint WarFieldID { get; set; }
 
-		public void GetCurrentAreaID()
+		/// <summary>
+		/// The area of the saved war field where the current battle's attacking unit stands; 0 when
+		/// the session holds no battle.
+		/// </summary>
+		public uint GetCurrentAreaID()
 		{
-			throw new NotImplementedException();
+			Dictionary<string, object> battle = SaveData == null ? null : Value(SaveData, "CurrentBattle");
+			Dictionary<string, object> attacking = battle == null ? null : Value(battle, "AttackingUnit");
+			Dictionary<string, object> areas = attacking == null ? null : Value(SaveData, "AreaMap");
+			if (areas == null)
+			{
+				return 0;
+			}
+			foreach (object area in areas.Values)
+			{
+				Dictionary<string, object> areaData = (Dictionary<string, object>)area;
+				foreach (object unit in (areaData.ContainsKey("CurrentUnits") ? (IList)areaData["CurrentUnits"] : new object[0]))
+				{
+					Dictionary<string, object> unitData = (Dictionary<string, object>)unit;
+					if (unitData["Side"].ToString() == attacking["Side"].ToString() && unitData["UnitID"].ToString() == attacking["UnitID"].ToString())
+					{
+						return Convert.ToUInt32(areaData["ID"]);
+					}
+				}
+			}
+			return 0;
+		}
+
+		private static Dictionary<string, object> Value(Dictionary<string, object> data, string key)
+		{
+			object value;
+			return data.TryGetValue(key, out value) ? value as Dictionary<string, object> : null;
 		}
 
 		/// <summary> Sets one value of the helper the session plays with. </summary>
