@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Landetix.GameComponent.WarField.Model.Graph;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model
 {
