@@ -7,11 +7,15 @@ using Landetix.Dao.PlayerData;
 using Landetix.Events;
 using Landetix.Model.Scenario;
 using Landetix.Model.ScenarioEnding;
+using Landetix.Model;
+using Landetix.Model.Bbs;
+using Landetix.TransactionObject;
 using TeldaRel.Transaction;
 using Xunit;
 
 namespace Landetix.Tests
 {
+    [Collection("Engine loop")]
     public class CoreTests
     {
         private static long LocalSeconds(int year, int month, int day, int hour)
@@ -136,6 +140,28 @@ namespace Landetix.Tests
             Assert.Null(new ScenarioEndingBuilder().BuildByWarFieldID(31));
             HeapManager.Remove(endings.DictionaryKey);
             HeapManager.Remove(characters.DictionaryKey);
+        }
+
+        [Fact]
+        public void ThePlayersOwnBoardIsCachedWhenCreatedAndForgottenWhenDeleted()
+        {
+            UnityEngine.PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            UnityEngine.PlayerLoop.Step();
+            BbsModel bbs = ModelFacade.Get<BbsModel>();
+            Action<SakashoTransactionObject> run = transaction =>
+            {
+                ITransactionRequest request = TransactionManager.EnqueueAndExec(transaction);
+                for (int frame = 0; frame < 10 && !request.IsDone; frame++) UnityEngine.PlayerLoop.Step();
+                Assert.True(request.IsSuccess);
+            };
+
+            run(new SakashoBbsCreateThread());
+            Assert.True(bbs.IsSelfThreadExisted);
+            run(new SakashoBbsDeleteThread(bbs.SelfThreadID));
+            Assert.False(bbs.IsSelfThreadExisted);
         }
 
         private class Schedule : ISchedule
