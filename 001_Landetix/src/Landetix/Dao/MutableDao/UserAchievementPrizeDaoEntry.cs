@@ -14,15 +14,28 @@ namespace Landetix.Dao.MutableDao
 
 		public UserAchievementPrizeDaoEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> The achievement's key, which the prize is kept under. </summary>
+		public string Key { get; private set; }
+
+		public override string DictionaryKey
+		{
+			get { return Key; }
+		}
+
 		public bool IsReceived { get; private set; }
 
-		public int Items { get; private set; }
+		public List<AchievementItem> Items { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Key = Convert.ToString(dict["key"]);
 			IsReceived = Convert.ToBoolean(dict["is_received"]);
-			Items = Convert.ToInt32(dict["items"]);
+			Items = new List<AchievementItem>();
+			foreach (IDictionary item in (dict["items"] as IList) ?? new object[0])
+			{
+				Items.Add(new AchievementItem(item));
+			}
 		}
 	}
 }
