@@ -4,6 +4,7 @@ using UnityEngine;
 using TeldaRel;
 using TeldaRel.Transaction;
 using TeldaRel.Scene;
+using Localize = TeldaRel.Localize;
 using Landetix;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;

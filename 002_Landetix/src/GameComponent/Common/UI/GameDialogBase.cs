@@ -26,6 +26,9 @@ namespace Landetix.GameComponent.Common.UI
 		[SerializeField]
 		private bool destroyOnClose = false;
 
+		[SerializeField]
+		private bool isStackOnBackKeyHistory = true;
+
 		public Action OnDialogOpened;
 
 		public Action OnDialogClosed;
@@ -61,6 +64,13 @@ namespace Landetix.GameComponent.Common.UI
 		{
 			get { return destroyOnClose; }
 			set { destroyOnClose = value; }
+		}
+
+		/// <summary> When set (the default), the open dialog goes on the back key history, so the back key cancels it. </summary>
+		public bool IsStackOnBackKeyHistory
+		{
+			get { return isStackOnBackKeyHistory; }
+			set { isStackOnBackKeyHistory = value; }
 		}
 
 		/// <summary> The clip of the open animation; null when the dialog has none. </summary>
@@ -160,7 +170,10 @@ namespace Landetix.GameComponent.Common.UI
 
 		protected virtual void PrepareOpen()
 		{
-			HistoryManager.PushBackableElem(this);
+			if (isStackOnBackKeyHistory)
+			{
+				HistoryManager.PushBackableElem(this);
+			}
 		}
 
 		protected virtual void OpenEffect(Action callback)
