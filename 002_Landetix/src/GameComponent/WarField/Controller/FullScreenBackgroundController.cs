@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using Landetix.GameComponent.Common;
-using Landetix.GameComponent.WarField.Helper;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -2,13 +2,11 @@ using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.Model;
 using Landetix.Model.WorldMap;
-using Landetix.Utility;
 using Landetix.GameComponent.WorldMap.RewardDetail;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
-using Landetix.GameComponent.Common.Window;
 
 
 using System;
@@ -377,7 +375,7 @@ namespace Landetix.GameComponent.WorldMap.Regular
                 
                 // isSnapping is cleared only when the ease finishes, so Update cannot start
                 // another snap until then.
-                UIScrollViewEaseController.Begin(this.scrollView.gameObject, new Vector3(diff.x, diff.y, d.z), EasingType.easeOutCirc, duration).onFinished = delegate{
+                UIScrollViewEaseController.Begin(this.scrollView.gameObject, new Vector3(diff.x, diff.y, d.z), EasingType.EaseOutCirc, duration).onFinished = delegate{
                     DeALAudio.Instance.Play("CommonUISE", "Scroll", null);
                     this.isSnapping = false;
                 };

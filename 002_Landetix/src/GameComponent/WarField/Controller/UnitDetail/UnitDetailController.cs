@@ -1,9 +1,9 @@
 using UnityEngine;
 using Landetix.Model.Character.Trait;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.Library.Resource;
 using System.Collections.Generic;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>
