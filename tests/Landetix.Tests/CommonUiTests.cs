@@ -184,5 +184,36 @@ namespace Landetix.Tests
             Assert.Equal("Open2", sprite.spriteName);
             Assert.Equal(1f, label.alpha, 2);
         }
+
+        [Fact]
+        public void AccountLinkageDialogHidesItsCheckboxOnceLinkedAndReportsTheBoxWhenCancelled()
+        {
+            PlayerLoop.Reset();
+            HistoryManager.PopAllBackableElem();
+            var go = new GameObject("AccountLinkageDialog");
+            var toggle = new GameObject("Checkbox").AddComponent<UIToggle>();
+            toggle.transform.parent = go.transform;
+            var dialog = go.AddComponent<AccountLinkageDialog>();
+            bool? reported = null;
+            bool cancelled = false;
+            dialog.CloseDialogWithToggle += isOn => reported = isOn;
+            dialog.OnCancelLinkageAction += () => cancelled = true;
+
+            dialog.Initialize(false, false, true);
+            dialog.IsStackOnBackKeyHistory = false;
+            dialog.Open();
+            PlayerLoop.Run(10);
+            Assert.True(toggle.gameObject.activeSelf);
+            Assert.Null(HistoryManager.PeekBackableElem());
+
+            dialog.OnCancelLinkage();
+            PlayerLoop.Run(10);
+            Assert.True(cancelled);
+            Assert.True(reported);
+            Assert.False(dialog.IsOpen);
+
+            dialog.Initialize(true, false);
+            Assert.False(toggle.gameObject.activeSelf);
+        }
     }
 }

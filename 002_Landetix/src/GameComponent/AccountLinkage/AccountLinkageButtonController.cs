@@ -44,16 +44,16 @@ namespace Landetix.GameComponent.AccountLinkage
 			     beforeGetLinkageAction: beforeGetLinkageAction,
 			     afterGetLinkageAction: afterGetLinkageAction,
 			     beforeOpenDialogAction: beforeOpenDialogAction,
-			     openDialog: delegate(bool isLinkedFacebook, bool isLinkedTwitter) {
+			     startGameAction: delegate(bool isLinkedFacebook, bool isLinkedTwitter) {
 				// ダイアログは表示するので処理しない
 				// Не требуется обработка, так как должен быть показан диалог.
 			},
-			closeDialog: delegate() {
+			gotoTitleAction: delegate() {
 				// Closing the linkage dialog from this button always returns the player to the
 				// title scene.
 				SceneSwitcher.SwitchScene(Scenes.Title);
 			},
-			afterCloseDialogAction: afterCloseDialogAction);
+			onCloseAction: afterCloseDialogAction);
 		}
     
 		private void Start() {
