@@ -18,6 +18,14 @@ namespace Landetix.Library
 			gameObject.SetLocalPositionZ(z);
 		}
 
+		/// <summary>
+		/// Validator.HasComponent called on the object itself.
+		/// </summary>
+		public static bool HasComponent<T>(this GameObject gameObject) where T : Component
+		{
+			return Validator.HasComponent<T>(gameObject);
+		}
+
 		public static void SetLocalPositionZ(this GameObject gameObject, float z)
 		{
 			Vector3 position = gameObject.transform.localPosition;
