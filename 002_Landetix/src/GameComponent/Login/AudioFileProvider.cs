@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using TeldaRel.AssetBundle;
 
 namespace Landetix.GameComponent.Login
@@ -9,24 +8,15 @@ namespace Landetix.GameComponent.Login
     /// </summary>
     public class AudioFileProvider : DirectAssetFileProvider
     {
-        public static string Folder
-        {
-            get { return Path.Combine(UnityEngine.Application.persistentDataPath, "Sound"); }
-        }
+        private const string FolderName = "Sound";
 
-        public override string AssetBundleIncludedName
+        public AudioFileProvider() : base("sound", FolderName)
         {
-            get { return "sound"; }
-        }
-
-        protected override string OutputFolder
-        {
-            get { return Folder; }
         }
 
         public static IEnumerator RemoveTrashFiles(AssetBundleInfo[] infos)
         {
-            return RemoveTrashFiles(Folder, infos);
+            return RemoveTrashFiles(FolderName, infos);
         }
     }
 }

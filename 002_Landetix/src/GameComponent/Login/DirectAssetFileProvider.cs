@@ -14,16 +14,30 @@ namespace Landetix.GameComponent.Login
     /// </summary>
     public abstract class DirectAssetFileProvider : IDirectAssetFileProvider
     {
-        public abstract string AssetBundleIncludedName { get; }
+        private readonly string outputFolder;
 
-        protected abstract string OutputFolder { get; }
+        protected DirectAssetFileProvider(string assetBundleIncludedName, string folderName)
+        {
+            this.AssetBundleIncludedName = assetBundleIncludedName;
+            this.outputFolder = FolderOf(folderName);
+        }
+
+        public string AssetBundleIncludedName { get; private set; }
+
+        /// <summary>
+        /// The folder of the device's data that holds a provider's files.
+        /// </summary>
+        protected static string FolderOf(string folderName)
+        {
+            return Path.Combine(UnityEngine.Application.persistentDataPath, folderName);
+        }
 
         public IEnumerator SaveFilesFromAssetBundle(AssetBundleInfo info, string assetBundlePath, IWaitObject waitObject, Action<AssetBundleError> errorReport)
         {
             try
             {
-                Directory.CreateDirectory(OutputFolder);
-                File.Copy(assetBundlePath, Path.Combine(OutputFolder, info.Name), true);
+                Directory.CreateDirectory(outputFolder);
+                File.Copy(assetBundlePath, Path.Combine(outputFolder, info.Name), true);
             }
             catch (Exception e)
             {
@@ -33,10 +47,11 @@ namespace Landetix.GameComponent.Login
         }
 
         /// <summary>
-        /// Deletes, one file a frame, the files of folder that no bundle of infos names any more.
+        /// Deletes, one file a frame, the files of the folder that no bundle of infos names any more.
         /// </summary>
-        protected static IEnumerator RemoveTrashFiles(string folder, AssetBundleInfo[] infos)
+        protected static IEnumerator RemoveTrashFiles(string folderName, AssetBundleInfo[] infos)
         {
+            string folder = FolderOf(folderName);
             if (!Directory.Exists(folder))
             {
                 yield break;

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using TeldaRel.AssetBundle;
 
 namespace Landetix.GameComponent.Login
@@ -9,24 +8,20 @@ namespace Landetix.GameComponent.Login
     /// </summary>
     public class MovieFileProvider : DirectAssetFileProvider
     {
+        private const string FolderName = "Movie";
+
+        public MovieFileProvider() : base("movie", FolderName)
+        {
+        }
+
         public static string Folder
         {
-            get { return Path.Combine(UnityEngine.Application.persistentDataPath, "Movie"); }
-        }
-
-        public override string AssetBundleIncludedName
-        {
-            get { return "movie"; }
-        }
-
-        protected override string OutputFolder
-        {
-            get { return Folder; }
+            get { return FolderOf(FolderName); }
         }
 
         public static IEnumerator RemoveTrashFiles(AssetBundleInfo[] infos)
         {
-            return RemoveTrashFiles(Folder, infos);
+            return RemoveTrashFiles(FolderName, infos);
         }
     }
 }
