@@ -1,9 +1,9 @@
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.WarField.Model.Graph;
 using Landetix.Model.WarField;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model {
     /// <summary>
