@@ -1,6 +1,7 @@
 using Landetix;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
+using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 using Landetix.GameComponent.Tutorial;
 using Landetix.SceneRoot;
 using Landetix.Library;

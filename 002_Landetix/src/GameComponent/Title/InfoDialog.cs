@@ -8,6 +8,7 @@ using TeldaRel.Transaction;
 using Landetix.Library;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
+using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 using Landetix.TransactionObject;
 
 

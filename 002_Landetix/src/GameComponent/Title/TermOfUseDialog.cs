@@ -3,6 +3,7 @@ using UnityEngine;
 using TeldaRel;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
+using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 using Landetix.Library;
 
 namespace Landetix.GameComponent.Title {

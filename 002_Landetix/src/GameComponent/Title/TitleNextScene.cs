@@ -100,7 +100,7 @@ namespace Landetix.GameComponent.Title
                 if (null == mod) { continue; }
                 // A Pvp event counts only when its battle state is something other than None; the
                 // first such schedule wins.
-                if (PvpUserEventSchemeDataModel.BATTLE_STATE.None == mod.BattleState) { continue; }
+                if (PvpUserEventSchemeDataModel.BattleStateType.Null == mod.BattleState) { continue; }
                 next = Scenes.Pvp;
                 isBattle = true;
                 break;
