@@ -23,6 +23,7 @@ using Landetix.Model.Event;
 using Landetix.Model.Friend;
 using Landetix.Model.NPCWarField;
 using UnityEngine;
+using ICharacter = Landetix.GameComponent.NPCWarField.Model.ICharacter;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {

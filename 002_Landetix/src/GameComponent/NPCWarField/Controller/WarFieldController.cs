@@ -25,6 +25,7 @@ using Landetix.GameComponent.Hud;
 using TeldaRel.Transaction;
 using IArea = Landetix.GameComponent.NPCWarField.Model.IArea;
 using IUnit = Landetix.GameComponent.NPCWarField.Model.IUnit;
+using BackgroundMeshController = Landetix.GameComponent.WarField.Controller.BackgroundMeshController;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {

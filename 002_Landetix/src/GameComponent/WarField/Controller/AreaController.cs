@@ -15,6 +15,7 @@ using Landetix.GameComponent.WarField.Controller.ParticleEffect;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.WinCondition;
 using Landetix.GameComponent.NPCWarField.Model.Graph;
+using AreaTypeIconSetController = Landetix.GameComponent.NPCWarField.Controller.AreaTypeIconSetController;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

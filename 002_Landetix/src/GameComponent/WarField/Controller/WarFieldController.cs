@@ -17,6 +17,7 @@ using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.GameComponent.WarField.Model.Command;
 using Landetix.Library.Resource;
 using Landetix.Model.CutScene;
+using AreaSetController = Landetix.GameComponent.NPCWarField.Controller.AreaSetController;
 
 namespace Landetix.GameComponent.WarField.Controller
 {
