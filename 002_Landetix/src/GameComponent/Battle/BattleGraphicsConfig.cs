@@ -1,5 +1,6 @@
 using UnityEngine;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.ImageEffect;
 
 namespace Landetix.GameComponent.Battle
 {

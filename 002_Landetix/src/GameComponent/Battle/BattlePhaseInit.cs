@@ -5,6 +5,7 @@ using Landetix.GameComponent.Common;
 using Landetix.Model.Battle;
 using Landetix.Library.Resource;
 using ResourcePath = Landetix.Library.Resource.Path;
+using Landetix.GameComponent.Common.ImageEffect;
 
 namespace Landetix.GameComponent.Battle
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Landetix.GameComponent.Common.ImageEffect;
 
 namespace Landetix.GameComponent.Battle
 {
