@@ -339,16 +339,16 @@ namespace Landetix.GameComponent.Battle
 			bgParam.stageID = this.initParam.StageType;
 			bgParam.weatherID = this.initParam.WeatherType;
 
-			// InDebug picks a random weather from every other WeatherType value, so a debug run
+			// Random picks a random weather from every other WeatherType value, so a debug run
 			// may land on storm.
-			if (this.initParam.WeatherType == (int)WeatherType.InDebug)
+			if (this.initParam.WeatherType == (int)WeatherType.Random)
 			{
-				// random選抜で (WeatherType.InDebugを除いて) 選抜したい
+				// random選抜で (WeatherType.Randomを除いて) 選抜したい
 				var allTypes = new List<WeatherType>();
 
 				foreach (WeatherType type in Enum.GetValues(typeof(WeatherType)))
 				{
-					if (type == WeatherType.InDebug)
+					if (type == WeatherType.Random)
 					{
 						continue;
 					}

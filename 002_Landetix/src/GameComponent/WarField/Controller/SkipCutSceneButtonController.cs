@@ -79,7 +79,7 @@ namespace Landetix.GameComponent.WarField.Controller
                 TweenAlpha alpha = TweenAlpha.Begin(this.cutSceneController.gameObject, 0.2f / 1.5f, 0);
                 alpha.SetOnFinished(delegate
                 {
-                    cutSceneController.FinishPlay();
+                    cutSceneController.FinishPlay(null);
                 });
             }
         }

@@ -103,7 +103,7 @@ namespace Landetix.GameComponent.WarField.Model
         // this cannot happen, because FinalizePurchase only comes here when a count is nonzero.
         if (filters.Count == 0)
           return true;
-        return filters.Find((Predicate<UserPresentBoxEntry>) (eachFilter => eachFilter(inventory))) != null;
+        return filters.Find((Predicate<Predicate<UserPresentBoxEntry>>) (eachFilter => eachFilter(inventory))) != null;
       }), (Action<List<UserPresentBoxEntry>>) (inventories =>
       {
         Action<Action> action;

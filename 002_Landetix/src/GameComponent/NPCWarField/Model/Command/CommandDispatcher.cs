@@ -38,7 +38,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Command
         /// Wraps every builder registered for the type in one ParallelCommand under this object, so
         /// the callback fires once after all of them finish.
         /// </summary>
-        public void Dispatch(CommandType commandType,IModelBase subject,System.Action callback)
+        public void Dispatch(CommandType commandType,IModelBase subject,System.Action callback = null)
         {
             GameObject parallelCommandObj = new GameObject();
             parallelCommandObj.transform.parent = base.gameObject.transform;

@@ -291,7 +291,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 			List<IUnit> opponentUnits = buddyUnit.CurrentArea.GetOpponentAliveUnits(this);
 			if (opponentUnits.Count == 0)
 			{
-				IEnumerator occupyRoutine = buddyUnit.OccupyCurrentArea();
+				IEnumerator occupyRoutine = buddyUnit.OccupyCurrentArea(null);
 				while (occupyRoutine.MoveNext())
 				{
 					yield return null;
@@ -342,7 +342,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 			}
 
 			IUnit unit = WarField.CurrentMovingUnit;
-			IEnumerator occupyRoutine = unit.OccupyCurrentArea();
+			IEnumerator occupyRoutine = unit.OccupyCurrentArea(null);
 			while (occupyRoutine.MoveNext())
 			{
 				yield return null;
