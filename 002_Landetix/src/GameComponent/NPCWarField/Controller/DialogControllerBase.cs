@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.Common.UI;
+using Landetix.GameComponent.Common;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {
