@@ -14,7 +14,7 @@ namespace Landetix
 		}
 
 		/// <summary> The Dao's entry with the ID; null when there is none. </summary>
-		public static T GetEntry<T>(TeldaRel.Transaction.Dao dao, uint id) where T : DaoEntry
+		public static T GetEntry<T>(this TeldaRel.Transaction.Dao dao, uint id) where T : DaoEntry
 		{
 			return dao == null ? null : dao.GetEntry(id.ToString()) as T;
 		}

@@ -16,6 +16,7 @@ namespace Landetix.GameComponent.AdventCalendar
 	using BridaFen.WebViewPlus.Ui;
 	using Landetix.GameComponent.Common.UI;
 	using Landetix.Library.Resource;
+	using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 
 	/// <summary>
 	/// Screen controller for the advent calendar. Every input handler only acts while the state

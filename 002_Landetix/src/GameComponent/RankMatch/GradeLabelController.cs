@@ -17,7 +17,7 @@ namespace Landetix.GameComponent.RankMatch
 		/// </summary>
 		public void Setup(uint gradeID)
 		{
-			var gradeMaster = HeapManager.Get(typeof(GradeMaster).ToString()) as GradeMaster;
+			var gradeMaster = TeldaRel.Transaction.HeapManager.Get(typeof(GradeMaster).ToString()) as GradeMaster;
 			var grade = (gradeMaster != null) ? gradeMaster.GetEntry(gradeID.ToString()) as GradeMasterEntry : null;
 			gradeLabel.text = (grade != null) ? grade.Name : string.Empty;
 		}

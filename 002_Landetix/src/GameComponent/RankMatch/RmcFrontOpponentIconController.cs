@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Landetix.Common;
 using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common.Sound;

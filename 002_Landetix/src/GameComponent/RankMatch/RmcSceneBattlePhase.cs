@@ -8,6 +8,8 @@ using UnityEngine;
 
 namespace Landetix.GameComponent.RankMatch
 {
+    using BattleResult = Landetix.Model.Battle.BattleResult;
+
     /// <summary>
     /// バトルフェーズ
     /// </summary>

@@ -6,6 +6,7 @@ using Landetix.Model.Inventory;
 using Landetix.Model.WorldMap;
 using UnityEngine;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.UI;
 
 namespace Landetix.GameComponent.WorldMap {
     /// <summary>

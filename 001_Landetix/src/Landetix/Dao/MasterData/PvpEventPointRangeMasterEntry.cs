@@ -15,9 +15,9 @@ namespace Landetix.Dao.MasterData
 
 		public int MinPoint { get; private set; }
 
-		public int? Range { get; private set; }
+		public int Range { get; private set; }
 
-		public int RewardPoint { get; private set; }
+		public int? RewardPoint { get; private set; }
 
 		public int EventID { get; private set; }
 
@@ -26,7 +26,8 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
 			MinPoint = Convert.ToInt32(dict["min_point"]);
-			RewardPoint = Convert.ToInt32(dict["reward_point"]);
+			Range = Convert.ToInt32(dict["range"]);
+			RewardPoint = dict["reward_point"] == null ? (int?)null : Convert.ToInt32(dict["reward_point"]);
 		}
 	}
 }

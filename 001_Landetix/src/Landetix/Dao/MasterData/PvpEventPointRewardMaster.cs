@@ -24,9 +24,9 @@ namespace Landetix.Dao.MasterData
 			return entries;
 		}
 
-		public PvpEventPointRewardMasterEntry FindNextByEventIDAndMinPoint(int eventID, int minPoint)
+		public PvpEventPointRewardMasterEntry FindNextByEventIDAndMinPoint(int eventID, int minPoint, out int point)
 		{
-			// The reward with the smallest point at or above minPoint.
+			// The reward with the smallest point at or above minPoint; point is its point (0 when there is none).
 			PvpEventPointRewardMasterEntry next = null;
 			foreach (PvpEventPointRewardMasterEntry entry in GetAllMatchedEntry<PvpEventPointRewardMasterEntry>(e => e.EventID == eventID && minPoint <= e.Point))
 			{
@@ -35,6 +35,7 @@ namespace Landetix.Dao.MasterData
 					next = entry;
 				}
 			}
+			point = next == null ? 0 : next.Point;
 			return next;
 		}
 

@@ -18,9 +18,9 @@ namespace Landetix.Dao.MutableDao
 
 		public string ItemName { get; private set; }
 
-		public int ItemType { get; private set; }
+		public uint ItemType { get; private set; }
 
-		public int ItemValue { get; private set; }
+		public uint ItemValue { get; private set; }
 
 		public string Message { get; private set; }
 
@@ -45,8 +45,8 @@ namespace Landetix.Dao.MutableDao
 			InventoryType = Convert.ToUInt32(dict["inventory_type"]);
 			ItemCount = Convert.ToUInt32(dict["item_count"]);
 			ItemName = Convert.ToString(dict["item_name"]);
-			ItemType = Convert.ToInt32(dict["item_type"]);
-			ItemValue = Convert.ToInt32(dict["item_value"]);
+			ItemType = Convert.ToUInt32(dict["item_type"]);
+			ItemValue = Convert.ToUInt32(dict["item_value"]);
 			Message = Convert.ToString(dict["message"]);
 		}
 	}

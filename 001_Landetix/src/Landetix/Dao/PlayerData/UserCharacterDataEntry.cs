@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserCharacterDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserCharacterDataEntry(uint characterID) { CharacterID = characterID; }
+
 		public uint CharacterExp { get; set; }
 
 		public uint CharacterID { get; set; }

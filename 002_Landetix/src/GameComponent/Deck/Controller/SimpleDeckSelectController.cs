@@ -104,7 +104,7 @@ namespace Landetix.GameComponent.Deck.Controller
 
 		#endregion
 		#region public method
-		public IEnumerator GetInitializer(IResourceCache resourceCache, IDictionary<byte, UserDeckModel> deckMap, uint? deckCostMax, byte? deckID)
+		public IEnumerator GetInitializer(IResourceCache resourceCache, IDictionary<byte, UserDeckModel> deckMap, uint? deckCostMax = null, byte? deckID = null)
 		{
 			this.deckMap = deckMap;
 			this.baseControllerMap = new Dictionary<byte, BaseController>();

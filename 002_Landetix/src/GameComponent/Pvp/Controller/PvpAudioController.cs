@@ -55,9 +55,9 @@ namespace Landetix.GameComponent.Pvp.Controller
 			this.allBankLoaded = true;
 		}
 
-		public void PlayBgm(string bankName, string eventName, float? fadeOutDuration = null)
+		public void PlayBgm(string audioResource, string assetName, float? fadeOutDuration = null)
 		{
-			StartCoroutine(PlayBgmRoutine(bankName, eventName, fadeOutDuration));
+			StartCoroutine(PlayBgmRoutine(audioResource, assetName, fadeOutDuration));
 		}
 
 		private IEnumerator PlayBgmRoutine(string bankName, string eventName, float? fadeOutDuration)

@@ -151,7 +151,7 @@ namespace Landetix.GameComponent.Pvp.Model
 			{
 				Action alertCallback = delegate
 				{
-					DeckOrganizeSceneParameter sceneParam = new DeckOrganizeSceneParameter(DeckOrganizeSceneParameter.InnerSceneType.Organize, null, null, null, null, new List<int>
+					DeckOrganizeSceneParameter sceneParam = new DeckOrganizeSceneParameter(DeckOrganizeSceneParameter.InnerSceneType.Select, null, null, null, null, new List<int>
 					{
 						pvpEventSchedule.EventID
 					}, false, delegate

@@ -49,12 +49,11 @@ namespace Landetix.GameComponent.Pvp.Model
 			PvpEventMasterEntry pvpEventMaster = 
 									pvpEventMasterDao.FindByEventID(eventID);
 			
-			// Any value other than LANDETIX2, including an unset one, falls back to the PVP black
-			// list.
+			// Any value other than Enable, including an unset one, falls back to Disable.
 			AvailableBlackList availableBlackList =
-				(pvpEventMaster.AvailableBlackList == AvailableBlackList.LANDETIX2)
-				? AvailableBlackList.LANDETIX2
-				: AvailableBlackList.PVP;
+				((AvailableBlackList)pvpEventMaster.AvailableBlackList == AvailableBlackList.Enable)
+				? AvailableBlackList.Enable
+				: AvailableBlackList.Disable;
 			// This is a static setting, so it stays in effect for every later battle-listing
 			// transaction until another event is built.
 			BoumaruGetEventBattleListingTransaction.AvailableBlackListType = availableBlackList;

@@ -149,7 +149,7 @@ namespace Landetix.GameComponent.Pvp.Model
 			if(pvpRatingGrade != null)
 			{
 				PvpEventRatingRewardMappingMaster pvpEventRatingRewardMappingMasterDao =
-					HeapManager.Get(typeof(PvpEventRatingRewardMappingMaster).ToString())
+					TeldaRel.Transaction.HeapManager.Get(typeof(PvpEventRatingRewardMappingMaster).ToString())
 						as PvpEventRatingRewardMappingMaster;
 				List<PvpEventRatingRewardMappingMasterEntry> pvpEventRatingRewardMappingMasterList =
 					pvpEventRatingRewardMappingMasterDao.FindAllByEventID(this.eventID);

@@ -8,7 +8,6 @@ using Landetix.Dao;
 using Landetix.Dao.PlayerData;
 using Landetix.Events.Common.UserEventData;
 using TeldaRel.Transaction;
-using Landetix.Common;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Events.Common.UserEventResultData;
 using Landetix.GameComponent.Pvp.Model;

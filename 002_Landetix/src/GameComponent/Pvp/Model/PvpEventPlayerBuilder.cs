@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Landetix.Common;
 using Landetix.Model;
 using Landetix.Model.City;
 using Landetix.Model.Friend;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using TeldaRel;
+using Localize = TeldaRel.Localize;
 using Landetix.GameComponent.Common;
 using Landetix.Library;
 using Landetix.Model.World;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using TeldaRel.Transaction;
-using Landetix.Common;
 
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common.UI;

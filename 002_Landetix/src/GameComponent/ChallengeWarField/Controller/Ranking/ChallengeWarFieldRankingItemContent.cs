@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TeldaRel.Transaction;
-using Landetix.Common;
 
 using Landetix.GameComponent.Common.UI;
 using Landetix.Library;
