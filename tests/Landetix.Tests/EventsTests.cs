@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.AdventCalendar.State;
@@ -8,7 +9,8 @@ using Xunit;
 
 namespace Landetix.Tests
 {
-    // The events: the advent calendar's state machine, the rank match camera moving between its preset points.
+    // The events: the advent calendar's state machine, the rank match camera moving between its preset points,
+    // the rank match torches showing the battle power.
     [Collection("Engine loop")]
     public class EventsTests
     {
@@ -111,6 +113,43 @@ namespace Landetix.Tests
             Steps(1);
             Assert.Equal(new Vector3(5f, 0f, 0f), camera.transform.position);
             Assert.Equal(40f, camera.fieldOfView);
+        }
+
+        [Fact]
+        public void RankMatchTorchesBurnLeftToRightUpToTheBattlePowerOnlyWhileShown()
+        {
+            PlayerLoop.Reset();
+            var objs = new List<GameObject>();
+            foreach (float x in new[] { 20f, 0f, 10f })
+            {
+                var torch = new GameObject("Torch" + x);
+                torch.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+                torch.transform.position = new Vector3(x, 0f, 0f);
+                objs.Add(torch);
+            }
+            var container = new GameObject("Torches").AddComponent<Rmc3DTorchContainer>();
+            container.Initialize(objs);
+            Func<int, bool> firing = i => container.GetTorchGameObject(i).GetComponent<Rmc3DTorch>().Firing;
+
+            container.UpdateDisplayByBattlePowerNum(2);
+            Steps(30);
+            Assert.Null(container.GetTorchGameObjectLastBurned());
+
+            container.Show(0f);
+            container.UpdateDisplayByBattlePowerNum(2);
+            Steps(2);
+            Assert.True(firing(0));
+            Assert.False(firing(1));
+            Steps(30);
+            Assert.Equal(new[] { true, true, false }, new[] { firing(0), firing(1), firing(2) });
+            Assert.Equal("Torch10", container.GetTorchGameObjectLastBurned().name);
+
+            container.UpdateDisplayByBattlePowerNum(9);
+            Steps(40);
+            Assert.Equal("Torch20", container.GetTorchGameObjectLastBurned().name);
+            container.UpdateDisplayByBattlePowerNum(0);
+            Steps(40);
+            Assert.Equal(new[] { false, false, false }, new[] { firing(0), firing(1), firing(2) });
         }
     }
 }

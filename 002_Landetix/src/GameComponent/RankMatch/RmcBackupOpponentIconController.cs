@@ -3,7 +3,6 @@ using System.Collections;
 using TeldaRel;
 using Landetix.Library;
 using Landetix.Library.Resource;
-using Landetix.Model.Unit;
 using Landetix.Model.RankMatch;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;

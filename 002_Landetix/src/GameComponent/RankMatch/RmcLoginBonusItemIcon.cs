@@ -4,7 +4,6 @@ using Landetix.Dao.MasterData;
 using Landetix.Library.Resource;
 using Landetix.Model.Item;
 using Landetix.Model.Inventory;
-using Landetix.Model.Unit;
 
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;

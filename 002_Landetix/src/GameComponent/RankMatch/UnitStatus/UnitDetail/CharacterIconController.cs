@@ -1,6 +1,6 @@
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.WarField.Controller.UnitDetail;
-using Landetix.GameComponent.WarField.Helper;
+using Landetix.GameComponent.NPCWarField.Helper;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.Library.Resource;
 using UnityEngine;
