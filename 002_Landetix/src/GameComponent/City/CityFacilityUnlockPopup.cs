@@ -6,7 +6,7 @@ using Landetix.Model;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.City;
-using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path;
 using Path = Landetix.Library.Resource.Path;
 
 namespace Landetix.GameComponent.City

@@ -6,7 +6,7 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model;
 using Landetix.Events;
-using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path;
 using Landetix.Model.Deck;
 using Landetix.Model.RankMatch;
 using Landetix.GameComponent.City;

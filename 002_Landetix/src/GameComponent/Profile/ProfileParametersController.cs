@@ -8,6 +8,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Friend;
 using Landetix.Library.Resource;
+using CharacterTypeController = Landetix.GameComponent.CharacterDetail.CharacterTypeController;
 
 namespace Landetix.GameComponent.Profile
 {

@@ -11,7 +11,7 @@ using Landetix.Model.Character;
 
 namespace Landetix.GameComponent.CharacterEnhancement.Controller
 {
-	[RequireComponent(typeof(EnhancementMaterialCharacterController))]
+	[RequireComponent(typeof(ListUserCharacterController))]
 	public class ListMaterialCharacterController : GameBehaviour {
 		#region Inspector Settings
 
