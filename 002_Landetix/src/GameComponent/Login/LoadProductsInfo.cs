@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
 using TeldaRel.Transaction;
+using TeldaRel.Localize;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Master = Landetix.Dao.MasterData;
@@ -89,7 +90,7 @@ namespace Landetix.GameComponent.Login
                 // STORE_SERVER_ERROR.
                 var errorMessage = Text.Get("shop.getproduct_STORE_SERVER_ERROR_GooglePlay");
 
-                if (transactionError.ApiCode == ApiCode.SHOP_PRODUCTS_GET &&
+                if (transactionError.ApiCode == SakashoApiCode.SHOP_PRODUCTS_GET &&
                     transactionError.ErrorId == SakashoErrorId.STORE_SERVER_ERROR)
                 {
                     //GPS表示

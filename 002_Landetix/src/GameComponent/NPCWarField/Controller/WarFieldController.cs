@@ -19,12 +19,12 @@ using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.WarField.Command.Dao;
 using Landetix.GameComponent.WarField.Model;
-using Landetix.GameComponent.CutScene.Model;
 using Landetix.GameComponent.NPCWarField.Model.Character;
 using Landetix.GameComponent.Hud;
 using TeldaRel.Transaction;
+using IArea = Landetix.GameComponent.NPCWarField.Model.IArea;
+using IUnit = Landetix.GameComponent.NPCWarField.Model.IUnit;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
 {

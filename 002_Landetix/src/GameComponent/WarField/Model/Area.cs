@@ -1,11 +1,10 @@
 using Landetix.Dao.MasterData;
-using Landetix.GameComponent.WarField.Model.Deck;
-using Landetix.GameComponent.WarField.Model.Graph;
 using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Model.WarField;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Landetix.GameComponent.NPCWarField.Model.Graph;
 
 namespace Landetix.GameComponent.WarField.Model
 {

@@ -1,9 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.CutScene;
-using Landetix.Model.CutScene.Action.CutSceneAction;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 {

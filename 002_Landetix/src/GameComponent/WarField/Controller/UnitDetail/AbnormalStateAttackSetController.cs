@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Landetix.GameComponent.WarField.Helper;
-using Landetix.Library.IO;
 using Landetix.Model.Character.Trait;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>

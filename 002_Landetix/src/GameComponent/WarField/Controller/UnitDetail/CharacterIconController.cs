@@ -1,6 +1,6 @@
 using UnityEngine;
-using Landetix.GameComponent.WarField.Helper;
 using Landetix.Library.Resource;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>
