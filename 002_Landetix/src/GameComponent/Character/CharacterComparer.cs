@@ -122,42 +122,42 @@ namespace Landetix.GameComponent.Character
                 this.lastComparer = value;
                 // Assigning null here leaves the same fallback as the constructor, since
                 // DefaultComparer ignores a null tie-breaker.
-                this.sortingFunctions[SortType.Date][Order.Ascending] = new DefaultComparer(new DateAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Date][Order.Descending] = new DefaultComparer(new DateDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Rarity][Order.Ascending] = new DefaultComparer(new RarityAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Rarity][Order.Descending] = new DefaultComparer(new RarityDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Life][Order.Ascending] = new DefaultComparer(new LifeAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Life][Order.Descending] = new DefaultComparer(new LifeDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Defense][Order.Ascending] = new DefaultComparer(new DefenseAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Defense][Order.Descending] = new DefaultComparer(new DefenseDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Cost][Order.Ascending] = new DefaultComparer(new CostAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Cost][Order.Descending] = new DefaultComparer(new CostDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.BelongingTo][Order.Ascending] = new DefaultComparer(new BelongingToAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.BelongingTo][Order.Descending] = new DefaultComparer(new BelongingToDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Level][Order.Ascending] = new DefaultComparer(new LevelAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Level][Order.Descending] = new DefaultComparer(new LevelDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Type][Order.Ascending] = new DefaultComparer(new CharacterTypeAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Type][Order.Descending] = new DefaultComparer(new CharacterTypeDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Date][Order.Asc] = new DefaultComparer(new DateAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Date][Order.Desc] = new DefaultComparer(new DateDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Rarity][Order.Asc] = new DefaultComparer(new RarityAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Rarity][Order.Desc] = new DefaultComparer(new RarityDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Life][Order.Asc] = new DefaultComparer(new LifeAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Life][Order.Desc] = new DefaultComparer(new LifeDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Defense][Order.Asc] = new DefaultComparer(new DefenseAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Defense][Order.Desc] = new DefaultComparer(new DefenseDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Cost][Order.Asc] = new DefaultComparer(new CostAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Cost][Order.Desc] = new DefaultComparer(new CostDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.BelongingTo][Order.Asc] = new DefaultComparer(new BelongingToAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.BelongingTo][Order.Desc] = new DefaultComparer(new BelongingToDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Level][Order.Asc] = new DefaultComparer(new LevelAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Level][Order.Desc] = new DefaultComparer(new LevelDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Type][Order.Asc] = new DefaultComparer(new CharacterTypeAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Type][Order.Desc] = new DefaultComparer(new CharacterTypeDescComparer(), this.lastComparer);
                 // The attribute weights come from the weight type chosen in the constructor; a
                 // weight type with no entry in the map makes this lookup throw.
-                this.sortingFunctions[SortType.Attribute][Order.Ascending] = new DefaultComparer(new AttributeAscComparer(characterAttributeWeightMap[(byte)characterAttributeWeightType]), this.lastComparer);
-                this.sortingFunctions[SortType.Attribute][Order.Descending] = new DefaultComparer(new AttributeDescComparer(characterAttributeWeightMap[(byte)characterAttributeWeightType]), this.lastComparer);
-                this.sortingFunctions[SortType.Attack][Order.Ascending] = new DefaultComparer(new AttackAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Attack][Order.Descending] = new DefaultComparer(new AttackDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Wisdom][Order.Ascending] = new DefaultComparer(new WisdomAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Wisdom][Order.Descending] = new DefaultComparer(new WisdomDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Kana][Order.Ascending] = new DefaultComparer(new KanaAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Kana][Order.Descending] = new DefaultComparer(new KanaDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Luck][Order.Ascending] = new DefaultComparer(new LuckAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Luck][Order.Descending] = new DefaultComparer(new LuckDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Attribute][Order.Asc] = new DefaultComparer(new AttributeAscComparer(characterAttributeWeightMap[(byte)characterAttributeWeightType]), this.lastComparer);
+                this.sortingFunctions[SortType.Attribute][Order.Desc] = new DefaultComparer(new AttributeDescComparer(characterAttributeWeightMap[(byte)characterAttributeWeightType]), this.lastComparer);
+                this.sortingFunctions[SortType.Attack][Order.Asc] = new DefaultComparer(new AttackAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Attack][Order.Desc] = new DefaultComparer(new AttackDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Wisdom][Order.Asc] = new DefaultComparer(new WisdomAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Wisdom][Order.Desc] = new DefaultComparer(new WisdomDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Kana][Order.Asc] = new DefaultComparer(new KanaAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Kana][Order.Desc] = new DefaultComparer(new KanaDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Luck][Order.Asc] = new DefaultComparer(new LuckAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.Luck][Order.Desc] = new DefaultComparer(new LuckDescComparer(), this.lastComparer);
                 // Both orders share one comparer because the recommended orders have a single
                 // fixed direction.
-                this.sortingFunctions[SortType.RecommendedEnhancement][Order.Ascending] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
-                this.sortingFunctions[SortType.RecommendedEnhancement][Order.Descending] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
-                this.sortingFunctions[SortType.RecommendedBanishment][Order.Ascending] = new DefaultComparer(new RecommendedBanishmentComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.RecommendedBanishment][Order.Descending] = new DefaultComparer(new RecommendedBanishmentComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Ascending] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
-                this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Descending] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
+                this.sortingFunctions[SortType.RecommendedEnhancement][Order.Asc] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
+                this.sortingFunctions[SortType.RecommendedEnhancement][Order.Desc] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
+                this.sortingFunctions[SortType.RecommendedBanishment][Order.Asc] = new DefaultComparer(new RecommendedBanishmentComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.RecommendedBanishment][Order.Desc] = new DefaultComparer(new RecommendedBanishmentComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Asc] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
+                this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Desc] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), this.lastComparer);
             }
         }
   
@@ -190,40 +190,40 @@ namespace Landetix.GameComponent.Character
             this.sortingFunctions[SortType.RecommendedEnhancement] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
             this.sortingFunctions[SortType.RecommendedBanishment] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
             this.sortingFunctions[SortType.RecommendedMaturityEnhancement] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
-            this.sortingFunctions[SortType.Date][Order.Ascending] = new DefaultComparer(new DateAscComparer(), null);
-            this.sortingFunctions[SortType.Date][Order.Descending] = new DefaultComparer(new DateDescComparer(), null);
-            this.sortingFunctions[SortType.Rarity][Order.Ascending] = new DefaultComparer(new RarityAscComparer(), null);
-            this.sortingFunctions[SortType.Rarity][Order.Descending] = new DefaultComparer(new RarityDescComparer(), null);
-            this.sortingFunctions[SortType.Life][Order.Ascending] = new DefaultComparer(new LifeAscComparer(), null);
-            this.sortingFunctions[SortType.Life][Order.Descending] = new DefaultComparer(new LifeDescComparer(), null);
-            this.sortingFunctions[SortType.Defense][Order.Ascending] = new DefaultComparer(new DefenseAscComparer(), null);
-            this.sortingFunctions[SortType.Defense][Order.Descending] = new DefaultComparer(new DefenseDescComparer(), null);
-            this.sortingFunctions[SortType.Cost][Order.Ascending] = new DefaultComparer(new CostAscComparer(), null);
-            this.sortingFunctions[SortType.Cost][Order.Descending] = new DefaultComparer(new CostDescComparer(), null);
-            this.sortingFunctions[SortType.BelongingTo][Order.Ascending] = new DefaultComparer(new BelongingToAscComparer(), null);
-            this.sortingFunctions[SortType.BelongingTo][Order.Descending] = new DefaultComparer(new BelongingToDescComparer(), null);
-            this.sortingFunctions[SortType.Level][Order.Ascending] = new DefaultComparer(new LevelAscComparer(), null);
-            this.sortingFunctions[SortType.Level][Order.Descending] = new DefaultComparer(new LevelDescComparer(), null);
-            this.sortingFunctions[SortType.Type][Order.Ascending] = new DefaultComparer(new CharacterTypeAscComparer(), null);
-            this.sortingFunctions[SortType.Type][Order.Descending] = new DefaultComparer(new CharacterTypeDescComparer(), null);
+            this.sortingFunctions[SortType.Date][Order.Asc] = new DefaultComparer(new DateAscComparer(), null);
+            this.sortingFunctions[SortType.Date][Order.Desc] = new DefaultComparer(new DateDescComparer(), null);
+            this.sortingFunctions[SortType.Rarity][Order.Asc] = new DefaultComparer(new RarityAscComparer(), null);
+            this.sortingFunctions[SortType.Rarity][Order.Desc] = new DefaultComparer(new RarityDescComparer(), null);
+            this.sortingFunctions[SortType.Life][Order.Asc] = new DefaultComparer(new LifeAscComparer(), null);
+            this.sortingFunctions[SortType.Life][Order.Desc] = new DefaultComparer(new LifeDescComparer(), null);
+            this.sortingFunctions[SortType.Defense][Order.Asc] = new DefaultComparer(new DefenseAscComparer(), null);
+            this.sortingFunctions[SortType.Defense][Order.Desc] = new DefaultComparer(new DefenseDescComparer(), null);
+            this.sortingFunctions[SortType.Cost][Order.Asc] = new DefaultComparer(new CostAscComparer(), null);
+            this.sortingFunctions[SortType.Cost][Order.Desc] = new DefaultComparer(new CostDescComparer(), null);
+            this.sortingFunctions[SortType.BelongingTo][Order.Asc] = new DefaultComparer(new BelongingToAscComparer(), null);
+            this.sortingFunctions[SortType.BelongingTo][Order.Desc] = new DefaultComparer(new BelongingToDescComparer(), null);
+            this.sortingFunctions[SortType.Level][Order.Asc] = new DefaultComparer(new LevelAscComparer(), null);
+            this.sortingFunctions[SortType.Level][Order.Desc] = new DefaultComparer(new LevelDescComparer(), null);
+            this.sortingFunctions[SortType.Type][Order.Asc] = new DefaultComparer(new CharacterTypeAscComparer(), null);
+            this.sortingFunctions[SortType.Type][Order.Desc] = new DefaultComparer(new CharacterTypeDescComparer(), null);
             // Reads the weight map for this instance's weight type; every comparer stored here
             // starts with no tie-breaker until LastComparer is set.
-            this.sortingFunctions[SortType.Attribute][Order.Ascending] = new DefaultComparer(new AttributeAscComparer(characterAttributeWeightMap[(byte)this.characterAttributeWeightType]), null);
-            this.sortingFunctions[SortType.Attribute][Order.Descending] = new DefaultComparer(new AttributeDescComparer(characterAttributeWeightMap[(byte)this.characterAttributeWeightType]), null);
-            this.sortingFunctions[SortType.Attack][Order.Ascending] = new DefaultComparer(new AttackAscComparer(), null);
-            this.sortingFunctions[SortType.Attack][Order.Descending] = new DefaultComparer(new AttackDescComparer(), null);
-            this.sortingFunctions[SortType.Wisdom][Order.Ascending] = new DefaultComparer(new WisdomAscComparer(), null);
-            this.sortingFunctions[SortType.Wisdom][Order.Descending] = new DefaultComparer(new WisdomDescComparer(), null);
-            this.sortingFunctions[SortType.Kana][Order.Ascending] = new DefaultComparer(new KanaAscComparer(), null);
-            this.sortingFunctions[SortType.Kana][Order.Descending] = new DefaultComparer(new KanaDescComparer(), null);
-            this.sortingFunctions[SortType.Luck][Order.Ascending] = new DefaultComparer(new LuckAscComparer(), null);
-            this.sortingFunctions[SortType.Luck][Order.Descending] = new DefaultComparer(new LuckDescComparer(), null);
-            this.sortingFunctions[SortType.RecommendedEnhancement][Order.Ascending] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), null);
-            this.sortingFunctions[SortType.RecommendedEnhancement][Order.Descending] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), null);
-            this.sortingFunctions[SortType.RecommendedBanishment][Order.Ascending] = new DefaultComparer(new RecommendedBanishmentComparer(), null);
-            this.sortingFunctions[SortType.RecommendedBanishment][Order.Descending] = new DefaultComparer(new RecommendedBanishmentComparer(), null);
-            this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Ascending] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), null);
-            this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Descending] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), null);
+            this.sortingFunctions[SortType.Attribute][Order.Asc] = new DefaultComparer(new AttributeAscComparer(characterAttributeWeightMap[(byte)this.characterAttributeWeightType]), null);
+            this.sortingFunctions[SortType.Attribute][Order.Desc] = new DefaultComparer(new AttributeDescComparer(characterAttributeWeightMap[(byte)this.characterAttributeWeightType]), null);
+            this.sortingFunctions[SortType.Attack][Order.Asc] = new DefaultComparer(new AttackAscComparer(), null);
+            this.sortingFunctions[SortType.Attack][Order.Desc] = new DefaultComparer(new AttackDescComparer(), null);
+            this.sortingFunctions[SortType.Wisdom][Order.Asc] = new DefaultComparer(new WisdomAscComparer(), null);
+            this.sortingFunctions[SortType.Wisdom][Order.Desc] = new DefaultComparer(new WisdomDescComparer(), null);
+            this.sortingFunctions[SortType.Kana][Order.Asc] = new DefaultComparer(new KanaAscComparer(), null);
+            this.sortingFunctions[SortType.Kana][Order.Desc] = new DefaultComparer(new KanaDescComparer(), null);
+            this.sortingFunctions[SortType.Luck][Order.Asc] = new DefaultComparer(new LuckAscComparer(), null);
+            this.sortingFunctions[SortType.Luck][Order.Desc] = new DefaultComparer(new LuckDescComparer(), null);
+            this.sortingFunctions[SortType.RecommendedEnhancement][Order.Asc] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), null);
+            this.sortingFunctions[SortType.RecommendedEnhancement][Order.Desc] = new DefaultComparer(new RecommendedEnhancementComparer(materialLuckCharacterIds), null);
+            this.sortingFunctions[SortType.RecommendedBanishment][Order.Asc] = new DefaultComparer(new RecommendedBanishmentComparer(), null);
+            this.sortingFunctions[SortType.RecommendedBanishment][Order.Desc] = new DefaultComparer(new RecommendedBanishmentComparer(), null);
+            this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Asc] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), null);
+            this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Desc] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), null);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using Landetix.GameComponent.Common.Sound;
 using Landetix.Model.Character;
 using Landetix.Model.Character.Trait;
 using TeldaRel;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.CharacterDetail
 {
@@ -75,8 +76,8 @@ namespace Landetix.GameComponent.CharacterDetail
 		
 		public void InitWithTraitViewModel(ITraitViewModel traitViewModel, bool isInherited)
 		{
-			// A trait of type None is drawn the same as no trait at all: greyed and without text.
-			if (traitViewModel != null && (traitViewModel.TraitType != TraitType.None))
+			// A trait of type Unavailable is drawn the same as no trait at all: greyed and without text.
+			if (traitViewModel != null && (traitViewModel.TraitType != TraitType.Unavailable))
 			{
 				bgSprite.spriteName = GetTraitBGName(true, isInherited);
 				frameSprite.spriteName = GetTraitFrameName(true, isInherited);

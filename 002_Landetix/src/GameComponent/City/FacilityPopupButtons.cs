@@ -11,6 +11,7 @@ using Landetix.GameComponent.Battle;
 using Landetix.GameComponent.UI;
 using Landetix.Dao;
 using Landetix.GameComponent.Tutorial;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.City
 {

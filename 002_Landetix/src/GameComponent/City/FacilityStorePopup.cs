@@ -14,6 +14,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.NPCWarField.Helper;
 using Path = Landetix.Library.Resource.Path;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.City
 {

@@ -2,7 +2,6 @@ using System;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Inventory;
 using UnityEngine;
-using Debug = global::Debug;
 
 namespace Landetix.GameComponent.City
 {

@@ -405,9 +405,9 @@ namespace Landetix.GameComponent.Friend
                     continue;
                 }
 
-                // Received requests are built as Requesting, while sent requests below use
-                // Requested.
-                const FriendRelation friendRelation = FriendRelation.Requesting;
+                // Received requests are built as RequestReceived, while sent requests below use
+                // RequestSent.
+                const FriendRelation friendRelation = FriendRelation.RequestReceived;
 
                 // Create FriendRequestModels.
                 ReceivedRequestModels.Add(friendRequestBuilder.Build(entry, idSearchedPlayerDaoEntry.SearchedPlayerInfo, friendRelation));
@@ -499,7 +499,7 @@ namespace Landetix.GameComponent.Friend
                     continue;
                 }
                 
-                const FriendRelation friendRelation = FriendRelation.Requested;
+                const FriendRelation friendRelation = FriendRelation.RequestSent;
 
                 // Create FriendRequestModels.
                 SentRequestModels.Add(friendRequestBuilder.Build(entry, idSearchedPlayerDaoEntry.SearchedPlayerInfo, friendRelation));
@@ -574,7 +574,7 @@ namespace Landetix.GameComponent.Friend
                 return;
             }
 
-            const FriendRelation friendRelation = FriendRelation.NotFriend;
+            const FriendRelation friendRelation = FriendRelation.Unrelated;
             var builder = new SearchedPlayerBuilder();
             IDSearchedPlayerModel = builder.BuildBySearchedPlayerInfo(daoEntry.ID, daoEntry.SearchedPlayerInfo, daoEntry.UpdatedAt, friendRelation);
 
@@ -630,7 +630,7 @@ namespace Landetix.GameComponent.Friend
                     continue;
                 }
 
-                var friendRelation = daoEntry.IsFriend ? FriendRelation.Friend : FriendRelation.NotFriend;
+                var friendRelation = daoEntry.IsFriend ? FriendRelation.Friend : FriendRelation.Unrelated;
                 AutoSearchedPlayerModels.Add(builder.BuildBySearchedPlayerInfo(daoEntry.ID, daoEntry.SearchedPlayerInfo, daoEntry.UpdatedAt, friendRelation));
             }
 

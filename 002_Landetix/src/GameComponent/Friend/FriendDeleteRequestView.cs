@@ -5,6 +5,7 @@ using Landetix.Model.Friend;
 using System;
 using System.Collections;
 using UnityEngine;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.Friend
 {

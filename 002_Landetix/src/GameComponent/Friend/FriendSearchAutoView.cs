@@ -103,7 +103,7 @@ namespace Landetix.GameComponent.Friend
 			base.PrepareOpen();
 			// The fade animations play only when moving between this view and the Search state;
 			// other moves show or hide the buttons at once.
-			if (this.friendWindow.IsPrevState(FriendWindowState.Search))
+			if (this.friendWindow.IsPrevState(FriendWindowState.SearchByID))
 			{
 				this.goToSearchByIDViewButtonAnimRoot.Show("ShowButtonFade", null);
 				this.goBackButtonAnimRoot.Show("ShowButtonFade", null);
@@ -119,7 +119,7 @@ namespace Landetix.GameComponent.Friend
 		protected override void PrepareClose()
 		{
 			base.PrepareClose();
-			if (this.friendWindow.IsCurrentState(FriendWindowState.Search))
+			if (this.friendWindow.IsCurrentState(FriendWindowState.SearchByID))
 			{
 				this.goToSearchByIDViewButtonAnimRoot.Hide("HideButtonFade", null);
 				this.goBackButtonAnimRoot.Hide("HideButtonFade", null);

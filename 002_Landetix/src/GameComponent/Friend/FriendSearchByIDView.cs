@@ -8,6 +8,7 @@ using Landetix.Model.Friend;
 using System;
 using System.Collections;
 using UnityEngine;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.Friend
 {
@@ -101,7 +102,7 @@ namespace Landetix.GameComponent.Friend
 		{
 			base.PrepareOpen();
 
-			if (friendWindow.IsPrevState(FriendWindowState.SwitchingToSearchByID))
+			if (friendWindow.IsPrevState(FriendWindowState.SearchAuto))
 			{
 				goToSearchAutoButtonAnimRoot.Show("ShowButtonFade");
 				goBackButtonAnimRoot.Show("ShowButtonFade");
@@ -121,7 +122,7 @@ namespace Landetix.GameComponent.Friend
 			base.PrepareClose();
 
 
-			if (friendWindow.IsCurrentState(FriendWindowState.SwitchingToSearchByID))
+			if (friendWindow.IsCurrentState(FriendWindowState.SearchAuto))
 			{
 				goToSearchAutoButtonAnimRoot.Hide("HideButtonFade");
 				goBackButtonAnimRoot.Hide("HideButtonFade");

@@ -6,6 +6,7 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Animation;
 using Landetix.Model.Friend;
 using UnityEngine;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.Friend
 {

@@ -36,7 +36,7 @@ namespace Landetix.GameComponent.Friend
             friendListCell = friendCellGo.GetComponent<FriendListCell>();
             friendListCell.Initialize(
                 Singleton<CachedResourceManager>.Instance.ResourceCache,
-                new FrienedCharacterCellModel(friendCharacterModel, FriendRelation.Outgoing),
+                new FrienedCharacterCellModel(friendCharacterModel, FriendRelation.RequestSent),
                 currentTime,
                 null,
                 true,

@@ -346,7 +346,7 @@ namespace Landetix.GameComponent.Friend
 					{
 						if (searchedPlayerDaoEntry.ID != myID)
 						{
-							Model.Friend.FriendRelation relation = (!searchedPlayerDaoEntry.IsFriend) ? Model.Friend.FriendRelation.Kokuhaku : Model.Friend.FriendRelation.Friend;
+							Model.Friend.FriendRelation relation = (!searchedPlayerDaoEntry.IsFriend) ? Model.Friend.FriendRelation.Unrelated : Model.Friend.FriendRelation.Friend;
 							this.parent.NonFriendModels.Add(searchedPlayerBuilder.BuildBySearchedPlayerInfo(searchedPlayerDaoEntry.ID, searchedPlayerDaoEntry.SearchedPlayerInfo, searchedPlayerDaoEntry.UpdatedAt, relation));
 							num2++;
 							if (num2 >= num)
@@ -397,7 +397,7 @@ namespace Landetix.GameComponent.Friend
 					{
 						characterTypeID = characterBuilder.BuildByCharacterID(dummy.CharacterID).CharacterTypeID;
 					}
-					Model.Friend.SearchedPlayerModel item = new Model.Friend.SearchedPlayerModel((uint)SakashoLoginSetting.PlayerId, userModel.Name, (uint)userModel.Rank, userModel.FavoriteClanID, dummy.CharacterID, dummy.CharacterExp, dummy.CharacterLuck, dummy.CharacterLimitBreakLevel, characterTypeID, dummy.CharacterMaturedCharacterTypeIDs, dummy.InheritedTraits, dummy.CharacterRarity, principalLength, Model.Friend.FriendRelation.Kokuhaku);
+					Model.Friend.SearchedPlayerModel item = new Model.Friend.SearchedPlayerModel((uint)SakashoLoginSetting.PlayerId, userModel.Name, (uint)userModel.Rank, userModel.FavoriteClanID, dummy.CharacterID, dummy.CharacterExp, dummy.CharacterLuck, dummy.CharacterLimitBreakLevel, characterTypeID, dummy.CharacterMaturedCharacterTypeIDs, dummy.InheritedTraits, dummy.CharacterRarity, principalLength, Model.Friend.FriendRelation.Unrelated);
 					list.Add(item);
 				}
 				return list;

@@ -4,38 +4,84 @@ using UnityEngine;
 namespace Landetix.GameComponent.Gacha
 {
 	/// <summary>
-	/// Plays the simple in/out moves of a gacha UI part. forward plays toward the shown state
-	/// (shownAlpha, shownPosition), backward toward the hidden one; onFinished runs when the move
-	/// ends.
+	/// Plays the simple moves of a gacha UI part between its initial and its destination state
+	/// (position, alpha, rotation): forward moves toward the destination, backward back toward the
+	/// initial state; onFinished runs when the move ends. Initialize takes the part's state at
+	/// that time as its initial state.
 	/// </summary>
 	public class AnimationObject : MonoBehaviour
 	{
 		[SerializeField]
-		private float shownAlpha = 1f;
+		private Vector3 initPos;
 
 		[SerializeField]
-		private float hiddenAlpha = 0f;
+		private Vector3 destPos;
 
 		[SerializeField]
-		private Vector3 shownPosition;
+		private float initAlpha = 0f;
 
 		[SerializeField]
-		private Vector3 hiddenPosition;
+		private float destAlpha = 1f;
+
+		[SerializeField]
+		private Vector3 initRotation;
+
+		[SerializeField]
+		private Vector3 destRotation;
+
+		public GameObject SelfObject { get { return gameObject; } }
+
+		public Vector3 InitPos { get { return initPos; } }
+
+		public Vector3 DestPos { get { return destPos; } }
+
+		public void Initialize()
+		{
+			initPos = transform.localPosition;
+			initRotation = transform.localEulerAngles;
+			UIRect rect = GetComponent<UIRect>();
+			if (rect != null)
+			{
+				initAlpha = rect.alpha;
+			}
+		}
+
+		public void ForceSetAlpha(bool forward)
+		{
+			UIRect rect = GetComponent<UIRect>();
+			if (rect != null)
+			{
+				rect.alpha = forward ? destAlpha : initAlpha;
+			}
+		}
 
 		public void TweenAlpha(Action onFinished, bool forward, float duration)
 		{
-			global::TweenAlpha tween = global::TweenAlpha.Begin(gameObject, duration, forward ? shownAlpha : hiddenAlpha);
+			global::TweenAlpha tween = global::TweenAlpha.Begin(gameObject, duration, forward ? destAlpha : initAlpha);
+			SetOnFinished(tween, onFinished);
+		}
+
+		public void TweenRotation(Action onFinished, bool forward, float duration)
+		{
+			global::TweenRotation tween = UITweener.Begin<global::TweenRotation>(gameObject, duration);
+			tween.from = transform.localEulerAngles;
+			tween.to = forward ? destRotation : initRotation;
+			SetOnFinished(tween, onFinished);
+		}
+
+		public void SpringPosition(Action onFinished, bool forward, float strength)
+		{
+			global::SpringPosition spring = global::SpringPosition.Begin(gameObject, forward ? destPos : initPos, strength);
+			spring.onFinished = onFinished == null ? null : new global::SpringPosition.OnFinished(() => onFinished());
+		}
+
+		private static void SetOnFinished(UITweener tween, Action onFinished)
+		{
 			tween.onFinished.Clear();
 			if (onFinished != null)
 			{
 				EventDelegate.Add(tween.onFinished, new EventDelegate(() => onFinished()), true);
 			}
-		}
-
-		public void SpringPosition(Action onFinished, bool forward, float strength)
-		{
-			global::SpringPosition spring = global::SpringPosition.Begin(gameObject, forward ? shownPosition : hiddenPosition, strength);
-			spring.onFinished = onFinished == null ? null : new global::SpringPosition.OnFinished(() => onFinished());
 		}
 	}
 }

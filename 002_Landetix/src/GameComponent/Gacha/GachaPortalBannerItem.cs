@@ -12,6 +12,7 @@ using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
 using Landetix.Model.SceneParameter;
 using UnityEngine;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.Gacha
 {
@@ -115,7 +116,7 @@ namespace Landetix.GameComponent.Gacha
 			//タイトル
 			switch( bannerMasterEntry.ProductType )
 			{
-			case ProductType.BoxGacha:
+			case ProductType.Box:
 				titleSprite.spriteName = boxGachaTitleSpriteName;
 				if (bannerMasterEntry.CurrencyType != CurrencyType.BoxGachaTicket) {
 					titleIconSprite.gameObject.SetActive(true);

@@ -175,7 +175,7 @@ namespace Landetix.GameComponent.Gacha
 
         public void UpdateTicketButtonInfo()
         {
-            if (PortalBannerEntry.CurrencyType != CurrencyType.GachaTicket && PortalBannerEntry.CurrencyType != CurrencyType.TimeLimitedGachaTicket)
+            if (PortalBannerEntry.CurrencyType != CurrencyType.Ticket && PortalBannerEntry.CurrencyType != CurrencyType.TimeLimitedTicket)
             {
                 return;
             }
@@ -197,14 +197,14 @@ namespace Landetix.GameComponent.Gacha
                     ticketGachaButton[buttonIndex].rarity.text = TeldaRel.Localize.Text.Get(ticketRarity < 5 ? "gacha.ticket_gacha_button_upper" : "gacha.ticket_gacha_button", rarity[ticketRarity - 1]);
                     // ガチャチケット情報
                     uint ticketCount = 0;
-                    if (PortalBannerEntry.CurrencyType == CurrencyType.GachaTicket)
+                    if (PortalBannerEntry.CurrencyType == CurrencyType.Ticket)
                     {
                         InventoryItemGachaTicket gachaTicket = InventoryModel.GachaTicket(ticketRarity);
                         ticketCount = gachaTicket.Count;
                         ticketGachaButton[buttonIndex].iconSprite.gameObject.SetActive(true);
                         ticketGachaButton[buttonIndex].iconSprite.spriteName = GachaUITools.TicketSpriteName(ticketRarity);
                     }
-                    else if (PortalBannerEntry.CurrencyType == CurrencyType.TimeLimitedGachaTicket)
+                    else if (PortalBannerEntry.CurrencyType == CurrencyType.TimeLimitedTicket)
                     {
                         ticketGachaButton[buttonIndex].iconTexture.gameObject.SetActive(true);
                         InventoryItemTimeLimitedGachaTicket limitedGachaTicket = InventoryModel.TimeLimitedGachaTicket(PortalBannerEntry.TicketGroupID, ticketRarity);
@@ -659,8 +659,8 @@ namespace Landetix.GameComponent.Gacha
                             break;
                     }
                     break;
-                case CurrencyType.GachaTicket:
-                case CurrencyType.TimeLimitedGachaTicket:
+                case CurrencyType.Ticket:
+                case CurrencyType.TimeLimitedTicket:
                 {
                     ticketGachaProductsEntries.Clear();
                     // The list is replaced and then sorted by label, so that the top, middle and

@@ -120,18 +120,18 @@ namespace Landetix.GameComponent.Gacha
         {
             // Gold and gem use a fixed sprite; ticket currencies need an icon chosen per product,
             // as a sprite or a masked texture.
-            if (portalBannerEntry.CurrencyType != CurrencyType.Gacha_Ticket &&
-                portalBannerEntry.CurrencyType != CurrencyType.Box_Gacha_Ticket &&
-                portalBannerEntry.CurrencyType != CurrencyType.Limited_Gacha_Ticket)
+            if (portalBannerEntry.CurrencyType != CurrencyType.Ticket &&
+                portalBannerEntry.CurrencyType != CurrencyType.BoxGachaTicket &&
+                portalBannerEntry.CurrencyType != CurrencyType.TimeLimitedTicket)
             {
                 currencyIconSprite.gameObject.SetActive(true);
                 currencyIconSprite.spriteName = GachaUITools.CurrencySpriteName(portalBannerEntry.CurrencyType);
             }
             else
             {
-                if(portalBannerEntry.ProductType == ProductType.Gacha)
+                if(portalBannerEntry.ProductType == ProductType.Normal)
                 {
-                    if (portalBannerEntry.CurrencyType != CurrencyType.Limited_Gacha_Ticket)
+                    if (portalBannerEntry.CurrencyType != CurrencyType.TimeLimitedTicket)
                     {
                         // Normal tickets pick a sprite by the rarity tied to this product label.
                         uint rarity = this.gachaModel.GetTicketRarityByProductLabel(productLabel);
@@ -181,14 +181,14 @@ namespace Landetix.GameComponent.Gacha
         {
             if (isEnoughCurrency)
             {
-                if (portalBannerEntry.ProductType == ProductType.Gacha)
+                if (portalBannerEntry.ProductType == ProductType.Normal)
                 {
                     title.text = TeldaRel.Localize.Text.Get(titleTextKey[(int)portalBannerEntry.CurrencyType]);
                 }
                 else if (portalBannerEntry.ProductType == ProductType.Box)
                 {
                     // Box products always use the box title, whatever currency the banner lists.
-                    title.text = TeldaRel.Localize.Text.Get(titleTextKey[(int)CurrencyType.Box_Gacha_Ticket]);
+                    title.text = TeldaRel.Localize.Text.Get(titleTextKey[(int)CurrencyType.BoxGachaTicket]);
                 }
             }
             else
@@ -215,21 +215,21 @@ namespace Landetix.GameComponent.Gacha
                 {
                     // For box products the second format argument becomes the box name and
                     // replaces the currency-based one.
-                    doublePointButtonText = TeldaRel.Localize.Text.Get(titleTextKey[(int)CurrencyType.Box_Gacha_Ticket]);
+                    doublePointButtonText = TeldaRel.Localize.Text.Get(titleTextKey[(int)CurrencyType.BoxGachaTicket]);
                 }
 
                 // The format arguments are, in order, the currency name, the draw name and the red
                 // count.
                 messageText = TeldaRel.Localize.Text.Get("gacha.do_gacha", currencyText, doublePointButtonText, times);
             }
-            else if (portalBannerEntry.ProductType == ProductType.Gacha)
+            else if (portalBannerEntry.ProductType == ProductType.Normal)
             {
                 messageText = TeldaRel.Localize.Text.Get(titleNotEnoughMsgTextKey[(int)portalBannerEntry.CurrencyType]);
             }
             else if (portalBannerEntry.ProductType == Dao.MasterData.ProductType.Box)
             {
                 // Box short-funds message gets the currency name as its format argument.
-                messageText = TeldaRel.Localize.Text.Get(titleNotEnoughMsgTextKey[(int)CurrencyType.Box_Gacha_Ticket], TeldaRel.Localize.Text.Get(currencyNameTextKey[(int)portalBannerEntry.CurrencyType]));
+                messageText = TeldaRel.Localize.Text.Get(titleNotEnoughMsgTextKey[(int)CurrencyType.BoxGachaTicket], TeldaRel.Localize.Text.Get(currencyNameTextKey[(int)portalBannerEntry.CurrencyType]));
             }
 
             message.text = messageText;
@@ -264,9 +264,9 @@ namespace Landetix.GameComponent.Gacha
                     lawButton.SetActive(true);
                     break;
                 case CurrencyType.Gold:
-                case CurrencyType.Gacha_Ticket:
-                case CurrencyType.Box_Gacha_Ticket:
-                case CurrencyType.Limited_Gacha_Ticket:
+                case CurrencyType.Ticket:
+                case CurrencyType.BoxGachaTicket:
+                case CurrencyType.TimeLimitedTicket:
                     if (isEnoughCurrency)
                     {
                         noButton.SetActive(true);
@@ -302,9 +302,9 @@ namespace Landetix.GameComponent.Gacha
                     InventoryItemGold ownGold = InventoryModel.Gold();
                     count = ownGold.Count;
                     break;
-                case CurrencyType.Gacha_Ticket:
+                case CurrencyType.Ticket:
                     // A Gacha_Ticket banner whose product type is not Gacha leaves the count at 0.
-                    if(portalBannerEntry.ProductType == ProductType.Gacha)
+                    if(portalBannerEntry.ProductType == ProductType.Normal)
                     {
                         InventoryItemGachaTicket ownTicket = gachaModel.GetTicketInventoryByProductLabel(productLabel);
                         if(ownTicket != null)
@@ -313,11 +313,11 @@ namespace Landetix.GameComponent.Gacha
                         }
                     }
                     break;
-                case CurrencyType.Box_Gacha_Ticket:
+                case CurrencyType.BoxGachaTicket:
                     InventoryItemBoxGachaTicket ownBoxTicket = InventoryModel.BoxGachaTicket();
                     count = ownBoxTicket.Count;
                     break;
-                case CurrencyType.Limited_Gacha_Ticket:
+                case CurrencyType.TimeLimitedTicket:
                     var ticketRarity = this.gachaModel.GetTicketRarityByProductLabel(productLabel);
                     var timeLimitedGachaTicket = InventoryModel.TimeLimitedGachaTicket(portalBannerEntry.TicketGroupID, ticketRarity);
                     count = timeLimitedGachaTicket.Count;
@@ -326,9 +326,9 @@ namespace Landetix.GameComponent.Gacha
                     break;
             }
 
-            if (portalBannerEntry.CurrencyType != CurrencyType.Gacha_Ticket && 
-                portalBannerEntry.CurrencyType != CurrencyType.Box_Gacha_Ticket &&
-                portalBannerEntry.CurrencyType != CurrencyType.Limited_Gacha_Ticket)
+            if (portalBannerEntry.CurrencyType != CurrencyType.Ticket && 
+                portalBannerEntry.CurrencyType != CurrencyType.BoxGachaTicket &&
+                portalBannerEntry.CurrencyType != CurrencyType.TimeLimitedTicket)
             {
                 // Gold and gem use the "quantity" wording, tickets use the "number.with_paper"
                 // wording.

@@ -94,13 +94,13 @@ namespace Landetix.GameComponent.Gacha
 			}
 			boxGachaTitle.SetActive(false);
 
-			if (PortalBannerEntry.ProductType == ProductType.Gacha)
+			if (PortalBannerEntry.ProductType == ProductType.Normal)
 			{
 				// The currency type's numeric value is used as an index into title, so the array
 				// order must follow the CurrencyType enum.
 				title[(int)PortalBannerEntry.CurrencyType].SetActive(true);
 			}
-			else if (PortalBannerEntry.ProductType == ProductType.BoxGacha)
+			else if (PortalBannerEntry.ProductType == ProductType.Box)
 			{
 				boxGachaTitle.SetActive(true);
 			}

@@ -149,11 +149,11 @@ namespace Landetix.GameComponent.Gacha
 				go.SetActive(false);
 			}
 
-			if (PortalBannerEntry.ProductType == ProductType.Gacha)
+			if (PortalBannerEntry.ProductType == ProductType.Normal)
 			{
 				SetNormalGachaButton();
 			}
-			else if (PortalBannerEntry.ProductType == ProductType.BoxGacha)
+			else if (PortalBannerEntry.ProductType == ProductType.Box)
 			{
 				SetBoxGachaButton();
 			}
@@ -433,7 +433,7 @@ namespace Landetix.GameComponent.Gacha
 			public override void Enter(GachaTopOtherObject owner)
 			{
 				owner.EnableAllButton(true);
-				if (owner.PortalBannerEntry.ProductType == ProductType.Gacha)
+				if (owner.PortalBannerEntry.ProductType == ProductType.Normal)
 				{
 					// The label and item set names are refreshed only for the Gacha product type.
 					// For a box lottery the previous values remain.

@@ -157,10 +157,10 @@ namespace Landetix.GameComponent.Gacha {
 				
 			}
 			
-			if (PortalBannerEntry.ProductType == ProductType.Gacha) {
+			if (PortalBannerEntry.ProductType == ProductType.Normal) {
 				possessionNumLabel.text = TeldaRel.Localize.Text.Get(currencyText, posessionNum);
 				
-			} else if (PortalBannerEntry.ProductType == ProductType.BoxGacha) {
+			} else if (PortalBannerEntry.ProductType == ProductType.Box) {
 				boxGachaPossessionNumLabel.text = TeldaRel.Localize.Text.Get(currencyText, posessionNum);
 				
 			}
@@ -186,7 +186,7 @@ namespace Landetix.GameComponent.Gacha {
 			public override void Enter(GachaTopPossession owner) {
 
 				// Limit Gacha -> hide
-				if (owner.PortalBannerEntry.ProductType == ProductType.Gacha) {
+				if (owner.PortalBannerEntry.ProductType == ProductType.Normal) {
 					if (owner.PortalBannerEntry.CurrencyType == CurrencyType.ConvertedPaidGem || owner.PortalBannerEntry.CurrencyType == CurrencyType.Ticket) {
 						owner.anchorWidget.alpha = 0f;
 						owner.ChangeState(State.Wait);
@@ -201,10 +201,10 @@ namespace Landetix.GameComponent.Gacha {
 				owner.EnableAllButton(true);
 
 
-				if (owner.PortalBannerEntry.ProductType == ProductType.Gacha) {
+				if (owner.PortalBannerEntry.ProductType == ProductType.Normal) {
 					SetNormalGachaContent(owner);
 
-				} else if (owner.PortalBannerEntry.ProductType == ProductType.BoxGacha) {
+				} else if (owner.PortalBannerEntry.ProductType == ProductType.Box) {
 					SetBoxGachaContent(owner);
 				}
 

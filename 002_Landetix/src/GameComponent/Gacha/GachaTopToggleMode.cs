@@ -127,7 +127,7 @@ namespace Landetix.GameComponent.Gacha {
 
 			
 			// 回数限定ならtextureで表示
-			if (nextPortalEntry.ProductType == ProductType.Gacha) {
+			if (nextPortalEntry.ProductType == ProductType.Normal) {
 				
 				// Time-limited ticket banners show the icon of the ticket at the highest rarity
 				// the product offers, as a masked texture, instead of an atlas sprite.
@@ -150,7 +150,7 @@ namespace Landetix.GameComponent.Gacha {
 					modeTexture.material.SetTexture("_MaskTex", CachedResourceManager.Instance.ResourceCache.GetResource<Texture>(tlTicketData.IconImageMaskPath));
 				}
 				
-			} else if (nextPortalEntry.ProductType == ProductType.BoxGacha) {
+			} else if (nextPortalEntry.ProductType == ProductType.Box) {
 
 				if (nextPortalEntry.CurrencyType != CurrencyType.BoxGachaTicket) {
 					modeSprite.gameObject.SetActive(true);

@@ -364,7 +364,7 @@ namespace Landetix.GameComponent.Character.Controller
                 var buttonController = button.GetComponentInChildren<CharacterTypeButtonController>();
                 buttonController.ViewModel = characterTypeViewModel;
             }
-            else if (this.baseCharacterViewModel.BaseCharacterCharacterTypeViewType == BaseCharacterCharacterTypeViewType.Header && this.baseCharacterViewModel != null && this.baseCharacterViewModel.CharacterTypeModel != null)
+            else if (this.baseCharacterViewModel.BaseCharacterCharacterTypeViewType == BaseCharacterCharacterTypeViewType.Simple && this.baseCharacterViewModel != null && this.baseCharacterViewModel.CharacterTypeModel != null)
             {
                 this.characterTypeController.ViewModel = new CharacterTypeViewModel(this.baseCharacterViewModel.CharacterTypeModel);
             }

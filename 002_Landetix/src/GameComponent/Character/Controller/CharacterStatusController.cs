@@ -1,6 +1,5 @@
 namespace Landetix.GameComponent.Character.Controller {
   using Model.Character;
-  using Model.Character.Parameter;
   using Landetix.Library;
   using System;
   using System.Collections;

@@ -5,7 +5,6 @@ namespace Landetix.GameComponent.CharacterEvolution.Controller
     using Landetix.GameComponent.Character.Controller;
     using Landetix.Model.Character;
     using Landetix.Model.Character.Evolution;
-    using Types;
     using UnityEngine;
     using Landetix.Library.Resource;
 

@@ -154,7 +154,7 @@ namespace Landetix.GameComponent.Deck.Controller {
             // All character initialisers and the badge initialiser run in parallel, so the whole
             // unit is ready only when this yield finishes. Callers must wait on the returned
             // enumerator before using the controllers.
-            yield return StartCoroutine(coroutines.GetParallelized());
+            yield return StartCoroutine(Enumerator.GetParallelized(coroutines));
         }
 
         /// <summary>

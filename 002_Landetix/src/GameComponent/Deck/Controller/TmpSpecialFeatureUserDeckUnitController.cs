@@ -199,7 +199,7 @@ namespace Landetix.GameComponent.Deck.Controller {
             // The badge is optional, and when it is present it receives the same maxCost and
             // maxRarityCost that are stored on this component.
             if (this.deckSpriteBadgeController != null) {
-                coroutines.Add(this.deckSpriteBadgeController.GetInitializer(resourceCache, DeckUnitViewModel.DeckUnitModel, maxCost, detailLabelTimer, maxRarityCost: maxRarityCost));
+                coroutines.Add(this.deckSpriteBadgeController.GetInitializer(resourceCache, DeckUnitViewModel.DeckUnitModel, maxCost, detailLabelTimer, maxRarityCost));
             }
             // Slot initializers and the badge initializer run in parallel, and this coroutine only
             // finishes once all of them have been resumed through Enumerator.GetParallelized.
