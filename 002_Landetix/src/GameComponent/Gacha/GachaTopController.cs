@@ -297,7 +297,7 @@ public class GachaTopController : GachaStateMachineObjectBase<GachaTopController
 						inventoryItemGold.PurchaseGacha ( productID, (int)owner.purchaseTimes, OnCommunicationSuccess, OnCommunicationError );
 					}
 					break;
-				case CurrencyType.GoldOrTicket:
+				case CurrencyType.Ticket:
 					// ゴールドか、チケットを使用する場合
 					ProductLabel ticketProductLabel = owner.gachaModel.GetProductLabelBySakashoProductLabel( owner.sakashoProductLabelForPurchase );
 					InventoryItemGachaTicket inventoryItemGachaTicket = owner.gachaModel.GetTicketInventoryByProductLabel ( ticketProductLabel );
@@ -314,7 +314,7 @@ public class GachaTopController : GachaStateMachineObjectBase<GachaTopController
 					inventoryItemBoxGachaTicket.PurchaseGacha ( productID, (int)owner.purchaseTimes, OnCommunicationSuccess, OnCommunicationError );
 					break;
 					
-				case CurrencyType.LimitedGachaTicket:
+				case CurrencyType.TimeLimitedTicket:
 					// 期間限定ガチャ券
 					ProductLabel productLabelForLimitedGacha = owner.gachaModel.GetProductLabelBySakashoProductLabel( owner.sakashoProductLabelForPurchase );
 					// Limited tickets are chosen by the banner's TicketGroupID together with the
@@ -589,8 +589,8 @@ public class GachaTopController : GachaStateMachineObjectBase<GachaTopController
 				ProductLabel? productLabel;
 				// Ticket-based banners resolve the label straight from the purchase label. Other
 				// banners rebuild it from the banner class and the gacha type.
-				if (owner.currentPortalBannerEntry.CurrencyType == CurrencyType.GoldOrTicket || 
-					owner.currentPortalBannerEntry.CurrencyType == CurrencyType.LimitedGachaTicket) {
+				if (owner.currentPortalBannerEntry.CurrencyType == CurrencyType.Ticket || 
+					owner.currentPortalBannerEntry.CurrencyType == CurrencyType.TimeLimitedTicket) {
 					productLabel = owner.gachaModel.GetProductLabel( owner.sakashoProductLabelForPurchase );
 				}
 				else {
