@@ -1,6 +1,7 @@
 using UnityEngine;
 using Landetix.GameComponent.Common.ImageEffect;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.ImageEffect;
 
 namespace Landetix.GameComponent.Battle
 {
