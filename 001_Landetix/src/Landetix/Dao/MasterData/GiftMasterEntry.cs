@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public GiftMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int GiftSettings { get; private set; }
+		public Dictionary<string, object> GiftSettings { get; private set; }
 
 		public uint ItemID { get; private set; }
 
@@ -22,7 +22,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			GiftSettings = Convert.ToInt32(dict["gift_settings"]);
+			GiftSettings = dict["gift_settings"] as Dictionary<string, object> ?? MiniJSON.Json.Deserialize(Convert.ToString(dict["gift_settings"])) as Dictionary<string, object>;
 			ItemID = Convert.ToUInt32(dict["item_id"]);
 			ItemTypeID = Convert.ToString(dict["item_type_id"]);
 		}
