@@ -13,7 +13,7 @@ namespace Landetix.Dao.ImmutableDao
 
 		public RmcDeterminationRivalSpotParamDataEntry(IDictionary dict) : base(dict) {}
 
-		public int Spot { get; private set; }
+		public uint Spot { get; private set; }
 
 		public int Weight { get; private set; }
 
@@ -23,7 +23,7 @@ namespace Landetix.Dao.ImmutableDao
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			Position = Convert.ToUInt32(dict["position"]);
-			Spot = Convert.ToInt32(dict["spot"]);
+			Spot = Convert.ToUInt32(dict["spot"]);
 			Weight = Convert.ToInt32(dict["weight"]);
 		}
 	}

@@ -17,7 +17,7 @@ namespace Landetix.Dao.ImmutableDao
 
 		public float Min { get; private set; }
 
-		public int Spot { get; private set; }
+		public uint Spot { get; private set; }
 
 		public uint Grade { get; private set; }
 
@@ -27,7 +27,7 @@ namespace Landetix.Dao.ImmutableDao
 			Grade = Convert.ToUInt32(dict["grade"]);
 			Max = Convert.ToSingle(dict["max"]);
 			Min = Convert.ToSingle(dict["min"]);
-			Spot = Convert.ToInt32(dict["spot"]);
+			Spot = Convert.ToUInt32(dict["spot"]);
 		}
 	}
 }

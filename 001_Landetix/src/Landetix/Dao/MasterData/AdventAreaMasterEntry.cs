@@ -25,7 +25,7 @@ namespace Landetix.Dao.MasterData
 
 		public int CutSceneID { get; private set; }
 
-		public int EventGiftID { get; private set; }
+		public uint EventGiftID { get; private set; }
 
 		public string EventText { get; private set; }
 
@@ -54,7 +54,7 @@ namespace Landetix.Dao.MasterData
 			CharacterID = Convert.ToInt32(dict["character_id"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
-			EventGiftID = Convert.ToInt32(dict["event_gift_id"]);
+			EventGiftID = Convert.ToUInt32(dict["event_gift_id"]);
 			EventText = Convert.ToString(dict["event_text"]);
 			EventTitle = Convert.ToString(dict["event_title"]);
 			EventType = Convert.ToInt32(dict["event_type"]);

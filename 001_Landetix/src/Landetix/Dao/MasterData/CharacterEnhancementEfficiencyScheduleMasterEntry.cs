@@ -21,15 +21,15 @@ namespace Landetix.Dao.MasterData
 
 		public int Type1Efficiency { get; private set; }
 
-		public int Type1Weight { get; private set; }
+		public uint Type1Weight { get; private set; }
 
 		public int Type2Efficiency { get; private set; }
 
-		public int Type2Weight { get; private set; }
+		public uint Type2Weight { get; private set; }
 
 		public int Type3Efficiency { get; private set; }
 
-		public int Type3Weight { get; private set; }
+		public uint Type3Weight { get; private set; }
 
 		public long StartAt { get; private set; }
 
@@ -44,11 +44,11 @@ namespace Landetix.Dao.MasterData
 			Notification = Convert.ToBoolean(dict["notification"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
 			Type1Efficiency = Convert.ToInt32(dict["type1_efficiency"]);
-			Type1Weight = Convert.ToInt32(dict["type1_weight"]);
+			Type1Weight = Convert.ToUInt32(dict["type1_weight"]);
 			Type2Efficiency = Convert.ToInt32(dict["type2_efficiency"]);
-			Type2Weight = Convert.ToInt32(dict["type2_weight"]);
+			Type2Weight = Convert.ToUInt32(dict["type2_weight"]);
 			Type3Efficiency = Convert.ToInt32(dict["type3_efficiency"]);
-			Type3Weight = Convert.ToInt32(dict["type3_weight"]);
+			Type3Weight = Convert.ToUInt32(dict["type3_weight"]);
 		}
 	}
 }

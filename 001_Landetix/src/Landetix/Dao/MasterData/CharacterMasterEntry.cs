@@ -49,7 +49,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint EnhancementMaturity { get; private set; }
 
-		public int EnhancementType { get; private set; }
+		public uint EnhancementType { get; private set; }
 
 		public int EnhancementWisdomPMax { get; private set; }
 
@@ -112,7 +112,7 @@ namespace Landetix.Dao.MasterData
 			EnhancementLevelMin = Convert.ToUInt32(dict["enhancement_level_min"]);
 			EnhancementLifePMax = Convert.ToInt32(dict["enhancement_life_p_max"]);
 			EnhancementMaturity = Convert.ToUInt32(dict["enhancement_maturity"]);
-			EnhancementType = Convert.ToInt32(dict["enhancement_type"]);
+			EnhancementType = Convert.ToUInt32(dict["enhancement_type"]);
 			EnhancementWisdomPMax = Convert.ToInt32(dict["enhancement_wisdom_p_max"]);
 			ExpByLevelMax = Convert.ToInt32(dict["exp_by_level_max"]);
 			ExpByLevelMin = Convert.ToInt32(dict["exp_by_level_min"]);

@@ -48,7 +48,7 @@ namespace Landetix.Dao.MasterData
 		public class MaturedEffect
 		{
 			public uint TypeID { get; set; }
-			public int Value { get; set; }
+			public uint Value { get; set; }
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Landetix.Dao.MasterData
 
 		public string Name { get; private set; }
 
-		public int TargetBelongingTo { get; private set; }
+		public uint TargetBelongingTo { get; private set; }
 
 		public int TargetJobID { get; private set; }
 
@@ -45,7 +45,7 @@ namespace Landetix.Dao.MasterData
 			DefUp = Convert.ToUInt32(dict["def_up"]);
 			Description = Convert.ToString(dict["description"]);
 			Name = Convert.ToString(dict["name"]);
-			TargetBelongingTo = Convert.ToInt32(dict["target_belonging_to"]);
+			TargetBelongingTo = Convert.ToUInt32(dict["target_belonging_to"]);
 			TargetJobID = Convert.ToInt32(dict["target_job_id"]);
 			WisUp = Convert.ToUInt32(dict["wis_up"]);
 		}

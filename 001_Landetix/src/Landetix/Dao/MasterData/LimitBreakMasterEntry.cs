@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public LimitBreakMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int ExpByLimitBreakLevelMax { get; private set; }
+		public uint ExpByLimitBreakLevelMax { get; private set; }
 
 		public int ExpByLimitBreakLevelMin { get; private set; }
 
@@ -35,7 +35,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			FromCharacterID = Convert.ToUInt32(dict["from_character_id"]);
-			ExpByLimitBreakLevelMax = Convert.ToInt32(dict["exp_by_limit_break_level_max"]);
+			ExpByLimitBreakLevelMax = Convert.ToUInt32(dict["exp_by_limit_break_level_max"]);
 			ExpByLimitBreakLevelMin = Convert.ToInt32(dict["exp_by_limit_break_level_min"]);
 			LimitBreakAttackPMax = Convert.ToInt32(dict["limit_break_attack_p_max"]);
 			LimitBreakDefensePMax = Convert.ToInt32(dict["limit_break_defense_p_max"]);

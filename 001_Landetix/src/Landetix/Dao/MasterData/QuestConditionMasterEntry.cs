@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public QuestConditionMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int ConditionType { get; private set; }
+		public uint ConditionType { get; private set; }
 
 		public uint TargetID { get; private set; }
 
@@ -25,7 +25,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			QuestID = Convert.ToUInt32(dict["quest_id"]);
-			ConditionType = Convert.ToInt32(dict["condition_type"]);
+			ConditionType = Convert.ToUInt32(dict["condition_type"]);
 			TargetID = Convert.ToUInt32(dict["target_id"]);
 			TargetValue = Convert.ToUInt32(dict["target_value"]);
 		}

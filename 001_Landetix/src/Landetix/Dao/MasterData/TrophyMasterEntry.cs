@@ -17,7 +17,7 @@ namespace Landetix.Dao.MasterData
 
 		public int EventID { get; private set; }
 
-		public int EventScheme { get; private set; }
+		public uint EventScheme { get; private set; }
 
 		public int Image { get; private set; }
 
@@ -32,7 +32,7 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			Evaluation = Convert.ToInt32(dict["evaluation"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
-			EventScheme = Convert.ToInt32(dict["event_scheme"]);
+			EventScheme = Convert.ToUInt32(dict["event_scheme"]);
 			Image = Convert.ToInt32(dict["image"]);
 			Month = Convert.ToInt32(dict["month"]);
 			TrophyType = Convert.ToInt32(dict["trophy_type"]);
