@@ -8,6 +8,9 @@ using Landetix.Model.DeckOrganize;
 using Landetix.Model.Friend;
 using Landetix.Model.Level;
 using Landetix.Model.Character;
+using Landetix.Model.Character.Enhancement;
+using Landetix.Dao.MasterData;
+using TeldaRel.Transaction;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Friend;
 using Xunit;
@@ -153,6 +156,33 @@ namespace Landetix.Tests
             friends.Sort(comparer.GetComparer(FriendSortType.Rank, Order.Desc));
 
             Assert.Equal(new uint[] { 2, 3, 1 }, friends.ConvertAll(f => ((FriendListGridContent)f).FriendCellModel.ID));
+        }
+
+        [Fact]
+        public void EnhancementRollsOnTheScheduleOfNowAndAMaturePhaseIsAPlainSuccess()
+        {
+            long now = DateUtil.UnixTime() / 1000;
+            var schedules = new CharacterEnhancementEfficiencyScheduleMaster(new ArrayList
+            {
+                new Hashtable { { "id", 1 }, { "start_at", now - 10 }, { "end_at", now + 10 }, { "opened_at", 0 }, { "closed_at", 0 },
+                    { "notification", true }, { "type1_efficiency", 1 }, { "type1_weight", 0 }, { "type2_efficiency", 2 },
+                    { "type2_weight", 0 }, { "type3_efficiency", 3 }, { "type3_weight", 5 } },
+            });
+            HeapManager.Add(schedules.DictionaryKey, schedules);
+            try
+            {
+                CharacterEnhancementEfficiencyScheduleModel model = new CharacterEnhancementEfficiencyScheduleBuilder().BuildDefault();
+                model.Initialize();
+
+                Assert.True(model.Notification);
+                Assert.Equal(EnhancementEfficiency.EfficiencyType.UltraSuccess, model.GetEfficiency(false).type);
+                Assert.Equal(3f, model.GetEfficiency(false).efficiency);
+                Assert.Equal(EnhancementEfficiency.EfficiencyType.Success, model.GetEfficiency(true).type);
+            }
+            finally
+            {
+                HeapManager.Remove(schedules.DictionaryKey);
+            }
         }
     }
 }
