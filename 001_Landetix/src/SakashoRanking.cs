@@ -10,8 +10,8 @@ public class SakashoRanking : SakashoAPIBase
 	private static extern int SakashoRankingGetRanksAroundSelf(int callbackId, string json);
 
 	/// <summary>
-	/// Gets the "ranks" of the ranking from the from-th before this player to the to-th after it
-	/// (type 0: among all players), this player's first when it has a score.
+	/// Gets the "ranks" of the ranking around this player: from players before it to "to" after it,
+	/// among all players (type 0) or its friends.
 	/// </summary>
 	public static SakashoAPICallContext GetRanksAroundSelf(uint rankingId, int type, int from, int to, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
 	{

@@ -92,6 +92,14 @@ internal sealed class ServerState
                 ["statuses"] = new JsonArray(LoginBonusIds(r).Select(id => (JsonNode)LoginBonusStatus(id).DeepClone()).ToArray()),
             },
             ["SakashoLoginBonusIncrementLoginCount"] = IncrementLoginCount,
+            ["SakashoLoginBonusGetLoginBonusRecord"] = r =>
+            {
+                int id = (int?)r["loginBonusId"] ?? throw new ServerError(400, 0, "loginBonusId is required");
+                var bonus = (OpenLoginBonuses().FirstOrDefault(b => (int)b["id"] == id) ?? throw new ServerError(404, 0, "no open login bonus " + id)).DeepClone().AsObject();
+                var prizes = (bonus["prizes"] as JsonArray ?? new JsonArray()).ToList();
+                bonus["prizes"] = new JsonArray(((bool?)r["withPrizes"] ?? false ? Page(prizes, r) : new List<JsonNode>()).Select(p => p.DeepClone()).ToArray());
+                return new JsonObject { ["login_bonus"] = bonus };
+            },
             ["SakashoItemSetGetItemSetRecord"] = r => new JsonObject
             {
                 ["items"] = (Sakasho("itemSets")[(string)r["itemSetName"] ?? ""] ?? throw new ServerError(404, 0, "no item set " + r["itemSetName"])).DeepClone(),

@@ -5,8 +5,8 @@ namespace Landetix.TransactionObject
 {
 	/// <summary>
 	/// Checks texts the player wrote (by field name) against the server's word list. A text that
-	/// must be corrected ends the transaction with ErrorValidationCorrectionRequired in ErrorObj,
-	/// and the refusal is swallowed.
+	/// must be corrected ends the transaction with ErrorValidationCorrectionRequired in ErrorObj
+	/// and calls onRefused.
 	/// </summary>
 	public class SakashoValidate : SakashoTransactionObject
 	{
@@ -39,6 +39,15 @@ namespace Landetix.TransactionObject
 			if (onRefused != null)
 			{
 				onRefused();
+			}
+		}
+
+		/// <summary> A refusal that no swallow dialog took still reaches onRefused. </summary>
+		protected override void OnError()
+		{
+			if (ErrorObj != null && ErrorObj.ErrorId == SakashoErrorId.ErrorValidationCorrectionRequired)
+			{
+				OnSwallow();
 			}
 		}
 	}

@@ -67,6 +67,15 @@ namespace TeldaRel.Transaction
 
         public SakashoApiCode ApiCode { get; protected set; }
 
+        /// <summary>
+        /// True for a notice rather than a fault: the information a hidden command asks for, told
+        /// to the player the way an error is.
+        /// </summary>
+        public bool IsInformation
+        {
+            get { return this.TransactionErrorType == TransactionErrorType.HiddenCommand || this.TransactionErrorType == TransactionErrorType.IN_RESPONSE_HIDDEN_INFO; }
+        }
+
         /// <summary> The server's error code, its number as text; null for the game's own errors. </summary>
         public string ErrorCode { get; protected set; }
 
