@@ -123,6 +123,7 @@ internal sealed class ServerState
                 }).ToArray()),
             },
             ["SakashoValidationValidate"] = Validate,
+            ["SakashoWebViewGetURL"] = WebPageURL,
             // No API posts a score to this server, so every ranking is empty.
             ["SakashoRankingGetRanksAroundSelf"] = r => new JsonObject { ["ranks"] = new JsonArray() },
             ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
@@ -162,7 +163,7 @@ internal sealed class ServerState
     {
         "SakashoPlayerCreatePlayer", "SakashoPlayerGetPlayerStatus", "SakashoMasterGetMasters", "SakashoOpinionGetOpinionCategories",
         "SakashoInformationGetInformation", "SakashoInformationGetInformationRecord", "SakashoInformationGetInformationRecords",
-        "SakashoFacebookCreatePlayerFromFacebookToken", "SakashoTwitterCreatePlayerFromTwitter",
+        "SakashoFacebookCreatePlayerFromFacebookToken", "SakashoTwitterCreatePlayerFromTwitter", "SakashoWebViewGetURL",
     };
 
     /// <summary>
@@ -178,6 +179,22 @@ internal sealed class ServerState
         if (refused.Count > 0)
             throw new ServerError(400, 200, "to be corrected: " + string.Join(", ", refused));
         return new JsonObject();
+    }
+
+    /// <summary>
+    /// The address of one of the server's web pages, under SAKASHO_WEB_ENDPOINT (default this
+    /// machine), with the player, a one-time token and the page's parameters in its query.
+    /// </summary>
+    private JsonObject WebPageURL(JsonObject request)
+    {
+        string page = (string)request["page"];
+        if (string.IsNullOrEmpty(page))
+            throw new ServerError(400, 0, "page is required");
+        string endpoint = Environment.GetEnvironmentVariable("SAKASHO_WEB_ENDPOINT") ?? "http://localhost:8081";
+        var query = new List<string> { "player_id=" + playerId, "token=" + Guid.NewGuid().ToString("N") };
+        foreach (var parameter in request["parameters"] as JsonObject ?? new JsonObject())
+            query.Add(Uri.EscapeDataString(parameter.Key) + "=" + Uri.EscapeDataString(parameter.Value?.ToString() ?? ""));
+        return new JsonObject { ["url"] = endpoint.TrimEnd('/') + "/" + Uri.EscapeDataString(page) + "?" + string.Join("&", query) };
     }
 
     private static JsonObject VerifyFacebookToken(JsonObject request) =>
