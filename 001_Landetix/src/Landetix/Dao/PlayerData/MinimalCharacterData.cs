@@ -8,7 +8,7 @@ namespace Landetix.Dao.PlayerData
 	public class MinimalCharacterData
 	{
 		public MinimalCharacterData(uint characterID, uint characterExp, uint characterLuck, uint characterLimitBreakLevel,
-			uint characterCurrentCharacterTypeID, IList<uint> characterMaturedCharacterTypeIDs, Dictionary<uint, uint?> inheritedTraits)
+			uint characterCurrentCharacterTypeID, IList<uint> characterMaturedCharacterTypeIDs, IDictionary<uint, uint> inheritedTraits)
 		{
 			CharacterID = characterID;
 			CharacterExp = characterExp;
@@ -31,6 +31,6 @@ namespace Landetix.Dao.PlayerData
 
 		public IList<uint> CharacterMaturedCharacterTypeIDs { get; private set; }
 
-		public Dictionary<uint, uint?> InheritedTraits { get; private set; }
+		public IDictionary<uint, uint> InheritedTraits { get; private set; }
 	}
 }
