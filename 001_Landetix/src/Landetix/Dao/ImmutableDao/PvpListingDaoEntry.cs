@@ -13,29 +13,63 @@ namespace Landetix.Dao.ImmutableDao
 
 		public PvpListingDaoEntry(IDictionary dict) : base(dict) {}
 
-		public int OpponentBattleGaugeWeights { get; private set; }
+		/// <summary> The skill gauge weights of the opponents' side. </summary>
+		public List<BattleGaugeWeightData> OpponentBattleGaugeWeights { get; private set; }
 
-		public int Opponents { get; private set; }
+		public List<OpponentData> Opponents { get; private set; }
 
-		public int OwnerBattleGaugeWeights { get; private set; }
+		/// <summary> The skill gauge weights of the player's own side. </summary>
+		public List<BattleGaugeWeightData> OwnerBattleGaugeWeights { get; private set; }
 
-		public int OwnerRating { get; private set; }
+		/// <summary> The player's own ratings. </summary>
+		public OpponentData OwnerRating { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			OpponentBattleGaugeWeights = Convert.ToInt32(dict["opponent_battle_gauge_weights"]);
-			Opponents = Convert.ToInt32(dict["opponents"]);
-			OwnerBattleGaugeWeights = Convert.ToInt32(dict["owner_battle_gauge_weights"]);
-			OwnerRating = Convert.ToInt32(dict["owner_rating"]);
+			OpponentBattleGaugeWeights = Rows(dict["opponent_battle_gauge_weights"]).ConvertAll(row => new BattleGaugeWeightData(row));
+			Opponents = Rows(dict["opponents"]).ConvertAll(row => new OpponentData(row));
+			OwnerBattleGaugeWeights = Rows(dict["owner_battle_gauge_weights"]).ConvertAll(row => new BattleGaugeWeightData(row));
+			OwnerRating = new OpponentData((dict["owner_rating"] as IDictionary) ?? new Hashtable());
 		}
-	
+
+		private static List<IDictionary> Rows(object list)
+		{
+			List<IDictionary> rows = new List<IDictionary>();
+			foreach (object row in (list as IList) ?? new object[0])
+			{
+				rows.Add((IDictionary)row);
+			}
+			return rows;
+		}
+
 		public class OpponentData
 		{
+			public OpponentData(IDictionary dict)
+			{
+				InternalRating = Convert.ToInt32(dict["internal_rating"]);
+				PlayerID = Convert.ToUInt32(dict["player_id"]);
+				Rating = Convert.ToInt32(dict["rating"]);
+				RatingGrade = Convert.ToString(dict["rating_grade"]);
+			}
+
 			public int InternalRating { get; set; }
 			public uint PlayerID { get; set; }
 			public int Rating { get; set; }
-			public int RatingGrade { get; set; }
+			public string RatingGrade { get; set; }
+		}
+
+		/// <summary> How much one skill gauge level weighs in a battle. </summary>
+		public class BattleGaugeWeightData
+		{
+			public BattleGaugeWeightData(IDictionary dict)
+			{
+				Gauge = Convert.ToInt32(dict["gauge"]);
+				Weight = Convert.ToInt32(dict["weight"]);
+			}
+
+			public int Gauge { get; private set; }
+			public int Weight { get; private set; }
 		}
 	}
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class ChallengeWarFieldRankingRewardMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class ChallengeWarFieldRankingRewardMasterEntry : TeldaRel.Transaction.DaoEntry, IEvaluationRangeToRewardSetMappingData
 	{
 		public ChallengeWarFieldRankingRewardMasterEntry() {}
 
@@ -17,11 +17,17 @@ namespace Landetix.Dao.MasterData
 
 		public uint GroupID { get; private set; }
 
+		public int MinEvaluation { get; private set; }
+
+		public int MaxEvaluation { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			GroupID = Convert.ToUInt32(dict["group_id"]);
 			RewardSetID = Convert.ToUInt32(dict["reward_set_id"]);
+			MinEvaluation = Convert.ToInt32(dict["min_evaluation"]);
+			MaxEvaluation = Convert.ToInt32(dict["max_evaluation"]);
 		}
 	}
 }

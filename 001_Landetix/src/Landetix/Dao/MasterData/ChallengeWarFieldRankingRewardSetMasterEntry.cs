@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class ChallengeWarFieldRankingRewardSetMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class ChallengeWarFieldRankingRewardSetMasterEntry : TeldaRel.Transaction.DaoEntry, IEvaluationRewardData
 	{
 		public ChallengeWarFieldRankingRewardSetMasterEntry() {}
 
@@ -15,10 +15,13 @@ namespace Landetix.Dao.MasterData
 
 		public uint SetID { get; private set; }
 
+		public uint GiftID { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			SetID = Convert.ToUInt32(dict["set_id"]);
+			GiftID = Convert.ToUInt32(dict["gift_id"]);
 		}
 	}
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class ChallengeWarFieldScoreRewardMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class ChallengeWarFieldScoreRewardMasterEntry : TeldaRel.Transaction.DaoEntry, IEvaluationRangeToRewardSetMappingData
 	{
 		public ChallengeWarFieldScoreRewardMasterEntry() {}
 
@@ -19,12 +19,15 @@ namespace Landetix.Dao.MasterData
 
 		public uint GroupID { get; private set; }
 
+		public int MaxEvaluation { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			GroupID = Convert.ToUInt32(dict["group_id"]);
 			MinEvaluation = Convert.ToInt32(dict["min_evaluation"]);
 			RewardSetID = Convert.ToUInt32(dict["reward_set_id"]);
+			MaxEvaluation = Convert.ToInt32(dict["max_evaluation"]);
 		}
 	}
 }

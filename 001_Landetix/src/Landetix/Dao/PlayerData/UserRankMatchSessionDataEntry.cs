@@ -21,7 +21,8 @@ namespace Landetix.Dao.PlayerData
 
 		public byte DeckID { get; set; }
 
-		public int DeckStatus { get; private set; }
+		/// <summary> The life and skill gauge of each character in the match, by unit and slot. </summary>
+		public Dictionary<byte, Dictionary<byte, CharacterStatus>> DeckStatus { get; private set; } = new Dictionary<byte, Dictionary<byte, CharacterStatus>>();
 
 		public long EnemyRetreatTime { get; set; }
 
@@ -68,7 +69,16 @@ namespace Landetix.Dao.PlayerData
 			BattleState = Convert.ToInt32(dict["battle_state"]);
 			CheckPoint = Convert.ToInt32(dict["check_point"]);
 			DeckID = Convert.ToByte(dict["deck_id"]);
-			DeckStatus = Convert.ToInt32(dict["deck_status"]);
+			foreach (DictionaryEntry unit in (dict["deck_status"] as IDictionary) ?? new Hashtable())
+			{
+				Dictionary<byte, CharacterStatus> slots = new Dictionary<byte, CharacterStatus>();
+				foreach (DictionaryEntry slot in (IDictionary)unit.Value)
+				{
+					IDictionary status = (IDictionary)slot.Value;
+					slots[Convert.ToByte(slot.Key)] = new CharacterStatus(Convert.ToUInt32(status["life"]), Convert.ToUInt32(status["power"]));
+				}
+				DeckStatus[Convert.ToByte(unit.Key)] = slots;
+			}
 			EnemyRetreatTime = Convert.ToInt64(dict["enemy_retreat_time"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
 			FeverState = Convert.ToInt32(dict["fever_state"]);
@@ -88,6 +98,20 @@ namespace Landetix.Dao.PlayerData
 			TermID = Convert.ToInt32(dict["term_id"]);
 			TotalBattlePowerUsedInRound = Convert.ToInt32(dict["total_battle_power_used_in_round"]);
 			UnitID = Convert.ToByte(dict["unit_id"]);
+		}
+
+		public class CharacterStatus
+		{
+			public CharacterStatus(uint life, uint power)
+			{
+				Life = life;
+				Power = power;
+			}
+
+			public uint Life { get; set; }
+
+			/// <summary> The character's battle skill gauge. </summary>
+			public uint Power { get; set; }
 		}
 	}
 }
