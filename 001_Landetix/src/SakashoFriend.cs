@@ -9,6 +9,9 @@ public class SakashoFriend : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoFriendGetFriends")]
 	private static extern int SakashoFriendGetFriends(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoFriendSetFriendsLimit")]
+	private static extern int SakashoFriendSetFriendsLimit(int callbackId, string json);
+
 	[DllImport("sakasho", EntryPoint = "SakashoFriendGetReceivedRequests")]
 	private static extern int SakashoFriendGetReceivedRequests(int callbackId, string json);
 
@@ -33,5 +36,16 @@ public class SakashoFriend : SakashoAPIBase
 		hashtable["page"] = page;
 		hashtable["ipp"] = ipp;
 		return new SakashoAPICallContext(Call(SakashoFriendGetReceivedRequests, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Sets how many friends this player may have; the answer holds the "friends_limit" and when
+	/// it was set ("updated_at").
+	/// </summary>
+	public static SakashoAPICallContext SetFriendsLimit(int friendsLimit, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["friendsLimit"] = friendsLimit;
+		return new SakashoAPICallContext(Call(SakashoFriendSetFriendsLimit, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 }

@@ -6,7 +6,7 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model;
 using Landetix.Events;
-using static Landetix.Library.Resource.Path; using Path = Landetix.Library.Resource.Path;
+using static Landetix.Library.Resource.Path;
 using Landetix.Model.Deck;
 using Landetix.Model.RankMatch;
 using Landetix.GameComponent.City;
@@ -14,6 +14,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.NPCWarField.Helper;
 using Path = Landetix.Library.Resource.Path;
+using Localize = TeldaRel.Localize;
 
 namespace Landetix.GameComponent.City
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace TeldaRel.CameraController
+namespace TeldaRel
 {
     /// <summary>
     /// Keeps an orthographic camera showing the whole base screen width: on a screen taller than
@@ -9,6 +9,14 @@ namespace TeldaRel.CameraController
     [RequireComponent(typeof(Camera))]
     public class CameraController : MonoBehaviour
     {
+        /// <summary> The screen size (portrait) that the game's layouts and cameras are made for. </summary>
+        public static class ScreenSetting
+        {
+            public const float BaseWidth = 640f;
+
+            public const float BaseHeight = 960f;
+        }
+
         [SerializeField]
         private float baseOrthoGraphicSize;
 
