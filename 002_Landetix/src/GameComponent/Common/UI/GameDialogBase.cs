@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using Landetix.GameComponent.Common.Sound;
+using TeldaRel;
 using TeldaRel.Scene;
 using UnityEngine;
 
@@ -166,6 +168,18 @@ namespace Landetix.GameComponent.Common.UI
 		protected virtual void OnCancel()
 		{
 			Close();
+		}
+
+		/// <summary> Plays the sound of a window opening. </summary>
+		protected void PlaySEOnOpen()
+		{
+			Singleton<DeALAudio>.Instance.Play("CommonUISE", "OpenWindow");
+		}
+
+		/// <summary> Plays the sound of a window closing. </summary>
+		protected void PlaySEOnClose()
+		{
+			Singleton<DeALAudio>.Instance.Play("CommonUISE", "CloseWindow");
 		}
 
 		protected virtual void PrepareOpen()
