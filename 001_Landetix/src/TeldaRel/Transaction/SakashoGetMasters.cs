@@ -92,7 +92,7 @@ namespace TeldaRel.Transaction
 
 			var masterDict = (IDictionary)dict [ "master" ];
 		
-			var defaultAssembly = Assembly.Load( "Assembly-CSharp" );
+			var defaultAssembly = typeof( Dao ).Assembly;
 			var nameList = new string[ masterDict.Keys.Count ];
 			masterDict.Keys.CopyTo( nameList, 0 );
 
@@ -104,7 +104,7 @@ namespace TeldaRel.Transaction
 				var dClassName = TransactionSetting.MasterClassPrefix + className;
 
 					// Type.GetType with no assembly name only searches the calling and core
-					// assemblies, so the lookup falls back to Assembly-CSharp. That fallback
+					// assemblies, so the lookup falls back to the game's assembly. That fallback
 					// throws if the type is missing.
 					var daoType = Type.GetType( dClassName , false );
 
