@@ -8,8 +8,6 @@ using UnityEngine;
 
 namespace Landetix.GameComponent.RankMatch
 {
-    using BattleResult = Landetix.Model.Battle.BattleResult;
-
     /// <summary>
     /// バトルフェーズ
     /// </summary>
@@ -76,7 +74,7 @@ namespace Landetix.GameComponent.RankMatch
                 SummarizedAutoBattle autoBattle = new SummarizedAutoBattle(battleInitParam);
                 autoBattle.Execute();
 
-                BattleResult result = autoBattle.Result;
+                Landetix.Model.Battle.BattleResult result = autoBattle.Result;
                 HeapManager.Remove("RankMatch.BattleResult");
                 HeapManager.Add("RankMatch.BattleResult", result);
 

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class ChallengeWarFieldMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class ChallengeWarFieldMasterEntry : TeldaRel.Transaction.DaoEntry, IChallengeWarFieldData
 	{
 		public ChallengeWarFieldMasterEntry() {}
 

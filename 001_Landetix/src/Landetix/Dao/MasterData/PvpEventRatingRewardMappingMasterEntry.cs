@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public PvpEventRatingRewardMappingMasterEntry(IDictionary dict) : base(dict) {}
 
-		public double Money { get; private set; }
+		public int Money { get; private set; }
 
 		public int Point { get; private set; }
 
@@ -25,7 +25,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
-			Money = Convert.ToDouble(dict["money"]);
+			Money = Convert.ToInt32(dict["money"]);
 			Point = Convert.ToInt32(dict["point"]);
 			RatingGrade = Convert.ToString(dict["rating_grade"]);
 		}

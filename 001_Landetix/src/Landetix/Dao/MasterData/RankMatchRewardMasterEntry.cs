@@ -17,7 +17,8 @@ namespace Landetix.Dao.MasterData
 
 		public uint Grade { get; private set; }
 
-		public int GradeBonus { get; private set; }
+		/// <summary> The gift IDs given on reaching the grade. </summary>
+		public List<uint> GradeBonus { get; private set; }
 
 		public int LoginBonus { get; private set; }
 
@@ -28,7 +29,11 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
 			Grade = Convert.ToUInt32(dict["grade"]);
-			GradeBonus = Convert.ToInt32(dict["grade_bonus"]);
+			GradeBonus = new List<uint>();
+			foreach (object giftID in (dict["grade_bonus"] as IList) ?? new object[0])
+			{
+				GradeBonus.Add(Convert.ToUInt32(giftID));
+			}
 			LoginBonus = Convert.ToInt32(dict["login_bonus"]);
 			Trophy = Convert.ToInt32(dict["trophy"]);
 		}

@@ -29,11 +29,11 @@ namespace Landetix.Dao.PlayerData
 
 		public uint RemainingRound { get; set; }
 
-		public int Result { get; set; }
+		public ResultType Result { get; set; }
 
 		public List<UserWarFieldChainDataEntry.SkillData> Skills { get; set; }
 
-		public int Status { get; set; }
+		public StatusType Status { get; set; }
 
 		public uint WarFieldID { get; set; }
 
@@ -46,8 +46,8 @@ namespace Landetix.Dao.PlayerData
 			InitialTotalLife = Convert.ToUInt32(dict["initial_total_life"]);
 			LastWeather = Convert.ToByte(dict["last_weather"]);
 			RemainingRound = Convert.ToUInt32(dict["remaining_round"]);
-			Result = Convert.ToInt32(dict["result"]);
-			Status = Convert.ToInt32(dict["status"]);
+			Result = (ResultType)Convert.ToInt32(dict["result"]);
+			Status = (StatusType)Convert.ToInt32(dict["status"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}
 	

@@ -86,7 +86,7 @@ namespace Landetix.GameComponent.Pvp.Controller
 			var opponentComponent = opponent as Component;
 			var userName = opponentComponent.GetComponent(typeof(IPvpUserName)) as IPvpUserName;
 			var opponentUserRating = opponentComponent.GetComponent(typeof(IPvpOpponentUserRating)) as IPvpOpponentUserRating;
-			selectedOpponentController.Setup(opponent, userName, opponentUserRating, seActive:true);
+			selectedOpponentController.Setup(opponent, userName, opponentUserRating, includeConsecutiveWinCountBonusMoney:true);
 			selectedOpponentController.ShowSkillGaugeMaxEffect(opponent);
 			selectedOpponentController.RestartSpecialFeatureBlinkAnimation();
 			userUnitController.RestartSpecialFeatureBlinkAnimation();

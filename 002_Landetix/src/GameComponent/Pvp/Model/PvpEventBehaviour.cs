@@ -1200,7 +1200,7 @@ namespace Landetix.GameComponent.Pvp.Model
 					// The outcome is reported to the opponent's message queue, and a failed send
 					// stops the flow by throwing before the state change above leads to opponent
 					// selection.
-					ITransactionRequest request = sender.UpdateDirtyDaoAndSendPvpBattleLog((int)lastOpponent.UserID, ratingDiff, (!pvpUserEventSchemeDataModel.DidPlayerWin) ? PvpBattleResultType.LOSE : PvpBattleResultType.WIN, exceededDispMaximumRating, null);
+					ITransactionRequest request = sender.UpdateDirtyDaoAndSendPvpBattleLog((int)lastOpponent.UserID, ratingDiff, (!pvpUserEventSchemeDataModel.DidPlayerWin) ? PvpBattleResultType.Lost : PvpBattleResultType.Won, exceededDispMaximumRating, null);
 					while (!((IWaitObject)request).IsDone)
 					{
 						yield return null;

@@ -218,7 +218,7 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect {
             
             this.worldModel = worldModel;
             
-            this.unlockConditionMessageController.Initialize(this.gameObject, worldModel.GetUnlockText(), SystemMessageController.PositionType.Under, -250);
+            this.unlockConditionMessageController.Initialize(this.gameObject, worldModel.GetUnlockText(), SystemMessageController.PositionType.Bottom, -250);
             
             // During a hide, the hide already in progress leads into a show that reads the newly
             // stored model.

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using TeldaRel;
 using Landetix.Library;
+using Resource = Landetix.Library.Resource;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Item;
