@@ -170,7 +170,7 @@ namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 					// Stops only entries matching both bank and event; other entries are kept only
 					// if still available, which also prunes finished ones.
 					if(ae.BankName == bankName && ae.EventName == eventName){
-						ae.ForceStop();
+						ae.Stop();
 					}else if(ae.IsAvailable){
 						seListNew.Add(ae);
 					}
@@ -204,7 +204,7 @@ namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 			UnityEngine.Debug.Log("StopNA...");
 			foreach(TeldaRel.DeAL.AudioEvent ae in this.naList){
 				if(ae != null){
-					ae.ForceStop();
+					ae.Stop();
 				}
 			}
 			this.naList.Clear();
@@ -216,7 +216,7 @@ namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 			UnityEngine.Debug.Log("StopSE...");
 			foreach(TeldaRel.DeAL.AudioEvent ae in this.seList){
 				if(ae != null){
-					ae.ForceStop();
+					ae.Stop();
 				}
 			}
 			this.seList.Clear();
@@ -228,7 +228,7 @@ namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 			UnityEngine.Debug.Log("StopBGM...");
 			foreach(TeldaRel.DeAL.AudioEvent ae in this.bgmList){
 				if(ae != null){
-					ae.ForceStop();
+					ae.Stop();
 				}
 			}
 			this.bgmList.Clear();
