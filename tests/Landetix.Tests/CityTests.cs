@@ -1,0 +1,71 @@
+using System.Reflection;
+using Landetix.GameComponent.City;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The city: its walkers on the path nodes.
+    [Collection("Engine loop")]
+    public class CityTests
+    {
+        private static PathNode Node(NavigationPathSystem paths, int id, float x, float y)
+        {
+            var node = new GameObject("Node" + id).AddComponent<PathNode>();
+            node.transform.parent = paths.transform;
+            node.transform.position = new Vector3(x, y, 0f);
+            node.NodeID = id;
+            return node;
+        }
+
+        private static void Link(PathNode a, PathNode b)
+        {
+            a.LinkedNodes.Add(new PathNodeInfo { Node = b });
+            b.LinkedNodes.Add(new PathNodeInfo { Node = a });
+        }
+
+        private static void Run(int tenthsOfSeconds)
+        {
+            for (int i = 0; i < tenthsOfSeconds; i++) PlayerLoop.Step(0.1f);
+        }
+
+        [Fact]
+        public void CarpenterWalksTheShortestRouteToTheSiteBuildsThereAndGoesHome()
+        {
+            PlayerLoop.Reset();
+            var paths = new GameObject("PathNodes").AddComponent<NavigationPathSystem>();
+            var home = Node(paths, 1, 0f, 0f);
+            var corner = Node(paths, 2, 0f, 2f);
+            var detour = Node(paths, 3, 5f, 5f);
+            var site = Node(paths, 4, 2f, 2f);
+            site.Type = PathNode.NodeType.Building;
+            Link(home, corner);
+            Link(corner, site);
+            Link(home, detour);
+            Link(detour, site);
+
+            var carpenter = new GameObject("Carpenter");
+            carpenter.transform.position = home.transform.position;
+            var ai = carpenter.AddComponent<ResidentsAI>();
+            var animation = new GameObject("Sprite").AddComponent<ResidentAnimation>();
+            animation.enabled = false;
+            typeof(ResidentsAI).GetField("residentAnimation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, animation);
+            ai.NavSystem = paths;
+            ai.MoveSpeed = 1f;
+
+            // Home, corner, site is 4 long; the detour is over 11.
+            ai.ChangeToMoveForBuliding(home, site);
+            Run(15);
+            Assert.NotEqual(ResidentAnimation.AnimationType.build, animation.CurrentAnimType);
+            Assert.Equal(0f, carpenter.transform.position.x, 3);
+            Assert.Equal(1.5f, carpenter.transform.position.y, 1);
+            Run(30);
+            Assert.Equal(ResidentAnimation.AnimationType.build, animation.CurrentAnimType);
+            Assert.Equal(site.transform.position, carpenter.transform.position);
+
+            ai.ChangeToGoHome();
+            Run(50);
+            Assert.True(carpenter == null);
+        }
+    }
+}
