@@ -136,8 +136,8 @@ namespace Landetix.GameComponent.Character
                 this.sortingFunctions[SortType.BelongingTo][Order.Desc] = new DefaultComparer(new BelongingToDescComparer(), this.lastComparer);
                 this.sortingFunctions[SortType.Level][Order.Asc] = new DefaultComparer(new LevelAscComparer(), this.lastComparer);
                 this.sortingFunctions[SortType.Level][Order.Desc] = new DefaultComparer(new LevelDescComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Type][Order.Asc] = new DefaultComparer(new CharacterTypeAscComparer(), this.lastComparer);
-                this.sortingFunctions[SortType.Type][Order.Desc] = new DefaultComparer(new CharacterTypeDescComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.CharacterType][Order.Asc] = new DefaultComparer(new CharacterTypeAscComparer(), this.lastComparer);
+                this.sortingFunctions[SortType.CharacterType][Order.Desc] = new DefaultComparer(new CharacterTypeDescComparer(), this.lastComparer);
                 // The attribute weights come from the weight type chosen in the constructor; a
                 // weight type with no entry in the map makes this lookup throw.
                 this.sortingFunctions[SortType.Attribute][Order.Asc] = new DefaultComparer(new AttributeAscComparer(characterAttributeWeightMap[(byte)characterAttributeWeightType]), this.lastComparer);
@@ -181,7 +181,7 @@ namespace Landetix.GameComponent.Character
             this.sortingFunctions[SortType.Cost] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
             this.sortingFunctions[SortType.BelongingTo] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
             this.sortingFunctions[SortType.Level] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
-            this.sortingFunctions[SortType.Type] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
+            this.sortingFunctions[SortType.CharacterType] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
             this.sortingFunctions[SortType.Attribute] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
             this.sortingFunctions[SortType.Attack] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
             this.sortingFunctions[SortType.Wisdom] = new Dictionary<Order, IComparer<IScrollableGridContent>>();
@@ -204,8 +204,8 @@ namespace Landetix.GameComponent.Character
             this.sortingFunctions[SortType.BelongingTo][Order.Desc] = new DefaultComparer(new BelongingToDescComparer(), null);
             this.sortingFunctions[SortType.Level][Order.Asc] = new DefaultComparer(new LevelAscComparer(), null);
             this.sortingFunctions[SortType.Level][Order.Desc] = new DefaultComparer(new LevelDescComparer(), null);
-            this.sortingFunctions[SortType.Type][Order.Asc] = new DefaultComparer(new CharacterTypeAscComparer(), null);
-            this.sortingFunctions[SortType.Type][Order.Desc] = new DefaultComparer(new CharacterTypeDescComparer(), null);
+            this.sortingFunctions[SortType.CharacterType][Order.Asc] = new DefaultComparer(new CharacterTypeAscComparer(), null);
+            this.sortingFunctions[SortType.CharacterType][Order.Desc] = new DefaultComparer(new CharacterTypeDescComparer(), null);
             // Reads the weight map for this instance's weight type; every comparer stored here
             // starts with no tie-breaker until LastComparer is set.
             this.sortingFunctions[SortType.Attribute][Order.Asc] = new DefaultComparer(new AttributeAscComparer(characterAttributeWeightMap[(byte)this.characterAttributeWeightType]), null);

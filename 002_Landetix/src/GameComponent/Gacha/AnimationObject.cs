@@ -38,12 +38,17 @@ namespace Landetix.GameComponent.Gacha
 		public void Initialize()
 		{
 			initPos = transform.localPosition;
-			initRotation = transform.localEulerAngles;
+			initRotation = transform.localRotation.eulerAngles;
 			UIRect rect = GetComponent<UIRect>();
 			if (rect != null)
 			{
 				initAlpha = rect.alpha;
 			}
+		}
+
+		public void ForceSetPosition(bool forward)
+		{
+			transform.localPosition = forward ? destPos : initPos;
 		}
 
 		public void ForceSetAlpha(bool forward)
@@ -64,7 +69,7 @@ namespace Landetix.GameComponent.Gacha
 		public void TweenRotation(Action onFinished, bool forward, float duration)
 		{
 			global::TweenRotation tween = UITweener.Begin<global::TweenRotation>(gameObject, duration);
-			tween.from = transform.localEulerAngles;
+			tween.from = transform.localRotation.eulerAngles;
 			tween.to = forward ? destRotation : initRotation;
 			SetOnFinished(tween, onFinished);
 		}

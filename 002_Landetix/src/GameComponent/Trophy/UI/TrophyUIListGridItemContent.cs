@@ -74,6 +74,12 @@ namespace Landetix.GameComponent.Trophy.UI
 			this.Refresh();
 		}
 
+		public void RemoveDisabledTrophy(ITrophyItemData trophyItemData)
+		{
+			this.disabledTrophies.Remove(trophyItemData);
+			this.Refresh();
+		}
+
 		public void ClearDisabledTrophies()
 		{
 			this.disabledTrophies.Clear();
