@@ -29,7 +29,7 @@ namespace Landetix.Dao.PlayerData
 
 		public uint RemainingRound { get; set; }
 
-		public int Result { get; set; }
+		public ResultType Result { get; set; }
 
 		public List<UserWarFieldChainDataEntry.SkillData> Skills { get; set; }
 
@@ -46,7 +46,7 @@ namespace Landetix.Dao.PlayerData
 			InitialTotalLife = Convert.ToUInt32(dict["initial_total_life"]);
 			LastWeather = Convert.ToByte(dict["last_weather"]);
 			RemainingRound = Convert.ToUInt32(dict["remaining_round"]);
-			Result = Convert.ToInt32(dict["result"]);
+			Result = (ResultType)Convert.ToInt32(dict["result"]);
 			Status = Convert.ToInt32(dict["status"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}

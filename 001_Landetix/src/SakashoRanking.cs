@@ -1,0 +1,25 @@
+using System.Collections;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Wrapper over the native "sakasho" entry point of the rankings.
+/// </summary>
+public class SakashoRanking : SakashoAPIBase
+{
+	[DllImport("sakasho", EntryPoint = "SakashoRankingGetRanksAroundSelf")]
+	private static extern int SakashoRankingGetRanksAroundSelf(int callbackId, string json);
+
+	/// <summary>
+	/// Gets the "ranks" of the ranking from the from-th before this player to the to-th after it
+	/// (type 0: among all players), this player's first when it has a score.
+	/// </summary>
+	public static SakashoAPICallContext GetRanksAroundSelf(uint rankingId, int type, int from, int to, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["rankingId"] = rankingId;
+		hashtable["type"] = type;
+		hashtable["from"] = from;
+		hashtable["to"] = to;
+		return new SakashoAPICallContext(Call(SakashoRankingGetRanksAroundSelf, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+}
