@@ -96,7 +96,7 @@ namespace Landetix.GameComponent.City
 
         public bool IsUpgrading()
         {
-            return panelInfo.CurrentState == (int)FacilityState.FACILITY_STATE_UPGRADING;
+            return panelInfo.CurrentState == (int)FacilityState.building;
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace Landetix.GameComponent.City
             }
             if (stockGauge != null)
             {
-                stockGauge.gameObject.SetActive(panelInfo.CurrentState == (int)FacilityState.FACILITY_STATE_COMPLETE);
+                stockGauge.gameObject.SetActive(panelInfo.CurrentState == (int)FacilityState.generating);
             }
         }
 
@@ -322,15 +322,15 @@ namespace Landetix.GameComponent.City
             {
                 return StateEmpty;
             }
-            if (info.CurrentState == (int)FacilityState.FACILITY_STATE_UPGRADING)
+            if (info.CurrentState == (int)FacilityState.building)
             {
                 return info.FinishUpgradingTime > DateUtil.UnixTime() ? StateUpgrading : StateUpgradeFinish;
             }
-            if (info.CurrentState == (int)FacilityState.FACILITY_STATE_UPGRADE_FINISH)
+            if (info.CurrentState == (int)FacilityState.finishBuilding)
             {
                 return StateUpgradeFinish;
             }
-            if (info.CurrentState == (int)FacilityState.FACILITY_STATE_REBUILDING)
+            if (info.CurrentState == (int)FacilityState.finishRebuilding)
             {
                 return StateRebuilding;
             }
