@@ -135,7 +135,6 @@ namespace Landetix.GameComponent.City
         {
             cityModel.StoreFacility(panelID);
             cityModel.FinishStoringFacility(panelID);
-            cityModel.InitPanel(panelID);
             cityModel.UpdateCarpenters();
             Refresh();
         }
