@@ -183,7 +183,7 @@ namespace Landetix.Model.City
             if (panelInfo.LastHarvestTime == 0) {
                 panelInfo.LastHarvestTime = DateUtil.UnixTime ();
             }
-            panelInfo.CurrentState = FacilityState.FACILITY_STATE_COMPLETE;
+            panelInfo.CurrentState = FacilityState.generating;
             panelInfo.FacilityLevel++;
             
 			// The stat bonuses in the level master are totals for each level, so only the gain
@@ -274,7 +274,7 @@ namespace Landetix.Model.City
             {
                 panelInfo.LastHarvestTime = DateUtil.UnixTime ();
             }
-            panelInfo.CurrentState = FacilityState.FACILITY_STATE_COMPLETE;
+            panelInfo.CurrentState = FacilityState.generating;
             // Rebuilding adds back the full total for the restored level, which mirrors the
             // subtraction in FinishStoringFacility.
             FacilityLevelMasterEntry levelMasterEntry = GetFacilityLevelMasterData(panelInfo.FacilityID, panelInfo.FacilityLevel);
@@ -343,7 +343,7 @@ namespace Landetix.Model.City
 				long elapsedMilliseconds = DateUtil.UnixTime();
 				panelInfo.StartUpgradingTime = elapsedMilliseconds;
 				panelInfo.FinishUpgradingTime = elapsedMilliseconds + nextLevelMaster.LevelUpTime * 1000;
-				panelInfo.CurrentState = FacilityState.FACILITY_STATE_UPGRADING;
+				panelInfo.CurrentState = FacilityState.building;
 			}
 			// Setting this to 0 stops accrual during construction, because GetStockAmount returns
 			// 0 while LastHarvestTime is 0. The Finish methods reset it.
@@ -391,7 +391,7 @@ namespace Landetix.Model.City
 		
 		public IWaitObject StoreFacility (UserFacilityDataEntry panelInfo)
 		{
-			panelInfo.CurrentState = FacilityState.FACILITY_STATE_STORE;
+			panelInfo.CurrentState = FacilityState.storing;
 			ChangeCityState();
 
 			new FacilityStorageLog(
@@ -410,7 +410,7 @@ namespace Landetix.Model.City
 			// With FinishUpgradingTime at 0, the notification below gets a time of 0. Rebuilding
 			// has no countdown.
 			panelInfo.FinishUpgradingTime = 0;
-			panelInfo.CurrentState = FacilityState.FACILITY_STATE_REBUILDING;
+			panelInfo.CurrentState = FacilityState.finishRebuilding;
 	
             var facilityMaster = GetFacilityMasterData(panelInfo.FacilityID);
 
@@ -457,7 +457,7 @@ namespace Landetix.Model.City
 			else
 			{
 				panelInfo.LastHarvestTime = DateUtil.UnixTime ();
-				panelInfo.CurrentState = FacilityState.FACILITY_STATE_COMPLETE;
+				panelInfo.CurrentState = FacilityState.generating;
 			}
 			
 			// Integer division refunds half, rounded down: a cost of 101 gives back 50.
@@ -486,7 +486,7 @@ namespace Landetix.Model.City
 		{
 			UserFacilityDataEntry panelInfo = GetUserFacilityPanelInfo (CurrentTerritoryID, panelID);
 			panelInfo.FinishUpgradingTime = 0;
-			panelInfo.CurrentState = FacilityState.FACILITY_STATE_UPGRADE_FINISH;
+			panelInfo.CurrentState = FacilityState.finishBuilding;
 			ChangeCityState();
 		}
 		
@@ -569,7 +569,7 @@ namespace Landetix.Model.City
 			// -1 marks the panel as having no facility.
 			panelInfo.FacilityID = -1;
 			panelInfo.FacilityLevel = 0;
-			panelInfo.CurrentState = FacilityState.FACILITY_STATE_NONE;
+			panelInfo.CurrentState = FacilityState.vacancy;
 		}
 		
 		public int GetMainCastleLevel ()
@@ -607,15 +607,15 @@ namespace Landetix.Model.City
 		{
 			// A build counts as finished when it has been marked finished or when its timer has
 			// passed "now" (in milliseconds).
-			int num = facilities.GetAllMatchedEntry(p=>p.CurrentState == FacilityState.FACILITY_STATE_UPGRADE_FINISH).Count;
+			int num = facilities.GetAllMatchedEntry(p=>p.CurrentState == FacilityState.finishBuilding).Count;
 			List<UserFacilityDataEntry> list = facilities.GetAllMatchedEntry(
-                e=>e.CurrentState == FacilityState.FACILITY_STATE_UPGRADING && e.FinishUpgradingTime <= now);
+                e=>e.CurrentState == FacilityState.building && e.FinishUpgradingTime <= now);
 			return num + list.Count();
 		}
 
 		public long GetNextBuildFinishTime (long now)
 		{
-			UserFacilityDataEntry info = facilities.GetFirstMatchedEntry(e=>e.CurrentState == FacilityState.FACILITY_STATE_UPGRADING&&e.FinishUpgradingTime > now,
+			UserFacilityDataEntry info = facilities.GetFirstMatchedEntry(e=>e.CurrentState == FacilityState.building&&e.FinishUpgradingTime > now,
                 (e1, e2) => (int)(e1.FinishUpgradingTime - e2.FinishUpgradingTime));
 			return info != null ? info.FinishUpgradingTime : 0;
 		}
@@ -645,7 +645,7 @@ namespace Landetix.Model.City
 		
 		public bool CanUseCarpenter ()
 		{
-			int num = GetFacilityNum(FacilityState.FACILITY_STATE_UPGRADING);
+			int num = GetFacilityNum(FacilityState.building);
 			// Each facility that is upgrading takes up one carpenter. Rebuilding does not use a
 			// carpenter.
 			return num < userCityData.CarpenterCount;
@@ -653,7 +653,7 @@ namespace Landetix.Model.City
 		
 		public int LeisureCarpenterNum ()
 		{
-			int num = GetFacilityNum(FacilityState.FACILITY_STATE_UPGRADING);
+			int num = GetFacilityNum(FacilityState.building);
 			int carpenterNum = GetUserCityData().CarpenterCount;
 			return carpenterNum - num;
 		}
