@@ -192,7 +192,7 @@ namespace Landetix.Model.Battle
 		protected List<TraitBattleParameter> LotDefenderTraitAttributeCheckedParams( BattleChara attackingChara, BattleChara defendingChara )
 		{
 			// --- 特性による被ダメージ減少を取得 ---
-			var defenderAvailableParams = defendingChara.BattleParameterReviser.GetAvailableParameters (TraitInvocationType.TraitOnDamageCalcEnd, BattleActionType.None, TraitBattleParamData.ParamTargetValidType.ValidOnAttack);
+			var defenderAvailableParams = defendingChara.BattleParameterReviser.GetAvailableParameters (TraitInvocationType.Defense, BattleActionType.None, TraitBattleParamData.ParamTargetValidType.ValidOnAttack);
 			var defenderAttributeCheckedParams = TraitBattleParameterReviser.GetAttributeCheckedParameters (defenderAvailableParams, attackingChara);
 			return defenderAttributeCheckedParams;
 		}

@@ -64,7 +64,7 @@ namespace Landetix.Model.Battle
 			}
 
 			// 攻撃側の特性ダメージ上昇を取得(DamageSpecによる増減算に影響するためdamageSpec取得前に実施)
-			var attackerAvailableParams = attackingChara.BattleParameterReviser.GetAvailableParameters (TraitInvocationType.TraitOnDamageCalcStart, BattleActionType.NormalAttack, TraitBattleParamData.ParamTargetValidType.ValidOnAttack);
+			var attackerAvailableParams = attackingChara.BattleParameterReviser.GetAvailableParameters (TraitInvocationType.Attack, BattleActionType.NormalAttack, TraitBattleParamData.ParamTargetValidType.ValidOnAttack);
 			var attackerAttributeCheckedParams = TraitBattleParameterReviser.GetAttributeCheckedParameters (attackerAvailableParams,defendChara);
 			List<TraitBattleParameter> activatedAttackerParams;
 			var continuousAttackDamageCoeffs = attackingChara.BattleParameterReviser.GetContinuousAttackDamageCoeffs (attackerAttributeCheckedParams, out activatedAttackerParams);

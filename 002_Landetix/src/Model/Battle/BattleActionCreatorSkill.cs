@@ -96,7 +96,7 @@ namespace Landetix.Model.Battle
 			TraitBattleParamData.ParamTargetValidType validType = GetSkillTraitValidType(skill);
 			// Trait parameters are gathered once per skill use and shared by every repetition and
 			// every target below.
-			List<TraitBattleParameter> availableParams = skillInvokedChara.BattleParameterReviser.GetAvailableParameters(TraitInvocationType.Battle, skillActionType, validType);
+			List<TraitBattleParameter> availableParams = skillInvokedChara.BattleParameterReviser.GetAvailableParameters(TraitInvocationType.Attack, skillActionType, validType);
 			
 			// 何回同じスキルを使うか(連続攻撃などのパターンを考慮しループが必要)
 			for (int i = 0; i < skill.CurrentSkillParam.ExecuteTimes; i++) 

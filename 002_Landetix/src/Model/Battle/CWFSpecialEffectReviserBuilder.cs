@@ -144,16 +144,16 @@ namespace Landetix.Model.Battle {
 			var type = (SpecialEffectType)entry.Type;
 			
 			switch(type) {
-				case SpecialEffectType.STATUS_BOOST_BY_PAWN_ATTRIBUTE:
+				case SpecialEffectType.AttributeStatusBoost:
 					effect = new CWFSpecialEffectStatusBoostByPawnAttribute(entry);
 					break;
-				case SpecialEffectType.STATUS_BOOST_BY_BELOMGING_TO:
+				case SpecialEffectType.BelongingToStatusBoost:
 					effect = new CWFSpecialEffectStatusBoostByBenlongTo(entry);
 					break;
-				case SpecialEffectType.RECOVER_SKILL_BOOST:
+				case SpecialEffectType.RecoverSkillBoost:
 					effect = new CWFSpecialEffectRecoverSkillBoost(entry);
 					break;
-				case SpecialEffectType.SKILL_GAUGE_BOOST:
+				case SpecialEffectType.SkillGaugeBoost:
 					effect = new CWFSpecialEffectSkillGaugeBoost(entry);
 					break;
 				default:

@@ -605,7 +605,7 @@ namespace Landetix.Model.Battle
 				if (isFirstTurn)
 				{
 					battleParameters.AddRange(
-						chara.BattleParameterReviser.GetAvailableParameters(TraitInvocationType.FirstTurnStart, 
+						chara.BattleParameterReviser.GetAvailableParameters(TraitInvocationType.BattleStart, 
 						                                                    BattleActionType.None, 
 						                                                    TraitBattleParamData.ParamTargetValidType.ValidAlways));
 				}

@@ -63,7 +63,7 @@ namespace Landetix.Model.ChallengeWarField
          // When the theme's enter condition is of cost type, its Value1 replaces the player's own
          // deck cost maximum, and a failure is reported as EnterConditionDeckCostOver instead of
          // DeckCostOver.
-         bool isCostLimit = enterConditionMaster != null && enterConditionMaster.Type == (uint)EnterConditionType.Cost;
+         bool isCostLimit = enterConditionMaster != null && enterConditionMaster.Type == (uint)EnterConditionType.CostLimit;
          if (IsNotOverDeckCost(isCostLimit) == false)
          {
             Status status = isCostLimit ? Status.EnterConditionDeckCostOver : Status.DeckCostOver;
@@ -123,7 +123,7 @@ namespace Landetix.Model.ChallengeWarField
       {
          // Uses the same cost limit as IsNotOverDeckCost so both checks read one Validate result
          // for the same limit.
-         uint DeckCostLimit = enterConditionMaster != null && enterConditionMaster.Type == (uint)EnterConditionType.Cost ? enterConditionMaster.Value1 : (uint)this.userModel.DeckCostMax;
+         uint DeckCostLimit = enterConditionMaster != null && enterConditionMaster.Type == (uint)EnterConditionType.CostLimit ? enterConditionMaster.Value1 : (uint)this.userModel.DeckCostMax;
          IList<Landetix.Model.Deck.ValidationError> errorList = userDeckModel.Validate(DeckCostLimit);
          return !errorList.Contains(Landetix.Model.Deck.ValidationError.NoUnitAvailable);
       }
@@ -150,13 +150,13 @@ namespace Landetix.Model.ChallengeWarField
 
          // Cost and total rarity are deck-wide limits checked before the per-character loop; the
          // deck fails when its total exceeds Value1, and equal is allowed.
-         if (challengeWarFieldThemeModel.HasEnterConditionType(EnterConditionType.Cost))
+         if (challengeWarFieldThemeModel.HasEnterConditionType(EnterConditionType.CostLimit))
          {
             if (enterConditionMaster.Value1 < this.userDeckModel.TotalCost)
                return false;
          }
 
-         if (challengeWarFieldThemeModel.HasEnterConditionType(EnterConditionType.TotalRarity))
+         if (challengeWarFieldThemeModel.HasEnterConditionType(EnterConditionType.RarityTotalLimit))
          {
             if (enterConditionMaster.Value1 < this.userDeckModel.TotalRarity)
                return false;
@@ -167,36 +167,36 @@ namespace Landetix.Model.ChallengeWarField
          {
             // The theme builds its extra-feature lookup for each character before the match is
             // read in the ExtraFeature case below.
-            if (challengeWarFieldThemeModel.HasEnterConditionType(EnterConditionType.ExtraFeature))
+            if (challengeWarFieldThemeModel.HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit))
                challengeWarFieldThemeModel.ExtraFeatureBuildByCharacter(userCharacter);
 
             switch (enterConditionMaster.Type)
             {
-               case (uint)EnterConditionType.Rarity:
+               case (uint)EnterConditionType.RarityLimit:
                   // Rarity is a per-character cap: any single character above Value1 disqualifies
                   // the deck.
                   if (userCharacter.Rarity > enterConditionMaster.Value1)
                      return false;
 
                   break;
-               case (uint)EnterConditionType.Attribute:
+               case (uint)EnterConditionType.AttributeIDForbiddance:
                   // Attribute and Title exclude characters matching either Value1 or Value2, while
                   // Series requires every character to match one of them.
                   if (userCharacter.AttributeID == enterConditionMaster.Value1 || userCharacter.AttributeID == enterConditionMaster.Value2)
                      return false;
 
                   break;
-               case (uint)EnterConditionType.Title:
+               case (uint)EnterConditionType.BelongingToForbiddance:
                   if (userCharacter.BelongingTo == enterConditionMaster.Value1 || userCharacter.BelongingTo == enterConditionMaster.Value2)
                      return false;
 
                   break;
-               case (uint)EnterConditionType.Series:
+               case (uint)EnterConditionType.BelongingToLimit:
                   if (userCharacter.BelongingTo != enterConditionMaster.Value1 && userCharacter.BelongingTo != enterConditionMaster.Value2)
                      return false;
 
                   break;
-               case (uint)EnterConditionType.ExtraFeature:
+               case (uint)EnterConditionType.ExtraFeatureToLimit:
                   // MatchTypeID is read with .Value, so an ExtraFeature condition needs
                   // MatchTypeID set.
                   if (userCharacter.IsExtraFeatureMatch(enterConditionMaster.MatchTypeID.Value) == false)

@@ -45,7 +45,7 @@ namespace Landetix.Model.ChallengeWarField
 
          // A cost-type condition replaces the player's deck cost maximum with Value1 and changes
          // which status reports the failure.
-         bool isCostLimit = EnterConditionMaster != null && EnterConditionMaster.Type == (uint)EnterConditionType.Cost;
+         bool isCostLimit = EnterConditionMaster != null && EnterConditionMaster.Type == (uint)EnterConditionType.CostLimit;
          if (IsNotOverDeckCost(isCostLimit) == false)
          {
             Status status = isCostLimit ? Status.EnterConditionDeckCostOver : Status.DeckCostOver;
@@ -72,7 +72,7 @@ namespace Landetix.Model.ChallengeWarField
 
       bool HasCharacterOnDeck()
       {
-         uint DeckCostLimit = EnterConditionMaster != null && EnterConditionMaster.Type == (uint)EnterConditionType.Cost ? EnterConditionMaster.Value1 : (uint)this.UserModel.DeckCostMax;
+         uint DeckCostLimit = EnterConditionMaster != null && EnterConditionMaster.Type == (uint)EnterConditionType.CostLimit ? EnterConditionMaster.Value1 : (uint)this.UserModel.DeckCostMax;
          IList<Landetix.Model.Deck.ValidationError> errorList = UserDeckModel.Validate(DeckCostLimit);
          return !errorList.Contains(Landetix.Model.Deck.ValidationError.NoUnitAvailable);
       }

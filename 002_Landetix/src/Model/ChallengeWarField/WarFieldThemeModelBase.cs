@@ -69,35 +69,35 @@ namespace Landetix.Model.ChallengeWarField
 
             // Extra features must be built from the condition's feature list before the
             // RESTRICT_BY_EXTRA_FEATURE case below can match against them.
-            if (HasEnterConditionType(EnterConditionType.RESTRICT_BY_EXTRA_FEATURE))
+            if (HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit))
             {
                 ExtraFeatureBuildByCharacter(userCharacter);
             }
 
             switch (EnterConditionMaster.Type)
             {
-                case (uint)EnterConditionType.RESTRICT_BY_RARITY_OR_LESS:
+                case (uint)EnterConditionType.RarityLimit:
                     // Characters at or below the rarity in Value1 may enter; for example with
                     // Value1 = 3, rarity 3 passes and rarity 4 fails.
                     return userCharacter.Rarity <= EnterConditionMaster.Value1;
 
-                case (uint)EnterConditionType.RESTRICT_BY_ATTRIBUTE:
+                case (uint)EnterConditionType.AttributeIDForbiddance:
                     // Value1 and Value2 are excluded attributes; the character may enter only if
                     // its attribute matches neither of them.
                     return userCharacter.AttributeID != EnterConditionMaster.Value1 &&
                         userCharacter.AttributeID != EnterConditionMaster.Value2;
 
-                case (uint)EnterConditionType.RESTRICT_BY_TAG:
+                case (uint)EnterConditionType.BelongingToForbiddance:
                     return userCharacter.BelongingTo != EnterConditionMaster.Value1 &&
                         userCharacter.BelongingTo != EnterConditionMaster.Value2;
 
-                case (uint)EnterConditionType.RESTRICT_BY_TAGNOT:
+                case (uint)EnterConditionType.BelongingToLimit:
                     // The inverse of RESTRICT_BY_TAG: only characters belonging to Value1 or
                     // Value2 may enter.
                     return userCharacter.BelongingTo == EnterConditionMaster.Value1 ||
                         userCharacter.BelongingTo == EnterConditionMaster.Value2;
 
-                case (uint)EnterConditionType.RESTRICT_BY_EXTRA_FEATURE:
+                case (uint)EnterConditionType.ExtraFeatureToLimit:
                     var eftMTypeList = EnterConditionMaster.MatchTypeID;
                     // Value is read without a null check, so a master with this type needs
                     // MatchTypeID set.
@@ -119,26 +119,26 @@ namespace Landetix.Model.ChallengeWarField
                 return true;
             }
 
-            if (HasEnterConditionType(EnterConditionType.RESTRICT_BY_EXTRA_FEATURE))
+            if (HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit))
             {
                 ExtraFeatureBuildByCharacter(friendCharacterModel.CharacterModel);
             }
 
             switch (EnterConditionMaster.Type)
             {
-                case (uint)EnterConditionType.RESTRICT_BY_ATTRIBUTE:
+                case (uint)EnterConditionType.AttributeIDForbiddance:
                     return friendCharacterModel.AttributeID != EnterConditionMaster.Value1 &&
                         friendCharacterModel.AttributeID != EnterConditionMaster.Value2;
 
-                case (uint)EnterConditionType.RESTRICT_BY_TAG:
+                case (uint)EnterConditionType.BelongingToForbiddance:
                     return friendCharacterModel.BelongingTo != EnterConditionMaster.Value1 &&
                         friendCharacterModel.BelongingTo != EnterConditionMaster.Value2;
 
-                case (uint)EnterConditionType.RESTRICT_BY_TAGNOT:
+                case (uint)EnterConditionType.BelongingToLimit:
                     return friendCharacterModel.BelongingTo == EnterConditionMaster.Value1 ||
                         friendCharacterModel.BelongingTo == EnterConditionMaster.Value2;
 
-                case (uint)EnterConditionType.RESTRICT_BY_EXTRA_FEATURE:
+                case (uint)EnterConditionType.ExtraFeatureToLimit:
                     var eftMTypeList = EnterConditionMaster.MatchTypeID;
                     return friendCharacterModel.CharacterModel.IsExtraFeatureMatch(eftMTypeList.Value);
             }
@@ -151,7 +151,7 @@ namespace Landetix.Model.ChallengeWarField
         /// </summary>
         public virtual uint? GetDeckCostLimit()
         {
-            if (HasEnterConditionType(EnterConditionType.RESTRICT_BY_COST))
+            if (HasEnterConditionType(EnterConditionType.CostLimit))
             {
                 return EnterConditionMaster.Value1;
             }
@@ -160,7 +160,7 @@ namespace Landetix.Model.ChallengeWarField
 
         public virtual uint? GetDeckRarityCostLimit()
         {
-            if (HasEnterConditionType(EnterConditionType.RESTRICT_BY_RARITY_COST))
+            if (HasEnterConditionType(EnterConditionType.RarityTotalLimit))
             {
                 return EnterConditionMaster.Value1;
             }
@@ -172,7 +172,7 @@ namespace Landetix.Model.ChallengeWarField
             var result = new List<byte>();
 
             if (EnemyTrendMaster != null &&
-                EnemyTrendMaster.Type == (uint)EnemyTrendType.ATTRIBUTE_TREND)
+                EnemyTrendMaster.Type == (uint)EnemyTrendType.Attribute)
             {
                 // The cast to byte keeps only the low 8 bits of Value1. A value of zero means no
                 // attribute and is skipped.
@@ -201,7 +201,7 @@ namespace Landetix.Model.ChallengeWarField
             var result = new List<uint>();
 
             if (EnemyTrendMaster != null &&
-                EnemyTrendMaster.Type == (uint)EnemyTrendType.CLAN_ID_TREND)
+                EnemyTrendMaster.Type == (uint)EnemyTrendType.BelongingToAtOddField)
             {
                 uint clanID = EnemyTrendMaster.Value1;
                 if (clanID != 0)
@@ -227,7 +227,7 @@ namespace Landetix.Model.ChallengeWarField
             var result = new List<int>();
 
             if (EnemyTrendMaster != null &&
-                EnemyTrendMaster.Type == (uint)EnemyTrendType.ABNORMAL_STATE_TREND)
+                EnemyTrendMaster.Type == (uint)EnemyTrendType.AbnormalState)
             {
                 // Zero is treated as "no state" and is never added to the list.
                 int state = (int)EnemyTrendMaster.Value1;
@@ -269,7 +269,7 @@ namespace Landetix.Model.ChallengeWarField
             // Copies the input so the build loop does not iterate the caller's list directly. The
             // constructor throws if userCharacters is null, so the null check below never fails.
             List<T> _userCharacters = new List<T>(userCharacters);
-			if (HasEnterConditionType(EnterConditionType.RESTRICT_BY_EXTRA_FEATURE)
+			if (HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit)
 				&& _userCharacters != null && _userCharacters.Count > 0)
 			{
 				_userCharacters.ForEach(delegate(T character)
@@ -396,7 +396,7 @@ namespace Landetix.Model.ChallengeWarField
                 return null;
             }
 
-            if (SpecialEffectMaster.Type != (uint)SpecialEffectType.CLAN)
+            if (SpecialEffectMaster.Type != (uint)SpecialEffectType.BelongingToStatusBoost)
             {
                 return null;
             }
@@ -427,7 +427,7 @@ namespace Landetix.Model.ChallengeWarField
                 return null;
             }
 
-            if (SpecialEffectMaster.Type != (uint)SpecialEffectType.ATTRIBUTE)
+            if (SpecialEffectMaster.Type != (uint)SpecialEffectType.AttributeStatusBoost)
             {
                 return null;
             }

@@ -55,7 +55,7 @@ namespace Landetix.Model.Scenario
                 case TimeLimitationType.DayOfWeek:
                     model = new DayOfWeekLimitationModel(scenarioScheduleMaster);
                     break;
-                case TimeLimitationType.DayOfWeekTimeSpan:
+                case TimeLimitationType.DayOfWeekWithTimeSpan:
                     // The boolean argument is ignored; this constructor always enables the time
                     // span.
                     model = new DayOfWeekLimitationModel(scenarioScheduleMaster, true);
@@ -63,7 +63,7 @@ namespace Landetix.Model.Scenario
                 case TimeLimitationType.TimeSpan:
                     model = new TimeSpanLimitationModel(scenarioScheduleMaster);
                     break;
-                case TimeLimitationType.NpcEvent:
+                case TimeLimitationType.NPCEvent:
                     model = new NPCEventTimeLimitationModel(scenarioScheduleMaster);
                     break;
                 case TimeLimitationType.PvpEvent:
@@ -72,7 +72,7 @@ namespace Landetix.Model.Scenario
                 case TimeLimitationType.RankMatchEvent:
                     model = new RankMatchEventTimeLimitationModel(scenarioScheduleMaster);
                     break;
-                case TimeLimitationType.None:
+                case TimeLimitationType.NoLimitation:
                     // Type None maps to the always-open limited model, not to
                     // NoneTimeLimitationModel.
                     model = new NoTimeLimitationModel();

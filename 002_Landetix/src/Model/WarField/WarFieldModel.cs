@@ -261,7 +261,7 @@ namespace Landetix.Model.WarField
 			// lower one.
 			set{
 				uint currentMaxEval=MaxEval;
-				if(currentMaxEval==(uint)WarFieldEvaluation.SS){
+				if(currentMaxEval==(uint)WarFieldEvaluation.NotEvaluated){
 					userWarFieldModel.MaxEval=value;
 				} else if (value > currentMaxEval) {
 					userWarFieldModel.MaxEval=value;
@@ -278,18 +278,18 @@ namespace Landetix.Model.WarField
 		/// </summary>
 		public bool IsClearedAboveEvaluation(uint evaluation) {
 			WarFieldEvaluation warFieldEvaluation = GetCurrentEvaluation ();
-			if (warFieldEvaluation == WarFieldEvaluation.SS && !IsCleared) {
+			if (warFieldEvaluation == WarFieldEvaluation.NotEvaluated && !IsCleared) {
 				return false;
 			}
 			switch (evaluation) {
-			case (uint)WarFieldEvaluation.SS:
+			case (uint)WarFieldEvaluation.NotEvaluated:
 				return IsCleared;
 			case (uint)WarFieldEvaluation.S:
 				return warFieldEvaluation == WarFieldEvaluation.S;
 			case (uint)WarFieldEvaluation.A:
 				return warFieldEvaluation == WarFieldEvaluation.S || warFieldEvaluation == WarFieldEvaluation.A;
 			case (uint)WarFieldEvaluation.B:
-				return warFieldEvaluation != WarFieldEvaluation.None;
+				return warFieldEvaluation != WarFieldEvaluation.NotEvaluated;
 			case (uint)WarFieldEvaluation.C:
 				return true;
 			default:
