@@ -6,6 +6,7 @@ using Landetix.GameComponent.Battle;
 using Landetix.GameComponent.AdventCalendar;
 using Landetix.GameComponent.Common;
 using Landetix.Model.WarField;
+using Landetix.Model.Quest;
 
 namespace Landetix.SceneRoot
 {

@@ -6,6 +6,7 @@ using Landetix.GameComponent.ChallengeWarField.Controller;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Hud;
 using Landetix.Library;
+using Landetix.GameComponent.ChallengeWarField.Controller.Scene;
 
 namespace Landetix.SceneRoot
 {

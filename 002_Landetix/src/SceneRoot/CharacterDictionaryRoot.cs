@@ -14,6 +14,7 @@ using Landetix.Library.Resource;
 using Landetix.Model.Character;
 using Landetix.Model.SceneParameter;
 using UnityEngine;
+using Landetix.GameComponent.CharacterDictionary;
 
 namespace Landetix.SceneRoot {
 

@@ -23,6 +23,8 @@ using TeldaRel.DeAL;
 using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.Model.Character.CharacterType;
+using Landetix.GameComponent.CharacterEnhancement.InnerScene;
+using Landetix.GameComponent.CharacterReinforce.InnerScene;
 
 namespace Landetix.SceneRoot {
     public class CharacterEnhancementRoot : SceneRoot {

@@ -23,6 +23,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Landetix.GameComponent.CharacterReinforce.InnerScene;
+using Landetix.GameComponent.CharacterEvolution.InnerScene;
 
 namespace Landetix.SceneRoot
 {

@@ -22,6 +22,8 @@ using Landetix.Model.SceneParameter;
 using Landetix.Dao.PlayerData;
 using Landetix.Library.Resource;
 using UnityEngine;
+using Landetix.GameComponent.CharacterReinforce.InnerScene;
+using Landetix.GameComponent.CharacterTraitInheritance.InnerScene;
 
 namespace Landetix.SceneRoot
 {

@@ -23,6 +23,9 @@ using TeldaRel.Scene;
 using TeldaRel.Transaction;
 using UnityEngine;
 using CommonScenes = Landetix.GameComponent.Common.Scenes;
+using Landetix.GameComponent.CharacterReinforce.InnerScene;
+using Landetix.GameComponent.CharacterTraitTransmission.Controller;
+using Landetix.GameComponent.CharacterTraitTransmission.InnerScene;
 
 namespace Landetix.SceneRoot
 {

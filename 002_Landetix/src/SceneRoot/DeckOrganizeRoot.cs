@@ -39,6 +39,8 @@ using Landetix.Library.UserAction;
 using static Landetix.Dao.MasterData.TutorialProcess;
 
 using Landetix.Model.SceneParameter;
+using Landetix.Model.DeckOrganize.InnerScene;
+using Landetix.GameComponent.NPCWarField.Helper;
 
 namespace Landetix.SceneRoot {
   /// <summary>

@@ -27,6 +27,8 @@ using Landetix.Model.WarField;
 using Landetix.Model.WorldMap;
 using UnityEngine;
 using Debug = global::Debug;
+using Landetix.Model.User;
+using Landetix.Model.WorldMap.Limited;
 
 namespace Landetix.SceneRoot
 {

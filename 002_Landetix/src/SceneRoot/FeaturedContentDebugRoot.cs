@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Landetix.Library;
 using Landetix.Library.Resource;
+using Landetix.GameComponent.FeaturedContent;
 
 namespace Landetix.SceneRoot
 {

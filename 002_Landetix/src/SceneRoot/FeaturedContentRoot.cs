@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.WorldMap;
 using UnityEngine;
+using Landetix.GameComponent.FeaturedContent;
 
 namespace Landetix.SceneRoot
 {

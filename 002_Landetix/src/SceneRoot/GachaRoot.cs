@@ -4,6 +4,8 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
 using Landetix.Model;
 using UnityEngine;
+using Landetix.GameComponent.Gacha;
+using Landetix.Model.Gacha;
 
 namespace Landetix.SceneRoot
 {

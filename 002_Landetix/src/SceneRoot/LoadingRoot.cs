@@ -11,6 +11,7 @@ using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Loading;
 using Landetix.GameComponent.Login;
+using TeldaRel.Touch;
 
 namespace Landetix.SceneRoot
 {

@@ -25,6 +25,7 @@ using Landetix.Model.Inventory;
 using Landetix.Model.NPCWarField;
 using Landetix.Model.SceneParameter;
 using UnityEngine;
+using Landetix.Model.WarField.Loot;
 
 namespace Landetix.SceneRoot
 {

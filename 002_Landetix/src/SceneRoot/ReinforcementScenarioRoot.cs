@@ -25,6 +25,7 @@ using Landetix.Model.SceneParameter;
 using Landetix.Model.WarField;
 using UnityEngine;
 using ScenarioFlow = Landetix.Dao.MasterData.Flow.ScenarioFlow;
+using Landetix.Model.WorldMap.Limited;
 
 namespace Landetix.SceneRoot
 {

@@ -1,3 +1,5 @@
+    using Landetix.Model.ScenarioEnding;
+    using Landetix.GameComponent.WarField.Scene;
 namespace Landetix.SceneRoot
 {
     using System;

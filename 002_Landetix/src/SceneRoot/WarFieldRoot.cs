@@ -1,3 +1,4 @@
+    using Landetix.GameComponent.WarField.Scene;
 namespace Landetix.SceneRoot
 {
     using TeldaRel;

@@ -28,6 +28,13 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Landetix.GameComponent.WorldMap.Regular;
+using Landetix.GameComponent.WorldMap.WorldSelect;
+using Landetix.GameComponent.WorldMap.WorldUnlock;
+using Landetix.Model.Item;
+using Landetix.Model.World;
+using Landetix.Model.WorldMap.Regular;
+using Landetix.GameComponent.WorldMap.Area;
 
 namespace Landetix.SceneRoot
 {

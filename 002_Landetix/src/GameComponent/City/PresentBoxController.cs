@@ -10,6 +10,7 @@ using Landetix.Dao.MasterData;
 using Landetix.Model;
 using Landetix.Model.Inventory;
 using Landetix.GameComponent.Tutorial;
+using Landetix.Model.Mailbox;
 
 
 namespace Landetix.GameComponent.City {

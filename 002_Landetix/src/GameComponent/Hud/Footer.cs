@@ -35,6 +35,8 @@ using Landetix.Model.Inventory;
 using Landetix.Model.UserSetting;
 using Landetix.Model.Character.Enhancement;
 using Landetix.Model.SceneParameter;
+using Landetix.Model.Gacha;
+using Landetix.Model.Identification;
 
 namespace Landetix.GameComponent.Hud {
 	/// <summary>

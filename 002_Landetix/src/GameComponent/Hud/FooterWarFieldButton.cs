@@ -16,6 +16,7 @@ using Landetix.Model;
 using Landetix.Model.Scenario;
 using Landetix.Model.SceneParameter;
 using UnityEngine;
+using Landetix.Model.ChallengeWarField;
 
 namespace Landetix.GameComponent.Hud
 {

@@ -12,6 +12,9 @@ using Landetix.Model.Inventory;
 using Landetix.Dao;
 using Landetix.Dao.MutableDao;
 using Landetix.GameComponent.City;
+using Landetix.GameComponent.Gacha;
+using Landetix.GameComponent.Bbs;
+using Landetix.Model.Bbs;
 
 namespace Landetix.GameComponent.Hud
 {

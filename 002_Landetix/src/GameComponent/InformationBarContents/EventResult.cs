@@ -12,6 +12,8 @@ using TeldaRel;
 using TeldaRel.Transaction;
 using Landetix.GameComponent.Hud;
 using Landetix.Model;
+using BridaFen.WebViewPlus.Ui;
+using Landetix.Events.Ranking;
 
 namespace Landetix.GameComponent.InformationBarContents
 {

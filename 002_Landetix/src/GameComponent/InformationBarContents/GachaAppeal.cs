@@ -4,6 +4,7 @@ using Landetix.GameComponent.NPCWarField.Controller;
 using UnityEngine;
 using Landetix.GameComponent.Common;
 using Landetix.Model;
+using Landetix.Model.Gacha;
 
 namespace Landetix.GameComponent.InformationBarContents
 {

@@ -12,6 +12,7 @@ using Landetix.Model.Inventory;
 using Landetix.GameComponent.Login;
 using Landetix.Model;
 using Landetix.GameComponent.Message;
+using Landetix.Model.Gacha;
 
 namespace Landetix.GameComponent.Login
 {

@@ -11,6 +11,7 @@ using Landetix.Model.RankMatch;
 using Landetix.Model.Shop;
 using Landetix.TransactionObject;
 using UnityEngine;
+using Landetix.Model.User;
 
 namespace Landetix.GameComponent.Login 
 {

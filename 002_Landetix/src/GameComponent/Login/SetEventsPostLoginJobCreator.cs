@@ -7,6 +7,7 @@ using Landetix.Model;
 using Landetix.Model.Friend;
 using Landetix.Model.RankMatch;
 using Landetix.TransactionObject;
+using Landetix.Model.User;
 
 namespace Landetix.GameComponent.Login 
 {

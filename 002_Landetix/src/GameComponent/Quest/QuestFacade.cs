@@ -5,6 +5,8 @@ using Landetix.Model;
 using Landetix.Model.Character;
 using Landetix.Model.Scenario;
 using Landetix.Model.WarField;
+using Landetix.Model.Quest;
+using Landetix.Model.World;
 
 namespace Landetix.GameComponent.Quest
 {

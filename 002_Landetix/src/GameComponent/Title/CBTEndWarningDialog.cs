@@ -11,6 +11,7 @@ using TeldaRel.Localize;
 using TeldaRel.Transaction;
 using UnityEngine;
 using Landetix.Dao.MasterData;
+using BridaFen.WebViewPlus.Ui;
 
 namespace Landetix.GameComponent.Title {
 public class CBTEndWarningDialog : GameDialogBase {

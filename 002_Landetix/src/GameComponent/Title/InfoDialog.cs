@@ -10,6 +10,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 using Landetix.TransactionObject;
+using BridaFen.WebViewPlus.Ui;
 
 
 

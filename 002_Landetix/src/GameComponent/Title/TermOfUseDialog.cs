@@ -5,6 +5,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 using Landetix.Library;
+using BridaFen.WebViewPlus.Ui;
 
 namespace Landetix.GameComponent.Title {
 	/// <summary>

@@ -6,6 +6,7 @@ using Landetix.Events.Common;
 using Landetix.Events.Common.UserEventData;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Tutorial;
+using Landetix.Events.Schemes;
 
 namespace Landetix.GameComponent.Title
 {

@@ -9,6 +9,7 @@ using Landetix.Library.Resource;
 using Landetix.Model;
 using Landetix.Model.Tutorial;
 using TeldaRel.Transaction;
+using Landetix.Model.User;
 
 namespace Landetix.GameComponent.Tutorial
 {

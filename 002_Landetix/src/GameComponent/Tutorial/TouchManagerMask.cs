@@ -1,6 +1,7 @@
 using UnityEngine;
 using Landetix.GameComponent.Common;
 using System.Collections.Generic;
+using TeldaRel.Touch;
 
 namespace Landetix.GameComponent.Tutorial
 {

@@ -11,6 +11,9 @@ using Landetix.Library.Resource;
 using Landetix.Model.Tutorial;
 using Landetix.Dao.MasterData;
 using Landetix.Model;
+using Landetix.Model.User;
+using Landetix.GameComponent.WarField.Command;
+using Landetix.Model.Quest;
 
 namespace Landetix.GameComponent.Tutorial
 {

@@ -9,6 +9,7 @@ using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common;
 using Landetix.Model.WarField;
+using Landetix.Model.FeaturedContent;
 
 namespace Landetix.GameComponent.Tutorial {
 	/// <summary>

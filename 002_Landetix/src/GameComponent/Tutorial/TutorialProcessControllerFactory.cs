@@ -6,6 +6,8 @@ using Landetix.GameComponent.WarField;
 using Landetix.Library.Resource;
 using Landetix.Model;
 using Landetix.Model.Tutorial;
+using Landetix.GameComponent.WarField.Command;
+using Landetix.Model.Quest;
 
 namespace Landetix.GameComponent.Tutorial
 {

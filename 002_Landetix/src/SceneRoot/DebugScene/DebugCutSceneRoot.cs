@@ -3,6 +3,7 @@ using TeldaRel;
 using Landetix.GameComponent.Common;
 using Landetix.Library;
 using Landetix.Library.Resource;
+using Landetix.GameComponent.AdventCalendar.CutScene;
 
 namespace Landetix.SceneRoot.DebugScene {
     /// <summary>

@@ -1,3 +1,4 @@
+	using Landetix.Model.Item;
 namespace Landetix.GameComponent.Common.Ranking
 {
 	using System.Collections.Generic;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common.Ranking;
 using Landetix.Model.Ranking;
+using Landetix.Model.Item;
 
 namespace Landetix.GameComponent.Common.Ranking
 {

@@ -13,6 +13,7 @@ using Landetix.Dao.ImmutableDao;
 using Landetix.Model;
 using Landetix.Model.Ranking;
 using Landetix.TransactionObject;
+using Landetix.Model.Item;
 
 namespace Landetix.GameComponent.Common.Ranking
 {

@@ -8,6 +8,7 @@ using Landetix.GameComponent.Shop;
 using Landetix.Model;
 using Landetix.Model.City;
 using Landetix.Model.Inventory;
+using Landetix.Model.ChallengeWarField;
 
 namespace Landetix.GameComponent.Common.UI
 {

@@ -2,6 +2,7 @@ using System;
 using TeldaRel.Localize;
 using Landetix.Model.Inventory;
 using UnityEngine;
+using Landetix.Model.ChallengeWarField;
 
 
 namespace Landetix.GameComponent.Common.UI

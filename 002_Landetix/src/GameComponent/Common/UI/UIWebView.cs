@@ -1,4 +1,5 @@
 using UnityEngine;
+using BridaFen.WebViewPlus.Ui;
 
 namespace Landetix.GameComponent.Common.UI
 {

@@ -10,6 +10,7 @@ using Landetix.Model;
 using Landetix.Model.SceneParameter;
 using Landetix.Model.City.CityBanner;
 using UnityEngine;
+using Landetix.Model.Gacha;
 
 namespace Landetix.GameComponent.Hud.CityBanner
 {
