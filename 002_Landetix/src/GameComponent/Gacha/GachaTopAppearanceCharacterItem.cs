@@ -5,6 +5,7 @@ using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Character;
 using Landetix.Library;
 using Text = TeldaRel.Localize.Text;
+using Resource = Landetix.Library.Resource;
 
 namespace Landetix.GameComponent.Gacha
 {

@@ -270,6 +270,27 @@ namespace Landetix.GameComponent.CharacterTraitInheritance.InnerScene
             isAbleToTransitToTraitBookSelectScene = true;
         }
 
+        /// <summary>
+        /// Shows the character's inherited trait slots as the candidates and selects the first
+        /// selectable one.
+        /// </summary>
+        private void SetUserCharacter(Landetix.Model.Character.IUserCharacter userCharacter)
+        {
+            UserCharacter = userCharacter;
+
+            IList<IInheritedTraitSlotCandidateViewModel> candidates = new List<IInheritedTraitSlotCandidateViewModel>();
+            foreach (var candidate in new InheritedTraitSlotCandidateViewBuilder().BuildBySlots(userCharacter.InheritedTraitSlots)) {
+                candidates.Add(candidate);
+            }
+            for (int i = 0; i < inheritedTraitSlotCandidateControllers.Count && i < candidates.Count; i++) {
+                inheritedTraitSlotCandidateControllers[i].ViewModel = candidates[i];
+            }
+
+            traitCandidatesViewModel = new InheritedSlotCandidatesViewModel(candidates);
+            traitCandidatesViewModel.SelectedCandidateUpdated += SelectedCandidateUpdated;
+            traitCandidatesViewModel.SelectFirstSelectable();
+        }
+
         private void SelectedCandidateUpdated(IInheritedTraitSlotCandidateViewModel candidate)
         {
             UpdateSelectButton();
