@@ -10,10 +10,16 @@ namespace Landetix.GameComponent.Common
 	{
 		private static object sceneParam;
 
-		public static void SwitchScene(Scenes scene, object param = null, string transitionPrefabName = null)
+		/// <summary> False, and nothing is done, while another switch runs. </summary>
+		public static bool SwitchScene(Scenes scene, object param = null, string transitionPrefabName = null)
 		{
+			if (SceneSwitchManager.IsSceneSwitching)
+			{
+				return false;
+			}
 			sceneParam = param;
 			SceneSwitchManager.SwitchToScene(scene.ToString(), param, transitionPrefabName);
+			return true;
 		}
 
 		/// <summary> Goes to the scene; PopScene comes back to the one left. </summary>
