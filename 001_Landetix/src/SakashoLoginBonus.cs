@@ -13,6 +13,9 @@ public class SakashoLoginBonus : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoLoginBonusGetLoginBonusStatuses")]
 	private static extern int SakashoLoginBonusGetLoginBonusStatuses(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoLoginBonusGetLoginBonusRecord")]
+	private static extern int SakashoLoginBonusGetLoginBonusRecord(int callbackId, string json);
+
 	[DllImport("sakasho", EntryPoint = "SakashoLoginBonusIncrementLoginCount")]
 	private static extern int SakashoLoginBonusIncrementLoginCount(int callbackId, string json);
 
@@ -43,6 +46,20 @@ public class SakashoLoginBonus : SakashoAPIBase
 	public static SakashoAPICallContext IncrementLoginCount(int[] loginBonusIds, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
 	{
 		return new SakashoAPICallContext(Call(SakashoLoginBonusIncrementLoginCount, LoginBonusIds(loginBonusIds), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Gets the login bonus of the id as "login_bonus", with one page (from 1) of ipp of its
+	/// "prizes" when withPrizes, else none.
+	/// </summary>
+	public static SakashoAPICallContext GetLoginBonusRecord(int loginBonusId, bool withPrizes, int page, int ipp, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["loginBonusId"] = loginBonusId;
+		hashtable["withPrizes"] = withPrizes;
+		hashtable["page"] = page;
+		hashtable["ipp"] = ipp;
+		return new SakashoAPICallContext(Call(SakashoLoginBonusGetLoginBonusRecord, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 
 	private static string LoginBonusIds(int[] loginBonusIds)
