@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using TeldaRel.Transaction;
 using Landetix.Dao.MutableDao;
@@ -5,56 +6,42 @@ using Landetix.Dao.MutableDao;
 namespace Landetix.TransactionObject
 {
 	/// <summary>
-	/// Gets the products sold for Currency (of Label, when set) into the ShopProductsDao of the
-	/// heap, beside those fetched before for other currencies.
+	/// Gets one Page of the products sold for Currency (of Label, when set) into the
+	/// ShopProductsDao of the heap, beside those fetched before; OnDeserializeCallBack gets the
+	/// number of the next page (0: this was the last).
 	/// </summary>
 	public class SakashoGetProducts : SakashoTransactionObject
 	{
 		/// <summary> The most products one page holds. </summary>
 		private const int Ipp = 100;
 
-		private int page;
+		public SakashoGetProducts()
+		{
+			Page = 1;
+		}
 
 		public int? Currency { get; set; }
 
 		public int? Label { get; set; }
 
+		public int Page { get; set; }
+
+		public Action<int> OnDeserializeCallBack { get; set; }
+
 		protected override void SendSakashoRequest()
 		{
-			page = 1;
-			daoList.Add(new ShopProductsDao(new ArrayList()));
-			RequestPage();
-		}
-
-		private void RequestPage()
-		{
 			SakashoProductCriteria criteria = Currency.HasValue ? new SakashoProductCriteria(Currency.Value) { Label = Label } : null;
-			SakashoPayment.GetProducts(criteria, page, Ipp, SakashoSuccessCallback, SakashoErrorCallback);
-		}
-
-		/// <summary> Takes in each page but the last, and asks for the next. </summary>
-		protected override void SakashoSuccessCallback(string json)
-		{
-			var dict = global::Sakasho.JSON.MiniJSON.jsonDecode(json) as IDictionary;
-			int next = dict != null && dict["next_page"] != null ? int.Parse(dict["next_page"].ToString()) : 0;
-			if (next > 0)
-			{
-				Take(dict);
-				page = next;
-				RequestPage();
-				return;
-			}
-			base.SakashoSuccessCallback(json);
+			SakashoPayment.GetProducts(criteria, Page, Ipp, SakashoSuccessCallback, SakashoErrorCallback);
 		}
 
 		protected override void Deserialize(string json)
 		{
-			Take(ParseSakashoResponseCommon(json));
-		}
-
-		private void Take(IDictionary dict)
-		{
-			daoList[0].AddEntries(new ShopProductsDao((IList)dict["products"]).Entries<DaoEntry>());
+			IDictionary dict = ParseSakashoResponseCommon(json);
+			daoList.Add(new ShopProductsDao((IList)dict["products"]));
+			if (OnDeserializeCallBack != null)
+			{
+				OnDeserializeCallBack(int.Parse(dict["next_page"].ToString()));
+			}
 		}
 
 		protected override void SetSakashoError(SakashoError error)
