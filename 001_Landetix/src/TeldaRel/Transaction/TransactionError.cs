@@ -48,6 +48,7 @@ namespace TeldaRel.Transaction
             this.ReturnToTitleType = returnToTitleType;
             this.ErrorHandleStrategy = errorHandleStrategy;
             this.ApiCode = SakashoApiCode.Unknown;
+            this.ErrorCode = ((int)errorType).ToString();
         }
 
         /// <summary>
@@ -76,7 +77,7 @@ namespace TeldaRel.Transaction
             get { return this.TransactionErrorType == TransactionErrorType.HiddenCommand || this.TransactionErrorType == TransactionErrorType.IN_RESPONSE_HIDDEN_INFO; }
         }
 
-        /// <summary> The server's error code, its number as text; null for the game's own errors. </summary>
+        /// <summary> The server's error code, its number as text; for the game's own errors, the number of their type. </summary>
         public string ErrorCode { get; protected set; }
 
         public string ErrorMessage { get; protected set; }
