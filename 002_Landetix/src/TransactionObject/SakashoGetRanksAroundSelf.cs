@@ -17,14 +17,14 @@ namespace Landetix.TransactionObject
 		private SakashoGetRanksAroundSelfCallback callback;
 		private SakashoGetRanksAroundSelfSwallowCallback onFailed;
 
-		public SakashoGetRanksAroundSelf(uint rankingID, int type, int from, int to, SakashoGetRanksAroundSelfCallback callback, SakashoGetRanksAroundSelfSwallowCallback onFailed)
+		public SakashoGetRanksAroundSelf(uint rankingID, int friendRankingFlag, int targetUserBefore, int targetUserAfter, SakashoGetRanksAroundSelfCallback doWhenSuccess, SakashoGetRanksAroundSelfSwallowCallback doWhenSwallow)
 		{
 			this.rankingID = rankingID;
-			this.type = type;
-			this.from = from;
-			this.to = to;
-			this.callback = callback;
-			this.onFailed = onFailed;
+			this.type = friendRankingFlag;
+			this.from = targetUserBefore;
+			this.to = targetUserAfter;
+			this.callback = doWhenSuccess;
+			this.onFailed = doWhenSwallow;
 		}
 
 		protected override void SendSakashoRequest()
