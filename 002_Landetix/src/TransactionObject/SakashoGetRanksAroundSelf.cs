@@ -20,9 +20,9 @@ namespace Landetix.TransactionObject
 		public SakashoGetRanksAroundSelf(uint rankingID, int friendRankingFlag, int targetUserBefore, int targetUserAfter, SakashoGetRanksAroundSelfCallback doWhenSuccess, SakashoGetRanksAroundSelfSwallowCallback doWhenSwallow)
 		{
 			this.rankingID = rankingID;
-			this.type = friendRankingFlag;
 			this.from = targetUserBefore;
 			this.to = targetUserAfter;
+			this.type = friendRankingFlag;
 			this.callback = doWhenSuccess;
 			this.onFailed = doWhenSwallow;
 		}
