@@ -53,6 +53,16 @@ namespace WebViewPlusNative
             Navigate(id, url);
         }
 
+        /// <summary> Shows or hides the view; a hidden view follows no address. </summary>
+        public static void SetShown(int id, bool shown)
+        {
+            View view;
+            if (views.TryGetValue(id, out view))
+            {
+                view.Shown = shown;
+            }
+        }
+
         /// <summary> The page goes to url (a load, or a link it follows). </summary>
         public static void Navigate(int id, string url)
         {

@@ -96,7 +96,7 @@ namespace Landetix.GameComponent.Common.UI
 		}
 
 		/// <summary> Stretches the dialog's root widget over the target, so it follows the target's size. </summary>
-		public void SetAnchor(Transform target)
+		public virtual void SetAnchor(Transform target)
 		{
 			UIRect rect = GetComponent<UIRect>();
 			if (rect != null)
