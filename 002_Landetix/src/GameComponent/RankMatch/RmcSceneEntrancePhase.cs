@@ -21,6 +21,7 @@ using InventoryModel=Landetix.Model.Inventory.InventoryModel;
 using SceneSwitcher = Landetix.GameComponent.Common.SceneSwitcher;
 using UIMisc = Landetix.GameComponent.Common.UI.UIMisc;
 using UserModel = Landetix.Model.UserModel;
+using Landetix.GameComponent.Common.StateMachine;
 
 
 

@@ -6,7 +6,6 @@ using Landetix.GameComponent.CharacterReinforce.InnerScene;
 using Landetix.GameComponent.CharacterEnhancement.Controller;
 using UGUIControl = Landetix.GameComponent.Common.UI.UGUIControl;
 using TeldaRel.Scene;
-using GUIManager = Landetix.GameComponent.Common.UI.GUIManager;
 using Landetix.Model.Character.Enhancement;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common.UI;
