@@ -98,7 +98,7 @@ namespace Landetix.TransactionObject
 				var log1 = PurchaseLog.SendOnPurchaseGemProduct(shopProduct, itemCountSum);
 				Debug.Log("HadoopLog: " + log1.ToString());
 
-				var log2 = new GetItemLog(InventoryItemType.ExtendRound.TypeID, InventoryItemType.ExtendRound.ElementID, 
+				var log2 = new GetItemLog((int)InventoryItemType.ExtendRound.TypeID, (int)InventoryItemType.ExtendRound.ElementID, 
 				                             GetItemLog.ItemFromType.BATTLE_CONTINUE, (int)itemCountSum, itemName);
 				Debug.Log("HadoopLog: " + log2.ToString());
 				log2.Send();

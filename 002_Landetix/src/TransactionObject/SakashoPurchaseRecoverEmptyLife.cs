@@ -94,7 +94,7 @@ namespace Landetix.TransactionObject
 				var log1 = PurchaseLog.SendOnPurchaseGemProduct(shopProduct, itemCountSum);
 				Debug.Log("HadoopLog: " + log1.ToString());
 
-				var log2 = new GetItemLog(InventoryItemType.RecoverEmptyLife.TypeID, InventoryItemType.RecoverEmptyLife.ElementID, 
+				var log2 = new GetItemLog((int)InventoryItemType.RecoverEmptyLife.TypeID, (int)InventoryItemType.RecoverEmptyLife.ElementID, 
 				                             GetItemLog.ItemFromType.BATTLE_CONTINUE, (int)itemCountSum, itemName);
 				Debug.Log("HadoopLog: " + log2.ToString());
 				log2.Send();

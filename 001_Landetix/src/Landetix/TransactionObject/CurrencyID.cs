@@ -16,6 +16,10 @@ namespace Landetix.TransactionObject
         Unknown = 0,
         // The same currencies under the names other callers give them.
         GEM = Gem,
+        GOLD = Gold,
+        // Bought with real money (yen) through the app store.
+        IN_APP = In_App,
+        JAPANESE_YEN = In_App,
         GACHA_TICKET = Ticket,
         TIME_LIMITED_GACHA_TICKET = TimeLimitedTicket,
     }

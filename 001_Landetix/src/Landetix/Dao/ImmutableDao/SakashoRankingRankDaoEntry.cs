@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class SakashoRankingRankDaoEntry : TeldaRel.Transaction.DaoEntry
+	public class SakashoRankingRankDaoEntry : TeldaRel.Transaction.DaoEntry, ISakashoRankingRank
 	{
 		public SakashoRankingRankDaoEntry() {}
 
@@ -15,10 +15,16 @@ namespace Landetix.Dao.ImmutableDao
 
 		public uint PlayerID { get; private set; }
 
+		public int Rank { get; private set; }
+
+		public double Score { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			PlayerID = Convert.ToUInt32(dict["player_id"]);
+			Rank = Convert.ToInt32(dict["rank"]);
+			Score = Convert.ToDouble(dict["score"]);
 		}
 	}
 }

@@ -39,6 +39,9 @@ namespace Landetix.Events.Common.UserEventData
             // Null
             Null = 0,
 
+            // バトル前 (the same state under the name the event background reads)
+            NotBeganBattle = Null,
+
             // バトル中
             Battle = 1,
 
