@@ -77,6 +77,28 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ANicknameWithAListedWordIsRefusedAndAnotherPasses()
+        {
+            string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-ng-words.json");
+            System.IO.File.WriteAllText(master, "{\"master\": {}, \"sakasho\": {\"assetRevision\": \"1\", \"masterRevision\": 1, \"initialBalances\": {}, \"inventories\": [], \"ngWords\": [\"bad\"]}}");
+            PlayerLoop.Reset();
+            SakashoServer.Install(master);
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            var answers = new System.Collections.Generic.List<string>();
+
+            foreach (string nickname in new[] { "BadKnight", "Knight" })
+            {
+                var texts = new System.Collections.Generic.Dictionary<string, string> { { "nickname", nickname } };
+                TeldaRel.IWaitObject check = SakashoNgWordsTransaction.Validate(texts, () => answers.Add(nickname + " ok"), () => answers.Add(nickname + " ng"));
+                for (int frame = 0; frame < 10 && !check.IsDone; frame++) PlayerLoop.Step();
+            }
+
+            Assert.Equal(new[] { "BadKnight ng", "Knight ok" }, answers);
+        }
+
+        [Fact]
         public void AServerErrorComesBackToOnErrorWithItsId()
         {
             StartGame();

@@ -33,7 +33,7 @@ namespace Landetix.Dao.PlayerData
 
 		public List<UserWarFieldChainDataEntry.SkillData> Skills { get; set; }
 
-		public int Status { get; set; }
+		public StatusType Status { get; set; }
 
 		public uint WarFieldID { get; set; }
 
@@ -47,7 +47,7 @@ namespace Landetix.Dao.PlayerData
 			LastWeather = Convert.ToByte(dict["last_weather"]);
 			RemainingRound = Convert.ToUInt32(dict["remaining_round"]);
 			Result = (ResultType)Convert.ToInt32(dict["result"]);
-			Status = Convert.ToInt32(dict["status"]);
+			Status = (StatusType)Convert.ToInt32(dict["status"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}
 	
