@@ -27,17 +27,23 @@ namespace Landetix.Dao.MasterData
 
 		public string EventName { get; private set; }
 
-		public uint InitialCutSceneID { get; private set; }
+		public uint? InitialCutSceneID { get; private set; }
 
 		public long OpenedAt { get; private set; }
 
-		public int ScoreUpperLimit { get; private set; }
+		public uint ScoreUpperLimit { get; private set; }
 
 		public uint SpecialEffect { get; private set; }
 
 		public long RewardClosedAt { get; private set; }
 
 		public long RewardOpenedAt { get; private set; }
+
+		public uint RankingRewardGroupID { get; private set; }
+
+		public uint ScoreRewardGroupID { get; private set; }
+
+		public uint NavCommentGroup { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
@@ -51,9 +57,12 @@ namespace Landetix.Dao.MasterData
 			CountedAt = Convert.ToInt64(dict["counted_at"]);
 			EnemyTrend = Convert.ToUInt32(dict["enemy_trend"]);
 			EventName = Convert.ToString(dict["event_name"]);
-			InitialCutSceneID = Convert.ToUInt32(dict["initial_cut_scene_id"]);
+			InitialCutSceneID = dict["initial_cut_scene_id"] == null ? (uint?)null : Convert.ToUInt32(dict["initial_cut_scene_id"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
-			ScoreUpperLimit = Convert.ToInt32(dict["score_upper_limit"]);
+			ScoreUpperLimit = Convert.ToUInt32(dict["score_upper_limit"]);
+			RankingRewardGroupID = Convert.ToUInt32(dict["ranking_reward_group_id"]);
+			ScoreRewardGroupID = Convert.ToUInt32(dict["score_reward_group_id"]);
+			NavCommentGroup = Convert.ToUInt32(dict["nav_comment_group"]);
 			SpecialEffect = Convert.ToUInt32(dict["special_effect"]);
 		}
 	}
