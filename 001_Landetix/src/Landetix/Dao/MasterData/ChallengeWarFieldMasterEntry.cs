@@ -33,17 +33,17 @@ namespace Landetix.Dao.MasterData
 
 		public uint ScoreUpperLimit { get; private set; }
 
-		public uint SpecialEffect { get; private set; }
-
-		public long RewardClosedAt { get; private set; }
-
-		public long RewardOpenedAt { get; private set; }
-
 		public uint RankingRewardGroupID { get; private set; }
 
 		public uint ScoreRewardGroupID { get; private set; }
 
 		public uint NavCommentGroup { get; private set; }
+
+		public uint SpecialEffect { get; private set; }
+
+		public long RewardClosedAt { get; private set; }
+
+		public long RewardOpenedAt { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
