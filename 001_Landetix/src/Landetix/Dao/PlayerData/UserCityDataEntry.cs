@@ -15,7 +15,7 @@ namespace Landetix.Dao.PlayerData
 
 		public int CarpenterCount { get; set; }
 
-		public List<uint> TerritoryIDs { get; private set; }
+		public List<int> TerritoryIDs { get; private set; }
 
 		public uint UnpurchasedGemForCompleteConstruction { get; set; }
 
@@ -23,6 +23,11 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CarpenterCount = Convert.ToInt32(dict["carpenter_count"]);
+			TerritoryIDs = new List<int>();
+			foreach (object territoryID in (dict["territory_i_ds"] as IList) ?? new object[0])
+			{
+				TerritoryIDs.Add(Convert.ToInt32(territoryID));
+			}
 			UnpurchasedGemForCompleteConstruction = Convert.ToUInt32(dict["unpurchased_gem_for_complete_construction"]);
 		}
 	}

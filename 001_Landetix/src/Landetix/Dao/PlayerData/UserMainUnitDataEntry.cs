@@ -15,14 +15,14 @@ namespace Landetix.Dao.PlayerData
 
 		public Dictionary<byte, MinimalCharacterData> Characters { get; set; }
 
-		public int MainUnitStrength { get; set; }
+		public uint MainUnitStrength { get; set; }
 
 		public int Validate { get; set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			MainUnitStrength = Convert.ToInt32(dict["main_unit_strength"]);
+			MainUnitStrength = Convert.ToUInt32(dict["main_unit_strength"]);
 			Validate = Convert.ToInt32(dict["validate"]);
 		}
 	}
