@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcLeagueMemberData : TeldaRel.Transaction.ImmutableDaoBase<RmcLeagueMemberDataEntry>
+	public class RmcLeagueMemberData : LeagueMemberDataDao
 	{
 		public RmcLeagueMemberData(IList list) : base(list) {}
 		public RmcLeagueMemberData(IDictionary dict) : base(dict) {}

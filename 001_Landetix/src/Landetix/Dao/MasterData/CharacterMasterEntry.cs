@@ -1,19 +1,20 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class CharacterMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class CharacterMasterEntry : TeldaRel.Transaction.DaoEntry, ITraitHolderDataEntry, IResistanceHolderDataEntry
 	{
 		public CharacterMasterEntry() {}
 
 		public CharacterMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int AttackPMin { get; private set; }
+		public uint AttackPMin { get; private set; }
 
 		public uint AttributeID { get; private set; }
 
@@ -27,7 +28,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint Cost { get; private set; }
 
-		public int DefensePMin { get; private set; }
+		public uint DefensePMin { get; private set; }
 
 		public string Description { get; private set; }
 
@@ -35,9 +36,9 @@ namespace Landetix.Dao.MasterData
 
 		public uint EnhancementActiveSkillLevelMin { get; private set; }
 
-		public int EnhancementAttackPMax { get; private set; }
+		public uint EnhancementAttackPMax { get; private set; }
 
-		public int EnhancementDefensePMax { get; private set; }
+		public uint EnhancementDefensePMax { get; private set; }
 
 		public uint EnhancementExpBase { get; private set; }
 
@@ -45,25 +46,25 @@ namespace Landetix.Dao.MasterData
 
 		public uint EnhancementLevelMin { get; private set; }
 
-		public int EnhancementLifePMax { get; private set; }
+		public uint EnhancementLifePMax { get; private set; }
 
 		public uint EnhancementMaturity { get; private set; }
 
 		public uint EnhancementType { get; private set; }
 
-		public int EnhancementWisdomPMax { get; private set; }
+		public uint EnhancementWisdomPMax { get; private set; }
 
-		public int ExpByLevelMax { get; private set; }
+		public uint ExpByLevelMax { get; private set; }
 
-		public int ExpByLevelMin { get; private set; }
+		public uint ExpByLevelMin { get; private set; }
 
-		public int ExpByLevelType { get; private set; }
+		public uint ExpByLevelType { get; private set; }
 
 		public uint JobID { get; private set; }
 
 		public string Kana { get; private set; }
 
-		public int LifePMin { get; private set; }
+		public uint LifePMin { get; private set; }
 
 		public uint LuckMax { get; private set; }
 
@@ -89,37 +90,43 @@ namespace Landetix.Dao.MasterData
 
 		public uint TextureFacePivotY { get; private set; }
 
-		public int WisdomPMin { get; private set; }
+		public uint WisdomPMin { get; private set; }
+
+		public List<uint> TraitIDs { get; private set; }
+
+		public uint[] ResistsTable { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
+			TraitIDs = ((dict["trait_ids"] as IList) ?? new object[0]).Cast<object>().Select(Convert.ToUInt32).ToList();
+			ResistsTable = ((dict["resists_table"] as IList) ?? new object[0]).Cast<object>().Select(Convert.ToUInt32).ToArray();
 			ID = Convert.ToUInt32(dict["id"]);
-			AttackPMin = Convert.ToInt32(dict["attack_p_min"]);
+			AttackPMin = Convert.ToUInt32(dict["attack_p_min"]);
 			AttributeID = Convert.ToUInt32(dict["attribute_id"]);
 			BattleSkillGaugeMax = Convert.ToUInt32(dict["battle_skill_gauge_max"]);
 			BelongingTo = Convert.ToUInt32(dict["belonging_to"]);
 			CanMature = Convert.ToBoolean(dict["can_mature"]);
 			CharacterTypeID = Convert.ToUInt32(dict["character_type_id"]);
 			Cost = Convert.ToUInt32(dict["cost"]);
-			DefensePMin = Convert.ToInt32(dict["defense_p_min"]);
+			DefensePMin = Convert.ToUInt32(dict["defense_p_min"]);
 			Description = Convert.ToString(dict["description"]);
 			EnhancementActiveSkillLevelMax = Convert.ToUInt32(dict["enhancement_active_skill_level_max"]);
 			EnhancementActiveSkillLevelMin = Convert.ToUInt32(dict["enhancement_active_skill_level_min"]);
-			EnhancementAttackPMax = Convert.ToInt32(dict["enhancement_attack_p_max"]);
-			EnhancementDefensePMax = Convert.ToInt32(dict["enhancement_defense_p_max"]);
+			EnhancementAttackPMax = Convert.ToUInt32(dict["enhancement_attack_p_max"]);
+			EnhancementDefensePMax = Convert.ToUInt32(dict["enhancement_defense_p_max"]);
 			EnhancementExpBase = Convert.ToUInt32(dict["enhancement_exp_base"]);
 			EnhancementLevelMax = Convert.ToUInt32(dict["enhancement_level_max"]);
 			EnhancementLevelMin = Convert.ToUInt32(dict["enhancement_level_min"]);
-			EnhancementLifePMax = Convert.ToInt32(dict["enhancement_life_p_max"]);
+			EnhancementLifePMax = Convert.ToUInt32(dict["enhancement_life_p_max"]);
 			EnhancementMaturity = Convert.ToUInt32(dict["enhancement_maturity"]);
 			EnhancementType = Convert.ToUInt32(dict["enhancement_type"]);
-			EnhancementWisdomPMax = Convert.ToInt32(dict["enhancement_wisdom_p_max"]);
-			ExpByLevelMax = Convert.ToInt32(dict["exp_by_level_max"]);
-			ExpByLevelMin = Convert.ToInt32(dict["exp_by_level_min"]);
-			ExpByLevelType = Convert.ToInt32(dict["exp_by_level_type"]);
+			EnhancementWisdomPMax = Convert.ToUInt32(dict["enhancement_wisdom_p_max"]);
+			ExpByLevelMax = Convert.ToUInt32(dict["exp_by_level_max"]);
+			ExpByLevelMin = Convert.ToUInt32(dict["exp_by_level_min"]);
+			ExpByLevelType = Convert.ToUInt32(dict["exp_by_level_type"]);
 			JobID = Convert.ToUInt32(dict["job_id"]);
 			Kana = Convert.ToString(dict["kana"]);
-			LifePMin = Convert.ToInt32(dict["life_p_min"]);
+			LifePMin = Convert.ToUInt32(dict["life_p_min"]);
 			LuckMax = Convert.ToUInt32(dict["luck_max"]);
 			MessageEvolution = Convert.ToString(dict["message_evolution"]);
 			MessageNew = Convert.ToString(dict["message_new"]);
@@ -132,7 +139,7 @@ namespace Landetix.Dao.MasterData
 			SuperSkillID = Convert.ToUInt32(dict["super_skill_id"]);
 			TextureFacePivotX = Convert.ToUInt32(dict["texture_face_pivot_x"]);
 			TextureFacePivotY = Convert.ToUInt32(dict["texture_face_pivot_y"]);
-			WisdomPMin = Convert.ToInt32(dict["wisdom_p_min"]);
+			WisdomPMin = Convert.ToUInt32(dict["wisdom_p_min"]);
 		}
 	}
 }

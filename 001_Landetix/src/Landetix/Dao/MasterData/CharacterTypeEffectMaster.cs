@@ -12,5 +12,9 @@ namespace Landetix.Dao.MasterData
 		public CharacterTypeEffectMaster(IList list) : base(list) {}
 		public CharacterTypeEffectMaster(IDictionary dict) : base(dict) {}
 
+		public List<CharacterTypeEffectMasterEntry> FindByIDs(IList<uint> ids)
+		{
+			return GetAllMatchedEntry<CharacterTypeEffectMasterEntry>(e => ids.Contains(e.ID));
+		}
 	}
 }

@@ -17,6 +17,8 @@ namespace Landetix.Dao.MasterData
 
 		public byte ConditionID { get; private set; }
 
+		public uint TypeID { get; private set; }
+
 		public string Name { get; private set; }
 
 		public override void Init(IDictionary dict)
@@ -24,6 +26,7 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			BattleMessage = Convert.ToString(dict["battle_message"]);
 			ConditionID = Convert.ToByte(dict["condition_id"]);
+			TypeID = Convert.ToUInt32(dict["type_id"]);
 			Name = Convert.ToString(dict["name"]);
 		}
 	}

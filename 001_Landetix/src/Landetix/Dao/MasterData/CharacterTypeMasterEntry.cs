@@ -33,6 +33,18 @@ namespace Landetix.Dao.MasterData
 			Explanation = Convert.ToString(dict["explanation"]);
 			MaturityMax = Convert.ToUInt32(dict["maturity_max"]);
 			Name = Convert.ToString(dict["name"]);
+			Category = (CharacterTypeCategory)Convert.ToInt32(dict["category"]);
+			UpperCharacterTypeID = dict["upper_character_type_id"] == null ? (uint?)null : Convert.ToUInt32(dict["upper_character_type_id"]);
+			BasicEffectIDs = new List<uint>();
+			foreach (object id in (dict["basic_effect_ids"] as IList) ?? new object[0])
+			{
+				BasicEffectIDs.Add(Convert.ToUInt32(id));
+			}
+			MaturedEffects = new List<MaturedEffect>();
+			foreach (IDictionary effect in (dict["matured_effects"] as IList ?? MiniJSON.Json.Deserialize(Convert.ToString(dict["matured_effects"])) as IList) ?? new object[0])
+			{
+				MaturedEffects.Add(new MaturedEffect { TypeID = Convert.ToUInt32(effect["type_id"]), Value = Convert.ToUInt32(effect["value"]) });
+			}
 		}
 	
 		public enum CharacterTypeCategory

@@ -12,5 +12,9 @@ namespace Landetix.Dao.MasterData
 		public EvolutionSetMaster(IList list) : base(list) {}
 		public EvolutionSetMaster(IDictionary dict) : base(dict) {}
 
+		public List<EvolutionSetMasterEntry> FindByFromCharacterID(uint characterID)
+		{
+			return GetAllMatchedEntry<EvolutionSetMasterEntry>(e => e.FromCharacter == characterID);
+		}
 	}
 }

@@ -25,7 +25,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint TargetBelongingTo { get; private set; }
 
-		public int TargetJobID { get; private set; }
+		public uint TargetJobID { get; private set; }
 
 		public uint WisUp { get; private set; }
 
@@ -46,7 +46,7 @@ namespace Landetix.Dao.MasterData
 			Description = Convert.ToString(dict["description"]);
 			Name = Convert.ToString(dict["name"]);
 			TargetBelongingTo = Convert.ToUInt32(dict["target_belonging_to"]);
-			TargetJobID = Convert.ToInt32(dict["target_job_id"]);
+			TargetJobID = Convert.ToUInt32(dict["target_job_id"]);
 			WisUp = Convert.ToUInt32(dict["wis_up"]);
 		}
 	}

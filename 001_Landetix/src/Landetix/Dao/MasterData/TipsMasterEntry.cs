@@ -17,7 +17,7 @@ namespace Landetix.Dao.MasterData
 
 		public string IllustName { get; private set; }
 
-		public int Tips { get; private set; }
+		public string Tips { get; private set; }
 
 		public string Title { get; private set; }
 
@@ -29,7 +29,7 @@ namespace Landetix.Dao.MasterData
 			TargetSceneName = Convert.ToString(dict["target_scene_name"]);
 			HasIllust = Convert.ToBoolean(dict["has_illust"]);
 			IllustName = Convert.ToString(dict["illust_name"]);
-			Tips = Convert.ToInt32(dict["tips"]);
+			Tips = Convert.ToString(dict["tips"]);
 			Title = Convert.ToString(dict["title"]);
 		}
 	}

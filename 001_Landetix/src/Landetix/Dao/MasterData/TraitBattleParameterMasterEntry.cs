@@ -59,12 +59,17 @@ namespace Landetix.Dao.MasterData
 			Name = Convert.ToString(dict["name"]);
 			Probability = Convert.ToSingle(dict["probability"]);
 			RemainingLife = Convert.ToSingle(dict["remaining_life"]);
+			Params = new List<Param>();
+			foreach (IDictionary param in (dict["params"] as IList ?? MiniJSON.Json.Deserialize(Convert.ToString(dict["params"])) as IList) ?? new object[0])
+			{
+				Params.Add(new Param { Target = (BattleParameterTarget)Convert.ToInt32(param["target"]), Value = Convert.ToUInt32(param["value"]) });
+			}
 		}
 	
 		public class Param
 		{
-			public int Target { get; set; }
-			public int Value { get; set; }
+			public BattleParameterTarget Target { get; set; }
+			public uint Value { get; set; }
 		}
 	}
 }

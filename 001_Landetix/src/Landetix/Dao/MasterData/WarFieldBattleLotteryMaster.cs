@@ -12,5 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldBattleLotteryMaster(IList list) : base(list) {}
 		public WarFieldBattleLotteryMaster(IDictionary dict) : base(dict) {}
 
+		public List<WarFieldBattleLotteryMasterEntry> FindAllByLotID(uint lotID)
+		{
+			return GetAllMatchedEntry<WarFieldBattleLotteryMasterEntry>(e => e.LotID == lotID);
+		}
 	}
 }

@@ -13,6 +13,8 @@ namespace Landetix.Dao.MasterData
 
 		public WarFieldBattleLotteryMasterEntry(IDictionary dict) : base(dict) {}
 
+		public uint LotID { get; private set; }
+
 		public uint LootID { get; private set; }
 
 		public uint Rate { get; private set; }
@@ -20,6 +22,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			LotID = Convert.ToUInt32(dict["lot_id"]);
 			LootID = Convert.ToUInt32(dict["loot_id"]);
 			Rate = Convert.ToUInt32(dict["rate"]);
 		}

@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public WarFieldCharacterTalkContentMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int Bank { get; private set; }
+		public string Bank { get; private set; }
 
 		public int PlayOrder { get; private set; }
 
@@ -23,7 +23,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			TalkID = Convert.ToUInt32(dict["talk_id"]);
-			Bank = Convert.ToInt32(dict["bank"]);
+			Bank = Convert.ToString(dict["bank"]);
 			PlayOrder = Convert.ToInt32(dict["play_order"]);
 		}
 	}

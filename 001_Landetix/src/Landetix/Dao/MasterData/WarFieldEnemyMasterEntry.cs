@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class WarFieldEnemyMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class WarFieldEnemyMasterEntry : TeldaRel.Transaction.DaoEntry, ITraitHolderDataEntry, IResistanceHolderDataEntry
 	{
 		public WarFieldEnemyMasterEntry() {}
 
@@ -59,8 +60,14 @@ namespace Landetix.Dao.MasterData
 
 		public int WisMax { get; private set; }
 
+		public List<uint> TraitIDs { get; private set; }
+
+		public uint[] ResistsTable { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
+			TraitIDs = ((dict["trait_ids"] as IList) ?? new object[0]).Cast<object>().Select(Convert.ToUInt32).ToList();
+			ResistsTable = ((dict["resists_table"] as IList) ?? new object[0]).Cast<object>().Select(Convert.ToUInt32).ToArray();
 			ID = Convert.ToUInt32(dict["id"]);
 			AtkBase = Convert.ToInt32(dict["atk_base"]);
 			AtkMax = Convert.ToInt32(dict["atk_max"]);

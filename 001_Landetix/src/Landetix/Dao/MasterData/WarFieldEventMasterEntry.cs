@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public WarFieldEventMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int CutSceneID { get; private set; }
+		public uint CutSceneID { get; private set; }
 
 		public uint ExtendRound { get; private set; }
 
@@ -61,7 +61,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
-			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
+			CutSceneID = Convert.ToUInt32(dict["cut_scene_id"]);
 			ExtendRound = Convert.ToUInt32(dict["extend_round"]);
 			LootID = Convert.ToUInt32(dict["loot_id"]);
 			MoveType = Convert.ToInt32(dict["move_type"]);

@@ -17,7 +17,7 @@ namespace Landetix.Dao.MasterData
 
 		public int ClearReward { get; private set; }
 
-		public int Condition { get; private set; }
+		public uint? Condition { get; private set; }
 
 		public uint Difficulty { get; private set; }
 
@@ -39,7 +39,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint LockWarFieldID { get; private set; }
 
-		public int LootCandidates { get; private set; }
+		public List<uint> LootCandidates { get; private set; }
 
 		public int LuckBonusNum { get; private set; }
 
@@ -103,7 +103,7 @@ namespace Landetix.Dao.MasterData
 			DefenseAreaID = Convert.ToUInt32(dict["defense_area_id"]);
 			ActionCountPerTurn = Convert.ToInt32(dict["action_count_per_turn"]);
 			ClearReward = Convert.ToInt32(dict["clear_reward"]);
-			Condition = Convert.ToInt32(dict["condition"]);
+			Condition = dict["condition"] == null ? (uint?)null : Convert.ToUInt32(dict["condition"]);
 			Difficulty = Convert.ToUInt32(dict["difficulty"]);
 			Energy = Convert.ToUInt32(dict["energy"]);
 			EvaluationReward = Convert.ToInt32(dict["evaluation_reward"]);
@@ -114,7 +114,11 @@ namespace Landetix.Dao.MasterData
 			HonorPoint2 = Convert.ToUInt32(dict["honor_point2"]);
 			LimitTurn = Convert.ToUInt32(dict["limit_turn"]);
 			LockWarFieldID = Convert.ToUInt32(dict["lock_war_field_id"]);
-			LootCandidates = Convert.ToInt32(dict["loot_candidates"]);
+			LootCandidates = new List<uint>();
+			foreach (object id in (dict["loot_candidates"] as IList) ?? new object[0])
+			{
+				LootCandidates.Add(Convert.ToUInt32(id));
+			}
 			LuckBonusNum = Convert.ToInt32(dict["luck_bonus_num"]);
 			LuckBonusReward = Convert.ToInt32(dict["luck_bonus_reward"]);
 			ObjectiveAreaID = Convert.ToUInt32(dict["objective_area_id"]);

@@ -13,14 +13,16 @@ namespace Landetix.Dao.PlayerData
 
 		public UserEachFriendDataEntry(IDictionary dict) : base(dict) {}
 
-		public int LastHelpTime { get; set; }
+		public UserEachFriendDataEntry(uint playerID) { PlayerID = playerID; }
+
+		public long LastHelpTime { get; set; }
 
 		public uint PlayerID { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			LastHelpTime = Convert.ToInt32(dict["last_help_time"]);
+			LastHelpTime = Convert.ToInt64(dict["last_help_time"]);
 			PlayerID = Convert.ToUInt32(dict["player_id"]);
 		}
 	}

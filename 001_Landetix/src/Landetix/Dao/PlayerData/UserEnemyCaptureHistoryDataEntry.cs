@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserEnemyCaptureHistoryDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserEnemyCaptureHistoryDataEntry(uint warFieldEnemyID) { WarFieldEnemyID = warFieldEnemyID; }
+
 		public uint CaptureFailCount { get; set; }
 
 		public uint CaptureSuccessCount { get; set; }

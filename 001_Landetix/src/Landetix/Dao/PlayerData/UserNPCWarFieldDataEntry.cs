@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserNPCWarFieldDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserNPCWarFieldDataEntry(uint scenarioID) { ScenarioID = scenarioID; }
+
 		public uint AreaID { get; set; }
 
 		public int BattleLoseFlag { get; set; }

@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserQuestDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserQuestDataEntry(uint questID) { QuestID = questID; }
+
 		public bool IsCleared { get; set; }
 
 		public uint QuestID { get; private set; }

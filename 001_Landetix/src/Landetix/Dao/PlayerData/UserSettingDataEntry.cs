@@ -13,9 +13,9 @@ namespace Landetix.Dao.PlayerData
 
 		public UserSettingDataEntry(IDictionary dict) : base(dict) {}
 
-		public int AutoBanishmentFlag { get; set; }
+		public int? AutoBanishmentFlag { get; set; }
 
-		public uint AutoBanishmentMaxRarity { get; set; }
+		public uint? AutoBanishmentMaxRarity { get; set; }
 
 		public int BGMVolume { get; set; }
 
@@ -95,8 +95,8 @@ namespace Landetix.Dao.PlayerData
 			ChangedNicknameCount = Convert.ToInt32(dict["changed_nickname_count"]);
 			LastOpenedBbsTime = Convert.ToInt64(dict["last_opened_bbs_time"]);
 			SkipShowingBbsWarningDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_bbs_warning_dialog_updated_at"]);
-			AutoBanishmentFlag = Convert.ToInt32(dict["auto_banishment_flag"]);
-			AutoBanishmentMaxRarity = Convert.ToUInt32(dict["auto_banishment_max_rarity"]);
+			AutoBanishmentFlag = dict["auto_banishment_flag"] == null ? (int?)null : Convert.ToInt32(dict["auto_banishment_flag"]);
+			AutoBanishmentMaxRarity = dict["auto_banishment_max_rarity"] == null ? (uint?)null : Convert.ToUInt32(dict["auto_banishment_max_rarity"]);
 			BGMVolume = Convert.ToInt32(dict["bgm_volume"]);
 			BuildingPNOn = Convert.ToBoolean(dict["building_pn_on"]);
 			IsPlatformGamesSignIn = Convert.ToBoolean(dict["is_platform_games_sign_in"]);

@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserTutorialDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserTutorialDataEntry(uint tutorialID) { TutorialID = tutorialID; }
+
 		public int Count { get; set; }
 
 		public uint Process { get; set; }

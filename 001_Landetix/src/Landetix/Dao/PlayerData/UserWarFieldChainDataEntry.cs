@@ -49,29 +49,79 @@ namespace Landetix.Dao.PlayerData
 			Result = (ResultType)Convert.ToInt32(dict["result"]);
 			Status = (StatusType)Convert.ToInt32(dict["status"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
+			Characters = new List<CharacterData>();
+			foreach (IDictionary c in Rows(dict["characters"]))
+			{
+				Characters.Add(new CharacterData(Convert.ToByte(c["unit_id"]), Convert.ToByte(c["slot_id"]), Convert.ToUInt32(c["life"]), Convert.ToInt32(c["skill_gauge"])));
+			}
+			EnemyUnits = new List<EnemyUnitData>();
+			foreach (IDictionary u in Rows(dict["enemy_units"]))
+			{
+				List<EnemyData> enemies = new List<EnemyData>();
+				foreach (IDictionary e in Rows(u["enemies"]))
+				{
+					enemies.Add(new EnemyData(Convert.ToByte(e["slot_id"]), Convert.ToUInt32(e["lv"]), Convert.ToUInt32(e["variation_id"])));
+				}
+				EnemyUnits.Add(new EnemyUnitData(Convert.ToUInt32(u["enemy_unit_id"]), Convert.ToByte(u["unit_id"]), Convert.ToBoolean(u["is_main_unit"]),
+					Convert.ToUInt32(u["initial_area_id"]), u["spawn_round"] == null ? (uint?)null : Convert.ToUInt32(u["spawn_round"]), enemies));
+			}
+			Skills = new List<SkillData>();
+			foreach (IDictionary s in Rows(dict["skills"]))
+			{
+				Skills.Add(new SkillData(Convert.ToUInt32(s["skill_id"]), Convert.ToUInt32(s["remaining_capacity"])));
+			}
+		}
+
+		/// <summary> A nested list column, as a list or as its MiniJSON text. </summary>
+		private static IList Rows(object column)
+		{
+			return (column as IList ?? MiniJSON.Json.Deserialize(Convert.ToString(column)) as IList) ?? new object[0];
 		}
 	
 		public class CharacterData
 		{
+			public CharacterData(byte unitID, byte slotID, uint life, int skillGauge)
+			{
+				UnitID = unitID; SlotID = slotID; Life = life; SkillGauge = skillGauge;
+			}
 			public uint Life { get; set; }
 			public int SkillGauge { get; set; }
 			public byte SlotID { get; set; }
 			public byte UnitID { get; set; }
 		}
 	
+		public class EnemyData
+		{
+			public EnemyData(byte slotID, uint lv, uint variationID)
+			{
+				SlotID = slotID; Lv = lv; VariationID = variationID;
+			}
+			public byte SlotID { get; set; }
+			public uint Lv { get; set; }
+			public uint VariationID { get; set; }
+		}
+	
 		public class EnemyUnitData
 		{
-			public int Enemies { get; set; }
+			public EnemyUnitData(uint enemyUnitID, byte unitID, bool isMainUnit, uint initialAreaID, uint? spawnRound, List<EnemyData> enemies)
+			{
+				EnemyUnitID = enemyUnitID; UnitID = unitID; IsMainUnit = isMainUnit; InitialAreaID = initialAreaID; SpawnRound = spawnRound; Enemies = enemies;
+			}
+			public List<EnemyData> Enemies { get; set; }
 			public uint EnemyUnitID { get; set; }
 			public uint InitialAreaID { get; set; }
 			public bool IsMainUnit { get; set; }
-			public int SpawnRound { get; set; }
+			public uint? SpawnRound { get; set; }
 			public byte UnitID { get; set; }
 		}
 	
 		public class SkillData
 		{
-			public int RemainingCapacity { get; set; }
+			public SkillData(uint skillID, uint remainingCapacity)
+			{
+				SkillID = skillID; RemainingCapacity = remainingCapacity;
+			}
+			public uint RemainingCapacity { get; set; }
 			public uint SkillID { get; set; }
 		}
 	

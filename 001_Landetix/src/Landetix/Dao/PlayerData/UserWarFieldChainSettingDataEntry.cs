@@ -39,7 +39,7 @@ namespace Landetix.Dao.PlayerData
 
 		public List<UserWarFieldParameterBoostSettingData> ParameterBoostSettings { get; set; }
 
-		public int ResultScene { get; set; }
+		public string ResultScene { get; set; }
 
 		public List<uint> SpecialEffectIDs { get; set; }
 
@@ -53,7 +53,7 @@ namespace Landetix.Dao.PlayerData
 			ExtendRoundCount = Convert.ToUInt32(dict["extend_round_count"]);
 			InitialMaxRound = Convert.ToUInt32(dict["initial_max_round"]);
 			LifeRecoverRate = Convert.ToSingle(dict["life_recover_rate"]);
-			ResultScene = Convert.ToInt32(dict["result_scene"]);
+			ResultScene = Convert.ToString(dict["result_scene"]);
 		}
 	}
 }

@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserWarFieldDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserWarFieldDataEntry(uint warFieldID) { WarFieldID = warFieldID; }
+
 		public int ClearCount { get; set; }
 
 		public bool IsNew { get; set; }

@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserWorldDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserWorldDataEntry(uint worldID) { WorldID = worldID; }
+
 		public bool IsShownUnlockDialog { get; set; }
 
 		public uint WorldID { get; private set; }
