@@ -87,6 +87,20 @@ namespace Landetix.Tests
             Assert.Null(master.GetSmallestByScenarioID(5));
         }
 
+        [Fact]
+        public void EachTutorialGetsItsOwnProgressWhenFirstAskedFor()
+        {
+            var tutorials = new UserTutorialData(new ArrayList());
+            HeapManager.Add(tutorials.DictionaryKey, tutorials);
+            var builder = new Landetix.Model.Tutorial.UserTutorialModelBuilder();
+
+            builder.BuildByTutorialID(3).Clear();
+            Assert.False(builder.BuildByTutorialID(4).IsCleared());
+            Assert.True(builder.BuildByTutorialID(3).IsCleared());
+            Assert.Equal(2, tutorials.Entries<UserTutorialDataEntry>().Count);
+            HeapManager.Remove(tutorials.DictionaryKey);
+        }
+
         private static IEnumerator Frames(int count)
         {
             for (int i = 0; i < count; i++) yield return null;

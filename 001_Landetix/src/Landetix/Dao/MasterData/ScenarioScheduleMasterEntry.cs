@@ -23,7 +23,7 @@ namespace Landetix.Dao.MasterData
 
 		public System.DayOfWeek ToDayOfWeekType { get; private set; }
 
-		public int Type { get; private set; }
+		public TimeLimitationType Type { get; private set; }
 
 		public int ScheduleTarget { get; private set; }
 
@@ -36,7 +36,7 @@ namespace Landetix.Dao.MasterData
 			ToDayOfWeekType = (System.DayOfWeek)Convert.ToInt32(dict["to_day_of_week_type"]);
 			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
 			StartTime = Convert.ToUInt32(dict["start_time"]);
-			Type = Convert.ToInt32(dict["type"]);
+			Type = (TimeLimitationType)Convert.ToInt32(dict["type"]);
 		}
 	}
 }

@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		protected InventoryDataEntryBase(IDictionary dict) : base(dict) {}
 
+		protected InventoryDataEntryBase(uint elementID, int count) { ElementID = elementID; Count = count; }
+
 		public int Count { get; set; }
 
 		public uint ElementID { get; private set; }

@@ -13,6 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserConsumptionItemInventoryDataEntry(IDictionary dict) : base(dict) {}
 
+		public UserConsumptionItemInventoryDataEntry(uint elementID, uint count) { ElementID = elementID; Count = count; }
+
 		public uint Count { get; set; }
 
 		public uint ElementID { get; private set; }

@@ -13,7 +13,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserEachFriendDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserEachFriendDataEntry(uint playerID) { PlayerID = playerID; }
+		public UserEachFriendDataEntry(uint playerID) { ID = playerID; PlayerID = playerID; }
 
 		public long LastHelpTime { get; set; }
 

@@ -13,7 +13,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserEnemyCaptureHistoryDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserEnemyCaptureHistoryDataEntry(uint warFieldEnemyID) { WarFieldEnemyID = warFieldEnemyID; }
+		public UserEnemyCaptureHistoryDataEntry(uint warFieldEnemyID) { ID = warFieldEnemyID; WarFieldEnemyID = warFieldEnemyID; }
 
 		public uint CaptureFailCount { get; set; }
 

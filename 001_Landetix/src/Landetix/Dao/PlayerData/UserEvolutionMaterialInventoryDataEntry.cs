@@ -7,5 +7,7 @@ namespace Landetix.Dao.PlayerData
 		public UserEvolutionMaterialInventoryDataEntry() {}
 
 		public UserEvolutionMaterialInventoryDataEntry(IDictionary dict) : base(dict) {}
+
+		public UserEvolutionMaterialInventoryDataEntry(uint elementID, int count) : base(elementID, count) {}
 	}
 }

@@ -7,5 +7,7 @@ namespace Landetix.Dao.PlayerData
 		public UserGachaTicketInventoryDataEntry() {}
 
 		public UserGachaTicketInventoryDataEntry(IDictionary dict) : base(dict) {}
+
+		public UserGachaTicketInventoryDataEntry(uint elementID, int count) : base(elementID, count) {}
 	}
 }

@@ -7,5 +7,7 @@ namespace Landetix.Dao.PlayerData
 		public UserLimitBreakMaterialInventoryDataEntry() {}
 
 		public UserLimitBreakMaterialInventoryDataEntry(IDictionary dict) : base(dict) {}
+
+		public UserLimitBreakMaterialInventoryDataEntry(uint elementID, int count) : base(elementID, count) {}
 	}
 }

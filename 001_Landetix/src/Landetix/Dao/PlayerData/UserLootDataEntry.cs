@@ -13,6 +13,32 @@ namespace Landetix.Dao.PlayerData
 
 		public UserLootDataEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> An enemy's drop: lootIDType tells whether lootID is a loot master ID or a captured character's ID. </summary>
+		public UserLootDataEntry(uint warFieldEnemyUnitID, uint slotID, uint enemyID, uint lootIDType, uint lootID, bool isBonus)
+		{
+			WarFieldEnemyUnitID = warFieldEnemyUnitID; SlotID = slotID; EnemyID = enemyID; Type = (LootIDType)lootIDType; LootID = lootID; IsBonus = isBonus;
+			DropType = LootDropType.Normal;
+		}
+
+		/// <summary> A war field event's drop. </summary>
+		public UserLootDataEntry(uint warFieldEventID, uint lootID)
+		{
+			WarFieldEventID = warFieldEventID; LootID = lootID; Type = LootIDType.Master; DropType = LootDropType.Normal;
+		}
+
+		/// <summary> A clear, evaluation or luck reward. </summary>
+		public UserLootDataEntry(LootDropType dropType, uint lootID)
+		{
+			DropType = dropType; LootID = lootID; Type = LootIDType.Master;
+		}
+
+		/// <summary> A copy, as the chain keeps its loot and gives it back. </summary>
+		public UserLootDataEntry(UserLootDataEntry loot)
+		{
+			ID = loot.ID; DropOrder = loot.DropOrder; DropType = loot.DropType; Dropped = loot.Dropped; EnemyID = loot.EnemyID; IsBonus = loot.IsBonus;
+			LootID = loot.LootID; SlotID = loot.SlotID; Type = loot.Type; WarFieldEnemyUnitID = loot.WarFieldEnemyUnitID; WarFieldEventID = loot.WarFieldEventID;
+		}
+
 		public int DropOrder { get; set; }
 
 		public UserLootDataEntry.LootDropType DropType { get; private set; }
@@ -27,7 +53,7 @@ namespace Landetix.Dao.PlayerData
 
 		public uint SlotID { get; private set; }
 
-		public int Type { get; private set; }
+		public LootIDType Type { get; private set; }
 
 		public uint WarFieldEnemyUnitID { get; private set; }
 
@@ -42,7 +68,8 @@ namespace Landetix.Dao.PlayerData
 			IsBonus = Convert.ToBoolean(dict["is_bonus"]);
 			LootID = Convert.ToUInt32(dict["loot_id"]);
 			SlotID = Convert.ToUInt32(dict["slot_id"]);
-			Type = Convert.ToInt32(dict["type"]);
+			Type = (LootIDType)Convert.ToInt32(dict["type"]);
+			DropType = (LootDropType)Convert.ToInt32(dict["drop_type"]);
 			WarFieldEnemyUnitID = Convert.ToUInt32(dict["war_field_enemy_unit_id"]);
 			WarFieldEventID = Convert.ToUInt32(dict["war_field_event_id"]);
 		}
@@ -61,8 +88,8 @@ namespace Landetix.Dao.PlayerData
 	
 		public enum LootIDType
 		{
-			Character,
-			Master
+			Master = 1,
+			Character = 2
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserNPCWarFieldDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserNPCWarFieldDataEntry(uint scenarioID) { ScenarioID = scenarioID; }
+		public UserNPCWarFieldDataEntry(uint scenarioID) { ID = scenarioID; ScenarioID = scenarioID; }
 
 		public uint AreaID { get; set; }
 

@@ -21,7 +21,7 @@ namespace Landetix.Dao.PlayerData
 
 		public long ExpiredAt { get; set; }
 
-		public int FinishStatus { get; set; }
+		public FinishStatusType FinishStatus { get; set; }
 
 		public Dictionary<string, object> HelperInfoMap { get; set; }
 
@@ -87,7 +87,7 @@ namespace Landetix.Dao.PlayerData
 			BattleDeckID = Convert.ToByte(dict["battle_deck_id"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			ExpiredAt = Convert.ToInt64(dict["expired_at"]);
-			FinishStatus = Convert.ToInt32(dict["finish_status"]);
+			FinishStatus = (FinishStatusType)Convert.ToInt32(dict["finish_status"]);
 			IsExpired = Convert.ToBoolean(dict["is_expired"]);
 			Result = Convert.ToInt32(dict["result"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);

@@ -13,7 +13,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserQuestDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserQuestDataEntry(uint questID) { QuestID = questID; }
+		public UserQuestDataEntry(uint questID) { ID = questID; QuestID = questID; }
 
 		public bool IsCleared { get; set; }
 

@@ -7,5 +7,7 @@ namespace Landetix.Dao.PlayerData
 		public UserTraitBookInventoryDataEntry() {}
 
 		public UserTraitBookInventoryDataEntry(IDictionary dict) : base(dict) {}
+
+		public UserTraitBookInventoryDataEntry(uint elementID, int count) : base(elementID, count) {}
 	}
 }

@@ -13,7 +13,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserTutorialDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserTutorialDataEntry(uint tutorialID) { TutorialID = tutorialID; }
+		public UserTutorialDataEntry(uint tutorialID) { ID = tutorialID; TutorialID = tutorialID; }
 
 		public int Count { get; set; }
 

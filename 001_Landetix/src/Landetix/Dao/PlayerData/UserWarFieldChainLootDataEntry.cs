@@ -7,15 +7,21 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserWarFieldChainLootDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserWarFieldChainLootDataEntry : UserLootDataEntry
 	{
 		public UserWarFieldChainLootDataEntry() {}
 
 		public UserWarFieldChainLootDataEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> A loot of the chain's battle number chainCount. </summary>
+		public UserWarFieldChainLootDataEntry(uint chainCount, UserLootDataEntry loot) : base(loot) { ChainCount = chainCount; }
+
+		public uint ChainCount { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
-			ID = Convert.ToUInt32(dict["id"]);
+			base.Init(dict);
+			ChainCount = Convert.ToUInt32(dict["chain_count"]);
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserWarFieldDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserWarFieldDataEntry(uint warFieldID) { WarFieldID = warFieldID; }
+		public UserWarFieldDataEntry(uint warFieldID) { ID = warFieldID; WarFieldID = warFieldID; }
 
 		public int ClearCount { get; set; }
 

@@ -19,7 +19,7 @@ namespace Landetix.Dao.PlayerData
 
 		public List<Dictionary<string, object>> HelperCharacterDataList { get; set; }
 
-		public int Result { get; set; }
+		public ResultType Result { get; set; }
 
 		public Dictionary<string, object> SaveData { get; set; }
 
@@ -34,7 +34,7 @@ namespace Landetix.Dao.PlayerData
 			ID = Convert.ToUInt32(dict["id"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			FinishStatus = Convert.ToInt32(dict["finish_status"]);
-			Result = Convert.ToInt32(dict["result"]);
+			Result = (ResultType)Convert.ToInt32(dict["result"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}

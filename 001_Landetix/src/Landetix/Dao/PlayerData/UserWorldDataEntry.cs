@@ -13,7 +13,7 @@ namespace Landetix.Dao.PlayerData
 
 		public UserWorldDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserWorldDataEntry(uint worldID) { WorldID = worldID; }
+		public UserWorldDataEntry(uint worldID) { ID = worldID; WorldID = worldID; }
 
 		public bool IsShownUnlockDialog { get; set; }
 
