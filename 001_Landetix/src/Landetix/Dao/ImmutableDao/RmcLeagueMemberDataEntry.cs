@@ -13,7 +13,7 @@ namespace Landetix.Dao.ImmutableDao
 
 		public RmcLeagueMemberDataEntry(IDictionary dict) : base(dict) {}
 
-		public int Grade { get; private set; }
+		public uint Grade { get; private set; }
 
 		public int LeagueID { get; private set; }
 
@@ -25,7 +25,7 @@ namespace Landetix.Dao.ImmutableDao
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			Day = Convert.ToInt32(dict["day"]);
-			Grade = Convert.ToInt32(dict["grade"]);
+			Grade = Convert.ToUInt32(dict["grade"]);
 			LeagueID = Convert.ToInt32(dict["league_id"]);
 		}
 	}

@@ -28,9 +28,9 @@ namespace Landetix.Dao.MasterData
 
 		public uint CaptureRate { get; private set; }
 
-		public int CaptureRateFailReductionValue { get; private set; }
+		public uint CaptureRateFailReductionValue { get; private set; }
 
-		public int CaptureRateReductionValue { get; private set; }
+		public uint CaptureRateReductionValue { get; private set; }
 
 		public uint CharacterID { get; private set; }
 
@@ -76,8 +76,8 @@ namespace Landetix.Dao.MasterData
 			BelongingTo = Convert.ToUInt32(dict["belonging_to"]);
 			CaptureMinimumRate = Convert.ToInt32(dict["capture_minimum_rate"]);
 			CaptureRate = Convert.ToUInt32(dict["capture_rate"]);
-			CaptureRateFailReductionValue = Convert.ToInt32(dict["capture_rate_fail_reduction_value"]);
-			CaptureRateReductionValue = Convert.ToInt32(dict["capture_rate_reduction_value"]);
+			CaptureRateFailReductionValue = Convert.ToUInt32(dict["capture_rate_fail_reduction_value"]);
+			CaptureRateReductionValue = Convert.ToUInt32(dict["capture_rate_reduction_value"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
 			CharacterTypeID = Convert.ToUInt32(dict["character_type_id"]);
 			DefBase = Convert.ToInt32(dict["def_base"]);

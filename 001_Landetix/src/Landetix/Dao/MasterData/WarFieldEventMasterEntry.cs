@@ -23,9 +23,9 @@ namespace Landetix.Dao.MasterData
 
 		public uint OriginEnemyUnitID { get; private set; }
 
-		public int PreLotGroup { get; private set; }
+		public uint? PreLotGroup { get; private set; }
 
-		public float PreLotRate { get; private set; }
+		public uint? PreLotRate { get; private set; }
 
 		public uint? Rate { get; private set; }
 
@@ -66,8 +66,8 @@ namespace Landetix.Dao.MasterData
 			LootID = Convert.ToUInt32(dict["loot_id"]);
 			MoveType = Convert.ToInt32(dict["move_type"]);
 			OriginEnemyUnitID = Convert.ToUInt32(dict["origin_enemy_unit_id"]);
-			PreLotGroup = Convert.ToInt32(dict["pre_lot_group"]);
-			PreLotRate = Convert.ToSingle(dict["pre_lot_rate"]);
+			PreLotGroup = dict["pre_lot_group"] == null ? (uint?)null : Convert.ToUInt32(dict["pre_lot_group"]);
+			PreLotRate = dict["pre_lot_rate"] == null ? (uint?)null : Convert.ToUInt32(dict["pre_lot_rate"]);
 			RecoverRatio = Convert.ToSingle(dict["recover_ratio"]);
 			SpecialType = Convert.ToInt32(dict["special_type"]);
 			TargetAreaID = Convert.ToUInt32(dict["target_area_id"]);

@@ -15,7 +15,7 @@ namespace Landetix.Dao.MasterData
 
 		public int ActionCountPerTurn { get; private set; }
 
-		public int ClearReward { get; private set; }
+		public uint ClearReward { get; private set; }
 
 		public uint? Condition { get; private set; }
 
@@ -23,11 +23,11 @@ namespace Landetix.Dao.MasterData
 
 		public uint Energy { get; private set; }
 
-		public int EvaluationReward { get; private set; }
+		public uint EvaluationReward { get; private set; }
 
 		public int EventPreLotCount { get; private set; }
 
-		public int FirstTimeClearReward { get; private set; }
+		public uint? FirstTimeClearReward { get; private set; }
 
 		public int FirstTimeSClearReward { get; private set; }
 
@@ -43,7 +43,7 @@ namespace Landetix.Dao.MasterData
 
 		public int LuckBonusNum { get; private set; }
 
-		public int LuckBonusReward { get; private set; }
+		public uint LuckBonusReward { get; private set; }
 
 		public uint ObjectiveAreaID { get; private set; }
 
@@ -57,7 +57,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint ScenarioOpeningID { get; private set; }
 
-		public int SpecialEffect { get; private set; }
+		public uint? SpecialEffect { get; private set; }
 
 		public uint TerrainID { get; private set; }
 
@@ -102,13 +102,13 @@ namespace Landetix.Dao.MasterData
 			}
 			DefenseAreaID = Convert.ToUInt32(dict["defense_area_id"]);
 			ActionCountPerTurn = Convert.ToInt32(dict["action_count_per_turn"]);
-			ClearReward = Convert.ToInt32(dict["clear_reward"]);
+			ClearReward = Convert.ToUInt32(dict["clear_reward"]);
 			Condition = dict["condition"] == null ? (uint?)null : Convert.ToUInt32(dict["condition"]);
 			Difficulty = Convert.ToUInt32(dict["difficulty"]);
 			Energy = Convert.ToUInt32(dict["energy"]);
-			EvaluationReward = Convert.ToInt32(dict["evaluation_reward"]);
+			EvaluationReward = Convert.ToUInt32(dict["evaluation_reward"]);
 			EventPreLotCount = Convert.ToInt32(dict["event_pre_lot_count"]);
-			FirstTimeClearReward = Convert.ToInt32(dict["first_time_clear_reward"]);
+			FirstTimeClearReward = dict["first_time_clear_reward"] == null ? (uint?)null : Convert.ToUInt32(dict["first_time_clear_reward"]);
 			FirstTimeSClearReward = Convert.ToInt32(dict["first_time_s_clear_reward"]);
 			HonorPoint1 = Convert.ToUInt32(dict["honor_point1"]);
 			HonorPoint2 = Convert.ToUInt32(dict["honor_point2"]);
@@ -120,14 +120,14 @@ namespace Landetix.Dao.MasterData
 				LootCandidates.Add(Convert.ToUInt32(id));
 			}
 			LuckBonusNum = Convert.ToInt32(dict["luck_bonus_num"]);
-			LuckBonusReward = Convert.ToInt32(dict["luck_bonus_reward"]);
+			LuckBonusReward = Convert.ToUInt32(dict["luck_bonus_reward"]);
 			ObjectiveAreaID = Convert.ToUInt32(dict["objective_area_id"]);
 			RewardExp = Convert.ToInt32(dict["reward_exp"]);
 			RewardMaterial = Convert.ToUInt32(dict["reward_material"]);
 			RewardMoney = Convert.ToUInt32(dict["reward_money"]);
 			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
 			ScenarioOpeningID = Convert.ToUInt32(dict["scenario_opening_id"]);
-			SpecialEffect = Convert.ToInt32(dict["special_effect"]);
+			SpecialEffect = dict["special_effect"] == null ? (uint?)null : Convert.ToUInt32(dict["special_effect"]);
 			TerrainID = Convert.ToUInt32(dict["terrain_id"]);
 			Title = Convert.ToString(dict["title"]);
 			UserUnitMax = Convert.ToInt32(dict["user_unit_max"]);
