@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class WarFieldEnemyMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class WarFieldEnemyMasterEntry : TeldaRel.Transaction.DaoEntry, ITraitHolderDataEntry, IResistanceHolderDataEntry
 	{
 		public WarFieldEnemyMasterEntry() {}
 
@@ -27,9 +28,9 @@ namespace Landetix.Dao.MasterData
 
 		public uint CaptureRate { get; private set; }
 
-		public int CaptureRateFailReductionValue { get; private set; }
+		public uint CaptureRateFailReductionValue { get; private set; }
 
-		public int CaptureRateReductionValue { get; private set; }
+		public uint CaptureRateReductionValue { get; private set; }
 
 		public uint CharacterID { get; private set; }
 
@@ -59,8 +60,14 @@ namespace Landetix.Dao.MasterData
 
 		public int WisMax { get; private set; }
 
+		public List<uint> TraitIDs { get; private set; }
+
+		public uint[] ResistsTable { get; private set; }
+
 		public override void Init(IDictionary dict)
 		{
+			TraitIDs = ((dict["trait_ids"] as IList) ?? new object[0]).Cast<object>().Select(Convert.ToUInt32).ToList();
+			ResistsTable = ((dict["resists_table"] as IList) ?? new object[0]).Cast<object>().Select(Convert.ToUInt32).ToArray();
 			ID = Convert.ToUInt32(dict["id"]);
 			AtkBase = Convert.ToInt32(dict["atk_base"]);
 			AtkMax = Convert.ToInt32(dict["atk_max"]);
@@ -69,8 +76,8 @@ namespace Landetix.Dao.MasterData
 			BelongingTo = Convert.ToUInt32(dict["belonging_to"]);
 			CaptureMinimumRate = Convert.ToInt32(dict["capture_minimum_rate"]);
 			CaptureRate = Convert.ToUInt32(dict["capture_rate"]);
-			CaptureRateFailReductionValue = Convert.ToInt32(dict["capture_rate_fail_reduction_value"]);
-			CaptureRateReductionValue = Convert.ToInt32(dict["capture_rate_reduction_value"]);
+			CaptureRateFailReductionValue = Convert.ToUInt32(dict["capture_rate_fail_reduction_value"]);
+			CaptureRateReductionValue = Convert.ToUInt32(dict["capture_rate_reduction_value"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
 			CharacterTypeID = Convert.ToUInt32(dict["character_type_id"]);
 			DefBase = Convert.ToInt32(dict["def_base"]);

@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public WarFieldEventMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int CutSceneID { get; private set; }
+		public uint CutSceneID { get; private set; }
 
 		public uint ExtendRound { get; private set; }
 
@@ -23,9 +23,9 @@ namespace Landetix.Dao.MasterData
 
 		public uint OriginEnemyUnitID { get; private set; }
 
-		public int PreLotGroup { get; private set; }
+		public uint? PreLotGroup { get; private set; }
 
-		public float PreLotRate { get; private set; }
+		public uint? PreLotRate { get; private set; }
 
 		public uint? Rate { get; private set; }
 
@@ -61,13 +61,13 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
-			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
+			CutSceneID = Convert.ToUInt32(dict["cut_scene_id"]);
 			ExtendRound = Convert.ToUInt32(dict["extend_round"]);
 			LootID = Convert.ToUInt32(dict["loot_id"]);
 			MoveType = Convert.ToInt32(dict["move_type"]);
 			OriginEnemyUnitID = Convert.ToUInt32(dict["origin_enemy_unit_id"]);
-			PreLotGroup = Convert.ToInt32(dict["pre_lot_group"]);
-			PreLotRate = Convert.ToSingle(dict["pre_lot_rate"]);
+			PreLotGroup = dict["pre_lot_group"] == null ? (uint?)null : Convert.ToUInt32(dict["pre_lot_group"]);
+			PreLotRate = dict["pre_lot_rate"] == null ? (uint?)null : Convert.ToUInt32(dict["pre_lot_rate"]);
 			RecoverRatio = Convert.ToSingle(dict["recover_ratio"]);
 			SpecialType = Convert.ToInt32(dict["special_type"]);
 			TargetAreaID = Convert.ToUInt32(dict["target_area_id"]);
