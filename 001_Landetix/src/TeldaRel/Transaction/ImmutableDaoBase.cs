@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace TeldaRel.Transaction
 {
@@ -29,6 +30,18 @@ namespace TeldaRel.Transaction
             {
                 this.Load(new object[] { dict });
             }
+        }
+
+        /// <summary> The first entry that matches, typed as this Dao's entries. </summary>
+        public TEntry GetFirstMatchedEntry(Predicate<TEntry> match)
+        {
+            return this.GetFirstMatchedEntry<TEntry>(match);
+        }
+
+        /// <summary> Every entry that matches, typed as this Dao's entries. </summary>
+        public List<TEntry> GetAllMatchedEntry(Predicate<TEntry> match)
+        {
+            return this.GetAllMatchedEntry<TEntry>(match);
         }
 
         private void Load(IList list)
