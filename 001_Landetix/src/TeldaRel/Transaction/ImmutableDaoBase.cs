@@ -38,6 +38,14 @@ namespace TeldaRel.Transaction
             return this.GetFirstMatchedEntry<TEntry>(match);
         }
 
+        /// <summary> The first of the matching entries in the order that order sorts them. </summary>
+        public TEntry GetFirstMatchedEntry(Predicate<TEntry> match, Comparison<TEntry> order)
+        {
+            List<TEntry> matched = this.GetAllMatchedEntry<TEntry>(match);
+            matched.Sort(order);
+            return matched.Count > 0 ? matched[0] : null;
+        }
+
         /// <summary> Every entry that matches, typed as this Dao's entries. </summary>
         public List<TEntry> GetAllMatchedEntry(Predicate<TEntry> match)
         {
