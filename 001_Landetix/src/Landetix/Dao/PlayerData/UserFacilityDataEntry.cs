@@ -27,6 +27,8 @@ namespace Landetix.Dao.PlayerData
 
 		public long StartUpgradingTime { get; set; }
 
+		public int TerritoryID { get; set; }
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
@@ -37,6 +39,7 @@ namespace Landetix.Dao.PlayerData
 			LastHarvestTime = Convert.ToInt32(dict["last_harvest_time"]);
 			PanelID = Convert.ToUInt32(dict["panel_id"]);
 			StartUpgradingTime = Convert.ToInt64(dict["start_upgrading_time"]);
+			TerritoryID = Convert.ToInt32(dict["territory_id"]);
 		}
 	}
 }
