@@ -31,6 +31,17 @@ namespace TeldaRel.Transaction
             get { return this.ID.ToString(); }
         }
 
+        /// <summary> A column holding a list of ids, read as uints; an empty list when the column holds none. </summary>
+        protected static System.Collections.Generic.List<uint> IDs(object column)
+        {
+            var ids = new System.Collections.Generic.List<uint>();
+            foreach (object id in (column as IList) ?? new object[0])
+            {
+                ids.Add(Convert.ToUInt32(id));
+            }
+            return ids;
+        }
+
         /// <summary> Reads the record from the server's JSON object. </summary>
         public virtual void Init(IDictionary dict)
         {

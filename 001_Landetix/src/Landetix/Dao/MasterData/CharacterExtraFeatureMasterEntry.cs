@@ -45,15 +45,5 @@ namespace Landetix.Dao.MasterData
 			EraTypeList = IDs(dict["era_type_list"]);
 			ExtraFeatureList = IDs(dict["extra_feature_list"]);
 		}
-
-		private static List<uint> IDs(object column)
-		{
-			List<uint> ids = new List<uint>();
-			foreach (object id in (column as IList) ?? new object[0])
-			{
-				ids.Add(Convert.ToUInt32(id));
-			}
-			return ids;
-		}
 	}
 }

@@ -35,11 +35,7 @@ namespace Landetix.Dao.MasterData
 			Name = Convert.ToString(dict["name"]);
 			Category = (CharacterTypeCategory)Convert.ToInt32(dict["category"]);
 			UpperCharacterTypeID = dict["upper_character_type_id"] == null ? (uint?)null : Convert.ToUInt32(dict["upper_character_type_id"]);
-			BasicEffectIDs = new List<uint>();
-			foreach (object id in (dict["basic_effect_ids"] as IList) ?? new object[0])
-			{
-				BasicEffectIDs.Add(Convert.ToUInt32(id));
-			}
+			BasicEffectIDs = IDs(dict["basic_effect_ids"]);
 			MaturedEffects = new List<MaturedEffect>();
 			foreach (IDictionary effect in (dict["matured_effects"] as IList ?? MiniJSON.Json.Deserialize(Convert.ToString(dict["matured_effects"])) as IList) ?? new object[0])
 			{

@@ -29,11 +29,7 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
 			Grade = Convert.ToUInt32(dict["grade"]);
-			GradeBonus = new List<uint>();
-			foreach (object giftID in (dict["grade_bonus"] as IList) ?? new object[0])
-			{
-				GradeBonus.Add(Convert.ToUInt32(giftID));
-			}
+			GradeBonus = IDs(dict["grade_bonus"]);
 			LoginBonus = Convert.ToInt32(dict["login_bonus"]);
 			Trophy = Convert.ToInt32(dict["trophy"]);
 		}

@@ -114,11 +114,7 @@ namespace Landetix.Dao.MasterData
 			HonorPoint2 = Convert.ToUInt32(dict["honor_point2"]);
 			LimitTurn = Convert.ToUInt32(dict["limit_turn"]);
 			LockWarFieldID = Convert.ToUInt32(dict["lock_war_field_id"]);
-			LootCandidates = new List<uint>();
-			foreach (object id in (dict["loot_candidates"] as IList) ?? new object[0])
-			{
-				LootCandidates.Add(Convert.ToUInt32(id));
-			}
+			LootCandidates = IDs(dict["loot_candidates"]);
 			LuckBonusNum = Convert.ToInt32(dict["luck_bonus_num"]);
 			LuckBonusReward = Convert.ToUInt32(dict["luck_bonus_reward"]);
 			ObjectiveAreaID = Convert.ToUInt32(dict["objective_area_id"]);

@@ -61,11 +61,7 @@ namespace Landetix.Dao.PlayerData
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
 			CharacterLimitBreakLevel = Convert.ToUInt32(dict["character_limit_break_level"]);
 			CharacterLuck = Convert.ToUInt32(dict["character_luck"]);
-			CharacterMaturedCharacterTypeIDs = new List<uint>();
-			foreach (object id in (dict["character_matured_character_type_ids"] as IList) ?? new object[0])
-			{
-				CharacterMaturedCharacterTypeIDs.Add(Convert.ToUInt32(id));
-			}
+			CharacterMaturedCharacterTypeIDs = IDs(dict["character_matured_character_type_ids"]);
 			InheritedTraits = new Dictionary<uint, uint>();
 			foreach (DictionaryEntry trait in (dict["inherited_traits"] as IDictionary) ?? new Hashtable())
 			{
