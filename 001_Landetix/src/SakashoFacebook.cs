@@ -6,6 +6,9 @@ using System.Runtime.InteropServices;
 /// </summary>
 public class SakashoFacebook : SakashoAPIBase
 {
+	[DllImport("sakasho", EntryPoint = "SakashoFacebookGetLinkageStatus")]
+	private static extern int SakashoFacebookGetLinkageStatus(int callbackId, string json);
+
 	[DllImport("sakasho", EntryPoint = "SakashoFacebookLinkWithFacebook")]
 	private static extern int SakashoFacebookLinkWithFacebook(int callbackId, string json);
 
@@ -33,5 +36,13 @@ public class SakashoFacebook : SakashoAPIBase
 		Hashtable hashtable = new Hashtable();
 		hashtable["accessToken"] = accessToken;
 		return new SakashoAPICallContext(Call(SakashoFacebookCreatePlayerFromFacebookToken, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Tells whether this player is linked with a Facebook login ("facebook_linkage").
+	/// </summary>
+	public static SakashoAPICallContext GetLinkageStatus(SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		return new SakashoAPICallContext(Call(SakashoFacebookGetLinkageStatus, string.Empty, onSuccess, onError));
 	}
 }

@@ -7,6 +7,9 @@ using System.Runtime.InteropServices;
 /// </summary>
 public class SakashoTwitter : SakashoAPIBase
 {
+	[DllImport("sakasho", EntryPoint = "SakashoTwitterGetLinkageStatus")]
+	private static extern int SakashoTwitterGetLinkageStatus(int callbackId, string json);
+
 	[DllImport("sakasho", EntryPoint = "SakashoTwitterLinkWithTwitter")]
 	private static extern int SakashoTwitterLinkWithTwitter(int callbackId, string json);
 
@@ -38,5 +41,13 @@ public class SakashoTwitter : SakashoAPIBase
 	public static SakashoAPICallContext UnlinkTwitter(SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
 	{
 		return new SakashoAPICallContext(Call(SakashoTwitterUnlinkTwitter, string.Empty, onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Tells whether this player is linked with a Twitter login ("twitter_linkage").
+	/// </summary>
+	public static SakashoAPICallContext GetLinkageStatus(SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		return new SakashoAPICallContext(Call(SakashoTwitterGetLinkageStatus, string.Empty, onSuccess, onError));
 	}
 }

@@ -124,8 +124,10 @@ internal sealed class ServerState
             },
             ["SakashoValidationValidate"] = Validate,
             ["SakashoWebViewGetURL"] = WebPageURL,
+            ["SakashoRankingGetRankings"] = r => new JsonObject { ["rankings"] = Sakasho("rankings").DeepClone() },
             // No API posts a score to this server, so every ranking is empty.
             ["SakashoRankingGetRanksAroundSelf"] = r => new JsonObject { ["ranks"] = new JsonArray() },
+            ["SakashoRankingGetTopRanks"] = r => Pages(new JsonObject { ["ranks"] = new JsonArray() }, r, 0),
             ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
             ["SakashoPlayerBlacklistAddToBlacklist"] = AddToBlacklist,
             ["SakashoPlayerBlacklistRemoveFromBlacklist"] = r =>
@@ -143,6 +145,8 @@ internal sealed class ServerState
             ["SakashoPlayerBlacklistIsOnBlacklistOf"] = r => new JsonObject { ["blacklisted"] = false },
             // Facebook and Twitter are sign-in services that this server does not reach, so no
             // login can be verified or linked.
+            ["SakashoFacebookGetLinkageStatus"] = r => new JsonObject { ["facebook_linkage"] = false },
+            ["SakashoTwitterGetLinkageStatus"] = r => new JsonObject { ["twitter_linkage"] = false },
             ["SakashoFacebookLinkWithFacebook"] = VerifyFacebookToken,
             ["SakashoFacebookCreatePlayerFromFacebookToken"] = VerifyFacebookToken,
             ["SakashoTwitterLinkWithTwitter"] = r => throw new ServerError(401, 0, "no Twitter sign-in is reached from this server"),

@@ -5,12 +5,12 @@ using System.Collections.Generic;
 namespace TeldaRel
 {
     /// <summary>
-    /// Runs jobs as coroutines of the engine, on JobManagerBehaviour. Run starts a job at once, up to
-    /// its first wait. A job's coroutine may yield another coroutine or a job (run in place and
+    /// Runs jobs as coroutines of the engine, on its one behaviour (made on first use and kept
+    /// across scenes). Run starts a job at once, up to its first wait. A job's coroutine may yield another coroutine or a job (run in place and
     /// waited for) or anything the engine waits on (null, WaitForSeconds...). An exception ends that
     /// job as failed instead of leaving it unfinished.
     /// </summary>
-    public static class JobManager
+    public class JobManager : Singleton<JobManager>
     {
         /// <summary>
         /// Starts the job unless it has started already, and returns it, so a coroutine can
@@ -22,7 +22,7 @@ namespace TeldaRel
             {
                 return job;
             }
-            JobManagerBehaviour.Instance.StartCoroutine(new Runner(job));
+            Instance.StartCoroutine(new Runner(job));
             return job;
         }
 
