@@ -22,6 +22,9 @@ public class SakashoPlayerData : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoPlayerDataGetPlayerData")]
 	private static extern int SakashoPlayerDataGetPlayerData(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoPlayerDataSearchForPlayer")]
+	private static extern int SakashoPlayerDataSearchForPlayer(int callbackId, string json);
+
 	/// <summary>
 	/// Gets the data saved under each of names for each of playerIds.
 	/// </summary>
@@ -50,5 +53,27 @@ public class SakashoPlayerData : SakashoAPIBase
 			hashtable["token"] = token;
 		}
 		return new SakashoAPICallContext(Call(SakashoPlayerDataSavePlayerData, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Searches the other players whose data criteria names lies in its bounds, and gets one page
+	/// (from 1) of ipp of them in the given order, with the data they saved under names; the
+	/// answer holds the "players" and the page numbers.
+	/// </summary>
+	public static SakashoAPICallContext SearchForPlayer(SakashoPlayerCriteria criteria, string[] names, SearchOrder order, int page, int ipp, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		if (criteria != null) {
+			Hashtable condition = new Hashtable();
+			condition["name"] = criteria.Name;
+			condition["from"] = criteria.From;
+			condition["to"] = criteria.To;
+			hashtable["criteria"] = condition;
+		}
+		hashtable["names"] = names == null ? null : new ArrayList(names);
+		hashtable["order"] = order.ToString();
+		hashtable["page"] = page;
+		hashtable["ipp"] = ipp;
+		return new SakashoAPICallContext(Call(SakashoPlayerDataSearchForPlayer, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 }

@@ -106,8 +106,18 @@ internal sealed class ServerState
             },
             ["SakashoPlayerDataGetPlayerData"] = GetPlayerData,
             ["SakashoPlayerDataSavePlayerData"] = SavePlayerData,
-            // No other player is on this server, so the player has no friends and no friend requests.
+            // No other player is on this server, so the player has no friends and no friend requests,
+            // and a search finds nobody but the searcher, whom it leaves out.
             ["SakashoFriendGetFriends"] = r => Pages(new JsonObject { ["friends"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoFriendGetSentRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoPlayerDataSearchForPlayer"] = r => Pages(new JsonObject { ["players"] = new JsonArray() }, r, 0),
+            ["SakashoFriendGetFriendsLimit"] = r => new JsonObject { ["friends_limit"] = friendsLimit },
+            ["SakashoFriendSendFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
+            ["SakashoFriendAcceptFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
+            ["SakashoFriendRefuseFriendRequests"] = r => throw OtherPlayer(PlayerIds(r).FirstOrDefault()),
+            ["SakashoFriendDeleteFriend"] = r => throw OtherPlayer((int)r["playerId"]),
+            ["SakashoFriendDeleteFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
             ["SakashoFriendSetFriendsLimit"] = r =>
             {
                 friendsLimit = (int?)r["friendsLimit"] ?? throw new ServerError(400, 0, "friendsLimit is required");
@@ -128,7 +138,6 @@ internal sealed class ServerState
             // No API posts a score to this server, so every ranking is empty.
             ["SakashoRankingGetRanksAroundSelf"] = r => new JsonObject { ["ranks"] = new JsonArray() },
             ["SakashoRankingGetTopRanks"] = r => Pages(new JsonObject { ["ranks"] = new JsonArray() }, r, 0),
-            ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
             ["SakashoPlayerBlacklistAddToBlacklist"] = AddToBlacklist,
             ["SakashoPlayerBlacklistRemoveFromBlacklist"] = r =>
             {
@@ -420,6 +429,10 @@ internal sealed class ServerState
         reply["next_page"] = page * ipp < total ? page + 1 : 0;
         return reply;
     }
+
+    /// <summary>The refusal of a friend call about another player: no other player is on this server.</summary>
+    private ServerError OtherPlayer(int id) =>
+        id == playerId ? new ServerError(400, 0, "a player is not its own friend") : new ServerError(404, 0, "no player " + id);
 
     private static IEnumerable<int> PlayerIds(JsonObject request) =>
         (request["playerIds"] as JsonArray ?? throw new ServerError(400, 0, "playerIds is required")).Select(i => (int)i);
