@@ -12,6 +12,9 @@ public class SakashoInventory : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoInventoryGetInventories")]
 	private static extern int SakashoInventoryGetInventories(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoInventoryGetInventoryRecords")]
+	private static extern int SakashoInventoryGetInventoryRecords(int callbackId, string json);
+
 	/// <summary>
 	/// Gets one page (from 1) of ipp of the player's inventory (the present box): only the entries
 	/// not yet received when onlyUnreceived, and only those of itemType. The answer holds
@@ -35,5 +38,16 @@ public class SakashoInventory : SakashoAPIBase
 		Hashtable hashtable = new Hashtable();
 		hashtable["ids"] = ids == null ? null : new ArrayList(ids);
 		return new SakashoAPICallContext(Call(SakashoInventoryReceiveVirtualCurrencyFromInventory, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Gets the player's inventory entries of the given ids ("inventories"); an id the inventory
+	/// does not hold fails the call.
+	/// </summary>
+	public static SakashoAPICallContext GetInventoryRecords(int[] ids, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["ids"] = ids == null ? null : new ArrayList(ids);
+		return new SakashoAPICallContext(Call(SakashoInventoryGetInventoryRecords, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 }

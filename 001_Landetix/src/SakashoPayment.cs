@@ -35,6 +35,9 @@ public class SakashoPayment : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoPaymentGetLotBoxForPlayer")]
 	private static extern int SakashoPaymentGetLotBoxForPlayer(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoPaymentSetBirthday")]
+	private static extern int SakashoPaymentSetBirthday(int callbackId, string json);
+
 	/// <summary>
 	/// Gets one page (from 1) of ipp of the products matching criteria.
 	/// </summary>
@@ -134,5 +137,16 @@ public class SakashoPayment : SakashoAPIBase
 		Hashtable hashtable = new Hashtable();
 		hashtable["productId"] = productId;
 		return new SakashoAPICallContext(Call(SakashoPaymentGetLotBoxForPlayer, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Tells the store the player's birth year and month, which its age limits on purchases read.
+	/// </summary>
+	public static SakashoAPICallContext SetBirthday(int year, int month, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		Hashtable hashtable = new Hashtable();
+		hashtable["year"] = year;
+		hashtable["month"] = month;
+		return new SakashoAPICallContext(Call(SakashoPaymentSetBirthday, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 }

@@ -12,6 +12,9 @@ public class SakashoPlayer : SakashoAPIBase
 	[DllImport("sakasho", EntryPoint = "SakashoPlayerGetPlayerStatus")]
 	private static extern int SakashoPlayerGetPlayerStatus(int callbackId, string json);
 
+	[DllImport("sakasho", EntryPoint = "SakashoPlayerCreatePlayerByPassphrase")]
+	private static extern int SakashoPlayerCreatePlayerByPassphrase(int callbackId, string json);
+
 	/// <summary>
 	/// Creates a new player and logs this device in as it; the answer holds its "player_id".
 	/// </summary>
@@ -27,5 +30,16 @@ public class SakashoPlayer : SakashoAPIBase
 	public static SakashoAPICallContext GetPlayerStatus(SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
 	{
 		return new SakashoAPICallContext(Call(SakashoPlayerGetPlayerStatus, string.Empty, onSuccess, onError));
+	}
+
+	/// <summary>
+	/// Logs this device in as the player who was given the passphrase (moving that player here);
+	/// the answer holds its "player_id".
+	/// </summary>
+	public static SakashoAPICallContext CreatePlayerByPassphrase(string passphrase, SakashoSystemCallback.OnSuccess onSuccess, SakashoSystemCallback.OnError onError)
+	{
+		System.Collections.Hashtable hashtable = new System.Collections.Hashtable();
+		hashtable["passphrase"] = passphrase;
+		return new SakashoAPICallContext(Call(SakashoPlayerCreatePlayerByPassphrase, MiniJSON.jsonEncode(hashtable), onSuccess, onError));
 	}
 }

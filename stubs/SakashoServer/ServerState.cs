@@ -23,6 +23,7 @@ internal sealed class ServerState
     private string saveToken;
     private long firstSavedAt;
     private int friendsLimit;
+    private int birthYear, birthMonth;
     private readonly HashSet<int> receivedAchievements = new HashSet<int>();
     private readonly List<JsonObject> opinions = new List<JsonObject>();
     private readonly List<JsonObject> logs = new List<JsonObject>();
@@ -48,6 +49,7 @@ internal sealed class ServerState
             ["SakashoPlayerCreatePlayer"] = CreatePlayer,
             ["SakashoPlayerGetPlayerStatus"] = r => new JsonObject { ["player_id"] = playerId },
             ["SakashoPassphraseGetPassphrase"] = GetPassphrase,
+            ["SakashoPlayerCreatePlayerByPassphrase"] = CreatePlayerByPassphrase,
             // No other player is on this server to use the code.
             ["SakashoInviteCodeGetInviteCode"] = r => new JsonObject { ["inviteCode"] = InviteCodeOf(playerId), ["used_count"] = 0, ["max_invite_count"] = (int)Sakasho("inviteCodeLimit") },
             ["SakashoInviteCodeUseInviteCode"] = UseInviteCode,
@@ -84,8 +86,19 @@ internal sealed class ServerState
             // The app store is not reached from here: nothing was ever charged, so nothing waits.
             ["SakashoPaymentGetPurchasingStatus"] = r => new JsonObject { ["aborted_transaction_exists"] = false, ["recoverable_products"] = new JsonArray() },
             ["SakashoPaymentRecover"] = r => new JsonObject { ["success"] = new JsonArray(), ["error"] = new JsonArray() },
+            ["SakashoPaymentSetBirthday"] = r =>
+            {
+                birthYear = (int?)r["year"] ?? throw new ServerError(400, 0, "year is required");
+                birthMonth = (int?)r["month"] ?? throw new ServerError(400, 0, "month is required");
+                return new JsonObject();
+            },
             ["SakashoInventoryReceiveVirtualCurrencyFromInventory"] = ReceiveVirtualCurrencyFromInventory,
             ["SakashoInventoryGetInventories"] = GetInventories,
+            ["SakashoInventoryGetInventoryRecords"] = r => new JsonObject
+            {
+                ["inventories"] = new JsonArray((r["ids"] as JsonArray ?? throw new ServerError(400, 0, "ids is required")).Select(i =>
+                    (inventories.FirstOrDefault(e => (int)e["id"] == (int)i) ?? throw new ServerError(404, 304, "no inventory entry " + i)).DeepClone()).ToArray()), // INVENTORY_NOT_FOUND
+            },
             ["SakashoLoginBonusGetLoginBonuses"] = GetLoginBonuses,
             ["SakashoLoginBonusGetLoginBonusStatuses"] = r => new JsonObject
             {
@@ -177,6 +190,7 @@ internal sealed class ServerState
         "SakashoPlayerCreatePlayer", "SakashoPlayerGetPlayerStatus", "SakashoMasterGetMasters", "SakashoOpinionGetOpinionCategories",
         "SakashoInformationGetInformation", "SakashoInformationGetInformationRecord", "SakashoInformationGetInformationRecords",
         "SakashoFacebookCreatePlayerFromFacebookToken", "SakashoTwitterCreatePlayerFromTwitter", "SakashoWebViewGetURL",
+        "SakashoPlayerCreatePlayerByPassphrase",
     };
 
     /// <summary>
@@ -220,6 +234,18 @@ internal sealed class ServerState
         if (playerId > 0)
             throw new ServerError(400, 0, "this device is already logged in as player " + playerId);
         playerId = ++lastPlayerId;
+        return new JsonObject { ["player_id"] = playerId };
+    }
+
+    /// <summary>
+    /// Moves the player who was given the passphrase to this device, once: the only passphrase this
+    /// server gives is this device's own player's.
+    /// </summary>
+    private JsonObject CreatePlayerByPassphrase(JsonObject request)
+    {
+        if (passphrase == null || passphraseExpiredAt <= Now || (string)request["passphrase"] != passphrase)
+            throw new ServerError(404, 0, "no player has the passphrase " + request["passphrase"]);
+        passphrase = null;
         return new JsonObject { ["player_id"] = playerId };
     }
 
