@@ -1,7 +1,9 @@
 // Stand-in for the engine's player program. It plays the engine's part and no more: it loads the
 // scene named on the command line (default "Title") through the engine stand-in's scene loading,
-// then steps frames until the loop has nothing left to run, the game quits, or the frame limit
-// passes; then it closes as the engine does (OnApplicationQuit). The engine's log (Debug) goes to the console.
+// then steps frames, each taking its frame time in real time as on a device (the game's work off the
+// main loop, such as parsing masters on the thread pool, goes on meanwhile), until the loop has
+// nothing left to run, the game quits, or the frame limit passes; then it closes as the engine
+// does (OnApplicationQuit). The engine's log (Debug) goes to the console.
 // Usage: Player [scene] [--frames N]
 using System;
 using System.Reflection;
@@ -27,10 +29,15 @@ internal static class Program
 
         Application.LoadLevel(scene);
         int frames = 0;
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        double due = 0;
         do
         {
             PlayerLoop.Step();
             frames++;
+            due += Time.deltaTime;
+            double wait = due - clock.Elapsed.TotalSeconds;
+            if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(wait));
         }
         while (frames < maxFrames && !PlayerLoop.IsIdle && !PlayerLoop.QuitRequested);
 
