@@ -317,11 +317,11 @@ namespace Landetix.HadoopLogs
                             // Money branches of the price split below never run for gacha.
                             switch (currencyType)
                            {
-                               case CurrencyType.CURRENCY_TYPE_GEM:
+                               case CurrencyType.Gem:
                                 type = PurchaseType.Gem;
                                 break;
                                
-                               case CurrencyType.CURRENCY_TYPE_GOLD:
+                               case CurrencyType.Gold:
                                 type = PurchaseType.Gold;
                                 break;
                                

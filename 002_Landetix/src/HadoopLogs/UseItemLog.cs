@@ -190,7 +190,7 @@ namespace Landetix.HadoopLogs
 				InventoryItemType inventoryItemType = null;
 				// Cast purchases are refused because this log records an inventory item being
 				// spent, and Cast is not mapped to one here.
-				if (shopProduct.Currency == CurrencyID.Cast)
+				if (shopProduct.Currency == CurrencyID.In_App)
 				{
 					global::Debug.LogWarning("Invalid currency. This log could be sent only when purchase by some currency item like Gem.");
 					return;
@@ -293,13 +293,13 @@ namespace Landetix.HadoopLogs
 					{
 						switch (currencyType.Value)
 						{
-							case CurrencyType.GEM:
+							case CurrencyType.Gem:
 								gachaInventoryItemType = InventoryItemType.Gem;
 								break;
-							case CurrencyType.GOLD:
+							case CurrencyType.Gold:
 								gachaInventoryItemType = InventoryItemType.Gold;
 								break;
-							case CurrencyType.TICKET:
+							case CurrencyType.Ticket:
 								var productLabel = gachaModel.GetProductLabel(gachaEntry.SakashoProductLabel);
 								if (productLabel.HasValue && productLabel.HasValue == true)
 								{

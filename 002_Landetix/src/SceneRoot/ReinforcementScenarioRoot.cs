@@ -24,7 +24,6 @@ using Landetix.Model.Scenario;
 using Landetix.Model.SceneParameter;
 using Landetix.Model.WarField;
 using UnityEngine;
-using ScenarioFlow = Landetix.Dao.MasterData.Flow.ScenarioFlow;
 using Landetix.Model.WorldMap.Limited;
 
 namespace Landetix.SceneRoot

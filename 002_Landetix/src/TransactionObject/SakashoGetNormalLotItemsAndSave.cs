@@ -74,11 +74,11 @@ namespace Landetix.TransactionObject
 			SakashoPurchaseUtility.DeserializeGivenItem(dict);
 
 			//購入したものをGachaInventryItemから減算
-			if(currencyID == CurrencyID.GACHA_TICKET)
+			if(currencyID == CurrencyID.Ticket)
 			{
 				PurchaseByGachaTicket();
 			}
-			else if(currencyID == CurrencyID.TIME_LIMITED_GACHA_TICKET)
+			else if(currencyID == CurrencyID.TimeLimitedTicket)
 			{
 				// This uses the group ID passed to the constructor, which defaults to 0 when not
 				// given.

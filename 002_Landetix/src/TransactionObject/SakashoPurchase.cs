@@ -92,7 +92,7 @@ namespace Landetix.TransactionObject
             }
 
             // 課金購入の時は打たなくていい
-            if (this.currencyID != CurrencyID.JAPANESE_YEN)
+            if (this.currencyID != CurrencyID.In_App)
             {
                 UseItemLog.SendOnPurchase(this.productID);
             }
@@ -103,7 +103,7 @@ namespace Landetix.TransactionObject
             if (Status == TransactionStatus.WAITING_SERVER_RESPONSE)
             {
                 // 課金の場合はトランザクション生成時刻から時間チェック
-                if (this.currencyID == CurrencyID.JAPANESE_YEN)
+                if (this.currencyID == CurrencyID.In_App)
                 {
                     if (UnityEngine.Time.time - TransactionStartProcessTime >= TransactionSetting.Timeout)
                     {

@@ -48,7 +48,7 @@ namespace Landetix.TransactionObject
 
 		protected override void SendSakashoRequest()
 		{
-            SakashoPayment.Purchase((int)this.shopProduct.ID, this.amount, (int)CurrencyID.GEM, SakashoSuccessCallback, SakashoErrorCallback);			
+            SakashoPayment.Purchase((int)this.shopProduct.ID, this.amount, (int)CurrencyID.Gem, SakashoSuccessCallback, SakashoErrorCallback);			
 		}
 
 		protected override void SetSakashoError( SakashoError error )

@@ -76,7 +76,7 @@ namespace Landetix.TransactionObject
             // The product is looked up only by ID; if no entry matches and the currency is gems,
             // product.Price throws.
             GachaProductDaoEntry product = gachaProductDao.GetFirstMatchedEntry<GachaProductDaoEntry>(obj => obj.ProductID == productID);
-            if (currencyID == CurrencyID.GEM)
+            if (currencyID == CurrencyID.Gem)
             {
                 UserModel userModel = ModelFacade.Get<UserModel>();
                 if(userModel != null)

@@ -131,7 +131,7 @@ namespace Landetix.TransactionObject
                 // recorded only if the set succeeds and the count really moved.
                 switch ((CurrencyID)(int)id)
                 {
-                    case CurrencyID.GEM:
+                    case CurrencyID.Gem:
                         {
                             uint prevCount = InventoryModel.Gem().Count;
                             bool result1 = InventoryModel.Gem().SetCount(total);
@@ -141,7 +141,7 @@ namespace Landetix.TransactionObject
                             }
                         }
                         break;
-                    case CurrencyID.GOLD:
+                    case CurrencyID.Gold:
                         {
                             uint prevCount = InventoryModel.Gold().Count;
                             bool result2 = InventoryModel.Gold().SetCount(total);
@@ -153,8 +153,8 @@ namespace Landetix.TransactionObject
                         break;
                     // Both ticket currencies write to the same box-ticket item, so if both appear
                     // in one response the last one wins.
-                    case CurrencyID.DAILY_GACHA_TICKET:
-                    case CurrencyID.CONTINUED_GACHA_TICKET:
+                    case CurrencyID.BoxGachaTicket:
+                    case CurrencyID.BoxGachaTicket_2nd:
                         {
                             InventoryItemBoxGachaTicket item = InventoryModel.BoxGachaTicket();
                             uint prevCount = item.Count;

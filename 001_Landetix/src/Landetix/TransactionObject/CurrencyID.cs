@@ -14,13 +14,5 @@ namespace Landetix.TransactionObject
         BoxGachaTicket_2nd = 105,
         // No currency set yet.
         Unknown = 0,
-        // The same currencies under the names other callers give them.
-        GEM = Gem,
-        GOLD = Gold,
-        // Bought with real money (yen) through the app store.
-        IN_APP = In_App,
-        JAPANESE_YEN = In_App,
-        GACHA_TICKET = Ticket,
-        TIME_LIMITED_GACHA_TICKET = TimeLimitedTicket,
     }
 }

@@ -69,8 +69,8 @@ namespace Landetix.GameComponent.Login
             // Both currency requests share one error callback, and any failure sends the user back
             // to the title.
             var comm = CreateTransactionCommunication();
-            var in_appProduct = new GetProducts(CurrencyID.IN_APP, comm);
-            var gemProduct = new GetProducts(CurrencyID.PAID_GEM, comm);
+            var in_appProduct = new GetProducts(CurrencyID.In_App, comm);
+            var gemProduct = new GetProducts(CurrencyID.Gem, comm);
             ProductsGet.AddJob(new Job(in_appProduct.Do(), "ShopProducts::Get::In_App"));
             ProductsGet.AddJob(new Job(gemProduct.Do(), "ShopProducts::Get::Gem"));
 
@@ -125,22 +125,22 @@ namespace Landetix.GameComponent.Login
             var Job = new SerializeJob("GachaProducts");
 
             ParallelJob GetProductsInfo = new ParallelJob("GachaProducts::GetInfo");
-            var NormalLotGemProducts = new GetNormalLotProducts(CurrencyID.PAID_GEM);
+            var NormalLotGemProducts = new GetNormalLotProducts(CurrencyID.Gem);
             GetProductsInfo.AddJob(new Job(NormalLotGemProducts.Do(),"GachaProducts::GetInfo::NormalLot.Gem"));
-            var NormalLotGoldProducts = new GetNormalLotProducts(CurrencyID.FREE_GEM);
+            var NormalLotGoldProducts = new GetNormalLotProducts(CurrencyID.Gold);
             GetProductsInfo.AddJob(new Job(NormalLotGoldProducts.Do(), "GachaProducts::GetInfo::NormalLot.Gold"));
-            var NormalLotTicketProducts = new GetNormalLotProducts(CurrencyID.TICKET);
+            var NormalLotTicketProducts = new GetNormalLotProducts(CurrencyID.Ticket);
             GetProductsInfo.AddJob(new Job(NormalLotTicketProducts.Do(),"GachaProducts::GetInfo::NormalLot.Ticket"));
-            var NormalLotTimeLimitedTicketProducts = new GetNormalLotProducts(CurrencyID.TIME_LIMIT_TICKET);
+            var NormalLotTimeLimitedTicketProducts = new GetNormalLotProducts(CurrencyID.TimeLimitedTicket);
             GetProductsInfo.AddJob(new Job(NormalLotTimeLimitedTicketProducts.Do(), "GachaProducts::GetInfo::NormalLot.TimeLimitedTicket"));
 
-            var BoxLotGemProducts = new GetBoxLotProducts(CurrencyID.PAID_GEM);
+            var BoxLotGemProducts = new GetBoxLotProducts(CurrencyID.Gem);
             GetProductsInfo.AddJob(new Job(BoxLotGemProducts.Do(), "GachaProducts::GetInfo::BoxLot.Gem"));
-            var BoxLotGoldProducts = new GetBoxLotProducts(CurrencyID.FREE_GEM);
+            var BoxLotGoldProducts = new GetBoxLotProducts(CurrencyID.Gold);
             GetProductsInfo.AddJob(new Job(BoxLotGoldProducts.Do(), "GachaProducts::GetInfo::BoxLot.Gold"));
-            var BoxLotTicketProducts = new GetBoxLotProducts(CurrencyID.BOX_LOT_TICKET);
+            var BoxLotTicketProducts = new GetBoxLotProducts(CurrencyID.BoxGachaTicket);
             GetProductsInfo.AddJob(new Job(BoxLotTicketProducts.Do(), "GachaProducts::GetInfo::BoxLot.Ticket"));
-            var BoxLotTimeLimitedTicketProducts = new GetBoxLotProducts(CurrencyID.BOX_LOT_TIME_LIMIT_TICKET);
+            var BoxLotTimeLimitedTicketProducts = new GetBoxLotProducts(CurrencyID.BoxGachaTicket_2nd);
             GetProductsInfo.AddJob(new Job(BoxLotTimeLimitedTicketProducts.Do(), "GachaProducts::GetInfo::BoxLot.Ticket"));
 
             // All eight lot-product requests finish before the bought-count step runs, because

@@ -124,7 +124,7 @@ namespace Landetix.GameComponent.Shop
             if (currencyIcon != null)
             {
                 // Any currency other than GOLD shows the gem icon.
-                if (product.Currency == TransactionObject.CurrencyID.GOLD)
+                if (product.Currency == TransactionObject.CurrencyID.Gold)
                 {
                     currencyIcon.ThumbnailPath = string.Format("Textures/Common/item_gold.png");
                 }

@@ -163,7 +163,7 @@ namespace Landetix.GameComponent.Shop
 			
 			switch (product.Currency)
 			{
-			case CurrencyID.AppItem:
+			case CurrencyID.In_App:
 				confirmString = Text.Get("shop.confirm_in_app", new string[] { product.ItemName, product.Price.ToString() });
 				break;
 			case CurrencyID.Gem:
@@ -243,7 +243,7 @@ namespace Landetix.GameComponent.Shop
 
 				// Only real-money purchases with a positive price are reported as revenue; gem or
 				// gold ones are not.
-				if (this.Product.Currency == CurrencyID.AppItem)
+				if (this.Product.Currency == CurrencyID.In_App)
 				{
 					uint price = (uint)this.Product.Price;
 

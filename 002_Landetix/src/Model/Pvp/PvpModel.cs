@@ -6,7 +6,6 @@ using Landetix.Dao.MasterData;
 using Landetix.Model.Character.Trait;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Model.Character.CharacterType;
-using Logger = Landetix.Library.Logger;
 using Landetix.Model.Character;
 using Landetix.Model.City;
 using Landetix.Model.Clan;

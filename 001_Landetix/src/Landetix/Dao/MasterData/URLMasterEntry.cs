@@ -15,22 +15,22 @@ namespace Landetix.Dao.MasterData
 
 		public string Faq { get; private set; }
 
-		public int Help { get; private set; }
+		public string Help { get; private set; }
 
 		public string HowToPlay { get; private set; }
 
-		public int Lobi { get; private set; }
+		public string Lobi { get; private set; }
 
-		public int OfficialSite { get; private set; }
+		public string OfficialSite { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			Faq = Convert.ToString(dict["faq"]);
-			Help = Convert.ToInt32(dict["help"]);
+			Help = Convert.ToString(dict["help"]);
 			HowToPlay = Convert.ToString(dict["how_to_play"]);
-			Lobi = Convert.ToInt32(dict["lobi"]);
-			OfficialSite = Convert.ToInt32(dict["official_site"]);
+			Lobi = Convert.ToString(dict["lobi"]);
+			OfficialSite = Convert.ToString(dict["official_site"]);
 		}
 	}
 }

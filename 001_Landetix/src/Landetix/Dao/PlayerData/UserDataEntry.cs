@@ -107,9 +107,10 @@ namespace Landetix.Dao.PlayerData
 
 		public uint UserCharacterID { get; set; }
 
-		public int Validate { get; set; }
+		/// <summary> Set after login to check the entries read from other players' data; null checks nothing. </summary>
+		public static Func<UserDataEntry, bool> Validate;
 
-		/// <summary> The entry read from the data; null when the data is not a readable entry. </summary>
+		/// <summary> The entry read from the data; null when the data is not a readable entry or Validate refuses it. </summary>
 		public static UserDataEntry CreateWithValidation(object data)
 		{
 			IDictionary dict = data as IDictionary;
@@ -119,7 +120,8 @@ namespace Landetix.Dao.PlayerData
 			}
 			try
 			{
-				return new UserDataEntry(dict);
+				UserDataEntry entry = new UserDataEntry(dict);
+				return Validate == null || Validate(entry) ? entry : null;
 			}
 			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
 			{
@@ -198,7 +200,6 @@ namespace Landetix.Dao.PlayerData
 			StaminaMax = Convert.ToInt32(dict["stamina_max"]);
 			StaminaUpdatedAt = Convert.ToInt64(dict["stamina_updated_at"]);
 			UserCharacterID = Convert.ToUInt32(dict["user_character_id"]);
-			Validate = Convert.ToInt32(dict["validate"]);
 		}
 	}
 }

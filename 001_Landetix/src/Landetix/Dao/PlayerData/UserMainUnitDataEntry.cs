@@ -17,13 +17,13 @@ namespace Landetix.Dao.PlayerData
 
 		public uint MainUnitStrength { get; set; }
 
-		public int Validate { get; set; }
+		/// <summary> Set after login to check the entries read from other players' data; null checks nothing. </summary>
+		public static Func<UserMainUnitDataEntry, bool> Validate;
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			MainUnitStrength = Convert.ToUInt32(dict["main_unit_strength"]);
-			Validate = Convert.ToInt32(dict["validate"]);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Landetix.Dao.PlayerData
 
 		public uint? AutoBanishmentMaxRarity { get; set; }
 
-		public int BGMVolume { get; set; }
+		public float BGMVolume { get; set; } = 1f;
 
 		public bool BuildingPNOn { get; set; }
 
@@ -31,7 +31,7 @@ namespace Landetix.Dao.PlayerData
 
 		public bool ResourcePNOn { get; set; }
 
-		public int SEVolume { get; set; }
+		public float SEVolume { get; set; } = 1f;
 
 		public long SkipInterchangeConfirmationUpdatedAt { get; set; }
 
@@ -41,7 +41,7 @@ namespace Landetix.Dao.PlayerData
 
 		public bool StaminaPNOn { get; set; }
 
-		public int VoiceVolume { get; set; }
+		public float VoiceVolume { get; set; } = 1f;
 
 		public bool CanChangeNickname(long now, int maxCountDuringMonth)
 		{
@@ -97,18 +97,18 @@ namespace Landetix.Dao.PlayerData
 			SkipShowingBbsWarningDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_bbs_warning_dialog_updated_at"]);
 			AutoBanishmentFlag = dict["auto_banishment_flag"] == null ? (int?)null : Convert.ToInt32(dict["auto_banishment_flag"]);
 			AutoBanishmentMaxRarity = dict["auto_banishment_max_rarity"] == null ? (uint?)null : Convert.ToUInt32(dict["auto_banishment_max_rarity"]);
-			BGMVolume = Convert.ToInt32(dict["bgm_volume"]);
+			BGMVolume = Convert.ToSingle(dict["bgm_volume"]);
 			BuildingPNOn = Convert.ToBoolean(dict["building_pn_on"]);
 			IsPlatformGamesSignIn = Convert.ToBoolean(dict["is_platform_games_sign_in"]);
 			LowPowerModeOn = Convert.ToBoolean(dict["low_power_mode_on"]);
 			NotificationPNOn = Convert.ToBoolean(dict["notification_pn_on"]);
 			PowerPNOn = Convert.ToBoolean(dict["power_pn_on"]);
 			ResourcePNOn = Convert.ToBoolean(dict["resource_pn_on"]);
-			SEVolume = Convert.ToInt32(dict["se_volume"]);
+			SEVolume = Convert.ToSingle(dict["se_volume"]);
 			SkipInterchangeConfirmationUpdatedAt = Convert.ToInt64(dict["skip_interchange_confirmation_updated_at"]);
 			SkipShowingAlertApplicationDeletionDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_alert_application_deletion_dialog_updated_at"]);
 			StaminaPNOn = Convert.ToBoolean(dict["stamina_pn_on"]);
-			VoiceVolume = Convert.ToInt32(dict["voice_volume"]);
+			VoiceVolume = Convert.ToSingle(dict["voice_volume"]);
 		}
 	}
 }

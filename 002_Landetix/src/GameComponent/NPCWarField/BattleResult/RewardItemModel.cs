@@ -1,4 +1,5 @@
 using Landetix.Model.Inventory;
+using LootGrade = Landetix.Dao.MasterData.LootMasterEntry.LootGrade;
 
 namespace Landetix.GameComponent.NPCWarField.BattleResult
 {
