@@ -31,16 +31,16 @@ namespace Landetix.PushStrategy
 	
 	        foreach (var entry in userFacilityDataObject.Entries<UserFacilityDataEntry>())
 	        {        
-	            if (entry.CurrentState == FacilityState.Pending) continue;
+	            if (entry.CurrentState == FacilityState.vacancy) continue;
 	
 	            var facilityLevelEntry = facilityModel.GetFacilityLevelMasterData(entry.FacilityID, entry.FacilityLevel);
 	            var facilityEntry = facilityModel.GetFacilityMasterData(entry.FacilityID);
 	            var facilityName = facilityEntry.Name;
 	
-	            if (facilityEntry.FacilityType == FacilityMasterEntry.Type.AQUAECULTURE
-	                || facilityEntry.FacilityType == FacilityMasterEntry.Type.MATERIAL)
+	            if (facilityEntry.FacilityType == FacilityMasterEntry.Type.MoneyMaker
+	                || facilityEntry.FacilityType == FacilityMasterEntry.Type.MaterialMaker)
 	            {
-	                if (entry.CurrentState == FacilityState.Create)
+	                if (entry.CurrentState == FacilityState.generating)
 	                {
 	                    // Hours to full = (MaxStock - stock) / GenerateSpeed per hour. For
 	                    // example, 300 missing units at 100 per hour gives 3 hours. A zero
@@ -62,7 +62,7 @@ namespace Landetix.PushStrategy
 	            }
 	
 	            // An upgrade whose finish time has already passed gets no reminder.
-	            if (entry.CurrentState == FacilityState.Upgrading 
+	            if (entry.CurrentState == FacilityState.building 
 	                    && entry.FinishUpgradingTime > now)
 	            {
 	                resultAryList.Add(new BuildingCompleteLocalNotificationStrategy(entry, facilityName, entry.FinishUpgradingTime / 1000));

@@ -46,6 +46,26 @@ namespace TeldaRel.Transaction
             return matched.Count > 0 ? matched[0] : null;
         }
 
+        /// <summary> Every entry, typed as this Dao's entries. </summary>
+        public List<TEntry> Entries()
+        {
+            return this.Entries<TEntry>();
+        }
+
+        /// <summary> The last entry that matches, typed as this Dao's entries. </summary>
+        public TEntry GetLastMatchedEntry(Predicate<TEntry> match)
+        {
+            return this.GetLastMatchedEntry<TEntry>(match);
+        }
+
+        /// <summary> The last of the matching entries in the order that order sorts them. </summary>
+        public TEntry GetLastMatchedEntry(Predicate<TEntry> match, Comparison<TEntry> order)
+        {
+            List<TEntry> matched = this.GetAllMatchedEntry<TEntry>(match);
+            matched.Sort(order);
+            return matched.Count > 0 ? matched[matched.Count - 1] : null;
+        }
+
         /// <summary> Every entry that matches, typed as this Dao's entries. </summary>
         public List<TEntry> GetAllMatchedEntry(Predicate<TEntry> match)
         {

@@ -172,8 +172,8 @@ namespace Landetix.GameComponent.City
             // 生産施設かどうか
             switch (facilityMaster.FacilityType)
             {
-            case FacilityMasterEntry.Type.Gold:
-            case FacilityMasterEntry.Type.Material:
+            case FacilityMasterEntry.Type.MoneyMaker:
+            case FacilityMasterEntry.Type.MaterialMaker:
                 isResourceFacility = true;
                 break;
             default:
@@ -182,7 +182,7 @@ namespace Landetix.GameComponent.City
             }
 
             // アップグレード中なら、建設中の表示にする
-            if (panelInfo.CurrentState == FacilityState.LevelUp)
+            if (panelInfo.CurrentState == FacilityState.building)
             {
                 constructingRoot.SetActive(true);
                 resourceFullRoot.SetActive(false);

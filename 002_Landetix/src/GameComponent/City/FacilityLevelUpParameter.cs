@@ -48,17 +48,17 @@ namespace Landetix.GameComponent.City
 
             switch (facilityMaster.FacilityType)
             {
-            case FacilityMasterEntry.Type.Material:
+            case FacilityMasterEntry.Type.MaterialMaker:
                 // A missing current or next level entry counts as 0. At max level the next level
                 // is null, so each value shows as "-".
                 SetParam(ref title, ref prevValue, ref newValue, ref splitter, currentValue != null ? currentValue.MaxStock : 0, levelUpValue != null ? levelUpValue.MaxStock : 0, Text.Get("meterial_storage"));
                 SetParam(ref title, ref prevValue, ref newValue, ref splitter, currentValue != null ? currentValue.GenerateSpeed : 0, levelUpValue != null ? levelUpValue.GenerateSpeed : 0, Text.Get("meterial_production"));
                 break;
-            case FacilityMasterEntry.Type.Gold:
+            case FacilityMasterEntry.Type.MoneyMaker:
                 SetParam(ref title, ref prevValue, ref newValue, ref splitter, currentValue != null ? currentValue.MaxStock : 0, levelUpValue != null ? levelUpValue.MaxStock : 0, Text.Get("money_storage"));
                 SetParam(ref title, ref prevValue, ref newValue, ref splitter, currentValue != null ? currentValue.GenerateSpeed : 0, levelUpValue != null ? levelUpValue.GenerateSpeed : 0, Text.Get("money_production"));
                 break;
-            case FacilityMasterEntry.Type.Castle:
+            case FacilityMasterEntry.Type.History:
                 SetParam(ref title, ref prevValue, ref newValue, ref splitter, currentValue != null ? currentValue.AddStamina : 0, levelUpValue != null ? levelUpValue.AddStamina : 0, Text.Get("stamina"));
                 SetParam(ref title, ref prevValue, ref newValue, ref splitter, currentValue != null ? currentValue.AddDeckCostMax : 0, levelUpValue != null ? levelUpValue.AddDeckCostMax : 0, Text.Get("organization_cost"));
                 SetParam(ref title, ref prevValue, ref newValue, ref splitter, currentValue != null ? currentValue.AddCharacterNum : 0, levelUpValue != null ? levelUpValue.AddCharacterNum : 0, Text.Get("generals_max"));

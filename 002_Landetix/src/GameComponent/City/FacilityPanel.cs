@@ -96,7 +96,7 @@ namespace Landetix.GameComponent.City
 
         public bool IsUpgrading()
         {
-            return panelInfo.CurrentState == (int)FacilityState.building;
+            return panelInfo.CurrentState == FacilityState.building;
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace Landetix.GameComponent.City
             }
             if (stockGauge != null)
             {
-                stockGauge.gameObject.SetActive(panelInfo.CurrentState == (int)FacilityState.generating);
+                stockGauge.gameObject.SetActive(panelInfo.CurrentState == FacilityState.generating);
             }
         }
 
@@ -321,15 +321,15 @@ namespace Landetix.GameComponent.City
             {
                 return StateEmpty;
             }
-            if (info.CurrentState == (int)FacilityState.building)
+            if (info.CurrentState == FacilityState.building)
             {
                 return info.FinishUpgradingTime > DateUtil.UnixTime() ? StateUpgrading : StateUpgradeFinish;
             }
-            if (info.CurrentState == (int)FacilityState.finishBuilding)
+            if (info.CurrentState == FacilityState.finishBuilding)
             {
                 return StateUpgradeFinish;
             }
-            if (info.CurrentState == (int)FacilityState.finishRebuilding)
+            if (info.CurrentState == FacilityState.finishRebuilding)
             {
                 return StateRebuilding;
             }

@@ -538,10 +538,10 @@ namespace Landetix.Model.City
 			{
 				switch(facilityMasterEntry.FacilityType)
 				{
-					case FacilityMasterEntry.Type.Money:
+					case FacilityMasterEntry.Type.MoneyMaker:
 						userModel.Money += stock;
 						break;
-					case FacilityMasterEntry.Type.Material:
+					case FacilityMasterEntry.Type.MaterialMaker:
 						userModel.Material += stock;
 						break;
 				}
@@ -965,11 +965,11 @@ namespace Landetix.Model.City
                 }
                 
                 switch (master.FacilityType) {
-                    case FacilityMasterEntry.Type.Money:
+                    case FacilityMasterEntry.Type.MoneyMaker:
                         retval.MaxMoneyStock += facilityLevelMasterEntry.MaxStock;
                         retval.MoneyGenerateSpeed += facilityLevelMasterEntry.GenerateSpeed;
                         break;
-                    case FacilityMasterEntry.Type.Material:
+                    case FacilityMasterEntry.Type.MaterialMaker:
                         retval.MaxMaterialStock += facilityLevelMasterEntry.MaxStock;
                         retval.MaterialGenerateSpeed += facilityLevelMasterEntry.GenerateSpeed;
                         break;

@@ -8,7 +8,7 @@ using Landetix.Dao.MutableDao;
 namespace Landetix.Dao.ImmutableDao
 {
 	/// <summary> The rank match league members; RmcLeagueMemberData is the same DAO under its other name. </summary>
-	public class LeagueMemberDataDao : TeldaRel.Transaction.ImmutableDaoBase<RmcLeagueMemberDataEntry>
+	public class LeagueMemberDataDao : RmcBoumaruDataBase<RmcLeagueMemberDataEntry>
 	{
 		public LeagueMemberDataDao(IList list) : base(list) {}
 		public LeagueMemberDataDao(IDictionary dict) : base(dict) {}

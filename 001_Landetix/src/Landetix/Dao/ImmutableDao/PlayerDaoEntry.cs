@@ -55,7 +55,7 @@ namespace Landetix.Dao.ImmutableDao
 		/// A Dao's rows (or their JSON text): a list, an object holding them under "data", an object of rows by their
 		/// keys, or one row.
 		/// </summary>
-		private static List<IDictionary> Rows(IDictionary playerData, string daoName)
+		internal static List<IDictionary> Rows(IDictionary playerData, string daoName)
 		{
 			object value = playerData[daoName];
 			// Saved data comes back as the JSON text it was saved as.

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcDeterminationRivalSpotParamData : TeldaRel.Transaction.ImmutableDaoBase<RmcDeterminationRivalSpotParamDataEntry>
+	public class RmcDeterminationRivalSpotParamData : RmcBoumaruDataBase<RmcDeterminationRivalSpotParamDataEntry>
 	{
 		public RmcDeterminationRivalSpotParamData(IList list) : base(list) {}
 		public RmcDeterminationRivalSpotParamData(IDictionary dict) : base(dict) {}

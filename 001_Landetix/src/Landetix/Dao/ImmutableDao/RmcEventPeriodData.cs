@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcEventPeriodData : TeldaRel.Transaction.ImmutableDaoBase<RmcEventPeriodDataEntry>
+	public class RmcEventPeriodData : RmcBoumaruDataBase<RmcEventPeriodDataEntry>
 	{
 		public RmcEventPeriodData(IList list) : base(list) {}
 		public RmcEventPeriodData(IDictionary dict) : base(dict) {}

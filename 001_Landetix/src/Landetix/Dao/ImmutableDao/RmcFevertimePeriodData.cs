@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcFevertimePeriodData : TeldaRel.Transaction.ImmutableDaoBase<RmcFevertimePeriodDataEntry>
+	public class RmcFevertimePeriodData : RmcBoumaruDataBase<RmcFevertimePeriodDataEntry>
 	{
 		public RmcFevertimePeriodData(IList list) : base(list) {}
 		public RmcFevertimePeriodData(IDictionary dict) : base(dict) {}

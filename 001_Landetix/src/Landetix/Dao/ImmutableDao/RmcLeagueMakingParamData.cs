@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcLeagueMakingParamData : TeldaRel.Transaction.ImmutableDaoBase<RmcLeagueMakingParamDataEntry>
+	public class RmcLeagueMakingParamData : RmcBoumaruDataBase<RmcLeagueMakingParamDataEntry>
 	{
 		public RmcLeagueMakingParamData(IList list) : base(list) {}
 		public RmcLeagueMakingParamData(IDictionary dict) : base(dict) {}

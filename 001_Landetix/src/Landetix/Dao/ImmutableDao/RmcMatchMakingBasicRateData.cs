@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcMatchMakingBasicRateData : TeldaRel.Transaction.ImmutableDaoBase<RmcMatchMakingBasicRateDataEntry>
+	public class RmcMatchMakingBasicRateData : RmcBoumaruDataBase<RmcMatchMakingBasicRateDataEntry>
 	{
 		public RmcMatchMakingBasicRateData(IList list) : base(list) {}
 		public RmcMatchMakingBasicRateData(IDictionary dict) : base(dict) {}

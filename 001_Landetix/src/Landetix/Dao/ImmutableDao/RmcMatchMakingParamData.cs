@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcMatchMakingParamData : TeldaRel.Transaction.ImmutableDaoBase<RmcMatchMakingParamDataEntry>
+	public class RmcMatchMakingParamData : RmcBoumaruDataBase<RmcMatchMakingParamDataEntry>
 	{
 		public RmcMatchMakingParamData(IList list) : base(list) {}
 		public RmcMatchMakingParamData(IDictionary dict) : base(dict) {}

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcMiscData : TeldaRel.Transaction.ImmutableDaoBase<RmcMiscDataEntry>
+	public class RmcMiscData : RmcBoumaruDataBase<RmcMiscDataEntry>
 	{
 		public RmcMiscData(IList list) : base(list) {}
 		public RmcMiscData(IDictionary dict) : base(dict) {}

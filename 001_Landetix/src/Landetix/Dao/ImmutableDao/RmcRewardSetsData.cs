@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcRewardSetsData : TeldaRel.Transaction.ImmutableDaoBase<RmcRewardSetsDataEntry>
+	public class RmcRewardSetsData : RmcBoumaruDataBase<RmcRewardSetsDataEntry>
 	{
 		public RmcRewardSetsData(IList list) : base(list) {}
 		public RmcRewardSetsData(IDictionary dict) : base(dict) {}

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.ImmutableDao
 {
-	public class RmcTermRewardData : TeldaRel.Transaction.ImmutableDaoBase<RmcTermRewardDataEntry>
+	public class RmcTermRewardData : RmcBoumaruDataBase<RmcTermRewardDataEntry>
 	{
 		public RmcTermRewardData(IList list) : base(list) {}
 		public RmcTermRewardData(IDictionary dict) : base(dict) {}

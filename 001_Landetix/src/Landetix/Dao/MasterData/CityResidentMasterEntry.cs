@@ -13,11 +13,17 @@ namespace Landetix.Dao.MasterData
 
 		public CityResidentMasterEntry(IDictionary dict) : base(dict) {}
 
+		public int FacilityLevelTotal { get; private set; }
+
+		public int FacilityTotal { get; private set; }
+
 		public int ResidentNum { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			FacilityLevelTotal = Convert.ToInt32(dict["facility_level_total"]);
+			FacilityTotal = Convert.ToInt32(dict["facility_total"]);
 			ResidentNum = Convert.ToInt32(dict["resident_num"]);
 		}
 	}

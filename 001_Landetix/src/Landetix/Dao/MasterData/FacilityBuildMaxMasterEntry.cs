@@ -21,7 +21,7 @@ namespace Landetix.Dao.MasterData
 
 		public int Rank { get; private set; }
 
-		public int WarFieldID { get; private set; }
+		public uint WarFieldID { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
@@ -30,7 +30,7 @@ namespace Landetix.Dao.MasterData
 			CastleLevel = Convert.ToInt32(dict["castle_level"]);
 			FacilityID = Convert.ToInt32(dict["facility_id"]);
 			Rank = Convert.ToInt32(dict["rank"]);
-			WarFieldID = Convert.ToInt32(dict["war_field_id"]);
+			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Landetix.Dao.MasterData
 
 		public int FacilityID { get; private set; }
 
-		public int FacilityType { get; private set; }
+		public FacilityMasterEntry.Type FacilityType { get; private set; }
 
 		public bool IsPowerUpBow { get; private set; }
 
@@ -29,20 +29,25 @@ namespace Landetix.Dao.MasterData
 
 		public string Name { get; private set; }
 
-		public int Type { get; private set; }
-
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Type = Convert.ToInt32(dict["type"]);
 			Description = Convert.ToString(dict["description"]);
 			FacilityID = Convert.ToInt32(dict["facility_id"]);
-			FacilityType = Convert.ToInt32(dict["facility_type"]);
+			FacilityType = (FacilityMasterEntry.Type)Convert.ToInt32(dict["facility_type"]);
 			IsPowerUpBow = Convert.ToBoolean(dict["is_power_up_bow"]);
 			IsPowerUpGun = Convert.ToBoolean(dict["is_power_up_gun"]);
 			IsPowerUpHorse = Convert.ToBoolean(dict["is_power_up_horse"]);
 			IsPowerUpSpear = Convert.ToBoolean(dict["is_power_up_spear"]);
 			Name = Convert.ToString(dict["name"]);
+		}
+
+		/// <summary> What a facility does: makes money, makes material, or (the castle's history) raises the player's limits and troops. </summary>
+		public enum Type
+		{
+			MoneyMaker,
+			MaterialMaker,
+			History,
 		}
 	}
 }

@@ -7,23 +7,33 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserFacilityDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserFacilityDataEntry : TeldaRel.Transaction.DaoEntry, IUserFacilityLevel
 	{
 		public UserFacilityDataEntry() {}
 
 		public UserFacilityDataEntry(IDictionary dict) : base(dict) {}
 
-		public int CurrentState { get; set; }
+		/// <summary> A new panel of a territory; its ID is made of the territory's and the panel's, one territory holding under 1000 panels. </summary>
+		public UserFacilityDataEntry(int territoryID, int panelID, int facilityID, int facilityLevel)
+		{
+			ID = (uint)(territoryID * 1000 + panelID);
+			TerritoryID = territoryID;
+			PanelID = panelID;
+			FacilityID = facilityID;
+			FacilityLevel = facilityLevel;
+		}
+
+		public FacilityState CurrentState { get; set; }
 
 		public int FacilityID { get; set; }
 
 		public int FacilityLevel { get; set; }
 
-		public int FinishUpgradingTime { get; set; }
+		public long FinishUpgradingTime { get; set; }
 
-		public int LastHarvestTime { get; set; }
+		public long LastHarvestTime { get; set; }
 
-		public uint PanelID { get; private set; }
+		public int PanelID { get; private set; }
 
 		public long StartUpgradingTime { get; set; }
 
@@ -32,12 +42,12 @@ namespace Landetix.Dao.PlayerData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			CurrentState = Convert.ToInt32(dict["current_state"]);
+			CurrentState = (FacilityState)Convert.ToInt32(dict["current_state"]);
 			FacilityID = Convert.ToInt32(dict["facility_id"]);
 			FacilityLevel = Convert.ToInt32(dict["facility_level"]);
-			FinishUpgradingTime = Convert.ToInt32(dict["finish_upgrading_time"]);
-			LastHarvestTime = Convert.ToInt32(dict["last_harvest_time"]);
-			PanelID = Convert.ToUInt32(dict["panel_id"]);
+			FinishUpgradingTime = Convert.ToInt64(dict["finish_upgrading_time"]);
+			LastHarvestTime = Convert.ToInt64(dict["last_harvest_time"]);
+			PanelID = Convert.ToInt32(dict["panel_id"]);
 			StartUpgradingTime = Convert.ToInt64(dict["start_upgrading_time"]);
 			TerritoryID = Convert.ToInt32(dict["territory_id"]);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
@@ -13,14 +14,23 @@ namespace Landetix.Dao.PlayerData
 
 		public UserFacilityStorageDataEntry(IDictionary dict) : base(dict) {}
 
-		public uint FacilityID { get; private set; }
+		/// <summary> A facility taken into storage, under the next ID after those stored already. </summary>
+		public UserFacilityStorageDataEntry(int facilityID, int facilityLevel)
+		{
+			UserFacilityStorageData stored = TeldaRel.Transaction.Dao.GetInstance<UserFacilityStorageData>();
+			ID = stored == null ? 1 : stored.Entries<UserFacilityStorageDataEntry>().Select(e => e.ID).DefaultIfEmpty(0u).Max() + 1;
+			FacilityID = facilityID;
+			FacilityLevel = facilityLevel;
+		}
+
+		public int FacilityID { get; private set; }
 
 		public int FacilityLevel { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			FacilityID = Convert.ToUInt32(dict["facility_id"]);
+			FacilityID = Convert.ToInt32(dict["facility_id"]);
 			FacilityLevel = Convert.ToInt32(dict["facility_level"]);
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
@@ -24,6 +25,20 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			MainUnitStrength = Convert.ToUInt32(dict["main_unit_strength"]);
+			// The members by slot, each under the snake case names of MinimalCharacterData's members.
+			Characters = new Dictionary<byte, MinimalCharacterData>();
+			foreach (DictionaryEntry slot in (dict["characters"] as IDictionary) ?? new Hashtable())
+			{
+				IDictionary c = (IDictionary)slot.Value;
+				Dictionary<uint, uint> traits = new Dictionary<uint, uint>();
+				foreach (DictionaryEntry trait in (c["inherited_traits"] as IDictionary) ?? new Hashtable())
+				{
+					traits[Convert.ToUInt32(trait.Key)] = Convert.ToUInt32(trait.Value);
+				}
+				Characters[Convert.ToByte(slot.Key)] = new MinimalCharacterData(Convert.ToUInt32(c["character_id"]), Convert.ToUInt32(c["character_exp"]),
+					Convert.ToUInt32(c["character_luck"]), Convert.ToUInt32(c["character_limit_break_level"]), Convert.ToUInt32(c["character_current_character_type_id"]),
+					((c["character_matured_character_type_ids"] as IList) ?? new object[0]).Cast<object>().Select(id => Convert.ToUInt32(id)).ToList(), traits);
+			}
 		}
 	}
 }
