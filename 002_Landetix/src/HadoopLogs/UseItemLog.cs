@@ -274,11 +274,11 @@ namespace Landetix.HadoopLogs
 					GachaPortalBannerMasterEntry bannerData = null;
 					// Only limited and box gachas look up a banner. Other product types keep
 					// bannerData null and log status 0.
-					if (gachaEntry.ProductType == ProductType.Limited)
+					if (gachaEntry.ProductType == ProductType.Normal)
 					{
 						bannerData = gachaModel.GetPortalBannerByGroupKey(gachaEntry.GroupKey);
 					}
-					else if (gachaEntry.ProductType == ProductType.BoxGacha)
+					else if (gachaEntry.ProductType == ProductType.Box)
 					{
 						var fluctuationsMasterEntry = gachaModel.GetProduct(gachaEntry.SakashoProductLabel);
 						bannerData = gachaModel.GetBoxGachaPortalBannerByClass(fluctuationsMasterEntry.Class);
@@ -308,19 +308,19 @@ namespace Landetix.HadoopLogs
 									// is logged.
 									switch (productLabel.Value)
 									{
-										case ProductLabel.SUGOROKU_3:
+										case ProductLabel.Ticket3Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket3;
 											break;
-										case ProductLabel.SUGOROKU_4:
+										case ProductLabel.Ticket4Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket4;
 											break;
-										case ProductLabel.SUGOROKU_5:
+										case ProductLabel.Ticket5Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket5;
 											break;
-										case ProductLabel.SUGOROKU_6:
+										case ProductLabel.Ticket6Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket6;
 											break;
-										case ProductLabel.SUGOROKU_7:
+										case ProductLabel.Ticket7Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket7;
 											break;
 									}

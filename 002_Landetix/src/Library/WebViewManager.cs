@@ -722,7 +722,7 @@ namespace Landetix.Library
 		{
 			get
 			{
-				Landetix.Dao.MasterData.URLMaster urlMaster = Landetix.Model.DaoFacade.GetDao<Landetix.Dao.MasterData.URLMaster>();
+				Landetix.Dao.MasterData.URLMaster urlMaster = Landetix.DaoFacade.GetDao<Landetix.Dao.MasterData.URLMaster>();
 				if (urlMaster == null)
 				{
 					throw new Exception("URLMaster is not found in Heap!");

@@ -30,7 +30,7 @@ namespace Landetix.GameComponent.InformationBarContents
 			
 			// If any step of the chain (session, war field master, event master, schedule) is
 			// missing, the entry is hidden.
-			if (session == null || session.BattleStatus <= Dao.NPCWarFieldBattleStatusType.None)
+			if (session == null || session.BattleStatus <= Dao.PlayerData.UserNPCWarFieldSessionDataEntry.BattleStatusType.None)
 			{
 				return false;
 			}

@@ -70,6 +70,17 @@ namespace Landetix.Dao.ImmutableDao
 
 			public int Gauge { get; private set; }
 			public int Weight { get; private set; }
+
+			public BattleGaugeWeightData Clone()
+			{
+				return (BattleGaugeWeightData)MemberwiseClone();
+			}
+
+			/// <summary> The data in the shape its constructor reads. </summary>
+			public IDictionary ToDict()
+			{
+				return new Hashtable { { "gauge", Gauge }, { "weight", Weight } };
+			}
 		}
 	}
 }

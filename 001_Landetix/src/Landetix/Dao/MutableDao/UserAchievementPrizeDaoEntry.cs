@@ -22,7 +22,7 @@ namespace Landetix.Dao.MutableDao
 			get { return Key; }
 		}
 
-		public bool IsReceived { get; private set; }
+		public bool IsReceived { get; internal set; }
 
 		public List<AchievementItem> Items { get; private set; }
 

@@ -13,6 +13,14 @@ namespace Landetix.Dao.PlayerData
 
 		public UserAdventCalendarDataEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> A new area of a campaign (area 0: the campaign itself); its ID is made of both, a campaign holding under 1000 areas. </summary>
+		public UserAdventCalendarDataEntry(uint campaignID, uint areaID)
+		{
+			ID = campaignID * 1000 + areaID;
+			CampaignID = campaignID;
+			AreaID = areaID;
+		}
+
 		public uint AreaID { get; private set; }
 
 		public uint CampaignID { get; private set; }

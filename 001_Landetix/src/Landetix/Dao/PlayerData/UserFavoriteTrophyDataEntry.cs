@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserFavoriteTrophyDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserFavoriteTrophyDataEntry : TeldaRel.Transaction.DaoEntry, IUserFavoriteTrophyDataEntry
 	{
 		public UserFavoriteTrophyDataEntry() {}
 
@@ -15,13 +15,14 @@ namespace Landetix.Dao.PlayerData
 
 		public byte SlotID { get; set; }
 
-		public uint TrophyID { get; set; }
+		/// <summary> The trophy set in the slot; null when the slot is empty. </summary>
+		public uint? TrophyID { get; set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			SlotID = Convert.ToByte(dict["slot_id"]);
-			TrophyID = Convert.ToUInt32(dict["trophy_id"]);
+			TrophyID = dict["trophy_id"] == null ? (uint?)null : Convert.ToUInt32(dict["trophy_id"]);
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Landetix.Dao.PlayerData
 
 		public uint PageView { get; set; }
 
-		public int TotalBattleCount { get; private set; }
+		public uint TotalBattleCount { get; set; }
 
 		public uint TotalClearArea { get; set; }
 
@@ -104,7 +104,7 @@ namespace Landetix.Dao.PlayerData
 			LoopMapClearCount = Convert.ToInt32(dict["loop_map_clear_count"]);
 			NextAreaNum = Convert.ToUInt32(dict["next_area_num"]);
 			PageView = Convert.ToUInt32(dict["page_view"]);
-			TotalBattleCount = Convert.ToInt32(dict["total_battle_count"]);
+			TotalBattleCount = Convert.ToUInt32(dict["total_battle_count"]);
 			TotalClearArea = Convert.ToUInt32(dict["total_clear_area"]);
 			TutorialFinished = Convert.ToBoolean(dict["tutorial_finished"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);

@@ -27,13 +27,13 @@ namespace Landetix.Dao.PlayerData
 
 		public bool IsExpired { get; private set; }
 
-		public int Result { get; set; }
+		public ResultType Result { get; set; }
 
 		public Dictionary<string, object> SaveData { get; set; }
 
 		public long UpdatedAt { get; set; }
 
-		public int UsedBattlePower { get; set; }
+		public uint UsedBattlePower { get; set; }
 
 		public uint WarFieldID { get; set; }
 
@@ -89,9 +89,9 @@ namespace Landetix.Dao.PlayerData
 			ExpiredAt = Convert.ToInt64(dict["expired_at"]);
 			FinishStatus = (FinishStatusType)Convert.ToInt32(dict["finish_status"]);
 			IsExpired = Convert.ToBoolean(dict["is_expired"]);
-			Result = Convert.ToInt32(dict["result"]);
+			Result = (ResultType)Convert.ToInt32(dict["result"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
-			UsedBattlePower = Convert.ToInt32(dict["used_battle_power"]);
+			UsedBattlePower = Convert.ToUInt32(dict["used_battle_power"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}
 	

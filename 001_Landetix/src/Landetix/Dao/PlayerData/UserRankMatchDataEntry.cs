@@ -97,12 +97,24 @@ namespace Landetix.Dao.PlayerData
 			ParticipateEventHistory = Convert.ToInt32(dict["participate_event_history"]);
 		}
 	
+		/// <summary> An opponent as the rank match keeps it: enough to rebuild its main unit and city bonuses. </summary>
 		public class OpponentData
 		{
-			public int Characters { get; set; }
-			public int CityPowerUpParams { get; set; }
+			public OpponentData(uint playerID, string name, uint mainUnitStrength, Dictionary<byte, MinimalCharacterData> characters,
+				Dictionary<uint, Landetix.Model.MinimalCityPowerUpParam> cityPowerUpParams, bool isRival)
+			{
+				PlayerID = playerID;
+				Name = name;
+				MainUnitStrength = mainUnitStrength;
+				Characters = characters;
+				CityPowerUpParams = cityPowerUpParams;
+				IsRival = isRival;
+			}
+
+			public Dictionary<byte, MinimalCharacterData> Characters { get; set; }
+			public Dictionary<uint, Landetix.Model.MinimalCityPowerUpParam> CityPowerUpParams { get; set; }
 			public bool IsRival { get; set; }
-			public int MainUnitStrength { get; set; }
+			public uint MainUnitStrength { get; set; }
 			public string Name { get; set; }
 			public uint PlayerID { get; set; }
 		}

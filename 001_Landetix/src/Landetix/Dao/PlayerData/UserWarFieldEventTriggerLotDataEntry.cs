@@ -13,6 +13,15 @@ namespace Landetix.Dao.PlayerData
 
 		public UserWarFieldEventTriggerLotDataEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> The event drawn for a trigger group and side, kept under the event's ID. </summary>
+		public UserWarFieldEventTriggerLotDataEntry(int triggerGroup, int triggerSide, uint eventID)
+		{
+			ID = eventID;
+			TriggerGroup = triggerGroup;
+			TriggerSide = triggerSide;
+			EventID = eventID;
+		}
+
 		public uint EventID { get; private set; }
 
 		public int TriggerGroup { get; private set; }

@@ -15,7 +15,7 @@ namespace Landetix.Dao.PlayerData
 
 		public long CreatedAt { get; set; }
 
-		public int FinishStatus { get; set; }
+		public FinishStatusType FinishStatus { get; set; }
 
 		public List<Dictionary<string, object>> HelperCharacterDataList { get; set; }
 
@@ -33,7 +33,7 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
-			FinishStatus = Convert.ToInt32(dict["finish_status"]);
+			FinishStatus = (FinishStatusType)Convert.ToInt32(dict["finish_status"]);
 			Result = (ResultType)Convert.ToInt32(dict["result"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
@@ -67,11 +67,35 @@ namespace Landetix.Dao.PlayerData
 			public uint? WinnerSide { get; set; }
 		}
 	
+		/// <summary> A helper who joined the war field: the character, its owner, and the unit and slot it joined (null until it joins). </summary>
 		public class Helper
 		{
-			public byte SlotID { get; set; }
+			public Helper() {}
 
-			public byte UnitID { get; set; }
+			public Helper(uint characterID, uint ownerUserID, bool isOwnerFriend, uint lv, uint life, byte? unitID, byte? slotID)
+			{
+				CharacterID = characterID;
+				OwnerUserID = ownerUserID;
+				IsOwnerFriend = isOwnerFriend;
+				Lv = lv;
+				Life = life;
+				UnitID = unitID;
+				SlotID = slotID;
+			}
+
+			public uint CharacterID { get; set; }
+
+			public uint OwnerUserID { get; set; }
+
+			public bool IsOwnerFriend { get; set; }
+
+			public uint Lv { get; set; }
+
+			public uint Life { get; set; }
+
+			public byte? SlotID { get; set; }
+
+			public byte? UnitID { get; set; }
 
 			public Helper Clone()
 			{
