@@ -46,6 +46,12 @@ namespace TeldaRel.Transaction
             return matched.Count > 0 ? matched[0] : null;
         }
 
+        /// <summary> Removes every entry. </summary>
+        public void Clear()
+        {
+            this.RemoveAllEntries<TEntry>();
+        }
+
         /// <summary> Every entry, typed as this Dao's entries. </summary>
         public List<TEntry> Entries()
         {

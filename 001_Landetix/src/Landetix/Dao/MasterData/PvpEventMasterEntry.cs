@@ -19,12 +19,12 @@ namespace Landetix.Dao.MasterData
 
 		public string Title { get; private set; }
 
-		public uint ScenarioID { get; private set; }
+		public uint? ScenarioID { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
+			ScenarioID = dict["scenario_id"] == null ? (uint?)null : Convert.ToUInt32(dict["scenario_id"]);
 			AvailableBlackList = Convert.ToInt32(dict["available_black_list"]);
 			EventID = Convert.ToUInt32(dict["event_id"]);
 			Title = Convert.ToString(dict["title"]);
