@@ -190,7 +190,7 @@ namespace Landetix.HadoopLogs
 				InventoryItemType inventoryItemType = null;
 				// Cast purchases are refused because this log records an inventory item being
 				// spent, and Cast is not mapped to one here.
-				if (shopProduct.Currency == CurrencyID.Cast)
+				if (shopProduct.Currency == CurrencyID.In_App)
 				{
 					global::Debug.LogWarning("Invalid currency. This log could be sent only when purchase by some currency item like Gem.");
 					return;
@@ -274,11 +274,11 @@ namespace Landetix.HadoopLogs
 					GachaPortalBannerMasterEntry bannerData = null;
 					// Only limited and box gachas look up a banner. Other product types keep
 					// bannerData null and log status 0.
-					if (gachaEntry.ProductType == ProductType.Limited)
+					if (gachaEntry.ProductType == ProductType.Normal)
 					{
 						bannerData = gachaModel.GetPortalBannerByGroupKey(gachaEntry.GroupKey);
 					}
-					else if (gachaEntry.ProductType == ProductType.BoxGacha)
+					else if (gachaEntry.ProductType == ProductType.Box)
 					{
 						var fluctuationsMasterEntry = gachaModel.GetProduct(gachaEntry.SakashoProductLabel);
 						bannerData = gachaModel.GetBoxGachaPortalBannerByClass(fluctuationsMasterEntry.Class);
@@ -293,13 +293,13 @@ namespace Landetix.HadoopLogs
 					{
 						switch (currencyType.Value)
 						{
-							case CurrencyType.GEM:
+							case CurrencyType.Gem:
 								gachaInventoryItemType = InventoryItemType.Gem;
 								break;
-							case CurrencyType.GOLD:
+							case CurrencyType.Gold:
 								gachaInventoryItemType = InventoryItemType.Gold;
 								break;
-							case CurrencyType.TICKET:
+							case CurrencyType.Ticket:
 								var productLabel = gachaModel.GetProductLabel(gachaEntry.SakashoProductLabel);
 								if (productLabel.HasValue && productLabel.HasValue == true)
 								{
@@ -308,19 +308,19 @@ namespace Landetix.HadoopLogs
 									// is logged.
 									switch (productLabel.Value)
 									{
-										case ProductLabel.SUGOROKU_3:
+										case ProductLabel.Ticket3Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket3;
 											break;
-										case ProductLabel.SUGOROKU_4:
+										case ProductLabel.Ticket4Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket4;
 											break;
-										case ProductLabel.SUGOROKU_5:
+										case ProductLabel.Ticket5Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket5;
 											break;
-										case ProductLabel.SUGOROKU_6:
+										case ProductLabel.Ticket6Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket6;
 											break;
-										case ProductLabel.SUGOROKU_7:
+										case ProductLabel.Ticket7Normal:
 											gachaInventoryItemType = InventoryItemType.GachaTicket7;
 											break;
 									}
