@@ -7,6 +7,8 @@ using Landetix.Dao.PlayerData;
 
 namespace Landetix.Model.AdventCalendar
 {
+    using Dao = TeldaRel.Transaction.Dao;
+
     /// <summary>
     /// Builds campaign models from master data and creates any missing per-player rows as a side
     /// effect.

@@ -27,15 +27,15 @@ namespace Landetix.Dao.MasterData
 
 		public long OpenedAt { get; private set; }
 
-		public List<Scheme> Schemes { get; private set; }
+		public List<EventSchemeEntry> Schemes { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Schemes = new List<Scheme>();
+			Schemes = new List<EventSchemeEntry>();
 			foreach (object scheme in (IList)dict["schemes"])
 			{
-				Schemes.Add(new Scheme(scheme));
+				Schemes.Add(new EventSchemeEntry(scheme));
 			}
 			AnnouncedAt = Convert.ToInt64(dict["announced_at"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
@@ -49,9 +49,9 @@ namespace Landetix.Dao.MasterData
 		/// <summary>
 		/// One kind of event that the scheduled event holds, named as EventSchemeManager knows it.
 		/// </summary>
-		public class Scheme
+		public class EventSchemeEntry
 		{
-			public Scheme(object scheme)
+			public EventSchemeEntry(object scheme)
 			{
 				IDictionary dict = scheme as IDictionary;
 				Name = dict != null ? Convert.ToString(dict["name"]) : Convert.ToString(scheme);

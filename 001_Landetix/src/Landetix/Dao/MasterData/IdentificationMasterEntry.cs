@@ -15,7 +15,7 @@ namespace Landetix.Dao.MasterData
 
 		public int FormativePeriod { get; private set; }
 
-		public int Identification { get; private set; }
+		public Landetix.Dao.MasterData.Identification Identification { get; private set; }
 
 		public int ValidityPeriod { get; private set; }
 
@@ -23,7 +23,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			FormativePeriod = Convert.ToInt32(dict["formative_period"]);
-			Identification = Convert.ToInt32(dict["identification"]);
+			Identification = (Landetix.Dao.MasterData.Identification)Convert.ToUInt32(dict["identification"]);
 			ValidityPeriod = Convert.ToInt32(dict["validity_period"]);
 		}
 	}

@@ -13,14 +13,15 @@ namespace Landetix.Dao.PlayerData
 
 		public UserIdentificationDataEntry(IDictionary dict) : base(dict) {}
 
-		public int FormedTime { get; set; }
+		public long FormedTime { get; set; }
 
 		public Landetix.Dao.MasterData.Identification Identification { get; set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			FormedTime = Convert.ToInt32(dict["formed_time"]);
+			FormedTime = Convert.ToInt64(dict["formed_time"]);
+			Identification = (Landetix.Dao.MasterData.Identification)Convert.ToUInt32(dict["identification"]);
 		}
 	}
 }

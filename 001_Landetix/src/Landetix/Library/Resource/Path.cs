@@ -164,6 +164,11 @@ namespace Landetix.Library.Resource
 			public static string GachaTicket() { return "Textures/ItemCategory/GachaTicket"; }
 		}
 
+		public static class LimitBreakMaterial
+		{
+			public static string ThumbnailPath(long imageID) { return "Textures/LimitBreakMaterial/Thumbnail/" + Id(imageID); }
+		}
+
 		public static class LimitedScenario
 		{
 			public static string BannerPath(long scenarioID) { return "Textures/LimitedScenario/Banner/" + Id(scenarioID); }

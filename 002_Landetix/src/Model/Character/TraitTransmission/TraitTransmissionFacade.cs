@@ -216,7 +216,7 @@ namespace Landetix.Model.Character.TraitTransmission
 								);
 			useMoneyItemLog.Send ();
 
-			var traitBookModel = new TraitBookBuilder ().BuildByID (this.TraitTransmissionModel.TraitBookID.Value);
+			var traitBookModel = new Trait.TraitBookBuilder ().BuildByID (this.TraitTransmissionModel.TraitBookID.Value);
 			var getItemLog = new GetItemLog ((int)InventoryItemType.TraitBook.TypeID,
 				                 (int)this.TraitTransmissionModel.TraitBookID.Value,
 				                 GetItemLog.ItemFromType.TRAIT_TRANSMISSION,

@@ -17,7 +17,7 @@ namespace Landetix.Model.SpecialFeature.Character
         /// Life is the character's life at its max level, plus the luck life bonus, plus the
         /// character type effect. The type-effect model is applied last, only when it is given.
         /// </summary>
-        public uint AffectedCharacterLife(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel)
+        public uint AffectedCharacterLife(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel = null)
         {
             // Only life adds the luck bonus; defense, attack and wisdom do not. The uint additions
             // can wrap on overflow.
@@ -25,19 +25,19 @@ namespace Landetix.Model.SpecialFeature.Character
             return characterTypeEffectApplicationModel == null ? life : characterTypeEffectApplicationModel.ApplyParameterEffect(life, CharacterModel.Properties.Life);
         }
 
-        public uint AffectedCharacterDefense(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel)
+        public uint AffectedCharacterDefense(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel = null)
         {
             uint defense = character.GetDefenseOfLevel(AffectedCharacterLevel(character)) + character.GetCharacterTypeEffect(CharacterModel.Properties.Defence);
             return characterTypeEffectApplicationModel == null ? defense : characterTypeEffectApplicationModel.ApplyParameterEffect(defense, CharacterModel.Properties.Defence);
         }
 
-        public uint AffectedCharacterAttack(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel)
+        public uint AffectedCharacterAttack(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel = null)
         {
             uint attack = character.GetAtkOfLevel(AffectedCharacterLevel(character)) + character.GetCharacterTypeEffect(CharacterModel.Properties.Attack);
             return characterTypeEffectApplicationModel == null ? attack : characterTypeEffectApplicationModel.ApplyParameterEffect(attack, CharacterModel.Properties.Attack);
         }
 
-        public uint AffectedCharacterWisdom(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel)
+        public uint AffectedCharacterWisdom(ILeveledCharacter character, CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel = null)
         {
             uint wisdom = character.GetWisdomOfLevel(AffectedCharacterLevel(character)) + character.GetCharacterTypeEffect(CharacterModel.Properties.Wisdom);
             return characterTypeEffectApplicationModel == null ? wisdom : characterTypeEffectApplicationModel.ApplyParameterEffect(wisdom, CharacterModel.Properties.Wisdom);
