@@ -10,7 +10,7 @@ using Landetix.GameComponent.CharacterBanishment;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.UI;
-using Landetix.GameComponent.Common.UI.BackgroundColorFilter;
+using static Landetix.GameComponent.Common.UI.BackgroundColorFilter;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Shop;
 using Landetix.GameComponent.Tutorial;
@@ -25,6 +25,7 @@ using Landetix.Model.SceneParameter;
 using Landetix.Model.WarField;
 using UnityEngine;
 using ScenarioFlow = Landetix.Dao.MasterData.Flow.ScenarioFlow;
+using Landetix.Model.WorldMap;
 using Landetix.Model.WorldMap.Limited;
 
 namespace Landetix.SceneRoot
@@ -256,7 +257,7 @@ namespace Landetix.SceneRoot
             HudManager.ShowHeader(HudMode.ReinforcementScenario);
             var scenarioID = GetScenarioIDFromScenarioParameter();
 
-            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.LimitedScenario,
+            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.ReinforcementScenario,
                                                                        scenarioID,
                                                                        WarFieldEntranceResource.Stamina);
 
@@ -286,7 +287,7 @@ namespace Landetix.SceneRoot
             reinforcementToggleController.Initialize(warFieldEntranceResource);
 
             var warFieldModel = warFieldModelBuilder.BuildByWarFieldID(warFieldID, warFieldEntranceResource);
-            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.LimitedScenario,
+            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.ReinforcementScenario,
                                                                        warFieldModel.ScenarioID,
                                                                        warFieldEntranceResource);
             // The scenario list is built only so SelectedScenario is set for the war field facade;
@@ -330,7 +331,7 @@ namespace Landetix.SceneRoot
                 {
                     TouchGuardManager.Unguard(tapToggleReinforcementName);
 
-                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.LimitedScenario, WarFieldEntranceResource.Stamina, null);
+                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.ReinforcementScenario, WarFieldEntranceResource.Stamina, null);
                 });
             });
         }
@@ -346,7 +347,7 @@ namespace Landetix.SceneRoot
                 {
                     TouchGuardManager.Unguard(tapToggleWarFieldName);
                     
-                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.LimitedScenario, WarFieldEntranceResource.WarFieldTicket, null);
+                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.ReinforcementScenario, WarFieldEntranceResource.WarFieldTicket, null);
                 });
             });
         }
@@ -459,7 +460,7 @@ namespace Landetix.SceneRoot
                 StartCoroutine(Enumerator.GetSerialized( new List< IEnumerator > {
                     GetWaitAnimationEndedEnumerator(),
                     Landetix.Library.Enumerator.GetCallbackEnumerator(() => {
-                        limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.LimitedScenario, WarFieldEntranceResource.Stamina, 
+                        limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.ReinforcementScenario, WarFieldEntranceResource.Stamina, 
                         () => {
                             TouchGuardManager.Unguard(showScenarioListName);
                         });

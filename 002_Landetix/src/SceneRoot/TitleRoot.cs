@@ -449,9 +449,9 @@ namespace Landetix.SceneRoot
 			
 			// These two streams run side by side. The WhenAll subscription only logs, so the flow
 			// below waits on TitleLoadJob and not on them.
-			UniRx.IObservable<Unit> progressStream = Observable.FromCoroutine(() => this.loginJobComposer.GetStartProgressEnumerator());
+			UniRx.IObservable<UniRx.Unit> progressStream = Observable.FromCoroutine(() => this.loginJobComposer.GetStartProgressEnumerator());
 			
-			UniRx.IObservable<Unit> effectStream = Observable.FromCoroutine(() => this.transitionController.LoadingEffect()).Take(1);
+			UniRx.IObservable<UniRx.Unit> effectStream = Observable.FromCoroutine(() => this.transitionController.LoadingEffect()).Take(1);
 			
 			Observable.WhenAll(
 				progressStream,

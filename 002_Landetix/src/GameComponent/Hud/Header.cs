@@ -1329,9 +1329,9 @@ namespace Landetix.GameComponent.Hud
 
 			// The thread request must succeed before the comment check, because GetComment finds
 			// the thread in the model. On an error nothing is shown.
-			BbsComCaller.Instance.GetThreads(SakashoLoginSetting.PlayerId, count: 1,
-											successAction: onSucceeded,
-											errorAction:null, isUI:false);
+			BbsComCaller.Instance.GetThreads(SakashoLoginSetting.PlayerId, 1,
+											onSuccessCallback: onSucceeded,
+											isOpenLoadingIndicator: false, isGuardTouch: false);
 
 		}
 
@@ -1358,12 +1358,11 @@ namespace Landetix.GameComponent.Hud
 			{
 				//スレッド作成者のスレッドコメントを取得
 				BbsComCaller.Instance.GetThreadComments(thread.ThreadID,
-														count: 1, page: 1,
-														addedNew:true,
-														successAction: onSucceeded,
-														errorAction: null,
-														isEventDialog: false,
-														isUI: false);
+														page: 1, num: 1,
+														isCacheCommentData: true,
+														onSuccessCallback: onSucceeded,
+														isOpenLoadingIndicator: false,
+														isGuardTouch: false);
 			}
 		}
 

@@ -69,6 +69,12 @@ namespace Landetix.GameComponent.Tutorial {
         ReturnToWorldMapFromWarField = 4,
 
         /// <summary>
+        /// The start of the app: the opening movie and the first battle, played until cleared.
+        /// It takes 5, the one number the list leaves free.
+        /// </summary>
+        AppStart = 5,
+
+        /// <summary>
         /// シティ、ラストカットインの有り無し
         /// </summary>
         CityLastCutScene = 6,

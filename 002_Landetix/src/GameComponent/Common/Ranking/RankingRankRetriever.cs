@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Landetix.TransactionObject;
 using Landetix.Model.Ranking;
 using Landetix.Dao.ImmutableDao;
+using Landetix.GameComponent.Common.Sakasho;
 using Landetix.Dao.PlayerData;
 using TeldaRel.Transaction;
 using System.Linq;

@@ -95,6 +95,11 @@ namespace Landetix.GameComponent.Common.UI
 			get { return GetType().Name + GetInstanceID() + ".Close"; }
 		}
 
+		protected string LateOpenTouchGuardKey
+		{
+			get { return GetType().Name + GetInstanceID() + ".LateOpen"; }
+		}
+
 		/// <summary> Stretches the dialog's root widget over the target, so it follows the target's size. </summary>
 		public virtual void SetAnchor(Transform target)
 		{
@@ -114,6 +119,7 @@ namespace Landetix.GameComponent.Common.UI
 			// A dialog destroyed while open or closing leaves no guard or history entry behind.
 			TouchGuardManager.UnguardAllIfNecessary(OpenTouchGuardKey);
 			TouchGuardManager.UnguardAllIfNecessary(CloseTouchGuardKey);
+			TouchGuardManager.UnguardAllIfNecessary(LateOpenTouchGuardKey);
 			HistoryManager.RemoveBackableElem(this);
 		}
 
@@ -128,6 +134,20 @@ namespace Landetix.GameComponent.Common.UI
 			TouchGuardManager.Guard(OpenTouchGuardKey);
 			PrepareOpen();
 			OpenEffect(OnOpen);
+		}
+
+		/// <summary> Opens the dialog a frame later, touches guarded meanwhile; the wait runs on the given behaviour, or on the dialog. </summary>
+		public virtual void LateOpen(MonoBehaviour mono = null)
+		{
+			(mono != null ? mono : this).StartCoroutine(LateOpenCoroutine());
+		}
+
+		private IEnumerator LateOpenCoroutine()
+		{
+			TouchGuardManager.Guard(LateOpenTouchGuardKey);
+			yield return null;
+			Open();
+			TouchGuardManager.Unguard(LateOpenTouchGuardKey);
 		}
 
 		public virtual void Close()
@@ -246,7 +266,17 @@ namespace Landetix.GameComponent.Common.UI
 			{
 				yield return PlayAnimation(closeAnimationName, false);
 			}
+			while (CheckOtherFinishAnimationPlaying())
+			{
+				yield return null;
+			}
 			FinishAnimation(ref OnCloseAnimationFinish);
+		}
+
+		/// <summary> True while another animation of the dialog still runs; the close finishes only after it. </summary>
+		protected virtual bool CheckOtherFinishAnimationPlaying()
+		{
+			return false;
 		}
 
 		private static void FinishAnimation(ref Action onFinish)

@@ -523,37 +523,37 @@ namespace Landetix.GameComponent.Hud.CityBanner
 
 		private void ShowPopup(CityBannerModel bannerModel)
 		{
-			// The tap is logged before dispatch, including for kNone and unsupported values.
+			// The tap is logged before dispatch, including for None and unsupported values.
 			new HadoopLogs.CityBannerLog(bannerModel.ImageName, bannerModel.Popup.ToString()).Send();
 			switch (bannerModel.Popup)
 			{
-			case CityBannerPopup.kNone:
+			case CityBannerPopup.None:
 				break;
-			case CityBannerPopup.kGemShop:
+			case CityBannerPopup.GemShop:
 				if (cityController != null)
 				{
 					cityController.OpenGemShop();
 				}
 				break;
-			case CityBannerPopup.kNotification:
+			case CityBannerPopup.Notification:
 				if (cityController != null)
 				{
 					cityController.OpenNotificationDialog(null, null, null);
 				}
 				break;
-			case CityBannerPopup.kInvitation:
+			case CityBannerPopup.InviteCode:
 				if (cityController != null)
 				{
 					cityController.OpenInviteCodePostView();
 				}
 				break;
-			case CityBannerPopup.kShop:
+			case CityBannerPopup.ItemShop:
 				if (cityController != null)
 				{
 					cityController.OpenItemShopUI();
 				}
 				break;
-			case CityBannerPopup.kHelp:
+			case CityBannerPopup.HelpWiki:
 				if (cityController != null)
 				{
 					cityController.OpenHelpUI();
@@ -570,11 +570,11 @@ namespace Landetix.GameComponent.Hud.CityBanner
 			new HadoopLogs.CityBannerLog(bannerModel.ImageName, bannerModel.Scene.ToString()).Send();
 			switch (bannerModel.Scene)
 			{
-			case CityBannerScene.kNone:
+			case CityBannerScene.None:
 				break;
-			case CityBannerScene.kGacha:
-			case CityBannerScene.kGachaFree:
-			case CityBannerScene.kExtraPack:
+			case CityBannerScene.Gacha:
+			case CityBannerScene.BeginnerGacha:
+			case CityBannerScene.ReturnerGacha:
 			{
 				Hide();
 				// A GachaID of zero goes through the footer's gacha button instead of opening a
@@ -587,23 +587,23 @@ namespace Landetix.GameComponent.Hud.CityBanner
 				GachaModel gachaModel = ModelFacade.Get<GachaModel>();
 				GachaPortalBannerMasterEntry portalBannerByID = gachaModel.GetPortalBannerByID(bannerModel.GachaID);
 				GachaSceneParameter sceneParam = new GachaSceneParameter(GachaSceneParameter.TransitionMode.Top, portalBannerByID);
-				HudManager.HideHeader(null, show_headerbtn: false);
+				HudManager.HideHeader(null, false);
 				// The scene switch waits until the footer has finished hiding.
 				HudManager.Footer.Hide(delegate
 				{
 					SceneSwitcher.SwitchScene(Scenes.Gacha, sceneParam, string.Empty);
-				}, show_headerbtn: false);
+				}, false);
 				break;
 			}
-			case CityBannerScene.kWorldScenario:
+			case CityBannerScene.WorldScenario:
 				Hide();
 				SceneSwitcher.SwitchScene(Scenes.WorldScenario, null, string.Empty);
 				break;
-			case CityBannerScene.kEventScenario:
+			case CityBannerScene.EventScenario:
 				Hide();
 				SceneSwitcher.SwitchScene(Scenes.EventScenario, null, string.Empty);
 				break;
-			case CityBannerScene.kReinforce:
+			case CityBannerScene.ReinforcementScenario:
 				Hide();
 				SceneSwitcher.SwitchScene(Scenes.ReinforcementScenario, null, string.Empty);
 				break;
