@@ -16,6 +16,7 @@ using Landetix.GameComponent.Shop;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.WorldMap;
 using Landetix.GameComponent.WorldMap.Limited;
+using Landetix.Model.WorldMap;
 using Landetix.Library;
 using Landetix.Model;
 using Landetix.Model.Friend;
@@ -25,7 +26,6 @@ using Landetix.Model.SceneParameter;
 using Landetix.Model.WarField;
 using UnityEngine;
 using ScenarioFlow = Landetix.Dao.MasterData.Flow.ScenarioFlow;
-using Landetix.Model.WorldMap;
 using Landetix.Model.WorldMap.Limited;
 
 namespace Landetix.SceneRoot

@@ -13,6 +13,7 @@ using TeldaRel.Transaction;
 using Landetix.GameComponent.Hud;
 using Landetix.Model;
 using BridaFen.WebViewPlus.Ui;
+using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 using Landetix.Events.Ranking;
 
 namespace Landetix.GameComponent.InformationBarContents

@@ -43,6 +43,12 @@ namespace Landetix.GameComponent.Common.UI
 
 		public bool IsOpen { get; protected set; }
 
+		/// <summary> When set, the dialog opens without playing its open animation. </summary>
+		public bool DontPlayOpenAnimation { get; set; }
+
+		/// <summary> When set, the dialog closes without playing its close animation. </summary>
+		public bool DontPlayCloseAnimation { get; set; }
+
 		public string OpenAnimationName
 		{
 			get { return openAnimationName; }
@@ -252,19 +258,18 @@ namespace Landetix.GameComponent.Common.UI
 
 		protected virtual IEnumerator PlayOpenAnimation()
 		{
-			yield return PlayAnimation(openAnimationName, false);
+			if (!DontPlayOpenAnimation)
+			{
+				yield return PlayAnimation(openAnimationName, false);
+			}
 			FinishAnimation(ref OnOpenAnimationFinish);
 		}
 
 		protected virtual IEnumerator PlayCloseAnimation()
 		{
-			if (playBackwardsOpenAnimationForClose)
+			if (!DontPlayCloseAnimation)
 			{
-				yield return PlayAnimation(openAnimationName, true);
-			}
-			else
-			{
-				yield return PlayAnimation(closeAnimationName, false);
+				yield return playBackwardsOpenAnimationForClose ? PlayAnimation(openAnimationName, true) : PlayAnimation(closeAnimationName, false);
 			}
 			while (CheckOtherFinishAnimationPlaying())
 			{

@@ -33,7 +33,7 @@ namespace Landetix.GameComponent.Master.Getter {
 			// Recursion relies on the deserialize callback overwriting pageNo; if the callback
 			// never fires, pageNo stays unchanged and the same page is requested again.
 			if (pageNo != NoNextPage) {
-				yield return Singleton<JobManagerBehaviour>.Instance.StartCoroutine(Do());
+				yield return Singleton<JobManager>.Instance.StartCoroutine(Do());
 			}
 		}
 	}
