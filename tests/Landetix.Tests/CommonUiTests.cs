@@ -1,5 +1,8 @@
 using System.Reflection;
+using System.Collections;
+using System.Collections.Generic;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
@@ -214,6 +217,87 @@ namespace Landetix.Tests
 
             dialog.Initialize(true, false);
             Assert.False(toggle.gameObject.activeSelf);
+        }
+
+        private sealed class HeldDialog : GameDialogBase
+        {
+            public bool Holding;
+
+            protected override bool CheckOtherFinishAnimationPlaying()
+            {
+                return Holding;
+            }
+        }
+
+        [Fact]
+        public void LateOpenOpensAFrameLaterUnderAGuardAndCloseWaitsForTheOtherAnimation()
+        {
+            PlayerLoop.Reset();
+            HistoryManager.PopAllBackableElem();
+            var dialog = new GameObject("Held").AddComponent<HeldDialog>();
+            bool closed = false;
+            dialog.OnDialogClosed += () => closed = true;
+
+            dialog.LateOpen();
+            Assert.False(dialog.IsOpen);
+            Assert.True(TouchGuardManager.IsNGUIGuarded);
+            PlayerLoop.Run(5);
+            Assert.True(dialog.IsOpen);
+            Assert.False(TouchGuardManager.IsNGUIGuarded);
+
+            dialog.Holding = true;
+            dialog.Close();
+            PlayerLoop.Run(5);
+            Assert.False(closed);
+            dialog.Holding = false;
+            PlayerLoop.Run(5);
+            Assert.True(closed);
+        }
+
+        private static IEnumerator Frames(int count, List<int> ended)
+        {
+            for (int i = 0; i < count; i++) yield return null;
+            ended.Add(count);
+        }
+
+        [Fact]
+        public void CoroutineManagerCallsBackOnceEveryParallelRoutineHasEnded()
+        {
+            PlayerLoop.Reset();
+            var ended = new List<int>();
+            int calls = 0;
+
+            CoroutineManager.Instance.StartCoroutineParallelly(new[] { Frames(3, ended), Frames(1, ended) }, () => calls += ended.Count);
+            PlayerLoop.Run(10);
+
+            Assert.Equal(new[] { 1, 3 }, ended);
+            Assert.Equal(2, calls);
+        }
+
+        [Fact]
+        public void ProjectileFliesToItsTargetDealsTheDamageOnceAndCountsItselfOut()
+        {
+            PlayerLoop.Reset();
+            int live = 0, hits = 0;
+            object dealt = null;
+            var projectile = new GameObject("Arrow").AddComponent<ParticleBattleProjectile>();
+            projectile.spawnAndDestroyAction = new ParticleBattleProjectile.SpawnAndDestroyAction(() => live++, () => live--);
+            var target = new Bounds(new Vector3(0f, 0f, 5f), Vector3.one);
+            var info = new object();
+            PlayerLoop.Step();
+            Assert.Equal(1, live);
+
+            projectile.Shoot(
+                new ParticleBattleProjectile.TargetInfo(
+                    (start, dest) => dest.z >= 4.5f ? Mathf.Max(0f, 4.5f - start.z) : -1f,
+                    () => target,
+                    (damage, dir) => { hits++; dealt = damage; }),
+                new ParticleBattleProjectile.DamageInfo(info, Vector3.forward));
+            for (int i = 0; i < 60; i++) PlayerLoop.Step();
+
+            Assert.Equal(1, hits);
+            Assert.Same(info, dealt);
+            Assert.Equal(0, live);
         }
     }
 }
