@@ -214,8 +214,8 @@ namespace Landetix.SceneRoot
 
 			SerializeJob job = new SerializeJob("Loading");
 
-			job.AddJob(new Job(this.StartProgress(), "Loading::Progress"), ignorableFailure: false);
-			job.AddJob(new Job(this.FinalizeLoading(), "Loading::Finalize"), ignorableFailure: false);
+			job.AddJob(new Job(this.StartProgress(), "Loading::Progress"), false);
+			job.AddJob(new Job(this.FinalizeLoading(), "Loading::Finalize"), false);
 
 			JobManager.Run(job);
 		}
