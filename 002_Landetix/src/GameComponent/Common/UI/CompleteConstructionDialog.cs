@@ -213,7 +213,7 @@ namespace Landetix.GameComponent.Common.UI
                 yield return null;
                 // The state is checked after the first yield, so the first check happens one frame
                 // after Initialize.
-                if (panelInfo.CurrentState != FacilityState.Constructing)
+                if (panelInfo.CurrentState != FacilityState.building)
                 {
                     // 建設中でなくなったらコールバックを呼んで閉じる。
                     if (this.OnButtonClickAction != null)

@@ -155,7 +155,7 @@ namespace Landetix.GameComponent.Common.UI
 				yield return null;
 				
 				// 施設パネルが建設中でなくなっていたら閉じる
-				if (this.panelInfo.CurrentState != FacilityState.Building)
+				if (this.panelInfo.CurrentState != FacilityState.building)
 				{
 					// Covers the case where the panel's state is changed somewhere else while this
 					// dialog is open. Close ends the watch, so it is not called a second time.
