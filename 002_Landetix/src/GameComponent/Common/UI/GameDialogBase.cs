@@ -43,6 +43,12 @@ namespace Landetix.GameComponent.Common.UI
 
 		public bool IsOpen { get; protected set; }
 
+		/// <summary> When set, the dialog opens without playing its open animation. </summary>
+		public bool DontPlayOpenAnimation { get; set; }
+
+		/// <summary> When set, the dialog closes without playing its close animation. </summary>
+		public bool DontPlayCloseAnimation { get; set; }
+
 		public string OpenAnimationName
 		{
 			get { return openAnimationName; }
@@ -95,6 +101,11 @@ namespace Landetix.GameComponent.Common.UI
 			get { return GetType().Name + GetInstanceID() + ".Close"; }
 		}
 
+		protected string LateOpenTouchGuardKey
+		{
+			get { return GetType().Name + GetInstanceID() + ".LateOpen"; }
+		}
+
 		/// <summary> Stretches the dialog's root widget over the target, so it follows the target's size. </summary>
 		public virtual void SetAnchor(Transform target)
 		{
@@ -114,6 +125,7 @@ namespace Landetix.GameComponent.Common.UI
 			// A dialog destroyed while open or closing leaves no guard or history entry behind.
 			TouchGuardManager.UnguardAllIfNecessary(OpenTouchGuardKey);
 			TouchGuardManager.UnguardAllIfNecessary(CloseTouchGuardKey);
+			TouchGuardManager.UnguardAllIfNecessary(LateOpenTouchGuardKey);
 			HistoryManager.RemoveBackableElem(this);
 		}
 
@@ -128,6 +140,20 @@ namespace Landetix.GameComponent.Common.UI
 			TouchGuardManager.Guard(OpenTouchGuardKey);
 			PrepareOpen();
 			OpenEffect(OnOpen);
+		}
+
+		/// <summary> Opens the dialog a frame later, touches guarded meanwhile; the wait runs on the given behaviour, or on the dialog. </summary>
+		public virtual void LateOpen(MonoBehaviour mono = null)
+		{
+			(mono != null ? mono : this).StartCoroutine(LateOpenCoroutine());
+		}
+
+		private IEnumerator LateOpenCoroutine()
+		{
+			TouchGuardManager.Guard(LateOpenTouchGuardKey);
+			yield return null;
+			Open();
+			TouchGuardManager.Unguard(LateOpenTouchGuardKey);
 		}
 
 		public virtual void Close()
@@ -232,21 +258,30 @@ namespace Landetix.GameComponent.Common.UI
 
 		protected virtual IEnumerator PlayOpenAnimation()
 		{
-			yield return PlayAnimation(openAnimationName, false);
+			if (!DontPlayOpenAnimation)
+			{
+				yield return PlayAnimation(openAnimationName, false);
+			}
 			FinishAnimation(ref OnOpenAnimationFinish);
 		}
 
 		protected virtual IEnumerator PlayCloseAnimation()
 		{
-			if (playBackwardsOpenAnimationForClose)
+			if (!DontPlayCloseAnimation)
 			{
-				yield return PlayAnimation(openAnimationName, true);
+				yield return playBackwardsOpenAnimationForClose ? PlayAnimation(openAnimationName, true) : PlayAnimation(closeAnimationName, false);
 			}
-			else
+			while (CheckOtherFinishAnimationPlaying())
 			{
-				yield return PlayAnimation(closeAnimationName, false);
+				yield return null;
 			}
 			FinishAnimation(ref OnCloseAnimationFinish);
+		}
+
+		/// <summary> True while another animation of the dialog still runs; the close finishes only after it. </summary>
+		protected virtual bool CheckOtherFinishAnimationPlaying()
+		{
+			return false;
 		}
 
 		private static void FinishAnimation(ref Action onFinish)
