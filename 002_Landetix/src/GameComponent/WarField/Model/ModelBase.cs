@@ -12,6 +12,11 @@ namespace Landetix.GameComponent.WarField.Model
 		{
 		}
 
+		public GameObject GetGameObject()
+		{
+			return base.gameObject;
+		}
+
 		Component IModelBase.GetComponent(System.Type type)
 		{
 			return base.GetComponent(type);

@@ -192,7 +192,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit {
             this.CurrentArea = originUnit.CurrentArea;
             this.LastArea = this.CurrentArea;
 
-            var originCharacterBySlot = new System.Collections.Generic.Dictionary<byte, Character.ICharacter>();
+            var originCharacterBySlot = new System.Collections.Generic.Dictionary<byte, ICharacter>();
             originUnit.Characters.ForEach(character => {
                 var slotId = character.SlotID;
                 // Dictionary.Add throws if two origin characters share a slot; the lookup below
