@@ -123,7 +123,7 @@ namespace Landetix.GameComponent.WarField.Command
 
             // For Player1 the first opponent is dropped from the reveal list, so only the rest are
             // shown.
-            if ((unit.Side == Side.Player1) && (opponentUnits.Count > 0))
+            if ((unit.Side == Side.User) && (opponentUnits.Count > 0))
             {
                 opponentUnits.RemoveAt(0);
             }
@@ -156,7 +156,7 @@ namespace Landetix.GameComponent.WarField.Command
             {
                 // Input stays locked while Player1 takes part in the current battle, on either
                 // side.
-                if ((battle.AttackingUnit.Side == Side.Player1) || (battle.DefendingUnit.Side == Side.Player1))
+                if ((battle.AttackingUnit.Side == Side.User) || (battle.DefendingUnit.Side == Side.User))
                 {
                     unlockInput = false;
                 }

@@ -162,7 +162,7 @@ namespace Landetix.GameComponent.WarField.Controller
             }
             
             // The panel opens only on the local player's turn.
-            if (this.warField.GetCurrentPlayer().Side != WarFieldSide.Self)
+            if (this.warField.GetCurrentPlayer().Side != Side.User)
             {
                 return;
             }

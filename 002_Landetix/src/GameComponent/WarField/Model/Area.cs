@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Model.Graph;
+using AreaTypeInMaster = Landetix.Model.WarField.AreaType;
 
 namespace Landetix.GameComponent.WarField.Model
 {
@@ -1198,7 +1199,7 @@ namespace Landetix.GameComponent.WarField.Model
                                 {
                                     if (unit.IsAlive())
                                 {
-                                    if (unit.Side == (uint)PlayerSide.Side1)
+                                    if (unit.Side == Side.User)
                                     {
                                         unitsSide1.Add(unit);
                                     }

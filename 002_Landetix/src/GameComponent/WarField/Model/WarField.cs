@@ -24,6 +24,8 @@ using Landetix.Model.Scenario;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
 using Landetix.Model;
+using User = Landetix.GameComponent.WarField.Model.Player.User;
+using NonUserBase = Landetix.GameComponent.WarField.Model.Unit.NonUserBase;
 
 
 namespace Landetix.GameComponent.WarField.Model

@@ -16,6 +16,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using User = Landetix.GameComponent.WarField.Model.Player.User;
+using Enemy = Landetix.GameComponent.WarField.Model.Player.Enemy;
+using UserCharacterData = Landetix.Dao.PlayerData.UserCharacterData;
 
 namespace Landetix.GameComponent.WarField.Model
 {
@@ -184,7 +187,7 @@ namespace Landetix.GameComponent.WarField.Model
 
             // ヘルパー
             uint helperSide = (uint)Side.Helper;
-            Friend helper = null;
+            Player.Friend helper = null;
             // The helper side exists only when the master data gives it an action count per turn,
             // so helper stays null otherwise.
             if (warFieldEntry.ActionCountPerTurn.ContainsKey(helperSide))

@@ -14,6 +14,7 @@ using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Model.CutScene;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
+using NonUserBase = Landetix.GameComponent.WarField.Model.Unit.NonUserBase;
 
 namespace Landetix.GameComponent.WarField.Command.PlayerCommand {
 	/// <summary>

@@ -9,6 +9,7 @@ using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
 using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.GameComponent.WarField.Model.Skill;
+using UserCharacterData = Landetix.GameComponent.WarField.Model.Character.UserCharacterData;
 
 namespace Landetix.GameComponent.WarField.Model.Player {
     /// <summary>

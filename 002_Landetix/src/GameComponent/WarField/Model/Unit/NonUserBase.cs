@@ -65,7 +65,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit {
             // Only the first event whose Turn equals the current round is applied; any later match
             // for the same round is ignored.
             var moveTacticEventMaster = this.warFieldEventMasters.Find(eventMaster => {
-                var isMatchedEvent = eventMaster.Type == (uint)WarFieldEventMasterEventType.EvenetMoveTactic
+                var isMatchedEvent = eventMaster.Type == (uint)Landetix.Model.WarField.WarFieldEventType.EnemyChangeMoveTactic
                                      && eventMaster.Turn == this.warField.CurrentRound;
 
                 return isMatchedEvent;
@@ -122,11 +122,11 @@ namespace Landetix.GameComponent.WarField.Model.Unit {
             var currentUnitAreaId = unit.CurrentArea.ID;
             // Only units on the user side can trigger a position-based tactic change; for other
             // sides the event list is not searched at all.
-            var moveTacticEventMaster = unit.Side != (uint)Landetix.Constant.WarField.PlayerSideType.User ? null : this.warFieldEventMasters.Find(eventMaster => {
+            var moveTacticEventMaster = unit.Side != Side.User ? null : this.warFieldEventMasters.Find(eventMaster => {
                 var isMatchedEvent = false;
                 // The check is on this unit's own CurrentArea, not the moving unit's, so a hidden
                 // unit that is not yet placed never switches tactic.
-                var isTargetEvent = eventMaster.Type == (uint)WarFieldEventMasterEventType.EvenetMoveTactic
+                var isTargetEvent = eventMaster.Type == (uint)Landetix.Model.WarField.WarFieldEventType.EnemyChangeMoveTactic
                                      && this.CurrentArea != null
                                      && eventMaster.WarFieldAreaIDs.Find(eachAreaID => eachAreaID == currentUnitAreaId) != 0;
                 if (isTargetEvent) {
