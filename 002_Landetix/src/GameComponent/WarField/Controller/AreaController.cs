@@ -753,12 +753,12 @@ namespace Landetix.GameComponent.WarField.Controller
             return routeControllers;
         }
 
-        public void PlayArrivalEffect(Action callback)
+        public void PlayArrivalEffect(Action callback = null)
         {
             StartCoroutine(GetArrivalEffectRoutine(false, callback));
         }
 
-        public void PlayOccupationEffect(Action callback)
+        public void PlayOccupationEffect(Action callback = null)
         {
             StartCoroutine(GetArrivalEffectRoutine(true, callback));
         }
@@ -1075,7 +1075,7 @@ namespace Landetix.GameComponent.WarField.Controller
         /// The prefab must contain a ParticleSystem. Play(true) and IsAlive(true) include child
         /// systems, and the effect is destroyed before the callback runs.
         /// </summary>
-        public IEnumerator PlayParticle(GameObject effectPrefab, Action callback)
+        public IEnumerator PlayParticle(GameObject effectPrefab, Action callback = null)
         {
             var effectGameObject = Instantiate(effectPrefab, base.gameObject.transform.position, Quaternion.identity) as GameObject;
             effectGameObject.transform.parent = base.gameObject.transform;

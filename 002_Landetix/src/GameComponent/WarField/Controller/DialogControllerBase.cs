@@ -120,7 +120,7 @@ namespace Landetix.GameComponent.WarField.Controller
             StartCoroutine(GetShowRoutine(callback));
         }
 
-        public void Show(Action callback)
+        public void Show(Action callback = null)
         {
             // Replaces any pending open callback; only the latest Show callback runs when the
             // dialog opens.

@@ -275,12 +275,12 @@ namespace Landetix.GameComponent.WarField.Controller
         /// The counts are rebuilt before the message is sent, because the state reading the message
         /// decides its successor from the new count.
         /// </summary>
-        public void AddWarFieldSkill(System.Action callback) {
+        public void AddWarFieldSkill(System.Action callback = null) {
             ResetWarFieldSkillCount();
             Message(MessageType.AddWarFieldSkill, callback);
         }
 
-        public void RemoveWarFieldSkill(System.Action callback) {
+        public void RemoveWarFieldSkill(System.Action callback = null) {
             ResetWarFieldSkillCount();
             Message(MessageType.RemoveWarFieldSkill, callback);
         }

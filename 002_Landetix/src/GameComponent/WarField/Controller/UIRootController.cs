@@ -700,7 +700,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			}
 		}
 
-		public void ShowHud(Action callback)
+		public void ShowHud(Action callback = null)
 		{
 			StartCoroutine(ShowHudRoutine(callback));
 		}
@@ -772,7 +772,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			yield return null;
 		}
 
-		public void HideHud(Action callback)
+		public void HideHud(Action callback = null)
 		{
 			StartCoroutine(HideHudRoutine(callback));
 		}
@@ -855,7 +855,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			}
 		}
 
-		public void ShowButtons(Action callback)
+		public void ShowButtons(Action callback = null)
 		{
 			StartCoroutine(ShowButtonsRoutine(callback));
 		}
@@ -980,7 +980,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			}
 		}
 
-		public void ShowAutoMenuButton(Action callback)
+		public void ShowAutoMenuButton(Action callback = null)
 		{
 			StartCoroutine(ShowAutoMenuButtonRoutine(callback));
 		}
@@ -1385,7 +1385,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			this.AutoStopped();
 		}
 
-		public void ShowDimmer(Action callback)
+		public void ShowDimmer(Action callback = null)
 		{
 			StartCoroutine(ShowDimmerRoutine(callback));
 		}
@@ -1415,7 +1415,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			yield return null;
 		}
 
-		public void HideDimmer(Action callback)
+		public void HideDimmer(Action callback = null)
 		{
 			StartCoroutine(HideDimmerRoutine(callback));
 		}

@@ -333,7 +333,7 @@ namespace Landetix.GameComponent.WarField.Controller
         /// <summary>
         /// Waits one frame before polling, so that the play call has registered.
         /// </summary>
-        public IEnumerator Pop(Action callback)
+        public IEnumerator Pop(Action callback = null)
         {
             this.statusIconAnim.Play("UnitIconPop");
             yield return null;

@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using TeldaRel;
+using static TeldaRel.CameraController;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.UI;

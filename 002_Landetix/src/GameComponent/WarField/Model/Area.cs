@@ -295,11 +295,11 @@ namespace Landetix.GameComponent.WarField.Model
             this.lifeRecoveryRate = 0.0f;
             // Both headquarters types recover 20 percent, but GetLifeRecoveryRate gives it only to
             // units of the matching side.
-            if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide1)
+            if (this.AreaType == (uint)AreaTypeInMaster.UserCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
-            else if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide2)
+            else if (this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
@@ -330,11 +330,11 @@ namespace Landetix.GameComponent.WarField.Model
             this.unitAlignmentIndex = 0;
 
             this.lifeRecoveryRate = 0.0f;
-            if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide1)
+            if (this.AreaType == (uint)AreaTypeInMaster.UserCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
-            else if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide2)
+            else if (this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
@@ -1304,11 +1304,11 @@ namespace Landetix.GameComponent.WarField.Model
         public float GetLifeRecoveryRate(IUnit unit)
         {
             // Sides 1 and 2 recover only in their own headquarters; every other case gives 0.
-            if (unit.Side == 1 && this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide1)
+            if (unit.Side == 1 && this.AreaType == (uint)AreaTypeInMaster.UserCastle)
             {
                 return this.lifeRecoveryRate;
             }
-            else if (unit.Side == 2 && this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide2)
+            else if (unit.Side == 2 && this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
             {
                 return this.lifeRecoveryRate;
             }

@@ -109,7 +109,7 @@ namespace Landetix.GameComponent.WarField.Model
         /// <summary>
         /// The filter is applied to event master entries, so only matching cut scenes are returned.
         /// </summary>
-        List<ICutScene> GetCutScenes(WarFieldEventType eventType, Func<WarFieldEventMasterEntry, bool> filter);
+        List<ICutScene> GetCutScenes(WarFieldEventType eventType, Func<WarFieldEventMasterEntry, bool> filter = null);
 
 
         void LogStatus();

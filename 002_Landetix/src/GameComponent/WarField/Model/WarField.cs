@@ -1549,7 +1549,7 @@ namespace Landetix.GameComponent.WarField.Model
         /// Returns the cut scenes for the event type that pass the filter. A null filter accepts
         /// all of them. Scenes that have already played are left out.
         /// </summary>
-        public List<ICutScene> GetCutScenes(WarFieldEventType eventType, Func<WarFieldEventMasterEntry, bool> filter)
+        public List<ICutScene> GetCutScenes(WarFieldEventType eventType, Func<WarFieldEventMasterEntry, bool> filter = null)
         {
             var eventMatchedMasters = warFieldEventMasters;
             if (filter == null)

@@ -590,7 +590,7 @@ namespace Landetix.GameComponent.WarField.Controller.Chain
 		/// <param name="onGoToNextChain">次のチェインへ行くときに呼ばれるデリゲート</param>
 		/// <param name="onExit">Exitするときに呼ばれるデリゲート</param>
 		/// <param name="callback">コールバック</param>
-		public void Show(System.Action onGoToNextChain, System.Action onExit, System.Action callback)
+		public void Show(System.Action onGoToNextChain, System.Action onExit, System.Action callback = null)
 		{
 			this.onGoToNextChain = onGoToNextChain;
 			this.onExit = onExit;

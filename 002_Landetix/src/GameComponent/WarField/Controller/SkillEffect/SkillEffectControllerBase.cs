@@ -5,6 +5,7 @@ using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.WarField.Controller.SkillEffect.Vfx;
 using Landetix.GameComponent.WarField.Controller.SkillEffect.CutIn;
+using Landetix.GameComponent.WarField.Helper;
 using Landetix.GameComponent.Common.Sound;
 using TeldaRel.DeAL;
 using UnityEngine;
