@@ -154,7 +154,7 @@ namespace Landetix.GameComponent.WarField.Command
 		/// </summary>
 		private bool ShouldPlayBgm(IWarField warField, object battleResultObject)
 		{
-			Battle battle = warField.CurrentBattle;
+			Model.Battle.Battle battle = warField.CurrentBattle;
 			int alivePlayerCount = warField.GetPlayerBySide(1u).Deck.UnitsOnAnyArea().Count;
 			if (battle == null) {
 				return alivePlayerCount != 0;

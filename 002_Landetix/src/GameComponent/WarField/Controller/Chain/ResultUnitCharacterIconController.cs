@@ -14,7 +14,7 @@ namespace Landetix.GameComponent.WarField.Controller.Chain
 	public class ResultUnitCharacterIconController : GameBehaviour
 	{
 		[SerializeField]
-		private CharacterIconController characterIconController;
+		private UnitDetail.CharacterIconController characterIconController;
 		[SerializeField]
 		private UINumber lifeNumber;
 		[SerializeField]

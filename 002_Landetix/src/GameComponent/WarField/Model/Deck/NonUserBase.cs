@@ -13,6 +13,14 @@ namespace Landetix.GameComponent.WarField.Model.Deck
 			Initialize(units.ConvertAll(unit => (IUnit)unit));
 		}
 
+		/// <summary>
+		/// The unit made from the given enemy unit of the master data, or null.
+		/// </summary>
+		public Unit.NonUserBase GetUnitByEnemyUnitID(uint enemyUnitID)
+		{
+			return units.Find(unit => (unit as Unit.NonUserBase).EnemeyUnitID == enemyUnitID) as Unit.NonUserBase;
+		}
+
 		public virtual void PostInitialize(IWarField warField, Player.NonUserBase player, WarFieldChainData chainData)
 		{
 			base.PostInitialize(warField, player, chainData);

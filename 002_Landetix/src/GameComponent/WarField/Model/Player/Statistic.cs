@@ -159,7 +159,7 @@ namespace Landetix.GameComponent.WarField.Model.Player{
         public void UpdateReinforcement(IDeck deck) {
             uint side = deck.Side;
             deck.Units.ForEach(delegate(IUnit unit) {
-                NonUserBase n = unit as NonUserBase;
+                Unit.NonUserBase n = unit as Unit.NonUserBase;
                 // A hidden unit counts as a reinforcement only once it has an area.
                 if (n != null && n.IsHidden && unit.CurrentArea != null) {
                     AddReinforcement(side, n.EnemeyUnitID);

@@ -369,7 +369,7 @@ namespace Landetix.GameComponent.WarField.Model.Score
 				// スコア取得
 				this.GotScore(
 					new WarFieldScoreData(
-						area.AreaType == 3u ? WarFieldScoreType.OccupyPartition : WarFieldScoreType.OccupyArea,
+						area.AreaType == 3u ? WarFieldScoreType.OccupyAreaFort : WarFieldScoreType.OccupyAreaCastle,
 						scoreAdded,
 						this.Score,
 						IsHighScoreUpdated())

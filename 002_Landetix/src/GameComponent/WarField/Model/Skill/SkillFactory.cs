@@ -25,7 +25,7 @@ namespace Landetix.GameComponent.WarField.Model.Skill
 
             // Entries are sorted by unlock rank ascending, so slot IDs follow rank order. The
             // subtraction is safe only while the ranks stay far from the int limits.
-            List<WarFieldSkillMasterEntry> skillMasters = ((Dao)warFieldSkillMaster).Entries<WarFieldSkillMasterEntry>();
+            List<WarFieldSkillMasterEntry> skillMasters = ((TeldaRel.Transaction.Dao)warFieldSkillMaster).Entries<WarFieldSkillMasterEntry>();
             skillMasters.Sort((WarFieldSkillMasterEntry a, WarFieldSkillMasterEntry b) => {
                 return a.RequiredRank - b.RequiredRank;
             });

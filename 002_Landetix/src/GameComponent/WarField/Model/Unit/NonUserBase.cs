@@ -122,7 +122,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit {
             var currentUnitAreaId = unit.CurrentArea.ID;
             // Only units on the user side can trigger a position-based tactic change; for other
             // sides the event list is not searched at all.
-            var moveTacticEventMaster = unit.Side != Side.User ? null : this.warFieldEventMasters.Find(eventMaster => {
+            var moveTacticEventMaster = unit.Side != Landetix.GameComponent.WarField.Model.Side.User ? null : this.warFieldEventMasters.Find(eventMaster => {
                 var isMatchedEvent = false;
                 // The check is on this unit's own CurrentArea, not the moving unit's, so a hidden
                 // unit that is not yet placed never switches tactic.
