@@ -1,8 +1,11 @@
 using System.Collections;
+using System.Linq;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using UnityEngine;
 using Xunit;
+using WarFieldModel = Landetix.GameComponent.WarField.Model;
+using WarFieldCommand = Landetix.GameComponent.WarField.Model.Command;
 
 namespace Landetix.Tests
 {
@@ -56,6 +59,47 @@ namespace Landetix.Tests
             Assert.Equal(1, turns);
             Assert.False(quick);
             Assert.False(slow);
+        }
+
+        private sealed class WarFieldFramesCommand : WarFieldModel.ModelBase, WarFieldCommand.ICommand
+        {
+            public int Frames;
+            public bool IsProcessing { get; private set; }
+
+            public IEnumerator Process()
+            {
+                IsProcessing = true;
+                for (int i = 0; i < Frames; i++) yield return null;
+                IsProcessing = false;
+            }
+        }
+
+        [Fact]
+        public void TheWarFieldsPhaseCallsBackOnceItsLastCommandEndsAndDropsTheCommands()
+        {
+            PlayerLoop.Reset();
+            var dispatcherObject = new GameObject("CommandDispatcher");
+            var invoker = dispatcherObject.AddComponent<WarFieldCommand.CommandInvoker>();
+            invoker.Initialize();
+            var dispatcher = dispatcherObject.AddComponent<WarFieldCommand.CommandDispatcher>();
+            dispatcher.Initialize(invoker);
+            var commands = new[] { 1, 4 }.Select(frames =>
+            {
+                var command = new GameObject("Command").AddComponent<WarFieldFramesCommand>();
+                command.Frames = frames;
+                return command;
+            }).ToList();
+            commands.ForEach(command => dispatcher.RegisterCommand(WarFieldCommand.CommandType.BeginRound, subject => command));
+
+            int rounds = 0;
+            dispatcher.Dispatch(WarFieldCommand.CommandType.BeginRound, null, () => rounds++);
+            for (int i = 0; i < 3; i++) PlayerLoop.Step();
+            Assert.Equal(0, rounds);
+            Assert.True(commands[1].IsProcessing);
+
+            for (int i = 0; i < 4; i++) PlayerLoop.Step();
+            Assert.Equal(1, rounds);
+            Assert.All(commands, command => Assert.False(command));
         }
     }
 }
