@@ -13,7 +13,7 @@ namespace Landetix.Tests
     [Collection("Engine loop")]
     public class WarFieldBattleTests
     {
-        private sealed class FramesCommand : ModelBase, ICommand
+        private sealed class FramesCommand : WarFieldModel.ModelBase, ICommand, WarFieldCommand.ICommand
         {
             public int Frames;
             public bool IsProcessing { get; private set; }
@@ -61,19 +61,6 @@ namespace Landetix.Tests
             Assert.False(slow);
         }
 
-        private sealed class WarFieldFramesCommand : WarFieldModel.ModelBase, WarFieldCommand.ICommand
-        {
-            public int Frames;
-            public bool IsProcessing { get; private set; }
-
-            public IEnumerator Process()
-            {
-                IsProcessing = true;
-                for (int i = 0; i < Frames; i++) yield return null;
-                IsProcessing = false;
-            }
-        }
-
         [Fact]
         public void TheWarFieldsPhaseCallsBackOnceItsLastCommandEndsAndDropsTheCommands()
         {
@@ -83,12 +70,7 @@ namespace Landetix.Tests
             invoker.Initialize();
             var dispatcher = dispatcherObject.AddComponent<WarFieldCommand.CommandDispatcher>();
             dispatcher.Initialize(invoker);
-            var commands = new[] { 1, 4 }.Select(frames =>
-            {
-                var command = new GameObject("Command").AddComponent<WarFieldFramesCommand>();
-                command.Frames = frames;
-                return command;
-            }).ToList();
+            var commands = new[] { 1, 4 }.Select(Command).ToList();
             commands.ForEach(command => dispatcher.RegisterCommand(WarFieldCommand.CommandType.BeginRound, subject => command));
 
             int rounds = 0;
