@@ -318,8 +318,8 @@ namespace Landetix.GameComponent.WarField.Model.Unit
 		}
 
 		/// <summary>
-		/// Takes the area for the unit's side when another side held it, then settles the unit
-		/// there (special areas). The arrival is shown when the unit has just come in.
+		/// Takes the area for the unit's side when another side held it. A unit that has just come
+		/// in is shown arriving first, and settles there afterwards (special areas).
 		/// </summary>
 		public IEnumerator OccupyCurrentArea(IUnit defeatedUnit, bool isArriving)
 		{
@@ -327,26 +327,25 @@ namespace Landetix.GameComponent.WarField.Model.Unit
 			{
 				yield break;
 			}
+			List<IEnumerator> routines = new List<IEnumerator>();
 			if (isArriving)
 			{
-				IEnumerator arrive = Dispatch(CommandType.ArriveArea);
-				while (arrive.MoveNext())
-				{
-					yield return null;
-				}
+				routines.Add(Dispatch(CommandType.ArriveArea));
 			}
 			if (CurrentArea.ChangeOwnerPlayer(player.MasterPlayer))
 			{
-				IEnumerator occupy = Dispatch(CommandType.OccupyArea);
-				while (occupy.MoveNext())
+				routines.Add(Dispatch(CommandType.OccupyArea));
+			}
+			if (isArriving)
+			{
+				routines.Add(CurrentArea.AfterSettled(this));
+			}
+			foreach (IEnumerator routine in routines)
+			{
+				while (routine.MoveNext())
 				{
 					yield return null;
 				}
-			}
-			IEnumerator settle = CurrentArea.AfterSettled(this);
-			while (settle.MoveNext())
-			{
-				yield return null;
 			}
 		}
 
