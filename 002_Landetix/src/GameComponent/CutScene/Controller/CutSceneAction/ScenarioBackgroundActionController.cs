@@ -90,7 +90,7 @@ namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 		
 		private void SetBackGroundTexture()
 		{	
-			string path = ScenarioOpening.BackGroundPath(contentID);
+			string path = Path.ScenarioOpening.BackGroundPath(contentID);
 			
 			// If the texture is missing, the previous background stays.
 			Texture texture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture>(path);
