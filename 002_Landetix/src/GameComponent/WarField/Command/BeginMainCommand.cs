@@ -178,8 +178,8 @@ namespace Landetix.GameComponent.WarField.Command
 					return false;
 				}
 			} else {
-				List<Battle.ResultCharacterValueObject> resultCharacterValueObjectList = null;
-				Battle.ResultVelueObject resultVelueObject = battle.BattleResult;
+				List<Model.Battle.Battle.ResultCharacterValueObject> resultCharacterValueObjectList = null;
+				Model.Battle.Battle.ResultVelueObject resultVelueObject = battle.BattleResult;
 				if (resultVelueObject != null) {
 					if (battle.AttackingUnit.Side == 1u) {
 						resultCharacterValueObjectList = battle.BattleResult.AttackingUnitCharacters;
@@ -190,7 +190,7 @@ namespace Landetix.GameComponent.WarField.Command
 				if (resultCharacterValueObjectList == null) {
 					return true;
 				}
-				Battle.ResultCharacterValueObject resultCharacterValueObject = resultCharacterValueObjectList.Find((Battle.ResultCharacterValueObject resultCharacter) => resultCharacter.CurrentLife != 0u);
+				Model.Battle.Battle.ResultCharacterValueObject resultCharacterValueObject = resultCharacterValueObjectList.Find((Model.Battle.Battle.ResultCharacterValueObject resultCharacter) => resultCharacter.CurrentLife != 0u);
 				if (resultCharacterValueObject == null) {
 					return false;
 				}

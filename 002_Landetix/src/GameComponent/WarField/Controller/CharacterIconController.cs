@@ -7,6 +7,7 @@ using Landetix.GameComponent.Common;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -5,6 +5,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

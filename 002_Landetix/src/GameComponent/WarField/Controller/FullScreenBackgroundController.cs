@@ -3,6 +3,7 @@ using System.Collections;
 using Landetix.GameComponent.Common;
 using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

@@ -5,6 +5,7 @@ using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.WarField.Controller.SkillEffect.Vfx;
 using System.Collections;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

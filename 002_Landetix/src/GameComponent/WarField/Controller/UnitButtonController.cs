@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {

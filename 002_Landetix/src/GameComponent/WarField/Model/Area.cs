@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Model.Graph;
 using AreaTypeInMaster = Landetix.Model.WarField.AreaType;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model
 {

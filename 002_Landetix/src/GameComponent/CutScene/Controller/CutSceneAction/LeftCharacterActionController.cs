@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Landetix.Model.CutScene;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 {

@@ -46,7 +46,7 @@ namespace Landetix.GameComponent.WarField.Command.PlayerCommand {
 				WarFieldController.UIRootController.UpdateLoot(lootType, userPlayer.GetDroppedLootCount(lootType));
 			}
 
-			Battle.ResultVelueObject battleResult = WarField.CurrentBattle.BattleResult;
+			Model.Battle.Battle.ResultVelueObject battleResult = WarField.CurrentBattle.BattleResult;
 			// BattleResult can be null, and then the helper character sprites are left unchanged.
 			if(battleResult != null){
 				UpdateCharacterSpriteWithHelperCharacter(attackingUnit, battleResult.AttackingUnitHelperCharacterSlot);

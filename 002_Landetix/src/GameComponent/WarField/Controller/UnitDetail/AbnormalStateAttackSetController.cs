@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Landetix.Model.Character.Trait;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>

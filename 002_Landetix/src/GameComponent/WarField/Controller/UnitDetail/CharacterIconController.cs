@@ -1,6 +1,7 @@
 using UnityEngine;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>

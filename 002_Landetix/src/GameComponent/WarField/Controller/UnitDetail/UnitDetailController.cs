@@ -4,6 +4,7 @@ using Landetix.GameComponent.WarField.Model;
 using Landetix.Library.Resource;
 using System.Collections.Generic;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.UnitDetail {
 	/// <summary>

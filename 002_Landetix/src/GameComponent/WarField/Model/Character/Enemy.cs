@@ -4,6 +4,7 @@ using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
 using System.Collections.Generic;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 
 namespace Landetix.GameComponent.WarField.Model.Character

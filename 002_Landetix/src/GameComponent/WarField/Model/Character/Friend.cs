@@ -5,6 +5,7 @@ using Landetix.Model.Character.Trait;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
 using System.Collections.Generic;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 
 namespace Landetix.GameComponent.WarField.Model.Character

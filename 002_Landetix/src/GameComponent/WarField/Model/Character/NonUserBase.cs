@@ -7,6 +7,7 @@ using Landetix.Model.Clan;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
 using System.Collections.Generic;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 
 namespace Landetix.GameComponent.WarField.Model.Character

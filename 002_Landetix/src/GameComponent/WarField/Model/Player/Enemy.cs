@@ -7,6 +7,7 @@ using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.WarField.Model.Chain;
 using Landetix.Model.WarField;
 using Landetix.GameComponent.WarField.Model.WinCondition;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model.Player {
 

@@ -9,6 +9,7 @@ using Landetix.GameComponent.WarField.Model.Chain;
 using Landetix.Model.WarField;
 using Landetix.GameComponent.WarField.Model.Algorithm;
 using Landetix.GameComponent.WarField.Model.WinCondition;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model.Player {
 

@@ -5,6 +5,7 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
+using static Landetix.GameComponent.WarField.Model.Battle.Battle;
 using Landetix.GameComponent.WarField.Model.Score;
 using Landetix.GameComponent.WarField.Model.Skill;
 using Landetix.GameComponent.WarField.Model.Skill.Effect;

@@ -10,6 +10,7 @@ using Landetix.Model.WarField.Loot;
 using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.GameComponent.WarField.Model.Skill;
 using UserCharacterData = Landetix.GameComponent.WarField.Model.Character.UserCharacterData;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model.Player {
     /// <summary>

@@ -4,6 +4,7 @@ using UnityEngine;
 using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model.Player{
     /// <summary>

@@ -5,6 +5,7 @@ using Landetix.Model.Character.Trait;
 using Landetix.Model.WarField;
 using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.Dao.MasterData;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model.Unit
 {

@@ -4,6 +4,7 @@ using Landetix.GameComponent.WarField.Model.Chain;
 using Landetix.Model.WarField;
 using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.Dao.MasterData;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model.Unit
 {

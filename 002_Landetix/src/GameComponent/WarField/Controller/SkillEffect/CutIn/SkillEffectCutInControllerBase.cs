@@ -7,6 +7,7 @@ using TeldaRel.Scene;
 using TeldaRel.DeAL;
 using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller.SkillEffect.CutIn
 {
