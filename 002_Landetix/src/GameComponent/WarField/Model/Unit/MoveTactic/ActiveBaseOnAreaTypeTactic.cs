@@ -14,10 +14,10 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
         /// </summary>
         protected static Dictionary<uint, float> MoveRateByAreaType = new Dictionary<uint, float>()
         {
-            { (uint)WarFieldAreaType.Plain, 1.0f},
-            { (uint)WarFieldAreaType.Marsh, 0.5f},
-            { (uint)WarFieldAreaType.River, 0.5f},
-            { (uint)WarFieldAreaType.City , 0.8f},
+            { (uint)AreaType.Plain, 1.0f},
+            { (uint)AreaType.UserCastle, 0.5f},
+            { (uint)AreaType.EnemyCastle, 0.5f},
+            { (uint)AreaType.Fort, 0.8f},
         };
 
         public ActiveBaseOnAreaTypeTactic(IUnit unit, IWarField warField, Dao.MasterData.WarFieldEventMasterEntry warFieldEventMaster)
@@ -38,7 +38,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
         protected override float CalcCurrentMoveRate()
         {
             var currentArea = unit.CurrentArea;
-            // For example, a unit in a Marsh area moves at 0.5 and one in a City at 0.8. Any other
+            // For example, a unit on a castle area moves at 0.5 and one on a fort at 0.8. Any other
             // area type gives 0.
             return MoveRateByAreaType.ContainsKey(currentArea.AreaType) ? MoveRateByAreaType[currentArea.AreaType] : 0;
         }
