@@ -1,6 +1,7 @@
 using TeldaRel;
 using TeldaRel.DeAL;
 using TeldaRel.Localize;
+using static Landetix.Dao.MasterData.LootMasterEntry;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.Sound;
