@@ -5,6 +5,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Helper;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix.GameComponent.WarField.Controller
 {
@@ -120,7 +121,7 @@ namespace Landetix.GameComponent.WarField.Controller
             StartCoroutine(GetShowRoutine(callback));
         }
 
-        public void Show(Action callback)
+        public void Show(Action callback = null)
         {
             // Replaces any pending open callback; only the latest Show callback runs when the
             // dialog opens.

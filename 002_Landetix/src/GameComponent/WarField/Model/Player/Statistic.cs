@@ -4,6 +4,7 @@ using UnityEngine;
 using Landetix.GameComponent.WarField.Model.Character;
 using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model.Player{
     /// <summary>
@@ -159,7 +160,7 @@ namespace Landetix.GameComponent.WarField.Model.Player{
         public void UpdateReinforcement(IDeck deck) {
             uint side = deck.Side;
             deck.Units.ForEach(delegate(IUnit unit) {
-                NonUserBase n = unit as NonUserBase;
+                Unit.NonUserBase n = unit as Unit.NonUserBase;
                 // A hidden unit counts as a reinforcement only once it has an area.
                 if (n != null && n.IsHidden && unit.CurrentArea != null) {
                     AddReinforcement(side, n.EnemeyUnitID);
