@@ -75,6 +75,10 @@ namespace TeldaRel.Scene
         }
 
 
+        protected virtual void OnDestroy()
+        {
+        }
+
         protected virtual void TouchGuard(bool guard)
         {
         }

@@ -1,4 +1,6 @@
 using UnityEngine;
+using TeldaRel;
+using static TeldaRel.CameraController;
 
 
 namespace Landetix.GameComponent.Battle {

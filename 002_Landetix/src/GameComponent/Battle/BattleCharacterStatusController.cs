@@ -1,4 +1,5 @@
 using TeldaRel;
+using Localize = TeldaRel.Localize;
 using Landetix.GameComponent.City;
 using Landetix.GameComponent.Character;
 using Landetix.GameComponent.Character.Controller;

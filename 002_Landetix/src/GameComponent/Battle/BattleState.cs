@@ -53,6 +53,12 @@ namespace Landetix.GameComponent.Battle
 			OnEndState(nextState);
 		}
 
+		/// <summary>Makes this state the machine's current one.</summary>
+		public void GotoThis()
+		{
+			StateMachine.Goto(this);
+		}
+
 		/// <summary>Whether this state takes the event with this id; SendEvent is only called when true.</summary>
 		public virtual bool DoHandleEvent(int eventID)
 		{

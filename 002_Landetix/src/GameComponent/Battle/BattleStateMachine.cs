@@ -58,6 +58,11 @@ namespace Landetix.GameComponent.Battle
 			Change(GetState(stateName));
 		}
 
+		public void Goto(BattleState state)
+		{
+			Change(state);
+		}
+
 		/// <summary>Goes to defaultStateName, or to the first state when none is set.</summary>
 		public void GotoDefault()
 		{

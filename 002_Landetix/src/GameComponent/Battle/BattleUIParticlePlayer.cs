@@ -382,7 +382,7 @@ namespace Landetix.GameComponent.Battle
         /// 非表示状態にします。
         /// </summary>
         /// <param name="fadeTimeSpan">フェードアウトタイム</param>
-        public void Hide(float fadeTimeSpan) {
+        public void Hide(float fadeTimeSpan = 0.2f) {
             // Ignored while nothing is showing or a fade-out is already running, so repeated calls
             // do not restart the fade.
             if (!IsShowing() || isFadeouting) {

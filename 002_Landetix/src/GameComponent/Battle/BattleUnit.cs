@@ -51,6 +51,24 @@ namespace Landetix.GameComponent.Battle
 			});
 		}
 
+		/// <summary>
+		/// A side without squads cannot fight.
+		/// </summary>
+		public bool IsValid()
+		{
+			return Squads.Count > 0;
+		}
+
+		public bool IsCompletelyDestroyed()
+		{
+			return Squads.TrueForAll(squad => squad.IsCompletelyDestroyed());
+		}
+
+		public bool HasHates()
+		{
+			return Squads.Exists(squad => squad.HasHates());
+		}
+
 		public List<IBattleChara> GetCureHpCharaList()
 		{
 			return GetCharas().FindAll(chara => chara.CharacterTypeCureInfoThisTurn != null

@@ -1,3 +1,4 @@
+using static Landetix.Dao.MasterData.LootMasterEntry;
 using Landetix.Model.Inventory;
 
 namespace Landetix.GameComponent.NPCWarField.BattleResult

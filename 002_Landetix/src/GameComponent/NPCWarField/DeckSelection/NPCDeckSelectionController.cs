@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
+using Localize = TeldaRel.Localize;
 using TeldaRel.Scene;
 using Landetix.Library.Resource;
 using Landetix.Model.Character;
