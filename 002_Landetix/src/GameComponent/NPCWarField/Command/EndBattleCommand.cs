@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Debug = global::Debug;
 
 using BattleResult = global::Landetix.GameComponent.NPCWarField.BattleResult;
 using ComponentCommon = global::Landetix.GameComponent.Common;

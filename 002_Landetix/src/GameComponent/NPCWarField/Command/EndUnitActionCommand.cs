@@ -1,5 +1,4 @@
 using System.Collections;
-using Debug = global::Debug;
 
 using Controller = global::Landetix.GameComponent.NPCWarField.Controller;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Debug = global::Debug;
 using UnityEngine;
 
 using CommonComponent = global::Landetix.GameComponent.Common;

@@ -16,6 +16,8 @@ using TeldaRel;
 
 namespace Landetix.GameComponent.NPCWarField.Command
 {
+	using WarField = Landetix.GameComponent.NPCWarField.Model.WarField;
+
 	/// <summary>
 	/// 撤退コマンド
 	///

@@ -23,6 +23,7 @@ using Landetix.GameComponent.Common.UI;
 using TeldaRel.Localize;
 using Landetix.Model;
 using Landetix.Model.Deck;
+using User = Landetix.GameComponent.NPCWarField.Model.Unit.User;
 
 namespace Landetix.GameComponent.NPCWarField.Model
 {
