@@ -287,7 +287,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// Sequence: in animations, then the caller's callback, then a wait of waitTime, then the
 		/// out animations. When those finish, the dialog marks itself finished and is destroyed.
 		/// </summary>
-		public void StartShowAnimation(Action callback)
+		public void StartShowAnimation(Action callback = null)
 		{
 			callback += () => {
 				Wait(waitTime, () => {

@@ -374,7 +374,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
         /// HUDの非表示をスライドアウトにて実行する
         /// </summary>
         /// <param name="callback">コールバック処理</param>
-        public void HideHud(Action callback)
+        public void HideHud(Action callback = null)
         {
             if (this.IsHudVisible == false)
             {

@@ -221,7 +221,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// UI表示
 		/// </summary>
-		public void ShowHud(Action callback)
+		public void ShowHud(Action callback = null)
 		{
 			// StartCoroutine runs the routine until its first yield, so the callback fires before
 			// ShowHud returns.
@@ -244,7 +244,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// UI非表示
 		/// </summary>
-		public void HideHud(Action callback)
+		public void HideHud(Action callback = null)
 		{
 			StartCoroutine(this.HideHudRoutine(callback));
 		}
@@ -264,7 +264,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// フッター（出撃・AUTO・AUTOキャンセルボタン領域）を表示
 		/// </summary>
-		public void ShowButtons(Action callback)
+		public void ShowButtons(Action callback = null)
 		{
 			StartCoroutine(this.ShowButtonsRoutine(callback));
             // StartCoroutine runs ShowButtonsRoutine up to its first yield, and that routine never
@@ -298,7 +298,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// フッター（出撃・AUTO・AUTOキャンセルボタン領域）を非表示
 		/// </summary>
-		public void HideButtons(Action callback)
+		public void HideButtons(Action callback = null)
 		{
 			StartCoroutine(this.HideButtonsRoutine(callback));
 		}
@@ -352,7 +352,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// AUTO許可ボタン（OFF)を表示
 		/// </summary>
-		public void ShowAutoOnButton(Action callback)
+		public void ShowAutoOnButton(Action callback = null)
 		{
 			StartCoroutine(this.ShowAutoOnButtonRoutine(callback));
 		}
@@ -391,7 +391,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// AUTO禁止ボタンを表示
 		/// </summary>
-		public void ShowAutoOffButton(Action callback)
+		public void ShowAutoOffButton(Action callback = null)
 		{
 			StartCoroutine(this.ShowAutoOffButtonRoutine(callback));
 		}
@@ -550,7 +550,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// ダイマー表示
 		/// </summary>
-		public void ShowDimmer(Action callback)
+		public void ShowDimmer(Action callback = null)
 		{
 			StartCoroutine(this.ShowDimmerRoutine(callback));
 		}
@@ -587,7 +587,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// <summary>
 		/// ダイマー非表示
 		/// </summary>
-		public void HideDimmer(Action callback)
+		public void HideDimmer(Action callback = null)
 		{
 			StartCoroutine(this.HideDimmerRoutine(callback));
 		}

@@ -35,7 +35,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
             this.cutSceneMap = cutSceneMap;
         }
 
-        public List<ICutScene> GetCutScenes(WarFieldEventType eventType, System.Func<WarFieldEventMasterEntry, bool> filter)
+        public List<ICutScene> GetCutScenes(WarFieldEventType eventType, System.Func<WarFieldEventMasterEntry, bool> filter = null)
         {
             List<WarFieldEventMasterEntry> filteredWarFieldEventMasters = warFieldEventMasters;
 

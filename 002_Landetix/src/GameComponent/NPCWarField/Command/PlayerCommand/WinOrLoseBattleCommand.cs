@@ -9,6 +9,8 @@ using Landetix.Model.WarField;
 
 namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
 {
+	using Unit = Landetix.GameComponent.NPCWarField.Model.Unit;
+
 	/// <summary>
 	/// Resolves a finished battle on the map: plays appear and death animations, then win or lose
 	/// cut scenes, then route occupation and unit exit for the user side (side 1).
