@@ -4,6 +4,7 @@ using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.Model.Character;
 using Landetix.Model.FeaturedContent;
+using Landetix.Dao.MasterData;
 using Landetix.Library.Resource;
 using Landetix.GameComponent.Common;
 

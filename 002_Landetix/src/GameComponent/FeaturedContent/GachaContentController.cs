@@ -676,8 +676,8 @@ namespace Landetix.GameComponent.FeaturedContent
 
 			appealMessage.text = GachaContentMasterEntry.AppealMessageB;
 
-			// The lightning animation only plays for the Lightning effect type.
-			if ( GachaContentMasterEntry.EffectType == FeaturedGachaContentFxType.Lightning )
+			// The lightning animation only plays for the Thunder effect type.
+			if ( GachaContentMasterEntry.EffectType == FeaturedGachaContentFxType.Thunder )
 			{
 				lightningAnimation.Play();
 			}

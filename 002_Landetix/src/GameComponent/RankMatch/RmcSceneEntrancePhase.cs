@@ -420,14 +420,14 @@ namespace Landetix.GameComponent.RankMatch
             bool isInHideRankingTime = RmcEventPeriodAPI.IsInHideRankingTimeNow(accessDay);
 
             // ヘッダ上のヘルプボタンを表示するかどうかの判定を取得
-            bool hasSeenHowToPlayView = RmcDaoAPI.RankSaveData.CompletedTutorialTypes.Contains(RmcTutorialType.Rule);
+            bool hasSeenHowToPlayView = RmcDaoAPI.RankSaveData.CompletedTutorialTypes.Contains((int)RmcTutorialType.VisitHowToPlay);
             string howToPlayUrl = Library.Boumaru.BoumaruUtils.GetEventHowToUrl(RmcSessionAPI.EventID);
 
             // Tapping help marks the Rule tutorial as seen, which the header uses to decide how to
             // present the button.
             Action onClickHowToPlayButton = delegate ()
             {
-                RmcDaoAPI.RankSaveData.AddCompletedTutorialType(RmcTutorialType.Rule);
+                RmcDaoAPI.RankSaveData.AddCompletedTutorialType((int)RmcTutorialType.VisitHowToPlay);
             };
 
             // ヘッダの表示

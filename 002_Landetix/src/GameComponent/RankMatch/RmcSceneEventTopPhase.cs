@@ -60,7 +60,7 @@ namespace Landetix.GameComponent.RankMatch {
             }
 
             // 対戦前だった場合の初期化
-            if (RmcSessionAPI.BattleState == RmcBattleState.BeforeBattle) {
+            if (RmcSessionAPI.BattleState == RmcBattleState.NotInRound) {
                 // A fresh round drops cached user units and opponents, resets to spot 1, and gives
                 // the enemy a full retreat interval from now.
                 RmcGlobalDataCache.Instance.ClearUserUnitsCache();

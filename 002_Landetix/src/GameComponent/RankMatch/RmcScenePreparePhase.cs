@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TeldaRel;
+using Localize = TeldaRel.Localize;
 
 using UnityEngine;
 

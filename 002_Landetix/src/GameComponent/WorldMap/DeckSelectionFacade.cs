@@ -193,7 +193,7 @@ namespace Landetix.GameComponent.WorldMap
       TouchGuardManager.Guard("LimitedScenarioRoot.OnGotoHelperListButtonTapped");
       yield return StartCoroutine (this.InitializeGateKeeperFacade());
 
-      gateKeeperFacade.CheckIfEnterable(onSuccess);
+      gateKeeperFacade.CheckIfEnterable(onSuccess, false);
       // The guard is released right after CheckIfEnterable returns, not when onSuccess runs.
       TouchGuardManager.Unguard("LimitedScenarioRoot.OnGotoHelperListButtonTapped");
     }
@@ -288,7 +288,7 @@ namespace Landetix.GameComponent.WorldMap
     {
       Predicate<IUserCharacter> filter = 
         (IUserCharacter obj) => this.LimitedWarFieldThemeModel.IsClearedEnterCondition(obj);
-      ExtraFeautureParam extra = this.LimitedWarFieldThemeModel.HasEnterConditionType(EnterConditionType.ExtraFeature) ? 
+      ExtraFeautureParam extra = this.LimitedWarFieldThemeModel.HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit) ? 
                                    new ExtraFeautureParam(this.LimitedWarFieldThemeModel.EnterConditionMaster.MatchTypeID, this.LimitedWarFieldThemeModel.EnterConditionMaster.ExtraFeatureList) 
                                    : null;
       return new SimpleDeckOrganizeRestriction(filter, this.LimitedWarFieldThemeModel.GetDeckCostLimit(), new UnitRestrictions(), this.LimitedWarFieldThemeModel.GetDeckRarityCostLimit(), this.deckSelectionViewModel.HasLimitedMaster(), extraFeatureParam: extra);

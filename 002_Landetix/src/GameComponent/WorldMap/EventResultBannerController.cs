@@ -6,6 +6,7 @@ using TeldaRel.Localize;
 using Landetix.Events;
 using Landetix.GameComponent.Common;
 using BridaFen.WebViewPlus.Ui;
+using WebViewDialog = BridaFen.WebViewPlus.Ui.WebViewDialog;
 using Landetix.Events.Ranking;
 using TeldaRel.Scene;
 using Landetix.GameComponent.Common.Sound;

@@ -191,7 +191,8 @@ namespace Landetix.GameComponent.WorldMap
                 cachedResourceManager.ResourceCache,
                 deckSelectionViewModel,
                 deck,
-                this.UserModel);
+                this.UserModel,
+                null);
 
             // This key must match the Unguard in the completion callback exactly, or touches stay
             // blocked.
@@ -300,7 +301,7 @@ namespace Landetix.GameComponent.WorldMap
         {
             // Returns early only when both conditions hold: no controller and no COST entry
             // condition. A null controller with a COST condition still reaches the call below.
-            if (LimitedDeckSelectController == null && !LimitedWarFieldThemeModel.HasEnterConditionType(EnterConditionType.COST))
+            if (LimitedDeckSelectController == null && !LimitedWarFieldThemeModel.HasEnterConditionType(EnterConditionType.CostLimit))
             {
                 return;
             }

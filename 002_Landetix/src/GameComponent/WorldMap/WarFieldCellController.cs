@@ -4,6 +4,7 @@ using System.Collections;
 using Landetix.Model;
 using Landetix.Model.Inventory;
 using Landetix.Model.WorldMap;
+using Landetix.Model.WarField;
 using Landetix.GameComponent.City;
 using Landetix.GameComponent.Common;
 using Landetix.Dao.PlayerData;
@@ -151,7 +152,7 @@ namespace Landetix.GameComponent.WorldMap {
                 return;
             }
 
-            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.None) {
+            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.NotEvaluated) {
                 return;
             }
 
@@ -178,11 +179,11 @@ namespace Landetix.GameComponent.WorldMap {
             defaultResourceCololr = staminaLabel.color;
 
             switch (viewModel.Model.WarFieldEntranceResource) {
-            case WarFieldEntranceResource.STAMINA:
+            case WarFieldEntranceResource.Stamina:
                 title = Text.Get("war_field_selection.stamina");
                 resource = CityUITools.NumericStringHalfToFull(viewModel.Model.NeedStamina.ToString());
                 break;
-            case WarFieldEntranceResource.WAR_FIELD_TICKET:
+            case WarFieldEntranceResource.WarFieldTicket:
                 title = Text.Get("war_field_selection.war_field_ticket");
                 resource = CityUITools.NumericStringHalfToFull(viewModel.Model.WarFieldTicketNum.ToString());
                 break;
@@ -219,7 +220,7 @@ namespace Landetix.GameComponent.WorldMap {
 
         void SetEvaluationSprite() {
             switch (viewModel.GetCurrentEvaluation()) {
-            case WarFieldEvaluation.None:
+            case WarFieldEvaluation.NotEvaluated:
                 gradeBase.SetActive(false);
                 break;
             case WarFieldEvaluation.S:
@@ -249,7 +250,7 @@ namespace Landetix.GameComponent.WorldMap {
         /// never invoked.
         /// </summary>
         IEnumerator GetDislpaySubItemIEnumerator(System.Action callback) {
-            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.None) {
+            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.NotEvaluated) {
                 yield break;
             }
 

@@ -286,7 +286,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 				}
 			}
 			ExtraFeautureParam extraFeautureParam = null;
-			if (this.themeModel.HasEnterConditionType(EnterConditionType.ExtraFeature))
+			if (this.themeModel.HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit))
 			{
 				extraFeautureParam = new ExtraFeautureParam(this.themeModel.EnterConditionMaster.MatchTypeID, this.themeModel.EnterConditionMaster.ExtraFeatureList);
 			}
@@ -422,7 +422,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 			return warFieldChainInitializer;
 		}
 
-		public void ShowContent(Action callback)
+		public void ShowContent(Action callback = null)
 		{
 			base.StartCoroutine(this.ShowContentRoutine(callback));
 		}

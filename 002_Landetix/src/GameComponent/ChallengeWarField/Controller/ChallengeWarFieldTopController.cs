@@ -8,6 +8,7 @@ using TeldaRel.Localize;
 using TeldaRel.Scene;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.CharacterBanishment;
+using AutoBanishment = Landetix.GameComponent.CharacterBanishment.AutoBanishment;
 using Landetix.GameComponent.CutScene.Controller;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.ChallengeWarField.Controller.Ranking;

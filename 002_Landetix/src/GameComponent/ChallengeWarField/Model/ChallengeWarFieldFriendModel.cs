@@ -1,4 +1,5 @@
 using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.PlayerData;
 using UnityEngine;
 
 namespace Landetix.GameComponent.ChallengeWarField.Model

@@ -107,6 +107,30 @@ namespace Landetix.GameComponent.ChallengeWarField.Model
             this.EntryLog = ChallengeWarFieldEntryLog.Create(chainData, chainSettingData, characterDataListForLog);
             this.StartLog = ChallengeWarFieldStartLog.Create(chainData);
         }
+
+        /// <summary>
+        /// Saves the chain data that Execute prepared, then sends the entry and start logs and
+        /// calls back once the save has gone through.
+        /// </summary>
+        public void CreateWarFieldChain(Action callback)
+        {
+            this.StartCoroutine(this.CreateWarFieldChainRoutine(callback));
+        }
+
+        private System.Collections.IEnumerator CreateWarFieldChainRoutine(Action callback)
+        {
+            IWaitObject waitObject = HeapManager.UpdateDirtyDao();
+            while (!waitObject.IsSuccess)
+            {
+                yield return null;
+            }
+            this.EntryLog.Send();
+            this.StartLog.Send();
+            if (callback != null)
+            {
+                callback();
+            }
+        }
         
         private UserChallengeWarFieldSessionDataEntry CreateUserChallengeWarFieldSessionData(ChallengeWarFieldMasterEntry challengeWarField)
         {

@@ -69,12 +69,12 @@ namespace Landetix.GameComponent.Pvp.Controller
 				var characterIconController = this.characterIconControllers[i];
 				if (characterBySlotID.ContainsKey((byte) (i + 1)))
 				{
-					characterIconController.Setup(characterBySlotID[(byte) (i + 1)], isSpecialFeatureEffectVisible: true, eventIds: eventIds);
+					characterIconController.Setup(characterBySlotID[(byte) (i + 1)], isDisclosed: true, eventIds: eventIds);
 				}
 				else
 				{
 					// Empty slots still get Setup with null so the icon can reset.
-					characterIconController.Setup(null, isSpecialFeatureEffectVisible: true, eventIds: eventIds);
+					characterIconController.Setup(null, isDisclosed: true, eventIds: eventIds);
 				}
 			}
 		}

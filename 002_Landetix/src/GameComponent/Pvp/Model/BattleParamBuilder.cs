@@ -55,9 +55,9 @@ namespace Landetix.GameComponent.Pvp.Model
                             if (levelMaxModel != null)
                             {
                                 var powerUpParams = ((PvpCharacter)character).UserCharacterData.CityPowerUpParams;
-                                atk = specialFeature.GetEffectiveAtk(powerUpParams);
-                                def = specialFeature.GetEffectiveDef(powerUpParams);
-                                wis = specialFeature.GetEffectiveWis(powerUpParams);
+                                atk = specialFeature.GetEffectiveAtk(powerUpParams, false);
+                                def = specialFeature.GetEffectiveDef(powerUpParams, false);
+                                wis = specialFeature.GetEffectiveWis(powerUpParams, false);
                                 maxLife = specialFeature.MaxLife;
                                 effectiveMaxLife = specialFeature.EffectiveMaxLife;
                             }
@@ -80,8 +80,8 @@ namespace Landetix.GameComponent.Pvp.Model
                 };
 
             // unit
-            var playerSideUnitData = new BattleInitParam.UnitData(playerSide, userUnit.UnitID, getCharacterDataListFunc(userUnit), userUnit.MainCharacter.SlotID);
-            var opponentSideUnitData = new BattleInitParam.UnitData(opponentSide, opponentUnit.UnitID, getCharacterDataListFunc(opponentUnit), opponentUnit.MainCharacter.SlotID);
+            var playerSideUnitData = new BattleInitParam.UnitData(playerSide, userUnit.UnitID, getCharacterDataListFunc(userUnit), userUnit.MainCharacter.SlotID, null, false);
+            var opponentSideUnitData = new BattleInitParam.UnitData(opponentSide, opponentUnit.UnitID, getCharacterDataListFunc(opponentUnit), opponentUnit.MainCharacter.SlotID, null, false);
 
             // bg
             const uint BG_ID = 1;
@@ -177,9 +177,8 @@ namespace Landetix.GameComponent.Pvp.Model
 
         private uint GetBattleBgID(int eventID, int range)
         {
-            var heap = TeldaRel.Transaction.HeapManager;
             var key = typeof(PvpEventBgMaster).ToString();
-            var pvpEventBgMaster = heap.Get(key) as PvpEventBgMaster;
+            var pvpEventBgMaster = TeldaRel.Transaction.HeapManager.Get(key) as PvpEventBgMaster;
             if (pvpEventBgMaster == null)
             {
                 // A missing master is logged, but the battle still starts with the default

@@ -12,6 +12,7 @@ using Landetix.Dao.ImmutableDao;
 using Landetix.Events.Common.UserEventResultData;
 using Landetix.GameComponent.Pvp.Model;
 using Landetix.Model.City;
+using static Landetix.Model.City.CityModel;
 using Landetix.Model.Pvp;
 
 namespace Landetix.GameComponent.Pvp.Model

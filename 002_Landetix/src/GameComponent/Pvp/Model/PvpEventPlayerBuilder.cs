@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Landetix.Model;
 using Landetix.Model.City;
+using static Landetix.Model.City.CityModel;
 using Landetix.Model.Friend;
 using Landetix.Dao;
 using Landetix.Dao.PlayerData;

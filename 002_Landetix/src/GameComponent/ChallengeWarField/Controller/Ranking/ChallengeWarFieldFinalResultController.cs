@@ -15,6 +15,7 @@ using Landetix.Model.Ranking;
 
 namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
 {
+    using Dao = TeldaRel.Transaction.Dao;
     /// <summary>
     /// Runs the end-of-event sequence: claim rewards, save, show the final ranking, then the reward
     /// list. It owns the handler, cache and view objects it creates and tears them down in

@@ -16,6 +16,7 @@ using Landetix.Model.Inventory;
 
 namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
 {
+    using Dao = TeldaRel.Transaction.Dao;
     [ExecuteInEditMode]
     public class ChallengeWarFieldRankingGridItem : GameBehaviour
     {

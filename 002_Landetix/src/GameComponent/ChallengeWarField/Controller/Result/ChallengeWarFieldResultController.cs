@@ -14,6 +14,7 @@ using UnityEngine;
 
 namespace Landetix.GameComponent.ChallengeWarField.Controller.Result
 {
+	using Dao = TeldaRel.Transaction.Dao;
 	// チャレンジクエストリザルト画面コントローラ
 	public class ChallengeWarFieldResultController : GameBehaviour, IFakeSceneHandler
 	{
