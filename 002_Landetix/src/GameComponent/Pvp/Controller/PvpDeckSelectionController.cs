@@ -1,4 +1,5 @@
 using TeldaRel.Scene;
+using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Deck.Controller;
 using Landetix.GameComponent.Pvp.Model;
 using Landetix.Library;
@@ -37,6 +38,27 @@ namespace Landetix.GameComponent.Pvp.Controller
         private DeckNameController deckNameController;
 
         private IDictionary<byte, SpecialFeatureUserDeckModel> deckMap;
+
+        /// <summary>
+        /// Builds a page per deck of deckMap, greys out the units the verifier leaves unused and
+        /// hooks the carousel's events to the handlers below.
+        /// </summary>
+        public IEnumerator InitializeRoutine(IDictionary<byte, SpecialFeatureUserDeckModel> deckMap, PvpDeckVerifier deckVerifier)
+        {
+            this.deckMap = deckMap;
+            this.simpleDeckSelectController.SnappedToDeck += this.OnSnappedToDeck;
+            this.simpleDeckSelectController.SwipeStarted += this.OnDeckSwipeStarted;
+            this.simpleDeckSelectController.FlickSnapStarted += this.OnDeckFlickSnapStarted;
+            this.simpleDeckSelectController.CharacterDetailRequested += this.OnCharacterDetailRequested;
+            yield return base.StartCoroutine(this.simpleDeckSelectController.GetInitializer(TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache, deckMap, null, null));
+            foreach (SpecialFeatureUserDeckModel deck in deckMap.Values)
+            {
+                foreach (var deckUnit in deck.DeckUnits)
+                {
+                    this.simpleDeckSelectController.SetDeckUnitDisabled(deck.DeckID, deckUnit.UnitID, !deckVerifier.IsUnitUsed(deckUnit));
+                }
+            }
+        }
 
         public void SnapToDeckID(byte deckID, bool immediately = false, Action callback = null)
         {
@@ -171,9 +193,6 @@ namespace Landetix.GameComponent.Pvp.Controller
             go.GetComponent<Animation>().Play(clipName);
         }
 
-        /// <summary>
-        /// Private handler, called by name from outside this class.
-        /// </summary>
         private void OnCharacterDetailRequested(ISpecialFeatureUserCharacter userCharacter)
         {
             IPvpBehaviour pvpBehaviour = base.gameObject.GetComponentInParent(typeof(IPvpBehaviour)) as IPvpBehaviour;
