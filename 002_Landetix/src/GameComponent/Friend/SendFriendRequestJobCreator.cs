@@ -8,7 +8,7 @@ using Landetix.TransactionObject;
 using TeldaRel.Transaction;
 using Landetix.Dao;
 using Landetix.Dao.PlayerData;
-using FriendEntry = Landetix.Dao.PlayerData.FriendDaoEntry;
+using FriendEntry = Landetix.Dao.ImmutableDao.FriendDaoEntry;
 namespace Landetix.GameComponent.Friend {
 	/// <summary>
 	/// SendFriendRequestJobCreator

@@ -6,7 +6,7 @@ using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Friend;
 using Landetix.Model;
 using Landetix.TransactionObject;
-using FriendEntry = Landetix.Dao.PlayerData.FriendDaoEntry;
+using FriendEntry = Landetix.Dao.ImmutableDao.FriendDaoEntry;
 namespace Landetix.GameComponent.Friend
 {
 	/// <summary>

@@ -4,7 +4,6 @@ using UnityEngine;
 using MateAnimatorExt;
 using Landetix.GameComponent.CharacterReinforce.InnerScene;
 using Landetix.GameComponent.CharacterEnhancement.Controller;
-using UGUIControl = Landetix.GameComponent.Common.UI.UGUIControl;
 using TeldaRel.Scene;
 using Landetix.Model.Character.Enhancement;
 using Landetix.Library.Resource;

@@ -11,7 +11,6 @@ using Landetix.GameComponent.Trophy.UI;
 using Landetix.Events;
 using Landetix.Model.Inventory;
 
-using Constant = Landetix.Defines.ApplicationConstant;
 
 namespace Landetix.GameComponent.Trophy.Controller
 {
