@@ -5,6 +5,7 @@ using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
+using static Landetix.GameComponent.Hud.Header;
 using Landetix.GameComponent.Tutorial;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.Model;

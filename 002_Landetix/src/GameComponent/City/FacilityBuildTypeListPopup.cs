@@ -2,6 +2,7 @@ using System;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
+using static Landetix.GameComponent.Hud.Header;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Tutorial;
 using Landetix.Model;

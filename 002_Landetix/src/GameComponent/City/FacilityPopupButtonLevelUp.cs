@@ -7,6 +7,7 @@ using Landetix.Model.City;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.City;
 using Landetix.GameComponent.Hud;
+using static Landetix.GameComponent.Hud.Header;
 
 namespace Landetix.GameComponent.City
 {

@@ -4,7 +4,8 @@ namespace Landetix.GameComponent.Gacha
 {
 	/// <summary>
 	/// Base of every object the gacha controllers spawn: they call Initialize once, Close to start
-	/// the out animation, and poll IsClosed until it has finished.
+	/// the out animation, and poll IsClosed until it has finished. While a purchase is sent, all
+	/// the buttons of every object are disabled.
 	/// </summary>
 	public class GachaObjectBase : MonoBehaviour
 	{
@@ -13,6 +14,7 @@ namespace Landetix.GameComponent.Gacha
 		public bool IsClosed
 		{
 			get { return isClosed; }
+			set { isClosed = value; }
 		}
 
 		public virtual void Initialize()
@@ -25,6 +27,17 @@ namespace Landetix.GameComponent.Gacha
 		public virtual void Close()
 		{
 			isClosed = true;
+		}
+
+		/// <summary>
+		/// Enables or disables every button below this object, hidden ones included.
+		/// </summary>
+		public void EnableAllButton(bool isEnable)
+		{
+			foreach (UIButton button in GetComponentsInChildren<UIButton>(true))
+			{
+				button.isEnabled = isEnable;
+			}
 		}
 	}
 }

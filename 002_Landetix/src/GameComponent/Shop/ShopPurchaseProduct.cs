@@ -10,10 +10,8 @@ using Landetix.GameComponent.Common.Sound;
 using Landetix.HadoopLogs;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
-using SakashoErrorId = global::SakashoErrorId;
 using Object = UnityEngine.Object;
 using System;
-using FoxPlugin = global::FoxPlugin;
 
 namespace Landetix.GameComponent.Shop
 {

@@ -7,7 +7,6 @@ using Landetix.GameComponent.Shop.Utility;
 using System;
 using System.Collections;
 using UnityEngine;
-using FoxPlugin = global::FoxPlugin;
 
 namespace Landetix.GameComponent.Shop
 {
