@@ -330,6 +330,40 @@ namespace Landetix.GameComponent.CharacterTraitTransmission.InnerScene
       UpdateTransmitButton();
     }
 
+    /// <summary>
+    /// Makes the character the facade's base, clearing the trait chosen for the one before, and
+    /// shows its innate traits as the candidates with the first selectable one selected; a card
+    /// beyond its traits shows none.
+    /// </summary>
+    private void SetUserCharacter(IUserCharacter userCharacter)
+    {
+      UserCharacter = userCharacter;
+      UserCharacterModel baseCharacter = traitTransmissionFacade.SetBaseCharacter(userCharacter.InstanceID);
+      traitTransmissionFacade.TraitID = null;
+
+      IList<ITraitCandidateViewModel> candidates = new List<ITraitCandidateViewModel>();
+      foreach (var candidate in new TraitCandidateViewBuilder().BuildByTraits(baseCharacter.TraitModel.InnateTraits))
+      {
+        if (candidate != null)
+        {
+          candidates.Add(candidate);
+        }
+      }
+      for (int i = 0; i < traitCandidateControllers.Count; i++)
+      {
+        traitCandidateControllers[i].ViewModel = i < candidates.Count ? candidates[i] : null;
+      }
+
+      if (traitCandidatesViewModel != null)
+      {
+        traitCandidatesViewModel.SelectedCandidateUpdated -= SelectedCandidateUpdated;
+      }
+      traitCandidatesViewModel = new TraitCandidatesViewModel(candidates);
+      traitCandidatesViewModel.SelectedCandidateUpdated += SelectedCandidateUpdated;
+      SelectedCandidateUpdated(null);
+      traitCandidatesViewModel.SelectFirstSelectable();
+    }
+
     private void UpdateTransmitButton()
     {
       transmitButton.isEnabled =
