@@ -97,7 +97,7 @@ namespace Landetix.GameComponent.City
 
 
 			// パラメータ
-			parameterGrid.GenerateGrid(facilityMaster, facilityLevelMaster, facilityLevelMaster, enableUpgradeGuide: true, prefixCost: false);
+			parameterGrid.GenerateGrid(facilityMaster, facilityLevelMaster, facilityLevelMaster, isStore: true);
 
             // 説明文
             this.descriptionLabel.text = this.facilityMaster.Description;

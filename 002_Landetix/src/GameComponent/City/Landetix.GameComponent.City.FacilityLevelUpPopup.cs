@@ -197,7 +197,7 @@ namespace Landetix.GameComponent.City
 			// level has nothing locked, and hidden for other buildings.
 			if (CityModel.IsCastle(this.facilityMaster.FacilityID))
 			{
-				List<LevelRankMasterEntry> lockedFacilities = cityModel.GetLockedFacilities(cityModel.GetMainCastleLevel());
+				List<FacilityBuildMaxMasterEntry> lockedFacilities = cityModel.GetLockedFacilities(cityModel.GetMainCastleLevel());
 				bool isEnabled = lockedFacilities.Count > 0;
 				unlockPopupButton.isEnabled = isEnabled;
 			}
