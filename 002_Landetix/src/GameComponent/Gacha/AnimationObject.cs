@@ -60,10 +60,12 @@ namespace Landetix.GameComponent.Gacha
 			}
 		}
 
-		public void TweenAlpha(Action onFinished, bool forward, float duration)
+		/// <summary> The tween is handed back, so a caller can change what runs when it ends. </summary>
+		public global::TweenAlpha TweenAlpha(Action onFinished, bool forward, float duration)
 		{
 			global::TweenAlpha tween = global::TweenAlpha.Begin(gameObject, duration, forward ? destAlpha : initAlpha);
 			SetOnFinished(tween, onFinished);
+			return tween;
 		}
 
 		public void TweenRotation(Action onFinished, bool forward, float duration)

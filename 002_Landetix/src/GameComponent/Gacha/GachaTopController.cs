@@ -4,6 +4,7 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.CharacterBanishment;
+using AutoBanishment = Landetix.GameComponent.CharacterBanishment.AutoBanishment;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Shop;
