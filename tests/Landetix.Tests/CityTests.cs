@@ -1,11 +1,17 @@
+using System.Collections;
 using System.Reflection;
+using Landetix.Dao.MasterData;
+using Landetix.GameComponent.Character.Controller;
+using Landetix.GameComponent.CharacterDictionary;
 using Landetix.GameComponent.City;
+using Landetix.GameComponent.Common.UI;
+using Landetix.Model.Character;
 using UnityEngine;
 using Xunit;
 
 namespace Landetix.Tests
 {
-    // The city: its walkers on the path nodes.
+    // The city: its walkers on the path nodes; the character lists' cards.
     [Collection("Engine loop")]
     public class CityTests
     {
@@ -66,6 +72,49 @@ namespace Landetix.Tests
             ai.ChangeToGoHome();
             Run(50);
             Assert.True(carpenter == null);
+        }
+
+        private static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            if (typeof(T) == typeof(UISwitchingLabel)) child.AddComponent<UILabel>();
+            if (typeof(T) == typeof(UISwitchingLabel) || typeof(T) == typeof(UISwitchingSprite)) child.AddComponent<Animation>();
+            T component = child.AddComponent<T>();
+            FieldInfo clip = typeof(T).GetField("switchingAnimation", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (clip != null) clip.SetValue(component, new AnimationClip());
+            return component;
+        }
+
+        [Fact]
+        public void DictionaryEntryCoversAnUnmetCharacterOnItsCardAndTakesTheCardsTapsOnlyWhileBound()
+        {
+            PlayerLoop.Reset();
+            var card = new GameObject("Card");
+            card.SetActive(false);
+            var controller = card.AddComponent<ListCardCharacterController>();
+            var cover = new GameObject("Cover");
+            cover.transform.parent = card.transform;
+            object[] fields = { "characterTexture", Child<UITexture>(card, "Texture"), "hiddenCover", cover,
+                "switchingDetailLabel", Child<UISwitchingLabel>(card, "Label"), "switchingBadgeSprite", Child<UISwitchingSprite>(card, "Badge") };
+            for (int i = 0; i < fields.Length; i += 2)
+                typeof(ListCardCharacterController).GetField((string)fields[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, fields[i + 1]);
+            card.SetActive(true);
+
+            var master = new CharacterDictionaryMasterEntry(new Hashtable { { "id", 1 }, { "character_id", 7 }, { "dict_no", 3 }, { "is_collaboration", false }, { "opened_at", 0 } });
+            var entry = new DictionaryCharacterListGridContent(null, null, new CharacterDictionaryModel(master), false, null, null);
+            int taps = 0;
+            entry.Tapped += tapped => { Assert.Same(entry, tapped); taps++; };
+
+            entry.Initialize(card);
+            Assert.True(cover.activeSelf);
+            controller.OnTap();
+            Assert.Equal(1, taps);
+
+            // A card handed on to another entry no longer reaches this one.
+            entry.BeforeDetach(card);
+            controller.OnTap();
+            Assert.Equal(1, taps);
         }
     }
 }
