@@ -3,6 +3,7 @@ using System;
 using UnityEngine;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.WarField.Helper;
 
 namespace Landetix
 {

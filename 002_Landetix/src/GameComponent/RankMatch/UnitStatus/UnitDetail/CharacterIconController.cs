@@ -4,6 +4,7 @@ using Landetix.GameComponent.NPCWarField.Helper;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.Library.Resource;
 using UnityEngine;
+using Landetix.GameComponent.WarField.Helper;
 
 
 namespace Landetix.GameComponent.RankMatch.UnitStatus.UnitDetail
