@@ -59,7 +59,8 @@ namespace Landetix.Tests
 
             for (int login = 0; login < 2; login++)
             {
-                var fetch = TeldaRel.JobManager.Run(new TeldaRel.Job(Landetix.GameComponent.Login.LoginBonus.FetchLoginBonus(), "LoginBonus"));
+                var fetch = new TeldaRel.Job(Landetix.GameComponent.Login.LoginBonus.FetchLoginBonus(), "LoginBonus");
+                TeldaRel.JobManager.Run(fetch);
                 for (int frame = 0; frame < 50 && !fetch.IsDone; frame++) PlayerLoop.Step();
                 Assert.True(fetch.IsSuccess);
             }

@@ -287,8 +287,10 @@ namespace Landetix.Tests
             const string tickets = "Landetix.Dao.PlayerData.UserGachaTicketInventoryData";
             var logged = new List<Exception>();
 
-            IJob load = JobManager.Run(HeapManager.CreateLoadPlayerDataJob(new[] { tickets }, "LoadPlayerDao", logged.Add));
-            IJob broken = JobManager.Run(HeapManager.CreateLoadPlayerDataJob(new[] { "Landetix.Dao.PlayerData.NoSuchData" }, "Broken", logged.Add));
+            IJob load = HeapManager.CreateLoadPlayerDataJob(new[] { tickets }, "LoadPlayerDao", logged.Add);
+            IJob broken = HeapManager.CreateLoadPlayerDataJob(new[] { "Landetix.Dao.PlayerData.NoSuchData" }, "Broken", logged.Add);
+            JobManager.Run(load);
+            JobManager.Run(broken);
             RunFrames(() => load.IsDone && broken.IsDone);
 
             Assert.True(load.IsSuccess);
@@ -321,7 +323,8 @@ namespace Landetix.Tests
             Assert.False(HeapManager.IsDirtyDaoExists);
 
             HeapManager.Remove(calendar);
-            IJob load = JobManager.Run(HeapManager.CreateLoadPlayerDataJob(new[] { calendar }, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+            IJob load = HeapManager.CreateLoadPlayerDataJob(new[] { calendar }, "LoadPlayerDao", e => Assert.Fail(e.ToString()));
+            JobManager.Run(load);
             RunFrames(() => load.IsDone);
             var loaded = (Landetix.Dao.PlayerData.UserAdventCalendarDataEntry)((TeldaRel.Transaction.Dao)HeapManager.Get(calendar)).GetEntry("3");
             Assert.True(loaded.IsOpened);

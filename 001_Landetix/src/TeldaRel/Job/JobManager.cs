@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace TeldaRel
 {
@@ -13,17 +14,16 @@ namespace TeldaRel
     public class JobManager : Singleton<JobManager>
     {
         /// <summary>
-        /// Starts the job unless it has started already, and returns it, so a coroutine can
-        /// yield it to wait for its end.
+        /// Starts the job unless it has started already, and returns the engine's coroutine that
+        /// ends with it, so a coroutine can yield it to wait for the job's end.
         /// </summary>
-        public static IJob Run(IJob job)
+        public static Coroutine Run(IJob job)
         {
-            if (job == null || job.IsStarted)
+            if (job == null)
             {
-                return job;
+                return null;
             }
-            Instance.StartCoroutine(new Runner(job));
-            return job;
+            return Instance.StartCoroutine(job.IsStarted ? (IEnumerator)job : new Runner(job));
         }
 
         /// <summary>
