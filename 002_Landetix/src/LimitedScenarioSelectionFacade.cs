@@ -202,7 +202,7 @@ namespace Landetix
         /// </summary>
         public IEnumerator LimitedUserDeckModelClear()
         {
-            var newScenarioListModel = new ScenarioListModelBuilder(new ScenarioModelBuilder()).BuildByScenarioTypeName(ScenarioTypeName.LimitedField).ScenarioModels;
+            var newScenarioListModel = new ScenarioListModelBuilder(new ScenarioModelBuilder()).BuildByScenarioTypeName(ScenarioTypeName.ReinforcementScenario).ScenarioModels;
             var userModel = ModelFacade.Get<UserModel>();
 
             if (userModel.LimitedWarFieldID == 0 || newScenarioListModel.IsNullOrEmpty())

@@ -143,7 +143,7 @@ namespace Landetix.SceneRoot
                         // 背景のアニメーション終了を待ってから、シナリオの表示を開始する
                         Enumerator.GetCallbackEnumerator(() =>
                         {
-                            limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.EVENT, WarFieldEntranceResource.Stamina, () =>
+                            limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.EventScenario, WarFieldEntranceResource.Stamina, () =>
                             {
                                 TouchGuardManager.Unguard(guardKey);
                             });
@@ -333,7 +333,7 @@ namespace Landetix.SceneRoot
             // 戦場選択画面から戦場詳細画面に遷移してきたが、キャンセルして戻ってきたなど
             var scenarioID = GetScenarioIDFromScenarioParameter();
             // 戦場選択画面表示中でもタブを切り替えることが出来るようにviewModelを生成する
-            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.EVENT, scenarioID, WarFieldEntranceResource.Stamina);
+            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.EventScenario, scenarioID, WarFieldEntranceResource.Stamina);
             var selectedScenarioViewModel = limitedScenarioSelectionFacade.SelectedScenario;
 
             if (selectedScenarioViewModel != null)
@@ -359,7 +359,7 @@ namespace Landetix.SceneRoot
             var warFieldModel = warFieldModelBuilder.BuildByWarFieldID(warFieldID, warFieldEntranceResource);
 
             // シナリオのviewModelはデッキには不必要だけど、返ってきたときの為に作っておく
-            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.EVENT, warFieldModel.ScenarioID, warFieldEntranceResource);
+            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.EventScenario, warFieldModel.ScenarioID, warFieldEntranceResource);
 
             // 他のシナリオカテゴリの切り替え用なので、ここで作っておいて、非表示にしておく
             CreateNoEventCell();
@@ -587,7 +587,7 @@ namespace Landetix.SceneRoot
             // Only the first schedule entry found is consulted. A moratorium type redirects to its
             // own scene; any other type, or no entry at all, continues to battlefield selection.
             ScenarioScheduleMaster schedule = (ScenarioScheduleMaster)HeapManager.Get(typeof(ScenarioScheduleMaster).ToString());
-            List<ScenarioScheduleMasterEntry> masters = schedule.FindByScenarioIDAndScheduleTarget(scenarioViewModel.ID, ScheduleTarget.EVENT_SCENARIO);
+            List<ScenarioScheduleMasterEntry> masters = schedule.FindByScenarioIDAndScheduleTarget(scenarioViewModel.ID, ScheduleTarget.Normal);
 
             bool checkRouteSwitch = true;
 
@@ -596,17 +596,17 @@ namespace Landetix.SceneRoot
                 ScenarioScheduleMasterEntry scheduleEntry = masters[0];
                 switch (scheduleEntry.Type)
                 {
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_NPC:
+                    case TimeLimitationType.NPCEvent:
                         SceneSwitcher.SwitchScene(Scenes.NpcWarField);
                         checkRouteSwitch = false;
                         break;
 
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_PVP:
+                    case TimeLimitationType.PvpEvent:
                         SceneSwitcher.SwitchScene(Scenes.Pvp);
                         checkRouteSwitch = false;
                         break;
 
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_FPT:
+                    case TimeLimitationType.RankMatchEvent:
                         SceneSwitcher.SwitchScene(Scenes.RankMatch);
                         checkRouteSwitch = false;
                         break;

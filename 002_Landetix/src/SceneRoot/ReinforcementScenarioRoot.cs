@@ -255,7 +255,7 @@ namespace Landetix.SceneRoot
             HudManager.ShowHeader(HudMode.ReinforcementScenario);
             var scenarioID = GetScenarioIDFromScenarioParameter();
 
-            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.LimitedScenario,
+            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.ReinforcementScenario,
                                                                        scenarioID,
                                                                        WarFieldEntranceResource.Stamina);
 
@@ -285,7 +285,7 @@ namespace Landetix.SceneRoot
             reinforcementToggleController.Initialize(warFieldEntranceResource);
 
             var warFieldModel = warFieldModelBuilder.BuildByWarFieldID(warFieldID, warFieldEntranceResource);
-            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.LimitedScenario,
+            limitedScenarioSelectionFacade.CreateAndDisplayImmediately(ScenarioTypeName.ReinforcementScenario,
                                                                        warFieldModel.ScenarioID,
                                                                        warFieldEntranceResource);
             // The scenario list is built only so SelectedScenario is set for the war field facade;
@@ -329,7 +329,7 @@ namespace Landetix.SceneRoot
                 {
                     TouchGuardManager.Unguard(tapToggleReinforcementName);
 
-                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.LimitedScenario, WarFieldEntranceResource.Stamina, null);
+                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.ReinforcementScenario, WarFieldEntranceResource.Stamina, null);
                 });
             });
         }
@@ -345,7 +345,7 @@ namespace Landetix.SceneRoot
                 {
                     TouchGuardManager.Unguard(tapToggleWarFieldName);
                     
-                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.LimitedScenario, WarFieldEntranceResource.WarFieldTicket, null);
+                    limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.ReinforcementScenario, WarFieldEntranceResource.WarFieldTicket, null);
                 });
             });
         }
@@ -458,7 +458,7 @@ namespace Landetix.SceneRoot
                 StartCoroutine(Enumerator.GetSerialized( new List< IEnumerator > {
                     GetWaitAnimationEndedEnumerator(),
                     Landetix.Library.Enumerator.GetCallbackEnumerator(() => {
-                        limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.LimitedScenario, WarFieldEntranceResource.Stamina, 
+                        limitedScenarioSelectionFacade.CreateAndDisplay(ScenarioTypeName.ReinforcementScenario, WarFieldEntranceResource.Stamina, 
                         () => {
                             TouchGuardManager.Unguard(showScenarioListName);
                         });

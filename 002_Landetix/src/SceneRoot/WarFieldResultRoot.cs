@@ -452,15 +452,15 @@ namespace Landetix.SceneRoot
             Scenes nextScene;
             switch (this.warFieldResultModel.WarFieldModel.ScenarioTypeName)
             {
-                case ScenarioTypeName.Event:
+                case ScenarioTypeName.EventScenario:
                     nextScene = Scenes.EventScenario;
                     break;
 
-                case ScenarioTypeName.Reinforcement:
+                case ScenarioTypeName.ReinforcementScenario:
                     nextScene = Scenes.ReinforcementScenario;
                     break;
 
-                case ScenarioTypeName.Story:
+                case ScenarioTypeName.WorldScenario:
                     nextScene = Scenes.WorldScenario;
                     break;
 

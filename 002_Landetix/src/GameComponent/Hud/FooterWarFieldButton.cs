@@ -173,7 +173,7 @@ namespace Landetix.GameComponent.Hud
                 var footerWarFieldBalloonMaster = GetAvailableFooterWarFieldBalloon(BalloonDisplayType.WorldScenario);
                 // The balloon shows only when one is live for this type and its scenario, if any,
                 // is within its time limit.
-                bool showsWorldScenarioOpen = footerWarFieldBalloonMaster != null && CheckIfScenarioOpened(footerWarFieldBalloonMaster, ScenarioTypeName.World);
+                bool showsWorldScenarioOpen = footerWarFieldBalloonMaster != null && CheckIfScenarioOpened(footerWarFieldBalloonMaster, ScenarioTypeName.WorldScenario);
 
                 if (showsWorldScenarioOpen) {
                     messageLabel = footerWarFieldBalloonMaster.Message;
@@ -201,7 +201,7 @@ namespace Landetix.GameComponent.Hud
                 messageLabel = Text.Get("hud.war_field_option.reinforcement_requirement");
             } else {
                 var footerWarFieldBalloonMaster = GetAvailableFooterWarFieldBalloon(BalloonDisplayType.ReinforcementScenario);
-                bool showsReinforcementScenarioOpen = footerWarFieldBalloonMaster != null && CheckIfScenarioOpened(footerWarFieldBalloonMaster, ScenarioTypeName.Reinforcement);
+                bool showsReinforcementScenarioOpen = footerWarFieldBalloonMaster != null && CheckIfScenarioOpened(footerWarFieldBalloonMaster, ScenarioTypeName.ReinforcementScenario);
                 bool showsEnhancementScenarioOpen = CheckIfEnhancementScenarioOpened();
 
                 // A master-driven balloon takes priority over the built-in enhancement scenario
@@ -249,7 +249,7 @@ namespace Landetix.GameComponent.Hud
                 battlePowerIndicator.gameObject.SetActive(false);
             } else {
                 var footerWarFieldBalloonMaster = GetAvailableFooterWarFieldBalloon(BalloonDisplayType.EventScenario);
-                bool showsEventScenarioOpen = footerWarFieldBalloonMaster != null && CheckIfScenarioOpened(footerWarFieldBalloonMaster, ScenarioTypeName.Event);
+                bool showsEventScenarioOpen = footerWarFieldBalloonMaster != null && CheckIfScenarioOpened(footerWarFieldBalloonMaster, ScenarioTypeName.EventScenario);
 
                 if (showsEventScenarioOpen) {
                     messageLabel = footerWarFieldBalloonMaster.Message;

@@ -288,7 +288,7 @@ namespace Landetix.GameComponent.WorldMap
     {
       Predicate<IUserCharacter> filter = 
         (IUserCharacter obj) => this.LimitedWarFieldThemeModel.IsClearedEnterCondition(obj);
-      ExtraFeautureParam extra = this.LimitedWarFieldThemeModel.HasEnterConditionType(EnterConditionType.ExtraFeature) ? 
+      ExtraFeautureParam extra = this.LimitedWarFieldThemeModel.HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit) ? 
                                    new ExtraFeautureParam(this.LimitedWarFieldThemeModel.EnterConditionMaster.MatchTypeID, this.LimitedWarFieldThemeModel.EnterConditionMaster.ExtraFeatureList) 
                                    : null;
       return new SimpleDeckOrganizeRestriction(filter, this.LimitedWarFieldThemeModel.GetDeckCostLimit(), new UnitRestrictions(), this.LimitedWarFieldThemeModel.GetDeckRarityCostLimit(), this.deckSelectionViewModel.HasLimitedMaster(), extraFeatureParam: extra);

@@ -151,7 +151,7 @@ namespace Landetix.GameComponent.WorldMap {
                 return;
             }
 
-            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.None) {
+            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.NotEvaluated) {
                 return;
             }
 
@@ -219,7 +219,7 @@ namespace Landetix.GameComponent.WorldMap {
 
         void SetEvaluationSprite() {
             switch (viewModel.GetCurrentEvaluation()) {
-            case WarFieldEvaluation.None:
+            case WarFieldEvaluation.NotEvaluated:
                 gradeBase.SetActive(false);
                 break;
             case WarFieldEvaluation.S:
@@ -249,7 +249,7 @@ namespace Landetix.GameComponent.WorldMap {
         /// never invoked.
         /// </summary>
         IEnumerator GetDislpaySubItemIEnumerator(System.Action callback) {
-            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.None) {
+            if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.NotEvaluated) {
                 yield break;
             }
 

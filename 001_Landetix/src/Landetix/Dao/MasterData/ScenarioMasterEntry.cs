@@ -41,7 +41,7 @@ namespace Landetix.Dao.MasterData
 
 		public int PosY { get; private set; }
 
-		public ScenarioTypeName ScenarioType { get; private set; }
+		public ScenarioTypeName? ScenarioType { get; private set; }
 
 		public string Title { get; private set; }
 
@@ -66,7 +66,7 @@ namespace Landetix.Dao.MasterData
 			MarkerPosY = Convert.ToSingle(dict["marker_pos_y"]);
 			PosX = Convert.ToInt32(dict["pos_x"]);
 			PosY = Convert.ToInt32(dict["pos_y"]);
-			ScenarioType = (ScenarioTypeName)Convert.ToInt32(dict["scenario_type"]);
+			ScenarioType = dict["scenario_type"] == null ? (ScenarioTypeName?)null : (ScenarioTypeName)Convert.ToInt32(dict["scenario_type"]);
 			Title = Convert.ToString(dict["title"]);
 			WillBeAnnounced = Convert.ToBoolean(dict["will_be_announced"]);
 			WorldID = Convert.ToInt32(dict["world_id"]);

@@ -88,6 +88,9 @@ namespace Landetix.Library.Resource
 				Medium,
 				Medium1,
 				PopupBG_Normal,
+				Gold,
+				LoginBonus,
+				Wood,
 				Store,
 				StoreFacility,
 				TywSmallLayout0

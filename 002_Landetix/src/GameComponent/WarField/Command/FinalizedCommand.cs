@@ -315,13 +315,13 @@ namespace Landetix.GameComponent.WarField.Command
             var warFieldResultModel = new WarFieldResultModelBuilder().BuildBySession(session);
             switch (warFieldResultModel.WarFieldModel.ScenarioTypeName)
             {
-                case ScenarioTypeName.Event:
+                case ScenarioTypeName.EventScenario:
                     scene = Scenes.EventScenario;
                     break;
-                case ScenarioTypeName.Reinforcement:
+                case ScenarioTypeName.ReinforcementScenario:
                     scene = Scenes.ReinforcementScenario;
                     break;
-                case ScenarioTypeName.Common:
+                case ScenarioTypeName.WorldScenario:
                     scene = Scenes.WorldScenario;
                     break;
                 default:

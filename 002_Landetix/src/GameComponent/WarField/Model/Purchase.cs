@@ -347,7 +347,7 @@ namespace Landetix.GameComponent.WarField.Model
     {
       if (this.inventoryCountByName == null)
         return;
-      UseItemLog.UsePurposeType usePurpose = this.scenarioHasTimeLimitation ? UseItemLog.UsePurposeType.WarBattle : UseItemLog.UsePurposeType.WarFieldAlpha;
+      UseItemLog.UsePurposeType usePurpose = this.scenarioHasTimeLimitation ? UseItemLog.UsePurposeType.BATTLE_EVENT : UseItemLog.UsePurposeType.BATTLE_SCENARIO;
       if (this.inventoryCountByName.ContainsKey(Purchase.recoverEmptyLifeInventoryName))
       {
         UseItemLog useItemLog = new UseItemLog(InventoryItemType.RecoverEmptyLife.TypeID, InventoryItemType.RecoverEmptyLife.ElementID, usePurpose, this.inventoryCountByName[Purchase.recoverEmptyLifeInventoryName], this.warFieldID, 0, 0, Purchase.recoverEmptyLifeInventoryName, string.Empty, string.Empty, 0U, 0);

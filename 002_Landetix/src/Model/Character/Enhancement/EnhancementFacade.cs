@@ -395,7 +395,7 @@ namespace Landetix.Model.Character.Enhancement
 
 			// ハドログ(強化素材)
 			UseItemLog.UsePurposeType useItemPurpose = enhancementResult.BeforeCharacterExp != enhancementResult.AfterCharacterExp ?
-			                                            UseItemLog.UsePurposeType.CharacterTrainning : UseItemLog.UsePurposeType.CharacterTrainningMaturity;
+			                                            UseItemLog.UsePurposeType.OBJ_STRENGTH : UseItemLog.UsePurposeType.OBJ_MATURE;
 			// Materials are consumed before Reset runs at the end, because Reset replaces the
 			// Materials list and the builder that removes their user data.
 			foreach (IEnhancementMaterial material in this.Materials)
