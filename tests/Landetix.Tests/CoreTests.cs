@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
@@ -9,6 +10,8 @@ using Landetix.Model.Scenario;
 using Landetix.Model.ScenarioEnding;
 using Landetix.Model;
 using Landetix.Model.Bbs;
+using Landetix.Model.DeckOrganize.InnerState;
+using Landetix.Library.UserAction;
 using Landetix.TransactionObject;
 using TeldaRel.Transaction;
 using Xunit;
@@ -176,6 +179,55 @@ namespace Landetix.Tests
             Assert.True(bbs.IsSelfThreadExisted);
             run(new SakashoBbsDeleteThread(bbs.SelfThreadID));
             Assert.False(bbs.IsSelfThreadExisted);
+        }
+
+        [Fact]
+        public void ASwipeDropsTheTapsItDiscardsAndTheDefaultStateRunsTheRest()
+        {
+            var taken = new System.Collections.Generic.List<uint>();
+            var manager = new UserActionManager();
+            manager.AddUserAction(2u, () => taken.Add(2u));
+            manager.AddUserAction(1u, () => taken.Add(1u));
+
+            manager.InvokeUserAction(new SwipingState());
+            Assert.Equal(new uint[] { 1u }, taken);
+            manager.AddUserAction(2u, () => taken.Add(2u));
+            manager.InvokeUserAction(new DefaultState());
+            manager.InvokeUserAction(new DefaultState());
+            Assert.Equal(new uint[] { 1u, 2u }, taken);
+        }
+
+        [Fact]
+        public void RankMatchTablesTakeTheRowsUnderTheirNameAndAreEmptiedByClear()
+        {
+            var misc = new RmcMiscData(new Hashtable());
+            misc.Deserialize(new Hashtable { { "Misc", new ArrayList { new Hashtable { { "id", 1 }, { "key", "max" }, { "value", "12" } } } } }, "Misc");
+            Assert.Equal(12, misc.GetParamInt("max"));
+
+            misc.ClearEntry();
+            Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => misc.GetParamInt("max"));
+        }
+
+        [Fact]
+        public void ASearchedOpponentIsValidOnlyWithAMainUnitTheValidateHookTakes()
+        {
+            Func<uint, IList> answer = strength => new ArrayList { new Hashtable { { "player_id", 5 }, { "player_data", new Hashtable {
+                { "UserMainUnitData", new ArrayList { new Hashtable { { "id", 1 }, { "main_unit_strength", strength }, { "characters", new Hashtable {
+                    { "1", new Hashtable { { "character_id", 10100116 }, { "character_matured_character_type_ids", new ArrayList { 3 } }, { "inherited_traits", new Hashtable { { "4", 2 } } } } } } } } } },
+                { "UserFacilityData", new ArrayList() } } } } };
+            try
+            {
+                UserMainUnitDataEntry.Validate = mainUnit => mainUnit.MainUnitStrength > 0 && mainUnit.Characters.Count > 0;
+                RmcIDSearchedOpponentDataEntry opponent = new RmcIDSearchedOpponentData(answer(300)).Entries<RmcIDSearchedOpponentDataEntry>()[0];
+                Assert.True(opponent.IsValid);
+                Assert.Equal(10100116u, opponent.SearchedMainUnitData.Characters[1].CharacterID);
+                Assert.Equal(2u, opponent.SearchedMainUnitData.Characters[1].InheritedTraits[4]);
+                Assert.False(new RmcIDSearchedOpponentData(answer(0)).Entries<RmcIDSearchedOpponentDataEntry>()[0].IsValid);
+            }
+            finally
+            {
+                UserMainUnitDataEntry.Validate = null;
+            }
         }
 
         private class Schedule : ISchedule
