@@ -23,6 +23,7 @@ internal sealed class ServerState
     private string saveToken;
     private long firstSavedAt;
     private int friendsLimit;
+    private int birthYear, birthMonth;
     private readonly HashSet<int> receivedAchievements = new HashSet<int>();
     private readonly List<JsonObject> opinions = new List<JsonObject>();
     private readonly List<JsonObject> logs = new List<JsonObject>();
@@ -48,6 +49,7 @@ internal sealed class ServerState
             ["SakashoPlayerCreatePlayer"] = CreatePlayer,
             ["SakashoPlayerGetPlayerStatus"] = r => new JsonObject { ["player_id"] = playerId },
             ["SakashoPassphraseGetPassphrase"] = GetPassphrase,
+            ["SakashoPlayerCreatePlayerByPassphrase"] = CreatePlayerByPassphrase,
             // No other player is on this server to use the code.
             ["SakashoInviteCodeGetInviteCode"] = r => new JsonObject { ["inviteCode"] = InviteCodeOf(playerId), ["used_count"] = 0, ["max_invite_count"] = (int)Sakasho("inviteCodeLimit") },
             ["SakashoInviteCodeUseInviteCode"] = UseInviteCode,
@@ -84,8 +86,19 @@ internal sealed class ServerState
             // The app store is not reached from here: nothing was ever charged, so nothing waits.
             ["SakashoPaymentGetPurchasingStatus"] = r => new JsonObject { ["aborted_transaction_exists"] = false, ["recoverable_products"] = new JsonArray() },
             ["SakashoPaymentRecover"] = r => new JsonObject { ["success"] = new JsonArray(), ["error"] = new JsonArray() },
+            ["SakashoPaymentSetBirthday"] = r =>
+            {
+                birthYear = (int?)r["year"] ?? throw new ServerError(400, 0, "year is required");
+                birthMonth = (int?)r["month"] ?? throw new ServerError(400, 0, "month is required");
+                return new JsonObject();
+            },
             ["SakashoInventoryReceiveVirtualCurrencyFromInventory"] = ReceiveVirtualCurrencyFromInventory,
             ["SakashoInventoryGetInventories"] = GetInventories,
+            ["SakashoInventoryGetInventoryRecords"] = r => new JsonObject
+            {
+                ["inventories"] = new JsonArray((r["ids"] as JsonArray ?? throw new ServerError(400, 0, "ids is required")).Select(i =>
+                    (inventories.FirstOrDefault(e => (int)e["id"] == (int)i) ?? throw new ServerError(404, 304, "no inventory entry " + i)).DeepClone()).ToArray()), // INVENTORY_NOT_FOUND
+            },
             ["SakashoLoginBonusGetLoginBonuses"] = GetLoginBonuses,
             ["SakashoLoginBonusGetLoginBonusStatuses"] = r => new JsonObject
             {
@@ -106,8 +119,18 @@ internal sealed class ServerState
             },
             ["SakashoPlayerDataGetPlayerData"] = GetPlayerData,
             ["SakashoPlayerDataSavePlayerData"] = SavePlayerData,
-            // No other player is on this server, so the player has no friends and no friend requests.
+            // No other player is on this server, so the player has no friends and no friend requests,
+            // and a search finds nobody but the searcher, whom it leaves out.
             ["SakashoFriendGetFriends"] = r => Pages(new JsonObject { ["friends"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoFriendGetSentRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoPlayerDataSearchForPlayer"] = r => Pages(new JsonObject { ["players"] = new JsonArray() }, r, 0),
+            ["SakashoFriendGetFriendsLimit"] = r => new JsonObject { ["friends_limit"] = friendsLimit },
+            ["SakashoFriendSendFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
+            ["SakashoFriendAcceptFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
+            ["SakashoFriendRefuseFriendRequests"] = r => throw OtherPlayer(PlayerIds(r).FirstOrDefault()),
+            ["SakashoFriendDeleteFriend"] = r => throw OtherPlayer((int)r["playerId"]),
+            ["SakashoFriendDeleteFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
             ["SakashoFriendSetFriendsLimit"] = r =>
             {
                 friendsLimit = (int?)r["friendsLimit"] ?? throw new ServerError(400, 0, "friendsLimit is required");
@@ -124,9 +147,10 @@ internal sealed class ServerState
             },
             ["SakashoValidationValidate"] = Validate,
             ["SakashoWebViewGetURL"] = WebPageURL,
+            ["SakashoRankingGetRankings"] = r => new JsonObject { ["rankings"] = Sakasho("rankings").DeepClone() },
             // No API posts a score to this server, so every ranking is empty.
             ["SakashoRankingGetRanksAroundSelf"] = r => new JsonObject { ["ranks"] = new JsonArray() },
-            ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoRankingGetTopRanks"] = r => Pages(new JsonObject { ["ranks"] = new JsonArray() }, r, 0),
             ["SakashoPlayerBlacklistAddToBlacklist"] = AddToBlacklist,
             ["SakashoPlayerBlacklistRemoveFromBlacklist"] = r =>
             {
@@ -143,6 +167,8 @@ internal sealed class ServerState
             ["SakashoPlayerBlacklistIsOnBlacklistOf"] = r => new JsonObject { ["blacklisted"] = false },
             // Facebook and Twitter are sign-in services that this server does not reach, so no
             // login can be verified or linked.
+            ["SakashoFacebookGetLinkageStatus"] = r => new JsonObject { ["facebook_linkage"] = false },
+            ["SakashoTwitterGetLinkageStatus"] = r => new JsonObject { ["twitter_linkage"] = false },
             ["SakashoFacebookLinkWithFacebook"] = VerifyFacebookToken,
             ["SakashoFacebookCreatePlayerFromFacebookToken"] = VerifyFacebookToken,
             ["SakashoTwitterLinkWithTwitter"] = r => throw new ServerError(401, 0, "no Twitter sign-in is reached from this server"),
@@ -164,6 +190,7 @@ internal sealed class ServerState
         "SakashoPlayerCreatePlayer", "SakashoPlayerGetPlayerStatus", "SakashoMasterGetMasters", "SakashoOpinionGetOpinionCategories",
         "SakashoInformationGetInformation", "SakashoInformationGetInformationRecord", "SakashoInformationGetInformationRecords",
         "SakashoFacebookCreatePlayerFromFacebookToken", "SakashoTwitterCreatePlayerFromTwitter", "SakashoWebViewGetURL",
+        "SakashoPlayerCreatePlayerByPassphrase",
     };
 
     /// <summary>
@@ -207,6 +234,18 @@ internal sealed class ServerState
         if (playerId > 0)
             throw new ServerError(400, 0, "this device is already logged in as player " + playerId);
         playerId = ++lastPlayerId;
+        return new JsonObject { ["player_id"] = playerId };
+    }
+
+    /// <summary>
+    /// Moves the player who was given the passphrase to this device, once: the only passphrase this
+    /// server gives is this device's own player's.
+    /// </summary>
+    private JsonObject CreatePlayerByPassphrase(JsonObject request)
+    {
+        if (passphrase == null || passphraseExpiredAt <= Now || (string)request["passphrase"] != passphrase)
+            throw new ServerError(404, 0, "no player has the passphrase " + request["passphrase"]);
+        passphrase = null;
         return new JsonObject { ["player_id"] = playerId };
     }
 
@@ -416,6 +455,10 @@ internal sealed class ServerState
         reply["next_page"] = page * ipp < total ? page + 1 : 0;
         return reply;
     }
+
+    /// <summary>The refusal of a friend call about another player: no other player is on this server.</summary>
+    private ServerError OtherPlayer(int id) =>
+        id == playerId ? new ServerError(400, 0, "a player is not its own friend") : new ServerError(404, 0, "no player " + id);
 
     private static IEnumerable<int> PlayerIds(JsonObject request) =>
         (request["playerIds"] as JsonArray ?? throw new ServerError(400, 0, "playerIds is required")).Select(i => (int)i);

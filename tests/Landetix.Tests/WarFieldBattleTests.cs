@@ -1,8 +1,11 @@
 using System.Collections;
+using System.Linq;
 using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.GameComponent.NPCWarField.Model.Command;
 using UnityEngine;
 using Xunit;
+using WarFieldModel = Landetix.GameComponent.WarField.Model;
+using WarFieldCommand = Landetix.GameComponent.WarField.Model.Command;
 
 namespace Landetix.Tests
 {
@@ -10,7 +13,7 @@ namespace Landetix.Tests
     [Collection("Engine loop")]
     public class WarFieldBattleTests
     {
-        private sealed class FramesCommand : ModelBase, ICommand
+        private sealed class FramesCommand : WarFieldModel.ModelBase, ICommand, WarFieldCommand.ICommand
         {
             public int Frames;
             public bool IsProcessing { get; private set; }
@@ -56,6 +59,29 @@ namespace Landetix.Tests
             Assert.Equal(1, turns);
             Assert.False(quick);
             Assert.False(slow);
+        }
+
+        [Fact]
+        public void TheWarFieldsPhaseCallsBackOnceItsLastCommandEndsAndDropsTheCommands()
+        {
+            PlayerLoop.Reset();
+            var dispatcherObject = new GameObject("CommandDispatcher");
+            var invoker = dispatcherObject.AddComponent<WarFieldCommand.CommandInvoker>();
+            invoker.Initialize();
+            var dispatcher = dispatcherObject.AddComponent<WarFieldCommand.CommandDispatcher>();
+            dispatcher.Initialize(invoker);
+            var commands = new[] { 1, 4 }.Select(Command).ToList();
+            commands.ForEach(command => dispatcher.RegisterCommand(WarFieldCommand.CommandType.BeginRound, subject => command));
+
+            int rounds = 0;
+            dispatcher.Dispatch(WarFieldCommand.CommandType.BeginRound, null, () => rounds++);
+            for (int i = 0; i < 3; i++) PlayerLoop.Step();
+            Assert.Equal(0, rounds);
+            Assert.True(commands[1].IsProcessing);
+
+            for (int i = 0; i < 4; i++) PlayerLoop.Step();
+            Assert.Equal(1, rounds);
+            Assert.All(commands, command => Assert.False(command));
         }
     }
 }

@@ -364,10 +364,10 @@ namespace Landetix.GameComponent.Hud
 
             HudManager.Footer.Hide(() => {
                 switch (switchSceneType) {
-                    case SwitchSceneType.World:
+                    case SwitchSceneType.WorldScenario:
                         SceneSwitcher.SwitchScene(Scenes.WorldScenario);
                         break;
-                    case SwitchSceneType.Event:
+                    case SwitchSceneType.EventScenario:
                         // With no scenario ID the parameter stays null and the scene opens without
                         // a preselected scenario.
                         ScenarioSelectionSceneParameter eventScenarioSceneParameter = null;
@@ -376,7 +376,7 @@ namespace Landetix.GameComponent.Hud
                         }
                         SceneSwitcher.SwitchScene(Scenes.EventScenario, eventScenarioSceneParameter);
                         break;
-                    case SwitchSceneType.Reinforcement:
+                    case SwitchSceneType.ReinforcementScenario:
                         ScenarioSelectionSceneParameter reinforcementScenarioSceneParameter = null;
                         if (scenarioID.HasValue) {
                             reinforcementScenarioSceneParameter = new ScenarioSelectionSceneParameter(SelectedType.Scenario, scenarioID);

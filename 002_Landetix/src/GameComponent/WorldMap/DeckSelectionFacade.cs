@@ -193,7 +193,7 @@ namespace Landetix.GameComponent.WorldMap
       TouchGuardManager.Guard("LimitedScenarioRoot.OnGotoHelperListButtonTapped");
       yield return StartCoroutine (this.InitializeGateKeeperFacade());
 
-      gateKeeperFacade.CheckIfEnterable(onSuccess);
+      gateKeeperFacade.CheckIfEnterable(onSuccess, false);
       // The guard is released right after CheckIfEnterable returns, not when onSuccess runs.
       TouchGuardManager.Unguard("LimitedScenarioRoot.OnGotoHelperListButtonTapped");
     }

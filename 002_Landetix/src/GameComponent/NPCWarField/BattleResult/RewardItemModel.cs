@@ -1,3 +1,4 @@
+using static Landetix.Dao.MasterData.LootMasterEntry;
 using Landetix.Model.Inventory;
 using LootGrade = Landetix.Dao.MasterData.LootMasterEntry.LootGrade;
 

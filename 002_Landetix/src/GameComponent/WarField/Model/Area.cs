@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Landetix.GameComponent.NPCWarField.Model.Graph;
+using AreaTypeInMaster = Landetix.Model.WarField.AreaType;
+using Landetix.GameComponent.WarField.Model.Deck;
 
 namespace Landetix.GameComponent.WarField.Model
 {
@@ -294,11 +296,11 @@ namespace Landetix.GameComponent.WarField.Model
             this.lifeRecoveryRate = 0.0f;
             // Both headquarters types recover 20 percent, but GetLifeRecoveryRate gives it only to
             // units of the matching side.
-            if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide1)
+            if (this.AreaType == (uint)AreaTypeInMaster.UserCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
-            else if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide2)
+            else if (this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
@@ -329,11 +331,11 @@ namespace Landetix.GameComponent.WarField.Model
             this.unitAlignmentIndex = 0;
 
             this.lifeRecoveryRate = 0.0f;
-            if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide1)
+            if (this.AreaType == (uint)AreaTypeInMaster.UserCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
-            else if (this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide2)
+            else if (this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
             {
                 this.lifeRecoveryRate = 0.2f;
             }
@@ -1198,7 +1200,7 @@ namespace Landetix.GameComponent.WarField.Model
                                 {
                                     if (unit.IsAlive())
                                 {
-                                    if (unit.Side == (uint)PlayerSide.Side1)
+                                    if (unit.Side == Side.User)
                                     {
                                         unitsSide1.Add(unit);
                                     }
@@ -1303,11 +1305,11 @@ namespace Landetix.GameComponent.WarField.Model
         public float GetLifeRecoveryRate(IUnit unit)
         {
             // Sides 1 and 2 recover only in their own headquarters; every other case gives 0.
-            if (unit.Side == 1 && this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide1)
+            if (unit.Side == 1 && this.AreaType == (uint)AreaTypeInMaster.UserCastle)
             {
                 return this.lifeRecoveryRate;
             }
-            else if (unit.Side == 2 && this.AreaType == (uint)AreaTypeInMaster.MainQuarterSide2)
+            else if (unit.Side == 2 && this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
             {
                 return this.lifeRecoveryRate;
             }

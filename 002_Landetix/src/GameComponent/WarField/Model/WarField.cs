@@ -24,6 +24,8 @@ using Landetix.Model.Scenario;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
 using Landetix.Model;
+using User = Landetix.GameComponent.WarField.Model.Player.User;
+using NonUserBase = Landetix.GameComponent.WarField.Model.Unit.NonUserBase;
 
 
 namespace Landetix.GameComponent.WarField.Model
@@ -1547,7 +1549,7 @@ namespace Landetix.GameComponent.WarField.Model
         /// Returns the cut scenes for the event type that pass the filter. A null filter accepts
         /// all of them. Scenes that have already played are left out.
         /// </summary>
-        public List<ICutScene> GetCutScenes(WarFieldEventType eventType, Func<WarFieldEventMasterEntry, bool> filter)
+        public List<ICutScene> GetCutScenes(WarFieldEventType eventType, Func<WarFieldEventMasterEntry, bool> filter = null)
         {
             var eventMatchedMasters = warFieldEventMasters;
             if (filter == null)

@@ -14,6 +14,7 @@ using Landetix.GameComponent.WarField.Model.Unit;
 using Landetix.Model.CutScene;
 using Landetix.Model.WarField;
 using Landetix.Model.WarField.Loot;
+using NonUserBase = Landetix.GameComponent.WarField.Model.Unit.NonUserBase;
 
 namespace Landetix.GameComponent.WarField.Command.PlayerCommand {
 	/// <summary>
@@ -45,7 +46,7 @@ namespace Landetix.GameComponent.WarField.Command.PlayerCommand {
 				WarFieldController.UIRootController.UpdateLoot(lootType, userPlayer.GetDroppedLootCount(lootType));
 			}
 
-			Battle.ResultVelueObject battleResult = WarField.CurrentBattle.BattleResult;
+			Model.Battle.Battle.ResultVelueObject battleResult = WarField.CurrentBattle.BattleResult;
 			// BattleResult can be null, and then the helper character sprites are left unchanged.
 			if(battleResult != null){
 				UpdateCharacterSpriteWithHelperCharacter(attackingUnit, battleResult.AttackingUnitHelperCharacterSlot);
