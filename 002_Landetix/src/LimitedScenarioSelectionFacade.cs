@@ -247,6 +247,15 @@ namespace Landetix
         }
 
         /// <summary>
+        /// Unbinds the limited deck from the expired war field, so the next limited field the
+        /// player enters organises it again.
+        /// </summary>
+        private void LimitedUserDeckModelClearSlot(WarFieldModel expiredWarField)
+        {
+            ModelFacade.Get<UserModel>().LimitedWarFieldID = 0;
+        }
+
+        /// <summary>
         /// 掲示間近のローカルシナリオのViewModelを作成する
         /// </summary>
         /// <param name="typeName"></param>

@@ -39,16 +39,52 @@ namespace Landetix.Dao.PlayerData
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}
 	
+		/// <summary> What a war field recorded of the battle, as its Statistic hands it over to be saved. </summary>
 		public class StatisticData
 		{
+			public StatisticData() {}
+
+			public StatisticData(uint recoverEmptyLifeWithUnitsAlive, uint recoverEmptyLifeWithoutUnitsAlive, uint extendRound, uint targetAreaCount,
+				uint occupatedTargetAreaCount, uint deadUnitCount, uint consumedGemAmount, bool isAlreadyCleared, uint? luck, uint? honorBeforeResult,
+				uint? honorAfterResult, uint? winnerSide, uint? evaluation, uint? accomplishedWinConditionType, uint? remainingRound, bool isAutoUsed,
+				bool isSkipBattleUsed, uint maxRarity, Dictionary<string, object> remainingUnitCountMap, Dictionary<string, object> remainingLifeMap,
+				Dictionary<string, List<object>> reinforcementsMap, Dictionary<string, object> skillInvocationCountMap,
+				Dictionary<string, Dictionary<string, object>> areaVisitCountMap, List<Helper> helpers)
+			{
+				RecoverEmptyLifeWithUnitsAlive = recoverEmptyLifeWithUnitsAlive;
+				RecoverEmptyLifeWithoutUnitsAlive = recoverEmptyLifeWithoutUnitsAlive;
+				ExtendRound = extendRound;
+				TargetAreaCount = targetAreaCount;
+				OccupatedTargetAreaCount = occupatedTargetAreaCount;
+				DeadUnitCount = deadUnitCount;
+				ConsumedGemAmount = consumedGemAmount;
+				IsAlreadyCleared = isAlreadyCleared;
+				Luck = luck;
+				HonorBeforeResult = honorBeforeResult;
+				HonorAfterResult = honorAfterResult;
+				WinnerSide = winnerSide;
+				Evaluation = evaluation;
+				AccomplishedWinConditionType = accomplishedWinConditionType;
+				RemainingRound = remainingRound;
+				IsAutoUsed = isAutoUsed;
+				IsSkipBattleUsed = isSkipBattleUsed;
+				MaxRarity = maxRarity;
+				RemainingUnitCountMap = remainingUnitCountMap;
+				RemainingLifeMap = remainingLifeMap;
+				ReinforcementsMap = reinforcementsMap;
+				SkillInvocationCountMap = skillInvocationCountMap;
+				AreaVisitCountMap = areaVisitCountMap;
+				Helpers = helpers;
+			}
+
 			public uint? AccomplishedWinConditionType { get; set; }
 			public Dictionary<string, Dictionary<string, object>> AreaVisitCountMap { get; set; }
 			public uint ConsumedGemAmount { get; set; }
 			public uint DeadUnitCount { get; set; }
-			public uint Evaluation { get; set; }
+			public uint? Evaluation { get; set; }
 			public uint ExtendRound { get; set; }
 			public List<Landetix.Dao.PlayerData.UserWarFieldSessionDataEntry.Helper> Helpers { get; set; }
-			public uint HonorAfterResult { get; set; }
+			public uint? HonorAfterResult { get; set; }
 			public uint? HonorBeforeResult { get; set; }
 			public bool IsAlreadyCleared { get; set; }
 			public bool IsAutoUsed { get; set; }
