@@ -20,9 +20,10 @@ namespace Landetix.Dao.MasterData
 	
 
 
+		/// <summary> The event types of the master's Type column, under the numbers of Landetix.Model.WarField.WarFieldEventType. </summary>
 		public enum WarFieldEventType
 		{
-			GetLoot
+			GetLoot = Landetix.Model.WarField.WarFieldEventType.GetLoot
 		}
 	}
 }

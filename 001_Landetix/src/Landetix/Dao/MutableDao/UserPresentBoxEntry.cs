@@ -10,6 +10,21 @@ namespace Landetix.Dao.MutableDao
 
 		public UserPresentBoxEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> A copy of a received present for the history of received ones. </summary>
+		public UserPresentBoxEntry(uint id, string message, string itemName, uint itemValue, uint itemCount, uint itemType, uint inventoryType, int createdAt, long receivedAt)
+		{
+			ID = id;
+			Message = message;
+			ItemName = itemName;
+			ItemValue = itemValue;
+			ItemCount = itemCount;
+			ItemType = itemType;
+			InventoryType = inventoryType;
+			CreatedAt = createdAt;
+			ReceivedAt = receivedAt;
+			IsReceived = true;
+		}
+
 		public int CreatedAt { get; private set; }
 
 		public uint InventoryType { get; private set; }
@@ -23,6 +38,9 @@ namespace Landetix.Dao.MutableDao
 		public uint ItemValue { get; private set; }
 
 		public string Message { get; private set; }
+
+		/// <summary> When the present was received; 0 while it is not. </summary>
+		public long ReceivedAt { get; private set; }
 
 		public UserPresentBoxEntry Clone()
 		{
@@ -48,6 +66,7 @@ namespace Landetix.Dao.MutableDao
 			ItemType = Convert.ToUInt32(dict["item_type"]);
 			ItemValue = Convert.ToUInt32(dict["item_value"]);
 			Message = Convert.ToString(dict["message"]);
+			ReceivedAt = Convert.ToInt64(dict["received_at"]);
 		}
 	}
 }

@@ -184,6 +184,11 @@ namespace Landetix.Library.Resource
 			public static string AreaBlinkPath(long scenarioID) { return AreaPath(scenarioID) + "_blink"; }
 		}
 
+		public static class ScenarioOpening
+		{
+			public static string BackGroundPath(long contentID) { return "Textures/ScenarioOpening/BackGround/" + Id(contentID); }
+		}
+
 		public static class ScenarioEnding
 		{
 			private const string Root = "Textures/ScenarioEnding/";
