@@ -15,16 +15,19 @@ namespace Landetix.Dao.ImmutableDao
 
 		public bool IsFriend { get; private set; }
 
-		public int SearchedPlayerInfo { get; private set; }
+		public Model.Friend.SearchedPlayerInfomation SearchedPlayerInfo { get; private set; }
 
 		public long UpdatedAt { get; private set; }
 
+		/// <summary> A player the search found: player_id, updated_at and the saved UserData in player_data, as IDSearchedPlayerDao reads them. </summary>
 		public override void Init(IDictionary dict)
 		{
-			ID = Convert.ToUInt32(dict["id"]);
+			ID = Convert.ToUInt32(dict["player_id"]);
 			IsFriend = Convert.ToBoolean(dict["is_friend"]);
-			SearchedPlayerInfo = Convert.ToInt32(dict["searched_player_info"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
+			IDictionary playerData = dict["player_data"] as IDictionary;
+			SearchedPlayerInfo = playerData == null || playerData["UserData"] == null
+				? Model.Friend.SearchedPlayerInfomation.CreateDummy() : Model.Friend.SearchedPlayerInfomation.CreateByDict(playerData["UserData"]);
 		}
 	}
 }

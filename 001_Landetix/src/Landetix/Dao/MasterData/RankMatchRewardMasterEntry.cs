@@ -20,9 +20,9 @@ namespace Landetix.Dao.MasterData
 		/// <summary> The gift IDs given on reaching the grade. </summary>
 		public List<uint> GradeBonus { get; private set; }
 
-		public int LoginBonus { get; private set; }
+		public List<uint> LoginBonus { get; private set; }
 
-		public int Trophy { get; private set; }
+		public uint Trophy { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
@@ -30,8 +30,8 @@ namespace Landetix.Dao.MasterData
 			EventID = Convert.ToInt32(dict["event_id"]);
 			Grade = Convert.ToUInt32(dict["grade"]);
 			GradeBonus = IDs(dict["grade_bonus"]);
-			LoginBonus = Convert.ToInt32(dict["login_bonus"]);
-			Trophy = Convert.ToInt32(dict["trophy"]);
+			LoginBonus = IDs(dict["login_bonus"]);
+			Trophy = Convert.ToUInt32(dict["trophy"]);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MutableDao
 
 		public BbsCommentDataEntry(IDictionary dict) : base(dict) {}
 
-		public int Content { get; private set; }
+		public string Content { get; private set; }
 
 		public int Index { get; private set; }
 
@@ -24,13 +24,13 @@ namespace Landetix.Dao.MutableDao
 
 		public uint WriterCharacterCurrentCharacterTypeID { get; private set; }
 
-		public int WriterCharacterExp { get; private set; }
+		public uint WriterCharacterExp { get; private set; }
 
 		public uint WriterCharacterID { get; private set; }
 
-		public int WriterCharacterLimitBreakLevel { get; private set; }
+		public uint WriterCharacterLimitBreakLevel { get; private set; }
 
-		public int WriterCharacterLuck { get; private set; }
+		public uint WriterCharacterLuck { get; private set; }
 
 		public List<uint> WriterCharacterMaturedCharacterTypeIDs { get; private set; }
 
@@ -42,7 +42,7 @@ namespace Landetix.Dao.MutableDao
 
 		public string WriterName { get; private set; }
 
-		public int WriterRank { get; private set; }
+		public uint WriterRank { get; private set; }
 
 		public long WrittenAt { get; private set; }
 
@@ -54,11 +54,11 @@ namespace Landetix.Dao.MutableDao
 		public void SetUserData(string name, uint rank, uint characterID, uint characterExp, uint characterLuck, uint characterLimitBreakLevel, uint characterTypeID, IList<uint> maturedCharacterTypeIDs, long lastPlayDate)
 		{
 			WriterName = name;
-			WriterRank = (int)rank;
+			WriterRank = rank;
 			WriterCharacterID = characterID;
-			WriterCharacterExp = (int)characterExp;
-			WriterCharacterLuck = (int)characterLuck;
-			WriterCharacterLimitBreakLevel = (int)characterLimitBreakLevel;
+			WriterCharacterExp = characterExp;
+			WriterCharacterLuck = characterLuck;
+			WriterCharacterLimitBreakLevel = characterLimitBreakLevel;
 			WriterCharacterCurrentCharacterTypeID = characterTypeID;
 			WriterCharacterMaturedCharacterTypeIDs = new List<uint>(maturedCharacterTypeIDs);
 			WriterLastPlayDate = (int)lastPlayDate;
@@ -69,20 +69,20 @@ namespace Landetix.Dao.MutableDao
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			Content = Convert.ToInt32(dict["content"]);
+			Content = Convert.ToString(dict["content"]);
 			Index = Convert.ToInt32(dict["index"]);
 			IsSelf = Convert.ToBoolean(dict["is_self"]);
 			ThreadID = Convert.ToUInt32(dict["thread_id"]);
 			WriterCharacterCurrentCharacterTypeID = Convert.ToUInt32(dict["writer_character_current_character_type_id"]);
-			WriterCharacterExp = Convert.ToInt32(dict["writer_character_exp"]);
+			WriterCharacterExp = Convert.ToUInt32(dict["writer_character_exp"]);
 			WriterCharacterID = Convert.ToUInt32(dict["writer_character_id"]);
-			WriterCharacterLimitBreakLevel = Convert.ToInt32(dict["writer_character_limit_break_level"]);
-			WriterCharacterLuck = Convert.ToInt32(dict["writer_character_luck"]);
+			WriterCharacterLimitBreakLevel = Convert.ToUInt32(dict["writer_character_limit_break_level"]);
+			WriterCharacterLuck = Convert.ToUInt32(dict["writer_character_luck"]);
 			WriterID = Convert.ToInt64(dict["writer_id"]);
 			WriterIsFriend = Convert.ToBoolean(dict["writer_is_friend"]);
 			WriterLastPlayDate = Convert.ToInt32(dict["writer_last_play_date"]);
 			WriterName = Convert.ToString(dict["writer_name"]);
-			WriterRank = Convert.ToInt32(dict["writer_rank"]);
+			WriterRank = Convert.ToUInt32(dict["writer_rank"]);
 			WrittenAt = Convert.ToInt64(dict["written_at"]);
 		}
 	}

@@ -16,7 +16,7 @@ namespace Landetix.Dao.MutableDao
 
 		public int ThreadID { get; private set; }
 
-		public uint ThreadOwnerID { get; private set; }
+		public int ThreadOwnerID { get; private set; }
 
 		public int CommentsCount { get; set; }
 
@@ -25,7 +25,7 @@ namespace Landetix.Dao.MutableDao
 			ID = Convert.ToUInt32(dict["id"]);
 			CommentsCount = Convert.ToInt32(dict["comments_count"]);
 			ThreadID = Convert.ToInt32(dict["thread_id"]);
-			ThreadOwnerID = Convert.ToUInt32(dict["thread_owner_id"]);
+			ThreadOwnerID = Convert.ToInt32(dict["thread_owner_id"]);
 		}
 	}
 }

@@ -13,6 +13,14 @@ namespace Landetix.Dao.PlayerData
 
 		public UserHelperDataEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> A friend or another player chosen as a helper, kept under the player's ID. </summary>
+		public UserHelperDataEntry(Landetix.Model.Friend.IFriendCellModel player)
+		{
+			ID = player.ID;
+			PlayerID = player.ID;
+			UpdateBySearchedPlayerModel(player);
+		}
+
 		public uint CharacterCurrentCharacterTypeID { get; private set; }
 
 		public uint CharacterExp { get; private set; }
@@ -38,7 +46,7 @@ namespace Landetix.Dao.PlayerData
 		public uint Rank { get; private set; }
 
 		/// <summary> Takes the helper's player's current name, rank, character and relation. </summary>
-		public void UpdateBySearchedPlayerModel(Landetix.Model.Friend.SearchedPlayerModel player)
+		public void UpdateBySearchedPlayerModel(Landetix.Model.Friend.IFriendCellModel player)
 		{
 			PlayerName = player.Name;
 			Rank = player.Rank;

@@ -13,23 +13,30 @@ namespace Landetix.Dao.PlayerData
 
 		public UserRankMatchDataEntry(IDictionary dict) : base(dict) {}
 
-		public int CompletedTutorialTypes { get; private set; }
+		/// <summary> The rank match tutorials the player has seen. </summary>
+		public List<int> CompletedTutorialTypes { get; private set; } = new List<int>();
 
-		public int DecideGradeHistory { get; private set; }
+		/// <summary> The events whose grade the player has had decided. </summary>
+		public List<int> DecideGradeHistory { get; private set; } = new List<int>();
 
-		public int GotRewardHistory { get; private set; }
+		/// <summary> By event, then by term: whether the term's reward was got (false: getting it failed). </summary>
+		public Dictionary<int, Dictionary<int, bool>> GotRewardHistory { get; private set; } = new Dictionary<int, Dictionary<int, bool>>();
 
-		public int OpponentHistory { get; private set; }
+		/// <summary> The players met as opponents, oldest first. </summary>
+		public List<uint> OpponentHistory { get; private set; } = new List<uint>();
 
-		public Dictionary<uint, UserRankMatchDataEntry.OpponentData> Opponents { get; set; }
+		public Dictionary<uint, UserRankMatchDataEntry.OpponentData> Opponents { get; set; } = new Dictionary<uint, UserRankMatchDataEntry.OpponentData>();
 
-		public int ParticipateEventHistory { get; private set; }
+		/// <summary> The events the player has entered. </summary>
+		public List<int> ParticipateEventHistory { get; private set; } = new List<int>();
+
+		public Dictionary<int, long> DecideGradeAvailableTimes { get; private set; } = new Dictionary<int, long>();
 
 		public void AddCompletedTutorialType(int tutorialType)
 		{
-			if (!CompletedTutorialTypeList.Contains(tutorialType))
+			if (!CompletedTutorialTypes.Contains(tutorialType))
 			{
-				CompletedTutorialTypeList.Add(tutorialType);
+				CompletedTutorialTypes.Add(tutorialType);
 			}
 		}
 
@@ -40,17 +47,17 @@ namespace Landetix.Dao.PlayerData
 
 		public void AddToDecideGradeHistory(int eventID)
 		{
-			if (!DecideGradeEventIDs.Contains(eventID))
+			if (!DecideGradeHistory.Contains(eventID))
 			{
-				DecideGradeEventIDs.Add(eventID);
+				DecideGradeHistory.Add(eventID);
 			}
 		}
 
 		public void AddToParticipatedEventHistory(int eventID)
 		{
-			if (!ParticipatedEventIDs.Contains(eventID))
+			if (!ParticipateEventHistory.Contains(eventID))
 			{
-				ParticipatedEventIDs.Add(eventID);
+				ParticipateEventHistory.Add(eventID);
 			}
 		}
 
@@ -60,41 +67,47 @@ namespace Landetix.Dao.PlayerData
 			return DecideGradeAvailableTimes.TryGetValue(eventID, out time) ? time : 0;
 		}
 
+		/// <summary> 1 when the term's reward was got, 0 when getting it failed, -1 when it was never tried. </summary>
 		public int GetRewardHistory(int eventID, int termID)
 		{
-			// 1 when the term's reward was got, 0 when getting it failed, -1 when it was never tried.
-			int got;
-			return RewardHistories.TryGetValue(RewardHistoryKey(eventID, termID), out got) ? got : -1;
-			}
-
-			private static string RewardHistoryKey(int eventID, int termID)
-			{
-				return eventID + ":" + termID;
+			Dictionary<int, bool> terms;
+			bool got;
+			return GotRewardHistory.TryGetValue(eventID, out terms) && terms.TryGetValue(termID, out got) ? (got ? 1 : 0) : -1;
 		}
 
 		public void SetRewardHistory(int eventID, int termID, bool got)
 		{
-			RewardHistories[RewardHistoryKey(eventID, termID)] = got ? 1 : 0;
+			if (!GotRewardHistory.ContainsKey(eventID))
+			{
+				GotRewardHistory[eventID] = new Dictionary<int, bool>();
+			}
+			GotRewardHistory[eventID][termID] = got;
 		}
-
-		public List<int> CompletedTutorialTypeList { get; private set; } = new List<int>();
-
-		public List<int> DecideGradeEventIDs { get; private set; } = new List<int>();
-
-		public List<int> ParticipatedEventIDs { get; private set; } = new List<int>();
-
-		public Dictionary<int, long> DecideGradeAvailableTimes { get; private set; } = new Dictionary<int, long>();
-
-		public Dictionary<string, int> RewardHistories { get; private set; } = new Dictionary<string, int>();
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			CompletedTutorialTypes = Convert.ToInt32(dict["completed_tutorial_types"]);
-			DecideGradeHistory = Convert.ToInt32(dict["decide_grade_history"]);
-			GotRewardHistory = Convert.ToInt32(dict["got_reward_history"]);
-			OpponentHistory = Convert.ToInt32(dict["opponent_history"]);
-			ParticipateEventHistory = Convert.ToInt32(dict["participate_event_history"]);
+			CompletedTutorialTypes = Ints(dict["completed_tutorial_types"]);
+			DecideGradeHistory = Ints(dict["decide_grade_history"]);
+			ParticipateEventHistory = Ints(dict["participate_event_history"]);
+			OpponentHistory = IDs(dict["opponent_history"]);
+			foreach (DictionaryEntry byEvent in (dict["got_reward_history"] as IDictionary) ?? new Hashtable())
+			{
+				foreach (DictionaryEntry byTerm in (IDictionary)byEvent.Value)
+				{
+					SetRewardHistory(Convert.ToInt32(byEvent.Key), Convert.ToInt32(byTerm.Key), Convert.ToBoolean(byTerm.Value));
+				}
+			}
+		}
+
+		private static List<int> Ints(object list)
+		{
+			List<int> ints = new List<int>();
+			foreach (object value in (list as IList) ?? new object[0])
+			{
+				ints.Add(Convert.ToInt32(value));
+			}
+			return ints;
 		}
 	
 		/// <summary> An opponent as the rank match keeps it: enough to rebuild its main unit and city bonuses. </summary>
