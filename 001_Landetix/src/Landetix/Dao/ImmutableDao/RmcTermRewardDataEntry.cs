@@ -13,7 +13,7 @@ namespace Landetix.Dao.ImmutableDao
 
 		public RmcTermRewardDataEntry(IDictionary dict) : base(dict) {}
 
-		public uint RewardSetID { get; private set; }
+		public int RewardSetID { get; private set; }
 
 		public uint Grade { get; private set; }
 
@@ -24,7 +24,7 @@ namespace Landetix.Dao.ImmutableDao
 			ID = Convert.ToUInt32(dict["id"]);
 			Grade = Convert.ToUInt32(dict["grade"]);
 			TermID = Convert.ToInt32(dict["term_id"]);
-			RewardSetID = Convert.ToUInt32(dict["reward_set_id"]);
+			RewardSetID = Convert.ToInt32(dict["reward_set_id"]);
 		}
 	}
 }

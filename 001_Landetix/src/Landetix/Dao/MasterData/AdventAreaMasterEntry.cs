@@ -15,15 +15,15 @@ namespace Landetix.Dao.MasterData
 
 		public uint AreaID { get; private set; }
 
-		public int BackgroundImageID { get; private set; }
+		public uint BackgroundImageID { get; private set; }
 
 		public uint CampaignID { get; private set; }
 
-		public int CharacterID { get; private set; }
+		public uint CharacterID { get; private set; }
 
 		public long ClosedAt { get; private set; }
 
-		public int CutSceneID { get; private set; }
+		public uint CutSceneID { get; private set; }
 
 		public uint EventGiftID { get; private set; }
 
@@ -49,11 +49,11 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			AreaID = Convert.ToUInt32(dict["area_id"]);
-			BackgroundImageID = Convert.ToInt32(dict["background_image_id"]);
+			BackgroundImageID = Convert.ToUInt32(dict["background_image_id"]);
 			CampaignID = Convert.ToUInt32(dict["campaign_id"]);
-			CharacterID = Convert.ToInt32(dict["character_id"]);
+			CharacterID = Convert.ToUInt32(dict["character_id"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
-			CutSceneID = Convert.ToInt32(dict["cut_scene_id"]);
+			CutSceneID = Convert.ToUInt32(dict["cut_scene_id"]);
 			EventGiftID = Convert.ToUInt32(dict["event_gift_id"]);
 			EventText = Convert.ToString(dict["event_text"]);
 			EventTitle = Convert.ToString(dict["event_title"]);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Landetix.Dao.PlayerData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
@@ -15,9 +16,10 @@ namespace Landetix.Dao.MasterData
 
 		public string Description { get; private set; }
 
-		public int ExtraFeatureList { get; private set; }
+		/// <summary> The extra features a character may match; an entry may be null. </summary>
+		public IList<uint?> ExtraFeatureList { get; private set; }
 
-		public uint MatchTypeID { get; private set; }
+		public int? MatchTypeID { get; private set; }
 
 		public uint Type { get; private set; }
 
@@ -29,8 +31,8 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			Description = Convert.ToString(dict["description"]);
-			ExtraFeatureList = Convert.ToInt32(dict["extra_feature_list"]);
-			MatchTypeID = Convert.ToUInt32(dict["match_type_id"]);
+			ExtraFeatureList = ((dict["extra_feature_list"] as IList) ?? new object[0]).Cast<object>().Select(id => id == null ? (uint?)null : Convert.ToUInt32(id)).ToList();
+			MatchTypeID = dict["match_type_id"] == null ? (int?)null : Convert.ToInt32(dict["match_type_id"]);
 			Type = Convert.ToUInt32(dict["type"]);
 			Value1 = Convert.ToUInt32(dict["value1"]);
 			Value2 = Convert.ToUInt32(dict["value2"]);

@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public ScenarioMasterEntry(IDictionary dict) : base(dict) {}
 
-		public uint BannerSubTextureID { get; private set; }
+		public uint? BannerSubTextureID { get; private set; }
 
 		public string BgmBankName { get; private set; }
 
@@ -47,14 +47,14 @@ namespace Landetix.Dao.MasterData
 
 		public bool WillBeAnnounced { get; private set; }
 
-		public int WorldID { get; private set; }
+		public uint WorldID { get; private set; }
 
 		public string Year { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BannerSubTextureID = Convert.ToUInt32(dict["banner_sub_texture_id"]);
+			BannerSubTextureID = dict["banner_sub_texture_id"] == null ? (uint?)null : Convert.ToUInt32(dict["banner_sub_texture_id"]);
 			BgmBankName = Convert.ToString(dict["bgm_bank_name"]);
 			BgmEventName = Convert.ToString(dict["bgm_event_name"]);
 			CameraPosX = Convert.ToSingle(dict["camera_pos_x"]);
@@ -69,7 +69,7 @@ namespace Landetix.Dao.MasterData
 			ScenarioType = dict["scenario_type"] == null ? (ScenarioTypeName?)null : (ScenarioTypeName)Convert.ToInt32(dict["scenario_type"]);
 			Title = Convert.ToString(dict["title"]);
 			WillBeAnnounced = Convert.ToBoolean(dict["will_be_announced"]);
-			WorldID = Convert.ToInt32(dict["world_id"]);
+			WorldID = Convert.ToUInt32(dict["world_id"]);
 			Year = Convert.ToString(dict["year"]);
 		}
 	}

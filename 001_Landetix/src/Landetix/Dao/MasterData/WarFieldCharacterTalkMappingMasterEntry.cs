@@ -15,7 +15,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint CharacterID { get; private set; }
 
-		public uint? TalkID { get; private set; }
+		public uint TalkID { get; private set; }
 
 		public uint TargetSide { get; private set; }
 
@@ -23,6 +23,7 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
+			TalkID = Convert.ToUInt32(dict["talk_id"]);
 			TargetSide = Convert.ToUInt32(dict["target_side"]);
 		}
 	}

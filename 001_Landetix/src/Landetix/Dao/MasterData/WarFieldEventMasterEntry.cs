@@ -19,7 +19,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint LootID { get; private set; }
 
-		public int MoveType { get; private set; }
+		public uint MoveType { get; private set; }
 
 		public uint OriginEnemyUnitID { get; private set; }
 
@@ -31,17 +31,17 @@ namespace Landetix.Dao.MasterData
 
 		public float RecoverRatio { get; private set; }
 
-		public int SpecialType { get; private set; }
+		public uint? SpecialType { get; private set; }
 
 		public uint TargetAreaID { get; private set; }
 
 		public uint TargetTriggerGroup { get; private set; }
 
-		public int TriggerGroup { get; private set; }
+		public uint TriggerGroup { get; private set; }
 
 		public uint TriggerInvalidationGroup { get; private set; }
 
-		public int TriggerSide { get; private set; }
+		public uint TriggerSide { get; private set; }
 
 		public int TriggerType { get; private set; }
 
@@ -64,17 +64,17 @@ namespace Landetix.Dao.MasterData
 			CutSceneID = Convert.ToUInt32(dict["cut_scene_id"]);
 			ExtendRound = Convert.ToUInt32(dict["extend_round"]);
 			LootID = Convert.ToUInt32(dict["loot_id"]);
-			MoveType = Convert.ToInt32(dict["move_type"]);
+			MoveType = Convert.ToUInt32(dict["move_type"]);
 			OriginEnemyUnitID = Convert.ToUInt32(dict["origin_enemy_unit_id"]);
 			PreLotGroup = dict["pre_lot_group"] == null ? (uint?)null : Convert.ToUInt32(dict["pre_lot_group"]);
 			PreLotRate = dict["pre_lot_rate"] == null ? (uint?)null : Convert.ToUInt32(dict["pre_lot_rate"]);
 			RecoverRatio = Convert.ToSingle(dict["recover_ratio"]);
-			SpecialType = Convert.ToInt32(dict["special_type"]);
+			SpecialType = dict["special_type"] == null ? (uint?)null : Convert.ToUInt32(dict["special_type"]);
 			TargetAreaID = Convert.ToUInt32(dict["target_area_id"]);
 			TargetTriggerGroup = Convert.ToUInt32(dict["target_trigger_group"]);
-			TriggerGroup = Convert.ToInt32(dict["trigger_group"]);
+			TriggerGroup = Convert.ToUInt32(dict["trigger_group"]);
 			TriggerInvalidationGroup = Convert.ToUInt32(dict["trigger_invalidation_group"]);
-			TriggerSide = Convert.ToInt32(dict["trigger_side"]);
+			TriggerSide = Convert.ToUInt32(dict["trigger_side"]);
 			TriggerType = Convert.ToInt32(dict["trigger_type"]);
 			TriggerWeight = Convert.ToInt32(dict["trigger_weight"]);
 			Turn = Convert.ToUInt32(dict["turn"]);

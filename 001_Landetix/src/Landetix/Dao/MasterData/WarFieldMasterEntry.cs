@@ -13,7 +13,8 @@ namespace Landetix.Dao.MasterData
 
 		public WarFieldMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int ActionCountPerTurn { get; private set; }
+		/// <summary> By side, the units that side moves in a turn; a side missing here takes no part. </summary>
+		public Dictionary<uint, uint> ActionCountPerTurn { get; private set; }
 
 		public uint ClearReward { get; private set; }
 
@@ -29,7 +30,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint? FirstTimeClearReward { get; private set; }
 
-		public int FirstTimeSClearReward { get; private set; }
+		public uint? FirstTimeSClearReward { get; private set; }
 
 		public uint HonorPoint1 { get; private set; }
 
@@ -41,13 +42,14 @@ namespace Landetix.Dao.MasterData
 
 		public List<uint> LootCandidates { get; private set; }
 
-		public int LuckBonusNum { get; private set; }
+		public uint? LuckBonusNum { get; private set; }
 
 		public uint LuckBonusReward { get; private set; }
 
-		public uint ObjectiveAreaID { get; private set; }
+		/// <summary> By side, the area that side aims at. </summary>
+		public Dictionary<uint, uint> ObjectiveAreaID { get; private set; }
 
-		public int RewardExp { get; private set; }
+		public uint? RewardExp { get; private set; }
 
 		public uint RewardMaterial { get; private set; }
 
@@ -63,20 +65,20 @@ namespace Landetix.Dao.MasterData
 
 		public string Title { get; private set; }
 
-		public int UserUnitMax { get; private set; }
+		public uint UserUnitMax { get; private set; }
 
-		public int WarFieldTicketNum { get; private set; }
+		public uint? WarFieldTicketNum { get; private set; }
 
 		public byte Weather { get; private set; }
 
-		public int WinCondition { get; private set; }
+		public uint WinCondition { get; private set; }
 
 		public string WinConditionText { get; private set; }
 
 		public uint GetObjectiveAreaIDBySide(uint side)
 		{
-			// Side 1 attacks the objective area; the other side defends its own main quarter.
-			return side == 1 ? ObjectiveAreaID : DefenseAreaID;
+			uint areaID;
+			return ObjectiveAreaID.TryGetValue(side, out areaID) ? areaID : 0;
 		}
 
 		public WarFieldMasterEntry.Unit GetUnit(byte unitID)
@@ -84,8 +86,6 @@ namespace Landetix.Dao.MasterData
 			Unit unit;
 			return Units != null && Units.TryGetValue(unitID, out unit) ? unit : null;
 		}
-
-		public uint DefenseAreaID { get; private set; }
 
 		public Dictionary<byte, Unit> Units { get; private set; }
 
@@ -97,11 +97,10 @@ namespace Landetix.Dao.MasterData
 			{
 				foreach (IDictionary unit in (IList)dict["units"])
 				{
-					Units[Convert.ToByte(unit["unit_id"])] = new Unit { AreaID = Convert.ToInt32(unit["area_id"]) };
+					Units[Convert.ToByte(unit["unit_id"])] = new Unit { AreaID = Convert.ToUInt32(unit["area_id"]) };
 				}
 			}
-			DefenseAreaID = Convert.ToUInt32(dict["defense_area_id"]);
-			ActionCountPerTurn = Convert.ToInt32(dict["action_count_per_turn"]);
+			ActionCountPerTurn = BySide(dict["action_count_per_turn"]);
 			ClearReward = Convert.ToUInt32(dict["clear_reward"]);
 			Condition = dict["condition"] == null ? (uint?)null : Convert.ToUInt32(dict["condition"]);
 			Difficulty = Convert.ToUInt32(dict["difficulty"]);
@@ -109,16 +108,16 @@ namespace Landetix.Dao.MasterData
 			EvaluationReward = Convert.ToUInt32(dict["evaluation_reward"]);
 			EventPreLotCount = Convert.ToInt32(dict["event_pre_lot_count"]);
 			FirstTimeClearReward = dict["first_time_clear_reward"] == null ? (uint?)null : Convert.ToUInt32(dict["first_time_clear_reward"]);
-			FirstTimeSClearReward = Convert.ToInt32(dict["first_time_s_clear_reward"]);
+			FirstTimeSClearReward = dict["first_time_s_clear_reward"] == null ? (uint?)null : Convert.ToUInt32(dict["first_time_s_clear_reward"]);
 			HonorPoint1 = Convert.ToUInt32(dict["honor_point1"]);
 			HonorPoint2 = Convert.ToUInt32(dict["honor_point2"]);
 			LimitTurn = Convert.ToUInt32(dict["limit_turn"]);
 			LockWarFieldID = Convert.ToUInt32(dict["lock_war_field_id"]);
 			LootCandidates = IDs(dict["loot_candidates"]);
-			LuckBonusNum = Convert.ToInt32(dict["luck_bonus_num"]);
+			LuckBonusNum = dict["luck_bonus_num"] == null ? (uint?)null : Convert.ToUInt32(dict["luck_bonus_num"]);
 			LuckBonusReward = Convert.ToUInt32(dict["luck_bonus_reward"]);
-			ObjectiveAreaID = Convert.ToUInt32(dict["objective_area_id"]);
-			RewardExp = Convert.ToInt32(dict["reward_exp"]);
+			ObjectiveAreaID = BySide(dict["objective_area_id"]);
+			RewardExp = dict["reward_exp"] == null ? (uint?)null : Convert.ToUInt32(dict["reward_exp"]);
 			RewardMaterial = Convert.ToUInt32(dict["reward_material"]);
 			RewardMoney = Convert.ToUInt32(dict["reward_money"]);
 			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
@@ -126,16 +125,26 @@ namespace Landetix.Dao.MasterData
 			SpecialEffect = dict["special_effect"] == null ? (uint?)null : Convert.ToUInt32(dict["special_effect"]);
 			TerrainID = Convert.ToUInt32(dict["terrain_id"]);
 			Title = Convert.ToString(dict["title"]);
-			UserUnitMax = Convert.ToInt32(dict["user_unit_max"]);
-			WarFieldTicketNum = Convert.ToInt32(dict["war_field_ticket_num"]);
+			UserUnitMax = Convert.ToUInt32(dict["user_unit_max"]);
+			WarFieldTicketNum = dict["war_field_ticket_num"] == null ? (uint?)null : Convert.ToUInt32(dict["war_field_ticket_num"]);
 			Weather = Convert.ToByte(dict["weather"]);
-			WinCondition = Convert.ToInt32(dict["win_condition"]);
+			WinCondition = Convert.ToUInt32(dict["win_condition"]);
 			WinConditionText = Convert.ToString(dict["win_condition_text"]);
 		}
 	
+		private static Dictionary<uint, uint> BySide(object column)
+		{
+			Dictionary<uint, uint> bySide = new Dictionary<uint, uint>();
+			foreach (DictionaryEntry side in (column as IDictionary) ?? new Hashtable())
+			{
+				bySide[Convert.ToUInt32(side.Key)] = Convert.ToUInt32(side.Value);
+			}
+			return bySide;
+		}
+
 		public class Unit
 		{
-			public int AreaID { get; set; }
+			public uint AreaID { get; set; }
 		}
 	}
 }

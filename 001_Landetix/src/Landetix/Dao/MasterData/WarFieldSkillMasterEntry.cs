@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public WarFieldSkillMasterEntry(IDictionary dict) : base(dict) {}
 
-		public int ActionCount { get; private set; }
+		public uint ActionCount { get; private set; }
 
 		public string Description { get; private set; }
 
@@ -36,7 +36,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			ActionCount = Convert.ToInt32(dict["action_count"]);
+			ActionCount = Convert.ToUInt32(dict["action_count"]);
 			Description = Convert.ToString(dict["description"]);
 			DurationRound = Convert.ToUInt32(dict["duration_round"]);
 			ImageID = Convert.ToUInt32(dict["image_id"]);

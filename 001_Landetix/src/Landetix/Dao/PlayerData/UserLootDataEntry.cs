@@ -14,7 +14,7 @@ namespace Landetix.Dao.PlayerData
 		public UserLootDataEntry(IDictionary dict) : base(dict) {}
 
 		/// <summary> An enemy's drop: lootIDType tells whether lootID is a loot master ID or a captured character's ID. </summary>
-		public UserLootDataEntry(uint warFieldEnemyUnitID, uint slotID, uint enemyID, uint lootIDType, uint lootID, bool isBonus)
+		public UserLootDataEntry(uint warFieldEnemyUnitID, byte slotID, uint enemyID, uint lootIDType, uint lootID, bool isBonus)
 		{
 			WarFieldEnemyUnitID = warFieldEnemyUnitID; SlotID = slotID; EnemyID = enemyID; Type = (LootIDType)lootIDType; LootID = lootID; IsBonus = isBonus;
 			DropType = LootDropType.Normal;
@@ -39,7 +39,7 @@ namespace Landetix.Dao.PlayerData
 			LootID = loot.LootID; SlotID = loot.SlotID; Type = loot.Type; WarFieldEnemyUnitID = loot.WarFieldEnemyUnitID; WarFieldEventID = loot.WarFieldEventID;
 		}
 
-		public int DropOrder { get; set; }
+		public uint DropOrder { get; set; }
 
 		public UserLootDataEntry.LootDropType DropType { get; private set; }
 
@@ -51,7 +51,7 @@ namespace Landetix.Dao.PlayerData
 
 		public uint LootID { get; private set; }
 
-		public uint SlotID { get; private set; }
+		public byte SlotID { get; private set; }
 
 		public LootIDType Type { get; private set; }
 
@@ -62,12 +62,12 @@ namespace Landetix.Dao.PlayerData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			DropOrder = Convert.ToInt32(dict["drop_order"]);
+			DropOrder = Convert.ToUInt32(dict["drop_order"]);
 			Dropped = Convert.ToBoolean(dict["dropped"]);
 			EnemyID = Convert.ToUInt32(dict["enemy_id"]);
 			IsBonus = Convert.ToBoolean(dict["is_bonus"]);
 			LootID = Convert.ToUInt32(dict["loot_id"]);
-			SlotID = Convert.ToUInt32(dict["slot_id"]);
+			SlotID = Convert.ToByte(dict["slot_id"]);
 			Type = (LootIDType)Convert.ToInt32(dict["type"]);
 			DropType = (LootDropType)Convert.ToInt32(dict["drop_type"]);
 			WarFieldEnemyUnitID = Convert.ToUInt32(dict["war_field_enemy_unit_id"]);

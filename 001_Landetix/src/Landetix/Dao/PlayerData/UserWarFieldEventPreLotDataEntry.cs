@@ -13,6 +13,13 @@ namespace Landetix.Dao.PlayerData
 
 		public UserWarFieldEventPreLotDataEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> An event drawn before the battle, kept under the event's ID. </summary>
+		public UserWarFieldEventPreLotDataEntry(uint eventID)
+		{
+			ID = eventID;
+			EventID = eventID;
+		}
+
 		public uint EventID { get; private set; }
 
 		public override void Init(IDictionary dict)

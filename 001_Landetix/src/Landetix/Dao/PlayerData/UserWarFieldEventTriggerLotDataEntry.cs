@@ -14,7 +14,7 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldEventTriggerLotDataEntry(IDictionary dict) : base(dict) {}
 
 		/// <summary> The event drawn for a trigger group and side, kept under the event's ID. </summary>
-		public UserWarFieldEventTriggerLotDataEntry(int triggerGroup, int triggerSide, uint eventID)
+		public UserWarFieldEventTriggerLotDataEntry(uint triggerGroup, uint triggerSide, uint eventID)
 		{
 			ID = eventID;
 			TriggerGroup = triggerGroup;
@@ -24,16 +24,16 @@ namespace Landetix.Dao.PlayerData
 
 		public uint EventID { get; private set; }
 
-		public int TriggerGroup { get; private set; }
+		public uint TriggerGroup { get; private set; }
 
-		public int TriggerSide { get; private set; }
+		public uint TriggerSide { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToUInt32(dict["event_id"]);
-			TriggerGroup = Convert.ToInt32(dict["trigger_group"]);
-			TriggerSide = Convert.ToInt32(dict["trigger_side"]);
+			TriggerGroup = Convert.ToUInt32(dict["trigger_group"]);
+			TriggerSide = Convert.ToUInt32(dict["trigger_side"]);
 		}
 	}
 }
