@@ -489,7 +489,7 @@ namespace Landetix.Model.Gacha
                 return 0;
             }
 
-            return GetSakashoProductLabel(entry.Class, ProductLabel.GoldGachaTutorial);
+            return GetSakashoProductLabel(entry.Class, ProductLabel.GoldFirst);
         }
 
         public List<GachaProductFluctuationsMasterEntry> GetProduct(uint gachaClass, int groupKey)
@@ -1151,7 +1151,7 @@ namespace Landetix.Model.Gacha
         /// </summary>
         public uint GetCanPurchaseGachaTimes(CurrencyType currencyType)
         {
-            ProductLabel productLabel = currencyType == CurrencyType.Gem ? ProductLabel.GemGacha : ProductLabel.GoldGacha;
+            ProductLabel productLabel = currencyType == CurrencyType.Gem ? ProductLabel.GemOneNormal : ProductLabel.GoldNormal;
 
             GachaPortalBannerMasterEntry entry = gachaPortalBannerMaster.GetFirstMatchedEntry<GachaPortalBannerMasterEntry>(
                  delegate(GachaPortalBannerMasterEntry obj) { return (obj.IsValidPeriod && obj.CurrencyType == currencyType); });
@@ -1301,17 +1301,17 @@ namespace Landetix.Model.Gacha
         {
             switch (productLabel)
             {
-                case ProductLabel.BoxGacha1_301:
-                case ProductLabel.BoxGacha1_302:
-                case ProductLabel.BoxGacha1_303:
-                case ProductLabel.BoxGacha1_304:
-                case ProductLabel.BoxGacha1_305:
-                case ProductLabel.BoxGacha1_306:
-                case ProductLabel.BoxGacha1_307:
-                case ProductLabel.BoxGacha1_308:
-                case ProductLabel.BoxGacha1_309:
-                case ProductLabel.BoxGacha1_310:
-                case ProductLabel.TicketGacha7:
+                case ProductLabel.GemTenFirst:
+                case ProductLabel.GemTenSecond:
+                case ProductLabel.GemTenThird:
+                case ProductLabel.GemTenFourth:
+                case ProductLabel.GemTenFifth:
+                case ProductLabel.GemTenSixth:
+                case ProductLabel.GemTenSeventh:
+                case ProductLabel.GemTenEighth:
+                case ProductLabel.GemTenNinth:
+                case ProductLabel.GemTenTenth:
+                case ProductLabel.Ticket7Normal:
                     return false;
                 default:
                     return true;
@@ -1332,26 +1332,26 @@ namespace Landetix.Model.Gacha
         {
             switch (productLabel)
             {
-                case ProductLabel.BoxGacha1_301:
-                case ProductLabel.BoxGacha1_302:
-                case ProductLabel.BoxGacha1_303:
-                case ProductLabel.BoxGacha1_304:
-                case ProductLabel.BoxGacha1_305:
-                case ProductLabel.BoxGacha1_306:
-                case ProductLabel.BoxGacha1_307:
-                case ProductLabel.BoxGacha1_308:
-                case ProductLabel.BoxGacha1_309:
-                case ProductLabel.BoxGacha1_310:
-                case ProductLabel.GemMultiGacha2:
-                case ProductLabel.GemMultiGacha3:
-                case ProductLabel.GemMultiGacha4:
-                case ProductLabel.GemMultiGacha5:
-                case ProductLabel.GemMultiGacha6:
-                case ProductLabel.GemMultiGacha7:
-                case ProductLabel.GemMultiGacha8:
-                case ProductLabel.GemMultiGacha9:
-                case ProductLabel.GemMultiGacha10:
-                case ProductLabel.GemGachaDiscount:
+                case ProductLabel.GemTenFirst:
+                case ProductLabel.GemTenSecond:
+                case ProductLabel.GemTenThird:
+                case ProductLabel.GemTenFourth:
+                case ProductLabel.GemTenFifth:
+                case ProductLabel.GemTenSixth:
+                case ProductLabel.GemTenSeventh:
+                case ProductLabel.GemTenEighth:
+                case ProductLabel.GemTenNinth:
+                case ProductLabel.GemTenTenth:
+                case ProductLabel.GemOneSecond:
+                case ProductLabel.GemOneThird:
+                case ProductLabel.GemOneFourth:
+                case ProductLabel.GemOneFifth:
+                case ProductLabel.GemOneSixth:
+                case ProductLabel.GemOneSeventh:
+                case ProductLabel.GemOneEighth:
+                case ProductLabel.GemOneNinth:
+                case ProductLabel.GemOneTenth:
+                case ProductLabel.GemOneFirst:
                     return true;
                 default:
                     return false;

@@ -25,7 +25,7 @@ namespace Landetix.Dao.MasterData
 
 		public long OpenedAt { get; private set; }
 
-		public Landetix.Model.Shop.ShopProductType ShopProductType { get; private set; }
+		public int ShopProductType { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
@@ -36,7 +36,7 @@ namespace Landetix.Dao.MasterData
 			IsEnable = Convert.ToBoolean(dict["is_enable"]);
 			Name = Convert.ToString(dict["name"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
-			ShopProductType = (Landetix.Model.Shop.ShopProductType)Convert.ToInt64(dict["shop_product_type"]);
+			ShopProductType = Convert.ToInt32(dict["shop_product_type"]);
 		}
 	}
 }

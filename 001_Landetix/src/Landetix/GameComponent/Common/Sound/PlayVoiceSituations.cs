@@ -24,5 +24,17 @@ namespace Landetix.GameComponent.Common.Sound
         AssetDownloadCharacterAppear,
         WarFieldRecoverEmptyLife,
         DeckOrganizeSetCharacter,
+        // The battle's voice cues, by the names it plays them under.
+        s_skill_a,
+        s_skill_b,
+        s_normal_attack_a,
+        s_normal_attack_b,
+        s_normal_attack_c,
+        s_tap,
+        s_damage_boss,
+        s_normal_damage_a,
+        s_normal_damage_b,
+        s_normal_damage_c,
+        s_hp_zero,
     }
 }
