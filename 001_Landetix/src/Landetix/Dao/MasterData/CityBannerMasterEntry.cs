@@ -32,6 +32,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Popup = (Landetix.Dao.MasterData.CityBannerPopup)Convert.ToInt64(dict["popup"]);
+			Scene = (Landetix.Dao.MasterData.CityBannerScene)Convert.ToInt64(dict["scene"]);
 			GachaID = Convert.ToUInt32(dict["gacha_id"]);
 			ImageName = Convert.ToString(dict["image_name"]);
 			SortID = Convert.ToUInt32(dict["sort_id"]);

@@ -48,6 +48,9 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			CurrencyType = (Landetix.Dao.MasterData.CurrencyType)Convert.ToInt64(dict["currency_type"]);
+			Identification = (Landetix.Dao.MasterData.Identification)Convert.ToInt64(dict["identification"]);
+			ProductType = (Landetix.Dao.MasterData.ProductType)Convert.ToInt64(dict["product_type"]);
 			Class = Convert.ToUInt32(dict["class"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
 			FeaturedContentIDs = Convert.ToString(dict["featured_content_i_ds"]);

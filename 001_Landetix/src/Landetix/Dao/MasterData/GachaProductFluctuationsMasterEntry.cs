@@ -44,6 +44,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			GachaType = (Landetix.Dao.MasterData.GachaType)Convert.ToInt64(dict["gacha_type"]);
+			ProductLabel = (Landetix.Dao.MasterData.ProductLabel)Convert.ToInt64(dict["product_label"]);
 			MaxPurchaseTimes = Convert.ToInt32(dict["max_purchase_times"]);
 			MinPurchaseTimes = Convert.ToInt32(dict["min_purchase_times"]);
 			ButtonMessage = Convert.ToString(dict["button_message"]);

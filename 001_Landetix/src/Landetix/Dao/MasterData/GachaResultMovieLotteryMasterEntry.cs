@@ -24,6 +24,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			CurrencyType = (Landetix.Dao.MasterData.CurrencyType)Convert.ToInt64(dict["currency_type"]);
+			MovieStyle = dict["movie_style"] == null ? (uint?)null : Convert.ToUInt32(dict["movie_style"]);
 			Rarity = Convert.ToUInt32(dict["rarity"]);
 			Rate = Convert.ToUInt32(dict["rate"]);
 		}

@@ -36,6 +36,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			GachaTicketType = (GachaTicketMasterEntry.Type)Convert.ToInt64(dict["gacha_ticket_type"]);
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			Description = Convert.ToString(dict["description"]);
 			GroupID = Convert.ToUInt32(dict["group_id"]);

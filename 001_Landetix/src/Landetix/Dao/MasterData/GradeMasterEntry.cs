@@ -20,6 +20,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Category = (Landetix.Dao.MasterData.GradeCategory)Convert.ToInt64(dict["category"]);
 			Name = Convert.ToString(dict["name"]);
 		}
 	}

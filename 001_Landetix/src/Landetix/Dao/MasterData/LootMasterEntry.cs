@@ -23,6 +23,8 @@ namespace Landetix.Dao.MasterData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			GiftID = Convert.ToUInt32(dict["gift_id"]);
+			Grade = (LootMasterEntry.LootGrade)Convert.ToInt32(dict["grade"]);
+			Type = (LootMasterEntry.LootType)Convert.ToInt32(dict["type"]);
 		}
 	
 		public enum LootGrade

@@ -54,6 +54,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			FirstTimeClearReward = dict["first_time_clear_reward"] == null ? (uint?)null : Convert.ToUInt32(dict["first_time_clear_reward"]);
+			LabelType = dict["label_type"] == null ? (uint?)null : Convert.ToUInt32(dict["label_type"]);
 			BannerSubTextureID = dict["banner_sub_texture_id"] == null ? (uint?)null : Convert.ToUInt32(dict["banner_sub_texture_id"]);
 			BgmBankName = Convert.ToString(dict["bgm_bank_name"]);
 			BgmEventName = Convert.ToString(dict["bgm_event_name"]);

@@ -26,6 +26,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			StartAt = dict["start_at"] == null ? (uint?)null : Convert.ToUInt32(dict["start_at"]);
+			EndAt = dict["end_at"] == null ? (uint?)null : Convert.ToUInt32(dict["end_at"]);
 			BankName = Convert.ToString(dict["bank_name"]);
 			SoundEventName = Convert.ToString(dict["sound_event_name"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);

@@ -60,6 +60,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			Rate = dict["rate"] == null ? (uint?)null : Convert.ToUInt32(dict["rate"]);
+			WarFieldAreaIDs = IDs(dict["war_field_area_i_ds"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 			CutSceneID = Convert.ToUInt32(dict["cut_scene_id"]);
 			ExtendRound = Convert.ToUInt32(dict["extend_round"]);

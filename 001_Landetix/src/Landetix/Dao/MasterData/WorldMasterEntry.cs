@@ -30,6 +30,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			FirstTimeClearReward = dict["first_time_clear_reward"] == null ? (uint?)null : Convert.ToUInt32(dict["first_time_clear_reward"]);
 			BGMBankName = Convert.ToString(dict["bgm_bank_name"]);
 			BGMEventName = Convert.ToString(dict["bgm_event_name"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);

@@ -90,6 +90,10 @@ namespace Landetix.Dao.PlayerData
 					AddMaturedCharacterType(Convert.ToUInt32(characterTypeID));
 				}
 			}
+			foreach (DictionaryEntry trait in (dict["inherited_traits"] as IDictionary) ?? new Hashtable())
+			{
+				InheritedTraits[Convert.ToUInt32(trait.Key)] = trait.Value == null ? (uint?)null : Convert.ToUInt32(trait.Value);
+			}
 		}
 	}
 }

@@ -161,6 +161,12 @@ namespace Landetix.Dao.PlayerData
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
 			CharacterLimitBreakLevel = Convert.ToUInt32(dict["character_limit_break_level"]);
 			CharacterLuck = Convert.ToUInt32(dict["character_luck"]);
+			CharacterMaturedCharacterTypeIDs = IDs(dict["character_matured_character_type_ids"]);
+			InheritedTraits = new Dictionary<uint, uint>();
+			foreach (DictionaryEntry trait in (dict["inherited_traits"] as IDictionary) ?? new Hashtable())
+			{
+				InheritedTraits[Convert.ToUInt32(trait.Key)] = Convert.ToUInt32(trait.Value);
+			}
 			CharacterNum = Convert.ToInt32(dict["character_num"]);
 			CharacterRarity = Convert.ToUInt32(dict["character_rarity"]);
 			CurrentDeckID = Convert.ToByte(dict["current_deck_id"]);

@@ -91,6 +91,7 @@ namespace Landetix.Dao.PlayerData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			SkipShowingFacebookConnectionDialogUpdatedAt = dict["skip_showing_facebook_connection_dialog_updated_at"] == null ? (long?)null : Convert.ToInt64(dict["skip_showing_facebook_connection_dialog_updated_at"]);
 			LastChangedNicknameAt = Convert.ToInt64(dict["last_changed_nickname_at"]);
 			ChangedNicknameCount = Convert.ToInt32(dict["changed_nickname_count"]);
 			LastOpenedBbsTime = Convert.ToInt64(dict["last_opened_bbs_time"]);
