@@ -202,7 +202,7 @@ namespace Landetix
         /// </summary>
         public IEnumerator LimitedUserDeckModelClear()
         {
-            var newScenarioListModel = new ScenarioListModelBuilder(new ScenarioModelBuilder()).BuildByScenarioTypeName(ScenarioTypeName.LimitedField).ScenarioModels;
+            var newScenarioListModel = new ScenarioListModelBuilder(new ScenarioModelBuilder()).BuildByScenarioTypeName(ScenarioTypeName.ReinforcementScenario).ScenarioModels;
             var userModel = ModelFacade.Get<UserModel>();
 
             if (userModel.LimitedWarFieldID == 0 || newScenarioListModel.IsNullOrEmpty())
@@ -244,6 +244,15 @@ namespace Landetix
             }
             yield break;
 
+        }
+
+        /// <summary>
+        /// Unbinds the limited deck from the expired war field, so the next limited field the
+        /// player enters organises it again.
+        /// </summary>
+        private void LimitedUserDeckModelClearSlot(WarFieldModel expiredWarField)
+        {
+            ModelFacade.Get<UserModel>().LimitedWarFieldID = 0;
         }
 
         /// <summary>

@@ -587,7 +587,7 @@ namespace Landetix.SceneRoot
             // Only the first schedule entry found is consulted. A moratorium type redirects to its
             // own scene; any other type, or no entry at all, continues to battlefield selection.
             ScenarioScheduleMaster schedule = (ScenarioScheduleMaster)HeapManager.Get(typeof(ScenarioScheduleMaster).ToString());
-            List<ScenarioScheduleMasterEntry> masters = schedule.FindByScenarioIDAndScheduleTarget(scenarioViewModel.ID, ScheduleTarget.EVENT_SCENARIO);
+            List<ScenarioScheduleMasterEntry> masters = schedule.FindByScenarioIDAndScheduleTarget(scenarioViewModel.ID, ScheduleTarget.Normal);
 
             bool checkRouteSwitch = true;
 
@@ -596,17 +596,17 @@ namespace Landetix.SceneRoot
                 ScenarioScheduleMasterEntry scheduleEntry = masters[0];
                 switch (scheduleEntry.Type)
                 {
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_NPC:
+                    case TimeLimitationType.NPCEvent:
                         SceneSwitcher.SwitchScene(Scenes.NpcWarField);
                         checkRouteSwitch = false;
                         break;
 
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_PVP:
+                    case TimeLimitationType.PvpEvent:
                         SceneSwitcher.SwitchScene(Scenes.Pvp);
                         checkRouteSwitch = false;
                         break;
 
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_FPT:
+                    case TimeLimitationType.RankMatchEvent:
                         SceneSwitcher.SwitchScene(Scenes.RankMatch);
                         checkRouteSwitch = false;
                         break;

@@ -13,7 +13,7 @@ namespace Landetix.Dao.MasterData
 
 		public ScenarioMasterEntry(IDictionary dict) : base(dict) {}
 
-		public uint BannerSubTextureID { get; private set; }
+		public uint? BannerSubTextureID { get; private set; }
 
 		public string BgmBankName { get; private set; }
 
@@ -41,20 +41,22 @@ namespace Landetix.Dao.MasterData
 
 		public int PosY { get; private set; }
 
-		public ScenarioTypeName ScenarioType { get; private set; }
+		public ScenarioTypeName? ScenarioType { get; private set; }
 
 		public string Title { get; private set; }
 
 		public bool WillBeAnnounced { get; private set; }
 
-		public int WorldID { get; private set; }
+		public uint WorldID { get; private set; }
 
 		public string Year { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			BannerSubTextureID = Convert.ToUInt32(dict["banner_sub_texture_id"]);
+			FirstTimeClearReward = dict["first_time_clear_reward"] == null ? (uint?)null : Convert.ToUInt32(dict["first_time_clear_reward"]);
+			LabelType = dict["label_type"] == null ? (uint?)null : Convert.ToUInt32(dict["label_type"]);
+			BannerSubTextureID = dict["banner_sub_texture_id"] == null ? (uint?)null : Convert.ToUInt32(dict["banner_sub_texture_id"]);
 			BgmBankName = Convert.ToString(dict["bgm_bank_name"]);
 			BgmEventName = Convert.ToString(dict["bgm_event_name"]);
 			CameraPosX = Convert.ToSingle(dict["camera_pos_x"]);
@@ -66,10 +68,10 @@ namespace Landetix.Dao.MasterData
 			MarkerPosY = Convert.ToSingle(dict["marker_pos_y"]);
 			PosX = Convert.ToInt32(dict["pos_x"]);
 			PosY = Convert.ToInt32(dict["pos_y"]);
-			ScenarioType = (ScenarioTypeName)Convert.ToInt32(dict["scenario_type"]);
+			ScenarioType = dict["scenario_type"] == null ? (ScenarioTypeName?)null : (ScenarioTypeName)Convert.ToInt32(dict["scenario_type"]);
 			Title = Convert.ToString(dict["title"]);
 			WillBeAnnounced = Convert.ToBoolean(dict["will_be_announced"]);
-			WorldID = Convert.ToInt32(dict["world_id"]);
+			WorldID = Convert.ToUInt32(dict["world_id"]);
 			Year = Convert.ToString(dict["year"]);
 		}
 	}

@@ -14,9 +14,9 @@ namespace Landetix.Dao.MutableDao
 
 		public BbsThreadDataEntry(IDictionary dict) : base(dict) {}
 
-		public uint ThreadID { get; private set; }
+		public int ThreadID { get; private set; }
 
-		public uint ThreadOwnerID { get; private set; }
+		public int ThreadOwnerID { get; private set; }
 
 		public int CommentsCount { get; set; }
 
@@ -24,8 +24,8 @@ namespace Landetix.Dao.MutableDao
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CommentsCount = Convert.ToInt32(dict["comments_count"]);
-			ThreadID = Convert.ToUInt32(dict["thread_id"]);
-			ThreadOwnerID = Convert.ToUInt32(dict["thread_owner_id"]);
+			ThreadID = Convert.ToInt32(dict["thread_id"]);
+			ThreadOwnerID = Convert.ToInt32(dict["thread_owner_id"]);
 		}
 	}
 }

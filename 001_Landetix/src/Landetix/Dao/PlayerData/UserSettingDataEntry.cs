@@ -33,7 +33,7 @@ namespace Landetix.Dao.PlayerData
 
 		public float SEVolume { get; set; } = 1f;
 
-		public long SkipInterchangeConfirmationUpdatedAt { get; set; }
+		public long? SkipInterchangeConfirmationUpdatedAt { get; set; }
 
 		public long SkipShowingAlertApplicationDeletionDialogUpdatedAt { get; set; }
 
@@ -91,6 +91,7 @@ namespace Landetix.Dao.PlayerData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			SkipShowingFacebookConnectionDialogUpdatedAt = dict["skip_showing_facebook_connection_dialog_updated_at"] == null ? (long?)null : Convert.ToInt64(dict["skip_showing_facebook_connection_dialog_updated_at"]);
 			LastChangedNicknameAt = Convert.ToInt64(dict["last_changed_nickname_at"]);
 			ChangedNicknameCount = Convert.ToInt32(dict["changed_nickname_count"]);
 			LastOpenedBbsTime = Convert.ToInt64(dict["last_opened_bbs_time"]);
@@ -105,7 +106,7 @@ namespace Landetix.Dao.PlayerData
 			PowerPNOn = Convert.ToBoolean(dict["power_pn_on"]);
 			ResourcePNOn = Convert.ToBoolean(dict["resource_pn_on"]);
 			SEVolume = Convert.ToSingle(dict["se_volume"]);
-			SkipInterchangeConfirmationUpdatedAt = Convert.ToInt64(dict["skip_interchange_confirmation_updated_at"]);
+			SkipInterchangeConfirmationUpdatedAt = dict["skip_interchange_confirmation_updated_at"] == null ? (long?)null : Convert.ToInt64(dict["skip_interchange_confirmation_updated_at"]);
 			SkipShowingAlertApplicationDeletionDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_alert_application_deletion_dialog_updated_at"]);
 			StaminaPNOn = Convert.ToBoolean(dict["stamina_pn_on"]);
 			VoiceVolume = Convert.ToSingle(dict["voice_volume"]);

@@ -88,6 +88,9 @@ namespace Landetix.Library.Resource
 				Medium,
 				Medium1,
 				PopupBG_Normal,
+				Gold,
+				LoginBonus,
+				Wood,
 				Store,
 				StoreFacility,
 				TywSmallLayout0
@@ -179,6 +182,11 @@ namespace Landetix.Library.Resource
 		{
 			public static string AreaPath(long scenarioID) { return "Textures/Scenario/Area/" + Id(scenarioID); }
 			public static string AreaBlinkPath(long scenarioID) { return AreaPath(scenarioID) + "_blink"; }
+		}
+
+		public static class ScenarioOpening
+		{
+			public static string BackGroundPath(long contentID) { return "Textures/ScenarioOpening/BackGround/" + Id(contentID); }
 		}
 
 		public static class ScenarioEnding
