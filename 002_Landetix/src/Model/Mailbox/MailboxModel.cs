@@ -14,6 +14,9 @@ namespace Landetix.Model.Mailbox
 			this.entry = entry;
 		}
 
+		/// <summary> The present box row itself, which the present box view receives and copies. </summary>
+		public UserPresentBoxEntry UserPresentBoxEntry { get { return entry; } }
+
 		public bool Received { get { return entry.IsReceived; } }
 
 		public long CreatedAt { get { return entry.CreatedAt; } }

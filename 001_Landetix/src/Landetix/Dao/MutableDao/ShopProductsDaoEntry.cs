@@ -20,7 +20,7 @@ namespace Landetix.Dao.MutableDao
 
 		public string Description { get; private set; }
 
-		public string GroupKey { get; private set; }
+		public uint GroupKey { get; private set; }
 
 		public uint LimitCount { get; private set; }
 
@@ -40,7 +40,7 @@ namespace Landetix.Dao.MutableDao
 			ClosedAt = Convert.ToInt64(dict["closed_at"]);
 			CurrencyCode = Convert.ToString(dict["currency_code"]);
 			Description = Convert.ToString(dict["description"]);
-			GroupKey = Convert.ToString(dict["group_key"]);
+			GroupKey = Convert.ToUInt32(dict["group_key"]);
 			LimitCount = Convert.ToUInt32(dict["limit_count"]);
 			Name = Convert.ToString(dict["name"]);
 			OpenedAt = Convert.ToInt64(dict["opened_at"]);
