@@ -184,5 +184,25 @@ namespace Landetix.Tests
                 HeapManager.Remove(schedules.DictionaryKey);
             }
         }
+
+        [Fact]
+        public void TheInformationBarAdvertisesTheLatestGachaCampaignInItsPeriod()
+        {
+            var campaigns = new GachaCampaignBannerMaster(new ArrayList
+            {
+                new Hashtable { { "id", 1 }, { "class", 1 }, { "is_valid_period", true }, { "link_text", "older" } },
+                new Hashtable { { "id", 3 }, { "class", 1 }, { "is_valid_period", false }, { "link_text", "over" } },
+                new Hashtable { { "id", 2 }, { "class", 2 }, { "is_valid_period", true }, { "link_text", "latest" } },
+            });
+            HeapManager.Add(campaigns.DictionaryKey, campaigns);
+            try
+            {
+                Assert.Equal("latest", new Landetix.Model.Gacha.GachaInformationBarModelBuilder().BuildLatestActiveInformation().LinkText);
+            }
+            finally
+            {
+                HeapManager.Remove(campaigns.DictionaryKey);
+            }
+        }
     }
 }
