@@ -22,7 +22,7 @@ namespace Landetix.Library
 		/// Steps every coroutine once a frame (a coroutine a coroutine yields runs inside it) and ends
 		/// when all have ended.
 		/// </summary>
-		public static IEnumerator GetParallelized(List<IEnumerator> enumerators)
+		public static IEnumerator GetParallelized(this IList<IEnumerator> enumerators)
 		{
 			List<Stack<IEnumerator>> running = new List<Stack<IEnumerator>>();
 			foreach (IEnumerator enumerator in enumerators)

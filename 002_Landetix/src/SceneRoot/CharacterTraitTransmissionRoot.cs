@@ -259,14 +259,14 @@ namespace Landetix.SceneRoot
 			DeALAudio.Instance.Play("CommonNormalBGM", "BGM", null);
 
 			CharacterEvolutionSceneParameter sceneParameter = GetSceneParameter();
-			// Only Select is a supported entry point; Effect or any other value throws.
+			// Only Select is a supported entry point; Evolve or any other value throws.
 			switch (sceneParameter.InnerScene)
 			{
 			case CharacterEvolutionSceneParameter.InnerSceneType.Select:
 				EnterCharacterSelectScene();
 				break;
 
-			case CharacterEvolutionSceneParameter.InnerSceneType.Effect:
+			case CharacterEvolutionSceneParameter.InnerSceneType.Evolve:
 			default:
 				throw new Exception("Impossible!");
 			}

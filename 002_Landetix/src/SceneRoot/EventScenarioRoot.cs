@@ -13,6 +13,8 @@ using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.CharacterBanishment;
 using Landetix.GameComponent.Hud;
+using Landetix.GameComponent.ScenarioOpening;
+using Landetix.GameComponent.ScenarioOpening.Controller;
 using Landetix.GameComponent.Shop;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.WorldMap;
@@ -26,12 +28,13 @@ using Landetix.Model.Scenario;
 using Landetix.Model.WarField;
 using Landetix.Model.WorldMap;
 using UnityEngine;
-using Debug = global::Debug;
 using Landetix.Model.User;
 using Landetix.Model.WorldMap.Limited;
 
 namespace Landetix.SceneRoot
 {
+    using Debug = global::Debug;
+
     /// <summary>
     /// Scene root for the event portal: lists limited-time scenarios, then leads to battlefield
     /// selection, deck selection and an optional scenario opening before switching to the WarField
@@ -587,7 +590,7 @@ namespace Landetix.SceneRoot
             // Only the first schedule entry found is consulted. A moratorium type redirects to its
             // own scene; any other type, or no entry at all, continues to battlefield selection.
             ScenarioScheduleMaster schedule = (ScenarioScheduleMaster)HeapManager.Get(typeof(ScenarioScheduleMaster).ToString());
-            List<ScenarioScheduleMasterEntry> masters = schedule.FindByScenarioIDAndScheduleTarget(scenarioViewModel.ID, ScheduleTarget.EVENT_SCENARIO);
+            List<ScenarioScheduleMasterEntry> masters = schedule.FindByScenarioIDAndScheduleTarget(scenarioViewModel.ID, ScheduleTarget.Normal);
 
             bool checkRouteSwitch = true;
 
@@ -596,17 +599,17 @@ namespace Landetix.SceneRoot
                 ScenarioScheduleMasterEntry scheduleEntry = masters[0];
                 switch (scheduleEntry.Type)
                 {
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_NPC:
+                    case TimeLimitationType.NPCEvent:
                         SceneSwitcher.SwitchScene(Scenes.NpcWarField);
                         checkRouteSwitch = false;
                         break;
 
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_PVP:
+                    case TimeLimitationType.PvpEvent:
                         SceneSwitcher.SwitchScene(Scenes.Pvp);
                         checkRouteSwitch = false;
                         break;
 
-                    case TimeLimitationType.EVENT_SCENARIO_MORATORIUM_FPT:
+                    case TimeLimitationType.RankMatchEvent:
                         SceneSwitcher.SwitchScene(Scenes.RankMatch);
                         checkRouteSwitch = false;
                         break;

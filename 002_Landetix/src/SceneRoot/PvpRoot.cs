@@ -75,7 +75,7 @@ namespace Landetix.SceneRoot {
 
             // The footer's deck organize shortcut is bound to this event ID so decks are edited
             // for this event. The same parameter is reset in OnSceneUnloadStarted.
-            HudManager.Footer.SetSceneParameter(GameComponent.Common.Scenes.DeckOrganize, new DeckOrganizeSceneParameter(DeckOrganizeSceneParameter.InnerSceneType.Select, eventIDList: new List<int> { schedule.EventID }));
+            HudManager.Footer.SetSceneParameter(GameComponent.Common.Scenes.DeckOrganize, new DeckOrganizeSceneParameter(DeckOrganizeSceneParameter.InnerSceneType.Select, eventIds: new List<int> { schedule.EventID }));
 
             // Input stays blocked from here until the IPvpBehaviour Run callback unguards the same
             // key. Every path after this point must reach that unguard, or touches stay blocked on

@@ -15,6 +15,7 @@ using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.Shop;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.WorldMap;
+using Landetix.GameComponent.ScenarioOpening.Controller;
 using Landetix.Model;
 using Landetix.Model.Character;
 using Landetix.Model.Deck;
@@ -969,9 +970,9 @@ namespace Landetix.SceneRoot
             (
                 DeckOrganizeSceneParameter.InnerSceneType.Select,
 
-                deckIndex: ModelFacade.Get<UserModel>().CurrentDeckID,
+                deckID: ModelFacade.Get<UserModel>().CurrentDeckID,
 
-                onBackAction: backAction
+                backButtonCallback: backAction
             );
 
             SceneSwitcher.SwitchScene(Scenes.DeckOrganize, deckOrganizeSceneParameter);
@@ -1046,11 +1047,11 @@ namespace Landetix.SceneRoot
             DeckOrganizeSceneParameter deckOrganizeSceneParameter = new DeckOrganizeSceneParameter
             (
                  DeckOrganizeSceneParameter.InnerSceneType.Swap,
-                 deckIndex: currentDeckID,
-                 tappedUnitIDOnDeckSelection: unitController.DeckUnitModel.UnitID,
-                 tappedSlotIndexOnDeckSelection: userDeckCharacterController.ViewModel.SlotID.Value,
+                 deckID: currentDeckID,
+                 unitID: unitController.DeckUnitModel.UnitID,
+                 slotID: userDeckCharacterController.ViewModel.SlotID.Value,
 
-                 onBackAction: backAction
+                 backButtonCallback: backAction
             );
             SceneSwitcher.SwitchScene(Scenes.DeckOrganize, deckOrganizeSceneParameter);
         }

@@ -6,6 +6,7 @@ using TeldaRel.Transaction;
 using TeldaRel.Localize;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
+using Landetix.GameComponent.Master.Getter;
 using Master = Landetix.Dao.MasterData;
 using Landetix.TransactionObject;
 using Landetix.Model.Inventory;
