@@ -19,20 +19,20 @@ namespace Landetix.Dao.MasterData
 
 		public string Message { get; private set; }
 
-		public uint? ScenarioID { get; private set; }
+		public uint ScenarioID { get; private set; }
 
 		public int StartTime { get; private set; }
 
-		public Landetix.Dao.MasterData.SwitchSceneType SwitchSceneType { get; private set; }
+		public int SwitchSceneType { get; private set; }
 
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
 			Message = Convert.ToString(dict["message"]);
-			ScenarioID = dict["scenario_id"] == null ? (uint?)null : Convert.ToUInt32(dict["scenario_id"]);
+			ScenarioID = Convert.ToUInt32(dict["scenario_id"]);
 			StartTime = Convert.ToInt32(dict["start_time"]);
-			SwitchSceneType = (Landetix.Dao.MasterData.SwitchSceneType)Convert.ToUInt32(dict["switch_scene_type"]);
+			SwitchSceneType = Convert.ToInt32(dict["switch_scene_type"]);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Landetix.Dao.MutableDao
 
 		public BbsThreadDataEntry(IDictionary dict) : base(dict) {}
 
-		public int ThreadID { get; private set; }
+		public uint ThreadID { get; private set; }
 
 		public uint ThreadOwnerID { get; private set; }
 
@@ -24,7 +24,7 @@ namespace Landetix.Dao.MutableDao
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			CommentsCount = Convert.ToInt32(dict["comments_count"]);
-			ThreadID = Convert.ToInt32(dict["thread_id"]);
+			ThreadID = Convert.ToUInt32(dict["thread_id"]);
 			ThreadOwnerID = Convert.ToUInt32(dict["thread_owner_id"]);
 		}
 	}

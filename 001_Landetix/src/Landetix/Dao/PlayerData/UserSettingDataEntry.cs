@@ -33,7 +33,7 @@ namespace Landetix.Dao.PlayerData
 
 		public float SEVolume { get; set; } = 1f;
 
-		public long? SkipInterchangeConfirmationUpdatedAt { get; set; }
+		public long SkipInterchangeConfirmationUpdatedAt { get; set; }
 
 		public long SkipShowingAlertApplicationDeletionDialogUpdatedAt { get; set; }
 
@@ -105,7 +105,7 @@ namespace Landetix.Dao.PlayerData
 			PowerPNOn = Convert.ToBoolean(dict["power_pn_on"]);
 			ResourcePNOn = Convert.ToBoolean(dict["resource_pn_on"]);
 			SEVolume = Convert.ToSingle(dict["se_volume"]);
-			SkipInterchangeConfirmationUpdatedAt = dict["skip_interchange_confirmation_updated_at"] == null ? (long?)null : Convert.ToInt64(dict["skip_interchange_confirmation_updated_at"]);
+			SkipInterchangeConfirmationUpdatedAt = Convert.ToInt64(dict["skip_interchange_confirmation_updated_at"]);
 			SkipShowingAlertApplicationDeletionDialogUpdatedAt = Convert.ToInt64(dict["skip_showing_alert_application_deletion_dialog_updated_at"]);
 			StaminaPNOn = Convert.ToBoolean(dict["stamina_pn_on"]);
 			VoiceVolume = Convert.ToSingle(dict["voice_volume"]);
