@@ -109,7 +109,7 @@ namespace Landetix.GameComponent.AccountLinkage
 		IEnumerator CheckLinkage(Action<Action> afterGetLinkageAction, Action<Action> beforeOpenDialogAction, bool skipIfChecked = false) {
 			var parallelJob = new ParallelJob("AccountLinkageFlowController");
 			
-			IJob jobCoroutine = null;
+			Coroutine jobCoroutine = null;
 
 			// フェイスブック連携状況をサーバから取得
 			parallelJob.AddJob(new TransactionJob(new SakashoGetFacebookLinkageStatus(null), "GetFacebookLinkageStatus"));
