@@ -12,6 +12,7 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.CharacterBanishment;
+using AutoBanishment = Landetix.GameComponent.CharacterBanishment.AutoBanishment;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.ScenarioOpening;
 using Landetix.GameComponent.ScenarioOpening.Controller;

@@ -7,6 +7,7 @@ using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using static Landetix.Dao.MasterData.TutorialProcess;
 using Landetix.GameComponent.CharacterBanishment;
+using AutoBanishment = Landetix.GameComponent.CharacterBanishment.AutoBanishment;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Particle;
 using Landetix.GameComponent.Common.UI;
