@@ -26,6 +26,12 @@ namespace Landetix.GameComponent.Common.Sound
 			return Play(bankName, eventName, null);
 		}
 
+		/// <summary> Plays a sound named in AudioCollection. </summary>
+		public AudioEvent Play(AudioCollection.Sound sound)
+		{
+			return Play(sound.BankName, sound.EventName, null);
+		}
+
 		public AudioEvent Play(string bankName, string eventName, Action<PlayCompletedAudioNotice> onCompleted)
 		{
 			if (!AudioControlManager.IsAudioProjectAvailable || string.IsNullOrEmpty(bankName))
