@@ -299,5 +299,45 @@ namespace Landetix.Tests
             Assert.Same(info, dealt);
             Assert.Equal(0, live);
         }
+
+        private sealed class ClipPose : MonoBehaviour
+        {
+            public Transform Bone;
+
+            private void Update()
+            {
+                Bone.localPosition += new Vector3(1f, 0.5f, 2f);
+            }
+        }
+
+        [Fact]
+        public void RootMotionHandsOnTheGroundMoveAndHoldsTheBoneWhileIgnoredChannelsStayPut()
+        {
+            PlayerLoop.Reset();
+            var pawn = new GameObject("Pawn");
+            var bone = new GameObject("Root").transform;
+            bone.parent = pawn.transform;
+            pawn.AddComponent<ClipPose>().Bone = bone;
+            var rootMotion = pawn.AddComponent<RootMotionForLegacyAnimation>();
+            rootMotion.SwitchRootBone(bone);
+            rootMotion.positionType = RootPositionType.XZPlane;
+
+            PlayerLoop.Step(0.25f);
+            Assert.Equal(new Vector3(4f, 0f, 8f), rootMotion.rootVelocity);
+            Assert.Equal(new Vector3(0f, 0.5f, 0f), bone.localPosition);
+
+            rootMotion.enabled = false;
+            var ignore = pawn.AddComponent<MotionIgnoreForLegacyAnimaiton>();
+            var ignored = new IgnoreBoneForRegacyAnimation { targetBone = bone };
+            ignore.AddIgnoreBone(ignored);
+            ignored.SetIgnore(MotionIgnoreTargetFlag.TransY);
+            Assert.Same(ignored, ignore.GetIgnoreBone("Root"));
+            PlayerLoop.Step(0.25f);
+            Assert.Equal(new Vector3(1f, 0.5f, 2f), bone.localPosition);
+
+            ignore.ClearIgnoreAll();
+            PlayerLoop.Step(0.25f);
+            Assert.Equal(new Vector3(2f, 1f, 4f), bone.localPosition);
+        }
     }
 }
