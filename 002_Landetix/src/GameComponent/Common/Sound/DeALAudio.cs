@@ -82,9 +82,9 @@ namespace Landetix.GameComponent.Common.Sound
 		}
 
 		/// <summary> Plays the character's voice for the situation (a PlayVoiceSituations value). </summary>
-		public AudioEvent PlayVoice(int situation, int characterId)
+		public AudioEvent PlayVoice(int situation, int characterId, Action<PlayCompletedAudioNotice> onCompleted = null)
 		{
-			return Play(GetVoiceBankName(characterId), ((PlayVoiceSituations)situation).ToString());
+			return Play(GetVoiceBankName(characterId), ((PlayVoiceSituations)situation).ToString(), onCompleted);
 		}
 
 		public DeALAudioChannel GetBGMChannel()
