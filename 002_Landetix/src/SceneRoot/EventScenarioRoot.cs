@@ -12,7 +12,10 @@ using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.CharacterBanishment;
+using AutoBanishment = Landetix.GameComponent.CharacterBanishment.AutoBanishment;
 using Landetix.GameComponent.Hud;
+using Landetix.GameComponent.ScenarioOpening;
+using Landetix.GameComponent.ScenarioOpening.Controller;
 using Landetix.GameComponent.Shop;
 using Landetix.GameComponent.Tutorial;
 using Landetix.GameComponent.WorldMap;
@@ -26,12 +29,13 @@ using Landetix.Model.Scenario;
 using Landetix.Model.WarField;
 using Landetix.Model.WorldMap;
 using UnityEngine;
-using Debug = global::Debug;
 using Landetix.Model.User;
 using Landetix.Model.WorldMap.Limited;
 
 namespace Landetix.SceneRoot
 {
+    using Debug = global::Debug;
+
     /// <summary>
     /// Scene root for the event portal: lists limited-time scenarios, then leads to battlefield
     /// selection, deck selection and an optional scenario opening before switching to the WarField

@@ -26,6 +26,12 @@ namespace Landetix.GameComponent.Common.Sound
 			return Play(bankName, eventName, null);
 		}
 
+		/// <summary> Plays a sound named in AudioCollection. </summary>
+		public AudioEvent Play(AudioCollection.Sound sound)
+		{
+			return Play(sound.BankName, sound.EventName, null);
+		}
+
 		public AudioEvent Play(string bankName, string eventName, Action<PlayCompletedAudioNotice> onCompleted)
 		{
 			if (!AudioControlManager.IsAudioProjectAvailable || string.IsNullOrEmpty(bankName))
@@ -76,9 +82,9 @@ namespace Landetix.GameComponent.Common.Sound
 		}
 
 		/// <summary> Plays the character's voice for the situation (a PlayVoiceSituations value). </summary>
-		public AudioEvent PlayVoice(int situation, int characterId)
+		public AudioEvent PlayVoice(int situation, int characterId, Action<PlayCompletedAudioNotice> onCompleted = null)
 		{
-			return Play(GetVoiceBankName(characterId), ((PlayVoiceSituations)situation).ToString());
+			return Play(GetVoiceBankName(characterId), ((PlayVoiceSituations)situation).ToString(), onCompleted);
 		}
 
 		public DeALAudioChannel GetBGMChannel()
