@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.GameComponent.AdventCalendar.State;
+using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Pvp.Model;
 using Landetix.GameComponent.RankMatch;
 using UnityEngine;
 using Xunit;
@@ -10,7 +12,7 @@ using Xunit;
 namespace Landetix.Tests
 {
     // The events: the advent calendar's state machine, the rank match camera moving between its preset points,
-    // the rank match torches showing the battle power.
+    // the rank match torches showing the battle power, a pvp opponent's reward and its resume.
     [Collection("Engine loop")]
     public class EventsTests
     {
@@ -150,6 +152,65 @@ namespace Landetix.Tests
             container.UpdateDisplayByBattlePowerNum(0);
             Steps(40);
             Assert.Equal(new[] { false, false, false }, new[] { firing(0), firing(1), firing(2) });
+        }
+
+        private sealed class WinBonusStatus : IPvpUserStatus
+        {
+            public int Point => 0;
+            public int LastPoint => 0;
+            public int BattleCount => 0;
+            public int WinCount => 0;
+            public int ConsecutiveWinCount => 3;
+            public double ConsecutiveWinCountMoneyBonusRate => 0.25;
+            public bool HasPurgedOldBattleLog => false;
+            public long? FirstBattleAt => null;
+            public void PurgedOldBattleLog() { }
+            public void FinishBattle(bool didUserWin, IPvpOpponent opponent) { }
+            public void FinishTutorial(int tutorialType) { }
+            public bool IsTutorialFinished(int tutorialType) => false;
+            public int GetCurrentPointRange() => 0;
+            public int GetPointRangeByPoint(int point) => 0;
+        }
+
+        [Fact]
+        public void PvpOpponentTakesItsGradesRewardWithTheWinBonusRoundedDownAndResumesFromItsSaveData()
+        {
+            PlayerLoop.Reset();
+            string key = typeof(PvpEventRatingRewardMappingMaster).ToString();
+            TeldaRel.Transaction.HeapManager.Add(key, new PvpEventRatingRewardMappingMaster(new ArrayList
+            {
+                new Hashtable { { "id", 1 }, { "event_id", 8 }, { "money", 9 }, { "point", 9 }, { "rating_grade", "A" } },
+                new Hashtable { { "id", 2 }, { "event_id", 7 }, { "money", 1001 }, { "point", 30 }, { "rating_grade", "A" } },
+            }));
+            try
+            {
+                var go = new GameObject("Opponent");
+                var unit = new GameObject("Unit");
+                unit.transform.parent = go.transform;
+                unit.AddComponent<PvpUnit>().Initialize(1, new List<IPvpCharacter>());
+                var opponent = go.AddComponent<PvpEventOpponent>();
+                opponent.Initialize(7, 2, 42u, 3, 1500, 1400, "A", 1450, 1350, new WinBonusStatus());
+                Assert.Equal(30, opponent.AvailablePoint);
+                Assert.Equal(250, opponent.ConsecutiveWinCountBonusMoney);
+                Assert.Equal(1251, opponent.AvailableMoney);
+                // No main character: three of the four sub slots 2..5 are disclosed.
+                Assert.Equal(3, opponent.DisclosedSlots.Count);
+                Assert.All(opponent.DisclosedSlots, slot => Assert.InRange(slot, 2, 5));
+
+                var resumed = new GameObject("Resumed").AddComponent<PvpEventOpponent>();
+                resumed.Initialize(opponent.ToSaveData());
+                Assert.Equal((2, 42u, 3, 1251, 250, 1400), (resumed.Index, resumed.UserID, resumed.Rank, resumed.AvailableMoney, resumed.ConsecutiveWinCountBonusMoney, resumed.Rating));
+                Assert.Equal(opponent.DisclosedSlots, resumed.DisclosedSlots);
+
+                // An unknown grade earns nothing, and a zero bonus is left out of the save data.
+                opponent.Initialize(7, 2, 42u, 3, 1500, 1400, "Z", 1450, 1350, new WinBonusStatus());
+                Assert.Equal((0, 0), (opponent.AvailablePoint, opponent.AvailableMoney));
+                Assert.False(opponent.ToSaveData().ContainsKey("ConsecutiveWinCountBonusMoney"));
+            }
+            finally
+            {
+                TeldaRel.Transaction.HeapManager.Remove(key);
+            }
         }
     }
 }
