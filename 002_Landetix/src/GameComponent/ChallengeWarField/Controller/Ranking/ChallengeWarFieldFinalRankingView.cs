@@ -6,6 +6,7 @@ using TeldaRel.Scene;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.Sound;
+using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common.Ranking;
 using Landetix.GameComponent.ChallengeWarField.Model;
 using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
