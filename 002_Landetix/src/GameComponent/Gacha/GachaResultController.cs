@@ -1,3 +1,4 @@
+using TeldaRel;
 using TeldaRel.DeAL;
 using System;
 using System.Collections.Generic;

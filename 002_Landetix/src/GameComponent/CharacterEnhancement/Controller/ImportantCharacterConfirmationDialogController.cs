@@ -16,6 +16,7 @@ namespace Landetix.GameComponent.CharacterEnhancement.Controller
     {
         public event Action YesSelected = () => { };
         public event Action NoSelected = () => { };
+        public event Action Cancelled = () => { };
 
         [SerializeField]
         GameObject listCharacterPrefab;
@@ -51,11 +52,12 @@ namespace Landetix.GameComponent.CharacterEnhancement.Controller
         }
 
         /// <summary>
-        /// The back key answers no, so the enhancement scene leaves its dialog state.
+        /// The back key closes the dialog and raises Cancelled, not NoSelected.
         /// </summary>
         protected override void OnCancel()
         {
-            No();
+            Close();
+            Cancelled();
         }
 
         private void ShowCharacters(IResourceCache resourceCache, IList<UserCharacterModel> characters, UIWidget widget, UIGrid grid)
