@@ -7,6 +7,7 @@ using Landetix.Library;
 using Landetix.Library.Resource;
 using Landetix.Model.Animation;
 using Landetix.Model.Character;
+using CharacterType = Landetix.Model.Character.CharacterType;
 using Landetix.Model.DeckCharacter;
 using UnityEngine;
 
