@@ -256,7 +256,7 @@ namespace Landetix.GameComponent.Gacha
         {
             if (IsGachaPossible())
             {
-                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.GoldNormal1Draw], 1);
+                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.Gold], 1);
             }
         }
 
@@ -266,7 +266,7 @@ namespace Landetix.GameComponent.Gacha
             {
                 // The confirmation is given the one-draw product label, with the bundle count as
                 // the number of times to draw it.
-                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.GoldNormal1Draw], CanDrawGoldBundleLotTimes);
+                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.Gold], CanDrawGoldBundleLotTimes);
             }
         }
 
@@ -274,7 +274,7 @@ namespace Landetix.GameComponent.Gacha
         {
             if (IsGachaPossible())
             {
-                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.GemNormal1Draw], 1);
+                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.GemOne], 1);
             }
         }
 
@@ -282,7 +282,7 @@ namespace Landetix.GameComponent.Gacha
         {
             if (IsGachaPossible())
             {
-                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.GemNormal10Draws], 1);
+                GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.GemTen], 1);
             }
         }
 
@@ -318,7 +318,7 @@ namespace Landetix.GameComponent.Gacha
                 return;
             }
 
-            GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.BoxGachaTicketDraw], 1);
+            GachaTopCtrl.OpenConfirmPopup(PortalBannerEntry.Class, productLabelsDic[PortalBannerEntry.Class][GachaType.Ticket], 1);
         }
 
         /// <summary>
@@ -448,8 +448,8 @@ namespace Landetix.GameComponent.Gacha
                     {
                         Button button;
                         button = new Button();
-                        bool isGemOneDrawDiscount = GachaModel.IsDiscountGacha(pLabelDic[GachaType.GemNormal1Draw]);
-                        bool isGemTenDrawDiscount = GachaModel.IsDiscountGacha(pLabelDic[GachaType.GemNormal10Draws]);
+                        bool isGemOneDrawDiscount = GachaModel.IsDiscountGacha(pLabelDic[GachaType.GemOne]);
+                        bool isGemTenDrawDiscount = GachaModel.IsDiscountGacha(pLabelDic[GachaType.GemTen]);
                         if (isGemOneDrawDiscount && isGemTenDrawDiscount)
                         {
                             button = gemGachaButton[(int)ButtonType.Discount];
@@ -468,18 +468,18 @@ namespace Landetix.GameComponent.Gacha
                         }
                         button.parent.SetActive(true);
                         List<ProductLabel> pLabels = new List<ProductLabel>();
-                        pLabels.Add(pLabelDic[GachaType.GemNormal1Draw]);
-                        pLabels.Add(pLabelDic[GachaType.GemNormal10Draws]);
+                        pLabels.Add(pLabelDic[GachaType.GemOne]);
+                        pLabels.Add(pLabelDic[GachaType.GemTen]);
                         SetGachaPrice(button, GetGachaPriceArray(pLabels.ToArray()));
                         SetButtonMessage(button, pLabels.ToArray());
                     }
                     else
                     {
-                        //Dictionaryの中に目的のキー(この場合はGachaType.GemNormal1Draw)が無い場合、
+                        //Dictionaryの中に目的のキー(この場合はGachaType.GemOne)が無い場合、
                         //そもそも該当ボタンを表示しないように
-                        if (pLabelDic.ContainsKey(GachaType.GemNormal1Draw))
+                        if (pLabelDic.ContainsKey(GachaType.GemOne))
                         {
-                            switch (pLabelDic[GachaType.GemNormal1Draw])
+                            switch (pLabelDic[GachaType.GemOne])
                             {
                                 case ProductLabel.TutorialGemOne:
                                     {
@@ -499,7 +499,7 @@ namespace Landetix.GameComponent.Gacha
                                     {
                                         Button button = gemGachaButton[(int)ButtonType.OneDiscount];
                                         button.parent.SetActive(true);
-                                        ProductLabel[] pLabels = new ProductLabel[1] { pLabelDic[GachaType.GemNormal1Draw] };
+                                        ProductLabel[] pLabels = new ProductLabel[1] { pLabelDic[GachaType.GemOne] };
                                         SetGachaPrice(button, GetGachaPriceArray(pLabels));
                                         SetButtonMessage(button, pLabels);
                                     }
@@ -509,7 +509,7 @@ namespace Landetix.GameComponent.Gacha
                                         Button button;
                                         button = new Button();
                                         List<ProductLabel> pLabels = new List<ProductLabel>();
-                                        if (pLabelDic.ContainsKey(GachaType.GemNormal10Draws))
+                                        if (pLabelDic.ContainsKey(GachaType.GemTen))
                                         {
                                             button = gemGachaButton[(int)ButtonType.Normal];
                                             button.parent.SetActive(true);
@@ -532,7 +532,7 @@ namespace Landetix.GameComponent.Gacha
                         }
                         else
                         {
-                            switch (pLabelDic[GachaType.GemNormal10Draws])
+                            switch (pLabelDic[GachaType.GemTen])
                             {
                                 case ProductLabel.GemTutorialGachaTen1:
                                 case ProductLabel.GemTutorialGachaTen2:
@@ -547,7 +547,7 @@ namespace Landetix.GameComponent.Gacha
                                 {
                                     Button button = gemGachaButton[(int)ButtonType.TenDiscount];
                                     button.parent.SetActive(true);
-                                    ProductLabel[] pLabels = new ProductLabel[1] { pLabelDic[GachaType.GemNormal10Draws] };
+                                    ProductLabel[] pLabels = new ProductLabel[1] { pLabelDic[GachaType.GemTen] };
                                     SetGachaPrice(button, GetGachaPriceArray(pLabels));
                                     SetButtonMessage(button, pLabels);
                                 }
@@ -556,7 +556,7 @@ namespace Landetix.GameComponent.Gacha
                                 {
                                     Button button = gemGachaButton[(int)ButtonType.TenNormal];
                                     button.parent.SetActive(true);
-                                    ProductLabel[] pLabels = new ProductLabel[1] { pLabelDic[GachaType.GemNormal10Draws] };
+                                    ProductLabel[] pLabels = new ProductLabel[1] { pLabelDic[GachaType.GemTen] };
                                     SetGachaPrice(button, GetGachaPriceArray(pLabels));
                                     SetButtonMessage(button, pLabels);
                                 }
@@ -568,7 +568,7 @@ namespace Landetix.GameComponent.Gacha
                     break;
                 case CurrencyType.Gold:
                     //ボタンは全部使わなくても良くなったため、必要に応じて表示制御
-                    switch (pLabelDic[GachaType.GoldNormal1Draw])
+                    switch (pLabelDic[GachaType.Gold])
                     {
                         case ProductLabel.GoldTutorial:
                             {
@@ -689,13 +689,13 @@ namespace Landetix.GameComponent.Gacha
             switch (PortalBannerEntry.CurrencyType)
             {
                 case CurrencyType.Gold:
-                    pLabels.Add(pLabelDic[GachaType.GoldNormal1Draw]);
+                    pLabels.Add(pLabelDic[GachaType.Gold]);
                     break;
                 case CurrencyType.Gem:
-                    pLabels.Add(pLabelDic[GachaType.GemNormal1Draw]);
+                    pLabels.Add(pLabelDic[GachaType.GemOne]);
                     break;
                 case CurrencyType.BoxGachaTicket:
-                    pLabels.Add(pLabelDic[GachaType.BoxGachaTicketDraw]);
+                    pLabels.Add(pLabelDic[GachaType.Ticket]);
                     button.currencyIcon.gameObject.SetActive(true);
                     {
                         InventoryItemBoxGachaTicket boxGachaTicket = InventoryModel.BoxGachaTicket();
