@@ -526,7 +526,7 @@ namespace Landetix.SceneRoot
             listedUserCharacterMap = new Dictionary<uint, BanishmentCharacterListGridContent>();
 
             // Create Grid Contents
-            IList<IScrollableGridContent> shiftableContents = new List<IScrollableGridContent>();
+            List<IScrollableGridContent> shiftableContents = new List<IScrollableGridContent>();
             List<UserCharacterModel> userCharacterModelList = new List<UserCharacterModel>(new UserCharacterBuilder().BuildAll());
 
             currentPossessionCharacterNum = userCharacterModelList.Count;
@@ -680,7 +680,7 @@ namespace Landetix.SceneRoot
             listedUserCharacterMap = new Dictionary<uint, BanishmentCharacterListGridContent>();
 
             // Create Grid Contents
-            IList<IScrollableGridContent> shiftableContents = new List<IScrollableGridContent>();
+            List<IScrollableGridContent> shiftableContents = new List<IScrollableGridContent>();
 
             // Set contents
             listItemGrid.Contents = shiftableContents;
@@ -1321,7 +1321,7 @@ namespace Landetix.SceneRoot
         private void UpdateCharacterDetailBand(UserCharacterModel[] banishmentTargetCharacters, int nextSelectIndex)
         {
             // 解雇候補リストの各要素作成
-            IList<IScrollableGridContent> detailBandGridContents = new List<IScrollableGridContent>();
+            List<IScrollableGridContent> detailBandGridContents = new List<IScrollableGridContent>();
             int num = 1;
             foreach (UserCharacterModel target in banishmentTargetCharacters)
             {
