@@ -320,7 +320,7 @@ namespace Landetix.Tests
             pawn.AddComponent<ClipPose>().Bone = bone;
             var rootMotion = pawn.AddComponent<RootMotionForLegacyAnimation>();
             rootMotion.SwitchRootBone(bone);
-            rootMotion.positionType = RootPositionType.XZPlane;
+            rootMotion.positionType = RootPositionType.XZ_only;
 
             PlayerLoop.Step(0.25f);
             Assert.Equal(new Vector3(4f, 0f, 8f), rootMotion.rootVelocity);

@@ -231,13 +231,13 @@ namespace Landetix.HadoopLogs
             // at all.
             switch (shopCurrencyID)
             {
-                case TransactionObject.CurrencyID.Gem:
+                case TransactionObject.CurrencyID.BUY_TYPE_GEM:
                     reason = ItemFromType.SELL_GEM;
                     break;
-                case TransactionObject.CurrencyID.Gold:
+                case TransactionObject.CurrencyID.BUY_TYPE_PLATINA:
                     reason = ItemFromType.SELL_PLATINA;
                     break;
-                case TransactionObject.CurrencyID.In_App:
+                case TransactionObject.CurrencyID.BUY_TYPE_GOLD:
                     // Gold purchases are logged as in-game currency sales.
                     reason = ItemFromType.SELL_MONEY;
                     break;
@@ -324,25 +324,25 @@ namespace Landetix.HadoopLogs
 
             // A currency matching no branch leaves GetItemFrom unset, so get_item_from is absent
             // from the entry while the record is still sent.
-            if (currencyID == TransactionObject.CurrencyID.Gem)
+            if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_GEM)
             {
                 hadoopLog.GetItemFrom = ItemFromType.GEM_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.Gold)
+            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_PLATINA)
             {
                 // Platina draws are recorded under the gold gacha reason.
                 hadoopLog.GetItemFrom = ItemFromType.GOLD_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.Ticket)
+            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_GOODS)
             {
                 hadoopLog.GetItemFrom = ItemFromType.TICKET_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.BoxGachaTicket
-                    || currencyID == TransactionObject.CurrencyID.BoxGachaTicket_2nd)
+            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_MONPLA
+                    || currencyID == TransactionObject.CurrencyID.BUY_TYPE_EVENT_GOODS)
             {
                 hadoopLog.GetItemFrom = ItemFromType.BOX_TICKET_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.TimeLimitedTicket)
+            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_LIMITED_GACHA_GOODS)
             {
                 hadoopLog.GetItemFrom = ItemFromType.TIME_LIMITED_TICKET_GACHA;
             }

@@ -8,7 +8,7 @@ namespace Landetix.GameComponent.Common
 	/// frame and hands that on as rootVelocity (per second) and rootRotation, so that the owner moves
 	/// the object; on the axes it hands on, the bone is put back to its rest pose. positionType picks
 	/// the axes: All, XZ_only or Y_only are handed on and held, Ignore is held only, None is left
-	/// alone, Curve hands on the ground velocity and leaves the bone, CurveAndBone also holds it.
+	/// alone.
 	/// rotationType does the same for the turn: All, Y_only (the turn about the vertical axis),
 	/// Ignore, None.
 	/// </summary>
@@ -91,7 +91,6 @@ namespace Landetix.GameComponent.Common
 				held = restPosition;
 				break;
 			case RootPositionType.XZ_only:
-			case RootPositionType.CurveAndBone:
 				handedOn = new Vector3(moved.x, 0f, moved.z);
 				held = new Vector3(restPosition.x, position.y, restPosition.z);
 				break;
@@ -101,9 +100,6 @@ namespace Landetix.GameComponent.Common
 				break;
 			case RootPositionType.Ignore:
 				held = restPosition;
-				break;
-			case RootPositionType.Curve:
-				handedOn = new Vector3(moved.x, 0f, moved.z);
 				break;
 			}
 			rootVelocity = handedOn / Time.deltaTime;

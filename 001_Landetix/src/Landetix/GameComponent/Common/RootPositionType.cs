@@ -10,14 +10,5 @@ namespace Landetix.GameComponent.Common
 		Y_only,
 		Ignore,
 		None,
-		// The names the battle gives the same choices.
-		FullPosition = All,
-		XZPlane = XZ_only,
-		VERTICAL = Y_only,
-		NONE = None,
-		// The ground velocity is read while the bone keeps the clip's motion; with the bone, the
-		// bone is held back on the ground as with XZPlane.
-		Curve,
-		CurveAndBone,
 	}
 }

@@ -9,9 +9,5 @@ namespace Landetix.GameComponent.Common
 		Y_only,
 		Ignore,
 		None,
-		// The names the battle gives the same choices: the turn about the vertical axis is handed
-		// on, or the clip's turn is held back.
-		VERTICAL = Y_only,
-		HORIZONTAL = Ignore,
 	}
 }
