@@ -32,6 +32,9 @@ namespace Landetix.Model.WarField
 		/// <summary>敵の行動パターン変更</summary>
 		EnemyChangeMoveTactic = 204,
 
+		// The war field's areas read these three; their numbers are chosen in their groups.
+		SpawnReinforcementsOnTurnOffSpecialArea = 205,
+
 
 		// 3xx: 戦闘イベント
 		/// <summary>戦闘開始</summary>
@@ -53,10 +56,14 @@ namespace Landetix.Model.WarField
 		/// <summary>陣地の所属変更</summary>
 		ChangeSide = 501,
 
+		Deception = 502,
+
 
 		// 6xx: 回復イベント
 		/// <summary>命値回復</summary>
 		RecoverLife = 601,
+
+		RecoverLifeOnSpecialArea = 602,
 
 		// 7xx: 報酬イベント
 		/// <summary>追加報酬の獲得</summary>
