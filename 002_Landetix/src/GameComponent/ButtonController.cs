@@ -40,14 +40,14 @@ namespace Landetix.GameComponent
 			Visible = visible;
 		}
 
-		public void Show(Action callback) {
+		public void Show(Action callback = null) {
 			Visible = true;
 			if (callback != null) {
 				callback();
 			}
 		}
 
-		public void Hide(Action callback) {
+		public void Hide(Action callback = null) {
 			Visible = false;
 			if (callback != null) {
 				callback();

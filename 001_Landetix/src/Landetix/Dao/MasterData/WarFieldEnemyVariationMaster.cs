@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldEnemyVariationMaster(IList list) : base(list) {}
 		public WarFieldEnemyVariationMaster(IDictionary dict) : base(dict) {}
 
-		public WarFieldEnemyVariationMasterEntry FindByWarFieldEnemyIDAndLv(uint warFieldEnemyID, uint lv)
+		public WarFieldEnemyVariationMasterEntry FindByWarFieldEnemyIDAndLv(uint WarFieldEnemyID, uint Lv)
 		{
-			return GetFirstMatchedEntry<WarFieldEnemyVariationMasterEntry>(e => e.WarFieldEnemyID == warFieldEnemyID && e.Lv == lv);
+			return GetFirstMatchedEntry<WarFieldEnemyVariationMasterEntry>(e => e.WarFieldEnemyID == WarFieldEnemyID && e.Lv == Lv);
 		}
 
 	}

@@ -196,16 +196,27 @@ namespace Landetix.GameComponent.Common.UI
 			Close();
 		}
 
+		/// <summary> The common UI sounds of opening and closing; null plays none. </summary>
+		public string SeOnOpen = "OpenWindow";
+
+		public string SeOnClose = "CloseWindow";
+
 		/// <summary> Plays the sound of a window opening. </summary>
 		protected void PlaySEOnOpen()
 		{
-			Singleton<DeALAudio>.Instance.Play("CommonUISE", "OpenWindow");
+			if (SeOnOpen != null)
+			{
+				Singleton<DeALAudio>.Instance.Play("CommonUISE", SeOnOpen);
+			}
 		}
 
 		/// <summary> Plays the sound of a window closing. </summary>
 		protected void PlaySEOnClose()
 		{
-			Singleton<DeALAudio>.Instance.Play("CommonUISE", "CloseWindow");
+			if (SeOnClose != null)
+			{
+				Singleton<DeALAudio>.Instance.Play("CommonUISE", SeOnClose);
+			}
 		}
 
 		protected virtual void PrepareOpen()

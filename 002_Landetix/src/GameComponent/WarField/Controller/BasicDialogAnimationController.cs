@@ -35,20 +35,20 @@ namespace Landetix.GameComponent.WarField.Controller {
             TitleOrnamentHideAnimationName = "DialogTitleOrnament@Hide";
         }
 
-        public void Show(DialogTransitionMode mode, Action callback) {
+        public void Show(DialogTransitionMode mode, Action callback = null) {
             StartCoroutine(PlayShow(FrameClipName(mode, true), callback));
         }
 
         /// <summary> Shows all but the frame, whose content the caller animates itself. </summary>
-        public void ShowWithoutContent(Action callback) {
+        public void ShowWithoutContent(Action callback = null) {
             StartCoroutine(PlayShow(null, callback));
         }
 
-        public void Hide(DialogTransitionMode mode, Action callback) {
+        public void Hide(DialogTransitionMode mode, Action callback = null) {
             StartCoroutine(PlayHide(FrameClipName(mode, false), callback));
         }
 
-        public void HideWithoutContent(Action callback) {
+        public void HideWithoutContent(Action callback = null) {
             StartCoroutine(PlayHide(null, callback));
         }
 

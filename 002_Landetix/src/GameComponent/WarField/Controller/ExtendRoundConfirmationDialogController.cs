@@ -123,7 +123,7 @@ namespace Landetix.GameComponent.WarField.Controller
                         var userPlayer = warField.GetPlayerBySide(1u) as User;
                         var statistic = userPlayer.Statistic;
                         // This only records retire as the finish reason.
-                        statistic.AccomplishedWinConditionType = (uint) StatisticController.GameFinishConditionType.Retire;
+                        statistic.AccomplishedWinConditionType = (uint) Model.WinCondition.WinConditionType.Retirement;
                     },
 
                     // 戻る処理

@@ -275,7 +275,7 @@ namespace Landetix.GameComponent.WarField.Controller
 
 					this.retireConfirmationDialogController.DialogTransitionMode = DialogTransitionMode.SlideRight;
 					this.retireConfirmationDialogController.Show(() => {
-						statistic.AccomplishedWinConditionType = (uint)WarField.WinConditionType.RETIREMENT;
+						statistic.AccomplishedWinConditionType = (uint)Model.WinCondition.WinConditionType.Retirement;
 					}, () => {
 						ShowBackgroundOnShow = false;
 						HideHudBeforeShow = false;

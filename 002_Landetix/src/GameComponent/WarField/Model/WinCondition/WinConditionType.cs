@@ -12,5 +12,7 @@ namespace Landetix.GameComponent.WarField.Model.WinCondition
         RoundLimit            = 3,
         OccupyHomeArea        = 4,
         OccupyObjectiveArea   = 5,
+        // The player retired; the retire dialogs record it. Its number is chosen after the others.
+        Retirement            = 6,
     }
 }
