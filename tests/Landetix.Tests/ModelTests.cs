@@ -204,5 +204,43 @@ namespace Landetix.Tests
                 HeapManager.Remove(campaigns.DictionaryKey);
             }
         }
+
+        [Fact]
+        public void ACutSceneBuiltFromShotsPlaysItsGroupsInPlayOrderWithAPartsLaterShotsChained()
+        {
+            var daos = new TeldaRel.Transaction.Dao[]
+            {
+                new TutorialCutSceneShotMaster(new ArrayList
+                {
+                    new Hashtable { { "id", 3 }, { "cut_scene_id", 7 }, { "play_order", 2 }, { "part_id", 1 }, { "action_id", 1 } },
+                    new Hashtable { { "id", 1 }, { "cut_scene_id", 7 }, { "play_order", 1 }, { "part_id", 1 }, { "action_id", 1 },
+                        { "setting", new Hashtable { { "1", new Hashtable { { "Resource", 5 } } } } } },
+                    new Hashtable { { "id", 2 }, { "cut_scene_id", 7 }, { "play_order", 1 }, { "part_id", 1 }, { "action_id", 2 } },
+                    new Hashtable { { "id", 4 }, { "cut_scene_id", 8 }, { "play_order", 1 }, { "part_id", 1 }, { "action_id", 1 } },
+                }),
+                new CutScenePartMaster(new ArrayList { new Hashtable { { "id", 1 }, { "component_type", 101 }, { "component_controller", "Left" } } }),
+                new CutSceneActionMaster(new ArrayList { new Hashtable { { "id", 1 }, { "action", "In" } }, new Hashtable { { "id", 2 }, { "action", "Out" } } }),
+            };
+            foreach (var dao in daos) HeapManager.Add(dao.DictionaryKey, dao);
+            try
+            {
+                var cutScene = new CutSceneBuilder<TutorialCutSceneShotMaster, Landetix.Model.Tutorial.CutScene>().BuildCutSceneByCutSceneID(7);
+                var groups = cutScene.GetActionsIterator();
+
+                Assert.True(groups.MoveNext());
+                var first = Assert.Single((List<ICutSceneAction>)groups.Current);
+                Assert.Equal(new object[] { 1u, "In", 101u, "Left", 5 }, new object[] { first.ID, first.Action, first.ComponentType, first.ComponentController, first.Setting["Resource"] });
+                var next = first.GetNextActionIterator();
+                Assert.True(next.MoveNext());
+                Assert.Equal("Out", ((ICutSceneAction)next.Current).Action);
+                Assert.True(groups.MoveNext());
+                Assert.Equal(3u, Assert.Single((List<ICutSceneAction>)groups.Current).ID);
+                Assert.False(groups.MoveNext());
+            }
+            finally
+            {
+                foreach (var dao in daos) HeapManager.Remove(dao.DictionaryKey);
+            }
+        }
     }
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class AdventCutSceneShotMaster : TeldaRel.Transaction.ImmutableDaoBase<AdventCutSceneShotMasterEntry>
+	public class AdventCutSceneShotMaster : CutSceneShotMasterBase<AdventCutSceneShotMasterEntry>
 	{
 		public AdventCutSceneShotMaster(IList list) : base(list) {}
 		public AdventCutSceneShotMaster(IDictionary dict) : base(dict) {}

@@ -7,15 +7,10 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class AdventCutSceneShotMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class AdventCutSceneShotMasterEntry : CutSceneShotMasterEntryBase
 	{
 		public AdventCutSceneShotMasterEntry() {}
 
 		public AdventCutSceneShotMasterEntry(IDictionary dict) : base(dict) {}
-
-		public override void Init(IDictionary dict)
-		{
-			ID = Convert.ToUInt32(dict["id"]);
-		}
 	}
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class ScenarioCutSceneShotMaster : TeldaRel.Transaction.ImmutableDaoBase<ScenarioCutSceneShotMasterEntry>
+	public class ScenarioCutSceneShotMaster : CutSceneShotMasterBase<ScenarioCutSceneShotMasterEntry>
 	{
 		public ScenarioCutSceneShotMaster(IList list) : base(list) {}
 		public ScenarioCutSceneShotMaster(IDictionary dict) : base(dict) {}

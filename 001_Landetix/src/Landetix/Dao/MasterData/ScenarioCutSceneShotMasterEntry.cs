@@ -7,15 +7,10 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class ScenarioCutSceneShotMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class ScenarioCutSceneShotMasterEntry : CutSceneShotMasterEntryBase
 	{
 		public ScenarioCutSceneShotMasterEntry() {}
 
 		public ScenarioCutSceneShotMasterEntry(IDictionary dict) : base(dict) {}
-
-		public override void Init(IDictionary dict)
-		{
-			ID = Convert.ToUInt32(dict["id"]);
-		}
 	}
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class TutorialCutSceneShotMaster : TeldaRel.Transaction.ImmutableDaoBase<TutorialCutSceneShotMasterEntry>
+	public class TutorialCutSceneShotMaster : CutSceneShotMasterBase<TutorialCutSceneShotMasterEntry>
 	{
 		public TutorialCutSceneShotMaster(IList list) : base(list) {}
 		public TutorialCutSceneShotMaster(IDictionary dict) : base(dict) {}

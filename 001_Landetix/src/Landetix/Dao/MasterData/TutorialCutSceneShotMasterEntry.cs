@@ -7,15 +7,10 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class TutorialCutSceneShotMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class TutorialCutSceneShotMasterEntry : CutSceneShotMasterEntryBase
 	{
 		public TutorialCutSceneShotMasterEntry() {}
 
 		public TutorialCutSceneShotMasterEntry(IDictionary dict) : base(dict) {}
-
-		public override void Init(IDictionary dict)
-		{
-			ID = Convert.ToUInt32(dict["id"]);
-		}
 	}
 }

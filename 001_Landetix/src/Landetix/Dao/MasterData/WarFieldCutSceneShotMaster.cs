@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class WarFieldCutSceneShotMaster : TeldaRel.Transaction.ImmutableDaoBase<WarFieldCutSceneShotMasterEntry>
+	public class WarFieldCutSceneShotMaster : CutSceneShotMasterBase<WarFieldCutSceneShotMasterEntry>
 	{
 		public WarFieldCutSceneShotMaster(IList list) : base(list) {}
 		public WarFieldCutSceneShotMaster(IDictionary dict) : base(dict) {}

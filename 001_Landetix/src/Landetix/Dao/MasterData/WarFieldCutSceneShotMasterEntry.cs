@@ -7,15 +7,10 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.MasterData
 {
-	public class WarFieldCutSceneShotMasterEntry : TeldaRel.Transaction.DaoEntry
+	public class WarFieldCutSceneShotMasterEntry : CutSceneShotMasterEntryBase
 	{
 		public WarFieldCutSceneShotMasterEntry() {}
 
 		public WarFieldCutSceneShotMasterEntry(IDictionary dict) : base(dict) {}
-
-		public override void Init(IDictionary dict)
-		{
-			ID = Convert.ToUInt32(dict["id"]);
-		}
 	}
 }
