@@ -15,6 +15,8 @@ namespace TeldaRel.Touch
 
         public event NotifyEventHandler<TwoFingerPointerInformation> TwoFingerMoveEnded;
 
+        public bool IsEnabled { get; set; } = true;
+
         private bool isPinching;
 
         private int finger1;
@@ -23,7 +25,7 @@ namespace TeldaRel.Touch
 
         private void Update()
         {
-            if (!TouchManager.IsEnabled)
+            if (!this.IsEnabled || !TouchManager.IsEnabled)
             {
                 this.isPinching = false;
                 return;

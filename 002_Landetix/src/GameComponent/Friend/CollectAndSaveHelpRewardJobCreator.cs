@@ -42,7 +42,7 @@ namespace Landetix.GameComponent.Friend {
 		/// </summary>
 		private IEnumerator CollectAndSaveHelpReward( int maxPage ) {
 			SakashoMessageCriteria criteria = new SakashoMessageCriteria();
-			criteria.Label = (int)SAKASHO_MESSAGE_LABEL.HELP;
+			criteria.Label = (int)MessageQueueLabel.HelpReward;
 			
 			int pageCount = 0;
 			while ( pageCount < maxPage ) {

@@ -113,7 +113,7 @@ namespace Landetix.GameComponent.Friend {
 			}
 			
 			SakashoMessageCriteria criteria = new SakashoMessageCriteria();
-			criteria.Label = (int)SAKASHO_MESSAGE_LABEL.HELP;
+			criteria.Label = (int)MessageQueueLabel.HelpReward;
 			
 			ITransactionRequest getMessageQueueRequest = TransactionManager.EnqueueAndExec( new SakashoGetMessageQueues( criteria, Ipp, GetMessageQueuesCallback ) );
 			while ( !getMessageQueueRequest.IsDone ) {

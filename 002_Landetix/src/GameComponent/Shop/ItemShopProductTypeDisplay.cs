@@ -91,7 +91,7 @@ namespace Landetix.GameComponent.Shop
 			}
 			masters.Sort((ShopProductTypeDisplayMasterEntry a, ShopProductTypeDisplayMasterEntry b) => a.DisplayOrder.CompareTo(b.DisplayOrder));
 			masters.ForEach(delegate(ShopProductTypeDisplayMasterEntry e) {
-				productTypeToDisplay.Add(e.ShopProductType);
+				productTypeToDisplay.Add((ShopProductType)e.ShopProductType);
 			});
 
 			// Adds only the missing banners. For example, 3 pooled banners and 5 types means 2 new
