@@ -48,6 +48,10 @@ namespace Landetix.GameComponent.WarField.Controller {
             StartCoroutine(PlayHide(FrameClipName(mode, false), callback));
         }
 
+        public void Hide(Action callback) {
+            Hide(DialogTransitionMode.Normal, callback);
+        }
+
         public void HideWithoutContent(Action callback = null) {
             StartCoroutine(PlayHide(null, callback));
         }
