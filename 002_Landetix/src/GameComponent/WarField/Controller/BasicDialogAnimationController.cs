@@ -35,16 +35,16 @@ namespace Landetix.GameComponent.WarField.Controller {
             TitleOrnamentHideAnimationName = "DialogTitleOrnament@Hide";
         }
 
-        public void Show(DialogTransitionMode mode, Action callback = null) {
+        public void Show(DialogTransitionMode mode, Action callback) {
             StartCoroutine(PlayShow(FrameClipName(mode, true), callback));
         }
 
         /// <summary> Shows all but the frame, whose content the caller animates itself. </summary>
-        public void ShowWithoutContent(Action callback = null) {
+        public void ShowWithoutContent(Action callback) {
             StartCoroutine(PlayShow(null, callback));
         }
 
-        public void Hide(DialogTransitionMode mode, Action callback = null) {
+        public void Hide(DialogTransitionMode mode, Action callback) {
             StartCoroutine(PlayHide(FrameClipName(mode, false), callback));
         }
 
@@ -52,7 +52,7 @@ namespace Landetix.GameComponent.WarField.Controller {
             Hide(DialogTransitionMode.Normal, callback);
         }
 
-        public void HideWithoutContent(Action callback = null) {
+        public void HideWithoutContent(Action callback) {
             StartCoroutine(PlayHide(null, callback));
         }
 
