@@ -216,9 +216,9 @@ public class GemShopProductBanner : GameBehaviour {
   {
     // 在庫
     ShopProductAvailability availability = this.product.Availability;
-    // Only Limited and LimitedInEditor count as purchasable; every other availability shows as
+    // Only Available and LimitedInEditor count as purchasable; every other availability shows as
     // sold out with the button disabled.
-    bool isSale = availability == ShopProductAvailability.Limited ||
+    bool isSale = availability == ShopProductAvailability.Available ||
                   availability == ShopProductAvailability.LimitedInEditor;
 
     // サムネイル
