@@ -242,5 +242,32 @@ namespace Landetix.Tests
                 foreach (var dao in daos) HeapManager.Remove(dao.DictionaryKey);
             }
         }
+
+        [Fact]
+        public void NpcWarFieldRankingKeepsTheBestTotalInThePlayerDataThroughASaveAndALoad()
+        {
+            UnityEngine.PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            UnityEngine.PlayerLoop.Step();
+            const string scores = "Landetix.Dao.PlayerData.UserRankingScoreData";
+            HeapManager.Add(scores, new Landetix.Dao.PlayerData.UserRankingScoreData(new ArrayList()));
+            var ranking = new Landetix.Model.NPCWarField.Ranking(new Landetix.GameComponent.ChallengeWarField.Model.Ranking.ChallengeWarFieldSakashoRankingMapper("npc7", RankingModeType.Normal, 1000L));
+
+            ranking.Update(new Landetix.Dao.PlayerData.UserNPCWarFieldDataEntry { TotalClearArea = 5 });
+            ranking.Update(new Landetix.Dao.PlayerData.UserNPCWarFieldDataEntry { TotalClearArea = 3 });
+            ITransactionRequest save = HeapManager.UpdateDirtyDao(false);
+            for (int frame = 0; frame < 20 && !save.IsDone; frame++) UnityEngine.PlayerLoop.Step();
+            Assert.True(save.IsSuccess);
+            HeapManager.Remove(scores);
+            TeldaRel.IJob load = HeapManager.CreateLoadPlayerDataJob(new[] { scores }, "LoadPlayerDao", e => Assert.Fail(e.ToString()));
+            TeldaRel.JobManager.Run(load);
+            for (int frame = 0; frame < 20 && !load.IsDone; frame++) UnityEngine.PlayerLoop.Step();
+
+            Assert.Equal(5f, new Landetix.Model.Ranking.UserRankingScore("npc7").Get());
+            Assert.Equal(0f, new Landetix.Model.Ranking.UserRankingScore("npc8").Get());
+            HeapManager.Remove(scores);
+        }
     }
 }

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserChallengeWarFieldRankingScoreClaimDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserChallengeWarFieldRankingScoreClaimDataEntry : TeldaRel.Transaction.DaoEntry, IUserScoreClaim
 	{
 		public UserChallengeWarFieldRankingScoreClaimDataEntry() {}
 

@@ -7,15 +7,10 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserChallengeWarFieldRankingScoreDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserChallengeWarFieldRankingScoreDataEntry : UserRankingScoreDataEntryBase
 	{
 		public UserChallengeWarFieldRankingScoreDataEntry() {}
 
 		public UserChallengeWarFieldRankingScoreDataEntry(IDictionary dict) : base(dict) {}
-
-		public override void Init(IDictionary dict)
-		{
-			ID = Convert.ToUInt32(dict["id"]);
-		}
 	}
 }

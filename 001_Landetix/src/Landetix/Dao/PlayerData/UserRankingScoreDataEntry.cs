@@ -1,0 +1,11 @@
+using System.Collections;
+
+namespace Landetix.Dao.PlayerData
+{
+	public class UserRankingScoreDataEntry : UserRankingScoreDataEntryBase
+	{
+		public UserRankingScoreDataEntry() {}
+
+		public UserRankingScoreDataEntry(IDictionary dict) : base(dict) {}
+	}
+}
