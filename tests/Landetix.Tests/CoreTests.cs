@@ -230,6 +230,20 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void TheFinalResultsGuideCommentIsTheGroupsTightestRankLimitAndTheUnlimitedOneForTheUnranked()
+        {
+            Func<int, uint, object, Hashtable> row = (id, group, maxRank) => new Hashtable
+                { { "id", id }, { "group", group }, { "max_rank", maxRank }, { "content", "c" + id }, { "eye", null }, { "mouth", null } };
+            var master = new ChallengeWarFieldNavCommentMaster(new ArrayList { row(1, 1, null), row(2, 1, 10), row(3, 1, 1), row(4, 2, 100) });
+
+            Assert.Equal(2u, master.FindByGroupAndRank(1, 3).ID);
+            Assert.Equal(3u, master.FindByGroupAndRank(1, 1).ID);
+            Assert.Equal(1u, master.FindByGroupAndRank(1, 11).ID);
+            Assert.Equal(1u, master.FindByGroupAndRank(1, null).ID);
+            Assert.Null(master.FindByGroupAndRank(2, null));
+        }
+
         private class Schedule : ISchedule
         {
             public long AnnouncedAt { get; set; }

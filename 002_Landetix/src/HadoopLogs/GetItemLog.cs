@@ -231,13 +231,13 @@ namespace Landetix.HadoopLogs
             // at all.
             switch (shopCurrencyID)
             {
-                case TransactionObject.CurrencyID.BUY_TYPE_GEM:
+                case TransactionObject.CurrencyID.Gem:
                     reason = ItemFromType.SELL_GEM;
                     break;
                 case TransactionObject.CurrencyID.BUY_TYPE_PLATINA:
                     reason = ItemFromType.SELL_PLATINA;
                     break;
-                case TransactionObject.CurrencyID.BUY_TYPE_GOLD:
+                case TransactionObject.CurrencyID.Gold:
                     // Gold purchases are logged as in-game currency sales.
                     reason = ItemFromType.SELL_MONEY;
                     break;
@@ -324,7 +324,7 @@ namespace Landetix.HadoopLogs
 
             // A currency matching no branch leaves GetItemFrom unset, so get_item_from is absent
             // from the entry while the record is still sent.
-            if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_GEM)
+            if (currencyID == TransactionObject.CurrencyID.Gem)
             {
                 hadoopLog.GetItemFrom = ItemFromType.GEM_GACHA;
             }
@@ -333,16 +333,16 @@ namespace Landetix.HadoopLogs
                 // Platina draws are recorded under the gold gacha reason.
                 hadoopLog.GetItemFrom = ItemFromType.GOLD_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_GOODS)
+            else if (currencyID == TransactionObject.CurrencyID.Ticket)
             {
                 hadoopLog.GetItemFrom = ItemFromType.TICKET_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_MONPLA
-                    || currencyID == TransactionObject.CurrencyID.BUY_TYPE_EVENT_GOODS)
+            else if (currencyID == TransactionObject.CurrencyID.BoxGachaTicket
+                    || currencyID == TransactionObject.CurrencyID.BoxGachaTicket_2nd)
             {
                 hadoopLog.GetItemFrom = ItemFromType.BOX_TICKET_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_LIMITED_GACHA_GOODS)
+            else if (currencyID == TransactionObject.CurrencyID.TimeLimitedTicket)
             {
                 hadoopLog.GetItemFrom = ItemFromType.TIME_LIMITED_TICKET_GACHA;
             }

@@ -1,7 +1,7 @@
 namespace Landetix.TransactionObject
 {
     /// <summary>
-    /// Values are not contiguous: In_App is 2, and the rest run from 100 to 105.
+    /// Values are not contiguous: In_App is 2, and the rest run from 100 to 106.
     /// </summary>
     public enum CurrencyID : uint
     {
@@ -12,6 +12,8 @@ namespace Landetix.TransactionObject
         BoxGachaTicket = 103,
         TimeLimitedTicket = 104,
         BoxGachaTicket_2nd = 105,
+        // The item log's platina purchases and draws; no product of the server names it yet (number chosen).
+        BUY_TYPE_PLATINA = 106,
         // No currency set yet.
         Unknown = 0,
     }

@@ -23,7 +23,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint CharacterID { get; private set; }
 
-		public int EffectType { get; private set; }
+		public FeaturedGachaContentFxType EffectType { get; private set; }
 
 		public int EndTime { get; private set; }
 
@@ -55,7 +55,7 @@ namespace Landetix.Dao.MasterData
 			BgmBankName = Convert.ToString(dict["bgm_bank_name"]);
 			BgmEventName = Convert.ToString(dict["bgm_event_name"]);
 			CharacterID = Convert.ToUInt32(dict["character_id"]);
-			EffectType = Convert.ToInt32(dict["effect_type"]);
+			EffectType = (FeaturedGachaContentFxType)Convert.ToUInt32(dict["effect_type"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
 			EvolutionOffsetPosX = Convert.ToInt32(dict["evolution_offset_pos_x"]);
 			EvolutionOffsetPosY = Convert.ToInt32(dict["evolution_offset_pos_y"]);

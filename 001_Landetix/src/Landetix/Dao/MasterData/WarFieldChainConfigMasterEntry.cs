@@ -15,9 +15,9 @@ namespace Landetix.Dao.MasterData
 
 		public Landetix.Dao.MasterData.IWarFieldChainEnemyParameterSetting EnemyParameterSetting { get; private set; }
 
-		public int ExtendRoundCount { get; private set; }
+		public uint ExtendRoundCount { get; private set; }
 
-		public int InitialMaxRound { get; private set; }
+		public uint InitialMaxRound { get; private set; }
 
 		public uint LevelGroup { get; private set; }
 
@@ -34,8 +34,8 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			ExtendRoundCount = Convert.ToInt32(dict["extend_round_count"]);
-			InitialMaxRound = Convert.ToInt32(dict["initial_max_round"]);
+			ExtendRoundCount = Convert.ToUInt32(dict["extend_round_count"]);
+			InitialMaxRound = Convert.ToUInt32(dict["initial_max_round"]);
 			LevelGroup = Convert.ToUInt32(dict["level_group"]);
 			LifeRecoverRate = Convert.ToSingle(dict["life_recover_rate"]);
 			MaxLootCount = Convert.ToInt32(dict["max_loot_count"]);

@@ -7,7 +7,7 @@ using Landetix.Dao.MutableDao;
 
 namespace Landetix.Dao.PlayerData
 {
-	public class UserChallengeWarFieldRankingScoreClaimDataEntry : TeldaRel.Transaction.DaoEntry
+	public class UserChallengeWarFieldRankingScoreClaimDataEntry : TeldaRel.Transaction.DaoEntry, IUserScoreClaim
 	{
 		public UserChallengeWarFieldRankingScoreClaimDataEntry() {}
 
@@ -16,6 +16,12 @@ namespace Landetix.Dao.PlayerData
 		public bool IsClaimed { get; set; }
 
 		public string Key { get; set; }
+
+		/// <summary> The claims are kept one a ranking key, as the claim handler finds them by key. </summary>
+		public override string DictionaryKey
+		{
+			get { return Key ?? ID.ToString(); }
+		}
 
 		public override void Init(IDictionary dict)
 		{
