@@ -242,5 +242,37 @@ namespace Landetix.Tests
                 foreach (var dao in daos) HeapManager.Remove(dao.DictionaryKey);
             }
         }
+
+        [Fact]
+        public void TheLoadingTipsOfASceneGoOnFromTheLastVisitAndWrapAround()
+        {
+            var tips = new TipsMaster(new ArrayList
+            {
+                new Hashtable { { "id", 1 }, { "target_scene_name", "City" }, { "has_illust", false }, { "illust_name", "" }, { "tips", "a" }, { "title", "A" } },
+                new Hashtable { { "id", 2 }, { "target_scene_name", "Title" }, { "has_illust", false }, { "illust_name", "" }, { "tips", "b" }, { "title", "B" } },
+                new Hashtable { { "id", 3 }, { "target_scene_name", "City" }, { "has_illust", true }, { "illust_name", "c" }, { "tips", "c" }, { "title", "C" } },
+            });
+            HeapManager.Add(tips.DictionaryKey, tips);
+            try
+            {
+                var model = new Landetix.Model.SceneTransition.SceneTransitionModel();
+                var titles = new List<string>();
+                for (int i = 0; i < 3; i++)
+                {
+                    string prefab = model.GetTransitionPrefab("City");
+                    var shown = (Landetix.Model.SceneTransition.TransitionTipsParameter)HeapManager.Get("SceneTransition.TransitionParameter");
+                    Assert.Equal(shown.HasIllust ? "IllustTipsSceneTransition" : "TipsSceneTransition", prefab);
+                    titles.Add(shown.Title);
+                }
+
+                Assert.NotEqual(titles[0], titles[1]);
+                Assert.Equal(titles[0], titles[2]);
+                Assert.DoesNotContain("B", titles);
+            }
+            finally
+            {
+                foreach (var key in new[] { tips.DictionaryKey, "SceneTransition.PreviousTipsIndex.City", "SceneTransition.TransitionParameter" }) HeapManager.Remove(key);
+            }
+        }
     }
 }

@@ -23,9 +23,12 @@ namespace TeldaRel.Transaction
             heap[key] = value;
         }
 
-        public static void Remove(string key)
+        /// <summary> Takes the value under key out of the heap and returns it; null when there was none. </summary>
+        public static object Remove(string key)
         {
+            object value = Get(key);
             heap.Remove(key);
+            return value;
         }
 
         /// <summary> True while some Dao has changes that are not yet sent. </summary>

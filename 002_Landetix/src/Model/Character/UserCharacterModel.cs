@@ -138,7 +138,7 @@ namespace Landetix.Model.Character {
             get {
                 return CharacterModel.EnhancementLevelMax + CharacterLimitBreakLevel;
             }
-            private set {
+            set {
                 uint newMaxLevel = value;
                 // The max level may only grow. A lower value throws, and the current max counts as
                 // allowed.

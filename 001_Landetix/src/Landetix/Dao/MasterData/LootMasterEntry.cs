@@ -42,7 +42,9 @@ namespace Landetix.Dao.MasterData
 			GradeA,
 			GradeS,
 			GradeSpecial,
-			RARE
+			RARE,
+			Bronze = 101,
+			Platinum = 104
 		}
 	
 		public enum LootType

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using Landetix.HadoopLogs;
 using Landetix.Model.Character.Evolution;
 
 namespace Landetix.Model.Character.LimitBreak
@@ -120,6 +122,40 @@ namespace Landetix.Model.Character.LimitBreak
 				this.userCharacterBuilder.Remove(this.BaseCharacter);
 			}
 			this.BaseCharacter = null;
+		}
+
+		/// <summary>
+		/// Raises the base character's max level to NextMaxLv, uses up the materials and logs the
+		/// break; the facade is then empty again, ready for the next one.
+		/// </summary>
+		public LimitBreakResult Exec()
+		{
+			if (!this.IsAbleToLimitBreak)
+			{
+				throw new Exception("The base character can't be limit broken!");
+			}
+			LimitBreakResult result = new LimitBreakResult();
+			// The material list is captured before ConsumeMaterials uses the materials up.
+			result.MaterialItems = new List<IRequiredItem>(this.UserRequiredItem);
+			result.CharacterID = this.BaseCharacter.CharacterID;
+			result.CharacterInstanceID = this.BaseCharacter.InstanceID;
+			result.BeforeCharacterMaxLevel = this.BaseCharacter.CharacterMaxLevel;
+			IList<uint> materialItemIDs = this.GetMaterialItemIDs();
+
+			this.BaseCharacter.CharacterMaxLevel = this.NextMaxLv;
+			this.ConsumeMaterials();
+
+			result.AfterCharacterMaxLevel = this.BaseCharacter.CharacterMaxLevel;
+			result.CharacterLevel = this.BaseCharacter.CharacterLevel;
+			result.CharacterLife = this.BaseCharacter.Life;
+			result.CharacterAttack = this.BaseCharacter.Attack;
+			result.CharacterDefense = this.BaseCharacter.Defense;
+			result.CharacterWisdom = this.BaseCharacter.Wisdom;
+			result.ActiveSkillName = this.BaseCharacter.BattleActiveSkillName;
+			new LimitBreakLog(result.CharacterID, this.BaseCharacter.Rarity, this.BaseCharacter.CharacterLimitBreakLevel, materialItemIDs).Send();
+
+			this.Reset();
+			return result;
 		}
 
 		// Token: 0x060026EA RID: 9962 RVA: 0x000E0803 File Offset: 0x000DEA03

@@ -121,7 +121,7 @@ namespace Landetix.Model.DeckOrganize.InnerScene
 		{
 			// While choosing, Back leaves the screen; in any other state it only cancels the
 			// current selection.
-			if (DeckCharacterSwapController.InnerState == SwapState.Selecting)
+			if (DeckCharacterSwapController.InnerState == DeckCharacterSwapController.State.CharacterNotSelected)
 			{
 				BackRequested();
 			}
