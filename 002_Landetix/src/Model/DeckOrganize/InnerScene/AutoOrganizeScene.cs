@@ -86,6 +86,19 @@ namespace Landetix.Model.DeckOrganize.InnerScene
 			}
 		}
 
+		/// <summary>
+		/// Takes a copy of the deck to organize, with its ID for handing the result back, and puts
+		/// the deck view where the deck stood on the select screen.
+		/// </summary>
+		public void SetSceneParams(byte deckID, IDeck<SpecialFeatureUserDeckUnitModel, IOrganizedSpecialFeatureUserCharacter, ISpecialFeatureUserCharacter> deckModel, Vector3 worldDeckPosition)
+		{
+			ResetSceneParams();
+			DeckID = deckID;
+			deckModel.CopyTo(DeckModel);
+			DeckAutoOrganizeController.UpdateUserCharacter();
+			DeckAutoOrganizeController.SetDeckWorldPosition(worldDeckPosition);
+		}
+
 		public override void EnteringScene()
 		{
 			// Reset runs before the back-key push so the screen is in its start state before it
