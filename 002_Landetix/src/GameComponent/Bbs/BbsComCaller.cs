@@ -108,7 +108,7 @@ namespace Landetix.GameComponent.Bbs
 							false      // メッセージを向かって左寄せにするかどうか
 						);
 						// Brings the alert to the front so it is not hidden behind the board UI.
-						UIMisc.ToForefront( alert.gameObject, isActive: false );
+						UIMisc.ToForefront( alert.gameObject, false );
 						break;
 				}
 			};
@@ -233,7 +233,7 @@ namespace Landetix.GameComponent.Bbs
 						);
 						// Only NotExist alerts here. Other failures fall through without a
 						// message.
-						UIMisc.ToForefront( alert.gameObject, isActive: false );
+						UIMisc.ToForefront( alert.gameObject, false );
 						break;
 					// 正常終了
 					case DeleteThreadCondition.Success:
@@ -342,7 +342,7 @@ namespace Landetix.GameComponent.Bbs
 							null,
 							false      // メッセージを向かって左寄せにするかどうか
 						);
-						UIMisc.ToForefront( invalidAlert.gameObject, isActive: false );
+						UIMisc.ToForefront( invalidAlert.gameObject, false );
 						break;
 					case CreateThreadCommentCondition.NgWordIncluded:
 						// アラートダイアログ
@@ -357,7 +357,7 @@ namespace Landetix.GameComponent.Bbs
 							null,
 							false      // メッセージを向かって左寄せにするかどうか
 						);
-						UIMisc.ToForefront( ngWordAlert.gameObject, isActive: false );
+						UIMisc.ToForefront( ngWordAlert.gameObject, false );
 						break;
 					// Reaching the comment limit is left to the caller, with no alert from this
 					// class.
@@ -388,7 +388,7 @@ namespace Landetix.GameComponent.Bbs
 							},      // OK時コールバック
 							true      // OKボタン
 						);
-						UIMisc.ToForefront( alert.gameObject, isActive: false );
+						UIMisc.ToForefront( alert.gameObject, false );
 						break;
 					// The log is sent after the caller's callback, with the owner ID and text
 					// captured when the request started.
@@ -418,7 +418,7 @@ namespace Landetix.GameComponent.Bbs
 							},      // OK時コールバック
 							true      // OKボタン
 						);
-						UIMisc.ToForefront( threadReadNotAllowedAlert.gameObject, isActive: false );
+						UIMisc.ToForefront( threadReadNotAllowedAlert.gameObject, false );
 						break;
 				}
 			};
@@ -501,7 +501,7 @@ namespace Landetix.GameComponent.Bbs
 							},      // OK時コールバック
 							true      // OKボタン
 						);
-						UIMisc.ToForefront( threadReadNotAllowedAlert.gameObject, isActive: false );
+						UIMisc.ToForefront( threadReadNotAllowedAlert.gameObject, false );
 						break;
 				}
 			};
@@ -571,7 +571,7 @@ namespace Landetix.GameComponent.Bbs
 							},      // OK時コールバック
 							true      // OKボタン
 						);
-						UIMisc.ToForefront( alert.gameObject, isActive: false );
+						UIMisc.ToForefront( alert.gameObject, false );
 						break;
 					// A missing comment has no alert. The caller decides, for example by
 					// refreshing the list.
@@ -599,7 +599,7 @@ namespace Landetix.GameComponent.Bbs
 							},      // OK時コールバック
 							true      // OKボタン
 						);
-						UIMisc.ToForefront( threadReadNotAllowedAlert.gameObject, isActive: false );
+						UIMisc.ToForefront( threadReadNotAllowedAlert.gameObject, false );
 						break;
 				}
 			};
@@ -663,7 +663,7 @@ namespace Landetix.GameComponent.Bbs
 							true,      // OKボタン
 							() => { if( onLimitExceededCallback != null ){ onLimitExceededCallback(); } }	// Cancelコールバック
 						);
-						UIMisc.ToForefront( alert.gameObject, isActive: false );
+						UIMisc.ToForefront( alert.gameObject, false );
 						break;
 				}
 			};

@@ -458,10 +458,10 @@ namespace Landetix.GameComponent.Bbs
         public void OnDeleteButtonClicked()
         {
             var dialog = AlertDialog.OpenYesNo
-            (transform:bbsCtrl.gameObject.transform,
+            (parent:bbsCtrl.gameObject.transform,
              title: Text.Get("bbs.title"),
-             message: Text.Get("bbs.warning_dialog_delete_comment"),
-             yes: delegate
+             description: Text.Get("bbs.warning_dialog_delete_comment"),
+             onClickYes: delegate
              {
                 // Both success paths refresh the comment list, and both failure paths close the
                 // board.

@@ -6,6 +6,7 @@ using TeldaRel;
 using TeldaRel.DeAL;
 using Landetix.Model.Character.Trait;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Common.Sound;
 
 

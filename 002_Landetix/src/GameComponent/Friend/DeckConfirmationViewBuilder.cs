@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using TeldaRel.Transaction;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.UI;
 using Landetix.Library.Resource;
 using UnityEngine;
 

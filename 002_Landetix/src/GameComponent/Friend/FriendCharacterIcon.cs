@@ -165,7 +165,7 @@ namespace Landetix.GameComponent.Friend
 				}
 				controller.Initialize(friendCharacterModel, flag);
 
-				var currentPanel = UIMisc.GetParentPanel(gameObject, panelOnly: false);
+				var currentPanel = UIMisc.GetParentPanel(gameObject, false);
 				// Ten above the icon's panel so the opened screen draws over the list.
 				controller.SetPanelDepth(currentPanel.depth + 10);
 
@@ -182,7 +182,7 @@ namespace Landetix.GameComponent.Friend
 				uint flag = 0;
 				detailController.Initialize(friendCharacterModel, flag);
 
-				var currentPanel = UIMisc.GetParentPanel(gameObject, panelOnly: false);
+				var currentPanel = UIMisc.GetParentPanel(gameObject, false);
 				detailController.SetPanelDepth(currentPanel.depth + 10);
 			}
 
