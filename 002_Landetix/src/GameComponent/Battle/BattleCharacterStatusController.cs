@@ -155,7 +155,7 @@ namespace Landetix.GameComponent.Battle
                     withIcon = this.battleChara.GetResistsString();
                 // Resistances are written after the trait names so they are applied on top of
                 // them; no resist string leaves just the trait names.
-                this.characterStatusTraitController.SetTraitNames(this.characterStatusViewModel.InnateTraitViewModels, this.characterStatusViewModel.InheritedTraitViewModels, (string)null);
+                this.characterStatusTraitController.SetTraitNames(this.characterStatusViewModel.InnateTraitViewModels, this.characterStatusViewModel.InheritedTraitViewModels, null);
                 if (withIcon == null)
                     return;
                 this.characterStatusTraitController.SetResistanceTraitNames(withIcon);

@@ -392,7 +392,7 @@ namespace Landetix.GameComponent.Battle
 		/// <param name="bgParam">密林雷が必要な天候か否か</param>
 		private void CheckCreateStormLightning(BattleBGAssetSetting.BGParam bgParam)
 		{
-			// Storm lightning is created only in ranked matches with InStorm weather; in every
+			// Storm lightning is created only in ranked matches with Stormy weather; in every
 			// other case no lightning object exists.
 			if (!BattleGameInfo.DoseExist)
 			{
@@ -409,7 +409,7 @@ namespace Landetix.GameComponent.Battle
 				return;
 			}
 
-			if (bgParam.weatherID != (int)WeatherType.InStorm)
+			if (bgParam.weatherID != (int)WeatherType.Stormy)
 			{
 				// ランクマッチではなかった・密林雷以外の天気だった
 				return;

@@ -38,7 +38,7 @@ namespace Landetix.GameComponent.Battle
 			{
 				// Root motion on the XZ plane supplies the velocity that the start animation loop
 				// applies to the position by hand.
-				pawn.EnableRootMotion(Landetix.GameComponent.Common.RootPositionType.XZPlane);
+				pawn.EnableRootMotion(Landetix.GameComponent.Common.RootPositionType.XZ_only);
 			}
 			StartCoroutine("Action");
 		}

@@ -35,7 +35,7 @@ namespace Landetix.GameComponent.Battle
 			// そのため、speedからスピードを取得する.
 			float rootSpeed = speed;
 			// On the XZ plane, root motion speed replaces the clamped speed.
-			if(pawn.RootMotion.positionType == Landetix.GameComponent.Common.RootPositionType.XZPlane)
+			if(pawn.RootMotion.positionType == Landetix.GameComponent.Common.RootPositionType.XZ_only)
 			{
 				rootSpeed = pawn.RootMotion.rootVelocity.magnitude;
 			}

@@ -20,7 +20,7 @@ namespace Landetix.GameComponent.Battle
 		/// <summary>
 		/// The type of the root position.
 		/// </summary>
-		[SerializeField] public Landetix.GameComponent.Common.RootPositionType RootMotionType = Landetix.GameComponent.Common.RootPositionType.FullPosition;
+		[SerializeField] public Landetix.GameComponent.Common.RootPositionType RootMotionType = Landetix.GameComponent.Common.RootPositionType.All;
 		/// <summary>
 		/// The run speed scale.
 		/// </summary>
@@ -94,7 +94,7 @@ namespace Landetix.GameComponent.Battle
 				Vector3 velocity = RushVelocity;
 				// On the XZ plane, root motion velocity replaces the rush velocity, while facing
 				// still follows RushVelocity.
-				if( pawn.RootMotion.positionType == Landetix.GameComponent.Common.RootPositionType.XZPlane )
+				if( pawn.RootMotion.positionType == Landetix.GameComponent.Common.RootPositionType.XZ_only )
 				{	// replace velocity with it on root motion...
 					velocity = pawn.RootMotion.rootVelocity;
 				}

@@ -13,7 +13,7 @@ namespace Landetix.GameComponent.Battle
 		public Vector3	velocity				= Vector3.zero;
 
 		[SerializeField	]
-		public Landetix.GameComponent.Common.RootPositionType	RootPosType	= Common.RootPositionType.NONE;
+		public Landetix.GameComponent.Common.RootPositionType	RootPosType	= Common.RootPositionType.None;
 		[SerializeField	]
 		public Landetix.GameComponent.Common.RootRotationType	RootRotType	= Common.RootRotationType.HORIZONTAL;
 

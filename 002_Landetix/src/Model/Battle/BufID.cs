@@ -7,5 +7,8 @@ namespace Landetix.Model.Battle
 	{
 		giveDamageUp     = 1,
 		takeDamageDown   = 2,
+		// No buff: the ailment icons' and the status logs' placeholders.
+		none             = 0,
+		InvalidID        = -1,
 	}
 }

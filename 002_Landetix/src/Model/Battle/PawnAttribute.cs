@@ -13,5 +13,7 @@ namespace Landetix.Model.Battle
 		Rider,
 		Archer,
 		Rifle,
+		// A projectile's damage attribute when it keeps the thrower's.
+		Others = 6,
 	}
 }

@@ -256,11 +256,11 @@ namespace Landetix.Model.Battle
 			
 			foreach(TraitBattleParameter param in battleParameters)
 			{
-				if (param.ParamDict.ContainsKey(BattleParameterTarget.AddSkillGauge))
+				if (param.ParamDict.ContainsKey(BattleParameterTarget.SkillGauge))
 				{
 					// Like auto cure, the gauge ratio starts at 0 and is a fraction of the max
 					// gauge; there is no floor here, so the caller clamps the result.
-					float tempParam = (float)(param.ParamDict[BattleParameterTarget.AddSkillGauge])/1000.0f;
+					float tempParam = (float)(param.ParamDict[BattleParameterTarget.SkillGauge])/1000.0f;
 					addedSkillGaugeRatio += tempParam;
 					if (skillGaugeParameters == null)
 					{
@@ -345,9 +345,9 @@ namespace Landetix.Model.Battle
 					return coeffs;
 				}				
 				
-				if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Four_TearAndFierceStrike))
+				if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.ContinuousAttack4))
 				{
-					float coeff = (float)(battleParameter.ParamDict[BattleParameterTarget.Four_TearAndFierceStrike]) / 1000.0f;
+					float coeff = (float)(battleParameter.ParamDict[BattleParameterTarget.ContinuousAttack4]) / 1000.0f;
 					for (int index = 0; index < 3; ++index)
 					{
 						coeffs.Add(coeff);
@@ -358,9 +358,9 @@ namespace Landetix.Model.Battle
 					return coeffs;
 				}	
 				
-				if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Three_CutAndFierceStrike))
+				if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.ContinuousAttack3))
 				{
-					float coeff = (float)(battleParameter.ParamDict[BattleParameterTarget.Three_CutAndFierceStrike]) / 1000.0f;
+					float coeff = (float)(battleParameter.ParamDict[BattleParameterTarget.ContinuousAttack3]) / 1000.0f;
 					for (int index = 0; index < 2; ++index)
 					{
 						coeffs.Add(coeff);
@@ -387,7 +387,7 @@ namespace Landetix.Model.Battle
 			{
 				// Each trait can save the owner once until ClearGutsInvokedHistory is called; the
 				// first unused one is returned and marked used.
-				if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.DecideWillToLive) && !gutsInvokedTraitSet.Contains(battleParameter))
+				if (battleParameter.ParamDict.ContainsKey(BattleParameterTarget.Guts) && !gutsInvokedTraitSet.Contains(battleParameter))
 				{
 					gutsInvokedTraitSet.Add(battleParameter);
 					return battleParameter;

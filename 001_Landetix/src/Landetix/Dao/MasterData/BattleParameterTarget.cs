@@ -52,6 +52,11 @@ namespace Landetix.Dao.MasterData
 		ContinuousAttack4 = 1009,
 
 		/// <summary>
+		/// 5回攻撃 (the traits' multi-hit read before ContinuousAttack4)
+		/// </summary>
+		Five_MassiveShock = 1010,
+
+		/// <summary>
 		/// 混乱確率
 		/// </summary>
 		PanicProbability = 2001,
@@ -79,6 +84,23 @@ namespace Landetix.Dao.MasterData
 		/// <summary>
 		/// 封印確率
 		/// </summary>
-		SealProbability = 2006
+		SealProbability = 2006,
+
+		// The status corrections traits may name (TraitBattleParamData), from 3001.
+		ATTACK_POW_UP = 3001,
+		DEF_POW_UP = 3002,
+		ADD_HP = 3003,
+		ADD_HP_PER = 3004,
+		ADD_HP_WIS_PER = 3005,
+		HEAL_POW_UP = 3006,
+		EARTH_ATTR_POW_DOWN = 3007,
+		DARK_ATTR_POW_DOWN = 3008,
+		FIRE_ATTR_POW_DOWN = 3009,
+		CRYSTAL_ATTR_POW_DOWN = 3010,
+		NORMAL_ATTR_POW_DOWN = 3011,
+		LIGHT_ATTR_POW_DOWN = 3012,
+		WATER_ATTR_POW_DOWN = 3013,
+		ADD_GS = 3014,
+		ENEMY_GS_UP = 3015
 	}
 }

@@ -10,5 +10,9 @@ namespace Landetix.GameComponent.Common
 		Y_only,
 		Ignore,
 		None,
+		// The battle's other choices.
+		VERTICAL = 5,
+		Curve = 6,
+		CurveAndBone = 7,
 	}
 }

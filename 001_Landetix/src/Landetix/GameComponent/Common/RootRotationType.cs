@@ -9,5 +9,8 @@ namespace Landetix.GameComponent.Common
 		Y_only,
 		Ignore,
 		None,
+		// The battle's other choices.
+		VERTICAL = 4,
+		HORIZONTAL = 5,
 	}
 }
