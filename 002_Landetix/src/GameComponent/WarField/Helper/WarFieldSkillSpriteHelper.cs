@@ -20,7 +20,19 @@ namespace Landetix.GameComponent.WarField.Helper
 		/// </summary>
 		public void LoadEffectLabelSprite(UI2DSprite sprite, uint imageID)
 		{
-			string path = string.Format("Textures/WarField/Skill/EffectLabel/{0}", imageID);
+			Load(sprite, string.Format("Textures/WarField/Skill/EffectLabel/{0}", imageID));
+		}
+
+		/// <summary>
+		/// The skill's own image, the whole texture (the rank up popup shows it beside the description).
+		/// </summary>
+		public void LoadSprite(UI2DSprite sprite, uint imageID)
+		{
+			Load(sprite, string.Format("Textures/WarField/Skill/{0}", imageID));
+		}
+
+		private void Load(UI2DSprite sprite, string path)
+		{
 			Texture2D texture = resourceCache.GetResource<Texture2D>(path);
 			if (texture == null)
 			{
