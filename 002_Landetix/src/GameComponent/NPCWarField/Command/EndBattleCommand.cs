@@ -10,6 +10,7 @@ using UI = global::Landetix.GameComponent.Common.UI;
 
 namespace Landetix.GameComponent.NPCWarField.Command
 {
+    using UI = global::Landetix.GameComponent.Common.UI;
     /// <summary>
     /// バトル終了後の処理。
     /// 勝利時はリザルトとフレンド募集を表示し、次のユニットを登場させる。

@@ -10,6 +10,8 @@ using UI = global::Landetix.GameComponent.Common.UI;
 
 namespace Landetix.GameComponent.NPCWarField.Command
 {
+    using Tutorial = global::Landetix.Model.Tutorial;
+    using UI = global::Landetix.GameComponent.Common.UI;
     public class EnterIntoBattleCommand : CommandBase
     {
         #region メインコルーチン

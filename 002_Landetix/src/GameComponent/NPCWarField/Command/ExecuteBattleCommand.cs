@@ -288,7 +288,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
 			// This stays null, so every enemy UnitData gets null here.
 			CharacterData mainCharacterData = null;
 			IArea enemyArea = defendingUnit.CurrentArea;
-			IPlayer enemyPlayer = this.WarField.GetPlayerBySide(WarField.PlayerSide.Player);
+			IPlayer enemyPlayer = this.WarField.GetPlayerBySide(WarFieldSide.Player);
 
 			CharacterData mainCharacter = null;
 			// The main character is copied only when the helper takes a slot. If more than one

@@ -50,7 +50,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
 			if (this.WarField.WinnerPlayer != null)
 			{
 				// A winner among the Player side's opponents means the player lost.
-				if (this.WarField.GetOpponentPlayersBySide(WarField.PlayerSide.Player).Contains(this.WarField.WinnerPlayer))
+				if (this.WarField.GetOpponentPlayersBySide(WarFieldSide.Player).Contains(this.WarField.WinnerPlayer))
 				{
 					playRetireCutIn = true;
 					seName = "Retire";

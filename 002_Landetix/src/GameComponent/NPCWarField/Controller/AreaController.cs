@@ -360,7 +360,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             // One sprite and one material are loaded for every side value from SIDE_NEUTRAL to
             // SIDE_VARESE inclusive. The resource name is "Area" plus the number, and a missing
             // resource is stored as null.
-            for (uint i = IPlayer.SIDE_NEUTRAL; i <= IPlayer.SIDE_VARESE; ++i) {
+            for (uint i = WarFieldSide.Neutral; i <= WarFieldSide.Enemy; ++i) {
                 Material material = new Material(shader);
                 Sprite  sprite   = Resources.Load<Sprite>("Textures/NPCWarField/Graph/Area" + i);
                 
@@ -370,8 +370,8 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             
             // The SIDE_GALEST sprite is used only as the size reference and for the selectable
             // fade; the body shown is chosen by UpdateBodySprite below.
-            this.activeBodySprite    = this.bodySpriteBySide[IPlayer.SIDE_GALEST];
-            this.activeBodyMaterial = this.bodyMaterialBySide[IPlayer.SIDE_GALEST];
+            this.activeBodySprite    = this.bodySpriteBySide[WarFieldSide.User];
+            this.activeBodyMaterial = this.bodyMaterialBySide[WarFieldSide.User];
             
             // This runs before warFieldController is assigned; see the null check in
             // UpdateAreaFlagSprite.
@@ -414,26 +414,26 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                 }
                 UISprite flag1Sprite = this.areaTypeIconObject.transform.FindChild("Flag1").GetComponent<UISprite>();
                 // Flag1 stays visible only on the objective area of SIDE_VARESE.
-                if(area != warFieldController.WarField.GetObjectiveAreaBySide(IPlayer.SIDE_VARESE))
+                if(area != warFieldController.WarField.GetObjectiveAreaBySide(WarFieldSide.Enemy))
                 {
                     flag1Sprite.alpha = 0f;
                 }
                 UISprite flag2Sprite = this.areaTypeIconObject.transform.FindChild("Flag2").GetComponent<UISprite>();
-                IPlayer player = warFieldController.WarField.GetPlayerBySide(IPlayer.SIDE_GALEST);
+                IPlayer player = warFieldController.WarField.GetPlayerBySide(WarFieldSide.User);
                 IWinCondition playerWinCondition = player.WinCondition;
                 bool hideObjectiveSuccessFlag = false;
                 // Flag2 stays visible only when the SIDE_GALEST win condition targets this area.
                 // An OccupyHomeArea condition takes priority over OccupyObjectiveArea.
                 if(playerWinCondition.ContainsTypeCombination(new HashSet<Type>{typeof(OccupyHomeArea)}))
                 {
-                    if(area == warFieldController.WarField.NPCAreas.GetHomeAreaBySide(IPlayer.SIDE_VARESE))
+                    if(area == warFieldController.WarField.NPCAreas.GetHomeAreaBySide(WarFieldSide.Enemy))
                     {
                         hideObjectiveSuccessFlag = true;
                     }
                 }
                 else if(playerWinCondition.ContainsTypeCombination(new HashSet<Type>{typeof(OccupyObjectiveArea)}))
                 {
-                    if(area == warFieldController.WarField.GetObjectiveAreaBySide(IPlayer.SIDE_GALEST))
+                    if(area == warFieldController.WarField.GetObjectiveAreaBySide(WarFieldSide.User))
                     {
                         hideObjectiveSuccessFlag = true;
                     }
@@ -477,8 +477,8 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             
             // エリアの色別の占領エフェクト
             this.occupationEffectPrefabMap = new Dictionary<uint, GameObject>();
-            this.occupationEffectPrefabMap.Add(IPlayer.SIDE_GALEST, ParticlePrefabManager.LoadPrefab("Prefabs/WarField/Effects/fx_corps_put_blue01"));
-            this.occupationEffectPrefabMap.Add(IPlayer.SIDE_VARESE, ParticlePrefabManager.LoadPrefab("Prefabs/WarField/Effects/fx_corps_put_red01"));
+            this.occupationEffectPrefabMap.Add(WarFieldSide.User, ParticlePrefabManager.LoadPrefab("Prefabs/WarField/Effects/fx_corps_put_blue01"));
+            this.occupationEffectPrefabMap.Add(WarFieldSide.Enemy, ParticlePrefabManager.LoadPrefab("Prefabs/WarField/Effects/fx_corps_put_red01"));
             // Key 3 has no named side here; GetArrivalEffectRoutine throws if the last unit's side
             // is missing from this map.
             this.occupationEffectPrefabMap.Add(3U, ParticlePrefabManager.LoadPrefab("Prefabs/WarField/Effects/fx_corps_put_green01"));
@@ -519,13 +519,13 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             if(Area.ConnectedAreas.Count < 2)
             {
                 uint ownerSide = this.warFieldController.GetOwnerSideByArea(area);
-                if( ownerSide == IPlayer.SIDE_GALEST
-                    || ownerSide == IPlayer.SIDE_NEUTRAL)
+                if( ownerSide == WarFieldSide.User
+                    || ownerSide == WarFieldSide.Neutral)
                 {
                     isGateway = true;
                     this.warFieldController.WarField.StartArea = area;
                 }
-                else if( ownerSide == IPlayer.SIDE_VARESE )
+                else if( ownerSide == WarFieldSide.Enemy )
                 {
                     isGateway = true;
                     this.warFieldController.WarField.EndArea = area;
@@ -1067,7 +1067,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
         {
             List<IUnit> units = this.Area.GetUnitsAlive();
             
-            uint side = IPlayer.SIDE_NEUTRAL;
+            uint side = WarFieldSide.Neutral;
             
             // The effect color follows the last living unit's side; with no units, or a neutral
             // one, no effect or side update runs and the callback fires at once.
@@ -1075,7 +1075,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                 side = units[ units.Count - 1 ].Side;
             }
             
-            if (side != IPlayer.SIDE_NEUTRAL) {
+            if (side != WarFieldSide.Neutral) {
                GameObject effectGameObject = Instantiate(this.occupationEffectPrefabMap[side], base.transform.position, Quaternion.identity) as GameObject;
                 
                 this.StartCoroutine(this.PlayEffectAndDestroy(effectGameObject));
@@ -1195,7 +1195,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
         private IEnumerator UpdateSideRoutine(Action callback)
         {
             // The key from GetCurrentBodySpriteKey indexes bodySpriteBySide, so every key it
-            // returns (IPlayer.SIDE_NEUTRAL, 0, 1, 2) must lie in the range
+            // returns (WarFieldSide.Neutral, 0, 1, 2) must lie in the range
             // SIDE_NEUTRAL..SIDE_VARESE filled in Initialize, or the lookup throws.
             Sprite bodySprite = this.bodySpriteBySide[this.GetCurrentBodySpriteKey()];
             
@@ -1254,15 +1254,15 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             List<IUnit> unitList = this.Area.GetUnitsAlive();
 
             if (unitList.Count == 0) {
-                return IPlayer.SIDE_NEUTRAL; // 所有者なし
+                return WarFieldSide.Neutral; // 所有者なし
             }
             
-            if (unitList.Count == 1 && unitList[0].Side == IPlayer.SIDE_GALEST) {
+            if (unitList.Count == 1 && unitList[0].Side == WarFieldSide.User) {
                 return 0U; // プレイヤーのみ
             }
             
             // 自軍の陣地に隣接しているか否か
-            if (this.Area.ConnectedAreas.FindAll(obj => obj.CurrentOwnerSide == IPlayer.SIDE_GALEST).Count > 0) {
+            if (this.Area.ConnectedAreas.FindAll(obj => obj.CurrentOwnerSide == WarFieldSide.User).Count > 0) {
                 return 1; // 自軍の陣地に隣接している
             }
             
@@ -1311,7 +1311,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                 return;
             }
 
-            if (this.Area.GetUnitsAlive(this.warFieldController.WarField.GetPlayerBySide(IPlayer.SIDE_VARESE)).Count == 0) {
+            if (this.Area.GetUnitsAlive(this.warFieldController.WarField.GetPlayerBySide(WarFieldSide.Enemy)).Count == 0) {
                 this.areaFlagObject.SetActive(true);
             }
             else {
@@ -1401,7 +1401,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
         {
             // Neutral maps to "AreaNameBase1", so "AreaNameBase0" appears only for an owner side
             // of 0.
-            if (this.Area.CurrentOwnerSide == IPlayer.SIDE_NEUTRAL) {
+            if (this.Area.CurrentOwnerSide == WarFieldSide.Neutral) {
                 return "AreaNameBase1";
             }
             return string.Format("AreaNameBase{0}", this.Area.CurrentOwnerSide);

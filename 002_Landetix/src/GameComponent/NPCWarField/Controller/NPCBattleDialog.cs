@@ -83,6 +83,21 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
 			StartCoroutine( OnClickBPButtonInternal( FullUseBP ) );
 		}
 
+		/// <summary>
+		/// Starts the battle once, spending useBP: the war field's battle command spends it and
+		/// leaves the scene; the music before the battle stops here.
+		/// </summary>
+		private IEnumerator OnClickBPButtonInternal( int useBP ) {
+			if( isTransitioningToBattle ) {
+				yield break;
+			}
+			isTransitioningToBattle = true;
+			SetButtonRoutineTouchGuard( true );
+			StopBGM();
+			warfield.ExecuteBattle( (uint)useBP );
+			SetButtonRoutineTouchGuard( false );
+		}
+
 		public void OnClickRecoveryButton() {
 			if( isTransitioningToBattle ) {
 				return;
@@ -193,7 +208,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
 		/// so its existence is checked first.
 		/// </summary>
 		protected override void OnDestroy() {
-			if( Singleton<TouchGuardManager>.IsInstanceExist ) {
+			if( TouchGuardManager.IsInstanceExist ) {
 				TouchGuardManager.UnguardAllIfNecessary( touchGuardKey );
 			}
 		}

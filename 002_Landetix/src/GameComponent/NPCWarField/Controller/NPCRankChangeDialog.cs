@@ -47,7 +47,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             scenarioID = this.warFieldController.NPCWarField.ScenarioID;
             // 現在のランク
             UserNPCWarFieldBuilder userNPCWarFieldBuilder = new UserNPCWarFieldBuilder();
-            userNPCWarFieldModel = userNPCWarFieldBuilder.BuildByScenarioID(scenarioID);
+            userNPCWarFieldModel = userNPCWarFieldBuilder.BuildByScenarioID(scenarioID, this.warFieldController.NPCWarField.WarFieldID);
 
             Debug.Log(this.warFieldController.NPCWarField.ScenarioID);
 
@@ -152,7 +152,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             {
                 NPCWarFieldMaster npcWarFieldMasterDao = TeldaRel.Transaction.HeapManager.Get(typeof(NPCWarFieldMaster).ToString()) as NPCWarFieldMaster;
                 // Picks the entry with the lowest WarFieldID for this scenario and rank.
-                NPCWarFieldMasterEntry entry = npcWarFieldMasterDao.GetFirstMatchedEntry<NPCWarFieldMasterEntry>(instance => instance.ScenarioID == scenarioID && instance.Range == (uint)range, (a, b) => (int)(a.WarFieldID - b.WarFieldID));
+                NPCWarFieldMasterEntry entry = npcWarFieldMasterDao.GetFirstMatchedEntry(instance => instance.ScenarioID == scenarioID && instance.Range == (uint)range, (a, b) => (int)(a.WarFieldID - b.WarFieldID));
 
                 // AreaID 0 marks no area yet in the new war field.
                 userNPCWarFieldData.AreaID = 0;

@@ -638,16 +638,16 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             BaseController[] _bcs = go.GetComponentsInChildren<BaseController>();
             var userDeckCharacterData = (Dao.PlayerData.UserDeckCharacterData)TeldaRel.Transaction.HeapManager.Get(typeof(Dao.PlayerData.UserDeckCharacterData).ToString());
             foreach(BaseController _bc in _bcs){
-                UnitController[] _ucs = _bc.gameObject.GetComponentsInChildren<UnitController>();
+                Deck.Controller.UnitController[] _ucs = _bc.gameObject.GetComponentsInChildren<Deck.Controller.UnitController>();
                 // Units are spawned over several frames, so this waits until each deck has at
                 // least one.
                 while (_ucs.Length == 0)
                 {
 
-                    _ucs = _bc.gameObject.GetComponentsInChildren<UnitController>();
+                    _ucs = _bc.gameObject.GetComponentsInChildren<Deck.Controller.UnitController>();
                     yield return null;
                 }
-                foreach (UnitController _uc in _ucs) 
+                foreach (Deck.Controller.UnitController _uc in _ucs) 
                 {                  
                     while (_uc.DeckUnitModel == null)
                     {

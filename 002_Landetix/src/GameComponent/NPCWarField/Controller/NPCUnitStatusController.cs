@@ -212,7 +212,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 					GameObject leaderCharacter = NGUITools.AddChild(controller.LeaderCharacterHolder,this.prefabLeaderCharacterView);
 					this.leaderCharacterViewList.Add(leaderCharacter);
 					DeckEnemyCharacterController deckEnemyCharacterController = leaderCharacter.GetComponent<DeckEnemyCharacterController>();
-					IEnumerator initializer2 = deckEnemyCharacterController.GetInitializer(TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache, new DeckEnemyCharacterViewModel(viewModel.MainCharacter));
+					IEnumerator initializer2 = deckEnemyCharacterController.GetInitializer(TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache, new DeckEnemyCharacterViewModel(viewModel.MainCharacter, null, false, false));
 					initializers.Add(initializer2);
 					idx++;
 				});

@@ -103,7 +103,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             // When the icon is in front the subtraction is 0, giving the maximum depth of 1000 and
             // z 0.
             if(!isStatusIconInFront) {
-                UnitAreaController unitAreaController = warFieldController.GetAreaControllerByAreaID(unit.CurrentArea.ID);
+                AreaController unitAreaController = warFieldController.GetAreaControllerByAreaID(unit.CurrentArea.ID);
                 int currentAreaDepth = unitAreaController.Depth;
                 // Each area takes a band of 10 depths, so an index of 10 or more overlaps the next
                 // area's band. Example: area depth 2 at index 3 gives 1000 - 33 = 967.

@@ -25,6 +25,10 @@ using Landetix.GameComponent.Hud;
 using TeldaRel.Transaction;
 using IArea = Landetix.GameComponent.NPCWarField.Model.IArea;
 using IUnit = Landetix.GameComponent.NPCWarField.Model.IUnit;
+using IPlayer = Landetix.GameComponent.NPCWarField.Model.IPlayer;
+using AreaType = Landetix.Model.WarField.AreaType;
+using StageController = Landetix.GameComponent.WarField.Controller.StageController;
+using static TeldaRel.CameraController;
 using BackgroundMeshController = Landetix.GameComponent.WarField.Controller.BackgroundMeshController;
 
 namespace Landetix.GameComponent.NPCWarField.Controller
@@ -335,16 +339,16 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			List<IUnit> unitsAlive = area.GetUnitsAlive ();
 			
 			if (unitsAlive.Count == 0) {
-				return Area.OWNER_NONE;
-			} else if (unitsAlive.Count == 1 && unitsAlive [0].Side == Unit.SIDE_PLAYER) {
-				return Area.OWNER_NONE;
+				return WarFieldSide.Neutral;
+			} else if (unitsAlive.Count == 1 && unitsAlive [0].Side == WarFieldSide.User) {
+				return WarFieldSide.Neutral;
 			}
 			
-			if (area.CurrentOwnerSide == (UInt32)Unit.SIDE_PLAYER) {
-				return (UInt32)Unit.SIDE_PLAYER;
+			if (area.CurrentOwnerSide == (UInt32)WarFieldSide.User) {
+				return (UInt32)WarFieldSide.User;
 			}
 			
-			return (UInt32)Unit.SIDE_ENEMY;
+			return (UInt32)WarFieldSide.Enemy;
 
 		}
 		
@@ -470,9 +474,9 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			this.enemyMarkerPrefab = Resources.Load<GameObject>("Prefabs/NPCWarField/NPCEnemyMarker");
 			this.areaTypePrefabByAreaType = new Dictionary<UInt32, GameObject>()
 			{
-				{ (uint)AreaType.HOME, ResourceCache.GetResource<GameObject>("Prefabs/NPCWarField/AreaTypeModel/Tent1.prefab") },
-				{ (uint)AreaType.STOP, ResourceCache.GetResource<GameObject>("Prefabs/NPCWarField/AreaTypeModel/Tent2.prefab") },
-				{ (uint)AreaType.FORT, Resources.Load<GameObject>("Prefabs/NPCWarField/AreaTypeModel/Fort") },
+				{ (uint)AreaType.UserCastle, ResourceCache.GetResource<GameObject>("Prefabs/NPCWarField/AreaTypeModel/Tent1.prefab") },
+				{ (uint)AreaType.EnemyCastle, ResourceCache.GetResource<GameObject>("Prefabs/NPCWarField/AreaTypeModel/Tent2.prefab") },
+				{ (uint)AreaType.Fort, Resources.Load<GameObject>("Prefabs/NPCWarField/AreaTypeModel/Fort") },
 			};
 
 			this.TerrainCollider = this.backgroundMeshController.TerrainCollider;
@@ -521,7 +525,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             GameObject enemyMarkerObj = null;
             // Home areas get no cleared flag and no enemy marker, so
             // GetEnemyMarkerControllerByAreaID returns null for them.
-            if (area.AreaType != (UInt32)AreaType.HOME) {
+            if (area.AreaType != (UInt32)AreaType.UserCastle) {
                 areaClearFlagObj = GameObject.Instantiate(this.areaClearedFlagPrefab);
                 areaClearFlagObj.name = string.Format("AreaClearedFlag_{0}", area.ID.ToString());
                 areaClearFlagObj.layer = LayerMask.NameToLayer("2DUI");
@@ -626,7 +630,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 				if (minAreaID > ac.Area.ID) {
 					minAreaID = ac.Area.ID;
 				}
-				if (ac.Area.AreaType == (UInt32)AreaType.HOME) {
+				if (ac.Area.AreaType == (UInt32)AreaType.UserCastle) {
 					homeAreaID = ac.Area.ID;
 				}
 			});
@@ -800,7 +804,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 				} else if (alignedUnits.Count > 0) {
 					alignedUnits.ForEach (delegate(IUnit unit) {
 
-						if (unit.Side == (byte)Unit.SIDE_PLAYER) {
+						if (unit.Side == (byte)WarFieldSide.User) {
 							if (unit.CurrentArea != battleArea) {
 
 								UnitController uc = this.GetUnitControllerByUnit (unit);
@@ -824,7 +828,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             {
                 // The appear sound plays once per area, and only when that area's first unit is an
                 // enemy.
-                if (unitControllersForArea.Count > 0 && unitControllersForArea[0].Unit.Side == (byte)Unit.SIDE_ENEMY)
+                if (unitControllersForArea.Count > 0 && unitControllersForArea[0].Unit.Side == (byte)WarFieldSide.Enemy)
                 {
                     Singleton<DeALAudio>.Instance.Play("WarField3DSE", "AppearUnit");
                 }

@@ -81,7 +81,6 @@ namespace Landetix.GameComponent.NPCWarField.Model
 				playerRootBase, stageGameObject, playerId,
 				warFieldMasterEntry.UserUnitMax,
 				deckData, userCharacterDataEntryList,
-				userModel.Rank,
 				warFieldMasterEntry.WinCondition, warFieldMasterEntry.WinConditionText,
 				reservedLoots, warFieldEventMasterEntryList);
 			players.Add(player);

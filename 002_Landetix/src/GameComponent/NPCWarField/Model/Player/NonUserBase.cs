@@ -90,8 +90,8 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 			var areaID = area.ID;
 
 			List<WarFieldEventMasterEntry> eventMasters = null;
-			if(this.warFieldEventMastersByType.ContainsKey((uint)WarFieldEventType.Occupy)) {
-				eventMasters = this.warFieldEventMastersByType[(uint)WarFieldEventType.Occupy].FindAll(each => {
+			if(this.warFieldEventMastersByType.ContainsKey((uint)Landetix.Model.WarField.WarFieldEventType.EnemyAppear)) {
+				eventMasters = this.warFieldEventMastersByType[(uint)Landetix.Model.WarField.WarFieldEventType.EnemyAppear].FindAll(each => {
 					// 処理済みならスキップ
 					if(this.warFieldEventProcessCountMap.ContainsKey(each.ID) && this.warFieldEventProcessCountMap[each.ID] > 0) {
 						return false;
