@@ -17,6 +17,12 @@ namespace Landetix.Dao.PlayerData
 
 		public string Key { get; set; }
 
+		/// <summary> The claims are kept one a ranking key, as the claim handler finds them by key. </summary>
+		public override string DictionaryKey
+		{
+			get { return Key ?? ID.ToString(); }
+		}
+
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
