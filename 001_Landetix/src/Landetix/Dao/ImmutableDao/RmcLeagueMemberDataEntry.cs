@@ -27,6 +27,11 @@ namespace Landetix.Dao.ImmutableDao
 			Day = Convert.ToInt32(dict["day"]);
 			Grade = Convert.ToUInt32(dict["grade"]);
 			LeagueID = Convert.ToInt32(dict["league_id"]);
+			PlayerIDs = new List<int>();
+			foreach (object playerID in (dict["player_ids"] as IList) ?? new object[0])
+			{
+				PlayerIDs.Add(Convert.ToInt32(playerID));
+			}
 		}
 	}
 }

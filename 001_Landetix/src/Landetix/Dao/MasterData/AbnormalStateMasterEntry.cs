@@ -35,6 +35,7 @@ namespace Landetix.Dao.MasterData
 			BattleSpecialActionID = Convert.ToUInt32(dict["battle_special_action_id"]);
 			Description = Convert.ToString(dict["description"]);
 			Name = Convert.ToString(dict["name"]);
+			RecoverRateTable = IDs(dict["recover_rate_table"]).ToArray();
 		}
 	}
 }

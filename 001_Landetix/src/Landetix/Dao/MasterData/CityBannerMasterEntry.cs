@@ -39,6 +39,30 @@ namespace Landetix.Dao.MasterData
 			SortID = Convert.ToUInt32(dict["sort_id"]);
 			TimeEnd = Convert.ToInt64(dict["time_end"]);
 			TimeStart = Convert.ToInt64(dict["time_start"]);
+			TimeConstraint = new Period(DateUtil.UnixTimeToDateTime(TimeStart), DateUtil.UnixTimeToDateTime(TimeEnd));
+		}
+
+		/// <summary> The banner's window, from TimeStart to TimeEnd (unix seconds); the end itself is outside. </summary>
+		private class Period : Landetix.GameComponent.Common.ITimeConstraint
+		{
+			private readonly DateTime start;
+			private readonly DateTime end;
+
+			public Period(DateTime start, DateTime end)
+			{
+				this.start = start;
+				this.end = end;
+			}
+
+			public bool Contains(DateTime time) { return start <= time && time < end; }
+
+			public DateTime GetStartTime(DateTime time) { return start; }
+
+			public DateTime GetEndTime(DateTime time) { return end; }
+
+			public TimeSpan GetTimeUntilStart(DateTime time) { return time < start ? start - time : TimeSpan.Zero; }
+
+			public TimeSpan GetTimeRemaining(DateTime time) { return time < end ? end - time : TimeSpan.Zero; }
 		}
 	}
 }

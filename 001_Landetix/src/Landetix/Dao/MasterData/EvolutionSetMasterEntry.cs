@@ -24,6 +24,11 @@ namespace Landetix.Dao.MasterData
 			ID = Convert.ToUInt32(dict["id"]);
 			FromCharacter = Convert.ToUInt32(dict["from_character"]);
 			ToCharacter = Convert.ToUInt32(dict["to_character"]);
+			RequiredItems = new List<RequiredItem>();
+			foreach (object item in (dict["required_items"] as IList) ?? new object[0])
+			{
+				RequiredItems.Add(new RequiredItem((IDictionary)item));
+			}
 		}
 	}
 }

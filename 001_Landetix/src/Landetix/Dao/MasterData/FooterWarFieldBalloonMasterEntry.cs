@@ -28,6 +28,7 @@ namespace Landetix.Dao.MasterData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			BalloonDisplayType = (Landetix.Dao.MasterData.BalloonDisplayType)Convert.ToUInt32(dict["balloon_display_type"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
 			Message = Convert.ToString(dict["message"]);
 			ScenarioID = dict["scenario_id"] == null ? (uint?)null : Convert.ToUInt32(dict["scenario_id"]);

@@ -54,6 +54,12 @@ namespace Landetix.Dao.MasterData
 			Class = Convert.ToUInt32(dict["class"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
 			FeaturedContentIDs = Convert.ToString(dict["featured_content_i_ds"]);
+			// The IDs as the text lists them, comma separated ("0" when the banner has none).
+			ParsedFeaturedContentIDs = new List<uint>();
+			foreach (string featuredContentID in FeaturedContentIDs.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				ParsedFeaturedContentIDs.Add(Convert.ToUInt32(featuredContentID.Trim()));
+			}
 			GachaHeaderMessage = Convert.ToString(dict["gacha_header_message"]);
 			GlobalMenuMessage = Convert.ToString(dict["global_menu_message"]);
 			GroupKey = Convert.ToInt32(dict["group_key"]);

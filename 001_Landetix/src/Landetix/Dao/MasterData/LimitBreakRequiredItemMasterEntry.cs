@@ -27,6 +27,11 @@ namespace Landetix.Dao.MasterData
 			GroupID = Convert.ToUInt32(dict["group_id"]);
 			Level = Convert.ToUInt32(dict["level"]);
 			LimitBreakLevelQuantity = Convert.ToUInt32(dict["limit_break_level_quantity"]);
+			RequiredItems = new List<RequiredItem>();
+			foreach (object item in (dict["required_items"] as IList) ?? new object[0])
+			{
+				RequiredItems.Add(new RequiredItem((IDictionary)item));
+			}
 		}
 	}
 }

@@ -59,6 +59,10 @@ namespace Landetix.Dao.MasterData
 			Name = Convert.ToString(dict["name"]);
 			Probability = Convert.ToSingle(dict["probability"]);
 			RemainingLife = Convert.ToSingle(dict["remaining_life"]);
+			AttributeIDs = IDs(dict["attribute_ids"]);
+			InvocationType = (Landetix.Dao.MasterData.TraitInvocationType)Convert.ToUInt32(dict["invocation_type"]);
+			TraitBookID = dict["trait_book_id"] == null ? (uint?)null : Convert.ToUInt32(dict["trait_book_id"]);
+			TransmissionMoney = dict["transmission_money"] == null ? (uint?)null : Convert.ToUInt32(dict["transmission_money"]);
 			Params = new List<Param>();
 			foreach (IDictionary param in (dict["params"] as IList ?? MiniJSON.Json.Deserialize(Convert.ToString(dict["params"])) as IList) ?? new object[0])
 			{

@@ -42,6 +42,13 @@ namespace Landetix.Dao.MasterData
 			UnitID = Convert.ToByte(dict["unit_id"]);
 			WarFieldAreaID = Convert.ToUInt32(dict["war_field_area_id"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
+			// The unit's enemies by slot: {"1": {"id": 10, "lv": 3}, ...}.
+			EnemyMap = new Dictionary<byte, WarFieldEnemyUnitMasterEntry.Enemy>();
+			foreach (DictionaryEntry slot in (dict["enemy_map"] as IDictionary) ?? new Hashtable())
+			{
+				IDictionary enemy = (IDictionary)slot.Value;
+				EnemyMap[Convert.ToByte(slot.Key)] = new Enemy { ID = Convert.ToUInt32(enemy["id"]), Lv = Convert.ToUInt32(enemy["lv"]) };
+			}
 		}
 	
 		public class Enemy

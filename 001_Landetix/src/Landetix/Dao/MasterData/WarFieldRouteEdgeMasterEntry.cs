@@ -27,6 +27,9 @@ namespace Landetix.Dao.MasterData
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 			EndNodeID = Convert.ToUInt32(dict["end_node_id"]);
 			StartNodeID = Convert.ToUInt32(dict["start_node_id"]);
+			// A straight edge has no control point; a curved one has {"x", "z"}.
+			IDictionary controlPoint = dict["control_point"] as IDictionary;
+			ControlPoint = controlPoint == null ? null : new ControlPointData { X = Convert.ToInt32(controlPoint["x"]), Z = Convert.ToInt32(controlPoint["z"]) };
 		}
 	
 		public class ControlPointData
