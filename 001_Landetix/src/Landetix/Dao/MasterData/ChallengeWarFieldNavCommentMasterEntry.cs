@@ -15,6 +15,7 @@ namespace Landetix.Dao.MasterData
 
 		public uint Group { get; private set; }
 
+		/// <summary> The lowest rank the comment is for; null for every rank, and for no rank. </summary>
 		public int? MaxRank { get; private set; }
 
 		public string Content { get; private set; }
@@ -29,8 +30,8 @@ namespace Landetix.Dao.MasterData
 			Group = Convert.ToUInt32(dict["group"]);
 			MaxRank = dict["max_rank"] == null ? (int?)null : Convert.ToInt32(dict["max_rank"]);
 			Content = Convert.ToString(dict["content"]);
-			Eye = dict["eye"] == null ? null : Convert.ToString(dict["eye"]);
-			Mouth = dict["mouth"] == null ? null : Convert.ToString(dict["mouth"]);
+			Eye = dict["eye"] as string;
+			Mouth = dict["mouth"] as string;
 		}
 	}
 }
