@@ -238,8 +238,8 @@ namespace Landetix.GameComponent.Profile
 				1,
 				getThreadCompleted,
 				getThreadFailed,
-				isCommunicationError: true,
-				isSendAll: true );
+				true,
+				true );
 
 			BbsUtil.ColoredDebugLog( "Communication : GetThreads", "yellow" );
 		}
@@ -313,9 +313,9 @@ namespace Landetix.GameComponent.Profile
 			commentScrollView.Initialize(
 				profileUserModel,
 				thread,
-				isInBoard: false,
-				isInProfile: false,
-				background: parentCommentScrollView );
+				false,
+				false,
+				parentCommentScrollView );
 			commentScrollView.SetDeleteButtonVisible( false );
 			commentScrollView.EnableCharacterIconButton( false );
 			commentScrollView.SetOnCommentClickAction( delegate ()
