@@ -242,5 +242,64 @@ namespace Landetix.Tests
                 foreach (var dao in daos) HeapManager.Remove(dao.DictionaryKey);
             }
         }
+
+        [Fact]
+        public void NpcWarFieldRankingKeepsTheBestTotalInThePlayerDataThroughASaveAndALoad()
+        {
+            UnityEngine.PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            UnityEngine.PlayerLoop.Step();
+            const string scores = "Landetix.Dao.PlayerData.UserRankingScoreData";
+            HeapManager.Add(scores, new Landetix.Dao.PlayerData.UserRankingScoreData(new ArrayList()));
+            var ranking = new Landetix.Model.NPCWarField.Ranking(new Landetix.GameComponent.ChallengeWarField.Model.Ranking.ChallengeWarFieldSakashoRankingMapper("npc7", RankingModeType.Normal, 1000L));
+
+            ranking.Update(new Landetix.Dao.PlayerData.UserNPCWarFieldDataEntry { TotalClearArea = 5 });
+            ranking.Update(new Landetix.Dao.PlayerData.UserNPCWarFieldDataEntry { TotalClearArea = 3 });
+            ITransactionRequest save = HeapManager.UpdateDirtyDao(false);
+            for (int frame = 0; frame < 20 && !save.IsDone; frame++) UnityEngine.PlayerLoop.Step();
+            Assert.True(save.IsSuccess);
+            HeapManager.Remove(scores);
+            TeldaRel.IJob load = HeapManager.CreateLoadPlayerDataJob(new[] { scores }, "LoadPlayerDao", e => Assert.Fail(e.ToString()));
+            TeldaRel.JobManager.Run(load);
+            for (int frame = 0; frame < 20 && !load.IsDone; frame++) UnityEngine.PlayerLoop.Step();
+
+            Assert.Equal(5f, new Landetix.Model.Ranking.UserRankingScore("npc7").Get());
+            Assert.Equal(0f, new Landetix.Model.Ranking.UserRankingScore("npc8").Get());
+            HeapManager.Remove(scores);
+        }
+
+        [Fact]
+        public void TheLoadingTipsOfASceneGoOnFromTheLastVisitAndWrapAround()
+        {
+            var tips = new TipsMaster(new ArrayList
+            {
+                new Hashtable { { "id", 1 }, { "target_scene_name", "City" }, { "has_illust", false }, { "illust_name", "" }, { "tips", "a" }, { "title", "A" } },
+                new Hashtable { { "id", 2 }, { "target_scene_name", "Title" }, { "has_illust", false }, { "illust_name", "" }, { "tips", "b" }, { "title", "B" } },
+                new Hashtable { { "id", 3 }, { "target_scene_name", "City" }, { "has_illust", true }, { "illust_name", "c" }, { "tips", "c" }, { "title", "C" } },
+            });
+            HeapManager.Add(tips.DictionaryKey, tips);
+            try
+            {
+                var model = new Landetix.Model.SceneTransition.SceneTransitionModel();
+                var titles = new List<string>();
+                for (int i = 0; i < 3; i++)
+                {
+                    string prefab = model.GetTransitionPrefab("City");
+                    var shown = (Landetix.Model.SceneTransition.TransitionTipsParameter)HeapManager.Get("SceneTransition.TransitionParameter");
+                    Assert.Equal(shown.HasIllust ? "IllustTipsSceneTransition" : "TipsSceneTransition", prefab);
+                    titles.Add(shown.Title);
+                }
+
+                Assert.NotEqual(titles[0], titles[1]);
+                Assert.Equal(titles[0], titles[2]);
+                Assert.DoesNotContain("B", titles);
+            }
+            finally
+            {
+                foreach (var key in new[] { tips.DictionaryKey, "SceneTransition.PreviousTipsIndex.City", "SceneTransition.TransitionParameter" }) HeapManager.Remove(key);
+            }
+        }
     }
 }
