@@ -20,7 +20,7 @@ namespace Landetix.Dao.MutableDao
 
 		public bool IsSelf { get; private set; }
 
-		public uint ThreadID { get; private set; }
+		public int ThreadID { get; private set; }
 
 		public uint WriterCharacterCurrentCharacterTypeID { get; private set; }
 
@@ -72,7 +72,7 @@ namespace Landetix.Dao.MutableDao
 			Content = Convert.ToString(dict["content"]);
 			Index = Convert.ToInt32(dict["index"]);
 			IsSelf = Convert.ToBoolean(dict["is_self"]);
-			ThreadID = Convert.ToUInt32(dict["thread_id"]);
+			ThreadID = Convert.ToInt32(dict["thread_id"]);
 			WriterCharacterCurrentCharacterTypeID = Convert.ToUInt32(dict["writer_character_current_character_type_id"]);
 			WriterCharacterExp = Convert.ToUInt32(dict["writer_character_exp"]);
 			WriterCharacterID = Convert.ToUInt32(dict["writer_character_id"]);
