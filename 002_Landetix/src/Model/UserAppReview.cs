@@ -14,11 +14,6 @@ namespace Landetix.Model
 			this.entry = entry;
 		}
 
-		public AppReviewStatus Status
-		{
-			get { return entry.Status; }
-		}
-
 		public bool IsInDoneStatus
 		{
 			get { return entry.Status == AppReviewStatus.Done; }

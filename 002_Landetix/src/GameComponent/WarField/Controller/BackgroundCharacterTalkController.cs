@@ -15,20 +15,35 @@ namespace Landetix.GameComponent.WarField.Controller
 	/// </summary>
 	public class BackgroundCharacterTalkController : GameBehaviour
 	{
-		private CharacterTalk characterTalk;
+		private Func<bool> hasTalkToPlay;
+		private Func<IEnumerator> getTalkContentIterator;
 		private IEnumerator talkContents;
 		private Coroutine playing;
 		private AudioEvent playingLine;
 
 		public void Initialize(CharacterTalk characterTalk)
 		{
-			this.characterTalk = characterTalk;
+			if (characterTalk == null)
+			{
+				Initialize(null, null);
+			}
+			else
+			{
+				Initialize(() => characterTalk.HasTalkToPlay, characterTalk.GetTalkContentIterator);
+			}
+		}
+
+		/// <summary> The talk by its two members, so that the NPC war field's own CharacterTalk plays here too. </summary>
+		protected void Initialize(Func<bool> hasTalkToPlay, Func<IEnumerator> getTalkContentIterator)
+		{
+			this.hasTalkToPlay = hasTalkToPlay;
+			this.getTalkContentIterator = getTalkContentIterator;
 		}
 
 		public void Play(Action callback)
 		{
 			Stop();
-			if (characterTalk == null || !characterTalk.HasTalkToPlay)
+			if (hasTalkToPlay == null || !hasTalkToPlay())
 			{
 				if (callback != null)
 				{
@@ -38,7 +53,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			}
 			if (talkContents == null)
 			{
-				talkContents = characterTalk.GetTalkContentIterator();
+				talkContents = getTalkContentIterator();
 			}
 			playing = StartCoroutine(PlayRoutine(callback));
 		}
