@@ -101,7 +101,7 @@ namespace Landetix.GameComponent.CharacterDetail
 
 		/// <summary>
 		/// Base setup from master data alone. nFlag is a bit mask of
-		/// CharacterDetailSceneWindowManager.Flag values, and 0 shows the level 1 values. Other
+		/// CharacterDetailController.ShowType values, and 0 shows the level 1 values. Other
 		/// overloads call this one first, so anything it sets they may overwrite afterwards.
 		/// </summary>
 		public void Initialize(CharacterModel characterModel, uint nFlag = 0)
@@ -141,7 +141,7 @@ namespace Landetix.GameComponent.CharacterDetail
 
             // Max-level mode shows every stat at EnhancementLevelMax, so the level reads
             // "max/max". For example, a max level of 80 shows "80/80".
-            if ((nFlag & (uint)CharacterDetailSceneWindowManager.Flag.ShowMaxLevelParam) != 0)
+            if ((nFlag & (uint)CharacterDetailController.ShowType.PARAM_MAX) != 0)
             {
                 uint maxLevel = characterModel.EnhancementLevelMax;
                 levelText.text = GetLevelString(maxLevel, maxLevel);
@@ -161,9 +161,9 @@ namespace Landetix.GameComponent.CharacterDetail
                     commentText.gameObject.SetActive(true);
                     commentText.enabled = true;
                     UILabel label = commentText.GetComponent<UILabel>();
-                    // EvolutedMaxLevelParam only matters when ShowMaxLevelParam is also set. It
+                    // EVOLUTION_SWITCH_EVOLUTED only matters when PARAM_MAX is also set. It
                     // picks which caution text is shown.
-                    if ((nFlag & (uint)CharacterDetailSceneWindowManager.Flag.EvolutedMaxLevelParam) == 0)
+                    if ((nFlag & (uint)CharacterDetailController.ShowType.EVOLUTION_SWITCH_EVOLUTED) == 0)
                     {
                         label.text = TeldaRel.Localize.Text.Get("CharacterDetail.caution_max_level");
                     }else
@@ -230,7 +230,7 @@ namespace Landetix.GameComponent.CharacterDetail
 
             serifText.text = characterModel.MessageNew;
             retsudenText.text = characterModel.Description;
-            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, null, (uint)CharacterTraitTabsController.Flag.None);
+            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, null, 0);
             clanContloller.Initialize(characterModel);
             charaSkillContloller.Initialize(characterModel);
             SetEvolutionButton(characterModel);
@@ -296,7 +296,7 @@ namespace Landetix.GameComponent.CharacterDetail
                 luckLifeBonusAnimation.Stop();
             }
 
-            if ((nFlag & (uint)CharacterDetailSceneWindowManager.Flag.ShowCharacterProtection) != 0)
+            if ((nFlag & (uint)CharacterDetailController.ShowType.PROTECTION_BUTTON) != 0)
             {
                 panelProtectionObject.SetActive(true);
                 CharacterProtectionController script = panelProtectionObject.GetComponent<CharacterProtectionController>();
@@ -304,7 +304,7 @@ namespace Landetix.GameComponent.CharacterDetail
             }
 
             InitializeSpecialFeatureParameters(null);
-            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, (uint)CharacterTraitTabsController.Flag.None);
+            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, 0);
             InitializeMaturedCharacterTypes(characterModel);
             InitializeCharacterType(characterModel);
         }
@@ -312,7 +312,7 @@ namespace Landetix.GameComponent.CharacterDetail
         public void InitializeInheritanceEffect(UserCharacterModel characterModel, IInheritedTraitSlot slot, ITrait oldTrait)
         {
             // Called without flags, so no max-level view and no protection panel. The trait tabs
-            // then get the InheritanceEffect flag. The slot and oldTrait arguments are not read in
+            // then open on the inherited tab. The slot and oldTrait arguments are not read in
             // this method.
             Initialize(characterModel.CharacterModel);
 
@@ -343,7 +343,7 @@ namespace Landetix.GameComponent.CharacterDetail
             }
 
             InitializeSpecialFeatureParameters(null);
-            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, (uint)CharacterTraitTabsController.Flag.InheritanceEffect);
+            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, 1);
             InitializeMaturedCharacterTypes(characterModel);
             InitializeCharacterType(characterModel);
         }
@@ -376,7 +376,7 @@ namespace Landetix.GameComponent.CharacterDetail
                 luckLifeBonusAnimation.Stop();
             }
 
-            if ((nFlag & (uint)CharacterDetailSceneWindowManager.Flag.ShowCharacterProtection) != 0)
+            if ((nFlag & (uint)CharacterDetailController.ShowType.PROTECTION_BUTTON) != 0)
             {
                 // Here the panel is only shown. Unlike the owned-character overloads, no
                 // CharacterProtectionController is initialized.
@@ -384,7 +384,7 @@ namespace Landetix.GameComponent.CharacterDetail
             }
 
             InitializeSpecialFeatureParameters(null);
-            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, (uint)CharacterTraitTabsController.Flag.None);
+            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, 0);
             this.InitializeMaturedCharacterTypes(characterModel.MaturedCharacterTypeIDs);
             CharacterTypeMatureStatus matureStatus = CharacterTypeMatureStatus.NotMatured;
             // IndexOf returns -1 when the current type is not in the matured list, so the type
@@ -430,7 +430,7 @@ namespace Landetix.GameComponent.CharacterDetail
             }
 
             InitializeSpecialFeatureParameters(null);
-            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, (uint)CharacterTraitTabsController.Flag.None);
+            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, 0);
             InitializeMaturedCharacterTypes(characterModel);
             InitializeCharacterType(characterModel);
         }
@@ -465,7 +465,7 @@ namespace Landetix.GameComponent.CharacterDetail
                 luckLifeBonusAnimation.Stop();
             }
 
-            if ((nFlag & (uint)CharacterDetailSceneWindowManager.Flag.ShowCharacterProtection) != 0)
+            if ((nFlag & (uint)CharacterDetailController.ShowType.PROTECTION_BUTTON) != 0)
             {
                 panelProtectionObject.SetActive(true);
                 CharacterProtectionController script = panelProtectionObject.GetComponent<CharacterProtectionController>();
@@ -475,7 +475,7 @@ namespace Landetix.GameComponent.CharacterDetail
             // Only this overload passes a real model, so only special-feature characters can show
             // the featured stats and the Featured switch state.
             InitializeSpecialFeatureParameters(characterModel);
-            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, (uint)CharacterTraitTabsController.Flag.None);
+            traitTabsController.Initialize(characterModel.TraitModel, characterModel.ResistanceModel, characterModel.InheritedTraitSlots, 0);
             InitializeMaturedCharacterTypes(characterModel);
             InitializeCharacterType(characterModel);
         }

@@ -42,9 +42,9 @@ namespace Landetix.GameComponent.CharacterDetail
             characterList = new List< CharacterModel >();
             currentIndex  = 0;
 
-            // The list is built only when the EvolutionSwitch flag is set. Otherwise it stays
+            // The list is built only when the EVOLUTION_SWITCH_BUTTON flag is set. Otherwise it stays
             // empty and the button is hidden.
-            if( ( this.showTypeFlags & (uint)CharacterParametersController.ShowType.EvolutionSwitch ) != 0 )
+            if( ( this.showTypeFlags & (uint)CharacterDetailController.ShowType.EVOLUTION_SWITCH_BUTTON ) != 0 )
             {
                 EvolutionTreeModel treeModel = GetEvolutionTreeModel( characterModel );
 
@@ -156,9 +156,9 @@ namespace Landetix.GameComponent.CharacterDetail
                 else
                 {
                     button.normalSprite = "details_btn_evolution02";
-                    // Every stage after the first also gets the Evolution show flag, and the
+                    // Every stage after the first also gets the EVOLUTION_SWITCH_EVOLUTED flag, and the
                     // button sprite marks that state.
-                    nextShowTypeFlags |= (uint)CharacterParametersController.ShowType.Evolution;
+                    nextShowTypeFlags |= (uint)CharacterDetailController.ShowType.EVOLUTION_SWITCH_EVOLUTED;
                 }
 
                 // 次を表示する

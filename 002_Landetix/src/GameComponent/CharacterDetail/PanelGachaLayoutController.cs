@@ -75,18 +75,18 @@ namespace Landetix.GameComponent.CharacterDetail
 
 		public void Initialize (uint nFlag = 0)
 		{
-			// The evolution button is hidden unless the NoImage flag is set.
-			if ((nFlag & (uint)DeConstants.NotifyEvolutionResultFlg.NotifyEvolutionResultFlg_NoImage) != 0) {
+			// The evolution button is hidden unless the EVOLUTION_BUTTON flag is set.
+			if ((nFlag & (uint)CharacterDetailController.ShowType.EVOLUTION_BUTTON) != 0) {
 				
 			} else {
 						//進化NG
 				LayoutNoEvoButton ();
 			}
 
-			// The MultipleResult flag selects the layout only in gacha mode; otherwise the layout
+			// The TRAIT_MULTIPLE flag selects the layout only in gacha mode; otherwise the layout
 			// stays as it is.
 			if (isGacha) {
-				if ((nFlag & (uint)DeConstants.NotifyEvolutionResultFlg.NotifyEvolutionResultFlg_MultipleResult) != 0) {
+				if ((nFlag & (uint)CharacterDetailController.ShowType.TRAIT_MULTIPLE) != 0) {
 							//複数モード
 					LayoutToMultiple ();
 				} else {
