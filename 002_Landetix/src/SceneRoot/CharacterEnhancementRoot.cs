@@ -476,7 +476,7 @@ namespace Landetix.SceneRoot {
             var detailObject = dialogPanel.gameObject.AddChild(characterDetailPrefab);
             var detailController = detailObject.GetComponent<CharacterDetailController>();
             // Zero means no options, so the protect button shows only when the caller asks for it.
-            uint option = showProtectButton ? (uint)CharacterDetailOption.ProtectButton : 0;
+            uint option = showProtectButton ? (uint)CharacterDetailController.ShowType.PROTECTION_BUTTON : 0;
             detailController.IsUnloadTexture = true;
             detailController.Initialize(userCharacter, option);
             // The detail view is drawn one depth above the dialog panel so it sits in front of it.

@@ -888,7 +888,7 @@ namespace Landetix.SceneRoot
                     SetSortType(sortType.Value, order.Value);
                 }
             };
-            sortDialogController.Open(currentSortType, currentOrder, SortType.CharacterBanishmentSelectableSortTypes);
+            sortDialogController.Open(currentSortType, currentOrder, SortType.RecommendedBanishment);
         }
 
         /// <summary>

@@ -124,9 +124,9 @@ namespace Landetix.GameComponent.City
                 itemData = InventoryDataModel.GetItemData(inventoryType);
             }
 
-            switch ((InventoryItemType.Type)itemType)
+            switch ((TransactionObject.CurrencyID)itemType)
             {
-                case InventoryItemType.Type.Money:
+                case TransactionObject.CurrencyID.Gold:
                     // Amounts below 10 show the single-coin image, and 10 or more show the pile.
                     // For example, 9 gives single and 10 gives many.
                     if (itemAmount < this.goldAmountMany)
@@ -139,7 +139,7 @@ namespace Landetix.GameComponent.City
                     }
                     break;
 
-                case InventoryItemType.Type.Jewel:
+                case TransactionObject.CurrencyID.Gem:
                     JewelImage.SetActive(true);
                     break;
 

@@ -209,12 +209,12 @@ namespace Landetix.GameComponent.Gacha
 				// The discount mark checks the single draw first and falls back to the threefold
 				// draw when the single one has no label or no discount.
 				ProductLabel productLabel = gachaModel.GetProductLabel(bannerMasterEntry.Class, GachaType.SingleDiscount);
-				if (productLabel == ProductLabel.INVALID || !GachaModel.IsDiscountGacha(productLabel))
+				if (productLabel == ProductLabel.Invalid || !GachaModel.IsDiscountGacha(productLabel))
 				{
 					productLabel = gachaModel.GetProductLabel(bannerMasterEntry.Class, GachaType.ThreefoldDiscount);
 				}
 				
-				discountObj.SetActive(productLabel != ProductLabel.INVALID ? GachaModel.IsDiscountGacha(productLabel) : false);
+				discountObj.SetActive(productLabel != ProductLabel.Invalid ? GachaModel.IsDiscountGacha(productLabel) : false);
 			}
 			else
 			{
@@ -241,7 +241,7 @@ namespace Landetix.GameComponent.Gacha
 			if( this.validFeaturedContentEntries == null || this.validFeaturedContentEntries.Count == 0 ) return;
 			
 			FeatureContentSceneParameter parameter = new FeatureContentSceneParameter( FeatureContentSceneParameter.PlayMode.Custom,
-			                                                                          FeaturedContentType.Undefined,
+			                                                                          FeaturedContentType.Gacha,
 			                                                                          this.validFeaturedContentEntries,
 			                                                                          Scenes.Gacha);
 			

@@ -116,9 +116,9 @@ namespace Landetix.GameComponent.Gacha
             // reference is kept because StateIn later reads PortalBannerEntry from it in direct
             // mode.
             this.sceneParameter = SceneSwitcher.GetAndDestroyParam<GachaSceneParameter>();
-            // No parameter or mode None gives the normal animated entry. Mode Top skips the portal
+            // No parameter or mode Portal gives the normal animated entry. Mode Top skips the portal
             // and goes straight to the gacha top.
-            if (this.sceneParameter == null || this.sceneParameter.SceneTransitionMode == GachaSceneParameter.TransitionMode.None)
+            if (this.sceneParameter == null || this.sceneParameter.SceneTransitionMode == GachaSceneParameter.TransitionMode.Portal)
             {
                 this.ChangeState(GachaPortalController.State.In);
                 return;
@@ -453,7 +453,7 @@ namespace Landetix.GameComponent.Gacha
 
             /// <summary>
             /// clickedPortalBannerMasterEntry comes either from a banner click or from the scene
-            /// parameter. Outside the tutorial, only the ITEMSET and BOX product types have a
+            /// parameter. Outside the tutorial, only the Normal and Box product types have a
             /// launch here.
             /// </summary>
             public override void Enter(GachaPortalController owner)
@@ -461,11 +461,11 @@ namespace Landetix.GameComponent.Gacha
                 owner.SetAllObjectsActive(false);
                 if (!owner.IsGachaTutorial)
                 {
-                    if (owner.clickedPortalBannerMasterEntry.ProductType == Landetix.Dao.MasterData.ProductType.ITEMSET)
+                    if (owner.clickedPortalBannerMasterEntry.ProductType == Landetix.Dao.MasterData.ProductType.Normal)
                     {
                         owner.gachaTopCtrl.LaunchAllObjectsWithItemSetComm(owner.clickedPortalBannerMasterEntry);
                     }
-                    else if (owner.clickedPortalBannerMasterEntry.ProductType == Landetix.Dao.MasterData.ProductType.BOX)
+                    else if (owner.clickedPortalBannerMasterEntry.ProductType == Landetix.Dao.MasterData.ProductType.Box)
                     {
                         owner.gachaTopCtrl.LaunchAllObjectsForBoxGacha(owner.clickedPortalBannerMasterEntry);
                     }

@@ -604,7 +604,7 @@ namespace Landetix.GameComponent.Gacha
                 owner.footerParentObj.SetActive(true);
 
                 // 確率アイテムガチャ運営ギミックの場合の処理
-                if (owner.portalBannerEntry.ProductType == ProductType.SakashoGimicGacha)
+                if (owner.portalBannerEntry.ProductType == ProductType.Box)
                 {
                     GachaModel gachaModel = ModelFacade.Get<GachaModel>();
                     bool playerLotBoxEmpty = gachaModel.IsPlayerLotBoxEmpty(owner.portalBannerEntry);

@@ -360,7 +360,7 @@ namespace Landetix.GameComponent.Gacha
                     {
                         ProductLabel productLabel = gachaModel.GetProductLabel(entry.Class, (GachaType)i);
 
-                        if (productLabel != ProductLabel.INVALID_ID)
+                        if (productLabel != ProductLabel.Invalid)
                         {
                             productLabelsDic[entry.Class].Add((GachaType)i, productLabel);
                         }
@@ -481,7 +481,7 @@ namespace Landetix.GameComponent.Gacha
                         {
                             switch (pLabelDic[GachaType.GemOne])
                             {
-                                case ProductLabel.TutorialGemOne:
+                                case ProductLabel.GemOneFirst:
                                     {
                                         Button button = gemGachaButton[(int)ButtonType.First];
                                         button.parent.SetActive(true);
@@ -515,14 +515,14 @@ namespace Landetix.GameComponent.Gacha
                                             button.parent.SetActive(true);
                                             // Fixed normal labels are used here rather than the
                                             // labels from the table.
-                                            pLabels.Add(ProductLabel.GemNormalOneDraw);
-                                            pLabels.Add(ProductLabel.GemNormalTenDraw);
+                                            pLabels.Add(ProductLabel.GemOneNormal);
+                                            pLabels.Add(ProductLabel.GemTenNormal);
                                         }
                                         else
                                         {
                                             button = gemGachaButton[(int)ButtonType.OneNormal];
                                             button.parent.SetActive(true);
-                                            pLabels.Add(ProductLabel.GemNormalOneDraw);
+                                            pLabels.Add(ProductLabel.GemOneNormal);
                                         }
                                         SetGachaPrice(button, GetGachaPriceArray(pLabels.ToArray()));
                                         SetButtonMessage(button, pLabels.ToArray());
@@ -534,16 +534,16 @@ namespace Landetix.GameComponent.Gacha
                         {
                             switch (pLabelDic[GachaType.GemTen])
                             {
-                                case ProductLabel.GemTutorialGachaTen1:
-                                case ProductLabel.GemTutorialGachaTen2:
-                                case ProductLabel.GemTutorialGachaTen3:
-                                case ProductLabel.GemTutorialGachaTen4:
-                                case ProductLabel.GemTutorialGachaTen5:
-                                case ProductLabel.GemTutorialGachaTen6:
-                                case ProductLabel.GemTutorialGachaTen7:
-                                case ProductLabel.GemTutorialGachaTen8:
-                                case ProductLabel.GemTutorialGachaTen9:
-                                case ProductLabel.GemTutorialGachaTen10:
+                                case ProductLabel.GemTenFirst:
+                                case ProductLabel.GemTenSecond:
+                                case ProductLabel.GemTenThird:
+                                case ProductLabel.GemTenFourth:
+                                case ProductLabel.GemTenFifth:
+                                case ProductLabel.GemTenSixth:
+                                case ProductLabel.GemTenSeventh:
+                                case ProductLabel.GemTenEighth:
+                                case ProductLabel.GemTenNinth:
+                                case ProductLabel.GemTenTenth:
                                 {
                                     Button button = gemGachaButton[(int)ButtonType.TenDiscount];
                                     button.parent.SetActive(true);
@@ -570,16 +570,16 @@ namespace Landetix.GameComponent.Gacha
                     //ボタンは全部使わなくても良くなったため、必要に応じて表示制御
                     switch (pLabelDic[GachaType.Gold])
                     {
-                        case ProductLabel.GoldTutorial:
+                        case ProductLabel.GoldFirst:
                             {
                                 Button button = goldGachaButton[(int)ButtonType.First];
                                 button.parent.SetActive(true);
-                                ProductLabel[] pLabels = new ProductLabel[1] { ProductLabel.GoldTutorial };
+                                ProductLabel[] pLabels = new ProductLabel[1] { ProductLabel.GoldFirst };
                                 SetGachaPrice(button, GetGachaPriceArray(pLabels));
                                 SetButtonMessage(button, pLabels);
                             }
                             break;
-                        case ProductLabel.GoldNormalOneDraw:
+                        case ProductLabel.GoldNormal:
                         case ProductLabel.GoldNormalTenDraw:
                             {
                                 Button button = goldGachaButton[(int)ButtonType.Normal];
@@ -648,11 +648,11 @@ namespace Landetix.GameComponent.Gacha
                             }
                             break;
 
-                        case ProductLabel.GoldEventOne:
+                        case ProductLabel.GoldFluctuation:
                             {
                                 Button button = goldGachaButton[(int)ButtonType.Fluctuations];
                                 button.parent.SetActive(true);
-                                ProductLabel[] pLabels = new ProductLabel[1] { ProductLabel.GoldEventOne };
+                                ProductLabel[] pLabels = new ProductLabel[1] { ProductLabel.GoldFluctuation };
                                 SetGachaPrice(button, GetGachaPriceArray(pLabels));
                                 SetButtonMessage(button, pLabels);
                             }

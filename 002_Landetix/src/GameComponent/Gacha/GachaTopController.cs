@@ -287,7 +287,7 @@ public class GachaTopController : GachaStateMachineObjectBase<GachaTopController
 					InventoryItemGold inventoryItemGold = InventoryModel.Gold ();
 					// The tutorial gold draw has its own purchase call that takes no product ID or
 					// count.
-					if ( productLabel == ProductLabel.GoldGachaTutorial )
+					if ( productLabel == ProductLabel.GoldFirst )
 					{
 						// チュートリアルの1回10連の場合のみ
 						inventoryItemGold.PurchaseFirstGacha ( OnCommunicationSuccess, OnCommunicationError );

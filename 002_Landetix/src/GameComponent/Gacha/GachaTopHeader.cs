@@ -118,7 +118,7 @@ namespace Landetix.GameComponent.Gacha
 			campaignBanner.SetActive(false);
 
 			GachaModel gachaModel = ModelFacade.Get<GachaModel>();
-			if (PortalBannerEntry.Identification == Identification.Period)
+			if (PortalBannerEntry.Identification == Identification.NoDisplay)
 			{
 				periodLabel.text = PortalBannerEntry.Message;
 			}

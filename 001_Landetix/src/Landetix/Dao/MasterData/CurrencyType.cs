@@ -9,6 +9,13 @@ namespace Landetix.Dao.MasterData
 		Gem,
 		Ticket,
 		BoxGachaTicket,
-		TimeLimitedTicket
+		TimeLimitedTicket,
+		Premium,
+		ClanPromotion,
+		AllClanPromotion,
+		Stone,
+		Piece,
+		Friendship,
+		ConvertedPaidGem
 	}
 }

@@ -1,7 +1,7 @@
 namespace Landetix.Dao.MasterData
 {
 	/// <summary>
-	/// Starts at 1; later members follow as 2, 3 and 4.
+	/// Starts at 1; later members follow as 2 to 6.
 	/// </summary>
 	public enum GachaType
 	{
@@ -23,6 +23,10 @@ namespace Landetix.Dao.MasterData
 		/// <summary>
 		/// チケット
 		/// </summary>
-		Ticket
+		Ticket,
+
+		SingleDiscount,
+
+		ThreefoldDiscount
 	}
 }

@@ -1,7 +1,7 @@
 namespace Landetix.Dao.MasterData
 {
 	/// <summary>
-	/// Implicit values 0 to 2; Normal is 0 and the default.
+	/// Implicit values 0 to 3; Normal is 0 and the default.
 	/// </summary>
 	public enum Identification : uint
 	{
@@ -18,6 +18,11 @@ namespace Landetix.Dao.MasterData
 		/// <summary>
 		/// 義弘ガチャ
 		/// </summary>
-		Returner
+		Returner,
+
+		/// <summary>
+		/// 期間を表示せず、Messageを表示する
+		/// </summary>
+		NoDisplay
 	}
 }

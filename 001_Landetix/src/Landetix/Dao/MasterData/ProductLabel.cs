@@ -31,6 +31,11 @@ namespace Landetix.Dao.MasterData
 		GoldFluctuation,
 
 		/// <summary>
+		/// 金一括出
+		/// </summary>
+		GoldNormalTenDraw,
+
+		/// <summary>
 		/// 歯車単発出初回
 		/// </summary>
 		GemOneFirst = 21,
@@ -116,6 +121,51 @@ namespace Landetix.Dao.MasterData
 		GemOneTenth,
 
 		/// <summary>
+		/// 歯車単発チュートリアル1
+		/// </summary>
+		GemTutorialGacha1 = 211,
+
+		/// <summary>
+		/// 歯車単発チュートリアル2
+		/// </summary>
+		GemTutorialGacha2,
+
+		/// <summary>
+		/// 歯車単発チュートリアル3
+		/// </summary>
+		GemTutorialGacha3,
+
+		/// <summary>
+		/// 歯車単発チュートリアル4
+		/// </summary>
+		GemTutorialGacha4,
+
+		/// <summary>
+		/// 歯車単発チュートリアル5
+		/// </summary>
+		GemTutorialGacha5,
+
+		/// <summary>
+		/// 歯車単発チュートリアル6
+		/// </summary>
+		GemTutorialGacha6,
+
+		/// <summary>
+		/// 歯車単発チュートリアル7
+		/// </summary>
+		GemTutorialGacha7,
+
+		/// <summary>
+		/// 歯車単発チュートリアル8
+		/// </summary>
+		GemTutorialGacha8,
+
+		/// <summary>
+		/// 歯車単発チュートリアル9
+		/// </summary>
+		GemTutorialGacha9,
+
+		/// <summary>
 		/// 歯車10連初回
 		/// </summary>
 		GemTenFirst = 301,
@@ -163,6 +213,11 @@ namespace Landetix.Dao.MasterData
 		/// <summary>
 		/// 歯車10連10回目
 		/// </summary>
-		GemTenTenth = 310
+		GemTenTenth = 310,
+
+		/// <summary>
+		/// バッジに引ける回数を出す商品
+		/// </summary>
+		BadgeValid = 90
 	}
 }

@@ -13,6 +13,11 @@ namespace Landetix.Dao.MasterData
 		/// <summary>
 		/// 通常
 		/// </summary>
-		Normal = 2
+		Normal = 2,
+
+		/// <summary>
+		/// ピックアップガチャ
+		/// </summary>
+		TimeLimitedGacha = 3
 	}
 }
