@@ -648,11 +648,11 @@ namespace Landetix.GameComponent.Gacha
                             }
                             break;
 
-                        case ProductLabel.GoldFluctuation:
+                        case ProductLabel.GoldEventOne:
                             {
                                 Button button = goldGachaButton[(int)ButtonType.Fluctuations];
                                 button.parent.SetActive(true);
-                                ProductLabel[] pLabels = new ProductLabel[1] { ProductLabel.GoldFluctuation };
+                                ProductLabel[] pLabels = new ProductLabel[1] { ProductLabel.GoldEventOne };
                                 SetGachaPrice(button, GetGachaPriceArray(pLabels));
                                 SetButtonMessage(button, pLabels);
                             }

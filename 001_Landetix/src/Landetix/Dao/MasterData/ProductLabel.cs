@@ -36,6 +36,11 @@ namespace Landetix.Dao.MasterData
 		GoldNormalTenDraw,
 
 		/// <summary>
+		/// 金イベント単発出
+		/// </summary>
+		GoldEventOne,
+
+		/// <summary>
 		/// 歯車単発出初回
 		/// </summary>
 		GemOneFirst = 21,
