@@ -91,6 +91,46 @@ namespace Landetix.GameComponent.Friend
             }
         }
 
+        /// <summary>
+        /// Builds the deck's units and, when a helper is chosen, its cell under the main widget,
+        /// one under another from the top; the units' characters report a long tap as a detail
+        /// request.
+        /// </summary>
+        public IEnumerator GetInitializer(IResourceCache resourceCache,
+            IDeck<UserDeckUnitModel, IOrganizedUserCharacter, IUserCharacter> deckModel,
+            uint maxCost, HelperListViewCondition helperListViewCondition, uint? maxRarityCost = null)
+        {
+            DestoyOldCells();
+            this.resourceCache = resourceCache;
+            DeckModel = deckModel;
+            this.unitControllerMap = new Dictionary<byte, UnitController>();
+            yield return StartCoroutine(StatusLabel.LoadPrefab(resourceCache));
+            yield return StartCoroutine(UserDeckCharacterController.LoadPrefab(resourceCache));
+
+            var coroutines = new List<IEnumerator>();
+            var y = 0;
+            foreach (var deckUnitModel in deckModel.DeckUnits)
+            {
+                var unitGO = NGUITools.AddChild(this.mainWidget.gameObject, this.deckUnitPrefab);
+                unitGO.transform.localPosition = new Vector3(0, y, 0);
+                y -= unitGO.GetComponent<UIWidget>().height;
+                var controller = unitGO.GetComponent<UnitController>();
+                this.unitControllerMap[deckUnitModel.UnitID] = controller;
+                controller.CharacterLongTapped += ChildCharacterLongTapped;
+                coroutines.Add(controller.GetInitializer(resourceCache, deckUnitModel, maxCost, this.timeline, null, maxRarityCost));
+            }
+
+            var helper = helperListViewCondition == null ? null : helperListViewCondition.ChosenFriendCharacterModel;
+            if (helper != null)
+            {
+                var cellGO = NGUITools.AddChild(this.mainWidget.gameObject, this.helperListCellPrefab);
+                cellGO.transform.localPosition = new Vector3(0, y, 0);
+                cellGO.GetComponent<HelperListCell>().Initialize(resourceCache, helper, false, null, false);
+            }
+
+            yield return StartCoroutine(Landetix.Library.Enumerator.GetParallelized(coroutines));
+        }
+
         public void UpdateDeckView()
         {
             foreach (UnitController controller in this.unitControllerMap.Values)

@@ -106,7 +106,7 @@ namespace Landetix.GameComponent.Deck.Controller
 				// succeed during loading. Add throws if UnitIds contains the same ID twice.
 				unitControllerMap.Add(unitID, unit);
 
-				var model = deckModel[unitID];
+				var model = deckModel.GetDeckUnit(unitID);
 				// Units are initialized one at a time, in UnitIds order. Each one finishes before
 				// the next is instantiated.
 				yield return StartCoroutine(unit.GetInitializer(resourceCache, model, maxCost, timeLine, detailLabelTimer));
@@ -160,8 +160,8 @@ namespace Landetix.GameComponent.Deck.Controller
 				var unit = unitGameObject.GetComponent<UnitController>();
 				unitControllerMap.Add(unitID, unit);
 
-				var model = deckModel[unitID];
-				yield return StartCoroutine(unit.LimitedGetInitializer(
+				var model = deckModel.GetDeckUnit(unitID);
+				yield return StartCoroutine(unit.GetInitializer(
 					resourceCache, model, maxCost, timeLine, detailLabelTimer, rarityCost));
 
 				var pos = GetUnitPosition(unitID);
@@ -290,6 +290,20 @@ namespace Landetix.GameComponent.Deck.Controller
 				// ignored.
 				throw new KeyNotFoundException("unitID:" + unitID + "is invalid");
 			}
+		}
+
+		/// <summary>
+		/// The unit's place in this widget: units stacked from the top and centered, with even
+		/// gaps, as the special feature deck base lays its units out.
+		/// </summary>
+		Vector3 GetUnitPosition(byte unitID)
+		{
+			var size = deckUnitPrefab.GetComponent<UIWidget>();
+			var widget = GetComponent<UIWidget>();
+			var count = DeckModel.UnitIds.Count;
+			var yGap = (widget.height - size.height * count) / (count + 1);
+			var index = DeckModel.UnitIds.IndexOf(unitID);
+			return new Vector3((widget.width - size.width) / 2, -yGap - index * (yGap + size.height), 0);
 		}
 
 		/// <summary>

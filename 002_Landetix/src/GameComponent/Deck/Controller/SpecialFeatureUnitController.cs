@@ -151,7 +151,7 @@ namespace Landetix.GameComponent.Deck.Controller
                 // xを更新
                 x += deckChara.GetComponent<UIWidget>().width / 2;
 
-                var viewModel = new SpecialFeatureUserDeckCharacterViewModel(userCharacter, slotID);
+                var viewModel = new SpecialFeatureUserDeckCharacterViewModel(userCharacter, slotID, false, false);
                 var characterController = deckChara.GetComponent<SpecialFeatureUserDeckCharacterController>();
                 // The map is indexed by slot ID. Later lookups by a slot ID not in SlotIds throw.
                 characterControllerMap[slotID] = characterController;
@@ -194,7 +194,7 @@ namespace Landetix.GameComponent.Deck.Controller
                 // The cost label is not refreshed here. UpdateCostLabel must be called separately
                 // after a change.
                 SpecialFeatureUserDeckCharacterController characterController = characterControllerMap[slotID];
-                var viewModel = new SpecialFeatureUserDeckCharacterViewModel(DeckUnitModel.GetCharacter(slotID), slotID);
+                var viewModel = new SpecialFeatureUserDeckCharacterViewModel(DeckUnitModel.GetCharacter(slotID), slotID, false, false);
                 characterController.ViewModel = viewModel;
             }
 

@@ -90,6 +90,35 @@ namespace Landetix.GameComponent.Deck.Controller {
 		public event Action<UnitController, UserDeckCharacterController, GameObject> CharacterDropped = (a, b, c) => { };
 
 		/// <summary>
+		/// The pivot of this unit's widget.
+		/// </summary>
+		public UIWidget.Pivot Pivot {
+			set {
+				this.GetComponent<UIWidget>().pivot = value;
+			}
+		}
+
+		/// <summary>
+		/// Hands each character event of this unit on to the given handlers.
+		/// </summary>
+		public void SetActionEventDelegate(
+			Action<UnitController, UserDeckCharacterController> tapped,
+			Action<UnitController, UserDeckCharacterController> longTapped,
+			Action<UnitController, UserDeckCharacterController> beginSwipe,
+			Action<UnitController, UserDeckCharacterController> dragStarted,
+			Action<UnitController, UserDeckCharacterController, Vector2> dragging,
+			Action<UnitController, UserDeckCharacterController, bool> press,
+			Action<UnitController, UserDeckCharacterController, GameObject> dropped) {
+			this.CharacterTapped += tapped;
+			this.CharacterLongTapped += longTapped;
+			this.CharacterBeginSwipe += beginSwipe;
+			this.CharacterDragStarted += dragStarted;
+			this.CharacterDragging += dragging;
+			this.CharacterPress += press;
+			this.CharacterDropped += dropped;
+		}
+
+		/// <summary>
 		/// Builds one character per slot, lays them out in a row and waits for every child
 		/// initializer and the badge initializer to finish in parallel.
 		/// </summary>
