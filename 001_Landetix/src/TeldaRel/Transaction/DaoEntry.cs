@@ -17,8 +17,13 @@ namespace TeldaRel.Transaction
 
         protected DaoEntry(IDictionary dict)
         {
-            this.source = dict;
-            this.Init(dict);
+            // The game's own seed data (UserModel's and CityModel's) names the columns as the
+            // properties are named; Init reads each under its snake-case name, as the saves hold it.
+            var columns = new Hashtable();
+            foreach (DictionaryEntry column in dict)
+                columns[column.Key is string name ? SnakeCase.Replace(name, "_").ToLowerInvariant() : column.Key] = column.Value;
+            this.source = columns;
+            this.Init(columns);
         }
 
         /// <summary> The JSON object the entry was read from, if any. </summary>

@@ -13,7 +13,6 @@ namespace Landetix.Dao.MutableDao
 		public MasterLotBoxDao(IList list) : base(list) {}
 		public MasterLotBoxDao(IDictionary dict) : base(dict) {}
 
-		public string DictionaryKey { get; private set; }
 
 	}
 }

@@ -13,7 +13,6 @@ namespace Landetix.Dao.MutableDao
 		public PlayerLotBoxDao(IList list) : base(list) {}
 		public PlayerLotBoxDao(IDictionary dict) : base(dict) {}
 
-		public string DictionaryKey { get; private set; }
 
 	}
 }

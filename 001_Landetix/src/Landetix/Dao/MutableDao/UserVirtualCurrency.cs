@@ -9,7 +9,6 @@ namespace Landetix.Dao.MutableDao
 		public UserVirtualCurrency(IList list) : base(list) {}
 		public UserVirtualCurrency(IDictionary dict) : base(dict) {}
 
-		public string DictionaryKey { get; private set; }
 
 	}
 }

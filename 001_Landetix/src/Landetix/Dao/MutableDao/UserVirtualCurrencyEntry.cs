@@ -17,7 +17,7 @@ namespace Landetix.Dao.MutableDao
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
-			CurrencyID = Convert.ToInt32(dict["currency_id"]);
+			CurrencyID = Convert.ToInt32(dict["id"]); // the balances name their currency by "id"
 			Total = Convert.ToUInt32(dict["total"]);
 		}
 	}
