@@ -50,6 +50,15 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => m_Children[index];
 
+        /// <summary>Moves this transform to the given place among its parent's children.</summary>
+        public void SetSiblingIndex(int index)
+        {
+            if (m_Parent is null) return;
+            var siblings = m_Parent.m_Children;
+            siblings.Remove(this);
+            siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
+        }
+
         /// <summary>Finds a child by name, or a descendant by a path of names separated by '/'.</summary>
         public Transform Find(string name)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the animator plug-in (MateAnimator, namespace MateAnimatorExt): a plain holder of
 // the takes set on it. Playing a take that it holds runs for the take's length on the engine's
-// frames (Update, Time.deltaTime), then clears isPlaying and calls takeCompleteCallback; the
+// frames (Update, Time.deltaTime times animScale), then clears isPlaying and calls takeCompleteCallback; the
 // tracks and keys of a take are not animated.
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,6 +19,9 @@ namespace MateAnimatorExt
 
         public AMSequence currentPlayingSequence { get; private set; }
 
+        /// <summary>Playback speed: the seconds of a take run this many times as fast.</summary>
+        public float animScale = 1f;
+
         public bool isPlaying
         {
             get { return currentPlayingSequence != null && currentPlayingSequence.isPlaying; }
@@ -32,6 +35,15 @@ namespace MateAnimatorExt
         public void Play(string takeName, bool loop = false)
         {
             PlayAtTime(takeName, 0f, loop);
+        }
+
+        /// <summary>Plays the take at the given index of takes.</summary>
+        public void Play(int takeIndex, bool loop = false)
+        {
+            if (takeIndex >= 0 && takeIndex < takes.Count && takes[takeIndex] != null)
+            {
+                PlayAtTime(takes[takeIndex].name, 0f, loop);
+            }
         }
 
         public void PlayAtFrame(string takeName, float frame, bool loop = false)
@@ -75,7 +87,7 @@ namespace MateAnimatorExt
             {
                 return;
             }
-            sequence.elapsed += Time.deltaTime;
+            sequence.elapsed += Time.deltaTime * animScale;
             if (sequence.elapsed < sequence.duration)
             {
                 return;

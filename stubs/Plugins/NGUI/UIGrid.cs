@@ -62,6 +62,15 @@ public class UIGrid : MonoBehaviour
         Reposition();
     }
 
+    /// <summary>Makes trans the grid's child at the given place and lays the children out again.</summary>
+    public void AddChild(Transform trans, int index)
+    {
+        if (trans == null) return;
+        trans.parent = transform;
+        trans.SetSiblingIndex(index);
+        Reposition();
+    }
+
     private void Start()
     {
         // The first layout puts the children in place at once, without springs.

@@ -47,8 +47,8 @@ namespace Landetix.GameComponent.Battle
             default:                    animName = "Damage";             break;
             }
             // guardMotionProb is a percent. Range(1,101) gives 1..100, so 50 guards half the time,
-            // 0 never, and 100 or more always. Only Normal-weakness hits can guard.
-            if( DamageInfo.Weakness == BattleWeakness.Normal && this.guardMotionProb >= UnityEngine.Random.Range(1, 101) )
+            // 0 never, and 100 or more always. Only even-match hits can guard.
+            if( DamageInfo.Weakness == PawnAttributeMatchType.Even && this.guardMotionProb >= UnityEngine.Random.Range(1, 101) )
             {
                 animName = "Guard";
             }

@@ -33,7 +33,7 @@ namespace Landetix.GameComponent.Battle
                 this.RushVelocity = this.pawn.transform.forward * 1f;
             }
 
-            this.PlayAttackSE( BattlePawnActionRush.AttackSEParam.PlayTimming.OnBegin );
+            this.PlayAttackSE( AttackSEParam.PlayTimming.OnBegin );
 
             this.pawn.PlayAnimation( this.AnimName, 0f, 0f,
                             UnityEngine.Random.Range( 0.95f, 1.05f ) * this.runSpeedScale );
@@ -88,7 +88,7 @@ namespace Landetix.GameComponent.Battle
         {
             if( message == "AttackStart" )
             {
-                this.PlayAttackSE( BattlePawnActionRush.AttackSEParam.PlayTimming.OnSet );
+                this.PlayAttackSE( AttackSEParam.PlayTimming.OnSet );
             }
             if( message == "AttackHit" )
             {
@@ -103,7 +103,7 @@ namespace Landetix.GameComponent.Battle
 
                     pawn.TakeDamage( damageInfo );
                 }
-                this.PlayAttackSE( BattlePawnActionRush.AttackSEParam.PlayTimming.OnShoot );
+                this.PlayAttackSE( AttackSEParam.PlayTimming.OnShoot );
             }
         }
     }

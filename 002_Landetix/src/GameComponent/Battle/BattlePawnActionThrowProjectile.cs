@@ -45,7 +45,7 @@ namespace Landetix.GameComponent.Battle
                 return;
             }
 
-            this.PlayAttackSE( BattlePawnActionThrowProjectile.AttackSEParam.PlayTimming.OnBegin );
+            this.PlayAttackSE( AttackSEParam.PlayTimming.OnBegin );
 
             this.pawn.PlayAnimation(
                 this.throwParam.AnimName,
@@ -69,14 +69,14 @@ namespace Landetix.GameComponent.Battle
             if( message == this.throwParam.AnimEventMessageSet )
             {
                 this.SetProjectiles();
-                this.PlayAttackSE( BattlePawnActionThrowProjectile.AttackSEParam.PlayTimming.OnSet );
+                this.PlayAttackSE( AttackSEParam.PlayTimming.OnSet );
             }
             else if( message == this.throwParam.AnimEventMessageShoot )
             {
                 this.ShootProjecitles();
                 // ※ エフェクトの出力が先にあるので怪しいが、
                 // エフェクトから出る SEを優先したいのでここで呼ぶ
-                this.PlayAttackSE( BattlePawnActionThrowProjectile.AttackSEParam.PlayTimming.OnShoot );
+                this.PlayAttackSE( AttackSEParam.PlayTimming.OnShoot );
             }
         }
         // プロジェクタイルを投げない場合の攻撃

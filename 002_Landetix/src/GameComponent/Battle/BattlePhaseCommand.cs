@@ -94,7 +94,7 @@ namespace Landetix.GameComponent.Battle
 		/// キャラが攻撃を喰らった
 		/// </summary>
 		public static void OnSquadTakenDamage( BattleSquad victim , BattleDamageInfo damageInfo,int count){
-			if(damageInfo.damageType != DamageType.Ignore){
+			if(damageInfo.damageType != DamageType.Nothing){
 				// This flag tells the HUD whether the fight camera is active, so numbers can be
 				// laid out for that view.
 				var isFightScene = BattleGameInfo.Instance.plaiedFighCamera;

@@ -37,7 +37,7 @@ namespace Landetix.GameComponent.Battle
 			BattleResult battleResult = BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetResult();
 			bool isWin = false;
 			// A win means the won side's index equals side A's.
-			if (battleResult.GetWonSide().GetIndex() == Side.A.GetIndex())
+			if (battleResult.GetWonSide() == Side.A.GetIndex())
 			{
 				isWin = true;
 			}

@@ -33,7 +33,7 @@ namespace Landetix.GameComponent.Battle
 			Landetix.Model.Battle.BattleSpecialActionModel specialActionModel = actionModel.GetSpecialActionModel();
 
 			Landetix.Model.Battle.SkillType skillType =
-				skill == null ? Landetix.Model.Battle.SkillType.Undef : skill.GetSkillType();
+				skill == null ? Landetix.Model.Battle.SkillType.INVALID : skill.GetSkillType();
 			bool isSuperSkill = skill != null ? skill.CurrentSkillParam.IsSuperSkill : false;
 			string skillPrefabPath = skill != null ? skill.CurrentSkillParam.PrefabPath : string.Empty;
 			string specialActionPrefabPath = specialActionModel != null ? actionModel.GetSpecialActionPrefabPath() : string.Empty;

@@ -74,7 +74,9 @@ namespace Landetix.GameComponent.Battle
 				}
 			}
 
-			skill.SetExecType(squadActionInfo.IsDamageMultipleTimes? Landetix.GameComponent.Battle.BattleSkillCutscene.ExecutionType.One2Many : Landetix.GameComponent.Battle.BattleSkillCutscene.ExecutionType.One2One);
+			// A multi-hit skill plays one cut scene per hit, one after another (each hit has its own
+			// target); any other skill plays once over all its targets.
+			skill.SetExecType(squadActionInfo.IsDamageMultipleTimes? Landetix.GameComponent.Battle.BattleSkillCutscene.ExecutionType.EachTarget : Landetix.GameComponent.Battle.BattleSkillCutscene.ExecutionType.OneShot);
 
 			//攻撃SEの設定
 			instigator.AttackSE = null;

@@ -678,10 +678,12 @@ namespace Landetix.Model.Battle
 			string resistString = null;
 
 			uint resistsValue;
-			// Every AbnormalStateID value is checked, and only nonzero resists are listed, one per
-			// line. The method returns null, not an empty string, when there are none.
+			// Every abnormal state is checked (not the none/InvalidID placeholders), and only nonzero
+			// resists are listed, one per line. The method returns null, not an empty string, when
+			// there are none.
 			foreach (AbnormalStateID state in Enum.GetValues(typeof(AbnormalStateID)))
 			{
+				if (!AbnormalStateIDUtil.IsValidAbnormalStateID(state)) continue;
 				resistsValue = GetResistsValue(state);
 				if (resistsValue > 0)
 				{

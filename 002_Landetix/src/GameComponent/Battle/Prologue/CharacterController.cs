@@ -108,12 +108,12 @@ namespace Landetix.GameComponent.Battle.Prologue
 			var newMat = new Material( mat );
 			if( newMat != null ) {
 				uint characterId = charaID;
-				var stillPath = Character.FullBodyStill( characterId );
+				var stillPath = Path.Character.FullBodyStill( characterId );
 				var mainTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>( stillPath );
 
 				//シェーダの変更もできないので、ちゃんと差し替え
 				//丁度よい立ち絵があれば差し替える
-				var maskTexturePath = Character.FullBodyStillMask( characterId );
+				var maskTexturePath = Path.Character.FullBodyStillMask( characterId );
 				var maskTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>( maskTexturePath );
 
 				if( mainTexture != null && maskTexture != null ) {

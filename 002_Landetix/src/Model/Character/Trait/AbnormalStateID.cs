@@ -20,6 +20,9 @@ namespace Landetix.Model.Character.Trait
 		Poision, // 毒
 		Weak, // 衰弱
 		Seal, // 封印
+		// No state: the buff icons' and the status logs' placeholders.
+		none = 0,
+		InvalidID = -1,
 	}
 
 	//Abnormal state ID |
@@ -44,7 +47,8 @@ namespace Landetix.Model.Character.Trait
 		#region method
 		public static bool IsValidAbnormalStateID(AbnormalStateID stateID)
 		{
-			return Enum.IsDefined(typeof(AbnormalStateID), stateID);
+			// none and InvalidID are placeholders, not states.
+			return Enum.IsDefined(typeof(AbnormalStateID), stateID) && stateID >= AbnormalStateIDMin;
 		}
 
 		/// <summary>
