@@ -76,10 +76,11 @@ namespace Landetix.Tests
             PlayerLoop.Reset();
             var param = new SceneParam();
 
-            SceneSwitcher.SwitchScene(Scenes.Title, param, string.Empty);
+            // A scene with no root of its own, so nothing but the test takes the parameter.
+            SceneSwitcher.SwitchScene(Scenes.OpeningMovie, param, string.Empty);
             for (var frame = 0; frame < 20; frame++) PlayerLoop.Step();
 
-            Assert.Equal("Title", Application.loadedLevelName);
+            Assert.Equal("OpeningMovie", Application.loadedLevelName);
             Assert.Same(param, SceneSwitcher.GetAndDestroyParam<SceneParam>());
             Assert.Null(SceneSwitcher.GetAndDestroyParam<SceneParam>());
         }

@@ -45,6 +45,17 @@ namespace Landetix.GameComponent.Friend
 		}
 
 		/// <summary>
+		/// Whether a player's grade, as their data held it at their last play (seconds), can still
+		/// be the current one: grades are decided when a rank match closes, so it is shown when they
+		/// played after the last rank match closed, or when none has closed yet.
+		/// </summary>
+		public static bool IsShowGradeEstimate(long lastPlayTime)
+		{
+			var lastClosed = Landetix.Model.RankMatch.RmcSystemAPI.GetLastClosedRankMatchEvent(DateUtil.UnixTimeAsSecs());
+			return lastClosed == null || lastPlayTime * 1000 >= lastClosed.ClosedAt;
+		}
+
+		/// <summary>
 		/// Turns the ASCII digits of num into full-width digits; other characters are kept.
 		/// </summary>
 		public static string GetWideCharNumberString(string num)

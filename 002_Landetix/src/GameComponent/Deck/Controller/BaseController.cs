@@ -233,6 +233,88 @@ namespace Landetix.GameComponent.Deck.Controller
 			}
 		}
 
+		/// <summary>
+		/// The units, keyed by their unit ID written as text; a new map each read, empty before the
+		/// units are built.
+		/// </summary>
+		public IDictionary<string, UnitController> UnitControllerMap {
+			get {
+				var map = new Dictionary<string, UnitController>();
+				if (unitControllerMap != null) {
+					foreach (var pair in unitControllerMap) {
+						map[pair.Key.ToString()] = pair.Value;
+					}
+				}
+				return map;
+			}
+		}
+
+		/// <summary>
+		/// Sets the deck that InitializeIterator builds.
+		/// </summary>
+		public void SetDeck(UserDeckModel deckModel)
+		{
+			DeckModel = deckModel;
+		}
+
+		/// <summary>
+		/// Builds the deck set by SetDeck as GetInitializer does, with the user's deck cost limit
+		/// and a time line of its own, hands the character events on to tapped, press and
+		/// longTapped, then calls unitCreated for each unit and characterCreated for each character.
+		/// It ends only when the build has ended, also when the caller steps it by hand.
+		/// Nothing in the project shows what the dummy character or a press or long tap on a whole
+		/// unit does: dummyCharacter, unitPress and unitLongTap are not read.
+		/// </summary>
+		public IEnumerator InitializeIterator(IResourceCache resourceCache,
+			IUserCharacter dummyCharacter,
+			Action<UnitController, bool> unitPress,
+			Action<UnitController> unitLongTap,
+			Action<BaseController, UnitController, UserDeckCharacterController> tapped,
+			Action<BaseController, UnitController, UserDeckCharacterController, bool> press,
+			Action<BaseController, UnitController, UserDeckCharacterController> longTapped,
+			Action<UnitController> unitCreated,
+			Action<UnitController, UserDeckCharacterController> characterCreated)
+		{
+			CharacterTapped += tapped;
+			CharacterPress += press;
+			CharacterLongTapped += longTapped;
+			bool isBuilt = false;
+			StartCoroutine(Enumerator.GetSerialized(new List<IEnumerator> {
+				GetInitializer(resourceCache, DeckModel, (uint)Model.ModelFacade.Get<Model.UserModel>().DeckCostMax, new TimeLine()),
+				Enumerator.GetCallbackEnumerator(() => isBuilt = true) }));
+			while (!isBuilt) {
+				yield return null;
+			}
+			ForEachUnit(unitCreated);
+			ForEachUnitAndCharacter(characterCreated);
+		}
+
+		/// <summary>
+		/// The handler InitializeIterator takes for a press on a whole unit. Nothing in the project
+		/// shows what such a press does, so it does nothing.
+		/// </summary>
+		public void OnUnitPress(UnitController unitController, bool isPressed)
+		{
+		}
+
+		/// <summary>
+		/// The handler InitializeIterator takes for a long tap on a whole unit. Nothing in the
+		/// project shows what such a long tap does, so it does nothing.
+		/// </summary>
+		public void OnUnitLongTap(UnitController unitController)
+		{
+		}
+
+		/// <summary>
+		/// Told whether the deck is within the cost limit and whether it is hidden by cost. Nothing
+		/// in the project shows what an unusable deck or unit looks like (UnitController.IsLocked
+		/// is not derived from it: no caller passes a cost limit, so every deck would be locked),
+		/// so the values are not read.
+		/// </summary>
+		public void SetUsable(byte deckID, byte unitID, bool isWithinCost, bool isHiddenByCost)
+		{
+		}
+
 		public UnitController GetUnitController(byte unitID)
 		{
 			// Throws KeyNotFoundException for an unknown unitID.

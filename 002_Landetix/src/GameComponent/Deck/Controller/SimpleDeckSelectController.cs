@@ -154,7 +154,7 @@ namespace Landetix.GameComponent.Deck.Controller
 
 				// deckCostMax is nullable, and a lifted <= against null is false. So with no cost
 				// limit given, every deck is passed as not within cost.
-				controller.SetUsable(value.DeckID, 0, (value.BattleCostSum <= deckCostMax), hiddenByCostDeckIds.Contains(value.DeckID));
+				controller.SetUsable(value.DeckID, 0, (value.TotalCost <= deckCostMax), hiddenByCostDeckIds.Contains(value.DeckID));
 				baseControllerMap[key] = controller;
 			}
 
@@ -176,7 +176,7 @@ namespace Landetix.GameComponent.Deck.Controller
 			// center again, now that all units exist.
 			foreach (BaseController controller in baseControllerMap.Values) {
 				IDictionary<string, UnitController> unitControllerMap = controller.UnitControllerMap;
-				DeckModel deckModel = controller.DeckModel;
+				var deckModel = controller.DeckModel;
 				foreach (UnitController unitController in unitControllerMap.Values) {
 					Vector3 centerWorldPosition = this.GetPanelWorldCenter(uiScrollPanel);
 					DeckUnitFadeController deckUnitFadeController = GetDeckUnitFadeControllerOf(deckModel.DeckID, unitController.DeckUnitModel.UnitID);
@@ -195,7 +195,7 @@ namespace Landetix.GameComponent.Deck.Controller
 			// Positions are reloaded, then one frame passes before snapping, so the snapper works
 			// from the new layout. The loop body runs exactly once.
 			while (true) {
-				deckScrollViewSnapper.ReloadPositions();
+				deckScrollViewSnapper.OnGriddedComponentUpdated();
 				yield return null;
 				// An explicit deckID wins; otherwise the user's current deck is used.
 				var currentDeckID = deckID ?? userModel.CurrentDeckID;

@@ -63,6 +63,12 @@ namespace Landetix.GameComponent.Deck.Controller {
 			}
 		}
 
+		/// <summary>
+		/// Whether the unit is shown locked (masked). Nothing in the project sets it, so it stays
+		/// false unless a caller sets it.
+		/// </summary>
+		public bool IsLocked { get; set; }
+
 		public bool IsLongTapIconEnabled {
 			set {
 				foreach(UserDeckCharacterController userDeckCharacterController in this.characterControllerMap.Values) {
