@@ -1,10 +1,17 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Character.Controller;
 using Landetix.GameComponent.CharacterDictionary;
 using Landetix.GameComponent.City;
 using Landetix.GameComponent.Common.UI;
+using Landetix.GameComponent.Deck.Controller;
+using Landetix.GameComponent.Common;
+using Landetix.Dao.PlayerData;
+using Landetix.Model.Deck;
+using Landetix.Model.DeckUnit;
+using TeldaRel;
 using Landetix.Model.Character;
 using UnityEngine;
 using Xunit;
@@ -115,6 +122,58 @@ namespace Landetix.Tests
             entry.BeforeDetach(card);
             controller.OnTap();
             Assert.Equal(1, taps);
+        }
+            private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        [Fact]
+        public void DeckCarouselBuildsABasePerDeckAndReportsTheDeckItSnapsTo()
+        {
+            PlayerLoop.Reset();
+            var basePrefab = new GameObject("DeckBase");
+            basePrefab.SetActive(false);
+            basePrefab.AddComponent<UIWidget>();
+            SetField(basePrefab.AddComponent<BaseController>(), "deckUnitPrefab", new GameObject("DeckUnit").AddComponent<UIWidget>().gameObject);
+            basePrefab.SetActive(true);
+
+            var scroll = new GameObject("Scroll");
+            scroll.SetActive(false);
+            scroll.AddComponent<UIPanel>();
+            var scrollView = scroll.AddComponent<UIScrollView>();
+            var snapper = scroll.AddComponent<UIScrollViewSnapper>();
+            var grid = new GameObject("Grid");
+            grid.AddComponent<UIGrid>();
+            grid.transform.parent = scroll.transform;
+            scroll.SetActive(true);
+
+            var carousel = new GameObject("Carousel");
+            carousel.SetActive(false);
+            carousel.AddComponent<UIWidget>();
+            var controller = carousel.AddComponent<SimpleDeckSelectController>();
+            object[] fields = { "uiScrollPanel", scroll.GetComponent<UIPanel>(), "deckScrollViewSnapper", snapper,
+                "deckBaseGrid", grid, "deckBasePrefab", basePrefab, "deckScrollView", scrollView };
+            for (int i = 0; i < fields.Length; i += 2) SetField(controller, (string)fields[i], fields[i + 1]);
+            carousel.SetActive(true);
+            PlayerLoop.Step();
+
+            // The carousel reads the user's model: a new player (no user data yet) and the masters it needs.
+            var daos = new TeldaRel.Transaction.Dao[] { new UserData(new ArrayList()), new RankMaster(new ArrayList()),
+                new CityConstMaster(new ArrayList { new Hashtable { { "id", 1 }, { "key", "stamina_recover_interval" }, { "value", "300" } } }) };
+            foreach (var dao in daos)
+                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao);
+            var deckMap = new Dictionary<byte, UserDeckModel>();
+            foreach (byte id in new byte[] { 1, 2, 3 })
+                deckMap[id] = new UserDeckModel(new UserDeckDataEntry(id), id, 0, new List<UserDeckUnitModel>());
+            var snapped = new List<byte>();
+            controller.SnappedToDeck += snapped.Add;
+            controller.StartCoroutine(controller.GetInitializer(Singleton<CachedResourceManager>.Instance.ResourceCache, deckMap, null, 2));
+            PlayerLoop.Run(30);
+
+            Assert.Equal(new uint[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(grid.GetComponentsInChildren<BaseController>(), b => (uint)b.DeckModel.DeckID)));
+            Assert.Equal(new byte[] { 2 }, snapped.ToArray());
+            Assert.Equal(2, controller.CurrentDeckID);
         }
     }
 }

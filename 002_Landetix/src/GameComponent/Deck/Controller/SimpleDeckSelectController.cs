@@ -106,6 +106,9 @@ namespace Landetix.GameComponent.Deck.Controller
 		#region public method
 		public IEnumerator GetInitializer(IResourceCache resourceCache, IDictionary<byte, UserDeckModel> deckMap, uint? deckCostMax = null, byte? deckID = null)
 		{
+			deckScrollViewSnapper.Snapped += ChildScrollViewSnapped;
+			deckScrollViewSnapper.FlickSnapStarted += ChildScrollViewFlickSnapStarted;
+			deckScrollViewSnapper.SnapToStarted += ChildScrollViewSnapToStarted;
 			this.deckMap = deckMap;
 			this.baseControllerMap = new Dictionary<byte, BaseController>();
 			// The key order here sets the page order. A snapped page index maps back to a deck
