@@ -161,8 +161,9 @@ namespace Landetix.Tests
             // The carousel reads the user's model: a new player (no user data yet) and the masters it needs.
             var daos = new TeldaRel.Transaction.Dao[] { new UserData(new ArrayList()), new RankMaster(new ArrayList()),
                 new CityConstMaster(new ArrayList { new Hashtable { { "id", 1 }, { "key", "stamina_recover_interval" }, { "value", "300" } } }) };
+            var added = new List<TeldaRel.Transaction.Dao>();
             foreach (var dao in daos)
-                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao);
+                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) { TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
             var deckMap = new Dictionary<byte, UserDeckModel>();
             foreach (byte id in new byte[] { 1, 2, 3 })
                 deckMap[id] = new UserDeckModel(new UserDeckDataEntry(id), id, 0, new List<UserDeckUnitModel>());
@@ -174,6 +175,7 @@ namespace Landetix.Tests
             Assert.Equal(new uint[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(grid.GetComponentsInChildren<BaseController>(), b => (uint)b.DeckModel.DeckID)));
             Assert.Equal(new byte[] { 2 }, snapped.ToArray());
             Assert.Equal(2, controller.CurrentDeckID);
+            foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
         }
     }
 }
