@@ -5,6 +5,13 @@ using Landetix.GameComponent.AdventCalendar.State;
 using Landetix.Dao.MasterData;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Pvp.Model;
+using Landetix.GameComponent.Pvp.Controller;
+using Landetix.GameComponent.Common.UI;
+using Landetix.GameComponent.Deck.Controller;
+using Landetix.Dao.PlayerData;
+using Landetix.Model.Deck;
+using Landetix.Model.DeckUnit;
+using System.Reflection;
 using Landetix.GameComponent.RankMatch;
 using UnityEngine;
 using Xunit;
@@ -210,6 +217,119 @@ namespace Landetix.Tests
             finally
             {
                 TeldaRel.Transaction.HeapManager.Remove(key);
+            }
+        }
+        private sealed class DeckPickingPvp : GameBehaviour, IPvpBehaviour
+        {
+            public List<string> Calls = new List<string>();
+            public void Run(Action onAfterEnterLaunchFinished) { }
+            public bool SelectOpponent(IPvpOpponent opponent) => false;
+            public bool DeselectOpponent() => false;
+            public bool DecideOpponentSelection() => false;
+            public bool CancelOpponent() => false;
+            public bool DecideBattlePower(int battlePower) => false;
+            public void FinishBattle(Landetix.Model.Battle.BattleResult battleResult) { }
+            public bool FinishResult() => false;
+            public void StartDeckSelection() { }
+            public void CancelDeckSelection() => Calls.Add("cancel");
+            public void DeckSelected(byte deckID) => Calls.Add("selected " + deckID);
+            public void TransitToDeckOrganize(byte deckID) { }
+            public void StartBattleLog() { }
+            public void LeaveBattleLog() { }
+            public bool ReplayBattle() => false;
+            public void ShowCharacterDetail(Landetix.Model.Character.ISpecialFeatureUserCharacter userCharacter) { }
+        }
+
+        private static GameObject Inactive(string name, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null) go.transform.parent = parent;
+            return go;
+        }
+
+        private static void SetFields(object target, params object[] pairs)
+        {
+            for (int i = 0; i < pairs.Length; i += 2)
+                target.GetType().GetField((string)pairs[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, pairs[i + 1]);
+        }
+
+        [Fact]
+        public void PvpDeckSelectionOpensOnTheDeckAndSendsTheDeckTheCarouselSnappedTo()
+        {
+            PlayerLoop.Reset();
+            // The carousel's pages come from the page prefab the resources hold.
+            var page = Resources.Load<GameObject>("Prefabs/NPCWarField/Deck/DeckSelectDeckPage");
+            page.SetActive(false);
+            page.AddComponent<UIWidget>();
+            SetFields(page.GetComponent<SpecialFeatureUserDeckBaseController>() ?? page.AddComponent<SpecialFeatureUserDeckBaseController>(),
+                "deckUnitPrefab", new GameObject("DeckUnit").AddComponent<UIWidget>().gameObject);
+            page.SetActive(true);
+
+            var root = Inactive("PvpRoot");
+            var pvp = root.AddComponent<DeckPickingPvp>();
+            var enter = root.AddComponent<PvpEnterDeckSelectionHandler>();
+            var leave = root.AddComponent<PvpLeaveDeckSelectionHandler>();
+            var scroll = Inactive("Scroll", root.transform);
+            scroll.AddComponent<UIPanel>();
+            var grid = new GameObject("Grid");
+            grid.AddComponent<UIGrid>();
+            grid.transform.parent = scroll.transform;
+            var carousel = Inactive("Decks", root.transform);
+            carousel.AddComponent<UIWidget>();
+            var deckSelect = carousel.AddComponent<SimpleSpecialFeatureDeckSelectController>();
+            SetFields(deckSelect, "uiScrollPanel", scroll.GetComponent<UIPanel>(), "deckScrollViewSnapper", scroll.AddComponent<UIScrollViewSnapper>(),
+                "deckBaseGrid", grid, "deckScrollView", scroll.AddComponent<UIScrollView>());
+            var selection = Inactive("DeckSelection", root.transform).AddComponent<PvpDeckSelectionController>();
+            var nameLabel = new GameObject("Name").AddComponent<UILabel>();
+            var deckName = new GameObject("DeckName").AddComponent<DeckNameController>();
+            SetFields(deckName, "deckNameLabel", nameLabel);
+            var button = new GameObject("Select").AddComponent<UIButton>();
+            button.gameObject.AddComponent<BoxCollider>();
+            SetFields(selection, "simpleDeckSelectController", deckSelect, "deckSelectButton", button, "deckNameController", deckName);
+            foreach (var part in new[] { "header", "footer", "background", "decks", "deckOrganizeButton" })
+            {
+                var go = new GameObject(part);
+                go.AddComponent<Animation>();
+                SetFields(selection, part, go);
+            }
+            root.SetActive(true);
+            foreach (Transform child in root.transform) child.gameObject.SetActive(true);
+            PlayerLoop.Step();
+
+            // The pages' cost badges read the user's model: a new player and the masters it needs.
+            var daos = new TeldaRel.Transaction.Dao[] { new UserData(new ArrayList()), new RankMaster(new ArrayList()),
+                new CityConstMaster(new ArrayList { new Hashtable { { "id", 1 }, { "key", "stamina_recover_interval" }, { "value", "300" } } }) };
+            var added = new List<TeldaRel.Transaction.Dao>();
+            foreach (var dao in daos)
+                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) { TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
+            try
+            {
+                var deckMap = new Dictionary<byte, SpecialFeatureUserDeckModel>();
+                foreach (byte id in new byte[] { 3, 1, 2 })
+                    deckMap[id] = new SpecialFeatureUserDeckModel(new UserDeckDataEntry(id) { Name = "deck " + id }, id, 0, new List<SpecialFeatureUserDeckUnitModel>());
+                var verifier = root.AddComponent<PvpDeckVerifier>();
+                verifier.Initialize(1);
+                selection.StartCoroutine(selection.InitializeRoutine(deckMap, verifier));
+                Steps(5);
+                Assert.Equal(new byte[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(
+                    grid.GetComponentsInChildren<SpecialFeatureUserDeckBaseController>(), b => b.DeckModel.DeckID)));
+
+                enter.StartCoroutine(enter.Execute(2));
+                Steps(60);
+                Assert.Same(selection, TeldaRel.Scene.HistoryManager.PeekBackableElem());
+                Assert.Equal("deck 2", nameLabel.text);
+                selection.OnDeckSelectButtonTapped();
+                selection.Back();
+                Assert.Equal(new[] { "selected 2", "cancel" }, pvp.Calls);
+
+                leave.StartCoroutine(leave.Execute());
+                Steps(5);
+                Assert.DoesNotContain(selection, TeldaRel.Scene.HistoryManager.BackableElemStack);
+            }
+            finally
+            {
+                foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
             }
         }
     }

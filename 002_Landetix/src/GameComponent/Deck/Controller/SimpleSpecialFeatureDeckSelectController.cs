@@ -150,6 +150,8 @@ namespace Landetix.GameComponent.Deck.Controller
             uint? deckCostMax, 
             byte? deckID)
         {
+            deckScrollViewSnapper.Snapped += ChildScrollViewSnapped;
+            deckScrollViewSnapper.FlickSnapStarted += ChildScrollViewFlickSnapStarted;
             // デッキモデルマップ(全編成数分)
             this.deckMap = deckMap;
 
@@ -189,6 +191,7 @@ namespace Landetix.GameComponent.Deck.Controller
                 // イベント登録
                 deckBaseController.CharacterTapped += ChildCharacterTapped;
                 deckBaseController.CharacterPress += ChildCharacterPress;
+                deckBaseController.CharacterLongTapped += ChildCharacterLongTapped;
 
                 // コルーチンの登録
                 childCoroutines.Add(deckBaseController.GetInitializer(
@@ -237,6 +240,8 @@ namespace Landetix.GameComponent.Deck.Controller
                     SetDeckUnitFadeControllerOf(baseController.DeckModel.DeckID, unitController.DeckUnitViewModel.DeckUnitModel.UnitID, deckUnitFadeController);
                 });
             }
+            // The snapper reads the pages anew, as SimpleDeckSelectController has it do before snapping.
+            deckScrollViewSnapper.OnGriddedComponentUpdated();
 
             yield break;
         }

@@ -164,6 +164,16 @@ namespace Landetix.GameComponent.Deck.Controller
         }
 
         /// <summary>
+        /// Builds the deck of deckViewModel as the other GetInitializer does, against the user's
+        /// deck cost limit (as the event's deck check uses it). The caller adds the unit fades
+        /// itself once the build ends, so deckUnitFadePrefab is not read.
+        /// </summary>
+        public IEnumerator GetInitializer(IResourceCache resourceCache, SpecialFeatureUserDeckViewModel deckViewModel, TimeLine timeLine, GameObject deckUnitFadePrefab, UIAtlas additiveDeckUIAtlas)
+        {
+            return GetInitializer(resourceCache, deckViewModel.DeckModel, (uint)Model.ModelFacade.Get<Model.UserModel>().DeckCostMax, timeLine, additiveDeckUIAtlas);
+        }
+
+        /// <summary>
         /// ユーザーキャラクターの更新
         /// </summary>
         public void UpdateUserCharacter()
@@ -209,6 +219,26 @@ namespace Landetix.GameComponent.Deck.Controller
                 if (controller != null)
                 {
                     each(controller);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Visits the rows built so far as ForEachUnit does, with each row's place in
+        /// DeckModel.UnitIds; before GetInitializer has built them it visits none.
+        /// </summary>
+        public void ForEachUnit(Action<uint, SpecialFeatureUserDeckUnitController> each)
+        {
+            if (unitControllerMap == null)
+            {
+                return;
+            }
+            for (int i = 0; i < DeckModel.UnitIds.Count; i++)
+            {
+                SpecialFeatureUserDeckUnitController controller = unitControllerMap[DeckModel.UnitIds[i]];
+                if (controller != null)
+                {
+                    each((uint)i, controller);
                 }
             }
         }

@@ -78,6 +78,16 @@ namespace Landetix.GameComponent.Deck.Controller {
                 isLongTapIconEnabled = value;
             }
         }
+
+        /// <summary>
+        /// Where the deck selection has placed this row, as last given to UpdatePosition. Nothing
+        /// in the project reads it, so the row's look does not follow it.
+        /// </summary>
+        public UnitPosition Position { get; private set; }
+
+        public void UpdatePosition(UnitPosition position) {
+            Position = position;
+        }
         #endregion
 
         #region PrivateMembers
