@@ -81,6 +81,20 @@ namespace Landetix.GameComponent.Battle
 
 		public bool IsCureReaction;
 
+		/// <summary>
+		/// Set on the damage over time of a unique skill's side effect (post-fight phase). Nothing
+		/// reads it yet.
+		/// </summary>
+		public bool IsDamageOverTimeSideEffectSkill;
+
+		/// <summary>
+		/// Called by the post-fight phase with 2 on damage over time. Nothing shows what the value
+		/// stands for, so it is not read.
+		/// </summary>
+		public void SetOriginalInfoForDOT(int originalInfo)
+		{
+		}
+
 		public HitEffectParam HitEffectParam = new HitEffectParam();
   
 		public HitSEParam HitSEParam = new HitSEParam();
@@ -148,6 +162,7 @@ namespace Landetix.GameComponent.Battle
             clone.IsImpulse = this.IsImpulse;
 
             clone.IsCureReaction = this.IsCureReaction;
+            clone.IsDamageOverTimeSideEffectSkill = this.IsDamageOverTimeSideEffectSkill;
 
             // These are cloned without null checks, so a null HitEffectParam, HitSEParam,
             // CamShakeParam, pointLightParam or radialBlurParam throws here.

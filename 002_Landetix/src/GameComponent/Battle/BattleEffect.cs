@@ -24,6 +24,10 @@ public class HitEffectParam
     public Vector3 AddHitEffectLocalPos = Vector3.zero;
     /// <summary>追加ヒットエフェクトの回転</summary>
     public Vector3 AddHitEffectLocalRot = Vector3.zero;
+    /// <summary>被弾時の痛がるエフェクトを出すかどうか (nothing reads it yet)</summary>
+    public bool IsShowDamageTakeEffect = true;
+    /// <summary>被弾時にのけぞりモーションへ移行するかどうか (nothing reads it yet)</summary>
+    public bool IsUseDamageTakeMotion = true;
 
     /// <summary>
     /// パラメータの複製作成
@@ -37,6 +41,8 @@ public class HitEffectParam
         myClone.MaxAddHitEffectPlayTimes = this.MaxAddHitEffectPlayTimes;
         myClone.AddHitEffectLocalPos = this.AddHitEffectLocalPos;
         myClone.AddHitEffectLocalRot = this.AddHitEffectLocalRot;
+        myClone.IsShowDamageTakeEffect = this.IsShowDamageTakeEffect;
+        myClone.IsUseDamageTakeMotion = this.IsUseDamageTakeMotion;
 
         return myClone;
     }

@@ -46,6 +46,14 @@ namespace Landetix.GameComponent.Battle
 		/// </summary>
 		public Action<BattleScreenTapEvent> 					EventScreenTapListener					;
 
+		private HPGaugeRecoveryHitHandler gageHitListener = new HPGaugeRecoveryHitHandler();
+
+		/// <summary>Plays the HP gauge cures of the turn-start traits.</summary>
+		public HPGaugeRecoveryHitHandler GetGageHitListener()
+		{
+			return this.gageHitListener;
+		}
+
 		/// <summary>
 		/// イベント EventSquadDeploy 
 		/// </summary>

@@ -412,6 +412,46 @@ namespace Landetix.GameComponent.Battle
 			OpenWindow();			
 		}
 		
+		/// <summary>
+		/// Logs the character-type effect (a passive skill) that acted on chara this turn, as
+		/// ShowStatusLog does for CharacterTypeEffect; an effect with no log text shows nothing.
+		/// Nothing in the callers shows what amount does: it is not read.
+		/// </summary>
+		public void ShowPassiveSkillAction(IBattleChara chara, uint effectID, int amount = 0)
+		{
+			if (chara == null || chara.CharacterType == null) { return; }
+			string message = chara.CharacterType.GetLogString(effectID);
+			if (!string.IsNullOrEmpty(message)) { ShowBattleTextWithChara(message, chara); }
+		}
+
+		/// <summary>
+		/// The first commit plays no passive-skill movie, so nothing sets this; it stays false.
+		/// </summary>
+		public bool IsPassiveSkillMovieProgress { get; private set; }
+
+		/// <summary>Ends the passive-skill action: no movie is left in progress.</summary>
+		public void FinishPassiveSkillAction()
+		{
+			this.IsPassiveSkillMovieProgress = false;
+		}
+
+		/// <summary>Shows at once every line still waiting for its turn.</summary>
+		public void QuickScroll()
+		{
+			while (preDisplayQueue.Count > 0)
+			{
+				LogParam logparam = preDisplayQueue.Dequeue();
+				DisplayTextInternal(logparam.message, logparam.side);
+			}
+			this.displayLogWaitTime = 0;
+		}
+
+		/// <summary>Turns the tap speed-up back on after a passage that turned it off.</summary>
+		public void RefreshSpeedUp()
+		{
+			this.enableSpeedUp = true;
+		}
+
 		private void DisplayTextInternal(string message, Side side)
 		{
 			BattleLogLine logLine = GetLogLine();

@@ -144,7 +144,7 @@ namespace Landetix.GameComponent.Battle
 			foreach (CWFSpecialEffectLogParameter.SpecialEffectMessage specialEffectMessage in cwfSpecialEffectLogParameter.specialEffectMessages)
 			{
 				string localizeText = TeldaRel.Localize.Text.Get("battle.cwf_special_effect_log", specialEffectMessage.message);
-				BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.ShowText(localizeText);
+				BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.ShowText(localizeText, Side.A);
 				showCount++;
 			}
 

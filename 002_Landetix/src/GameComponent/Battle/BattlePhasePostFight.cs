@@ -53,7 +53,7 @@ namespace Landetix.GameComponent.Battle
 
 		protected override IEnumerator Coroutine()
 		{
-			DNStateMachineTrace.StateMachineLog.Write("BattlePhasePostFight.Coroutine");
+			Debug.Log("BattlePhasePostFight.Coroutine");
 
 			BattleUnit masterSideUnit = BattleSceneSingletonBase<BattleGameInfo>.Instance.FriendUnit;
 			BattleUnit slaveSideUnit = BattleSceneSingletonBase<BattleGameInfo>.Instance.EnemyUnit;
@@ -78,7 +78,7 @@ namespace Landetix.GameComponent.Battle
 				});
 
 				BattleLogWindow logWindow = BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow;
-				logWindow.EnableSpeedUpChecker = false;
+				logWindow.EnableSpeedUp = false;
 
 				CharacterTypeCureInfo characterTypeCureInfo;
 				for (int i = 0; i < healedCharaList.Count; i++)
@@ -118,10 +118,10 @@ namespace Landetix.GameComponent.Battle
 
 			if (IsThereAnyDamagedOverTimeChara(damagedCharaList))
 			{
-				BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.EnableSpeedUpChecker = false;
+				BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.EnableSpeedUp = false;
 				foreach (IBattleChara chara in damagedCharaList)
 				{
-					BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.ShowPassiveSkillAction(chara, 7, chara.DamageOverTimeThisTurn.Amount);
+					BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.ShowPassiveSkillAction(chara, 7, chara.DamageOverTimeThisTurn.DamageAmount);
 				}
 
 				yield return WaitIfNotScreenIsTapped(0.1F);
@@ -170,7 +170,7 @@ namespace Landetix.GameComponent.Battle
 					// The entry is cleared before the damage is applied, so each chara takes its
 					// damage over time once per pass.
 					battleChara.DamageOverTimeThisTurn = null;
-					targetSquad.TakeDamageOverTime(damageInfo);
+					targetSquad.TakeDamageImmediatly(damageInfo);
 
 					// Hits are staggered by 0.35 s. For example, three damaged squads take at
 					// least about 1.05 s plus the SE wait.
@@ -178,7 +178,7 @@ namespace Landetix.GameComponent.Battle
 				}
 
 				yield return BattleSoundUtil.WaitSE();
-				BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.EnableSpeedUpChecker = true;
+				BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow.EnableSpeedUp = true;
 			}
 
 			yield return SwitchPhaseRoutine("phase_trait");

@@ -124,16 +124,16 @@ namespace Landetix.GameComponent.Battle
 
 		private IEnumerator ProcessCuredAbnormalState(List<BattleCharaStatusBase> statusBaseList)
 		{
-			List<IBattleChara> curedCharaList = BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetPlayerUnit().GetCuredAbnormalStateCharaList();
+			List<IBattleChara> curedCharaList = BattleSceneSingletonBase<BattleGameInfo>.Instance.FriendUnit.GetCuredAbnormalStateCharaList();
 			// Enemy cures are appended only when an enemy unit exists.
-			if (this.EnemyUnit != null)
+			if (BattleSceneSingletonBase<BattleGameInfo>.Instance.EnemyUnit != null)
 			{
-				curedCharaList.AddRange(BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetEnemyUnit().GetCuredAbnormalStateCharaList());
+				curedCharaList.AddRange(BattleSceneSingletonBase<BattleGameInfo>.Instance.EnemyUnit.GetCuredAbnormalStateCharaList());
 			}
 
 			var logWindow = BattleSceneSingletonBase<BattleHUD>.Instance.MainHudPanel.LogWindow;
 
-			logWindow.EnableSpeedUpChecker = false;
+			logWindow.EnableSpeedUp = false;
 
 			CharacterTypeCureInfo characterTypeCureInfo;
 			for (int i = 0; i < curedCharaList.Count; i++)
@@ -151,13 +151,12 @@ namespace Landetix.GameComponent.Battle
 
 			foreach (BattleCharaStatusBase statusBase in responsiveStatusBase)
 			{
-				// The cure uses the tolerance ID and turns from ActorPram, not from
-				// CharacterTypeCureInfoThisTurn.
-				statusBase.CureAbnormalState(statusBase.GetBattleChara().ActorPram.AbnormalStateToleranceEffectID, statusBase.GetBattleChara().ActorPram.AbnormalStateToleranceTurn);
+				// The model cleared every abnormal state of this chara, so its panel drops them all.
+				statusBase.ClearAbnormalIconAll();
 			}
 
 			yield return WaitIfNotScreenIsTapped(0.1F);
-			logWindow.EnableSpeedUpChecker = true;
+			logWindow.EnableSpeedUp = true;
 		}
 
 		/// <summary>
@@ -205,18 +204,18 @@ namespace Landetix.GameComponent.Battle
 					var unit = triggredLogParameter.InvokedTraitLog.invokeChara.GetSide() == Side.A ? BattleSceneSingletonBase<BattleGameInfo>.Instance.FriendUnit : BattleSceneSingletonBase<BattleGameInfo>.Instance.EnemyUnit;
 					var squad = unit.SquadOfIndex(triggredLogParameter.InvokedTraitLog.invokeChara.GetPositionIndex());
 					var damageInfo = new BattleDamageInfo();
-					damageInfo.DamageAmount = -triggredLogParameter.InvokedTraitLog.heal; // 回復なので反転する
+					damageInfo.DamageAmount = -triggredLogParameter.AutoCuredLifeAmount; // 回復なので反転する
 					damageInfo.TargetSquad = squad;
 					damageInfo.damageType = DamageType.ReoverHp;
 
 					squad.TakeDamageImmediatly(damageInfo);
-					GameLog.BattleWrite(String.Format("ターン始まり時のトレイト発動演出 invokeChara:{0} traitparams:{1}", triggredLogParameter.InvokedTraitLog.invokeChara.GetFormalName(), string.Join("", triggredLogParameter.InvokedTraitLog.traitParams.Select(p => p.ToString()).ToArray())));
+					Debug.Log(String.Format("ターン始まり時のトレイト発動演出 invokeChara:{0} traitparams:{1}", triggredLogParameter.InvokedTraitLog.invokeChara.GetName(), string.Join("", triggredLogParameter.InvokedTraitLog.traitParams.Select(p => p.ToString()).ToArray())));
 
 					// トレイト発動エフェクト発動
-					triggredLogParameter.InvokedTraitLog.PlayTraitEffect();
+					BattleSceneSingletonBase<BattleHUD>.Instance.ShowTraitLogAndEffect(triggredLogParameter.InvokedTraitLog);
 
 					var curingParameter = new HPGaugeRecoveryHitHandler.CuringParameter();
-					curingParameter.SetValue(triggredLogParameter.InvokedTraitLog.invokeChara, triggredLogParameter.InvokedTraitLog.heal, triggredLogParameter.InvokedTraitLog);
+					curingParameter.SetValue(triggredLogParameter.InvokedTraitLog.invokeChara, triggredLogParameter.AutoCuredLifeAmount, triggredLogParameter.InvokedTraitLog);
 					curingParameters.Add(curingParameter);
 					// waitTime becomes 0.2 s only if at least one entry was processed. Otherwise
 					// the final wait is zero.
@@ -234,7 +233,7 @@ namespace Landetix.GameComponent.Battle
 					});
 					if (invokedCharaStatusBase != null)
 					{
-						invokedCharaStatusBase.UpdateStatus();
+						invokedCharaStatusBase.UpdateAbnormalAndBufEffectAll();
 					}
 				}
 
@@ -242,7 +241,7 @@ namespace Landetix.GameComponent.Battle
 				// them.
 				BattleSceneSingletonBase<BattleEventHandler>.Instance.GetGageHitListener().SetCuringParameter(curingParameters);
 				BattleSceneSingletonBase<BattleEventHandler>.Instance.GetGageHitListener().Cure(statusBaseList);
-				yield return WaitIfNotScreenIsTapped(waitTime);
+				yield return BattleTapSpeedupUtil.WaitTime(waitTime);
 			}
 		}
 	}

@@ -39,6 +39,12 @@ namespace Landetix.GameComponent.Battle
 			this.bankManager = bankManager;
 		}
 
+		/// <summary>True while a delayed SE is still waiting to play.</summary>
+		public bool IsWaitingDelaySE
+		{
+			get { return !ForceNoSE && delaySEList.Count > 0; }
+		}
+
 		//強制SEなし設定
 		public bool ForceNoSE
 		{

@@ -40,6 +40,8 @@ namespace Landetix.GameComponent.Battle
     public class HitSEParam
     {
         public bool IsEnableNormalHitSE = true;
+        /// <summary>Whether the normal damage-taken SE plays (nothing reads it yet).</summary>
+        public bool IsEnableNormalDamageTakeSE = true;
         public SkillSEParam skillSEParam = new SkillSEParam();
 
         public HitSEParam Clone()
@@ -47,6 +49,7 @@ namespace Landetix.GameComponent.Battle
             return new HitSEParam()
             {
                 IsEnableNormalHitSE = this.IsEnableNormalHitSE,
+                IsEnableNormalDamageTakeSE = this.IsEnableNormalDamageTakeSE,
                 skillSEParam = skillSEParam.Clone()
             };
         }

@@ -88,6 +88,17 @@ namespace Landetix.GameComponent.Battle
         #region バトル共用SE
 
         /// <summary>
+        /// Waits until every delayed SE has been played.
+        /// </summary>
+        public static IEnumerator WaitSE()
+        {
+            while ( CheckSoundExist() && BattleSceneSingletonBase<BattleSound>.Instance.SE.IsWaitingDelaySE )
+            {
+                yield return null;
+            }
+        }
+
+        /// <summary>
         /// バトル共有バンクから共用SE再生
         /// </summary>
         /// <param name="bankName">対象バンク名</param>

@@ -75,6 +75,12 @@ namespace Landetix.GameComponent.Battle
 				&& chara.CharacterTypeCureInfoThisTurn.CureEffectID != 0 && chara.CharacterTypeCureInfoThisTurn.CureAmount > 0);
 		}
 
+		public List<IBattleChara> GetCuredAbnormalStateCharaList()
+		{
+			return GetCharas().FindAll(chara => chara.CharacterTypeCureInfoThisTurn != null
+				&& chara.CharacterTypeCureInfoThisTurn.AbnormalStateToleranceEffectID != 0);
+		}
+
 		public List<IBattleChara> GetDamagedOverTimeCharaList()
 		{
 			return GetCharas().FindAll(chara => chara.DamageOverTimeThisTurn != null);

@@ -32,7 +32,7 @@ namespace Landetix.Model.Battle
 
 		public BattleSimpleCharaDetailViewModel SimpleCharaDetailViewModel { get; private set; }
 
-		public DamageOverTime DamageOverTimeThisTurn { get; private set; }
+		public DamageOverTime DamageOverTimeThisTurn { get; set; }
 		public CharacterTypeCureInfo CharacterTypeCureInfoThisTurn { get; private set; }
 		public TurnStartTraitRecovery TurnStartTraitRecoveryThisTurn { get; private set; }
 

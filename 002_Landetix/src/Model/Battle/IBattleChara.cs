@@ -17,7 +17,7 @@ namespace Landetix.Model.Battle
 		/// The three "ThisTurn" members hold what happened to this fighter in the current turn
 		/// only.
 		/// </summary>
-		DamageOverTime DamageOverTimeThisTurn {get;}
+		DamageOverTime DamageOverTimeThisTurn {get; set;}
 		CharacterTypeCureInfo CharacterTypeCureInfoThisTurn {get;}
 		
 		TurnStartTraitRecovery TurnStartTraitRecoveryThisTurn {get;}
