@@ -239,8 +239,8 @@ namespace Landetix.GameComponent.WorldMap
     }
 
     /// <summary>
-    /// Opens the deck editor on the current normal deck. If the editor rejects the deck under its
-    /// restrictions, it returns to this scene with the same war field and entrance.
+    /// Opens the deck editor on the current normal deck. The editor's back action returns to this
+    /// scene with the same war field and entrance.
     /// </summary>
     void GotoDefaultDeckOrganizeRestriction()
     {
@@ -253,7 +253,7 @@ namespace Landetix.GameComponent.WorldMap
         new DeckOrganizeSceneParameter(
           DeckOrganizeSceneParameter.InnerSceneType.Select
           , this.CurrentDeckID
-          , restrictionFailedCallback: restrictionFailedCallback);
+          , backButtonCallback: restrictionFailedCallback);
       SceneSwitcher.SwitchScene(Scenes.DeckOrganize, deckOrganizeSceneParameter);
     }
 
@@ -273,8 +273,8 @@ namespace Landetix.GameComponent.WorldMap
         new DeckOrganizeSceneParameter(
           DeckOrganizeSceneParameter.InnerSceneType.Select
           , DeckConst.LimitedWarFieldDeckId
-          , true
-          , restrictionFailedCallback: restrictionFailedCallback
+          , isSpecialOrganize: true
+          , backButtonCallback: restrictionFailedCallback
           , deckOrganizeRestriction: simpleDeckOrganizeRestriction);
       SceneSwitcher.SwitchScene(Scenes.DeckOrganize, deckOrganizeSceneParameter);
     }
@@ -326,7 +326,7 @@ namespace Landetix.GameComponent.WorldMap
 
       // Opens the editor in swap mode on the tapped unit and slot. SlotID.Value throws if the slot
       // has no id.
-      DeckOrganizeSceneParameter deckOrganizeSceneParameter = new DeckOrganizeSceneParameter(DeckOrganizeSceneParameter.InnerSceneType.Swap, this.CurrentDeckID, unitController.DeckUnitModel.UnitID, userDeckCharacterController.ViewModel.SlotID.Value, restrictionFailedCallback: restrictionFailedCallback);
+      DeckOrganizeSceneParameter deckOrganizeSceneParameter = new DeckOrganizeSceneParameter(DeckOrganizeSceneParameter.InnerSceneType.Swap, this.CurrentDeckID, unitController.DeckUnitModel.UnitID, userDeckCharacterController.ViewModel.SlotID.Value, backButtonCallback: restrictionFailedCallback);
       SceneSwitcher.SwitchScene(Scenes.DeckOrganize, deckOrganizeSceneParameter);
     }
     
