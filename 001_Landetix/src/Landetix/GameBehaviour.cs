@@ -6,7 +6,7 @@ namespace Landetix
 	/// <summary>
 	/// The base of the game's scripts.
 	/// </summary>
-	public class GameBehaviour : MonoBehaviour
+	public class GameBehaviour : TeldaRel.GameBehaviour
 	{
 		/// <summary>
 		/// The T components on the direct children of the given object (not on itself, not deeper).

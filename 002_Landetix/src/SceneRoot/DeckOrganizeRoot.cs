@@ -1297,7 +1297,7 @@ namespace Landetix.SceneRoot {
     /// </summary>
     private void DoneSwapScene() {
       // 入れ替え画面で編集中のデッキを取得
-      TmpSpecialFeatureUserDeckModel tmpDeck = this.swapScene.DeckCharacterSwapController.DeckModel;
+      TmpSpecialFeatureUserDeckModel tmpDeck = (TmpSpecialFeatureUserDeckModel)this.swapScene.DeckCharacterSwapController.DeckModel;
 
       // TMPデッキダオ → ダオ変換
       byte deckID = this.swapScene.DeckCharacterSwapController.DeckModel.DeckID;
@@ -1502,6 +1502,26 @@ namespace Landetix.SceneRoot {
       } else {
         SceneSwitcher.SwitchScene(Scenes.City, null, string.Empty);
       }
+    }
+
+    /// <summary>
+    /// The select scene's decide button. Nothing shows a check of its own, so it leaves the screen
+    /// as the back key does: through the caller's callback if one was given, else to the city.
+    /// </summary>
+    private void DecideButtonTappedOnSelectScene() {
+      this.BackRequestedOnSelectScene();
+    }
+
+    /// <summary>
+    /// A character was set to a slot of the deck edited in the swap scene. The swap controller
+    /// updates its own view and the done button saves the edited deck; nothing shows more work
+    /// here, so this does nothing.
+    /// </summary>
+    private void CharacterSetToSlot(
+        IDeck<TmpSpecialFeatureUserDeckUnitModel, IOrganizedSpecialFeatureUserCharacter, ISpecialFeatureUserCharacter> deck,
+        byte slotID,
+        IOrganizedSpecialFeatureUserCharacter beforeCharacter,
+        IOrganizedSpecialFeatureUserCharacter afterCharacter) {
     }
 
     /// <summary>

@@ -23,5 +23,13 @@ namespace Landetix.Model.Deck
 		{
 			return this.SetCharacter(unitID, slotID, (userCharacterModel == null) ? null : userCharacterModel.SpecialFeatureUserCharacter);
 		}
+
+		/// <summary>
+		/// Called by the deck editor on deck 1 before its pages are set; nothing shows what it
+		/// verifies, so it does nothing.
+		/// </summary>
+		public void VerifyExistance()
+		{
+		}
 	}
 }

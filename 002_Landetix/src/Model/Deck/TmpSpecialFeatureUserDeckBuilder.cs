@@ -23,5 +23,21 @@ namespace Landetix.Model.Deck
 			UserDeckDataEntry userDeckDataEntry = dao.FindOrInit(deckID);
 			return new TmpSpecialFeatureUserDeckModel(userDeckDataEntry, deckID, unitNum, list);
 		}
+
+		/// <summary>
+		/// A temporary copy of an event deck: the same deck ID and header, each unit copied, so the
+		/// swap scene can edit it without touching the stored deck.
+		/// </summary>
+		public TmpSpecialFeatureUserDeckModel BuildBySpecialFeatureDeckModel(IDeck<SpecialFeatureUserDeckUnitModel, Landetix.Model.Character.IOrganizedSpecialFeatureUserCharacter, Landetix.Model.Character.ISpecialFeatureUserCharacter> deck)
+		{
+			IList<TmpSpecialFeatureUserDeckUnitModel> list = new List<TmpSpecialFeatureUserDeckUnitModel>();
+			TmpSpecialFeatureUserDeckUnitBuilder tmpSpecialFeatureUserDeckUnitBuilder = new TmpSpecialFeatureUserDeckUnitBuilder();
+			foreach (SpecialFeatureUserDeckUnitModel unit in deck.DeckUnits)
+			{
+				list.Add(tmpSpecialFeatureUserDeckUnitBuilder.BuildBySpecialFeatureDeckUnitModel(unit));
+			}
+			UserDeckDataEntry userDeckDataEntry = DaoFacade.GetDao<UserDeckData>().FindOrInit(deck.DeckID);
+			return new TmpSpecialFeatureUserDeckModel(userDeckDataEntry, deck.DeckID, deck.UnitNum, list);
+		}
 	}
 }

@@ -28,6 +28,18 @@ namespace Landetix.Model.WarField
 		private GiftBundleListModel firstTimeSClearReward;
 		private WarFieldEntranceResource warFieldEntranceResource;
 
+		/// <summary>
+		/// The blank model that ModelFacade hands out; the deck editor reads only its WarFieldType.
+		/// </summary>
+		public WarFieldModel()
+		{
+		}
+
+		/// <summary>
+		/// The kind of war field, read by the deck editor; nothing sets it yet.
+		/// </summary>
+		public WarFieldType WarFieldType { get; set; }
+
 		public WarFieldModel(
 		    WarFieldMasterEntry warFieldMaster,
 		    ScenarioMasterEntry scenarioMasterEntry,

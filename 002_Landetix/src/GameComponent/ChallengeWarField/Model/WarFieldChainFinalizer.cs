@@ -3,6 +3,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Model
     using TeldaRel;
     using TeldaRel.Transaction;
     using Landetix;
+    using GameBehaviour = Landetix.GameBehaviour;
     using Landetix.Dao.MasterData;
     using Landetix.Dao.PlayerData;
     using Landetix.GameComponent.ChallengeWarField.Model.Ranking;

@@ -127,6 +127,7 @@ namespace Landetix.GameComponent.Common.UI
 			TouchGuardManager.UnguardAllIfNecessary(CloseTouchGuardKey);
 			TouchGuardManager.UnguardAllIfNecessary(LateOpenTouchGuardKey);
 			HistoryManager.RemoveBackableElem(this);
+			NotifyDestroyed();
 		}
 
 		public virtual void Open()

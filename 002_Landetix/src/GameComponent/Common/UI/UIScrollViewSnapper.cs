@@ -41,6 +41,12 @@ namespace Landetix.GameComponent.Common.UI
 		[SerializeField]
 		float zeroMomentumThreshold = 20f;
 
+		/// <summary>
+		/// The IDs of the pages, in grid order, set by the deck editor; nothing shows the snapper
+		/// reading them, so it does not.
+		/// </summary>
+		public IList<byte> EnableIDs { get; set; }
+
 		public IList<UIRect> GriddedRects
 		{
 			get 

@@ -103,6 +103,24 @@ namespace Landetix.GameComponent.Deck.Controller
         }
 
         /// <summary>
+        /// The initializer for a special arena war field. Nothing shows how its deck differs, so it
+        /// builds the deck as GetInitializer does; the camera and user are not read.
+        /// </summary>
+        public IEnumerator GetSpecialInitializer(Camera uiCamera, IResourceCache resourceCache, IDeck<SpecialFeatureUserDeckUnitModel, IOrganizedSpecialFeatureUserCharacter, ISpecialFeatureUserCharacter> deckModel, Landetix.Model.UserModel userModel, uint maxCost, TimeLine timeLine, UIAtlas additiveDeckUIAtlas)
+        {
+            return GetInitializer(resourceCache, deckModel, maxCost, timeLine, additiveDeckUIAtlas);
+        }
+
+        /// <summary>
+        /// The initializer for a special PVP war field: the deck under a rarity total, with the
+        /// user's own deck cost maximum as its cost limit; the camera is not read.
+        /// </summary>
+        public IEnumerator GetSpecialPVPInitializer(Camera uiCamera, IResourceCache resourceCache, IDeck<SpecialFeatureUserDeckUnitModel, IOrganizedSpecialFeatureUserCharacter, ISpecialFeatureUserCharacter> deckModel, Landetix.Model.UserModel userModel, uint rarityTotalMax, TimeLine timeLine)
+        {
+            return GetInitializer(resourceCache, deckModel, (uint)userModel.DeckCostMax, timeLine, null, null, rarityTotalMax);
+        }
+
+        /// <summary>
         /// 依存解決のイニシャライザの取得
         /// </summary>
         public IEnumerator GetInitializer(IResourceCache resourceCache, IDeck<SpecialFeatureUserDeckUnitModel, IOrganizedSpecialFeatureUserCharacter, ISpecialFeatureUserCharacter> deckModel, uint maxCost, TimeLine timeLine, UIAtlas additiveDeckUIAtlas, Func<SwitchingTimingInfo> detailLabelTimer = null, uint? rarityTotalMax = null)

@@ -17,6 +17,7 @@ using Landetix.Model.Deck;
 using Landetix.Model.DeckCharacter;
 using Landetix.Model.DeckOrganize;
 using Landetix.Model.DeckUnit;
+using Landetix.Model.WarField;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -199,7 +200,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
                         deckBaseControllerInitializeRoutine = deckBaseController.GetSpecialPVPInitializer(uiCamera, resourceCache, deckModel, userModel, rarityTotalMax.Value, timeLine);
                         break;
                     default:
-                        deckBaseControllerInitializeRoutine = deckBaseController.GetInitializer(uiCamera, resourceCache, deckModel, userModel, deckCostMax, timeLine, isSpecialOrganize, additiveDeckUIAtlas);
+                        deckBaseControllerInitializeRoutine = deckBaseController.GetInitializer(resourceCache, deckModel, deckCostMax, timeLine, additiveDeckUIAtlas);
                         break;
                 }
 
@@ -213,13 +214,13 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 
                 // Listeners are attached only after the deck has finished initializing, so no
                 // character event reaches this controller from a half-built deck.
-                deckBaseController.CharacterPressed.AddListener(this.ChildCharacterPress);
-                deckBaseController.CharacterLongTapped.AddListener(this.ChildCharacterLongTapped);
-                deckBaseController.CharacterTapped.AddListener(this.ChildCharacterTapped);
-                deckBaseController.CharacterBeginSwipe.AddListener(this.ChildCharacterBeginSwipe);
-                deckBaseController.CharacterDragStarted.AddListener(this.ChildCharacterDragStarted);
-                deckBaseController.CharacterDragging.AddListener(this.ChildCharacterDragging);
-                deckBaseController.CharacterDropped.AddListener(this.ChildCharacterDropped);
+                deckBaseController.CharacterPress += this.ChildCharacterPress;
+                deckBaseController.CharacterLongTapped += this.ChildCharacterLongTapped;
+                deckBaseController.CharacterTapped += this.ChildCharacterTapped;
+                deckBaseController.CharacterBeginSwipe += this.ChildCharacterBeginSwipe;
+                deckBaseController.CharacterDragStarted += this.ChildCharacterDragStarted;
+                deckBaseController.CharacterDragging += this.ChildCharacterDragging;
+                deckBaseController.CharacterDropped += this.ChildCharacterDropped;
 
                 // Deck IDs are zero-padded to two digits, for example 3 becomes "03".
                 deckObj.name = String.Format("{0:D2}", deckBaseController.DeckModel.DeckID);
@@ -232,9 +233,9 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
             // Deck ID 1 must be present in deckMap, or this indexer throws KeyNotFoundException.
             deckMap[1].VerifyExistance();
             deckScrollViewSnapper.EnableIDs = deckIDIndex;
-            deckScrollViewSnapper.Snapped.AddListener(this.ChildScrollViewSnapped);
-            deckScrollViewSnapper.FlickSnapStarted.AddListener(this.ChildScrollViewFlickSnapStarted);
-            deckScrollViewSnapper.SnapToStarted.AddListener(this.ChildScrollViewSnapToStarted);
+            deckScrollViewSnapper.Snapped += this.ChildScrollViewSnapped;
+            deckScrollViewSnapper.FlickSnapStarted += this.ChildScrollViewFlickSnapStarted;
+            deckScrollViewSnapper.SnapToStarted += this.ChildScrollViewSnapToStarted;
 
             foreach (var deckID in deckMap.Keys)
             {
