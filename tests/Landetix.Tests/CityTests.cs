@@ -177,5 +177,65 @@ namespace Landetix.Tests
             Assert.Equal(2, controller.CurrentDeckID);
             foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
         }
+        [Fact]
+        public void DeckOrganizeCarouselBuildsABasePerDeckAndMakesTheSnappedDeckTheUsersCurrentOne()
+        {
+            PlayerLoop.Reset();
+            var basePrefab = new GameObject("DeckBase");
+            basePrefab.SetActive(false);
+            basePrefab.AddComponent<UIWidget>();
+            SetField(basePrefab.AddComponent<SpecialFeatureUserDeckBaseController>(), "deckUnitPrefab", new GameObject("DeckUnit").AddComponent<UIWidget>().gameObject);
+            basePrefab.SetActive(true);
+
+            var scroll = new GameObject("Scroll");
+            scroll.SetActive(false);
+            scroll.AddComponent<UIPanel>();
+            scroll.AddComponent<UIScrollView>();
+            scroll.AddComponent<UIScrollViewSnapper>();
+            var grid = new GameObject("Grid");
+            grid.AddComponent<UIGridExt>();
+            grid.transform.parent = scroll.transform;
+            scroll.SetActive(true);
+
+            var deckName = new GameObject("DeckName").AddComponent<DeckNameController>();
+            SetField(deckName, "changeButtonCollider", deckName.gameObject.AddComponent<BoxCollider>());
+            SetField(deckName, "deckNameLabel", deckName.gameObject.AddComponent<UILabel>());
+            var autoButton = new GameObject("Auto").AddComponent<UIButton>();
+            autoButton.gameObject.AddComponent<BoxCollider>();
+            var decideButton = new GameObject("Decide").AddComponent<UIButton>();
+            decideButton.gameObject.AddComponent<BoxCollider>();
+
+            var carousel = new GameObject("Carousel");
+            carousel.SetActive(false);
+            var controller = carousel.AddComponent<Landetix.GameComponent.DeckOrganize.Controller.DeckSelectController>();
+            object[] fields = { "deckScrollView", scroll, "deckBaseGrid", grid, "deckBasePrefab", basePrefab,
+                "deckNameController", deckName, "uiAutoOrganizeButton", autoButton, "uiDecideButton", decideButton };
+            for (int i = 0; i < fields.Length; i += 2) SetField(controller, (string)fields[i], fields[i + 1]);
+            carousel.SetActive(true);
+            PlayerLoop.Step();
+
+            var daos = new TeldaRel.Transaction.Dao[] { new UserData(new ArrayList()), new RankMaster(new ArrayList()),
+                new CityConstMaster(new ArrayList { new Hashtable { { "id", 1 }, { "key", "stamina_recover_interval" }, { "value", "300" } } }) };
+            var added = new List<TeldaRel.Transaction.Dao>();
+            foreach (var dao in daos)
+                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) { TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
+            var deckMap = new Dictionary<byte, SpecialFeatureUserDeckModel>();
+            foreach (byte id in new byte[] { 1, 2, 3 })
+                deckMap[id] = new SpecialFeatureUserDeckModel(new UserDeckDataEntry(id), id, 0, new List<SpecialFeatureUserDeckUnitModel>());
+            var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
+            var snapped = new List<int>();
+            controller.Snapped += (pages, index) => snapped.Add(index);
+            controller.StartCoroutine(controller.GetInitializer(new GameObject("Camera").AddComponent<Camera>(), Singleton<CachedResourceManager>.Instance.ResourceCache,
+                deckMap, userModel, 30, new Landetix.Model.Animation.TimeLine(), false, new Landetix.Model.DeckOrganize.UnitRestrictions(), null));
+            PlayerLoop.Run(30);
+            controller.SnapToDeckID(2, true);
+            PlayerLoop.Run(30);
+
+            Assert.Equal(new uint[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(grid.GetComponentsInChildren<SpecialFeatureUserDeckBaseController>(), b => (uint)b.DeckModel.DeckID)));
+            Assert.Equal(new[] { 1 }, snapped.ToArray());
+            Assert.Equal(2, controller.CurrentDeckID);
+            Assert.Equal(2, userModel.CurrentDeckID);
+            foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
+        }
     }
 }

@@ -257,6 +257,12 @@ namespace Landetix.GameComponent.Common.UI
     public IComparer<IScrollableGridContent> Comparer { get; set; }
 
     /// <summary>
+    /// Set by the deck editor's character list, which wires its own focus button; nothing shows
+    /// the grid reading it, so it does not.
+    /// </summary>
+    public bool UseFocusButton { get; set; }
+
+    /// <summary>
     /// Assigning the same list instance again does nothing. To refresh after changing the list in
     /// place, call UpdateContentsImmediately.
     /// </summary>

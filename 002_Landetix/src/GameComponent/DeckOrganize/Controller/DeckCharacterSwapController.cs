@@ -307,14 +307,14 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
       }
       
       unitController = unitGameObject.GetComponent<UnitController>();
-      unitController.SelectedUnitCharacterChanged.AddListener(UnitCharacterSelected);
+      unitController.CharacterSelected += UnitCharacterSelected;
       unitController.Initialized.AddListener(UnitController_Initialized);
-      unitController.CharacterTapped.AddListener(UnitCharacterTapped);
-      unitController.CharacterPress.AddListener(UnitCharacterPressed);
-      unitController.CharacterLongTapped.AddListener(UnitCharacterLongTapped);
+      unitController.CharacterTapped += UnitCharacterTapped;
+      unitController.CharacterPress += UnitCharacterPressed;
+      unitController.CharacterLongTapped += UnitCharacterLongTapped;
       unitController.RemoveButtonTapped.AddListener(RemoveButtonTapped);
       unitController.RemoveButtonPress.AddListener(RemoveButtonPress);
-      unitController.SetToSlot += UnitCharacterSetToSlot;
+      unitController.CharacterSetToSlot += UnitCharacterSetToSlot;
         
       child = widgets.transform.Find("Controller/FocusButton").gameObject;
       child.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => {
@@ -323,7 +323,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 
       sortOrderButton = sortTypeButton.GetComponent<UIButton>();
       sortOrderButton.onClick.Add(new EventDelegate(() => {
-        var dialog = Utility.AddChild(GetComponentInParent<UIRoot>().gameObject, sortTypeDialogPrefab);
+        var dialog = NGUITools.AddChild(GetComponentInParent<UIRoot>().gameObject, sortTypeDialogPrefab);
         var controller = dialog.GetComponent<UserCharacterSortTypeDialogController>();
         controller.SortTypeSelected += (sortType, order) => {
           if (sortType.HasValue)
@@ -1063,6 +1063,14 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
         listedUserCharacterModel.IsRarityCostOver =
           unitController.DeckUnitViewModel.DeckUnitModel.IsRarityCostOverIfSet(
           unitController.GetSelectedSlotID(), listedUserCharacterModel.Character, rarityTotalCost.Value);
+      }
+    }
+
+    private void UpdateCharacterSameNameLabel()
+    {
+      foreach (var listedUserCharacterModel in listedUserCharacterMap.Values)
+      {
+        listedUserCharacterModel.IsSameName = IsSameNameIfSwap(listedUserCharacterModel.Character);
       }
     }
 
