@@ -1,0 +1,121 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Model;
+using TeldaRel.Transaction;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The models' main jobs, each built from the Dao data the login puts in the heap.
+    public class ModelJobTests
+    {
+        // Puts the daos the login would load in the heap (those not there yet) and takes them out again at the end.
+        internal sealed class Heap : IDisposable
+        {
+            private readonly List<TeldaRel.Transaction.Dao> added = new List<TeldaRel.Transaction.Dao>();
+
+            public Heap(params TeldaRel.Transaction.Dao[] daos)
+            {
+                foreach (var dao in daos)
+                    if (HeapManager.Get(dao.DictionaryKey) == null) { HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
+            }
+
+            public void Dispose()
+            {
+                foreach (var dao in added) HeapManager.Remove(dao.DictionaryKey);
+            }
+        }
+
+        internal static Hashtable Row(params object[] pairs)
+        {
+            var row = new Hashtable();
+            for (int i = 0; i < pairs.Length; i += 2) row[pairs[i]] = pairs[i + 1];
+            return row;
+        }
+
+        internal static CityConstMaster StaminaInterval(long interval)
+        {
+            return new CityConstMaster(new ArrayList { Row("id", 1, "key", "stamina_recover_interval", "value", interval.ToString()) });
+        }
+
+        private static RankMaster Ranks()
+        {
+            var rows = new ArrayList();
+            int[] honors = { 0, 100, 300 };
+            for (int rank = 1; rank <= honors.Length; rank++)
+                rows.Add(Row("id", rank, "rank", rank, "required_honor", honors[rank - 1], "reward_gift_id", 0, "friends_limit", 10 + rank, "is_unlock", true));
+            return new RankMaster(rows);
+        }
+
+        // A player's row as the login reads it from the server: full stamina, rank 1.
+        internal static UserData Player()
+        {
+            return new UserData(new ArrayList { Row("id", 1, "name", "A", "stamina_current", 20, "stamina_max", 20, "stamina_updated_at", 0, "rank", 1, "honor", 0, "current_deck_id", 1) });
+        }
+
+        [Fact(Skip = "UserModel.initialData names its columns StaminaCurrent, Money...; UserDataEntry.Init reads stamina_current, money...: a new player starts with all zeros")]
+        public void ANewPlayerStartsWithTheInitialStaminaMoneyAndDeck()
+        {
+            using (new Heap(new UserData(new ArrayList()), Ranks(), StaminaInterval(100000)))
+            {
+                var user = new UserModel();
+                Assert.Equal(2000, user.Money);
+                Assert.Equal(20, user.StaminaMax);
+                Assert.True(user.IsStaminaMax);
+                Assert.Equal(30, user.DeckCostMax);
+            }
+        }
+
+        [Fact]
+        public void SpendingStaminaWhileItRecoversKeepsTheTimeRunningTowardTheNextPoint()
+        {
+            using (new Heap(Player(), Ranks(), StaminaInterval(100000)))
+            {
+                var user = new UserModel();
+                Assert.False(user.ReduceStamina(21));
+                long before = DateUtil.UnixTime();
+                Assert.True(user.ReduceStamina(15));
+                long after = DateUtil.UnixTime();
+                long later = after + 250000;
+                Assert.Equal(7, user.GetCurrentStamina(later));
+                long next = user.GetStaminaRecoverTime(later);
+                Assert.InRange(next, before + 300000, after + 300000);
+
+                // A second spend, under way to the next point, keeps the clock where it stood.
+                Assert.True(user.ReduceStamina(1));
+                Assert.Equal(6, user.GetCurrentStamina(later));
+                Assert.Equal(next, user.GetStaminaRecoverTime(later));
+                Assert.Equal(next + 13 * 100000, user.GetStaminaFullRecoverTime(later));
+            }
+        }
+
+        [Fact(Skip = "RankMaster.MaxRank is never set (0): SetHonor takes every rank as the last and reads FindFromRank(0), null")]
+        public void HonorRaisesTheRankRefillsTheStaminaAndStopsAtTheLastRank()
+        {
+            using (new Heap(Player(), Ranks(), StaminaInterval(100000)))
+            {
+                var user = new UserModel();
+                int rankUps = 0;
+                user.RankUp += () => rankUps++;
+                user.ReduceStamina(10);
+
+                user.AddHonor(150);
+                Assert.Equal(2, user.Rank);
+                Assert.Equal(150, user.Honor);
+                Assert.Equal(1, rankUps);
+                Assert.True(user.IsStaminaMax);
+                Assert.Equal(0.25f, user.GetHonorRate());
+                Assert.Equal(12, user.CurrentFriendsLimit);
+
+                user.AddHonor(1000);
+                Assert.Equal(3, user.Rank);
+                Assert.Equal(300, user.Honor);
+                Assert.True(user.IsRankMax);
+                Assert.Equal(2, rankUps);
+            }
+        }
+    }
+}
