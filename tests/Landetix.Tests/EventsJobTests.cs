@@ -6,12 +6,13 @@ using Landetix.Model;
 using Landetix.Model.ChallengeWarField;
 using Landetix.Model.Deck;
 using Landetix.Model.DeckUnit;
+using Landetix.Model.RankMatch;
 using Xunit;
 using Status = Landetix.Model.ChallengeWarField.ChallengeWarFieldGateKeeperModel.Status;
 
 namespace Landetix.Tests
 {
-    // The events' main jobs: the challenge war field's gate.
+    // The events' main jobs: the challenge war field's gate, the rank match's battle power items.
     [Collection("Engine loop")]
     public class EventsJobTests
     {
@@ -34,6 +35,35 @@ namespace Landetix.Tests
                 Assert.Equal(new[] { Status.LackOfCurrentPower, Status.NoCharacterInDeck, Status.OutOfTime }, Check(now, now - 60));
                 // The power spent two days ago is back.
                 Assert.Equal(new[] { Status.NoCharacterInDeck, Status.DuringCounting }, Check(now - 2 * 86400, now + 3600));
+            }
+        }
+
+        [Fact]
+        public void RankMatchDrumsRefillTheBattlePowerUpToTheMaxAndABattleSpendsIt()
+        {
+            var items = new UserConsumptionItemInventoryData(new ArrayList { ModelJobTests.Row("id", 1, "element_id", 3, "count", 2) });
+            var drums = new ConsumptionItemMaster(new ArrayList { ModelJobTests.Row("id", 3, "name", "Drum"), ModelJobTests.Row("id", 4, "name", "Big drum") });
+            using (new ModelJobTests.Heap(items, drums))
+            {
+                var player = new UserDataEntry { BattlePowerReferencePointTime = DateUtil.UnixTimeAsSecs() - BattlePower.RecoverInterval - 60 };
+                var power = new RmcBattlePowerModel(new BattlePower(player));
+                var used = new List<int>();
+                power.OnRecoverBattlePower += item => used.Add(item.RecoverAmount);
+                Assert.Equal(1, power.Value);
+
+                // (ConsumeItem does the same and logs it, through the whole inventory and the city.)
+                Assert.True(power.CanConsumeItemBP1);
+                Assert.False(power.CanConsumeItemBP3);
+                Assert.True(power.RecoverBP1ItemModel.Consume());
+                Assert.True(power.RecoverBP1ItemModel.Consume());
+                Assert.False(power.RecoverBP1ItemModel.Consume());
+                Assert.Equal(new[] { 1, 1 }, used);
+                Assert.Equal(3, power.Value);
+                Assert.Equal(0u, power.RecoverBP1ItemModel.ItemAmount);
+
+                Assert.True(power.Reduce(3));
+                Assert.False(power.Reduce(1));
+                Assert.False(power.CanConsumeItem);
             }
         }
     }
