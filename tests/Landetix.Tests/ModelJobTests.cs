@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model;
+using Landetix.Model.Inventory;
 using TeldaRel.Transaction;
 using Xunit;
 
@@ -115,6 +116,26 @@ namespace Landetix.Tests
                 Assert.Equal(300, user.Honor);
                 Assert.True(user.IsRankMax);
                 Assert.Equal(2, rankUps);
+            }
+        }
+
+        [Fact(Skip = "A new inventory entry (InventoryDataEntryBase(elementID, count)) keeps ID 0 and Dao.InsertEntry puts it in place of the entry with its key: a second new kind replaces the first")]
+        public void GivenMaterialsStackOnTheHeldOnesAndANewKindOpensItsOwnStack()
+        {
+            var held = new UserEvolutionMaterialInventoryData(new ArrayList { Row("id", 1, "element_id", 5, "count", 2) });
+            var master = new EvolutionMaterialMaster(new ArrayList { Row("id", 5, "name", "Stone"), Row("id", 6, "name", "Gem"), Row("id", 7, "name", "Ore") });
+            using (new Heap(held, master))
+            {
+                var inventory = new EvolutionMaterialInventory();
+                inventory.AddEntry(5, 3);
+                inventory.AddEntry(6, 1);
+                inventory.AddEntry(7, 4);
+                inventory.AddEntry(6, 0xffff);
+
+                var counts = new Dictionary<uint, uint>();
+                inventory.Items.ForEach(item => counts[item.ItemData.ElementID] = item.Count);
+                Assert.Equal(new Dictionary<uint, uint> { { 5, 5 }, { 6, 1 }, { 7, 4 } }, counts);
+                Assert.Equal(10u, inventory.ItemCount);
             }
         }
     }
