@@ -1,4 +1,8 @@
+using System.Collections;
 using System.Collections.Generic;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.MutableDao;
+using Landetix.Model.Gacha;
 using Landetix.GameComponent.Gacha;
 using Landetix.TransactionObject;
 using TeldaRel.Transaction;
@@ -7,7 +11,7 @@ using Xunit;
 
 namespace Landetix.Tests
 {
-    // The city's main jobs: a gacha draw sent to the game server.
+    // The city's main jobs: a gacha draw sent to the game server, the step-up gacha's product.
     [Collection("Engine loop")]
     public class CityJobTests
     {
@@ -38,6 +42,30 @@ namespace Landetix.Tests
             finally
             {
                 TransactionManager.PopSwallowDialog = null;
+            }
+        }
+
+        [Fact]
+        public void AStepUpGachaOffersTheStepOfTheNextDrawAndRepeatsItsLastStepAfterTheOneOffs()
+        {
+            var steps = new GachaProductFluctuationsMaster(new ArrayList {
+                ModelJobTests.Row("id", 1, "class", 1, "gacha_type", (int)GachaType.GemTen, "group_key", 9, "product_label", (int)ProductLabel.GemTenNormal, "min_purchase_times", 1, "is_repeat", true, "purchase_times", 1),
+                ModelJobTests.Row("id", 2, "class", 1, "gacha_type", (int)GachaType.GemTen, "group_key", 9, "product_label", (int)ProductLabel.GemTenFirst, "min_purchase_times", 1, "max_purchase_times", 1, "purchase_times", 1),
+                ModelJobTests.Row("id", 3, "class", 1, "gacha_type", (int)GachaType.GemTen, "group_key", 9, "product_label", (int)ProductLabel.GemTenSecond, "min_purchase_times", 2, "max_purchase_times", 3, "purchase_times", 2) });
+            var bought = new UserGroupedLotProductBoughtCount(new ArrayList { ModelJobTests.Row("id", 1, "group_key", 9, "bought_quantity", 0) });
+            using (new ModelJobTests.Heap(steps, bought, new GachaPortalBannerMaster(new ArrayList()), new GachaFeatureCharacterMaster(new ArrayList()),
+                new GachaResultMovieLotteryMaster(new ArrayList()), new GachaCampaignBannerMaster(new ArrayList())))
+            {
+                var gacha = new GachaModel();
+                var offered = new List<ProductLabel>();
+                for (int draws = 0; draws < 5; draws++)
+                {
+                    gacha.SetLotProductBoughtQuantity(9, draws);
+                    offered.Add(gacha.GetProductLabel(1, GachaType.GemTen));
+                }
+
+                Assert.Equal(new[] { ProductLabel.GemTenFirst, ProductLabel.GemTenSecond, ProductLabel.GemTenSecond, ProductLabel.GemTenNormal, ProductLabel.GemTenNormal }, offered);
+                Assert.Equal(ProductLabel.Invalid, gacha.GetProductLabel(2, GachaType.GemTen));
             }
         }
     }
