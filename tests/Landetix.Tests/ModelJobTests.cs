@@ -93,6 +93,44 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void RaisingTheMaxStaminaOfAFullPlayerStartsTheRecoveryFromNow()
+        {
+            using (new Heap(Player(), Ranks(), StaminaInterval(100000)))
+            {
+                var user = new UserModel();
+                Assert.Equal(-1, user.GetStaminaRecoverTime());
+                long before = DateUtil.UnixTime();
+                user.StaminaMax = 25;
+                long after = DateUtil.UnixTime();
+
+                // Full since the epoch: none of that time counts toward the new points.
+                Assert.Equal(20, user.GetCurrentStamina(after));
+                Assert.InRange(user.GetStaminaFullRecoverTime(after), before + 500000, after + 500000);
+                user.StaminaMax = 0;
+                Assert.Equal(25, user.StaminaMax);
+            }
+        }
+
+        [Fact]
+        public void TheFacilityRewardsTakenAreKeptPerFacilityInThePlayersData()
+        {
+            using (new Heap(Player(), Ranks(), StaminaInterval(100000)))
+            {
+                var user = new UserModel();
+                user.SetReceivedFacilityRewardLevel(3, 2);
+                user.SetReceivedFacilityRewardLevel(4, 1);
+                user.SetReceivedFacilityRewardLevel(3, 5);
+
+                var again = new UserModel();
+                Assert.Equal(5, again.GetReceivedFacilityRewardLevel(3));
+                Assert.Equal(1, again.GetReceivedFacilityRewardLevel(4));
+                Assert.Equal(0, again.GetReceivedFacilityRewardLevel(9));
+                again.ResetReceivedFacilityRewards();
+                Assert.Equal(0, user.GetReceivedFacilityRewardLevel(3));
+            }
+        }
+
         [Fact(Skip = "RankMaster.MaxRank is never set (0): SetHonor takes every rank as the last and reads FindFromRank(0), null")]
         public void HonorRaisesTheRankRefillsTheStaminaAndStopsAtTheLastRank()
         {
