@@ -24,6 +24,12 @@ namespace Landetix.Model.Character
 			this.userModel.SetFavoriteCharacter(userCharacterModel);
 		}
 
+		/// <summary>
+		/// Copied onto the character by the evolution base select scene; nothing tells what makes
+		/// a favourite a support, so it is a plain flag.
+		/// </summary>
+		public bool IsSupport { get; set; }
+
 		private UserModel userModel;
 	}
 }

@@ -98,6 +98,16 @@ namespace Landetix.Model.Character {
         public bool IsEvolved { get { return UserCharacterDataEntry.IsEvolved; } set { UserCharacterDataEntry.IsEvolved = value; } }
         public bool IsProtected { get { return UserCharacterDataEntry.IsProtected; } set { UserCharacterDataEntry.IsProtected = value; } }
         /// <summary>
+        /// Read by the evolution base select scene before it asks the decks about the character;
+        /// nothing in the data tells what a pupa is, so no character has one.
+        /// </summary>
+        public bool HasPupa { get { return false; } }
+        /// <summary>
+        /// Written by the evolution base select scene from the decks' answer; nothing else reads
+        /// it, so it is a plain flag.
+        /// </summary>
+        public bool IsSupport { get; set; }
+        /// <summary>
         /// Fully enhanced means the enhancement level max and full luck are reached. The type must
         /// also be matured when the character can mature.
         /// </summary>

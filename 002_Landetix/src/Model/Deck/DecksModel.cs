@@ -23,5 +23,15 @@ namespace Landetix.Model.Deck
 			}
 			return false;
 		}
+
+		/// <summary>
+		/// The favourite detection of the user when userCharacter is the favourite character,
+		/// else null.
+		/// </summary>
+		public FavoriteCharacterDetectionModel GetFavoriteCharacter(IUserCharacter userCharacter)
+		{
+			FavoriteCharacterDetectionModel detector = new FavoriteCharacterDetectionModel();
+			return detector.IsFavoriteCharacter(userCharacter) ? detector : null;
+		}
 	}
 }

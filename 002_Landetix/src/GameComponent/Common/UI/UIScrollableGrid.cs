@@ -627,6 +627,16 @@ namespace Landetix.GameComponent.Common.UI
     }
 
     /// <summary>
+    /// Builds the pool of content instances ahead of the contents; with no contents yet it is
+    /// sized from the clip region alone.
+    /// </summary>
+    public IEnumerator CreatePoolObjectControllers()
+    {
+      PrepareContentGameObjectBuffer();
+      yield break;
+    }
+
+    /// <summary>
     /// Refreshes the pool size and the scroll widget, then runs Update straight away, so the
     /// on-screen cells match contents within this same frame.
     /// </summary>
