@@ -227,6 +227,33 @@ namespace Landetix.GameComponent.Character
         }
 
         /// <summary>
+        /// The favourite detection is handed in by the base select scenes; no comparer reads it.
+        /// </summary>
+        public CharacterComparer(FavoriteCharacterDetectionModel favoriteCharacterDetectionModel)
+            : this(CharacterAttributeWeightType.Default)
+        {
+        }
+
+        /// <summary>
+        /// The enhancement base select scene's comparer, with its own attribute weights; the
+        /// server time and the favourite detection are not read.
+        /// </summary>
+        public CharacterComparer(long currentServerTime, FavoriteCharacterDetectionModel favoriteCharacterDetectionModel)
+            : this(CharacterAttributeWeightType.CharacterEnhancementBaseSelect)
+        {
+        }
+
+        /// <summary>
+        /// Makes the comparer of sortType and order the tie-breaker of every sort, in front of the
+        /// tie-breakers set before, so the last one set is consulted first.
+        /// </summary>
+        public CharacterComparer<T> SetSubComparer(SortType sortType, Order order)
+        {
+            LastComparer = GetComparer(sortType, order);
+            return this;
+        }
+
+        /// <summary>
         /// Throws when the sort type or order has no entry; all sixteen sort types are filled for
         /// both orders in the constructor.
         /// </summary>

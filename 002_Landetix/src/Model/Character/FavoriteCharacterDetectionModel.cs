@@ -9,6 +9,14 @@ namespace Landetix.Model.Character
 			this.userModel = ModelFacade.Get<UserModel>();
 		}
 
+		/// <summary>
+		/// The trait inheritance base select scene hands in the characters it lists; the favourite
+		/// is still read from the user, so the list is not read.
+		/// </summary>
+		public FavoriteCharacterDetectionModel(System.Collections.Generic.IList<UserCharacterModel> userCharacters) : this()
+		{
+		}
+
 		// Token: 0x06002823 RID: 10275 RVA: 0x000E3AB8 File Offset: 0x000E1CB8
 		public bool IsFavoriteCharacter(IUserCharacter userCharacterModel)
 		{

@@ -108,6 +108,11 @@ namespace Landetix.Model.Character {
         /// </summary>
         public bool IsSupport { get; set; }
         /// <summary>
+        /// A copy that shares this model's data entry but keeps its own trait and type models, so
+        /// it shows the entry's changes once UpdateTraitModel is called on it.
+        /// </summary>
+        public object Clone() { return MemberwiseClone(); }
+        /// <summary>
         /// Fully enhanced means the enhancement level max and full luck are reached. The type must
         /// also be matured when the character can mature.
         /// </summary>

@@ -136,7 +136,12 @@ namespace Landetix.GameComponent.CharacterTraitInheritance.InnerScene
                 }
                 // Each listed entry wraps a clone, so later changes reach the list only through
                 // UpdateListCharacterView, not through the caller's models.
-                var listedUserCharacter = new ListedBaseCharacter((UserCharacterModel)userCharacter.Clone(), decks);
+                var listedUserCharacter = new ListedBaseCharacter(resourceCache, (UserCharacterModel)userCharacter.Clone(), timeLine, switchTimingLabel.GetTimingInfo, switchTimingSprite.GetTimingInfo);
+                listedUserCharacter.IsOrganizedInDeck = decks.IsOrganized(userCharacter);
+                listedUserCharacter.Tapped += CharacterTapped;
+                listedUserCharacter.LongTapped += CharacterLongTapped;
+                listedUserCharacter.Press += CharacterPress;
+                listedUserCharacter.BeginSwipe += ChildCharacterBeginSwipe;
                 listedUserCharacters.Add(listedUserCharacter);
             }
 

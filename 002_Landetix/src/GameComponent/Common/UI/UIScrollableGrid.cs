@@ -252,6 +252,16 @@ namespace Landetix.GameComponent.Common.UI
     public GameObject ContentPrefab
     {
       get { return contentPrefab; }
+      set { contentPrefab = value; }
+    }
+
+    /// <summary>
+    /// The horizontal margin added to the scroll area (scrollMargin.x).
+    /// </summary>
+    public float PaddingX
+    {
+      get { return scrollMargin.x; }
+      set { scrollMargin.x = value; }
     }
 
     public IComparer<IScrollableGridContent> Comparer { get; set; }
