@@ -17,6 +17,11 @@ namespace Landetix.Model.Animation
 		public bool IsSuspended { get; private set; }
 
 		/// <summary>
+		/// The server's time now (Unix seconds).
+		/// </summary>
+		public long CurrentServerTime { get { return TeldaRel.Transaction.ServerTime.Timestamp; } }
+
+		/// <summary>
 		/// Raises Suspended only on the change, so a second call does nothing.
 		/// </summary>
 		public void Suspend()

@@ -109,9 +109,9 @@ namespace Landetix.GameComponent.CharacterEnhancement.InnerScene
             yield return null;
             charactersGrid.ContentPrefab = UIReference.CharacterBase;
             charactersGrid.Contents = (listedUserCharacters);
-            charactersGrid.SetContentGameObject();
+            charactersGrid.UpdateContentsImmediately();
 
-            userModel = Singleton<HeapManager>.Instance.User;
+            userModel = ModelFacade.Get<UserModel>();
             SortType sortType = (SortType)userModel.SortTypeCharacterEnhancementTarget;
             Order order = (Order)userModel.SortOrderCharacterEnhancementTarget;
             characterComparer = new CharacterComparer<ListedBaseCharacter>(timeLine.CurrentServerTime, favoriteCharacterDetectionModel);

@@ -267,6 +267,12 @@ namespace Landetix.GameComponent.Common.UI
     public IComparer<IScrollableGridContent> Comparer { get; set; }
 
     /// <summary>
+    /// Set by the enhancement base select scene; nothing tells what edit mode changes, so the grid
+    /// does not read it.
+    /// </summary>
+    public bool IsEditMode { get; set; }
+
+    /// <summary>
     /// Assigning the same list instance again does nothing. To refresh after changing the list in
     /// place, call UpdateContentsImmediately.
     /// </summary>
