@@ -177,5 +177,41 @@ namespace Landetix.Tests
             Assert.Equal(2, controller.CurrentDeckID);
             foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
         }
+
+        private class Sortable : Landetix.GameComponent.Character.ICharacterSortable, IScrollableGridContent
+        {
+            public uint CharacterID { get; set; }
+            public uint AttributeID { get; set; }
+            public byte? UnitID { get; set; }
+            public long Date => 0;
+            public uint Rarity => 0;
+            public uint Life => 0;
+            public uint Defense => 0;
+            public uint Cost => 0;
+            public string ClanName => "";
+            public uint CharacterLevel => 0;
+            public uint Attack => 0;
+            public uint Wisdom => 0;
+            public string Kana => "";
+            public uint Luck => 0;
+            public uint CharacterTypeID => 0;
+            public bool IsProtected => false;
+            public uint EnhancementMaturity => 0;
+            public bool HasOriginalContent => false;
+            public GameObject OriginalContent => null;
+            public void Initialize(GameObject gameObject) { }
+            public void BeforeDetach(GameObject gameObject) { }
+        }
+
+        [Fact]
+        public void TheEvolutionBaseListsComparerWithNoWeightTypeSortsAttributesByTheDefaultWeights()
+        {
+            // The evolution base select scene builds its comparer with no weight type.
+            var comparer = new Landetix.GameComponent.Character.CharacterComparer<Landetix.GameComponent.CharacterReinforce.Controller.ListedBaseCharacter>();
+            var list = new List<IScrollableGridContent> { new Sortable { CharacterID = 1, AttributeID = 6 }, new Sortable { CharacterID = 2, AttributeID = 7 }, new Sortable { CharacterID = 3, AttributeID = 5 } };
+            list.Sort(comparer.GetComparer(SortType.Attribute, Order.Asc));
+            // Light, then no attribute, then dark.
+            Assert.Equal(new uint[] { 5, 7, 6 }, list.ConvertAll(c => ((Sortable)c).AttributeID).ToArray());
+        }
     }
 }

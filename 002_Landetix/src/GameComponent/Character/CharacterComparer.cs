@@ -162,11 +162,10 @@ namespace Landetix.GameComponent.Character
         }
   
         /// <summary>
-        /// An omitted weight type arrives as 0, which has no entry in the attribute weight map, so
-        /// the attribute lookups below throw unless a defined enum value is passed.
+        /// An omitted weight type is Default.
         /// </summary>
         public CharacterComparer(
-            [Optional] CharacterAttributeWeightType characterAttributeWeightType,
+            CharacterAttributeWeightType characterAttributeWeightType = CharacterAttributeWeightType.Default,
             IList<uint> materialLuckCharacterIds = null)
         {
             this.characterAttributeWeightType = characterAttributeWeightType;
