@@ -162,11 +162,10 @@ namespace Landetix.GameComponent.Character
         }
   
         /// <summary>
-        /// An omitted weight type arrives as 0, which has no entry in the attribute weight map, so
-        /// the attribute lookups below throw unless a defined enum value is passed.
+        /// An omitted weight type is Default.
         /// </summary>
         public CharacterComparer(
-            [Optional] CharacterAttributeWeightType characterAttributeWeightType,
+            CharacterAttributeWeightType characterAttributeWeightType = CharacterAttributeWeightType.Default,
             IList<uint> materialLuckCharacterIds = null)
         {
             this.characterAttributeWeightType = characterAttributeWeightType;
@@ -224,6 +223,33 @@ namespace Landetix.GameComponent.Character
             this.sortingFunctions[SortType.RecommendedBanishment][Order.Desc] = new DefaultComparer(new RecommendedBanishmentComparer(), null);
             this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Asc] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), null);
             this.sortingFunctions[SortType.RecommendedMaturityEnhancement][Order.Desc] = new DefaultComparer(new RecommendedMaturityEnhancementComparer(materialLuckCharacterIds), null);
+        }
+
+        /// <summary>
+        /// The favourite detection is handed in by the base select scenes; no comparer reads it.
+        /// </summary>
+        public CharacterComparer(FavoriteCharacterDetectionModel favoriteCharacterDetectionModel)
+            : this(CharacterAttributeWeightType.Default)
+        {
+        }
+
+        /// <summary>
+        /// The enhancement base select scene's comparer, with its own attribute weights; the
+        /// server time and the favourite detection are not read.
+        /// </summary>
+        public CharacterComparer(long currentServerTime, FavoriteCharacterDetectionModel favoriteCharacterDetectionModel)
+            : this(CharacterAttributeWeightType.CharacterEnhancementBaseSelect)
+        {
+        }
+
+        /// <summary>
+        /// Makes the comparer of sortType and order the tie-breaker of every sort, in front of the
+        /// tie-breakers set before, so the last one set is consulted first.
+        /// </summary>
+        public CharacterComparer<T> SetSubComparer(SortType sortType, Order order)
+        {
+            LastComparer = GetComparer(sortType, order);
+            return this;
         }
 
         /// <summary>

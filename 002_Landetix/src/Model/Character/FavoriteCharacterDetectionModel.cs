@@ -9,6 +9,14 @@ namespace Landetix.Model.Character
 			this.userModel = ModelFacade.Get<UserModel>();
 		}
 
+		/// <summary>
+		/// The trait inheritance base select scene hands in the characters it lists; the favourite
+		/// is still read from the user, so the list is not read.
+		/// </summary>
+		public FavoriteCharacterDetectionModel(System.Collections.Generic.IList<UserCharacterModel> userCharacters) : this()
+		{
+		}
+
 		// Token: 0x06002823 RID: 10275 RVA: 0x000E3AB8 File Offset: 0x000E1CB8
 		public bool IsFavoriteCharacter(IUserCharacter userCharacterModel)
 		{
@@ -23,6 +31,12 @@ namespace Landetix.Model.Character
 			// The user model stores the choice.
 			this.userModel.SetFavoriteCharacter(userCharacterModel);
 		}
+
+		/// <summary>
+		/// Copied onto the character by the evolution base select scene; nothing tells what makes
+		/// a favourite a support, so it is a plain flag.
+		/// </summary>
+		public bool IsSupport { get; set; }
 
 		private UserModel userModel;
 	}

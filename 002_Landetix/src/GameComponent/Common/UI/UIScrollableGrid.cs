@@ -252,6 +252,16 @@ namespace Landetix.GameComponent.Common.UI
     public GameObject ContentPrefab
     {
       get { return contentPrefab; }
+      set { contentPrefab = value; }
+    }
+
+    /// <summary>
+    /// The horizontal margin added to the scroll area (scrollMargin.x).
+    /// </summary>
+    public float PaddingX
+    {
+      get { return scrollMargin.x; }
+      set { scrollMargin.x = value; }
     }
 
     public IComparer<IScrollableGridContent> Comparer { get; set; }
@@ -261,6 +271,12 @@ namespace Landetix.GameComponent.Common.UI
     /// the grid reading it, so it does not.
     /// </summary>
     public bool UseFocusButton { get; set; }
+
+    /// <summary>
+    /// Set by the enhancement base select scene; nothing tells what edit mode changes, so the grid
+    /// does not read it.
+    /// </summary>
+    public bool IsEditMode { get; set; }
 
     /// <summary>
     /// Assigning the same list instance again does nothing. To refresh after changing the list in
@@ -630,6 +646,16 @@ namespace Landetix.GameComponent.Common.UI
         Contents.Sort(comp);
         forceReplace = true;
       }
+    }
+
+    /// <summary>
+    /// Builds the pool of content instances ahead of the contents; with no contents yet it is
+    /// sized from the clip region alone.
+    /// </summary>
+    public IEnumerator CreatePoolObjectControllers()
+    {
+      PrepareContentGameObjectBuffer();
+      yield break;
     }
 
     /// <summary>
