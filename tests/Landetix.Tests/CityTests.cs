@@ -236,6 +236,7 @@ namespace Landetix.Tests
             Assert.Equal(2, controller.CurrentDeckID);
             Assert.Equal(2, userModel.CurrentDeckID);
             foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
+        }
 
         private class Sortable : Landetix.GameComponent.Character.ICharacterSortable, IScrollableGridContent
         {
