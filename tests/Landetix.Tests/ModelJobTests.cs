@@ -16,17 +16,18 @@ namespace Landetix.Tests
         // Puts the daos the login would load in the heap (those not there yet) and takes them out again at the end.
         internal sealed class Heap : IDisposable
         {
-            private readonly List<TeldaRel.Transaction.Dao> added = new List<TeldaRel.Transaction.Dao>();
+            // What the heap held under each key before (null: nothing), put back at the end.
+            private readonly Dictionary<string, object> before = new Dictionary<string, object>();
 
             public Heap(params TeldaRel.Transaction.Dao[] daos)
             {
-                foreach (var dao in daos)
-                    if (HeapManager.Get(dao.DictionaryKey) == null) { HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
+                foreach (var dao in daos) { before[dao.DictionaryKey] = HeapManager.Get(dao.DictionaryKey); HeapManager.Add(dao.DictionaryKey, dao); }
             }
 
             public void Dispose()
             {
-                foreach (var dao in added) HeapManager.Remove(dao.DictionaryKey);
+                foreach (var held in before)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
             }
         }
 
@@ -57,7 +58,7 @@ namespace Landetix.Tests
             return new UserData(new ArrayList { Row("id", 1, "name", "A", "stamina_current", 20, "stamina_max", 20, "stamina_updated_at", 0, "rank", 1, "honor", 0, "current_deck_id", 1) });
         }
 
-        [Fact(Skip = "UserModel.initialData names its columns StaminaCurrent, Money...; UserDataEntry.Init reads stamina_current, money...: a new player starts with all zeros")]
+        [Fact]
         public void ANewPlayerStartsWithTheInitialStaminaMoneyAndDeck()
         {
             using (new Heap(new UserData(new ArrayList()), Ranks(), StaminaInterval(100000)))
@@ -131,7 +132,7 @@ namespace Landetix.Tests
             }
         }
 
-        [Fact(Skip = "RankMaster.MaxRank is never set (0): SetHonor takes every rank as the last and reads FindFromRank(0), null")]
+        [Fact]
         public void HonorRaisesTheRankRefillsTheStaminaAndStopsAtTheLastRank()
         {
             using (new Heap(Player(), Ranks(), StaminaInterval(100000)))

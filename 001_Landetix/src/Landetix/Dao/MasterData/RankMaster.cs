@@ -12,7 +12,19 @@ namespace Landetix.Dao.MasterData
 		public RankMaster(IList list) : base(list) {}
 		public RankMaster(IDictionary dict) : base(dict) {}
 
-		public int MaxRank { get; private set; }
+		/// <summary> The highest rank the master holds. </summary>
+		public int MaxRank
+		{
+			get
+			{
+				int max = 0;
+				foreach (RankMasterEntry entry in GetAllMatchedEntry<RankMasterEntry>(e => true))
+				{
+					max = Math.Max(max, (int)entry.Rank);
+				}
+				return max;
+			}
+		}
 
 		public RankMasterEntry FindFromHonor(int honor)
 		{
