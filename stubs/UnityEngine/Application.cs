@@ -3,6 +3,10 @@
 // named after it, carrying the game's component "<name>Root" where the program has one (the case
 // of the letters may differ, as "NpcWarField" and NPCWarFieldRoot); the
 // objects of the scene before are destroyed, except those kept with DontDestroyOnLoad.
+// The scene content is missing as the art is, so each serialized field of the root (public or
+// [SerializeField]) that holds a GameObject or a non-abstract component gets a blank placeholder:
+// an empty child object (carrying that component, whose own such fields are filled in the same way),
+// all in place before the scene wakes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -107,8 +111,43 @@ namespace UnityEngine
             loadedLevelName = name;
             var root = new GameObject(name);
             var rootType = FindRootType(name + "Root");
-            if (rootType is object) root.AddComponent(rootType);
+            if (rootType is object)
+            {
+                root.SetActive(false);
+                FillBlanks(root.AddComponent(rootType), new List<Component>());
+                root.SetActive(true);
+            }
             else Debug.Log($"Scene '{name}' has no {name}Root component in the program; it is loaded empty.");
+        }
+
+        // Gives each null serialized field of a script (and of the placeholders made for it, in turn) a blank
+        // placeholder; a field whose type is that of the script or of one it hangs under gets that one.
+        private static void FillBlanks(Component owner, List<Component> path)
+        {
+            path.Add(owner);
+            for (var type = owner.GetType(); type != typeof(MonoBehaviour) && type is object; type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(owner) is object) continue;
+                    if (f.FieldType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)) continue;
+                    var above = path.LastOrDefault(c => f.FieldType.IsInstanceOfType(c));
+                    if (above is object)
+                    {
+                        f.SetValue(owner, above);
+                        continue;
+                    }
+                    var blank = new GameObject(f.Name);
+                    blank.transform.SetParent(owner.transform, false);
+                    if (f.FieldType == typeof(GameObject))
+                    {
+                        f.SetValue(owner, blank);
+                        continue;
+                    }
+                    var component = blank.GetComponent(f.FieldType) ?? blank.AddComponent(f.FieldType);
+                    f.SetValue(owner, component);
+                    if (component is MonoBehaviour) FillBlanks(component, path);
+                }
+            path.RemoveAt(path.Count - 1);
         }
 
         private static Type FindRootType(string typeName)

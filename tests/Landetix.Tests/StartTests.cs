@@ -47,8 +47,8 @@ namespace Landetix.Tests
             run.WaitForExit();
 
             Assert.Contains("[TitleLoadJob]", log);
-            // Initialize runs once the login and the post-login jobs are done; it stops at the first scene object
-            // a scene would hand it (the HUD's header), and the engine logs that with Initialize on the trace.
+            // Initialize runs once the login and the post-login jobs are done; it stops at the HUD's header, which the
+            // HUD prefab (art, a blank placeholder) does not hold, and the engine logs that with Initialize on the trace.
             Assert.Contains("at Landetix.SceneRoot.CityRoot.Initialize()", log);
         }
     }
