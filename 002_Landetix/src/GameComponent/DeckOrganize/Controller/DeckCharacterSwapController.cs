@@ -277,6 +277,8 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
       this.extraFeatureParam = extraFeatureParam;
 
       listedUserCharacterMap = new Dictionary<uint, ListedSpecialFeatureUserCharacterModel>();
+      listedRemoveCharacter = new ListedRemoveCharacter(NGUITools.AddChild(uiScrollableGrid.gameObject, removeCharaPrefab));
+      contents.Add(listedRemoveCharacter);
 
       sortedCharacterEn = userCharacterModels.GetEnumerator();
       while (sortedCharacterEn.MoveNext())
@@ -286,9 +288,13 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
         {
           continue;
         }
-        listedUserCharacterModel = new ListedSpecialFeatureUserCharacterModel(userCharacterModel, null, isCharacterOrganizable.Invoke(userCharacterModel));
+        listedUserCharacterModel = new ListedSpecialFeatureUserCharacterModel(resourceCache, null, false, isCharacterOrganizable.Invoke(userCharacterModel), userCharacterModel, timeLine, switchTimingLabel.GetTimingInfo, additiveDeckUIAtlas, false);
+        listedUserCharacterModel.Tapped += CharacterTapped;
+        listedUserCharacterModel.Press += CharacterPress;
+        listedUserCharacterModel.LongTapped += CharacterLongTapped;
+        listedUserCharacterModel.BeginSwipe += ChildCharacterBeginSwipe;
         
-        child = Utility.AddChild(uiCharactersScrollView, uiScrollableGrid.ContentPrefab);
+        child = NGUITools.AddChild(uiCharactersScrollView.gameObject, uiScrollableGrid.ContentPrefab);
         child.GetComponent<ListSpecialFeatureCharacterController>().Initialize(resourceCache, listedUserCharacterModel, additiveDeckUIAtlas, switchTimingLabel.GetTimingInfo);
         child.GetComponent<ListSpecialFeatureCharacterController>().HasFeatureExtra = IsExtraFeatureMatch(userCharacterModel) || IsCharacterTypeFeatureEffectiveIfSwap(userCharacterModel, false);
         child.GetComponent<ListSpecialFeatureCharacterController>().CostOverIfSwap = IsCostOverIfSwap(userCharacterModel);
@@ -299,21 +305,22 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
         listedUserCharacterMap[userCharacterModel.InstanceID] = listedUserCharacterModel;
         if (listedUserCharacterMap.Count == 1)
         {
-          SetSortType((SortType)UserInfo.instance.UserSetting.CharacterSortType, (Order)UserInfo.instance.UserSetting.CharacterOrder);
+          SetSortType((SortType)Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().SortTypeCharacterEnhancementTarget, (Order)Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().SortOrderCharacterEnhancementTarget);
         }
         contents.Add(listedUserCharacterModel);
 
         yield return null;
       }
+      uiScrollableGrid.Contents = contents;
       
       unitController = unitGameObject.GetComponent<UnitController>();
       unitController.CharacterSelected += UnitCharacterSelected;
-      unitController.Initialized.AddListener(UnitController_Initialized);
+      unitController.Initialized += UnitController_Initialized;
       unitController.CharacterTapped += UnitCharacterTapped;
       unitController.CharacterPress += UnitCharacterPressed;
       unitController.CharacterLongTapped += UnitCharacterLongTapped;
-      unitController.RemoveButtonTapped.AddListener(RemoveButtonTapped);
-      unitController.RemoveButtonPress.AddListener(RemoveButtonPress);
+      listedRemoveCharacter.Tapped += RemoveButtonTapped;
+      listedRemoveCharacter.Press += RemoveButtonPress;
       unitController.CharacterSetToSlot += UnitCharacterSetToSlot;
         
       child = widgets.transform.Find("Controller/FocusButton").gameObject;
@@ -863,6 +870,14 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
       }
     }
 
+    /// <summary>
+    /// Raised once the unit has been set up. Nothing in this version shows what the swap screen does
+    /// then (the steps after the unit's initializer run inline), so it does nothing.
+    /// </summary>
+    private void UnitController_Initialized()
+    {
+    }
+
     private void RemoveButtonTapped(RemoveCharacterController characterController)
     {
       SetSlotTo(unitController.GetSelectedSlotID(), null);
@@ -1131,6 +1146,15 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
         return !userCharacterModel.IsExtraFeatureMatch(extraFeatureParam.MatchTypeID.Value);
       }
       return false;
+    }
+
+    /// <summary>
+    /// Whether any character type effect would apply to the unit with the character set in the
+    /// selected slot. Nothing shows what the flag picks (the ex weapon or the combo), so it is not read.
+    /// </summary>
+    private bool IsCharacterTypeFeatureEffectiveIfSwap(ISpecialFeatureUserCharacter userCharacterModel, bool isCombo)
+    {
+      return DeckUnitModel.GetProspectedCharacterTypeEffectApplicationModel(unitController.GetSelectedSlotID(), userCharacterModel).CharacterTypeEffects.Count > 0;
     }
 
     private bool IsSameNameIfSwap(ISpecialFeatureUserCharacter userCharacterModel)

@@ -79,6 +79,11 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 
 		public event Action<bool> CharacterSelected = (a) => { };
 
+		/// <summary>
+		/// Raised at the end of GetInitializer, once every card and the badge are loaded and the slot is selected.
+		/// </summary>
+		public event Action Initialized = () => { };
+
 		[SerializeField]
 		private DeckSpriteBadgeController deckSpriteBadgeController;
 		private IDictionary<byte, SpecialFeatureUserDeckCharacterController> characterControllerMap;
@@ -210,6 +215,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 			while(initializer.MoveNext()) {}
 
 			this.SelectCharacter(selectedSlotID);
+			Initialized();
 			
 			yield break;
 		}
