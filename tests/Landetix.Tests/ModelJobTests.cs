@@ -158,7 +158,7 @@ namespace Landetix.Tests
             }
         }
 
-        [Fact(Skip = "A new inventory entry (InventoryDataEntryBase(elementID, count)) keeps ID 0 and Dao.InsertEntry puts it in place of the entry with its key: a second new kind replaces the first")]
+        [Fact]
         public void GivenMaterialsStackOnTheHeldOnesAndANewKindOpensItsOwnStack()
         {
             var held = new UserEvolutionMaterialInventoryData(new ArrayList { Row("id", 1, "element_id", 5, "count", 2) });

@@ -29,7 +29,7 @@ namespace TeldaRel.Transaction
         /// <summary> The JSON object the entry was read from, if any. </summary>
         private readonly IDictionary source;
 
-        public uint ID { get; protected set; }
+        public uint ID { get; protected internal set; }
 
         public virtual string DictionaryKey
         {

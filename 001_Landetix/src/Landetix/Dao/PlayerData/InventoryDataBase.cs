@@ -25,6 +25,21 @@ namespace Landetix.Dao.PlayerData
 			}
 		}
 
+		/// <summary>
+		/// A row made on the device (ID 0: the server has given it none) takes the next free ID, so
+		/// a new kind is kept beside the held ones instead of in place of the row keyed 0.
+		/// </summary>
+		public override void InsertEntry(TeldaRel.Transaction.DaoEntry entry)
+		{
+			if (entry.ID == 0)
+			{
+				uint max = 0;
+				ForEachEntry<TEntry>(e => max = System.Math.Max(max, e.ID));
+				entry.ID = max + 1;
+			}
+			base.InsertEntry(entry);
+		}
+
 		protected override void OnChanged()
 		{
 			base.OnChanged();
