@@ -43,7 +43,7 @@ namespace Landetix.Tests
             return new CityConstMaster(new ArrayList { Row("id", 1, "key", "stamina_recover_interval", "value", interval.ToString()) });
         }
 
-        private static RankMaster Ranks()
+        internal static RankMaster Ranks()
         {
             var rows = new ArrayList();
             int[] honors = { 0, 100, 300 };
