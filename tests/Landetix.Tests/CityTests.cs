@@ -159,23 +159,20 @@ namespace Landetix.Tests
             PlayerLoop.Step();
 
             // The carousel reads the user's model: a new player (no user data yet) and the masters it needs.
-            var daos = new TeldaRel.Transaction.Dao[] { new UserData(new ArrayList()), new RankMaster(new ArrayList()),
-                new CityConstMaster(new ArrayList { new Hashtable { { "id", 1 }, { "key", "stamina_recover_interval" }, { "value", "300" } } }) };
-            var added = new List<TeldaRel.Transaction.Dao>();
-            foreach (var dao in daos)
-                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) { TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
-            var deckMap = new Dictionary<byte, UserDeckModel>();
-            foreach (byte id in new byte[] { 1, 2, 3 })
-                deckMap[id] = new UserDeckModel(new UserDeckDataEntry(id), id, 0, new List<UserDeckUnitModel>());
-            var snapped = new List<byte>();
-            controller.SnappedToDeck += snapped.Add;
-            controller.StartCoroutine(controller.GetInitializer(Singleton<CachedResourceManager>.Instance.ResourceCache, deckMap, null, 2));
-            PlayerLoop.Run(30);
+            using (new ModelJobTests.Heap(new UserData(new ArrayList()), new RankMaster(new ArrayList()), ModelJobTests.StaminaInterval(300)))
+            {
+                var deckMap = new Dictionary<byte, UserDeckModel>();
+                foreach (byte id in new byte[] { 1, 2, 3 })
+                    deckMap[id] = new UserDeckModel(new UserDeckDataEntry(id), id, 0, new List<UserDeckUnitModel>());
+                var snapped = new List<byte>();
+                controller.SnappedToDeck += snapped.Add;
+                controller.StartCoroutine(controller.GetInitializer(Singleton<CachedResourceManager>.Instance.ResourceCache, deckMap, null, 2));
+                PlayerLoop.Run(30);
 
-            Assert.Equal(new uint[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(grid.GetComponentsInChildren<BaseController>(), b => (uint)b.DeckModel.DeckID)));
-            Assert.Equal(new byte[] { 2 }, snapped.ToArray());
-            Assert.Equal(2, controller.CurrentDeckID);
-            foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
+                Assert.Equal(new uint[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(grid.GetComponentsInChildren<BaseController>(), b => (uint)b.DeckModel.DeckID)));
+                Assert.Equal(new byte[] { 2 }, snapped.ToArray());
+                Assert.Equal(2, controller.CurrentDeckID);
+            }
         }
         [Fact]
         public void DeckOrganizeCarouselBuildsABasePerDeckAndMakesTheSnappedDeckTheUsersCurrentOne()
@@ -214,28 +211,25 @@ namespace Landetix.Tests
             carousel.SetActive(true);
             PlayerLoop.Step();
 
-            var daos = new TeldaRel.Transaction.Dao[] { new UserData(new ArrayList()), new RankMaster(new ArrayList()),
-                new CityConstMaster(new ArrayList { new Hashtable { { "id", 1 }, { "key", "stamina_recover_interval" }, { "value", "300" } } }) };
-            var added = new List<TeldaRel.Transaction.Dao>();
-            foreach (var dao in daos)
-                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) { TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
-            var deckMap = new Dictionary<byte, SpecialFeatureUserDeckModel>();
-            foreach (byte id in new byte[] { 1, 2, 3 })
-                deckMap[id] = new SpecialFeatureUserDeckModel(new UserDeckDataEntry(id), id, 0, new List<SpecialFeatureUserDeckUnitModel>());
-            var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
-            var snapped = new List<int>();
-            controller.Snapped += (pages, index) => snapped.Add(index);
-            controller.StartCoroutine(controller.GetInitializer(new GameObject("Camera").AddComponent<Camera>(), Singleton<CachedResourceManager>.Instance.ResourceCache,
-                deckMap, userModel, 30, new Landetix.Model.Animation.TimeLine(), false, new Landetix.Model.DeckOrganize.UnitRestrictions(), null));
-            PlayerLoop.Run(30);
-            controller.SnapToDeckID(2, true);
-            PlayerLoop.Run(30);
+            using (new ModelJobTests.Heap(new UserData(new ArrayList()), new RankMaster(new ArrayList()), ModelJobTests.StaminaInterval(300)))
+            {
+                var deckMap = new Dictionary<byte, SpecialFeatureUserDeckModel>();
+                foreach (byte id in new byte[] { 1, 2, 3 })
+                    deckMap[id] = new SpecialFeatureUserDeckModel(new UserDeckDataEntry(id), id, 0, new List<SpecialFeatureUserDeckUnitModel>());
+                var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
+                var snapped = new List<int>();
+                controller.Snapped += (pages, index) => snapped.Add(index);
+                controller.StartCoroutine(controller.GetInitializer(new GameObject("Camera").AddComponent<Camera>(), Singleton<CachedResourceManager>.Instance.ResourceCache,
+                    deckMap, userModel, 30, new Landetix.Model.Animation.TimeLine(), false, new Landetix.Model.DeckOrganize.UnitRestrictions(), null));
+                PlayerLoop.Run(30);
+                controller.SnapToDeckID(2, true);
+                PlayerLoop.Run(30);
 
-            Assert.Equal(new uint[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(grid.GetComponentsInChildren<SpecialFeatureUserDeckBaseController>(), b => (uint)b.DeckModel.DeckID)));
-            Assert.Equal(new[] { 1 }, snapped.ToArray());
-            Assert.Equal(2, controller.CurrentDeckID);
-            Assert.Equal(2, userModel.CurrentDeckID);
-            foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
+                Assert.Equal(new uint[] { 1, 2, 3 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(grid.GetComponentsInChildren<SpecialFeatureUserDeckBaseController>(), b => (uint)b.DeckModel.DeckID)));
+                Assert.Equal(new[] { 1 }, snapped.ToArray());
+                Assert.Equal(2, controller.CurrentDeckID);
+                Assert.Equal(2, userModel.CurrentDeckID);
+            }
         }
 
         private class Sortable : Landetix.GameComponent.Character.ICharacterSortable, IScrollableGridContent

@@ -298,12 +298,7 @@ namespace Landetix.Tests
             PlayerLoop.Step();
 
             // The pages' cost badges read the user's model: a new player and the masters it needs.
-            var daos = new TeldaRel.Transaction.Dao[] { new UserData(new ArrayList()), new RankMaster(new ArrayList()),
-                new CityConstMaster(new ArrayList { new Hashtable { { "id", 1 }, { "key", "stamina_recover_interval" }, { "value", "300" } } }) };
-            var added = new List<TeldaRel.Transaction.Dao>();
-            foreach (var dao in daos)
-                if (TeldaRel.Transaction.HeapManager.Get(dao.DictionaryKey) == null) { TeldaRel.Transaction.HeapManager.Add(dao.DictionaryKey, dao); added.Add(dao); }
-            try
+            using (new ModelJobTests.Heap(new UserData(new ArrayList()), new RankMaster(new ArrayList()), ModelJobTests.StaminaInterval(300)))
             {
                 var deckMap = new Dictionary<byte, SpecialFeatureUserDeckModel>();
                 foreach (byte id in new byte[] { 3, 1, 2 })
@@ -326,10 +321,6 @@ namespace Landetix.Tests
                 leave.StartCoroutine(leave.Execute());
                 Steps(5);
                 Assert.DoesNotContain(selection, TeldaRel.Scene.HistoryManager.BackableElemStack);
-            }
-            finally
-            {
-                foreach (var dao in added) TeldaRel.Transaction.HeapManager.Remove(dao.DictionaryKey);
             }
         }
     }
