@@ -128,7 +128,7 @@ namespace UnityEngine
             for (var type = owner.GetType(); type != typeof(MonoBehaviour) && type is object; type = type.BaseType)
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(owner) is object) continue;
+                    if (!Cloner.IsSerialized(f) || f.GetValue(owner) is object) continue;
                     if (f.FieldType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)) continue;
                     var above = path.LastOrDefault(c => f.FieldType.IsInstanceOfType(c));
                     if (above is object)
