@@ -5,6 +5,7 @@
 // goes back through the shim to the SDK's receiver (SakashoManager), which runs the call's
 // onSuccess or onError on the engine's main loop.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -20,13 +21,14 @@ public static unsafe class SakashoServer
 
     /// <summary>
     /// Starts the server: a new player state, the master data read from masterDataPath (default:
-    /// sakasho-master.json beside this assembly), and the native library's dispatcher set to this
-    /// server. Calling it again starts over with a new state.
+    /// sakasho-master.json beside this assembly), the other players of players.json, and the native
+    /// library's dispatcher set to this server. Calling it again starts over with a new state.
     /// </summary>
     public static void Install(string masterDataPath = null)
     {
         masterDataPath ??= Path.Combine(AppContext.BaseDirectory, "sakasho-master.json");
-        State = new ServerState(JsonNode.Parse(File.ReadAllText(masterDataPath)).AsObject());
+        State = new ServerState(JsonNode.Parse(File.ReadAllText(masterDataPath)).AsObject(),
+            JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "sakasho-players.json"))).AsArray());
         if (library == IntPtr.Zero)
         {
             library = NativeLibrary.Load("sakasho", typeof(SakashoServer).Assembly, DllImportSearchPath.AssemblyDirectory);
@@ -36,6 +38,12 @@ public static unsafe class SakashoServer
             setDispatcher(&Dispatch);
         }
     }
+
+    /// <summary>The other players the server holds, for the event server's stand-in.</summary>
+    public static IReadOnlyList<JsonObject> OtherPlayers => State.OtherPlayers;
+
+    /// <summary>Whether this server gave the game-server linkage token to the player logged in.</summary>
+    public static bool IsLinkageToken(string token) => State.IsLinkageToken(token);
 
     [UnmanagedCallersOnly(CallConvs = new[] { typeof(CallConvCdecl) })]
     private static int Dispatch(byte* name, int callbackId, byte* json)

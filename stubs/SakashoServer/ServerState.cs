@@ -36,10 +36,19 @@ internal sealed class ServerState
     private readonly List<JsonObject> comments = new List<JsonObject>();
     private int lastThreadId;
     private readonly Dictionary<int, JsonObject> loginBonusStatuses = new Dictionary<int, JsonObject>();
+    private readonly HashSet<string> linkageTokens = new HashSet<string>();
 
-    public ServerState(JsonObject master)
+    /// <summary>The other players on this server (players.json beside the stand-in): they never act by themselves.</summary>
+    internal List<JsonObject> OtherPlayers { get; } = new List<JsonObject>();
+
+    /// <summary>Whether the game-server linkage token was given by this server to the player now logged in.</summary>
+    internal bool IsLinkageToken(string token) => token != null && linkageTokens.Contains(token);
+
+    public ServerState(JsonObject master, JsonArray otherPlayers = null)
     {
         this.master = master;
+        foreach (var player in otherPlayers ?? new JsonArray())
+            OtherPlayers.Add(player.DeepClone().AsObject());
         foreach (var balance in Sakasho("initialBalances").AsObject())
             balances[int.Parse(balance.Key)] = (long)balance.Value;
         foreach (var inventory in Sakasho("inventories").AsArray())
@@ -69,10 +78,11 @@ internal sealed class ServerState
             ["SakashoInformationGetInformationRecord"] = GetInformationRecord,
             ["SakashoInformationGetInformationRecords"] = GetInformationRecords,
             ["SakashoMasterGetMasters"] = GetMasters,
-            ["SakashoGameServerLinkageGetLinkagePlayerToken"] = r => new JsonObject
+            ["SakashoGameServerLinkageGetLinkagePlayerToken"] = r =>
             {
-                ["sakasho_player_game_linkage_token"] = Guid.NewGuid().ToString("N"),
-                ["expired_at"] = Now + 10 * 60,
+                string token = Guid.NewGuid().ToString("N");
+                linkageTokens.Add(token);
+                return new JsonObject { ["sakasho_player_game_linkage_token"] = token, ["expired_at"] = Now + 10 * 60 };
             },
             // No inquiry reaches this server, so there is no reply to count.
             ["SakashoInquiryGetInquiryResponsesNumber"] = r => new JsonObject { ["num_replies"] = 0 },
