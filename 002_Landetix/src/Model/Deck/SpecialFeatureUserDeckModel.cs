@@ -25,8 +25,8 @@ namespace Landetix.Model.Deck
 		}
 
 		/// <summary>
-		/// Called by the deck editor on deck 1 before its pages are set; nothing shows what it
-		/// verifies, so it does nothing.
+		/// Called by the deck editor as deckMap[1].VerifyExistance(): the lookup itself is the check
+		/// (it throws when deck 1 is missing), so once the deck is reached there is nothing left to verify.
 		/// </summary>
 		public void VerifyExistance()
 		{

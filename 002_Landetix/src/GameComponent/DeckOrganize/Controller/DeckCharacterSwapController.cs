@@ -265,7 +265,6 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
       GameObject child;
       ListedRemoveCharacter listedRemoveCharacter;
       UIButton sortOrderButton;
-      IEnumerator unitInitializer;
       
       contents = new List<IScrollableGridContent>();
       uiScrollableGrid.UseFocusButton = true;
@@ -277,6 +276,8 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
       this.extraFeatureParam = extraFeatureParam;
 
       listedUserCharacterMap = new Dictionary<uint, ListedSpecialFeatureUserCharacterModel>();
+      characterComparer = new CharacterComparer<ListedSpecialFeatureUserCharacterModel>();
+      unitController = unitGameObject.GetComponent<UnitController>();
       listedRemoveCharacter = new ListedRemoveCharacter(NGUITools.AddChild(uiScrollableGrid.gameObject, removeCharaPrefab));
       contents.Add(listedRemoveCharacter);
 
@@ -293,15 +294,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
         listedUserCharacterModel.Press += CharacterPress;
         listedUserCharacterModel.LongTapped += CharacterLongTapped;
         listedUserCharacterModel.BeginSwipe += ChildCharacterBeginSwipe;
-        
-        child = NGUITools.AddChild(uiCharactersScrollView.gameObject, uiScrollableGrid.ContentPrefab);
-        child.GetComponent<ListSpecialFeatureCharacterController>().Initialize(resourceCache, listedUserCharacterModel, additiveDeckUIAtlas, switchTimingLabel.GetTimingInfo);
-        child.GetComponent<ListSpecialFeatureCharacterController>().HasFeatureExtra = IsExtraFeatureMatch(userCharacterModel) || IsCharacterTypeFeatureEffectiveIfSwap(userCharacterModel, false);
-        child.GetComponent<ListSpecialFeatureCharacterController>().CostOverIfSwap = IsCostOverIfSwap(userCharacterModel);
-        child.GetComponent<ListSpecialFeatureCharacterController>().IsSameNameIfSwap = IsSameNameIfSwap(userCharacterModel);
-        child.GetComponent<ListSpecialFeatureCharacterController>().IsExWeaponEnabled = IsCharacterTypeFeatureEffectiveIfSwap(userCharacterModel, false);
-        child.GetComponent<ListSpecialFeatureCharacterController>().IsComboEnabled = IsCharacterTypeFeatureEffectiveIfSwap(userCharacterModel, true);
-        child.GetComponent<ListSpecialFeatureCharacterController>().RarityCostOverIfSwap = IsRarityCostOverIfSwap(userCharacterModel);
+        // The grid builds the card; the marks that depend on the edited unit are set as it opens.
         listedUserCharacterMap[userCharacterModel.InstanceID] = listedUserCharacterModel;
         if (listedUserCharacterMap.Count == 1)
         {
@@ -313,7 +306,6 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
       }
       uiScrollableGrid.Contents = contents;
       
-      unitController = unitGameObject.GetComponent<UnitController>();
       unitController.CharacterSelected += UnitCharacterSelected;
       unitController.Initialized += UnitController_Initialized;
       unitController.CharacterTapped += UnitCharacterTapped;
@@ -342,19 +334,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
         controller.Open(currentSortType, currentOrder);
       }));
 
-      unitInitializer = unitController.GetInitializer(resourceCache, new TmpSpecialFeatureUserDeckUnitViewModel(DeckUnitModel), deckCostMax, 0, timeLine, additiveDeckUIAtlas, switchTimingLabel.GetTimingInfo, null, rarityCostMax);
-      while (unitInitializer.MoveNext())
-      {
-      }
-      
-      unitController.IsLongTapIconEnabled = true;
-      UpdateCharacterUnitID();
-      SetCharacterCostOverLabel(deckCostMax);
-      SetCharacterRarityCostOverLabel(rarityCostMax);
-      UpdateCharacterSameNameLabel();
-      UpdateListCharacterView();
-      UpdateCharacterTypeChangeButton();
-      
+      // No deck unit is set yet: each opening sets up the unit and the list's marks for it.
       yield return null;
       
       RepositionCharactersGrid();
@@ -871,8 +851,8 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
     }
 
     /// <summary>
-    /// Raised once the unit has been set up. Nothing in this version shows what the swap screen does
-    /// then (the steps after the unit's initializer run inline), so it does nothing.
+    /// Raised once the unit has been set up. Each opening updates the list's marks for the unit itself,
+    /// right after the unit's initializer, and nothing shows more to do then, so it does nothing.
     /// </summary>
     private void UnitController_Initialized()
     {
@@ -1146,15 +1126,6 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
         return !userCharacterModel.IsExtraFeatureMatch(extraFeatureParam.MatchTypeID.Value);
       }
       return false;
-    }
-
-    /// <summary>
-    /// Whether any character type effect would apply to the unit with the character set in the
-    /// selected slot. Nothing shows what the flag picks (the ex weapon or the combo), so it is not read.
-    /// </summary>
-    private bool IsCharacterTypeFeatureEffectiveIfSwap(ISpecialFeatureUserCharacter userCharacterModel, bool isCombo)
-    {
-      return DeckUnitModel.GetProspectedCharacterTypeEffectApplicationModel(unitController.GetSelectedSlotID(), userCharacterModel).CharacterTypeEffects.Count > 0;
     }
 
     private bool IsSameNameIfSwap(ISpecialFeatureUserCharacter userCharacterModel)

@@ -9,7 +9,6 @@ using Landetix.Model.SpecialFeature.Character;
 using Landetix.Model.Animation;
 using Landetix.Model.Character;
 using Landetix.Model.Character.CharacterType;
-using Landetix.Model.DeckOrganize;
 using UnityEngine;
 
 namespace Landetix.GameComponent.DeckOrganize.Controller {
@@ -264,19 +263,6 @@ public class ListSpecialFeatureCharacterController : GameBehaviour {
 		}
 	}
 
-	/// <summary>
-	/// The swap screen's marks for this card: the ID of the unit that would go over its cost (or rarity
-	/// cost) with this character swapped in (0 for none), the same-name clash, and whether an extra
-	/// feature, the ex weapon or the combo would take effect. Nothing in this version shows how the card
-	/// displays them, so they are only kept.
-	/// </summary>
-	public byte CostOverIfSwap { get; set; }
-	public byte RarityCostOverIfSwap { get; set; }
-	public bool IsSameNameIfSwap { get; set; }
-	public bool HasFeatureExtra { get; set; }
-	public bool IsExWeaponEnabled { get; set; }
-	public bool IsComboEnabled { get; set; }
-
 	public bool IsAttributeMarkEmphasized {
 		get {
 			return isAttributeMarkEmphasized;
@@ -352,14 +338,6 @@ public class ListSpecialFeatureCharacterController : GameBehaviour {
 		}
 
 		yield break;
-	}
-
-	/// <summary>
-	/// Binds this card to a listed character, as the scrollable grid does: the listed model was built
-	/// with the same cache, atlas and label timer and hands them on, so these three are not read here.
-	/// </summary>
-	public void Initialize(IResourceCache resourceCache, ListedSpecialFeatureUserCharacterModel listedModel, UIAtlas additiveDeckUIAtlas, Func<SwitchingTimingInfo> detailLabelTimer) {
-		listedModel.Initialize(gameObject);
 	}
 
 	/// <summary>
