@@ -26,6 +26,8 @@ internal static class Program
 
         // The game server answers the SDK's native calls from here on.
         SakashoServer.Install();
+        // The event server answers the game's web API at BOUMARU_ENDPOINT.
+        BoumaruServer.Start();
 
         Application.LoadLevel(scene);
         int frames = 0;

@@ -45,6 +45,9 @@ public static unsafe class SakashoServer
     /// <summary>Whether this server gave the game-server linkage token to the player logged in.</summary>
     public static bool IsLinkageToken(string token) => State.IsLinkageToken(token);
 
+    /// <summary>The id of the player logged in (-1 before a login), the holder of those tokens.</summary>
+    public static int PlayerId => State.Query("SakashoLoginSettingGetPlayerId");
+
     [UnmanagedCallersOnly(CallConvs = new[] { typeof(CallConvCdecl) })]
     private static int Dispatch(byte* name, int callbackId, byte* json)
     {

@@ -29,6 +29,8 @@ namespace TeldaRel.Transaction
 
         private static bool isProcessing;
 
+        private static TransactionObject current;
+
         /// <summary>
         /// Queues the transaction, with the manager's own dialogs, and returns it to wait on.
         /// </summary>
@@ -39,6 +41,13 @@ namespace TeldaRel.Transaction
 
         internal static ITransactionRequest Enqueue(TransactionObject transaction, TransactionCommunication communication)
         {
+            // One queued while the current one awaits its answer comes from that one's sending (such
+            // as the session an event server call posts first): behind it, it would wait for ever.
+            if (current != null && !current.IsSettled)
+            {
+                JobManager.Run(new Job(Execute(transaction, communication), "TransactionManager"));
+                return transaction;
+            }
             queue.Enqueue(new KeyValuePair<TransactionObject, TransactionCommunication>(transaction, communication));
             if (!isProcessing)
             {
@@ -54,7 +63,9 @@ namespace TeldaRel.Transaction
             while (queue.Count > 0)
             {
                 var next = queue.Dequeue();
+                current = next.Key;
                 yield return Execute(next.Key, next.Value);
+                current = null;
                 finished = next.Value != null ? next.Value.ProcessTransactionQueueFinished : ProcessTransactionQueueFinished;
             }
             isProcessing = false;
