@@ -10,7 +10,8 @@ namespace Landetix.Library.Boumaru.Transaction
 	public abstract class BoumaruTransactionObject : TeldaRel.Transaction.TransactionObject
 	{
 		/// <summary>
-		/// Reads a JSON text into a dictionary, off the main thread.
+		/// Reads a JSON text into a dictionary, off the main thread, in the MiniJSON plug-in's forms
+		/// (Dictionary&lt;string, object&gt;, List&lt;object&gt;) that the event transactions read.
 		/// </summary>
 		public class AsyncJsonParser : IAsyncProcess
 		{
@@ -25,7 +26,7 @@ namespace Landetix.Library.Boumaru.Transaction
 
 			public void Process()
 			{
-				this.ResudltDict = global::Sakasho.JSON.MiniJSON.jsonDecode(this.json) as IDictionary;
+				this.ResudltDict = global::MiniJSON.Json.Deserialize(this.json) as IDictionary;
 			}
 		}
 
