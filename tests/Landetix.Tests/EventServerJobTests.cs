@@ -87,6 +87,32 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ACallAfterTheEventServerForgotItsSessionsFailsAsANetworkErrorAndTheNextOpensANewOne()
+        {
+            using (new Servers())
+            {
+                // (The PvP rating fetch sends its call again on a network error.)
+                TransactionJob Rating()
+                {
+                    var job = new TransactionJob(new BoumaruGetEventBattleRatingTransaction(22001));
+                    TeldaRel.JobManager.Run(job);
+                    Servers.StepUntil(() => job.IsDone);
+                    return job;
+                }
+                Assert.True(Rating().IsSuccess);
+                object session = HeapManager.Get(BoumaruApiRequestFunction.SessionKey);
+
+                BoumaruServer.Start();
+                TransactionJob refused = Rating();
+                Assert.Equal(TransactionJobErrorType.TransactionJobNetworkError, Assert.IsType<TransactionJobError>(refused.ErrorObj).TransactionJobErrorType);
+                Assert.Null(HeapManager.Get(BoumaruApiRequestFunction.SessionKey));
+
+                Assert.True(Rating().IsSuccess);
+                Assert.NotEqual(session, HeapManager.Get(BoumaruApiRequestFunction.SessionKey));
+            }
+        }
+
+        [Fact]
         public void TheRankMatchEntranceLoadsItsMastersAndGradeAndEntersALeagueWhoseMembersTheMatchingSearchesFirst()
         {
             using (new ModelJobTests.Heap(ModelJobTests.Player(), ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(300), new Landetix.Dao.MasterData.GradeMaster(new System.Collections.ArrayList { ModelJobTests.Row("id", 1, "category", 0, "name", "Normal") }), new UserRankMatchSessionData(new System.Collections.ArrayList()), new UserRankMatchData(new System.Collections.ArrayList())))
@@ -104,7 +130,7 @@ namespace Landetix.Tests
                     Run(RmcTransactionAPI.GetLeagueMember(new[] { day }, RmcDaoAPI.LeagueMemberData));
                     Assert.Empty(RmcLeagueAPI.GetLeagueMembers(day));
                     Run(RmcTransactionAPI.EntryToLeague(day, RmcDaoAPI.LeagueMemberData));
-                    var others = SakashoServer.OtherPlayers.Select(p => (int)p["player_id"]).ToList();
+                    var others = SakashoServer.OtherPlayers.Select(p => (int)p["player_id"]).Take(9).ToList(); // a league holds ten
                     Assert.Equal(others.Append(RmcParams.SakashoPlayerID), RmcLeagueAPI.GetLeagueMembers(day));
                     // Asked again, the server names the same league.
                     RmcDaoAPI.LeagueMemberData.ClearEntry();
