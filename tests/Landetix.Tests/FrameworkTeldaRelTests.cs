@@ -315,7 +315,6 @@ namespace Landetix.Tests
             HeapManager.Add(dao.DictionaryKey, dao);
             var entry = (Landetix.Dao.PlayerData.UserAdventCalendarDataEntry)dao.GetEntry("3");
             entry.IsOpened = true;
-            dao.InsertEntry(entry);
 
             ITransactionRequest save = HeapManager.UpdateDirtyDao();
             RunFrames(() => save.IsDone);
@@ -333,7 +332,6 @@ namespace Landetix.Tests
             // A server with no player logged in refuses the save: the Dao stays dirty for the next.
             SakashoServer.Install();
             loaded.IsPlayedCutScene = true;
-            ((TeldaRel.Transaction.Dao)HeapManager.Get(calendar)).InsertEntry(loaded);
             save = HeapManager.UpdateDirtyDao(false);
             RunFrames(() => save.IsDone);
             Assert.False(save.IsSuccess);

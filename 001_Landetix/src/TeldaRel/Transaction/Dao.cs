@@ -18,8 +18,38 @@ namespace TeldaRel.Transaction
             get { return this.GetType().ToString(); }
         }
 
-        /// <summary> True while the Dao has changes that are not yet sent to the server. </summary>
-        public bool IsDirty { get; protected internal set; }
+        private bool dirty;
+
+        /// <summary>
+        /// The save data (JSON) of a watched Dao as it was loaded or last sent; null for a Dao that
+        /// only InsertEntry and RemoveEntry mark dirty.
+        /// </summary>
+        private string kept;
+
+        /// <summary>
+        /// True while the Dao has changes that are not yet sent to the server: it was marked dirty
+        /// (an entry inserted or removed, a failed save), or, when watched, its save data differs
+        /// from the kept one, as after a change of an entry in place. Set false, the current save
+        /// data is kept.
+        /// </summary>
+        public bool IsDirty
+        {
+            get { return this.dirty || (this.kept != null && this.kept != this.SaveJson()); }
+            protected internal set
+            {
+                this.dirty = value;
+                if (!value && this.kept != null)
+                {
+                    this.kept = this.SaveJson();
+                }
+            }
+        }
+
+        /// <summary> Keeps the current save data, so that any later change of the entries makes the Dao dirty. </summary>
+        protected void Watch()
+        {
+            this.kept = this.SaveJson();
+        }
 
         private bool changed;
 
@@ -149,6 +179,12 @@ namespace TeldaRel.Transaction
             var data = new Hashtable();
             data["data"] = list;
             return data;
+        }
+
+        /// <summary> The save data as the JSON text that is sent. </summary>
+        internal string SaveJson()
+        {
+            return global::Sakasho.JSON.MiniJSON.jsonEncode(this.ToSaveData());
         }
 
         public override string ToString()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
@@ -55,24 +56,69 @@ namespace TeldaRel.Transaction
         /// <summary>
         /// The entry as a JSON object for the save data, in the shape Init reads: the object it
         /// was read from, with each data property (one with a setter) written over it under its
-        /// name in snake case (AreaID as "area_id").
+        /// name in snake case (AreaID as "area_id", TypeIDs as "type_ids").
         /// </summary>
         internal Hashtable ToSaveData()
         {
             var dict = this.source != null ? new Hashtable(this.source) : new Hashtable();
-            foreach (PropertyInfo property in this.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            foreach (DictionaryEntry column in Columns(this))
             {
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
-                    && (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)))
+                dict[column.Key] = column.Value;
+            }
+            return dict;
+        }
+
+        /// <summary> A record's data properties as a JSON object, each by its snake-case name. </summary>
+        private static Hashtable Columns(object record)
+        {
+            var dict = new Hashtable();
+            foreach (PropertyInfo property in record.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
                 {
-                    object value = property.GetValue(this, null);
-                    dict[SnakeCase.Replace(property.Name, "_").ToLowerInvariant()] = value != null && type.IsEnum ? Convert.ToInt64(value) : value;
+                    dict[SnakeCase.Replace(property.Name, "_").ToLowerInvariant()] = Column(property.GetValue(record, null));
                 }
             }
             return dict;
         }
 
-        private static readonly Regex SnakeCase = new Regex("(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])");
+        /// <summary>
+        /// A value as JSON holds it: an enum as its number, a list as a list, a dictionary as an
+        /// object keyed by its keys' text, a nested record as its columns.
+        /// </summary>
+        private static object Column(object value)
+        {
+            if (value == null || value is string || value is decimal || value.GetType().IsPrimitive)
+            {
+                return value;
+            }
+            if (value is Enum)
+            {
+                return Convert.ToInt64(value);
+            }
+            var dict = value as IDictionary;
+            if (dict != null)
+            {
+                var columns = new Hashtable();
+                foreach (DictionaryEntry item in dict)
+                {
+                    columns[Convert.ToString(Column(item.Key), CultureInfo.InvariantCulture)] = Column(item.Value);
+                }
+                return columns;
+            }
+            var list = value as IEnumerable;
+            if (list != null)
+            {
+                var items = new ArrayList();
+                foreach (object item in list)
+                {
+                    items.Add(Column(item));
+                }
+                return items;
+            }
+            return Columns(value);
+        }
+
+        private static readonly Regex SnakeCase = new Regex("(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])(?![A-Z]s(?![a-z]))");
     }
 }

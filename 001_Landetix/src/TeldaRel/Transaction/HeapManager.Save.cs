@@ -119,7 +119,7 @@ namespace TeldaRel.Transaction
                     if (dao != null && dao.IsDirty)
                     {
                         string name = dao.GetType().Name;
-                        data[name] = global::Sakasho.JSON.MiniJSON.jsonEncode(dao.ToSaveData());
+                        data[name] = dao.SaveJson();
                         dao.IsDirty = false;
                         this.sent.Add(dao);
                     }

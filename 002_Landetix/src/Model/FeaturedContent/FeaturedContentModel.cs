@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
@@ -107,6 +108,7 @@ namespace Landetix.Model.FeaturedContent
 			userFeaturedContentViewHistoryDataEntry.ContentID = entry.ID;
 			userFeaturedContentViewHistoryDataEntry.StartTime = entry.StartTime;
 			userFeaturedContentViewHistoryDataEntry.EndTime = entry.EndTime;
+			userFeaturedContentViewHistoryDataEntry.ID = this.userFeaturedContentViewHistoryData.Entries().Select(e => e.ID).DefaultIfEmpty().Max() + 1;
 			this.userFeaturedContentViewHistoryData.InsertEntry(userFeaturedContentViewHistoryDataEntry);
 			// The history change is only persisted here.
 			HeapManager.UpdateDirtyDao(false, null, true);

@@ -24,7 +24,7 @@ namespace Landetix.Dao.PlayerData
 			ID = Convert.ToUInt32(dict["id"]);
 			CarpenterCount = Convert.ToInt32(dict["carpenter_count"]);
 			TerritoryIDs = new List<int>();
-			foreach (object territoryID in (dict["territory_i_ds"] as IList) ?? new object[0])
+			foreach (object territoryID in (dict["territory_ids"] as IList) ?? new object[0])
 			{
 				TerritoryIDs.Add(Convert.ToInt32(territoryID));
 			}

@@ -13,10 +13,13 @@ namespace Landetix.Dao.PlayerData
 
 		public UserFacilityDataEntry(IDictionary dict) : base(dict) {}
 
-		/// <summary> A new panel of a territory; its ID is made of the territory's and the panel's, one territory holding under 1000 panels. </summary>
+		/// <summary>
+		/// A new panel of a territory; its ID is made of the territory's and the panel's, one territory holding
+		/// under 1000 panels, from 1000 up, clear of the IDs under 1000 that the first rows (the castle's 1) hold.
+		/// </summary>
 		public UserFacilityDataEntry(int territoryID, int panelID, int facilityID, int facilityLevel)
 		{
-			ID = (uint)(territoryID * 1000 + panelID);
+			ID = (uint)((territoryID + 1) * 1000 + panelID);
 			TerritoryID = territoryID;
 			PanelID = panelID;
 			FacilityID = facilityID;

@@ -25,6 +25,7 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			ContentID = Convert.ToUInt32(dict["content_id"]);
+			ContentType = (Landetix.Dao.PlayerData.FeaturedContentType)Convert.ToUInt32(dict["content_type"]);
 			EndTime = Convert.ToInt32(dict["end_time"]);
 			StartTime = Convert.ToInt32(dict["start_time"]);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
@@ -258,6 +259,7 @@ namespace Landetix.GameComponent.Trophy.Controller
       {
         UserFavoriteTrophyDataEntry newEntry = new UserFavoriteTrophyDataEntry();
         newEntry.SlotID = slotID;
+        newEntry.ID = userFavoriteTrophyDataDao.Entries().Select(e => e.ID).DefaultIfEmpty().Max() + 1;
         userFavoriteTrophyDataDao.InsertEntry(newEntry);
         userFaroriteTrophyDataEntryBySlotID.Add(slotID, newEntry);
       }
