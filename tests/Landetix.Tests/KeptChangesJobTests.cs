@@ -1,0 +1,138 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.PlayerData;
+using Landetix.Model;
+using Landetix.Model.Inventory;
+using TeldaRel;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The player's changes kept: each saved to the game server stand-in as the game saves them
+    // (HeapManager.UpdateDirtyDao) and read back by the login's load of the player data.
+    [Collection("Engine loop")]
+    public class KeptChangesJobTests
+    {
+        // A new player on the server stand-in, with the masters (the data file's) and the player's Daos
+        // that the login's jobs put in the heap; the heap gets back what it held before at the end.
+        private sealed class NewPlayer : IDisposable
+        {
+            private readonly Dictionary<string, object> before = new Dictionary<string, object>();
+
+            public NewPlayer()
+            {
+                PlayerLoop.Reset();
+                SakashoServer.Install();
+                SakashoManager.CreateInstance();
+                SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+                PlayerLoop.Step();
+                string[] masters = TransactionSetting.GetMasterClassFullNames();
+                foreach (string name in masters.Concat(TransactionSetting.PlayerClassFullNames)) before[name] = HeapManager.Get(name);
+                IJob load = HeapManager.CreateGetMastersJob(masters, "GetMasterDao");
+                JobManager.Run(load);
+                // The masters are parsed on the thread pool; the frames wait for them.
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (!load.IsDone && clock.ElapsedMilliseconds < 10000)
+                {
+                    PlayerLoop.Step();
+                    System.Threading.Thread.Sleep(1);
+                }
+                Assert.True(load.IsSuccess);
+                Login();
+            }
+
+            // What a fresh login does with the player data: every player Dao read again from the server.
+            public void Login()
+            {
+                foreach (string name in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(name);
+                IJob load = HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString()));
+                JobManager.Run(load);
+                for (int frame = 0; frame < 500 && !load.IsDone; frame++) PlayerLoop.Step();
+                Assert.True(load.IsSuccess);
+            }
+
+            public void Save()
+            {
+                ITransactionRequest save = HeapManager.UpdateDirtyDao(false);
+                for (int frame = 0; frame < 50 && !save.IsDone; frame++) PlayerLoop.Step();
+                Assert.True(save.IsSuccess);
+            }
+
+            public void Dispose()
+            {
+                foreach (var held in before)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
+            }
+        }
+
+        // The balances the login reads, which the inventories of the paid currencies hold.
+        private static Landetix.Dao.MutableDao.UserVirtualCurrency Balances()
+        {
+            var rows = new ArrayList();
+            for (int id = 100; id <= 110; id++) rows.Add(ModelJobTests.Row("id", id, "total", 0));
+            return new Landetix.Dao.MutableDao.UserVirtualCurrency(rows);
+        }
+
+        [Fact]
+        public void MoneySpentFromTheRowInPlaceIsKeptForTheNextLogin()
+        {
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(Balances()))
+            {
+                InventoryModel.Initialize();
+                new UserModel();
+                player.Save();
+                player.Login();
+
+                var user = new UserModel();
+                user.Money = user.Money - 500;
+                Assert.True(HeapManager.IsDirtyDaoExists);
+                player.Save();
+                Assert.False(HeapManager.IsDirtyDaoExists);
+                player.Login();
+
+                Assert.Equal(1500, new UserModel().Money);
+            }
+        }
+
+        [Fact]
+        public void AListColumnIsSavedAsItNowStands()
+        {
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(Balances()))
+            {
+                new UserModel().CharacterMaturedCharacterTypeIDs = new List<uint> { 7, 8 };
+                player.Save();
+                player.Login();
+
+                Assert.Equal(new uint[] { 7, 8 }, new UserModel().CharacterMaturedCharacterTypeIDs);
+            }
+        }
+
+        [Fact]
+        public void ANewTrophyIsKeptBesideTheOneHeldBefore()
+        {
+            var trophies = new TrophyMaster(new ArrayList {
+                ModelJobTests.Row("id", 101, "evaluation", 1, "event_id", 0, "event_scheme", 0, "image", 1, "month", 1, "trophy_type", 1, "year", 2020),
+                ModelJobTests.Row("id", 102, "evaluation", 1, "event_id", 0, "event_scheme", 0, "image", 1, "month", 2, "trophy_type", 1, "year", 2020) });
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(trophies))
+            {
+                new TrophyInventory().AddEntry(101, 1);
+                player.Save();
+                player.Login();
+                new TrophyInventory().AddEntry(102, 1);
+                player.Save();
+                player.Login();
+
+                var held = new TrophyInventory().Items.Select(item => ((IInventoryItemTrophy)item).TrophyItemData.ElementID).OrderBy(id => id);
+                Assert.Equal(new uint[] { 101, 102 }, held);
+            }
+        }
+    }
+}
