@@ -24,10 +24,10 @@ namespace Landetix.Tests
         {
             private readonly Dictionary<string, object> before = new Dictionary<string, object>();
 
-            public NewPlayer()
+            public NewPlayer(string master = null)
             {
                 PlayerLoop.Reset();
-                SakashoServer.Install();
+                SakashoServer.Install(master);
                 SakashoManager.CreateInstance();
                 SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
                 PlayerLoop.Step();
@@ -132,6 +132,47 @@ namespace Landetix.Tests
 
                 var held = new TrophyInventory().Items.Select(item => ((IInventoryItemTrophy)item).TrophyItemData.ElementID).OrderBy(id => id);
                 Assert.Equal(new uint[] { 101, 102 }, held);
+            }
+        }
+
+        [Fact]
+        public void EvolvingACharacterThatStandsInADeckKeepsTheDeck()
+        {
+            // The data file's masters and the evolution of its character 10200022 into 10200023.
+            var data = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "sakasho-master.json")));
+            var evolved = data["master"]["CharacterMaster"][0].DeepClone();
+            evolved["id"] = 10200023;
+            data["master"]["CharacterMaster"].AsArray().Add(evolved);
+            data["master"]["EvolutionSetMaster"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"id\": 1, \"from_character\": 10200022, \"to_character\": 10200023, \"required_items\": []}]");
+            string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-evolution.json");
+            System.IO.File.WriteAllText(master, data.ToJsonString());
+            using (var player = new NewPlayer(master))
+            using (new ModelJobTests.Heap(Balances()))
+            {
+                // The shared user model that evolution pays from takes the new player's row, as the game's reset gives it.
+                ModelFacade.Get<UserModel>().ResetData();
+                InventoryModel.Initialize();
+                // Two of the character, the first at its level max (as evolution asks) and in the deck;
+                // the evolved one takes an ID of its own, after both.
+                var character = (InventoryItemCharacter)InventoryModel.GetInventory<CharacterInventory>().AddEntry(10200022, 2)[0];
+                var model = new Landetix.Model.Character.UserCharacterBuilder().BuildByID(character.InstanceID);
+                ((UserCharacterDataEntry)TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().GetEntry(character.InstanceID.ToString())).CharacterExp
+                    = model.CharacterModel.GetRequiredExpOfLevel(model.CharacterMaxLevel);
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().GetOrInit(1, 1, 1).UserCharacterID = character.InstanceID;
+                player.Save();
+                player.Login();
+
+                InventoryModel.Initialize();
+                var evolution = new Landetix.Model.Character.Evolution.EvolutionFacade();
+                evolution.SetBaseCharacter(character.InstanceID);
+                var result = evolution.Exec();
+                player.Save();
+                player.Login();
+
+                // The deck as the deck screens build it: its leader is the evolved character.
+                var leader = new Landetix.Model.Deck.SpecialFeatureUserDeckModelBuilder().BuildByEventIDAndDeckID(null, 1).DeckUnits[0].GetLeaderCharacter();
+                Assert.Equal(result.AfterCharacterInstanceID, leader.InstanceID);
+                Assert.Equal(10200023u, leader.CharacterID);
             }
         }
     }
