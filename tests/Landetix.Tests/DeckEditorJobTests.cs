@@ -164,8 +164,8 @@ namespace Landetix.Tests
             }
         }
 
-        // The swap changes the deck's slot row in place, which the save does not send yet (issue 20).
-        [Fact(Skip = "needs issue 20's save")]
+        // The swap changes the deck's slot row in place; the save finds it and sends it.
+        [Fact]
         public void TheSavedSwapBringsTheSwappedUnitBackAtAFreshLoad()
         {
             PlayerLoop.Reset();
