@@ -55,11 +55,11 @@ namespace Landetix.Model.Battle {
 					tempLog.passiveSkillIDNum ++;
 				}
 				
-				// Every AbnormalStateID value is checked, and only those with a resist value above
-				// 0 are counted.
+				// Every abnormal state is checked (not the none/InvalidID placeholders), and only
+				// those with a resist value above 0 are counted.
 				foreach ( AbnormalStateID stateID in System.Enum.GetValues( typeof( AbnormalStateID ) ) )
 				{
-					if ( 0 < charaData.GetResistsValue( stateID) )
+					if ( AbnormalStateIDUtil.IsValidAbnormalStateID( stateID ) && 0 < charaData.GetResistsValue( stateID) )
 					{
 						tempLog.AddResistsCount( stateID );
 					}

@@ -36,7 +36,7 @@ namespace Landetix.Dao.MasterData
 			ActionID = Convert.ToUInt32(dict["action_id"]);
 			ActionOrder = Convert.ToUInt32(dict["action_order"]);
 			BattleAIID = Convert.ToUInt32(dict["battle_aiid"]);
-			CanStartWith = Convert.ToBoolean(dict["can_start_with"]);
+			CanStartWith = Convert.ToInt32(dict["can_start_with"]) != 0;
 			MaxLifeRatio = Convert.ToUInt32(dict["max_life_ratio"]);
 			MaxLivingChara = Convert.ToUInt32(dict["max_living_chara"]);
 			MinTurn = Convert.ToUInt32(dict["min_turn"]);
