@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Landetix.Dao.MasterData;
+using Landetix.GameComponent.Battle;
+using Landetix.GameComponent.Common;
 using Landetix.Model.Battle;
 using Landetix.Model.Character;
 using TeldaRel.Transaction;
@@ -9,7 +11,16 @@ using Xunit;
 
 namespace Landetix.Tests
 {
-    // The battle's main jobs: a battle run through its phases, the NPC war field's skipped battle.
+    // The battle scene's content that the phases reach (a scene of the engine stand-in: each field a blank placeholder).
+    public class BattlePhaseJobTestsRoot : MonoBehaviour
+    {
+        [SerializeField] private BattleGameInfo gameInfo;
+        [SerializeField] private BattleEventHandler eventHandler;
+        [SerializeField] private BattleCutScene cutScene;
+        [SerializeField] private BattleHUD hud;
+    }
+
+    // The battle's main jobs: the auto battle of a skipped battle, a battle's end of turn through its phases.
     [Collection("Engine loop")]
     public class BattlePhaseJobTests
     {
@@ -18,39 +29,99 @@ namespace Landetix.Tests
             return new ArrayList { ModelJobTests.Row(pairs) };
         }
 
-        private static TeldaRel.Transaction.Dao[] Masters()
+        // Character 100, a lancer with six resists of 0 whose AI (1) only attacks; the location skills hold only the invalid one.
+        private static ModelJobTests.Heap Masters()
         {
             var none = new ArrayList();
-            return new TeldaRel.Transaction.Dao[] {
+            return new ModelJobTests.Heap(
                 new CharacterMaster(One("id", 100, "enhancement_type", 2, "exp_by_level_type", 2, "enhancement_level_max", 10, "attribute_id", 2, "belonging_to", 1,
-                    "skill_id", 1, "super_skill_id", 1, "character_type_id", 1, "rarity", 1, "luck_max", 5, "life_p_min", 100, "enhancement_life_p_max", 100, "attack_p_min", 60, "enhancement_attack_p_max", 60, "defense_p_min", 10, "enhancement_defense_p_max", 10,
-                    "battle_skill_gauge_max", 100, "resists_table", new ArrayList { 0, 0, 0, 0, 0, 0 })),
+                    "skill_id", 1, "super_skill_id", 1, "character_type_id", 1, "rarity", 1, "luck_max", 5, "life_p_min", 100, "enhancement_life_p_max", 100,
+                    "attack_p_min", 60, "enhancement_attack_p_max", 60, "defense_p_min", 10, "enhancement_defense_p_max", 10, "battle_skill_gauge_max", 100,
+                    "resists_table", new ArrayList { 0, 0, 0, 0, 0, 0 })),
                 new AttributeMaster(One("id", 2)), new ClanMaster(One("id", 1)), new BattleActiveSkillMaster(One("id", 1)),
                 new CharacterTypeMaster(One("id", 1)), new BattlePassiveSkillMaster(One("id", 1, "is_invalid", true)),
                 new BattleAIActionMaster(One("id", 1, "battle_aiid", 1, "action_group", 1, "action_order", 1, "action_id", 1, "can_start_with", 1, "min_turn", 0, "max_life_ratio", 0, "max_living_chara", 0)),
-                new BattleSpecialActionMaster(none), new BattleLocationSkillMaster(One("id", 1, "is_invalid", true)), new LimitBreakMaster(none), new CharacterLineageMaster(none), new CharacterExtraFeatureMaster(none), new CharacterTypeEffectMaster(none) };
+                new BattleSpecialActionMaster(none), new BattleLocationSkillMaster(One("id", 1, "is_invalid", true)),
+                new LimitBreakMaster(none), new CharacterLineageMaster(none), new CharacterExtraFeatureMaster(none), new CharacterTypeEffectMaster(none));
         }
 
-        private static CharacterData Chara(byte slot)
+        // A unit of one character 100 at level 1, with the given life and AI.
+        private static BattleInitParam.UnitData Unit(uint side, uint life, uint battleAIID)
         {
-            var master = BattleCharaBuilder.GetCharaMaster(100);
-            CharacterModel c = new CharacterBuilder().BuildByCharacterMaster(master);
-            return new CharacterData(slot, c.CharacterID, c.Name, c.AttributeID, c.Rarity, 1, c.EnhancementLevelMax, -1, -1, c.BelongingTo, c.JobID,
-                c.GetLifeOfLevel(1), c.GetLifeOfLevel(1), c.GetLifeOfLevel(1), c.GetAtkOfLevel(1), c.GetDefenseOfLevel(1), c.GetWisdomOfLevel(1), 1,
+            CharacterModel c = new CharacterBuilder().BuildByCharacterMaster(BattleCharaBuilder.GetCharaMaster(100));
+            var chara = new CharacterData(1, c.CharacterID, c.Name, c.AttributeID, c.Rarity, 1, c.EnhancementLevelMax, -1, -1, c.BelongingTo, c.JobID,
+                c.GetLifeOfLevel(1), life, life, c.GetAtkOfLevel(1), c.GetDefenseOfLevel(1), c.GetWisdomOfLevel(1), battleAIID,
                 0, c.BattleSkillGaugeMax, new List<CharacterReservedLoot>(), c.TraitModel, c.ResistanceModel, 0, c.CharacterTypeID, -1, null);
+            return new BattleInitParam.UnitData(side, 1, new List<CharacterData> { chara }, 1, null, side == 2);
+        }
+
+        private static BattleInitParam NPCBattle(uint enemyLife)
+        {
+            return BattleInitParam.Build("NPCWarField.BattleInitParam", Unit(1, 100, 0), Unit(2, enemyLife, 1), 1, new BattleInitParam.BGParam(1, 1, 1), 7);
         }
 
         [Fact]
-        public void TheAutoBattleFightsTurnsUntilOneSideIsBeatenAndKeepsTheResult()
+        public void TheAutoBattleOfASkippedBattleFightsTurnsUntilOneSideIsBeatenAndKeepsTheResult()
         {
-            using (new ModelJobTests.Heap(Masters()))
+            using (Masters())
             {
-                var user = new BattleInitParam.UnitData(1, 1, new List<CharacterData> { Chara(1) }, 1, null, false);
-                var enemy = new BattleInitParam.UnitData(2, 1, new List<CharacterData> { Chara(1) }, 1, null, true);
-                var param = BattleInitParam.Build("NPCWarField.BattleInitParam", user, enemy, 1, new BattleInitParam.BGParam(1, 1, 1), 7);
-                var auto = new SummarizedAutoBattle(param);
-                auto.Execute();
-                Assert.NotNull(auto.Result);
+                var autoBattle = new SummarizedAutoBattle(NPCBattle(100));
+                autoBattle.Execute();
+
+                // Equal units: the user's side strikes first each turn, and so wins with its one character alive.
+                Assert.Equal((uint)Side.A.GetIndex(), autoBattle.Result.GetWonSide());
+                Assert.True(autoBattle.Result.AttackingUnitCharacters[0].CurrentLife > 0);
+                Assert.Equal(0u, autoBattle.Result.DefendingUnitCharacters[0].CurrentLife);
+            }
+        }
+
+        [Fact]
+        public void AfterTheTurnThatBeatsTheEnemyTheBattleGoesOnToItsResultAndFinishesWithItInTheHeap()
+        {
+            PlayerLoop.Reset();
+            using (Masters())
+            {
+                var param = NPCBattle(1);
+                param.ResultKey = "BattlePhaseJobTests.BattleResult";
+                // A scene with no root of its own, so nothing but the test takes the result.
+                param.TransSceneOnBattleFinished = Scenes.OpeningMovie;
+                // The battle scene: its root object holding the state machine and the phases, and the scene's content as blank placeholders.
+                Application.LoadLevel("BattlePhaseJobTests");
+                PlayerLoop.Step();
+                var scene = Object.FindObjectOfType<BattlePhaseJobTestsRoot>().gameObject;
+                BattleGameInfo.Instance.Init(param);
+                var machine = scene.AddComponent<BattleSceneStateMachine>();
+                foreach (var phase in new[] { typeof(BattlePhaseInit), typeof(BattlePhaseOpening), typeof(BattlePhasePreDeployUnit), typeof(BattlePhaseCheckHelper),
+                    typeof(BattlePhaseDeployUnit), typeof(BattlePhaseFight), typeof(BattlePhasePostFight), typeof(BattlePhaseTrait), typeof(BattlePhaseCheckNextUnit),
+                    typeof(BattlePhaseShowResult), typeof(BattlePhaseShowResultCutscene), typeof(BattlePhaseFinish) })
+                    scene.AddComponent(phase);
+                machine.Initialize();
+                Assert.Equal("init", machine.CurrentState.StateName);
+
+                // One turn as the phases fight it: the enemy's and the user's orders, the fight, the end of the turn.
+                IBattleOperator battle = BattleGameInfo.Instance.battle.Operator;
+                battle.InitializeOneTurn();
+                battle.UpdateSelectEnemyCharaOrder();
+                battle.SpecifyUserCharaSelect(Side.A, new List<BattleUserPlayer.CharaSelect> { new BattleUserPlayer.CharaSelect(BattleGameInfo.Instance.battle.GetUnitIF(Side.A).GetCharasIF()[0], false, 0) });
+                battle.ProcessOneTurn();
+                battle.FinalizeOneTurn();
+
+                // Post-fight hands over to the end of the turn.
+                machine.Goto("phase_trait");
+                var visited = new List<string>();
+                for (int i = 0; i < 200 && machine.CurrentState.StateName != "finish"; i++)
+                {
+                    PlayerLoop.Step();
+                    if (visited.Count == 0 || visited[visited.Count - 1] != machine.CurrentState.StateName) visited.Add(machine.CurrentState.StateName);
+                }
+
+                Assert.Equal(new[] { "result", "finish" }, visited);
+                var result = (BattleResult)HeapManager.Get(param.ResultKey);
+                Assert.Equal((uint)Side.A.GetIndex(), result.GetWonSide());
+                HeapManager.Remove(param.ResultKey);
+                // The finish phase leaves for the scene it was given, which takes the battle scene away.
+                for (int i = 0; i < 20; i++) PlayerLoop.Step();
+                Assert.Equal("OpeningMovie", Application.loadedLevelName);
             }
         }
     }
