@@ -31,13 +31,13 @@ namespace Landetix.SceneRoot
 
             var userWarFieldChainDataEntry = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldChainData>().GetFirstEntry<UserWarFieldChainDataEntry>();
 
-            // Only two states are handled: no entry shows the top, and After shows the result. Any
+            // Only two states are handled: no entry shows the top, and FINISHED shows the result. Any
             // other status leaves the scene with neither screen initialized.
             if (userWarFieldChainDataEntry == null) // 未開始
             {
                 InitializeTop();
             }
-            else if (userWarFieldChainDataEntry.Status == UserWarFieldChainDataEntry.StatusType.After) // 終了直後表示
+            else if (userWarFieldChainDataEntry.Status == UserWarFieldChainDataEntry.StatusType.FINISHED) // 終了直後表示
             {
                 InitializeResult();
             }

@@ -100,7 +100,7 @@ namespace Landetix.SceneRoot
 
             // A session that is already finalized skips the result screen and goes straight to the
             // leave sequence, which then only finalizes and switches scene.
-            if (userWarFieldSessesionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.None)
+            if (userWarFieldSessesionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.UnFinished)
             {
                 GotoWorldMap();
                 return;
@@ -356,9 +356,9 @@ namespace Landetix.SceneRoot
                 }
             }
 
-            // Any status other than NotFinalized skips the save, log and purchase steps and goes
+            // Any status other than Finalizing skips the save, log and purchase steps and goes
             // only to the helper reward and scene switch.
-            if (this.userWarFieldSessionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.NotFinalized)
+            if (this.userWarFieldSessionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.Finalizing)
             {
                 onFinalize();
                 yield break;

@@ -141,12 +141,12 @@ namespace Landetix.Model.WarFieldResult
         /// </summary>
         public void Lose()
         {
-            if (userWarFieldSessionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.UNFINISH)
+            if (userWarFieldSessionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.UnFinished)
             {
                 return;
             }
 
-            userWarFieldSessionDataEntry.FinishStatus = UserWarFieldSessionDataEntry.FinishStatusType.FINISH;
+            userWarFieldSessionDataEntry.FinishStatus = UserWarFieldSessionDataEntry.FinishStatusType.Finalizing;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Landetix.Model.WarFieldResult
         {
             if(userWarFieldSessionDataEntry != null)
             {
-                if (userWarFieldSessionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.UNFINISH)
+                if (userWarFieldSessionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.UnFinished)
                 {
                     return;
                 }
@@ -190,7 +190,7 @@ namespace Landetix.Model.WarFieldResult
                 this.ClearWarField();
                 this.SetMaxEval();
                 
-                userWarFieldSessionDataEntry.FinishStatus = UserWarFieldSessionDataEntry.FinishStatusType.FINISH;
+                userWarFieldSessionDataEntry.FinishStatus = UserWarFieldSessionDataEntry.FinishStatusType.Finalizing;
             }
         }
 

@@ -144,10 +144,8 @@ namespace Landetix.Dao.PlayerData
 	
 		public enum StatusType
 		{
-			FINISHED,
 			Playing,
-			Ready,
-			After
+			FINISHED
 		}
 	}
 }

@@ -139,21 +139,14 @@ namespace Landetix.Dao.PlayerData
 			}
 		}
 	
+		/// <summary> A session runs UnFinished until its war field ends; a played-out one is Finalizing until its
+		/// result is given and it is removed (Finalized); a Discarded one restarts its war field with its helpers. </summary>
 		public enum FinishStatusType
 		{
-			AlreadyCleared,
 			UnFinished,
-			RUNNING,
-			PLAY_OUT,
-			FriendEnabled,
-			Initial,
-			Discarded,
 			Finalizing,
 			Finalized,
-			UNFINISH,
-			FINISH,
-			None,
-			NotFinalized
+			Discarded
 		}
 	
 		public enum ResultType

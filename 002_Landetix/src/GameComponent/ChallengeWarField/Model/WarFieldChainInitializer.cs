@@ -159,7 +159,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Model
             this.DeleteUserWarFieldChainData();
             UserWarFieldChainData chainData = Dao.GetInstance<UserWarFieldChainData>();
             UserWarFieldChainDataEntry entry = new UserWarFieldChainDataEntry();
-            entry.Status = UserWarFieldChainDataEntry.StatusType.Ready;
+            entry.Status = UserWarFieldChainDataEntry.StatusType.Playing;
             entry.Result = UserWarFieldChainDataEntry.ResultType.Unknown;
             entry.WarFieldID = 0;
             entry.ChainCount = 0;

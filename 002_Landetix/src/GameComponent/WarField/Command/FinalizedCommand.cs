@@ -288,7 +288,7 @@ namespace Landetix.GameComponent.WarField.Command
             // A first-time win goes to the result scene with the background job, so that scene can
             // wait on the job; the session is not finalized here.
             if (session.Result == UserWarFieldSessionDataEntry.ResultType.Win
-                && session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.Initial)
+                && session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.UnFinished)
             {
                 object sceneParameter = new WarFieldResultSceneParameter(backgroundJob);
                 WarFieldController.StartCoroutine(SwitchScene(scene, transitionPrefab, sceneParameter));
@@ -335,9 +335,9 @@ namespace Landetix.GameComponent.WarField.Command
                 scene = Scenes.City;
             }
 
-            // A session still Initial here cannot be a win, because win plus Initial returned
+            // A session still UnFinished here cannot be a win, because win plus UnFinished returned
             // earlier, so it is recorded as a loss.
-            if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.Initial)
+            if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.UnFinished)
             {
                 warFieldResultModel.Lose();
             }

@@ -1861,7 +1861,7 @@ namespace Landetix.GameComponent.WarField.Model
         }
 
         /// <summary>
-        /// With no sessions stored, or when the first one is marked AlreadyCleared, every entry is
+        /// With no sessions stored, or when the first one is marked Discarded, every entry is
         /// cleared and a new session entry is created. Only in that case are the start and opening
         /// analytics sent and the skip flag consumed. Otherwise the first entry is updated in
         /// place.
@@ -1873,7 +1873,7 @@ namespace Landetix.GameComponent.WarField.Model
             UserWarFieldSessionDataEntry entry;
             var userPlayer = GetPlayerBySide(1u);
             var isFirstSave = false;
-            if (sessions == null || sessions.Count == 0 || sessions[0].FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.AlreadyCleared)
+            if (sessions == null || sessions.Count == 0 || sessions[0].FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.Discarded)
             {
                 if (session != null)
                 {

@@ -36,9 +36,9 @@ namespace Landetix.GameComponent.WarField.Scene
 			List<FriendCharacterModel> friendCharacterModelList = GetFriendCharacterModelList();
 			// フレンドステージはセッションに登録されている編成を適用する
 			List<Dictionary<string, object>> helperCharacterDataList = null;
-			// Helper data is taken only from a FriendEnabled session; the base treats such a
+			// Helper data is taken only from a Discarded session; the base treats such a
 			// session as invalid, so validSession is null for it.
-			if (session != null && session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.FriendEnabled)
+			if (session != null && session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.Discarded)
 			{
 				helperCharacterDataList = session.HelperCharacterDataList;
 			}

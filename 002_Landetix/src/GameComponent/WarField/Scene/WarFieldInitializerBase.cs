@@ -175,9 +175,9 @@ namespace Landetix.GameComponent.WarField.Scene
 
 		protected virtual bool IsSessionValid(UserWarFieldSessionDataEntry session)
 		{
-			// A FriendEnabled session never resumes; it only provides the war field id and helper
+			// A Discarded session never resumes; it only provides the war field id and helper
 			// formation.
-			if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.FriendEnabled)
+			if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.Discarded)
 			{
 				return false;
 			}
@@ -190,9 +190,9 @@ namespace Landetix.GameComponent.WarField.Scene
 
 		protected virtual uint? GetWarFieldIDBySession(UserWarFieldSessionDataEntry session)
 		{
-			// FriendEnabled returns the session's id even without save data; a session with
+			// Discarded returns the session's id even without save data; a session with
 			// neither yields null, which aborts setup.
-			if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.FriendEnabled)
+			if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.Discarded)
 			{
 				return session.WarFieldID;
 			}

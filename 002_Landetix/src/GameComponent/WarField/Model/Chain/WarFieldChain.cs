@@ -159,9 +159,9 @@ namespace Landetix.GameComponent.WarField.Model.Chain
 				yield return StartCoroutine(updateScoreHandler.Execute(this));
 			}
 
-			if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.RUNNING)
+			if (session.FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.UnFinished)
 			{
-				session.FinishStatus = UserWarFieldSessionDataEntry.FinishStatusType.PLAY_OUT;
+				session.FinishStatus = UserWarFieldSessionDataEntry.FinishStatusType.Finalizing;
 			}
 
 			// Captured before ProcessResult, because on a win that call heals the characters in
