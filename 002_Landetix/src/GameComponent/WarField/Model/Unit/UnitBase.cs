@@ -391,7 +391,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit
 			LastArea = AreaOf(saveData, "LastAreaID");
 			MoveCount = uint.Parse(saveData["MoveCount"].ToString());
 			MaxMoveCount = uint.Parse(saveData["MaxMoveCount"].ToString());
-			Dictionary<string, object> characterMap = saveData["Characters"] as Dictionary<string, object>;
+			Dictionary<string, object> characterMap = saveData["CharacterMap"] as Dictionary<string, object>;
 			characters.ForEach(character =>
 			{
 				string key = character.SlotID.ToString();
@@ -436,7 +436,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit
 			saveData["MaxMoveCount"] = MaxMoveCount;
 			Dictionary<string, object> characterMap = new Dictionary<string, object>();
 			characters.ForEach(character => characterMap[character.SlotID.ToString()] = character.ToSaveData());
-			saveData["Characters"] = characterMap;
+			saveData["CharacterMap"] = characterMap;
 			saveData["SkillEffectIDs"] = skillEffects.ConvertAll(effect => (object)effect.ID);
 			return saveData;
 		}

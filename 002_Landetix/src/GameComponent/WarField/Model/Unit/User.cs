@@ -67,7 +67,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit
 		public override void LoadSaveData(Dictionary<string, object> saveData)
 		{
 			UserHelperCharacterSelector selector = player.GetGameObject().GetComponentInChildren<UserHelperCharacterSelector>();
-			Dictionary<string, object> characterMap = saveData["Characters"] as Dictionary<string, object>;
+			Dictionary<string, object> characterMap = saveData["CharacterMap"] as Dictionary<string, object>;
 			foreach (string key in characterMap.Keys)
 			{
 				byte slotID = byte.Parse(key);

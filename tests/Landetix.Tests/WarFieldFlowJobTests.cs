@@ -1,0 +1,173 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.MutableDao;
+using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.WarField.Model;
+using Landetix.GameComponent.WarField.Scene;
+using Landetix.Model;
+using Landetix.Model.Character;
+using Landetix.Model.Deck;
+using Landetix.Model.Inventory;
+using Landetix.Model.Scenario;
+using Landetix.Model.WarField;
+using Landetix.Model.WarFieldResult;
+using Landetix.Model.WorldMap;
+using Landetix.Model.SceneParameter;
+using Landetix.SceneRoot;
+using Landetix.TransactionObject;
+using TeldaRel;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The war field's way in and out with the shipped data: the world scenario's choice, the war field it starts, its result.
+    [Collection("Engine loop")]
+    public class WarFieldFlowJobTests
+    {
+        // Loads every master (the shipped master data), the player's data and balances from the server stand-in as the
+        // login does, and puts back what the heap held before at the end; the models and inventories are read again from it.
+        private sealed class Login : IDisposable
+        {
+            private readonly Dictionary<string, object> before = new Dictionary<string, object>();
+            private static readonly Dictionary<Type, object> models =
+                (Dictionary<Type, object>)typeof(ModelFacade).GetField("models", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            private readonly Dictionary<Type, object> modelsBefore = new Dictionary<Type, object>(models);
+
+            public Login()
+            {
+                string[] masters = TransactionSetting.GetMasterClassFullNames(), players = TransactionSetting.PlayerClassFullNames;
+                foreach (string name in masters) before[name] = HeapManager.Get(name);
+                foreach (string name in players) before[name] = HeapManager.Get(name);
+                before[typeof(UserVirtualCurrency).ToString()] = HeapManager.Get(typeof(UserVirtualCurrency).ToString());
+                InventoryModel.Initialize();
+                models.Clear();
+                foreach (IJob job in new IJob[] { HeapManager.CreateGetAndMergeMastersJob(masters, "GetMasterDao"),
+                    HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())),
+                    new TransactionJob(new SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null) })
+                {
+                    JobManager.Run(job);
+                    Frames(() => job.IsDone);
+                    Assert.True(job.IsSuccess);
+                }
+            }
+
+            public void Dispose()
+            {
+                foreach (var held in before)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
+                InventoryModel.Initialize();
+                models.Clear();
+                foreach (var model in modelsBefore) models.Add(model.Key, model.Value);
+            }
+        }
+
+        // The war field scene's initializer, choosing its war field as its ProcessRoutine does: the kept session's,
+        // else the one the heap names.
+        private class ChosenWarFieldInitializer : WarFieldInitializer
+        {
+            public IWarField Build()
+            {
+                var session = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>();
+                return CreateWarField((session == null ? GetWarFieldID() : GetWarFieldIDBySession(session)).Value, session, null);
+            }
+        }
+
+        private static void SetFields(object target, params object[] pairs)
+        {
+            for (int i = 0; i < pairs.Length; i += 2)
+                target.GetType().GetField((string)pairs[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, pairs[i + 1]);
+        }
+
+        private static void Frames(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < 10000)
+            {
+                PlayerLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        // The world scenario's choice of a war field of scenario 2301 with the deck the deck selection holds.
+        private static void Choose(int index, byte deckID)
+        {
+            UserModel user = ModelFacade.Get<UserModel>();
+            user.CurrentDeckID = deckID;
+            WarFieldModel warField = new WarFieldListModelBuilder().BuildByScenarioID(2301).WarFieldModels[index];
+            ScenarioModel scenario = new ScenarioModelBuilder().BuildByScenarioID(2301, warField.WarFieldEntranceResource);
+            UserDeckModel deck = new UserDeckModelBuilder().BuildNormal()[deckID];
+            var gateKeeper = new WarFieldGateKeeperModel(user, deck, warField, scenario, null, new CharacterFacade(), 0, InventoryModel.WarFieldTicket());
+            Assert.Equal(new[] { WarFieldGateKeeperModel.Status.Success }, gateKeeper.CheckIfEnterable(true));
+        }
+
+        private static IWarField Start()
+        {
+            var root = new GameObject("WarField");
+            new GameObject("Stage").transform.parent = root.transform;
+            IWarField warField = root.AddComponent<ChosenWarFieldInitializer>().Build();
+            warField.Run();
+            return warField;
+        }
+
+        [Fact]
+        public void AWarFieldChosenOnTheWorldMapIsWonWithTheChosenDeckGivesItsRewardsAndTheNextChoiceStartsANewField()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            using (new Login())
+            {
+                // Deck 1, the user's current one, is empty; deck 2, the one chosen, holds one character.
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 2, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                UserModel user = ModelFacade.Get<UserModel>();
+                Choose(0, 2);
+                Assert.Equal(230101u, user.LastWarFieldID);
+                IWarField warField = Start();
+                IUnit unit = Assert.Single(warField.GetPlayerBySide(1).Deck.Units);
+                Assert.Equal(10200022u, Assert.Single(unit.Characters).CharacterID);
+
+                // The user's unit takes the enemy's home: the war field is won, and its session saved unfinished.
+                for (int i = 0; i < 10 && !warField.IsMainOfUnitAction; i++) PlayerLoop.Step();
+                Assert.True(warField.GetAreaByID(2301012).Select());
+                Frames(() => warField.WinnerPlayer != null && !HeapManager.IsDirtyDaoExists);
+                Assert.Same(warField.GetPlayerBySide(1), warField.WinnerPlayer);
+                var sessions = (UserWarFieldSessionData)HeapManager.Get(typeof(UserWarFieldSessionData).ToString());
+                UserWarFieldSessionDataEntry session = sessions.GetFirstEntry<UserWarFieldSessionDataEntry>();
+                Assert.Equal(UserWarFieldSessionDataEntry.ResultType.Win, session.Result);
+                Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.UnFinished, session.FinishStatus);
+
+                // The result screen gives the war field's money once, then finalizes the session: it is removed, and with it
+                // the chosen war field's key.
+                long money = user.Money;
+                WarFieldResultModel result = new WarFieldResultModelBuilder().BuildBySession(session);
+                result.Win();
+                long won = user.Money;
+                result.Win();
+                Assert.True(won > money);
+                Assert.Equal(won, user.Money);
+                var resultScreen = new GameObject("WarFieldResult");
+                resultScreen.SetActive(false);
+                var root = resultScreen.AddComponent<WarFieldResultRoot>();
+                SetFields(root, "userWarFieldSessionDataEntry", session, "warFieldResultModel", result, "warFieldResultSceneParameter", new WarFieldResultSceneParameter(null));
+                var leave = (IEnumerator)typeof(WarFieldResultRoot).GetMethod("GetGotoWorldMap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(root, null);
+                Frames(() => !leave.MoveNext() || sessions.Entries<UserWarFieldSessionDataEntry>().Count == 0);
+                Assert.Empty(sessions.Entries<UserWarFieldSessionDataEntry>());
+                Assert.Null(HeapManager.Get("WarField.CurrentWarFieldID"));
+                Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.Finalized, session.FinishStatus);
+
+                // The next choice, the war field the first one unlocked, starts a new war field.
+                Choose(1, 2);
+                IWarField next = Start();
+                Assert.Equal(230102u, next.ID);
+            }
+        }
+    }
+}
