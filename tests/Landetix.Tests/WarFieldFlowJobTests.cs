@@ -5,7 +5,12 @@ using System.Reflection;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.ChallengeWarField.Controller;
+using Landetix.GameComponent.ChallengeWarField.Model;
+using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
 using Landetix.GameComponent.WarField.Model;
+using Landetix.GameComponent.WarField.Model.Chain;
+using Landetix.Model.ChallengeWarField;
 using Landetix.GameComponent.WarField.Scene;
 using Landetix.Model;
 using Landetix.Model.Character;
@@ -58,6 +63,10 @@ namespace Landetix.Tests
 
             public void Dispose()
             {
+                // The game server's queue is left empty: a last save waits for what the run still sends.
+                ITransactionRequest last = HeapManager.UpdateDirtyDao(false);
+                Frames(() => last.IsDone);
+                PlayerLoop.Step();
                 foreach (var held in before)
                     if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
                 InventoryModel.Initialize();
@@ -74,6 +83,19 @@ namespace Landetix.Tests
             {
                 var session = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>();
                 return CreateWarField((session == null ? GetWarFieldID() : GetWarFieldIDBySession(session)).Value, session, null);
+            }
+        }
+
+        // The chained war field scene's initializer: the war field the chain names, whether it saves it and where it leaves to.
+        private class ChainInitializer : ChainedWarFieldInitializer
+        {
+            public IWarField Build(out bool saves, out Landetix.GameComponent.Common.Scenes? leavesFor)
+            {
+                IWarField warField = CreateWarField(GetWarFieldID().Value, null, null);
+                saves = ShouldSaveAfterInitializeController();
+                string prefab;
+                leavesFor = GetTransitionSceneAfterInitializeController(out prefab);
+                return warField;
             }
         }
 
@@ -107,11 +129,25 @@ namespace Landetix.Tests
 
         private static IWarField Start()
         {
-            var root = new GameObject("WarField");
-            new GameObject("Stage").transform.parent = root.transform;
-            IWarField warField = root.AddComponent<ChosenWarFieldInitializer>().Build();
+            IWarField warField = Scene().AddComponent<ChosenWarFieldInitializer>().Build();
             warField.Run();
             return warField;
+        }
+
+        private static GameObject Scene()
+        {
+            var root = new GameObject("WarField");
+            new GameObject("Stage").transform.parent = root.transform;
+            return root;
+        }
+
+        // Takes the enemy's home (the war field's second area) with the user's unit, and waits for the win to be saved.
+        private static void TakeTheEnemysHome(IWarField warField)
+        {
+            for (int i = 0; i < 10 && !warField.IsMainOfUnitAction; i++) PlayerLoop.Step();
+            Assert.True(warField.GetAreaByID(warField.ID * 10 + 2).Select());
+            Frames(() => warField.WinnerPlayer != null && !HeapManager.IsDirtyDaoExists);
+            Assert.Same(warField.GetPlayerBySide(1), warField.WinnerPlayer);
         }
 
         [Fact]
@@ -135,10 +171,7 @@ namespace Landetix.Tests
                 Assert.Equal(10200022u, Assert.Single(unit.Characters).CharacterID);
 
                 // The user's unit takes the enemy's home: the war field is won, and its session saved unfinished.
-                for (int i = 0; i < 10 && !warField.IsMainOfUnitAction; i++) PlayerLoop.Step();
-                Assert.True(warField.GetAreaByID(2301012).Select());
-                Frames(() => warField.WinnerPlayer != null && !HeapManager.IsDirtyDaoExists);
-                Assert.Same(warField.GetPlayerBySide(1), warField.WinnerPlayer);
+                TakeTheEnemysHome(warField);
                 var sessions = (UserWarFieldSessionData)HeapManager.Get(typeof(UserWarFieldSessionData).ToString());
                 UserWarFieldSessionDataEntry session = sessions.GetFirstEntry<UserWarFieldSessionDataEntry>();
                 Assert.Equal(UserWarFieldSessionDataEntry.ResultType.Win, session.Result);
@@ -167,6 +200,58 @@ namespace Landetix.Tests
                 Choose(1, 2);
                 IWarField next = Start();
                 Assert.Equal(230102u, next.ID);
+            }
+        }
+
+        [Fact]
+        public void AChallengeChainEnteredIsPlayedToItsEndAndFinishedWritesItsHighScore()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            using (new Login())
+            {
+                // The challenge deck holds one character.
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", DeckConst.ChallengeWarFieldDeckId, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+
+                // Entering challenge war field 2301 as its confirmation does.
+                var master = TeldaRel.Transaction.Dao.GetInstance<ChallengeWarFieldMaster>().GetEntry<ChallengeWarFieldMasterEntry>(2301);
+                var confirmation = new GameObject("Confirmation");
+                confirmation.SetActive(false);
+                var controller = confirmation.AddComponent<ChallengeWarFieldEnterConfirmationController>();
+                SetFields(controller, "challengeWarFieldMaster", master, "themeModel", new ChallengeWarFieldThemeModel(master),
+                    "helpItemSet", new HashSet<ChallengeWarFieldHelpItemMasterEntry>());
+                typeof(ChallengeWarFieldEnterConfirmationController).GetMethod("InitWarField", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, null);
+                var chain = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldChainData>().GetFirstEntry<UserWarFieldChainDataEntry>();
+                Assert.Equal(230301u, chain.WarFieldID);
+
+                // Its war field is played (saved, not left at once) and won: the chain has one level, so it ends.
+                bool saves;
+                Landetix.GameComponent.Common.Scenes? leavesFor;
+                var scene = Scene();
+                IWarField warField = scene.AddComponent<ChainInitializer>().Build(out saves, out leavesFor);
+                Assert.True(saves);
+                Assert.Null(leavesFor);
+                warField.Run();
+                TakeTheEnemysHome(warField);
+                var session = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>();
+                Landetix.GameComponent.Common.Scenes? next = null;
+                scene.GetComponent<WarFieldChain>().FinalizeWarField(warField, session, (finalize, target, prefab) => next = target);
+                Frames(() => next != null);
+                Assert.Equal(Landetix.GameComponent.Common.Scenes.ChallengeWarField, next);
+                Assert.Equal(UserWarFieldChainDataEntry.StatusType.FINISHED, chain.Status);
+                Assert.Equal(UserWarFieldChainDataEntry.ResultType.WIN, chain.Result);
+
+                // The finished chain's result writes its score as the high score and clears the chain.
+                uint score = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldChainScoreData>().GetFirstEntry<UserWarFieldChainScoreDataEntry>().Score;
+                Assert.True(score > 0);
+                new GameObject("Result").AddComponent<WarFieldChainFinalizer>().Execute(true, true);
+                var ranking = new ChallengeWarFieldSakashoRankingMapper(master);
+                Assert.Equal(score, (uint)new UserChallengeWarFieldRankingScore(ranking.RankingKey, ranking.Mode, ranking.OpenedAt).GetDouble());
+                Assert.Null(TeldaRel.Transaction.Dao.GetInstance<UserWarFieldChainData>().GetFirstEntry<UserWarFieldChainDataEntry>());
             }
         }
     }
