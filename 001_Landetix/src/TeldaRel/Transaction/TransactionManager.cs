@@ -41,9 +41,9 @@ namespace TeldaRel.Transaction
 
         internal static ITransactionRequest Enqueue(TransactionObject transaction, TransactionCommunication communication)
         {
-            // One queued while the current one awaits its answer comes from that one's sending (such
+            // One queued while the current one awaits its answer may come from that one's sending (such
             // as the session an event server call posts first): behind it, it would wait for ever.
-            if (current != null && !current.IsSettled)
+            if (current != null && !current.IsSettled && current.SendsOthersFirst)
             {
                 JobManager.Run(new Job(Execute(transaction, communication), "TransactionManager"));
                 return transaction;

@@ -80,6 +80,12 @@ namespace TeldaRel.Transaction
             }
         }
 
+        /// <summary> Whether its sending may first queue another transaction and wait for it. </summary>
+        protected internal virtual bool SendsOthersFirst
+        {
+            get { return false; }
+        }
+
         internal bool IsSettled
         {
             get

@@ -9,6 +9,12 @@ namespace Landetix.Library.Boumaru.Transaction
 	/// </summary>
 	public abstract class BoumaruTransactionObject : TeldaRel.Transaction.TransactionObject
 	{
+		/// <summary> Its request posts the session first when there is none (BoumaruApiRequestFunction). </summary>
+		protected internal override bool SendsOthersFirst
+		{
+			get { return true; }
+		}
+
 		/// <summary>
 		/// Reads a JSON text into a dictionary, off the main thread, in the MiniJSON plug-in's forms
 		/// (Dictionary&lt;string, object&gt;, List&lt;object&gt;) that the event transactions read.

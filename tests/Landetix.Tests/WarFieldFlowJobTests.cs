@@ -1,0 +1,258 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.MutableDao;
+using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.ChallengeWarField.Controller;
+using Landetix.GameComponent.ChallengeWarField.Model;
+using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
+using Landetix.GameComponent.WarField.Model;
+using Landetix.GameComponent.WarField.Model.Chain;
+using Landetix.GameComponent.WarField.Scene;
+using Landetix.Model;
+using Landetix.Model.ChallengeWarField;
+using Landetix.Model.Character;
+using Landetix.Model.Deck;
+using Landetix.Model.Inventory;
+using Landetix.Model.Scenario;
+using Landetix.Model.SceneParameter;
+using Landetix.Model.WarField;
+using Landetix.Model.WarFieldResult;
+using Landetix.Model.WorldMap;
+using Landetix.SceneRoot;
+using Landetix.TransactionObject;
+using TeldaRel;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The war field's way in and out with the shipped data: the world scenario's choice, the war field it starts, its result.
+    [Collection("Engine loop")]
+    public class WarFieldFlowJobTests
+    {
+        // Loads every master (the shipped master data), the player's data and balances from the server stand-in as the
+        // login does, and puts back what the heap held before at the end; the models and inventories are read again from it.
+        private sealed class Login : IDisposable
+        {
+            private readonly Dictionary<string, object> before = new Dictionary<string, object>();
+            private static readonly Dictionary<Type, object> models =
+                (Dictionary<Type, object>)typeof(ModelFacade).GetField("models", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            private readonly Dictionary<Type, object> modelsBefore = new Dictionary<Type, object>(models);
+
+            public Login()
+            {
+                string[] masters = TransactionSetting.GetMasterClassFullNames(), players = TransactionSetting.PlayerClassFullNames;
+                foreach (string name in masters) before[name] = HeapManager.Get(name);
+                foreach (string name in players) before[name] = HeapManager.Get(name);
+                before[typeof(UserVirtualCurrency).ToString()] = HeapManager.Get(typeof(UserVirtualCurrency).ToString());
+                InventoryModel.Initialize();
+                models.Clear();
+                foreach (IJob job in new IJob[] { HeapManager.CreateGetAndMergeMastersJob(masters, "GetMasterDao"),
+                    HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())),
+                    new TransactionJob(new SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null) })
+                {
+                    JobManager.Run(job);
+                    Frames(() => job.IsDone);
+                    Assert.True(job.IsSuccess);
+                }
+            }
+
+            public void Dispose()
+            {
+                // The game server's queue is left empty: a last save waits for what the run still sends.
+                ITransactionRequest last = HeapManager.UpdateDirtyDao(false);
+                Frames(() => last.IsDone);
+                PlayerLoop.Step();
+                foreach (var held in before)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
+                InventoryModel.Initialize();
+                models.Clear();
+                foreach (var model in modelsBefore) models.Add(model.Key, model.Value);
+            }
+        }
+
+        // The war field scene's initializer, choosing its war field as its ProcessRoutine does: the kept session's,
+        // else the one the heap names.
+        private class ChosenWarFieldInitializer : WarFieldInitializer
+        {
+            public IWarField Build()
+            {
+                var session = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>();
+                return CreateWarField((session == null ? GetWarFieldID() : GetWarFieldIDBySession(session)).Value, session, null);
+            }
+        }
+
+        // The chained war field scene's initializer: the war field the chain names, whether it saves it and where it leaves to.
+        private class ChainInitializer : ChainedWarFieldInitializer
+        {
+            public IWarField Build(out bool saves, out Landetix.GameComponent.Common.Scenes? leavesFor)
+            {
+                IWarField warField = CreateWarField(GetWarFieldID().Value, null, null);
+                saves = ShouldSaveAfterInitializeController();
+                string prefab;
+                leavesFor = GetTransitionSceneAfterInitializeController(out prefab);
+                return warField;
+            }
+        }
+
+        private static void SetFields(object target, params object[] pairs)
+        {
+            for (int i = 0; i < pairs.Length; i += 2)
+                target.GetType().GetField((string)pairs[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, pairs[i + 1]);
+        }
+
+        private static void Frames(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < 10000)
+            {
+                PlayerLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        // The world scenario's choice of a war field of scenario 2301 with the deck the deck selection holds.
+        private static void Choose(int index, byte deckID)
+        {
+            UserModel user = ModelFacade.Get<UserModel>();
+            user.CurrentDeckID = deckID;
+            WarFieldModel warField = new WarFieldListModelBuilder().BuildByScenarioID(2301).WarFieldModels[index];
+            ScenarioModel scenario = new ScenarioModelBuilder().BuildByScenarioID(2301, warField.WarFieldEntranceResource);
+            UserDeckModel deck = new UserDeckModelBuilder().BuildNormal()[deckID];
+            var gateKeeper = new WarFieldGateKeeperModel(user, deck, warField, scenario, null, new CharacterFacade(), 0, InventoryModel.WarFieldTicket());
+            Assert.Equal(new[] { WarFieldGateKeeperModel.Status.Success }, gateKeeper.CheckIfEnterable(true));
+        }
+
+        private static IWarField Start()
+        {
+            IWarField warField = Scene().AddComponent<ChosenWarFieldInitializer>().Build();
+            warField.Run();
+            return warField;
+        }
+
+        private static GameObject Scene()
+        {
+            var root = new GameObject("WarField");
+            new GameObject("Stage").transform.parent = root.transform;
+            return root;
+        }
+
+        // Takes the enemy's home (the war field's second area) with the user's unit, and waits for the win to be saved.
+        private static void TakeTheEnemysHome(IWarField warField)
+        {
+            for (int i = 0; i < 10 && !warField.IsMainOfUnitAction; i++) PlayerLoop.Step();
+            Assert.True(warField.GetAreaByID(warField.ID * 10 + 2).Select());
+            Frames(() => warField.WinnerPlayer != null && !HeapManager.IsDirtyDaoExists);
+            Assert.Same(warField.GetPlayerBySide(1), warField.WinnerPlayer);
+        }
+
+        [Fact]
+        public void AWarFieldChosenOnTheWorldMapIsWonWithTheChosenDeckGivesItsRewardsAndTheNextChoiceStartsANewField()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            using (new Login())
+            {
+                // Deck 1, the user's current one, is empty; deck 2, the one chosen, holds one character.
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 2, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                UserModel user = ModelFacade.Get<UserModel>();
+                Choose(0, 2);
+                Assert.Equal(230101u, user.LastWarFieldID);
+                IWarField warField = Start();
+                IUnit unit = Assert.Single(warField.GetPlayerBySide(1).Deck.Units);
+                Assert.Equal(10200022u, Assert.Single(unit.Characters).CharacterID);
+
+                // The user's unit takes the enemy's home: the war field is won, and its session saved unfinished.
+                TakeTheEnemysHome(warField);
+                var sessions = (UserWarFieldSessionData)HeapManager.Get(typeof(UserWarFieldSessionData).ToString());
+                UserWarFieldSessionDataEntry session = sessions.GetFirstEntry<UserWarFieldSessionDataEntry>();
+                Assert.Equal(UserWarFieldSessionDataEntry.ResultType.Win, session.Result);
+                Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.UnFinished, session.FinishStatus);
+
+                // The result screen gives the war field's money once, then finalizes the session: it is removed, and with it
+                // the chosen war field's key.
+                long money = user.Money;
+                WarFieldResultModel result = new WarFieldResultModelBuilder().BuildBySession(session);
+                result.Win();
+                long won = user.Money;
+                result.Win();
+                Assert.True(won > money);
+                Assert.Equal(won, user.Money);
+                var resultScreen = new GameObject("WarFieldResult");
+                resultScreen.SetActive(false);
+                var root = resultScreen.AddComponent<WarFieldResultRoot>();
+                SetFields(root, "userWarFieldSessionDataEntry", session, "warFieldResultModel", result, "warFieldResultSceneParameter", new WarFieldResultSceneParameter(null));
+                var leave = (IEnumerator)typeof(WarFieldResultRoot).GetMethod("GetGotoWorldMap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(root, null);
+                Frames(() => !leave.MoveNext() || sessions.Entries<UserWarFieldSessionDataEntry>().Count == 0);
+                Assert.Empty(sessions.Entries<UserWarFieldSessionDataEntry>());
+                Assert.Null(HeapManager.Get("WarField.CurrentWarFieldID"));
+                Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.Finalized, session.FinishStatus);
+
+                // The next choice, the war field the first one unlocked, starts a new war field.
+                Choose(1, 2);
+                IWarField next = Start();
+                Assert.Equal(230102u, next.ID);
+            }
+        }
+
+        [Fact]
+        public void AChallengeChainEnteredIsPlayedToItsEndAndFinishedWritesItsHighScore()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            using (new Login())
+            {
+                // The challenge deck holds one character.
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", DeckConst.ChallengeWarFieldDeckId, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+
+                // Entering challenge war field 2301 as its confirmation does.
+                var master = TeldaRel.Transaction.Dao.GetInstance<ChallengeWarFieldMaster>().GetEntry<ChallengeWarFieldMasterEntry>(2301);
+                var confirmation = new GameObject("Confirmation");
+                confirmation.SetActive(false);
+                var controller = confirmation.AddComponent<ChallengeWarFieldEnterConfirmationController>();
+                SetFields(controller, "challengeWarFieldMaster", master, "themeModel", new ChallengeWarFieldThemeModel(master),
+                    "helpItemSet", new HashSet<ChallengeWarFieldHelpItemMasterEntry>());
+                typeof(ChallengeWarFieldEnterConfirmationController).GetMethod("InitWarField", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, null);
+                var chain = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldChainData>().GetFirstEntry<UserWarFieldChainDataEntry>();
+                Assert.Equal(230301u, chain.WarFieldID);
+
+                // Its war field is played (saved, not left at once) and won: the chain has one level, so it ends.
+                bool saves;
+                Landetix.GameComponent.Common.Scenes? leavesFor;
+                var scene = Scene();
+                IWarField warField = scene.AddComponent<ChainInitializer>().Build(out saves, out leavesFor);
+                Assert.True(saves);
+                Assert.Null(leavesFor);
+                warField.Run();
+                TakeTheEnemysHome(warField);
+                var session = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>();
+                Landetix.GameComponent.Common.Scenes? next = null;
+                scene.GetComponent<WarFieldChain>().FinalizeWarField(warField, session, (finalize, target, prefab) => next = target);
+                Frames(() => next != null);
+                Assert.Equal(Landetix.GameComponent.Common.Scenes.ChallengeWarField, next);
+                Assert.Equal(UserWarFieldChainDataEntry.StatusType.FINISHED, chain.Status);
+                Assert.Equal(UserWarFieldChainDataEntry.ResultType.WIN, chain.Result);
+
+                // The finished chain's result writes its score as the high score and clears the chain.
+                uint score = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldChainScoreData>().GetFirstEntry<UserWarFieldChainScoreDataEntry>().Score;
+                Assert.True(score > 0);
+                new GameObject("Result").AddComponent<WarFieldChainFinalizer>().Execute(true, true);
+                var ranking = new ChallengeWarFieldSakashoRankingMapper(master);
+                Assert.Equal(score, (uint)new UserChallengeWarFieldRankingScore(ranking.RankingKey, ranking.Mode, ranking.OpenedAt).GetDouble());
+                Assert.Null(TeldaRel.Transaction.Dao.GetInstance<UserWarFieldChainData>().GetFirstEntry<UserWarFieldChainDataEntry>());
+            }
+        }
+    }
+}
