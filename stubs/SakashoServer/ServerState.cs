@@ -1,6 +1,6 @@
-// Stand-in for the game's server (see SakashoServer.cs): the one player of this device, what the
-// server keeps for it, and the answer of each API the native library forwards. An API this
-// server does not serve answers HTTP 501.
+// Stand-in for the game's server (see SakashoServer.cs): the player of this device, what the
+// server keeps for it, the other players of players.json, and the answer of each API the native
+// library forwards. An API this server does not serve answers HTTP 501.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +37,18 @@ internal sealed class ServerState
     private int lastThreadId;
     private readonly Dictionary<int, JsonObject> loginBonusStatuses = new Dictionary<int, JsonObject>();
     private readonly HashSet<string> linkageTokens = new HashSet<string>();
+    private readonly HashSet<int> friends = new HashSet<int>();
+    // The friend requests this player sent, kept with when they were sent: the other players never answer them.
+    private readonly Dictionary<int, long> sentRequests = new Dictionary<int, long>();
+    // What is left in the player's box of each box lot: the rest of each segment by its id.
+    private readonly Dictionary<int, Dictionary<int, int>> boxes = new Dictionary<int, Dictionary<int, int>>();
+
+    // The product types a lot carries under "lot_type" (the SDK's productType): a box lot and a lot.
+    private const int BoxLot = 1, NormalLot = 2;
+    // The currency of real money, which this server never takes.
+    private const int RealMoney = 2;
+    // The item type of an inventory entry that holds virtual currency: item_value is the currency, item_count the amount.
+    private const int VirtualCurrency = 1;
 
     /// <summary>The other players on this server (players.json beside the stand-in): they never act by themselves.</summary>
     internal List<JsonObject> OtherPlayers { get; } = new List<JsonObject>();
@@ -93,6 +105,34 @@ internal sealed class ServerState
             ["SakashoPaymentPurchase"] = Purchase,
             ["SakashoPaymentPurchaseAndSave"] = r => Save(r, Purchase(r)),
             ["SakashoPaymentGetGroupedProductBoughtCount"] = GetGroupedProductBoughtCount,
+            ["SakashoPaymentGetLotBoxMaster"] = r => new JsonObject
+            {
+                ["box_master"] = new JsonObject
+                {
+                    ["id"] = (int)Box(Product((int)r["productId"], BoxLot))["id"],
+                    ["box_segments"] = new JsonArray(Segments((int)r["productId"]).Select(g => (JsonNode)new JsonObject
+                    {
+                        ["id"] = (int)g["id"], ["segment_master_id"] = (int)g["id"], ["character_id"] = (int)g["character_id"], ["character_rarity"] = (int?)g["character_rarity"] ?? 0,
+                    }).ToArray()),
+                },
+            },
+            ["SakashoPaymentGetLotBoxForPlayer"] = r => new JsonObject
+            {
+                ["player_box"] = new JsonObject
+                {
+                    ["box_master_id"] = (int)Box(Product((int)r["productId"], BoxLot))["id"],
+                    ["player_box_segments"] = new JsonArray(PlayerBox((int)r["productId"]).Select(g => (JsonNode)new JsonObject { ["segment_master_id"] = g.Key, ["rest_count"] = g.Value }).ToArray()),
+                },
+            },
+            // A lot paid with ticket items, which the game takes off itself: the draws are given to the game in the answer.
+            ["SakashoNormalLotProductGetNormalLotItems"] = r =>
+            {
+                var product = Product((int)r["productId"], NormalLot);
+                int quantity = (int?)r["quantity"] ?? 0;
+                if (quantity < 1)
+                    throw new ServerError(400, 0, "quantity starts at 1");
+                return new JsonObject { ["items"] = new JsonArray(Enumerable.Range(0, quantity).Select(i => (JsonNode)Draw(product)).ToArray()) };
+            },
             // The app store is not reached from here: nothing was ever charged, so nothing waits.
             ["SakashoPaymentGetPurchasingStatus"] = r => new JsonObject { ["aborted_transaction_exists"] = false, ["recoverable_products"] = new JsonArray() },
             ["SakashoPaymentRecover"] = r => new JsonObject { ["success"] = new JsonArray(), ["error"] = new JsonArray() },
@@ -129,18 +169,41 @@ internal sealed class ServerState
             },
             ["SakashoPlayerDataGetPlayerData"] = GetPlayerData,
             ["SakashoPlayerDataSavePlayerData"] = SavePlayerData,
-            // No other player is on this server, so the player has no friends and no friend requests,
-            // and a search finds nobody but the searcher, whom it leaves out.
-            ["SakashoFriendGetFriends"] = r => Pages(new JsonObject { ["friends"] = new JsonArray(), ["count"] = 0 }, r, 0),
+            ["SakashoFriendGetFriends"] = r =>
+            {
+                var found = friends.OrderBy(id => id).ToList();
+                return Pages(new JsonObject
+                {
+                    ["friends"] = new JsonArray(Page(found, r).Select(id => (JsonNode)new JsonObject
+                    {
+                        ["friend"] = new JsonObject { ["player_id"] = playerId, ["target_player_id"] = id, ["created_at"] = Now, ["updated_at"] = Now },
+                        ["player"] = new JsonObject { ["id"] = id, ["updated_at"] = Now },
+                    }).ToArray()),
+                    ["count"] = found.Count,
+                }, r, found.Count);
+            },
+            // The other players never send a request by themselves.
             ["SakashoFriendGetReceivedRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
-            ["SakashoFriendGetSentRequests"] = r => Pages(new JsonObject { ["friend_requests"] = new JsonArray(), ["count"] = 0 }, r, 0),
-            ["SakashoPlayerDataSearchForPlayer"] = r => Pages(new JsonObject { ["players"] = new JsonArray() }, r, 0),
+            ["SakashoFriendGetSentRequests"] = r =>
+            {
+                var found = sentRequests.OrderBy(q => q.Value).ToList();
+                return Pages(new JsonObject
+                {
+                    ["friend_requests"] = new JsonArray(Page(found, r).Select(q => (JsonNode)new JsonObject
+                    {
+                        ["created_at"] = q.Value, ["updated_at"] = q.Value, ["player"] = new JsonObject { ["id"] = q.Key, ["updated_at"] = Now },
+                    }).ToArray()),
+                    ["count"] = found.Count,
+                }, r, found.Count);
+            },
+            ["SakashoPlayerDataSearchForPlayer"] = SearchForPlayer,
             ["SakashoFriendGetFriendsLimit"] = r => new JsonObject { ["friends_limit"] = friendsLimit },
-            ["SakashoFriendSendFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
-            ["SakashoFriendAcceptFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
-            ["SakashoFriendRefuseFriendRequests"] = r => throw OtherPlayer(PlayerIds(r).FirstOrDefault()),
-            ["SakashoFriendDeleteFriend"] = r => throw OtherPlayer((int)r["playerId"]),
-            ["SakashoFriendDeleteFriendRequest"] = r => throw OtherPlayer((int)r["playerId"]),
+            ["SakashoFriendSendFriendRequest"] = SendFriendRequest,
+            // No other player sent a request to accept or refuse.
+            ["SakashoFriendAcceptFriendRequest"] = r => throw NoRequestFrom((int)r["playerId"]),
+            ["SakashoFriendRefuseFriendRequests"] = r => throw NoRequestFrom(PlayerIds(r).FirstOrDefault()),
+            ["SakashoFriendDeleteFriend"] = r => friends.Remove(OtherPlayer((int)r["playerId"])) ? new JsonObject() : throw new ServerError(404, 0, "player " + r["playerId"] + " is not a friend"),
+            ["SakashoFriendDeleteFriendRequest"] = r => sentRequests.Remove(OtherPlayer((int)r["playerId"])) ? new JsonObject() : throw new ServerError(404, 0, "no request was sent to player " + r["playerId"]),
             ["SakashoFriendSetFriendsLimit"] = r =>
             {
                 friendsLimit = (int?)r["friendsLimit"] ?? throw new ServerError(400, 0, "friendsLimit is required");
@@ -158,9 +221,19 @@ internal sealed class ServerState
             ["SakashoValidationValidate"] = Validate,
             ["SakashoWebViewGetURL"] = WebPageURL,
             ["SakashoRankingGetRankings"] = r => new JsonObject { ["rankings"] = Sakasho("rankings").DeepClone() },
-            // No API posts a score to this server, so every ranking is empty.
-            ["SakashoRankingGetRanksAroundSelf"] = r => new JsonObject { ["ranks"] = new JsonArray() },
-            ["SakashoRankingGetTopRanks"] = r => Pages(new JsonObject { ["ranks"] = new JsonArray() }, r, 0),
+            ["SakashoRankingGetRanksAroundSelf"] = r =>
+            {
+                var ranks = Ranks(r);
+                int self = ranks.FindIndex(e => (int)e["player_id"] == playerId);
+                int from = Math.Max(0, self - ((int?)r["from"] ?? 0)), to = Math.Min(ranks.Count - 1, self + ((int?)r["to"] ?? 0));
+                // A player with no score has no place in the ranking.
+                return new JsonObject { ["ranks"] = new JsonArray(self < 0 ? new JsonNode[0] : ranks.Skip(from).Take(to - from + 1).ToArray()) };
+            },
+            ["SakashoRankingGetTopRanks"] = r =>
+            {
+                var ranks = Ranks(r);
+                return Pages(new JsonObject { ["ranks"] = new JsonArray(Page(ranks, r).ToArray()) }, r, ranks.Count);
+            },
             ["SakashoPlayerBlacklistAddToBlacklist"] = AddToBlacklist,
             ["SakashoPlayerBlacklistRemoveFromBlacklist"] = r =>
             {
@@ -466,9 +539,22 @@ internal sealed class ServerState
         return reply;
     }
 
-    /// <summary>The refusal of a friend call about another player: no other player is on this server.</summary>
-    private ServerError OtherPlayer(int id) =>
-        id == playerId ? new ServerError(400, 0, "a player is not its own friend") : new ServerError(404, 0, "no player " + id);
+    /// <summary>The id of another player on this server; a call about this player itself or an unknown one is refused.</summary>
+    private int OtherPlayer(int id) =>
+        id == playerId ? throw new ServerError(400, 0, "a player is not its own friend")
+        : OtherPlayers.Any(p => (int)p["player_id"] == id) ? id : throw new ServerError(404, 0, "no player " + id);
+
+    private ServerError NoRequestFrom(int id) => new ServerError(404, 0, "player " + OtherPlayer(id) + " sent no friend request");
+
+    /// <summary>Sends a friend request to another player, who keeps it; the answer counts the requests sent.</summary>
+    private JsonObject SendFriendRequest(JsonObject request)
+    {
+        int id = OtherPlayer((int)request["playerId"]);
+        if (friends.Contains(id))
+            throw new ServerError(400, 400, "player " + id + " is a friend already"); // AlreadyFriend
+        sentRequests.TryAdd(id, Now);
+        return new JsonObject { ["count"] = sentRequests.Count };
+    }
 
     private static IEnumerable<int> PlayerIds(JsonObject request) =>
         (request["playerIds"] as JsonArray ?? throw new ServerError(400, 0, "playerIds is required")).Select(i => (int)i);
@@ -487,49 +573,125 @@ internal sealed class ServerState
         var found = Sakasho("products").AsArray().Where(p =>
             (currencyId == null || (int)p["currency_id"] == currencyId) &&
             (label == null || (int?)p["label"] == label) &&
-            (productType == null || (int?)p["product_type"] == productType)).ToList();
+            (int?)p["lot_type"] == productType).ToList();
         var page = Page(found, request);
         int pageNumber = (int?)request["page"] ?? 1, ipp = (int?)request["ipp"] ?? found.Count;
         return new JsonObject
         {
-            ["products"] = new JsonArray(page.Select(p => p.DeepClone()).ToArray()),
+            // What the server keeps for itself (the lot's table, the box, the items) is not shown.
+            ["products"] = new JsonArray(page.Select(p =>
+            {
+                var shown = p.DeepClone().AsObject();
+                foreach (var key in new[] { "lot_type", "lot", "box", "items" }) shown.Remove(key);
+                return (JsonNode)shown;
+            }).ToArray()),
             ["next_page"] = pageNumber * ipp < found.Count ? pageNumber + 1 : 0,
         };
     }
 
     /// <summary>
     /// Buys with the player's virtual currency: quantity times the product's price comes off the
-    /// balance of the product's currency, and the product's items are given quantity times.
+    /// balance of the product's currency; a lot is drawn quantity times, any other product gives its
+    /// items quantity times. What is given goes into the player's inventory, not received yet, and
+    /// comes back under "inventories". Real money is never taken: a product sold for it asks for the
+    /// birth year first, and then ends unpaid.
     /// </summary>
     private JsonObject Purchase(JsonObject request)
     {
         int productId = (int)request["productId"], quantity = (int)request["quantity"], currencyId = (int)request["currencyId"];
-        var product = Sakasho("products").AsArray().FirstOrDefault(p => (int)p["id"] == productId) ?? throw new ServerError(404, 0, "no product " + productId);
+        var product = Sakasho("products").AsArray().FirstOrDefault(p => (int)p["id"] == productId)?.AsObject() ?? throw new ServerError(404, 0, "no product " + productId);
         if ((int)product["currency_id"] != currencyId)
             throw new ServerError(400, 0, "product " + productId + " is not sold for currency " + currencyId);
         if (quantity < 1)
             throw new ServerError(400, 0, "quantity starts at 1");
+        if (currencyId == RealMoney)
+            throw birthYear == 0 ? new ServerError(400, 301, "the birth year is required") // REQUIRE_BIRTH_YEAR
+                : new ServerError(402, 101, "unpaid: no store is reached from this server"); // STORE_SERVER_ERROR
         long cost = (long)product["price"] * quantity;
         if (balances.GetValueOrDefault(currencyId) < cost)
             throw new ServerError(400, 300, "the balance of currency " + currencyId + " is below " + cost); // INSUFFICIENT_CURRENCY
+        var items = product["lot_type"] != null
+            ? Enumerable.Range(0, quantity).Select(i => Draw(product)).ToList()
+            : (product["items"] as JsonArray ?? new JsonArray()).Select(i =>
+            {
+                var item = i.DeepClone().AsObject();
+                item["item_count"] = (int)i["item_count"] * quantity;
+                return item;
+            }).ToList();
         balances[currencyId] = balances.GetValueOrDefault(currencyId) - cost;
         if (product["group_key"] != null)
             boughtCountByGroup[(int)product["group_key"]] = boughtCountByGroup.GetValueOrDefault((int)product["group_key"]) + quantity;
-        var items = (product["items"] as JsonArray ?? new JsonArray()).Select(i =>
-        {
-            var given = i.DeepClone().AsObject();
-            given["item_count"] = (int)i["item_count"] * quantity;
-            return (JsonNode)given;
-        }).ToArray();
         var reply = Balances(new[] { currencyId });
-        reply["items"] = new JsonArray(items);
+        reply["inventories"] = new JsonArray(items.Select(item => Give(item, (string)product["name"]).DeepClone()).ToArray());
         return reply;
+    }
+
+    /// <summary>Puts the item into the player's inventory (the present box), not received yet.</summary>
+    private JsonObject Give(JsonObject item, string message)
+    {
+        var entry = item.DeepClone().AsObject();
+        entry["id"] = inventories.Select(e => (int)e["id"]).DefaultIfEmpty(0).Max() + 1;
+        entry["is_received"] = false;
+        entry["created_at"] = Now;
+        entry["message"] = message;
+        inventories.Add(entry);
+        return entry;
+    }
+
+    /// <summary>The product of the master data that is a lot of the type asked for.</summary>
+    private JsonObject Product(int id, int lotType) =>
+        Sakasho("products").AsArray().FirstOrDefault(p => (int)p["id"] == id && (int?)p["lot_type"] == lotType)?.AsObject()
+        ?? throw new ServerError(404, 0, "no lot product " + id + " of type " + lotType);
+
+    private static JsonObject Box(JsonObject product) =>
+        product["box"] as JsonObject ?? throw new ServerError(500, 0, "box lot " + product["id"] + " has no box");
+
+    private List<JsonObject> Segments(int productId) => Box(Product(productId, BoxLot))["segments"].AsArray().Select(g => g.AsObject()).ToList();
+
+    /// <summary>What is left of each segment of the player's box: a full box at first, and again once all of it is drawn.</summary>
+    private Dictionary<int, int> PlayerBox(int productId)
+    {
+        if (!boxes.TryGetValue(productId, out var box) || box.Values.All(rest => rest == 0))
+            boxes[productId] = box = Segments(productId).ToDictionary(g => (int)g["id"], g => (int)g["count"]);
+        return box;
+    }
+
+    /// <summary>
+    /// One draw of the lot, as the item it gives: an entry of its lot table, by weight; of a box lot,
+    /// a segment of the player's box, by what is left of it, which the draw takes.
+    /// </summary>
+    private JsonObject Draw(JsonObject product)
+    {
+        if ((int?)product["lot_type"] == BoxLot)
+        {
+            var box = PlayerBox((int)product["id"]);
+            int segment = Pick(box.Where(g => g.Value > 0).ToList(), g => g.Value).Key;
+            box[segment]--;
+            var drawn = Segments((int)product["id"]).First(g => (int)g["id"] == segment);
+            return new JsonObject { ["item_type"] = 0, ["item_name"] = "CharacterMaster", ["item_value"] = (int)drawn["character_id"], ["item_count"] = 1 };
+        }
+        var lot = (product["lot"] as JsonArray ?? throw new ServerError(500, 0, "lot " + product["id"] + " has no lot table")).Select(e => e.AsObject()).ToList();
+        var item = Pick(lot, e => (int)e["weight"]).DeepClone().AsObject();
+        item.Remove("weight");
+        return item;
+    }
+
+    private T Pick<T>(List<T> choices, Func<T, int> weight)
+    {
+        int roll = random.Next(choices.Sum(weight));
+        foreach (var choice in choices)
+        {
+            roll -= weight(choice);
+            if (roll < 0)
+                return choice;
+        }
+        throw new ServerError(500, 0, "nothing is left to draw");
     }
 
     private JsonObject GetGroupedProductBoughtCount(JsonObject request) => new JsonObject
     {
-        ["counts"] = new JsonArray((request["groupKeys"] as JsonArray ?? new JsonArray()).Select(k =>
-            (JsonNode)new JsonObject { ["group_key"] = (int)k, ["bought_count"] = boughtCountByGroup.GetValueOrDefault((int)k) }).ToArray()),
+        ["product_groups"] = new JsonArray((request["groupKeys"] as JsonArray ?? new JsonArray()).Select(k =>
+            (JsonNode)new JsonObject { ["id"] = (int)k, ["group_key"] = (int)k, ["bought_quantity"] = boughtCountByGroup.GetValueOrDefault((int)k) }).ToArray()),
     };
 
     /// <summary>
@@ -540,15 +702,15 @@ internal sealed class ServerState
     private JsonObject ReceiveVirtualCurrencyFromInventory(JsonObject request)
     {
         var ids = (request["ids"] as JsonArray ?? throw new ServerError(400, 0, "ids is required")).Select(i => (int)i).ToList();
-        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id && e["currency_id"] != null && !((bool?)e["is_received"] ?? false))
+        var entries = ids.Select(id => inventories.FirstOrDefault(e => (int)e["id"] == id && (int?)e["item_type"] == VirtualCurrency && !((bool?)e["is_received"] ?? false))
             ?? throw new ServerError(404, 304, "no unreceived currency in inventory entry " + id)).ToList(); // INVENTORY_NOT_FOUND
         foreach (var entry in entries)
         {
-            int currencyId = (int)entry["currency_id"];
-            balances[currencyId] = balances.GetValueOrDefault(currencyId) + (long)entry["amount"];
+            int currencyId = (int)entry["item_value"];
+            balances[currencyId] = balances.GetValueOrDefault(currencyId) + (long)entry["item_count"];
             entry["is_received"] = true;
         }
-        return Balances(entries.Select(e => (int)e["currency_id"]).Distinct());
+        return Balances(entries.Select(e => (int)e["item_value"]).Distinct());
     }
 
     /// <summary>
@@ -608,15 +770,7 @@ internal sealed class ServerState
                 status["last_received_at"] = Now;
                 var prize = (bonus["prizes"] as JsonArray ?? new JsonArray()).FirstOrDefault(r => (int)r["required_count"] == (int)status["count"]);
                 foreach (var item in prize?["items"] as JsonArray ?? new JsonArray())
-                {
-                    var entry = item.DeepClone().AsObject();
-                    entry["id"] = inventories.Select(e => (int)e["id"]).DefaultIfEmpty(0).Max() + 1;
-                    entry["is_received"] = false;
-                    entry["created_at"] = Now;
-                    entry["message"] = (string)prize["inventory_message"];
-                    inventories.Add(entry);
-                    given.Add(entry.DeepClone());
-                }
+                    given.Add(Give(item.AsObject(), (string)prize["inventory_message"]).DeepClone());
             }
             statuses.Add(LoginBonusStatus(id).DeepClone());
         }
@@ -624,22 +778,101 @@ internal sealed class ServerState
     }
 
     /// <summary>
-    /// The saved data of the players asked for, under the names asked for; players this server
-    /// does not know are left out.
+    /// The saved data of the players asked for, under the names asked for: this player's saves and
+    /// the other players' data of players.json, in the same shape; players this server does not
+    /// know are left out.
     /// </summary>
     private JsonObject GetPlayerData(JsonObject request)
     {
         var names = (request["names"] as JsonArray ?? new JsonArray()).Select(n => (string)n).ToList();
-        var players = new JsonArray();
-        foreach (var id in PlayerIds(request).Where(id => id == playerId).Distinct())
-        {
-            var data = new JsonObject();
-            foreach (var name in names.Where(saveData.ContainsKey))
-                data[name] = saveData[name];
-            players.Add(new JsonObject { ["player_id"] = id, ["updated_at"] = Now, ["player_data"] = data });
-        }
-        return new JsonObject { ["players"] = players };
+        return new JsonObject { ["players"] = new JsonArray(PlayerIds(request).Distinct().Select(id => (JsonNode)PlayerEntry(id, names)).Where(p => p != null).ToArray()) };
     }
+
+    /// <summary>The player's data under the names asked for, with its id and when it changed; null for a player this server does not know.</summary>
+    private JsonObject PlayerEntry(int id, List<string> names)
+    {
+        var other = OtherPlayers.FirstOrDefault(p => (int)p["player_id"] == id);
+        if (id != playerId && other == null)
+            return null;
+        var data = new JsonObject();
+        foreach (var name in names)
+        {
+            if (id == playerId && saveData.TryGetValue(name, out string saved))
+                data[name] = saved;
+            else if (other?["player_data"]?[name] is JsonNode held)
+                data[name] = held.DeepClone();
+        }
+        return new JsonObject { ["player_id"] = id, ["updated_at"] = (long?)other?["updated_at"] ?? Now, ["player_data"] = data };
+    }
+
+    /// <summary>
+    /// The other players whose data holds the criteria's value (a column of that name in their data's
+    /// rows) within from..to, in the order asked, with their data under the names asked; the
+    /// searcher is never among them.
+    /// </summary>
+    private JsonObject SearchForPlayer(JsonObject request)
+    {
+        var criteria = request["criteria"] as JsonObject;
+        string name = (string)criteria?["name"];
+        long? from = (long?)criteria?["from"], to = (long?)criteria?["to"];
+        var names = (request["names"] as JsonArray ?? new JsonArray()).Select(n => (string)n).ToList();
+        var found = OtherPlayers.Where(p => name == null || Column(p, name) is long value && (from == null || value >= from) && (to == null || value <= to));
+        found = (string)request["order"] switch
+        {
+            "MAINUNIT_STRENGTH_DESC" => found.OrderByDescending(p => Column(p, "MainUnitStrength") ?? 0),
+            "ActivityDesc" => found.OrderByDescending(p => (long?)p["updated_at"] ?? 0),
+            _ => found.OrderBy(p => random.Next()),
+        };
+        var players = found.ToList();
+        return Pages(new JsonObject
+        {
+            ["players"] = new JsonArray(Page(players, request).Select(p =>
+            {
+                var entry = PlayerEntry((int)p["player_id"], names);
+                entry["is_friend"] = friends.Contains((int)p["player_id"]);
+                return (JsonNode)entry;
+            }).ToArray()),
+        }, request, players.Count);
+    }
+
+    /// <summary>The rows of saved data: its JSON text or object, a list of rows, rows under "data", or one row.</summary>
+    private static IEnumerable<JsonObject> Rows(JsonNode saved)
+    {
+        if (saved is JsonValue value && value.TryGetValue(out string text))
+            saved = JsonNode.Parse(text);
+        var rows = saved as JsonArray ?? saved?["data"] as JsonArray;
+        return rows != null ? rows.OfType<JsonObject>() : saved is JsonObject row ? new[] { row } : Enumerable.Empty<JsonObject>();
+    }
+
+    private static long? Column(JsonObject player, string name) =>
+        (player["player_data"] as JsonObject ?? new JsonObject()).SelectMany(d => Rows(d.Value)).Select(row => (long?)row[name]).FirstOrDefault(v => v != null);
+
+    /// <summary>
+    /// A ranking of the master data computed from the scores the players saved: the ranking names
+    /// the saved data ("data") and the key of its score there ("key"). The higher score ranks first
+    /// and equal scores share a rank; the friends' ranking (type 1) holds the player and its friends.
+    /// </summary>
+    private List<JsonObject> Ranks(JsonObject request)
+    {
+        int id = (int)request["rankingId"];
+        var ranking = Sakasho("rankings").AsArray().FirstOrDefault(k => (int)k["id"] == id) ?? throw new ServerError(404, 501, "no ranking " + id); // NO_RANKING
+        string data = (string)ranking["data"], key = (string)ranking["key"];
+        bool friendsOnly = (int?)request["type"] == 1;
+        var scores = new List<(int Player, double Score)>();
+        if (Score(saveData.GetValueOrDefault(data), key) is double own)
+            scores.Add((playerId, own));
+        foreach (var other in OtherPlayers.Where(p => !friendsOnly || friends.Contains((int)p["player_id"])))
+            if (Score(other["player_data"]?[data], key) is double score)
+                scores.Add(((int)other["player_id"], score));
+        var sorted = scores.OrderByDescending(e => e.Score).ToList();
+        return sorted.Select((e, i) => new JsonObject
+        {
+            ["id"] = i + 1, ["player_id"] = e.Player, ["rank"] = sorted.FindIndex(f => f.Score == e.Score) + 1, ["score"] = e.Score,
+        }).ToList();
+    }
+
+    private static double? Score(JsonNode saved, string key) =>
+        saved == null ? null : Rows(saved).Select(row => (double?)row["scores"]?[key]).FirstOrDefault(v => v != null);
 
     private JsonObject AddToBlacklist(JsonObject request)
     {

@@ -243,7 +243,7 @@ namespace Landetix.Tests
                 Assert.Equal(2, timedOut.Sent);
                 Assert.Equal("success", timedOut.Ending);
                 Assert.Equal(TransactionErrorType.Timeout, Assert.Single(retries).TransactionErrorType);
-                Assert.False(second.IsSuccess);
+                Assert.True(second.IsSuccess);
                 Assert.Equal("swallow", refused.Ending);
                 Assert.Equal("refused", Assert.Single(swallowed).ErrorMessage);
             }

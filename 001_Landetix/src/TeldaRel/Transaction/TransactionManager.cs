@@ -30,11 +30,35 @@ namespace TeldaRel.Transaction
         private static bool isProcessing;
 
         /// <summary>
-        /// Queues the transaction, with the manager's own dialogs, and returns it to wait on.
+        /// Queues the transaction, with the manager's own dialogs, and returns a handle to wait on.
+        /// The handle IsSuccess once the transaction has ended with an answer its caller reads: a
+        /// success, or a refusal the player was told of (swallowed), whose ErrorObj the caller then
+        /// reads. A transaction given up (TransactionFail) never is.
         /// </summary>
         public static ITransactionRequest EnqueueAndExec(TransactionObject transaction)
         {
-            return Enqueue(transaction, null);
+            Enqueue(transaction, null);
+            return new RequestHandle(transaction);
+        }
+
+        private sealed class RequestHandle : ITransactionRequest
+        {
+            private readonly TransactionObject transaction;
+
+            public RequestHandle(TransactionObject transaction)
+            {
+                this.transaction = transaction;
+            }
+
+            public bool IsDone { get { return this.transaction.IsDone; } }
+
+            public bool IsSuccess { get { return this.transaction.IsSuccess || (this.transaction.IsDone && this.transaction.IsSwallowed); } }
+
+            public TransactionError ErrorObj { get { return this.transaction.ErrorObj; } }
+
+            public TransactionStatus Status { get { return this.transaction.Status; } }
+
+            public Dao[] DaoArray { get { return this.transaction.DaoArray; } }
         }
 
         internal static ITransactionRequest Enqueue(TransactionObject transaction, TransactionCommunication communication)

@@ -26,6 +26,9 @@ namespace TeldaRel.Transaction
 
         public TransactionError ErrorObj { get; protected set; }
 
+        /// <summary> Whether it ended refused and the refusal was swallowed (OnSwallow). </summary>
+        internal bool IsSwallowed { get; private set; }
+
         public bool IsDone { get; private set; }
 
         public bool IsSuccess
@@ -108,6 +111,7 @@ namespace TeldaRel.Transaction
             }
             else if (swallowed)
             {
+                this.IsSwallowed = true;
                 this.OnSwallow();
             }
             else

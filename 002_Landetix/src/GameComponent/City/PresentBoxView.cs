@@ -347,9 +347,9 @@ namespace Landetix.GameComponent.City
 			List<MessageBoxCell> fetchedCells = new List<MessageBoxCell>();
 			bool getInventoryRecordsSuccess = true;
 			bool receiveVirtualCurrencyFromInventorySuccess = true;
-			// Only INVENTORY_NOT_FOUND gets its own dialog here. Any other swallowed error
-			// surfaces through IsSuccess being false and the generic failure dialog, and both
-			// routes return to the title scene.
+			// Only INVENTORY_NOT_FOUND gets its own dialog here, which returns to the title scene.
+			// A request given up surfaces through IsSuccess being false and the generic failure
+			// dialog.
 			Action<SakashoErrorId> onSwallowCallback = delegate(SakashoErrorId errorid)
 			{
 				if (errorid == SakashoErrorId.INVENTORY_NOT_FOUND)

@@ -24,8 +24,10 @@ namespace Landetix.GameComponent.Gacha
 				TransactionManager.EnqueueAndExec(new SakashoGetNormalLotItemsAndSave(gachaProductID, quantity, currencyID, onSuccessCallBack, onErrorCallBack, timeLimitedTicketGroupID));
 				return;
 			}
-			IWaitObject request = TransactionManager.EnqueueAndExec(new SakashoPurchaseLotProduct(gachaProductID, quantity, currencyID));
-			JobManager.Run(new Job(WaitForPurchase(request, onSuccessCallBack, onErrorCallBack), "GachaPurchaseManager"));
+			// Waits on the transaction itself, which IsSuccess only for a draw, not on the handle.
+			var purchase = new SakashoPurchaseLotProduct(gachaProductID, quantity, currencyID);
+			TransactionManager.EnqueueAndExec(purchase);
+			JobManager.Run(new Job(WaitForPurchase(purchase, onSuccessCallBack, onErrorCallBack), "GachaPurchaseManager"));
 		}
 
 		/// <summary>

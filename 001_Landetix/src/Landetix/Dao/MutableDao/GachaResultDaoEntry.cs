@@ -33,9 +33,9 @@ namespace Landetix.Dao.MutableDao {
 
 
     public override void Init(IDictionary dict) {
-      // The ID comes from "uniqueID", so repeated draws of the same character stay separate
-      // entries.
-      ID = uint.Parse (dict ["uniqueID"].ToString ());
+      // The ID comes from "uniqueID" (read in snake case), so repeated draws of the same
+      // character stay separate entries.
+      ID = uint.Parse (dict ["unique_id"].ToString ());
       CharacterID = uint.Parse(dict["item_value"].ToString());
       // Parsed results always start as not new; SetIsNew marks them afterwards.
       IsNew = false;

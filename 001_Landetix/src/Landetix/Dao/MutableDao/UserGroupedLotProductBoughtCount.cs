@@ -9,7 +9,5 @@ namespace Landetix.Dao.MutableDao
 		public UserGroupedLotProductBoughtCount(IList list) : base(list) {}
 		public UserGroupedLotProductBoughtCount(IDictionary dict) : base(dict) {}
 
-		public string DictionaryKey { get; private set; }
-
 	}
 }

@@ -1,0 +1,100 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MutableDao;
+using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.Gacha;
+using Landetix.Model;
+using Landetix.Model.Gacha;
+using Landetix.Model.Inventory;
+using Landetix.TransactionObject;
+using TeldaRel;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The game server stand-in's jobs through the game's own classes: a lot drawn, a product bought,
+    // a refused purchase, a ranking of saved scores, and the other players it holds.
+    [Collection("Engine loop")]
+    public class GameServerJobTests
+    {
+        // A new player logged in on a new server, with the player's Daos and the masters in the heap as the
+        // login loads them, and the balances the server holds; all of it is taken out of the heap at the end.
+        private sealed class NewPlayer : IDisposable
+        {
+            private readonly List<string> keys = new List<string>();
+            private readonly ModelJobTests.Heap heap;
+
+            public NewPlayer(string master = null)
+            {
+                PlayerLoop.Reset();
+                SakashoServer.Install(master);
+                SakashoManager.CreateInstance();
+                SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+                PlayerLoop.Step();
+                keys.AddRange(TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames())
+                    .Concat(new[] { typeof(GachaProductDao), typeof(GachaResultDao), typeof(ShopProductsDao) }.Select(t => t.ToString())));
+                heap = new ModelJobTests.Heap(new UserVirtualCurrency(new ArrayList
+                {
+                    ModelJobTests.Row("id", 100, "total", 300), ModelJobTests.Row("id", 101, "total", 5000), ModelJobTests.Row("id", 103, "total", 0), ModelJobTests.Row("id", 105, "total", 0),
+                }));
+                Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+                Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
+                InventoryModel.Initialize();
+            }
+
+            public void Dispose()
+            {
+                // The queue ends before the next test: what a job sent after it (a save) is answered first.
+                var last = TransactionManager.EnqueueAndExec(new SakashoGetFriendsLimit(limit => { }));
+                Until(() => last.IsDone);
+                PlayerLoop.Step();
+                foreach (string key in keys) HeapManager.Remove(key);
+                heap.Dispose();
+                InventoryModel.Initialize();
+            }
+        }
+
+        internal static void Run(IJob job)
+        {
+            JobManager.Run(job);
+            Until(() => job.IsDone);
+            Assert.True(job.IsSuccess, job.ErrorObj?.ToString());
+        }
+
+        // Steps frames until done holds; the masters are parsed on the thread pool, so this waits for them too.
+        internal static void Until(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < 10000)
+            {
+                PlayerLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        [Fact]
+        public void AGemDrawThePlayerCanPayPutsTheDrawnCharacterInThePlayersListAndTakesTheGems()
+        {
+            using (new NewPlayer())
+            {
+                var lots = TransactionManager.EnqueueAndExec(new SakashoGetLotProducts(CurrencyID.Gem));
+                Until(() => lots.IsDone);
+                int paid = 0, refused = 0;
+
+                GachaPurchaseManager.PurchaseGacha(2101, CurrencyID.Gem, 1, () => paid++, () => refused++);
+                Until(() => paid + refused > 0);
+
+                Assert.Equal(1, paid);
+                uint drawn = Assert.Single(ModelFacade.Get<GachaModel>().GetGachaResult()).CharacterID;
+                Assert.Contains(drawn, new uint[] { 10921001, 10921002, 10921003 });
+                Assert.Contains(TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().Entries<UserCharacterDataEntry>(), c => c.CharacterID == drawn);
+                Assert.Equal(250u, InventoryModel.Gem().Count);
+            }
+        }
+    }
+}
