@@ -3,8 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Landetix.Dao.ImmutableDao;
+using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
+using Landetix.GameComponent.Common.Ranking;
+using Landetix.GameComponent.Friend;
 using Landetix.GameComponent.Gacha;
 using Landetix.Model;
 using Landetix.Model.Gacha;
@@ -94,6 +98,100 @@ namespace Landetix.Tests
                 Assert.Contains(drawn, new uint[] { 10921001, 10921002, 10921003 });
                 Assert.Contains(TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().Entries<UserCharacterDataEntry>(), c => c.CharacterID == drawn);
                 Assert.Equal(250u, InventoryModel.Gem().Count);
+            }
+        }
+
+        [Fact]
+        public void AShopPurchaseOfCapacityRaisesIt()
+        {
+            using (new NewPlayer())
+            {
+                var user = ModelFacade.Get<UserModel>();
+                int before = user.CharacterNum;
+
+                var purchase = TransactionManager.EnqueueAndExec(new SakashoPurchase(2201, 1, CurrencyID.Gem));
+                Until(() => purchase.IsDone);
+
+                Assert.True(purchase.IsSuccess);
+                Assert.Equal(before + 5, user.CharacterNum);
+                Assert.Equal(290u, InventoryModel.Gem().Count);
+            }
+        }
+
+        [Fact]
+        public void ARefusedPurchaseEndsInTheGamesErrorPathInsteadOfWaiting()
+        {
+            var told = new List<TransactionError>();
+            TransactionManager.PopSwallowDialog = (error, onConfirm) => { told.Add(error); onConfirm(); };
+            try
+            {
+                using (new NewPlayer())
+                {
+                    // As the shop waits for a purchase: on the handle's IsSuccess, then the transaction's error.
+                    var purchase = new SakashoPurchase(2204, 1, CurrencyID.In_App);
+                    ITransactionRequest handle = TransactionManager.EnqueueAndExec(purchase);
+                    Until(() => handle.IsSuccess);
+
+                    Assert.True(handle.IsSuccess);
+                    Assert.Equal(SakashoErrorId.REQUIRE_BIRTH_YEAR, purchase.ErrorObj.ErrorId);
+                    Assert.Same(purchase.ErrorObj, Assert.Single(told));
+                    Assert.Equal(300u, InventoryModel.Gem().Count);
+                }
+            }
+            finally
+            {
+                TransactionManager.PopSwallowDialog = null;
+            }
+        }
+
+        [Fact]
+        public void ARankingListsASavedScoreWithItsRank()
+        {
+            // The shipped master data with one ranking of the NPC war field's saved scores under "npc7".
+            var data = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "sakasho-master.json")));
+            data["sakasho"]["rankings"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"id\": 7, \"opened_at\": 1000, \"competition_closed_at\": 4102444800, \"data\": \"UserRankingScoreData\", \"key\": \"npc7\"}]");
+            string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-ranking.json");
+            System.IO.File.WriteAllText(master, data.ToJsonString());
+            using (new NewPlayer(master))
+            {
+                var mapper = new ChallengeWarFieldSakashoRankingMapper("npc7", RankingModeType.Normal, 1000L * 1000);
+                new Landetix.Model.NPCWarField.Ranking(mapper).Update(new UserNPCWarFieldDataEntry { TotalClearArea = 5 });
+                var save = HeapManager.UpdateDirtyDao(false);
+                Until(() => save.IsDone);
+                RankingRankRetriever.SakashoRankResult result = null;
+
+                var retriever = new GameObject("Ranking").AddComponent<RankingRankRetriever>();
+                retriever.GetTopRanks(mapper, r => result = r);
+                Until(() => result != null);
+
+                Assert.Null(result.ErrorID);
+                var top = Assert.Single(result.RankingPlayers).RankingRank;
+                Assert.Equal(1, top.Rank);
+                Assert.Equal(5d, top.Score);
+                Assert.Equal((uint)SakashoLoginSetting.PlayerId, top.PlayerID);
+            }
+        }
+
+        [Fact]
+        public void APlayerSearchFindsAnotherPlayerAndAFriendRequestToThemIsKept()
+        {
+            using (new NewPlayer())
+            {
+                var agent = new FriendAgent(null);
+                agent.AutoSearchForPlayer(true);
+                Until(() => agent.AutoSearchForPlayerCondition != AutoSearchForPlayerCondition.Waiting);
+                Assert.Contains(agent.AutoSearchedPlayerModels, p => p.ID == 900001 && p.Name == "Aldric");
+
+                agent.SendFriendRequest(900001);
+                Until(() => agent.SendFriendRequestCondition != SendFriendRequestCondition.Waiting);
+                Assert.Equal(SendFriendRequestCondition.Available, agent.SendFriendRequestCondition);
+
+                agent.GetSentRequests();
+                Until(() => agent.SentRequestModelCondition != FriendRequestModelCondition.Waiting);
+                Assert.Equal(FriendRequestModelCondition.Available, agent.SentRequestModelCondition);
+                var sent = Assert.Single(agent.SentRequestModels);
+                Assert.Equal(900001u, sent.ID);
+                Assert.Equal("Aldric", sent.Name);
             }
         }
     }
