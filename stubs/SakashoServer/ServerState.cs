@@ -209,14 +209,20 @@ internal sealed class ServerState
                 friendsLimit = (int?)r["friendsLimit"] ?? throw new ServerError(400, 0, "friendsLimit is required");
                 return new JsonObject { ["friends_limit"] = friendsLimit, ["updated_at"] = Now };
             },
-            ["SakashoAchievementGetAchievements"] = r => new JsonObject
+            ["SakashoAchievementGetAchievements"] = r =>
             {
-                ["achievements"] = new JsonArray(Sakasho("achievements").AsArray().Select(a =>
+                // A prize the player claimed comes back received in the achievements it saved.
+                foreach (var row in Rows(saveData.GetValueOrDefault("UserAchievementPrizeDao")).Where(row => (bool?)row["is_received"] == true))
+                    receivedAchievements.Add((int)row["id"]);
+                return new JsonObject
                 {
-                    var achievement = a.DeepClone().AsObject();
-                    achievement["is_received"] = receivedAchievements.Contains((int)a["id"]);
-                    return (JsonNode)achievement;
-                }).ToArray()),
+                    ["achievements"] = new JsonArray(Sakasho("achievements").AsArray().Select(a =>
+                    {
+                        var achievement = a.DeepClone().AsObject();
+                        achievement["is_received"] = receivedAchievements.Contains((int)a["id"]);
+                        return (JsonNode)achievement;
+                    }).ToArray()),
+                };
             },
             ["SakashoValidationValidate"] = Validate,
             ["SakashoWebViewGetURL"] = WebPageURL,

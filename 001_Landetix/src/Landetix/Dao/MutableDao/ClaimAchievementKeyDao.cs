@@ -16,6 +16,8 @@ namespace Landetix.Dao.MutableDao
 				throw new KeyNotFoundException("no achievement key found:" + achievementKey);
 			}
 			entry.IsReceived = true;
+			// Dirty, so the next save of the player's data tells the server.
+			dao.InsertEntry(entry);
 		}
 	}
 }

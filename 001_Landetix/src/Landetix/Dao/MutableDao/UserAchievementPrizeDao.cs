@@ -8,7 +8,8 @@ using Landetix.Dao.ImmutableDao;
 
 namespace Landetix.Dao.MutableDao
 {
-	public class UserAchievementPrizeDao : TeldaRel.Transaction.ImmutableDaoBase<UserAchievementPrizeDaoEntry>
+	/// <summary> The player's achievements; a claimed prize is saved back to the server (ClaimAchievementKeyDao). </summary>
+	public class UserAchievementPrizeDao : TeldaRel.Transaction.MutableDaoBase<UserAchievementPrizeDaoEntry>
 	{
 		public UserAchievementPrizeDao(IList list) : base(list) {}
 		public UserAchievementPrizeDao(IDictionary dict) : base(dict) {}
