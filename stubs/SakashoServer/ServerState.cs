@@ -71,7 +71,7 @@ internal sealed class ServerState
             ["SakashoPlayerGetPlayerStatus"] = r => new JsonObject { ["player_id"] = playerId },
             ["SakashoPassphraseGetPassphrase"] = GetPassphrase,
             ["SakashoPlayerCreatePlayerByPassphrase"] = CreatePlayerByPassphrase,
-            // No other player is on this server to use the code.
+            // The other players never act by themselves, so none uses the code.
             ["SakashoInviteCodeGetInviteCode"] = r => new JsonObject { ["inviteCode"] = InviteCodeOf(playerId), ["used_count"] = 0, ["max_invite_count"] = (int)Sakasho("inviteCodeLimit") },
             ["SakashoInviteCodeUseInviteCode"] = UseInviteCode,
             ["SakashoMessageQueueSendMessageQueues"] = SendMessageQueues,
@@ -392,7 +392,7 @@ internal sealed class ServerState
         string code = (string)request["inviteCode"] ?? throw new ServerError(400, 0, "inviteCode is required");
         if (code == InviteCodeOf(playerId))
             throw new ServerError(400, 0, "a player cannot use its own invite code");
-        // This server knows one player, so every other code is unknown.
+        // The server gives out only this player's code, so every other code is unknown.
         throw new ServerError(404, 0, "no player has invite code " + code);
     }
 
