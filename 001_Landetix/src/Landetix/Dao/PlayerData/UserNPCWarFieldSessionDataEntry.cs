@@ -95,23 +95,25 @@ namespace Landetix.Dao.PlayerData
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
 		}
 	
+		// None (no battle begun) is 0 and a session's first to third battle 1 to 3, as the callers read
+		// the battle's enemy unit at the value minus one; they name the same values in several ways.
 		public enum BattleStatusType
 		{
+			None,
 			RankFirst,
 			RankSecond,
 			RankThird,
-			None,
-			AttackReady,
-			ThirdAttackReady,
-			FinalAttackReady,
-			NONE,
-			Unconsumed,
 			NoneOrDone,
 			BattleResult,
 			WarField,
-			READY,
-			BATTLE,
-			BeforeGo
+			BeforeGo,
+			NONE = None,
+			READY = None,
+			Unconsumed = None,
+			AttackReady = RankFirst,
+			BATTLE = RankFirst,
+			ThirdAttackReady = RankSecond,
+			FinalAttackReady = RankThird
 		}
 	
 		public enum FinishStatusType
