@@ -125,21 +125,24 @@ namespace Landetix.Dao.PlayerData
 			public uint SkillID { get; set; }
 		}
 	
+		/// <summary> The chain sets WIN, RECORD_OVER (expired), RETIRE and LOST; the names its readers use for those
+		/// states stand for the same values. Lose, Defeat and failed stay apart: their readers disagree on which
+		/// state they are (the point result reads Lose as a loss, the result log as a retirement). </summary>
 		public enum ResultType
 		{
 			WIN,
 			RECORD_OVER,
 			RETIRE,
 			LOST,
-			TIMEOVER,
-			LOSE,
-			Win,
-			Lose,
-			Surrender,
-			Unknown,
-			TimeUp,
-			Defeat,
-			failed
+			TIMEOVER = RECORD_OVER,
+			LOSE = LOST,
+			Win = WIN,
+			Lose = 7,
+			Surrender = RETIRE,
+			Unknown = 9,
+			TimeUp = RECORD_OVER,
+			Defeat = 11,
+			failed = 12
 		}
 	
 		public enum StatusType
