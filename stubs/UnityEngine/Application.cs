@@ -1,7 +1,8 @@
 // Stand-in for the game engine (UnityEngine): the running player and its scene loading.
 // The game's scenes are not part of the source, so loading a scene makes one root GameObject
-// named after it, carrying the game's component "<name>Root" where the program has one (the case
-// of the letters may differ, as "NpcWarField" and NPCWarFieldRoot); the
+// named after it, carrying the game's component "<name>Root" (else "<name>SceneRoot", as
+// OpeningMovieSceneRoot) where the program has one (the case of the letters may differ, as
+// "NpcWarField" and NPCWarFieldRoot); the
 // objects of the scene before are destroyed, except those kept with DontDestroyOnLoad.
 // The scene content is missing as the art is, so each serialized field of the root (public or
 // [SerializeField]) that holds a GameObject or a non-abstract component gets a blank placeholder:
@@ -110,14 +111,14 @@ namespace UnityEngine
                 if (!go.m_DontDestroyOnLoad) go.DestroyNow();
             loadedLevelName = name;
             var root = new GameObject(name);
-            var rootType = FindRootType(name + "Root");
+            var rootType = FindRootType(name + "Root") ?? FindRootType(name + "SceneRoot");
             if (rootType is object)
             {
                 root.SetActive(false);
                 FillBlanks(root.AddComponent(rootType), new List<Component>());
                 root.SetActive(true);
             }
-            else Debug.Log($"Scene '{name}' has no {name}Root component in the program; it is loaded empty.");
+            else Debug.Log($"Scene '{name}' has no {name}Root or {name}SceneRoot component in the program; it is loaded empty.");
         }
 
         // Gives each null serialized field of a script (and of the placeholders made for it, in turn) a blank

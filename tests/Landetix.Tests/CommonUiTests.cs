@@ -76,11 +76,12 @@ namespace Landetix.Tests
             PlayerLoop.Reset();
             var param = new SceneParam();
 
-            // A scene with no root of its own, so nothing but the test takes the parameter.
-            SceneSwitcher.SwitchScene(Scenes.OpeningMovie, param, string.Empty);
+            // Back to a scene with no root of its own (every Scenes member has one), so nothing but the test takes the parameter.
+            HistoryManager.PushLevel("CommonUiTestScene");
+            SceneSwitcher.PopScene(param, string.Empty);
             for (var frame = 0; frame < 20; frame++) PlayerLoop.Step();
 
-            Assert.Equal("OpeningMovie", Application.loadedLevelName);
+            Assert.Equal("CommonUiTestScene", Application.loadedLevelName);
             Assert.Same(param, SceneSwitcher.GetAndDestroyParam<SceneParam>());
             Assert.Null(SceneSwitcher.GetAndDestroyParam<SceneParam>());
         }

@@ -2,7 +2,7 @@ namespace Landetix.GameComponent.Common
 {
 	/// <summary>
 	/// The game's scenes. SceneSwitcher loads each by its name; the scene's root component is
-	/// named after it (Title: TitleRoot).
+	/// named after it (Title: TitleRoot; OpeningMovie: OpeningMovieSceneRoot).
 	/// </summary>
 	public enum Scenes
 	{
