@@ -36,7 +36,8 @@ namespace Landetix.Dao.MasterData
 			ActionID = Convert.ToUInt32(dict["action_id"]);
 			ActionOrder = Convert.ToUInt32(dict["action_order"]);
 			BattleAIID = Convert.ToUInt32(dict["battle_aiid"]);
-			CanStartWith = Convert.ToBoolean(dict["can_start_with"]);
+			// The substitute normal attack (BattleAIActionBuilder) writes it as the text "1".
+			CanStartWith = dict["can_start_with"] is string text ? text != "0" : Convert.ToBoolean(dict["can_start_with"]);
 			MaxLifeRatio = Convert.ToUInt32(dict["max_life_ratio"]);
 			MaxLivingChara = Convert.ToUInt32(dict["max_living_chara"]);
 			MinTurn = Convert.ToUInt32(dict["min_turn"]);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Landetix.Dao.MasterData
 {
@@ -106,7 +107,8 @@ namespace Landetix.Dao.MasterData
 				AnotherFlowTrigger = (TutorialFlowTrigger)Enum.Parse(typeof(TutorialFlowTrigger), dict["another_flow_trigger"].ToString());
 			}
 			Command = (TutorialCommand)Enum.Parse(typeof(TutorialCommand), dict["command"].ToString());
-			CommandSettings = dict.Contains("command_settings") ? dict["command_settings"] as Dictionary<string, object> : null;
+			// The master's parser gives an object as some IDictionary; the controllers read it by string key.
+			CommandSettings = dict["command_settings"] is IDictionary settings ? settings.Keys.Cast<object>().ToDictionary(k => k.ToString(), k => settings[k]) : null;
 			LogDescription = dict.Contains("log_description") ? dict["log_description"].ToString() : string.Empty;
 		}
 

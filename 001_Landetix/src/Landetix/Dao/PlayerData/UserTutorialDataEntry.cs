@@ -13,7 +13,8 @@ namespace Landetix.Dao.PlayerData
 
 		public UserTutorialDataEntry(IDictionary dict) : base(dict) {}
 
-		public UserTutorialDataEntry(uint tutorialID) { ID = tutorialID; TutorialID = tutorialID; }
+		// A tutorial not yet begun stands at its first process (TutorialProcessManager counts them from 1).
+		public UserTutorialDataEntry(uint tutorialID) { ID = tutorialID; TutorialID = tutorialID; Process = 1; }
 
 		public int Count { get; set; }
 

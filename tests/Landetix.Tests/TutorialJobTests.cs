@@ -1,0 +1,101 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Landetix.Dao.MasterData;
+using Landetix.Dao.MutableDao;
+using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.Battle;
+using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Tutorial;
+using Landetix.Model.Battle;
+using Landetix.Model.Inventory;
+using Landetix.Model.Tutorial;
+using TeldaRel;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+using static Landetix.Dao.MasterData.TutorialProcess;
+
+namespace Landetix.Tests
+{
+    // A new player's first minutes with the shipped master rows: the title sends them to the opening movie, whose
+    // first battle builds from the shipped characters; once that battle's tutorial is done the title sends them
+    // to the city.
+    [Collection("Engine loop")]
+    public class TutorialJobTests
+    {
+        // A new player on the game server stand-in, with its player data and every shipped master in the heap as the
+        // login's jobs put them there; the heap is given back as it was.
+        private static ModelJobTests.Heap NewPlayer()
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+            string[] names = TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames()).ToArray();
+            var before = names.ToDictionary(n => n, n => HeapManager.Get(n));
+            IJob player = HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString()));
+            IJob masters = HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao");
+            JobManager.Run(player);
+            JobManager.Run(masters);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!(player.IsDone && masters.IsDone) && clock.ElapsedMilliseconds < 20000)
+            {
+                PlayerLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(player.IsSuccess && masters.IsSuccess);
+            var loaded = names.Select(n => HeapManager.Get(n)).OfType<TeldaRel.Transaction.Dao>().ToArray();
+            foreach (var held in before)
+                if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
+            return new ModelJobTests.Heap(loaded);
+        }
+
+        [Fact]
+        public void AFreshPlayerGoesFromTheTitleToTheOpeningMovieAndAfterTheFirstBattleToTheCity()
+        {
+            // The balances the login takes from the server, which each tutorial step's progress log reads.
+            var balances = new UserVirtualCurrency(new ArrayList(new[] { 100, 101, 103, 105 }.Select(id => ModelJobTests.Row("id", id, "total", 0)).ToArray()));
+            using (NewPlayer())
+            using (new ModelJobTests.Heap(balances))
+            {
+                var director = Singleton<TutorialDirector>.Instance;
+                Assert.Equal(Scenes.OpeningMovie, director.GetNextSceneForTitleScene());
+
+                // The opening movie prepares the first battle's tutorial; the battle sends its triggers and waits
+                // for each pass to call back.
+                director.PrepareFirstTime(TutorialID.FirstBattle);
+                foreach (var trigger in new[] { TutorialFlowTrigger.OnStartBattleSkill, TutorialFlowTrigger.OnEndBattleSkill, TutorialFlowTrigger.FinishTutorialBattle })
+                {
+                    bool passed = false;
+                    BattleTutorialUtil.TryProgress(trigger, () => passed = true);
+                    for (int frame = 0; frame < 20 && !passed; frame++) PlayerLoop.Step();
+                    Assert.True(passed);
+                }
+                for (int frame = 0; frame < 20; frame++) PlayerLoop.Step();
+
+                Assert.True(director.IsCleared(TutorialID.FirstBattle));
+                Assert.Equal(Scenes.City, director.GetNextSceneForTitleScene());
+            }
+            InventoryModel.Initialize();
+            PlayerLoop.Reset();
+        }
+
+        [Fact]
+        public void TheFirstBattleBuildsFromTheShippedCharacters()
+        {
+            using (NewPlayer())
+            {
+                FirstBattleModel firstBattle = new FirstBattleBuilder().BuildDefault();
+                BattleInitParam param = BattleInitParam.BuildForFirstTutorialBattle("TutorialJobTests.BattleInitParam", firstBattle.UserTutorialCharaParam, firstBattle.EnemyTutorialCharaParam);
+
+                Assert.Equal(new[] { 80000001, 80000002, 80000003 }, param.PlayerA.GetUnit().GetCharas().Select(c => c.GetCharaId()));
+                Assert.Equal(new[] { 80000004, 80000005, 80000006 }, param.PlayerB.GetUnit().GetCharas().Select(c => c.GetCharaId()));
+                // The leader starts with its skill gauge nearly full (0.99), so its first command can be the skill.
+                Assert.Equal(99, param.PlayerA.GetUnit().GetCharas()[0].GetCurrentSkillGauge());
+            }
+            PlayerLoop.Reset();
+        }
+    }
+}
