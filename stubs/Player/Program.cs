@@ -42,6 +42,7 @@ internal static class Program
         while (frames < maxFrames && !PlayerLoop.IsIdle && !PlayerLoop.QuitRequested);
 
         bool quit = PlayerLoop.QuitRequested;
+        PlayerLoop.Pause(true); // leaving the game, as on a device: the app goes to the background first
         Application.Quit(); // the player closes: scripts get OnApplicationQuit
         Console.WriteLine($"[Player] scene '{Application.loadedLevelName}' after {frames} frames ({Time.time:F2} s of game time)"
                           + (quit ? ", the game quit." : PlayerLoop.IsIdle ? ", nothing left to run." : ", frame limit reached."));

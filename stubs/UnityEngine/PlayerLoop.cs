@@ -39,6 +39,14 @@ namespace UnityEngine
         /// <summary>True once the game has called Application.Quit(); the host stops stepping frames then.</summary>
         public static bool QuitRequested => Application.isQuitting;
 
+        /// <summary>Sends OnApplicationPause(paused) to every live script, as the engine does when the app goes to the
+        /// background (true) or comes back (false).</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (var mb in Lifecycle.s_Behaviours.ToArray())
+                if (!mb.m_Destroyed) Lifecycle.Call(mb, "OnApplicationPause", paused);
+        }
+
         /// <summary>Runs one frame, as long as Application.targetFrameRate asks for, else FrameDeltaTime.</summary>
         public static void Step() => Step(Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : FrameDeltaTime);
 

@@ -107,6 +107,9 @@ namespace Landetix.SceneRoot
                 yield break;
             }
 
+            // The local notifications, as the title sets them up after its login (TitleRoot).
+            Singleton<LocalNotificationManager>.Instance.Setup();
+
             // Here, asset bundle processed completely.
             Initialize();
         }

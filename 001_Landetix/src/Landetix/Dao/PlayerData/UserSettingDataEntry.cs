@@ -19,17 +19,19 @@ namespace Landetix.Dao.PlayerData
 
 		public float BGMVolume { get; set; } = 1f;
 
-		public bool BuildingPNOn { get; set; }
+		// A new player's notifications are on, until the option screen turns them off: the title accepts push
+		// notifications for a player with NotificationPNOn (TitleRoot.PushNotificationSettingRoutine).
+		public bool BuildingPNOn { get; set; } = true;
 
 		public bool? IsPlatformGamesSignIn { get; set; }
 
 		public bool LowPowerModeOn { get; set; }
 
-		public bool NotificationPNOn { get; set; }
+		public bool NotificationPNOn { get; set; } = true;
 
-		public bool PowerPNOn { get; set; }
+		public bool PowerPNOn { get; set; } = true;
 
-		public bool ResourcePNOn { get; set; }
+		public bool ResourcePNOn { get; set; } = true;
 
 		public float SEVolume { get; set; } = 1f;
 
@@ -39,7 +41,7 @@ namespace Landetix.Dao.PlayerData
 
 		public long? SkipShowingFacebookConnectionDialogUpdatedAt { get; set; }
 
-		public bool StaminaPNOn { get; set; }
+		public bool StaminaPNOn { get; set; } = true;
 
 		public float VoiceVolume { get; set; } = 1f;
 
