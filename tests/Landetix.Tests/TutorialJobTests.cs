@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
@@ -7,9 +8,12 @@ using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Battle;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Tutorial;
+using Landetix.Model;
 using Landetix.Model.Battle;
 using Landetix.Model.Inventory;
 using Landetix.Model.Tutorial;
+using Landetix.Model.UserSetting;
+using Landetix.PushStrategy;
 using TeldaRel;
 using TeldaRel.Transaction;
 using UnityEngine;
@@ -96,6 +100,33 @@ namespace Landetix.Tests
                 Assert.Equal(99, param.PlayerA.GetUnit().GetCharas()[0].GetCurrentSkillGauge());
             }
             PlayerLoop.Reset();
+        }
+
+        [Fact]
+        public void ANewPlayersStaminaNotificationIsScheduledWhenTheGameGoesToTheBackground()
+        {
+            PlayerLoop.Reset();
+            // Stamina spent just now, so its full recovery lies ahead; the settings are those a new player is given.
+            var player = new UserData(new ArrayList { ModelJobTests.Row("id", 1, "name", "A", "stamina_current", 5, "stamina_max", 20,
+                "stamina_updated_at", DateUtil.UnixTime(), "rank", 1, "honor", 0, "current_deck_id", 1) });
+            var java = new List<string>();
+            using (new ModelJobTests.Heap(player, ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(300000), new UserSettingData(new ArrayList())))
+            {
+                UserSetting.GetOrCreateUserSettingDaoEntry();
+                Singleton<LocalNotificationManager>.Instance.AddOrReplaceStrategy(new StaminaLocalNotificationStrategy(new UserModel()));
+                Application.RegisterLogCallback((text, trace, type) => { if (text.StartsWith("[Java]")) java.Add(text); });
+                try
+                {
+                    PlayerLoop.Pause(true);
+                }
+                finally
+                {
+                    Application.RegisterLogCallback(null);
+                }
+            }
+            PlayerLoop.Reset();
+
+            Assert.Contains(java, call => call.StartsWith("[Java] com.bridafen.localnotificationmanager.LNManager.ScheduleLocalNotification(") && call.EndsWith(", 4)"));
         }
     }
 }
