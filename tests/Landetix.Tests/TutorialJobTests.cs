@@ -61,29 +61,35 @@ namespace Landetix.Tests
         {
             // The balances the login takes from the server, which each tutorial step's progress log reads.
             var balances = new UserVirtualCurrency(new ArrayList(new[] { 100, 101, 103, 105 }.Select(id => ModelJobTests.Row("id", id, "total", 0)).ToArray()));
-            using (NewPlayer())
-            using (new ModelJobTests.Heap(balances))
+            try
             {
-                var director = Singleton<TutorialDirector>.Instance;
-                Assert.Equal(Scenes.OpeningMovie, director.GetNextSceneForTitleScene());
-
-                // The opening movie prepares the first battle's tutorial; the battle sends its triggers and waits
-                // for each pass to call back.
-                director.PrepareFirstTime(TutorialID.FirstBattle);
-                foreach (var trigger in new[] { TutorialFlowTrigger.OnStartBattleSkill, TutorialFlowTrigger.OnEndBattleSkill, TutorialFlowTrigger.FinishTutorialBattle })
+                using (NewPlayer())
+                using (new ModelJobTests.Heap(balances))
                 {
-                    bool passed = false;
-                    BattleTutorialUtil.TryProgress(trigger, () => passed = true);
-                    for (int frame = 0; frame < 20 && !passed; frame++) PlayerLoop.Step();
-                    Assert.True(passed);
-                }
-                for (int frame = 0; frame < 20; frame++) PlayerLoop.Step();
+                    var director = Singleton<TutorialDirector>.Instance;
+                    Assert.Equal(Scenes.OpeningMovie, director.GetNextSceneForTitleScene());
 
-                Assert.True(director.IsCleared(TutorialID.FirstBattle));
-                Assert.Equal(Scenes.City, director.GetNextSceneForTitleScene());
+                    // The opening movie prepares the first battle's tutorial; the battle sends its triggers and waits
+                    // for each pass to call back.
+                    director.PrepareFirstTime(TutorialID.FirstBattle);
+                    foreach (var trigger in new[] { TutorialFlowTrigger.OnStartBattleSkill, TutorialFlowTrigger.OnEndBattleSkill, TutorialFlowTrigger.FinishTutorialBattle })
+                    {
+                        bool passed = false;
+                        BattleTutorialUtil.TryProgress(trigger, () => passed = true);
+                        for (int frame = 0; frame < 20 && !passed; frame++) PlayerLoop.Step();
+                        Assert.True(passed);
+                    }
+                    for (int frame = 0; frame < 20; frame++) PlayerLoop.Step();
+
+                    Assert.True(director.IsCleared(TutorialID.FirstBattle));
+                    Assert.Equal(Scenes.City, director.GetNextSceneForTitleScene());
+                }
             }
-            InventoryModel.Initialize();
-            PlayerLoop.Reset();
+            finally
+            {
+                InventoryModel.Initialize();
+                PlayerLoop.Reset();
+            }
         }
 
         [Fact]
