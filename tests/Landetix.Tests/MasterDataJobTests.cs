@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Landetix.Model;
+using Landetix.Model.Inventory;
+using TeldaRel;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The jobs that read the shipped master data (001_Landetix/data/master.json), each against the game server stand-in.
+    [Collection("Engine loop")]
+    public class MasterDataJobTests
+    {
+        // A new player logged in: every master and the player's data loaded as the login loads them, and taken out of the heap again at the end.
+        private sealed class Login : IDisposable
+        {
+            private readonly Dictionary<string, object> before = new Dictionary<string, object>();
+
+            public Login()
+            {
+                PlayerLoop.Reset();
+                SakashoServer.Install();
+                SakashoManager.CreateInstance();
+                SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+                PlayerLoop.Step();
+                string[] masters = TransactionSetting.GetMasterClassFullNames(), players = TransactionSetting.PlayerClassFullNames;
+                foreach (string key in masters.Concat(players).Append(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString())) before[key] = HeapManager.Remove(key);
+                Run(HeapManager.CreateGetMastersJob(masters, "GetMasterDao"));
+                Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+                Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null));
+                InventoryModel.Initialize();
+            }
+
+            public void Dispose()
+            {
+                foreach (var held in before)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
+                InventoryModel.Initialize();
+            }
+        }
+
+        // Runs job over the frames; the masters are parsed on the thread pool.
+        private static void Run(IJob job)
+        {
+            JobManager.Run(job);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!job.IsDone && clock.ElapsedMilliseconds < 20000)
+            {
+                PlayerLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(job.IsSuccess, job.Name);
+        }
+
+        // The player's new character of the master's characterId, as a gift gives it.
+        private static uint Give(uint characterId)
+        {
+            return InventoryModel.AddEntry(InventoryItemType.Character, characterId)[0].InstanceID;
+        }
+
+        [Fact]
+        public void BanishingACharacterGivesItsPriceAndTakesItFromThePlayer()
+        {
+            using (new Login())
+            {
+                uint kept = Give(10200023), banished = Give(10200023);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var banishment = new Landetix.Model.Character.Banishment.BanishmentModel();
+
+                Assert.True(banishment.AddTargetCharacter(banished));
+                var result = banishment.Banish();
+
+                Assert.Equal(money + 100, result.AfterMoney);
+                Assert.Equal(money + 100, user.Money);
+                Assert.Equal(new[] { kept }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+            }
+        }
+
+    }
+}
