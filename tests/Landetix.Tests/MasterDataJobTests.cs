@@ -80,5 +80,26 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void EnhancingACharacterWithMaterialsRaisesItsLevelAndTakesTheMoneyAndTheMaterials()
+        {
+            using (new Login())
+            {
+                uint target = Give(10200023), material = Give(10200023);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var enhancement = new Landetix.Model.Character.Enhancement.EnhancementFacadeBuilder().BuildScheduled();
+                enhancement.Initialize();
+                enhancement.SetBaseCharacter(target);
+                enhancement.AddEnhancementMaterialCharacter(material);
+                var result = enhancement.Exec();
+
+                Assert.Equal(1u, result.BeforeCharacterLevel);
+                Assert.True(result.AfterCharacterLevel > 1);
+                Assert.Equal(money - 100, (int)result.AfterMoney);
+                Assert.Equal((int)result.AfterMoney, user.Money);
+                Assert.Equal(new[] { target }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+            }
+        }
     }
 }
