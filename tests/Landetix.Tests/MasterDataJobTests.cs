@@ -32,6 +32,8 @@ namespace Landetix.Tests
                 Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
                 Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null));
                 InventoryModel.Initialize();
+                // The process keeps one UserModel (ModelFacade), which an earlier test may have left poorer.
+                ModelFacade.Get<UserModel>().Money = 2000;
             }
 
             public void Dispose()
@@ -101,5 +103,28 @@ namespace Landetix.Tests
                 Assert.Equal(new[] { target }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
             }
         }
+
+        [Fact]
+        public void EvolvingACharacterAtItsMaxLevelGivesTheEvolvedOneAndTakesTheMoneyAndTheMaterial()
+        {
+            using (new Login())
+            {
+                uint evolving = Give(10200024);
+                InventoryModel.AddEntry(InventoryItemType.EvolutionMaterial, 1);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var evolution = new Landetix.Model.Character.Evolution.EvolutionFacadeBuilder().BuildDefault();
+                evolution.SetBaseCharacter(evolving);
+                Assert.True(evolution.IsAbleToEvolve);
+                var result = evolution.Exec();
+
+                Assert.Equal(10200025u, result.AfterCharacterID);
+                Assert.Equal(money - 1000, user.Money);
+                Assert.Equal(0u, InventoryModel.Count(InventoryItemType.EvolutionMaterial, 1));
+                Assert.Equal(new[] { result.AfterCharacterInstanceID }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.Character, 10200025));
+            }
+        }
+
     }
 }
