@@ -126,5 +126,25 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void InheritingATraitFromABookPutsItInTheCharactersSlotAndUsesTheBook()
+        {
+            using (new Login())
+            {
+                uint heir = Give(10200023);
+                // Luck 1 opens the first inherited trait slot.
+                new Landetix.Model.Character.UserCharacterBuilder().BuildByID(heir).Luck = 1;
+                InventoryModel.AddEntry(InventoryItemType.TraitBook, 1);
+                var inheritance = new Landetix.Model.Character.TraitInheritance.TraitInheritanceFacadeBuilder().BuildDefault();
+                inheritance.SetBaseCharacter(heir);
+                inheritance.InheritedTraitSlotID = 1;
+                inheritance.TraitBookID = 1;
+                var result = inheritance.Exec();
+
+                Assert.Equal(10000001u, result.AfterTraitID);
+                Assert.Equal(10000001u, new Landetix.Model.Character.UserCharacterBuilder().BuildByID(heir).GetInheritedTraitSlotByID(1).TraitID);
+                Assert.Equal(0u, InventoryModel.Count(InventoryItemType.TraitBook, 1));
+            }
+        }
     }
 }
