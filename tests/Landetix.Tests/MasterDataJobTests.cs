@@ -141,10 +141,33 @@ namespace Landetix.Tests
                 inheritance.TraitBookID = 1;
                 var result = inheritance.Exec();
 
-                Assert.Equal(10000001u, result.AfterTraitID);
-                Assert.Equal(10000001u, new Landetix.Model.Character.UserCharacterBuilder().BuildByID(heir).GetInheritedTraitSlotByID(1).TraitID);
+                Assert.Equal(30000001u, result.AfterTraitID);
+                Assert.Equal(30000001u, new Landetix.Model.Character.UserCharacterBuilder().BuildByID(heir).GetInheritedTraitSlotByID(1).TraitID);
                 Assert.Equal(0u, InventoryModel.Count(InventoryItemType.TraitBook, 1));
             }
         }
+
+        [Fact]
+        public void TransmittingATraitTurnsTheCharacterIntoItsBookForMoney()
+        {
+            using (new Login())
+            {
+                uint holder = Give(10200026);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var decks = new Landetix.Model.Deck.DecksBuilder().BuildByDeckMap(new Landetix.Model.Deck.UserDeckModelBuilder().BuildAll());
+                var transmission = new Landetix.Model.Character.TraitTransmission.TraitTransmissionFacadeBuilder().BuildDefault(decks);
+                transmission.SetBaseCharacter(holder);
+                transmission.TraitID = 30000001;
+                Assert.True(transmission.IsAbleToTransmit);
+                var result = transmission.Exec();
+
+                Assert.Equal(1u, result.AfterTraitBookID);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.TraitBook, 1));
+                Assert.Equal(money - 500, user.Money);
+                Assert.Empty(InventoryModel.GetInventoryItems(InventoryItemType.Character));
+            }
+        }
+
     }
 }
