@@ -30,7 +30,7 @@ namespace Landetix.Tests
                 foreach (string key in masters.Concat(players).Append(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString())) before[key] = HeapManager.Remove(key);
                 Run(HeapManager.CreateGetMastersJob(masters, "GetMasterDao"));
                 Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
-                Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null));
+                GetBalances();
                 InventoryModel.Initialize();
                 // The process keeps one UserModel (ModelFacade), which an earlier test may have left poorer.
                 ModelFacade.Get<UserModel>().Money = 2000;
@@ -38,10 +38,17 @@ namespace Landetix.Tests
 
             public void Dispose()
             {
+                // Queued behind the saves the job sent, so that they are answered before the next test.
+                GetBalances();
                 foreach (var held in before)
                     if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
                 InventoryModel.Initialize();
             }
+        }
+
+        private static void GetBalances()
+        {
+            Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null));
         }
 
         // Runs job over the frames; the masters are parsed on the thread pool.
@@ -169,5 +176,19 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void AFeaturedContentPlaysOnceAndIsNotOfferedAgain()
+        {
+            using (new Login())
+            {
+                var featured = new Landetix.Model.FeaturedContent.FeaturedContentModel();
+                Assert.True(featured.HasAutoPlayFeaturedContent);
+                var content = Assert.Single(featured.GetValidAutoPlayGachaContent());
+                featured.UpdateGachaContentViewHistory(content);
+
+                Assert.Equal(10200025u, content.CharacterID);
+                Assert.False(featured.HasAutoPlayFeaturedContent);
+            }
+        }
     }
 }
