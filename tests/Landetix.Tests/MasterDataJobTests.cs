@@ -27,7 +27,7 @@ namespace Landetix.Tests
                 SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
                 PlayerLoop.Step();
                 string[] masters = TransactionSetting.GetMasterClassFullNames(), players = TransactionSetting.PlayerClassFullNames;
-                foreach (string key in masters.Concat(players).Append(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString())) before[key] = HeapManager.Remove(key);
+                foreach (string key in masters.Concat(players).Append(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString()).Append("EventSchedule")) before[key] = HeapManager.Remove(key);
                 Run(HeapManager.CreateGetMastersJob(masters, "GetMasterDao"));
                 Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
                 GetBalances();
@@ -188,6 +188,39 @@ namespace Landetix.Tests
 
                 Assert.Equal(10200025u, content.CharacterID);
                 Assert.False(featured.HasAutoPlayFeaturedContent);
+            }
+        }
+
+        [Fact]
+        public void OpeningAnAdventCalendarAreaGivesItsGiftAndMarksItOpened()
+        {
+            using (new Login())
+            {
+                // As the area popup does on its first opening (AdventCalendarPopupController.SaveOpened), short of the save.
+                var area = new Landetix.Model.AdventCalendar.AdventCalendarModelBuilder().BuildOpeningAdventCampaign().CurrentArea;
+                Assert.False(area.IsOpened);
+                Assert.True(area.EventModel.HasGift);
+                area.EventModel.GiftModel.Give();
+                area.IsOpened = true;
+
+                var again = new Landetix.Model.AdventCalendar.AdventCalendarModelBuilder().BuildOpeningAdventCampaign();
+                Assert.Equal(1, again.OpenedEventCount);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.EvolutionMaterial, 1));
+            }
+        }
+
+        [Fact]
+        public void AnEventTrophyEarnedWithTheFirstTrophyListIsListedAsOwned()
+        {
+            using (new Login())
+            {
+                // As the trophy list does on opening (TrophyListController.OpenList).
+                new Landetix.GameComponent.Trophy.Model.TrophyInitializer().Process();
+                var listed = InventoryModel.GetInventory<TrophyInventory>().GetClosedEventInventoryItemTrophy(true);
+
+                var trophy = Assert.Single(listed);
+                Assert.Equal(27001u, trophy.ItemData.ElementID);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.Trophy));
             }
         }
     }
