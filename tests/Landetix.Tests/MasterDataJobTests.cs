@@ -32,8 +32,10 @@ namespace Landetix.Tests
                 Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
                 GetBalances();
                 InventoryModel.Initialize();
-                // The process keeps one UserModel (ModelFacade), which an earlier test may have left poorer.
-                ModelFacade.Get<UserModel>().Money = 2000;
+                // The process keeps one UserModel (ModelFacade), which an earlier test may have left poorer: a new player's money and material.
+                var user = ModelFacade.Get<UserModel>();
+                user.Money = 2000;
+                user.Material = 2000;
             }
 
             public void Dispose()
@@ -221,6 +223,36 @@ namespace Landetix.Tests
                 var trophy = Assert.Single(listed);
                 Assert.Equal(27001u, trophy.ItemData.ElementID);
                 Assert.Equal(1u, InventoryModel.Count(InventoryItemType.Trophy));
+            }
+        }
+
+        [Fact]
+        public void AFacilityBuiltOnAFreePanelTakesItsCostAndItsHarvestComesInAnHourLater()
+        {
+            using (new Login())
+            {
+                // The castle a new player's city starts with (UserFacadeBuilder), and the free panel beside it as the territory makes it.
+                Landetix.DaoFacade.GetDao<Landetix.Dao.PlayerData.UserFacilityData>().InsertEntry(new Landetix.Dao.PlayerData.UserFacilityDataEntry(0, 0, 1, 1));
+                var city = new Landetix.Model.City.CityModel();
+                city.CurrentTerritoryID = city.GetFirstTerritoryID();
+                var panel = city.CreateUserFacilityPanelInfoInCurrent(1, 0);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money, material = user.Material;
+                Assert.True(city.IsPanelUnlocked(0, 1));
+                Assert.False(city.IsBuildFacilityMax(2));
+                Assert.True(city.CanUseCarpenter());
+                Assert.False(city.IsMaxCarpenter());
+
+                city.BuildFacility(1, 2);
+                Assert.Equal(money - 100, user.Money);
+                Assert.Equal(material - 50, user.Material);
+                city.FinishLevelUpFacility(1);
+                Assert.True(city.IsBuildFacilityMax(2));
+                panel.LastHarvestTime -= 3600 * 1000;
+                int harvested = city.Harvest(1);
+
+                Assert.Equal(60, harvested);
+                Assert.Equal(money - 100 + 60, user.Money);
             }
         }
     }
