@@ -248,6 +248,7 @@ namespace Landetix.Tests
                 Assert.Equal(material - 50, user.Material);
                 city.FinishLevelUpFacility(1);
                 Assert.True(city.IsBuildFacilityMax(2));
+                Assert.Equal(10, city.GetCurrentResidentNum());
                 panel.LastHarvestTime -= 3600 * 1000;
                 int harvested = city.Harvest(1);
 
