@@ -18,6 +18,7 @@ namespace Landetix.Tests
         private sealed class Login : IDisposable
         {
             private readonly Dictionary<string, object> before = new Dictionary<string, object>();
+            private readonly int money, material;
 
             public Login()
             {
@@ -34,6 +35,7 @@ namespace Landetix.Tests
                 InventoryModel.Initialize();
                 // The process keeps one UserModel (ModelFacade), which an earlier test may have left poorer: a new player's money and material.
                 var user = ModelFacade.Get<UserModel>();
+                (money, material) = (user.Money, user.Material);
                 user.Money = 2000;
                 user.Material = 2000;
             }
@@ -42,6 +44,8 @@ namespace Landetix.Tests
             {
                 // Queued behind the saves the job sent, so that they are answered before the next test.
                 GetBalances();
+                var user = ModelFacade.Get<UserModel>();
+                (user.Money, user.Material) = (money, material);
                 foreach (var held in before)
                     if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
                 InventoryModel.Initialize();
