@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Landetix.Model;
+using Landetix.Model.Inventory;
+using TeldaRel;
+using TeldaRel.Transaction;
+using UnityEngine;
+using Xunit;
+
+namespace Landetix.Tests
+{
+    // The jobs that read the shipped master data (001_Landetix/data/master.json), each against the game server stand-in.
+    [Collection("Engine loop")]
+    public class MasterDataJobTests
+    {
+        // A new player logged in: every master and the player's data loaded as the login loads them, and taken out of the heap again at the end.
+        private sealed class Login : IDisposable
+        {
+            private readonly Dictionary<string, object> before = new Dictionary<string, object>();
+            private readonly int money, material;
+
+            public Login()
+            {
+                PlayerLoop.Reset();
+                SakashoServer.Install();
+                SakashoManager.CreateInstance();
+                SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+                PlayerLoop.Step();
+                string[] masters = TransactionSetting.GetMasterClassFullNames(), players = TransactionSetting.PlayerClassFullNames;
+                foreach (string key in masters.Concat(players).Append(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString()).Append("EventSchedule")) before[key] = HeapManager.Remove(key);
+                Run(HeapManager.CreateGetMastersJob(masters, "GetMasterDao"));
+                Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+                GetBalances();
+                InventoryModel.Initialize();
+                // The process keeps one UserModel (ModelFacade), which an earlier test may have left poorer: a new player's money and material.
+                var user = ModelFacade.Get<UserModel>();
+                (money, material) = (user.Money, user.Material);
+                user.Money = 2000;
+                user.Material = 2000;
+            }
+
+            public void Dispose()
+            {
+                // Queued behind the saves the job sent, so that they are answered before the next test.
+                GetBalances();
+                var user = ModelFacade.Get<UserModel>();
+                (user.Money, user.Material) = (money, material);
+                foreach (var held in before)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
+                InventoryModel.Initialize();
+            }
+        }
+
+        private static void GetBalances()
+        {
+            Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null));
+        }
+
+        // Runs job over the frames; the masters are parsed on the thread pool.
+        private static void Run(IJob job)
+        {
+            JobManager.Run(job);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!job.IsDone && clock.ElapsedMilliseconds < 20000)
+            {
+                PlayerLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(job.IsSuccess, job.Name);
+        }
+
+        // The player's new character of the master's characterId, as a gift gives it.
+        private static uint Give(uint characterId)
+        {
+            return InventoryModel.AddEntry(InventoryItemType.Character, characterId)[0].InstanceID;
+        }
+
+        [Fact]
+        public void BanishingACharacterGivesItsPriceAndTakesItFromThePlayer()
+        {
+            using (new Login())
+            {
+                uint kept = Give(10200023), banished = Give(10200023);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var banishment = new Landetix.Model.Character.Banishment.BanishmentModel();
+
+                Assert.True(banishment.AddTargetCharacter(banished));
+                var result = banishment.Banish();
+
+                Assert.Equal(money + 100, result.AfterMoney);
+                Assert.Equal(money + 100, user.Money);
+                Assert.Equal(new[] { kept }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+            }
+        }
+
+        [Fact]
+        public void EnhancingACharacterWithMaterialsRaisesItsLevelAndTakesTheMoneyAndTheMaterials()
+        {
+            using (new Login())
+            {
+                uint target = Give(10200023), material = Give(10200023);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var enhancement = new Landetix.Model.Character.Enhancement.EnhancementFacadeBuilder().BuildScheduled();
+                enhancement.Initialize();
+                enhancement.SetBaseCharacter(target);
+                enhancement.AddEnhancementMaterialCharacter(material);
+                var result = enhancement.Exec();
+
+                Assert.Equal(1u, result.BeforeCharacterLevel);
+                Assert.True(result.AfterCharacterLevel > 1);
+                Assert.Equal(money - 100, (int)result.AfterMoney);
+                Assert.Equal((int)result.AfterMoney, user.Money);
+                Assert.Equal(new[] { target }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+            }
+        }
+
+        [Fact]
+        public void EvolvingACharacterAtItsMaxLevelGivesTheEvolvedOneAndTakesTheMoneyAndTheMaterial()
+        {
+            using (new Login())
+            {
+                uint evolving = Give(10200024);
+                InventoryModel.AddEntry(InventoryItemType.EvolutionMaterial, 1);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var evolution = new Landetix.Model.Character.Evolution.EvolutionFacadeBuilder().BuildDefault();
+                evolution.SetBaseCharacter(evolving);
+                Assert.True(evolution.IsAbleToEvolve);
+                var result = evolution.Exec();
+
+                Assert.Equal(10200025u, result.AfterCharacterID);
+                Assert.Equal(money - 1000, user.Money);
+                Assert.Equal(0u, InventoryModel.Count(InventoryItemType.EvolutionMaterial, 1));
+                Assert.Equal(new[] { result.AfterCharacterInstanceID }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.Character, 10200025));
+            }
+        }
+
+        [Fact]
+        public void InheritingATraitFromABookPutsItInTheCharactersSlotAndUsesTheBook()
+        {
+            using (new Login())
+            {
+                uint heir = Give(10200023);
+                // Luck 1 opens the first inherited trait slot.
+                new Landetix.Model.Character.UserCharacterBuilder().BuildByID(heir).Luck = 1;
+                InventoryModel.AddEntry(InventoryItemType.TraitBook, 1);
+                var inheritance = new Landetix.Model.Character.TraitInheritance.TraitInheritanceFacadeBuilder().BuildDefault();
+                inheritance.SetBaseCharacter(heir);
+                inheritance.InheritedTraitSlotID = 1;
+                inheritance.TraitBookID = 1;
+                var result = inheritance.Exec();
+
+                Assert.Equal(30000001u, result.AfterTraitID);
+                Assert.Equal(30000001u, new Landetix.Model.Character.UserCharacterBuilder().BuildByID(heir).GetInheritedTraitSlotByID(1).TraitID);
+                Assert.Equal(0u, InventoryModel.Count(InventoryItemType.TraitBook, 1));
+            }
+        }
+
+        [Fact]
+        public void TransmittingATraitTurnsTheCharacterIntoItsBookForMoney()
+        {
+            using (new Login())
+            {
+                uint holder = Give(10200026);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var decks = new Landetix.Model.Deck.DecksBuilder().BuildByDeckMap(new Landetix.Model.Deck.UserDeckModelBuilder().BuildAll());
+                var transmission = new Landetix.Model.Character.TraitTransmission.TraitTransmissionFacadeBuilder().BuildDefault(decks);
+                transmission.SetBaseCharacter(holder);
+                transmission.TraitID = 30000001;
+                Assert.True(transmission.IsAbleToTransmit);
+                var result = transmission.Exec();
+
+                Assert.Equal(1u, result.AfterTraitBookID);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.TraitBook, 1));
+                Assert.Equal(money - 500, user.Money);
+                Assert.Empty(InventoryModel.GetInventoryItems(InventoryItemType.Character));
+            }
+        }
+
+        [Fact]
+        public void AFeaturedContentPlaysOnceAndIsNotOfferedAgain()
+        {
+            using (new Login())
+            {
+                var featured = new Landetix.Model.FeaturedContent.FeaturedContentModel();
+                Assert.True(featured.HasAutoPlayFeaturedContent);
+                var content = Assert.Single(featured.GetValidAutoPlayGachaContent());
+                featured.UpdateGachaContentViewHistory(content);
+
+                Assert.Equal(10200025u, content.CharacterID);
+                Assert.False(featured.HasAutoPlayFeaturedContent);
+            }
+        }
+
+        [Fact]
+        public void OpeningAnAdventCalendarAreaGivesItsGiftAndMarksItOpened()
+        {
+            using (new Login())
+            {
+                // As the area popup does on its first opening (AdventCalendarPopupController.SaveOpened), short of the save.
+                var area = new Landetix.Model.AdventCalendar.AdventCalendarModelBuilder().BuildOpeningAdventCampaign().CurrentArea;
+                Assert.False(area.IsOpened);
+                Assert.True(area.EventModel.HasGift);
+                area.EventModel.GiftModel.Give();
+                area.IsOpened = true;
+
+                var again = new Landetix.Model.AdventCalendar.AdventCalendarModelBuilder().BuildOpeningAdventCampaign();
+                Assert.Equal(1, again.OpenedEventCount);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.EvolutionMaterial, 1));
+            }
+        }
+
+        [Fact]
+        public void AnEventTrophyEarnedWithTheFirstTrophyListIsListedAsOwned()
+        {
+            using (new Login())
+            {
+                // As the trophy list does on opening (TrophyListController.OpenList).
+                new Landetix.GameComponent.Trophy.Model.TrophyInitializer().Process();
+                var listed = InventoryModel.GetInventory<TrophyInventory>().GetClosedEventInventoryItemTrophy(true);
+
+                var trophy = Assert.Single(listed);
+                Assert.Equal(27001u, trophy.ItemData.ElementID);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.Trophy));
+            }
+        }
+
+        [Fact]
+        public void AFacilityBuiltOnAFreePanelTakesItsCostAndItsHarvestComesInAnHourLater()
+        {
+            using (new Login())
+            {
+                // The castle a new player's city starts with (UserFacadeBuilder), and the free panel beside it as the territory makes it.
+                Landetix.DaoFacade.GetDao<Landetix.Dao.PlayerData.UserFacilityData>().InsertEntry(new Landetix.Dao.PlayerData.UserFacilityDataEntry(0, 0, 1, 1));
+                var city = new Landetix.Model.City.CityModel();
+                city.CurrentTerritoryID = city.GetFirstTerritoryID();
+                var panel = city.CreateUserFacilityPanelInfoInCurrent(1, 0);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money, material = user.Material;
+                Assert.True(city.IsPanelUnlocked(0, 1));
+                Assert.False(city.IsBuildFacilityMax(2));
+                Assert.True(city.CanUseCarpenter());
+                Assert.False(city.IsMaxCarpenter());
+
+                city.BuildFacility(1, 2);
+                Assert.Equal(money - 100, user.Money);
+                Assert.Equal(material - 50, user.Material);
+                city.FinishLevelUpFacility(1);
+                Assert.True(city.IsBuildFacilityMax(2));
+                Assert.Equal(10, city.GetCurrentResidentNum());
+                panel.LastHarvestTime -= 3600 * 1000;
+                int harvested = city.Harvest(1);
+
+                Assert.Equal(60, harvested);
+                Assert.Equal(money - 100 + 60, user.Money);
+            }
+        }
+    }
+}
