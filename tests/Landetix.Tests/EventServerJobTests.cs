@@ -81,8 +81,12 @@ namespace Landetix.Tests
                 var listed = listing.PvpListing.Opponents.Select(o => o.PlayerID).ToList();
                 Assert.Equal(SakashoServer.OtherPlayers.Select(p => (uint)p["player_id"]).OrderBy(p => p).Take(3), listed);
                 Assert.Equal(1500, listing.PvpListing.OwnerRating.Rating);
-                // The opponents the finder made are the listed players whose data the game server gave.
-                Assert.Subset(listed.ToHashSet(), finder.OpponentModels.Select(o => o.ID).ToHashSet());
+                // The finder's opponents are the listed players, built from the data the game server holds of them.
+                Assert.Equal(PvpOpponentFinderConditionType.Available, finder.Condition);
+                Assert.Equal(listed.OrderBy(p => p), finder.OpponentModels.Select(o => o.ID).OrderBy(p => p));
+                var named = SakashoServer.OtherPlayers.ToDictionary(p => (uint)p["player_id"], p => (string)p["nickname"]);
+                Assert.All(finder.OpponentModels, o => Assert.Equal(named[o.ID], o.User.Name));
+                Assert.All(finder.OpponentModels, o => Assert.Equal(3, o.UserDeckCharacters.Count));
             }
         }
 
@@ -115,11 +119,12 @@ namespace Landetix.Tests
         [Fact]
         public void TheRankMatchEntranceLoadsItsMastersAndGradeAndEntersALeagueWhoseMembersTheMatchingSearchesFirst()
         {
-            using (new ModelJobTests.Heap(ModelJobTests.Player(), ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(300), new Landetix.Dao.MasterData.GradeMaster(new System.Collections.ArrayList { ModelJobTests.Row("id", 1, "category", 0, "name", "Normal") }), new UserRankMatchSessionData(new System.Collections.ArrayList()), new UserRankMatchData(new System.Collections.ArrayList())))
+            using (new ModelJobTests.Heap(ModelJobTests.Player(), new UserRankMatchSessionData(new System.Collections.ArrayList()), new UserRankMatchData(new System.Collections.ArrayList())))
             using (new Servers())
             {
                 try
                 {
+                    GameServerJobTests.Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
                     // The entrance's steps on the event server, as RmcSceneEntrancePhase.PhaseLoop takes them.
                     bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
                     Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
@@ -137,16 +142,25 @@ namespace Landetix.Tests
                     Run(RmcTransactionAPI.GetLeagueMember(new[] { day }, RmcDaoAPI.LeagueMemberData));
                     Assert.Equal(others.Append(RmcParams.SakashoPlayerID), RmcLeagueAPI.GetLeagueMembers(day));
 
-                    // The matching takes its five spots' strength ranges (the grade's basic rate times
-                    // each spot's percentages) and its rival weights from the masters.
+                    // The matching, as the entrance's advance button starts it: the five spots' strength
+                    // ranges are the grade's basic rate times each spot's percentages.
                     RmcSessionAPI.TermID = RmcEventPeriodAPI.GetTermID(RmcTime.Now);
-                    new RmcSearchOpponentsJobCreator(RmcUserAPI.MyGrade, RmcSessionAPI.LastCheckedPosition);
                     var spot1 = RmcMatchAPI.GetRateRangeDict(RmcUserAPI.MyGrade)[1];
                     Assert.Equal((500u, 800u), (spot1.LowerLimit, spot1.UpperLimit));
+                    Dictionary<uint, RmcOpponentModel> found = null;
+                    var matching = new TeldaRel.Job(RmcMatchAPI.SearchAndSaveOpponentsRoutine(RmcUserAPI.MyGrade, RmcSessionAPI.LastCheckedPosition, opponents => found = opponents), "RankMatch.MatchMakingTransaction");
+                    TeldaRel.JobManager.Run(matching);
+                    Servers.StepUntil(() => matching.IsDone);
+                    // Each spot holds another of the game server's players, named from their saved data.
+                    Assert.Equal(new uint[] { 1, 2, 3, 4, 5 }, found.Keys.OrderBy(k => k));
+                    var players = SakashoServer.OtherPlayers.ToDictionary(p => (uint)p["player_id"], p => (string)p["nickname"]);
+                    Assert.Equal(5, found.Values.Select(o => o.PlayerID).Distinct().Count());
+                    Assert.All(found.Values, o => Assert.Equal(players[o.PlayerID], o.Name));
                 }
                 finally
                 {
                     RmcSystemAPI.FinalizeRankMatchSystem();
+                    foreach (string key in TransactionSetting.GetMasterClassFullNames()) HeapManager.Remove(key);
                     HeapManager.Remove(typeof(Landetix.Dao.ImmutableDao.RmcLeagueMemberData).ToString());
                     HeapManager.Remove("RmcOpponentCandidatesHolder");
                 }
