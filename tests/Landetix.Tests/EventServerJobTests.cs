@@ -142,9 +142,15 @@ namespace Landetix.Tests
                     Run(RmcTransactionAPI.GetLeagueMember(new[] { day }, RmcDaoAPI.LeagueMemberData));
                     Assert.Equal(others.Append(RmcParams.SakashoPlayerID), RmcLeagueAPI.GetLeagueMembers(day));
 
+                    // The player's place in the league (no scores saved yet) picks the rival spots' weights.
+                    RmcSessionAPI.TermID = RmcEventPeriodAPI.GetTermID(RmcTime.Now);
+                    var position = new RmcLeagueAPI.PositionInfo();
+                    Run(RmcLeagueAPI.GetUserPosition(RmcSessionAPI.TermID, position));
+                    Assert.True(position.Participated);
+                    RmcSessionAPI.LastCheckedPosition = position.Position;
+
                     // The matching, as the entrance's advance button starts it: the five spots' strength
                     // ranges are the grade's basic rate times each spot's percentages.
-                    RmcSessionAPI.TermID = RmcEventPeriodAPI.GetTermID(RmcTime.Now);
                     var spot1 = RmcMatchAPI.GetRateRangeDict(RmcUserAPI.MyGrade)[1];
                     Assert.Equal((500u, 800u), (spot1.LowerLimit, spot1.UpperLimit));
                     Dictionary<uint, RmcOpponentModel> found = null;
@@ -152,6 +158,7 @@ namespace Landetix.Tests
                     TeldaRel.JobManager.Run(matching);
                     Servers.StepUntil(() => matching.IsDone);
                     // Each spot holds another of the game server's players, named from their saved data.
+                    Assert.NotNull(found);
                     Assert.Equal(new uint[] { 1, 2, 3, 4, 5 }, found.Keys.OrderBy(k => k));
                     var players = SakashoServer.OtherPlayers.ToDictionary(p => (uint)p["player_id"], p => (string)p["nickname"]);
                     Assert.Equal(5, found.Values.Select(o => o.PlayerID).Distinct().Count());
