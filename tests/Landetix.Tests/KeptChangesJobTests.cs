@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.WarField.Model;
+using Landetix.GameComponent.WarField.Scene;
 using Landetix.Model;
 using Landetix.Model.Inventory;
 using TeldaRel;
@@ -76,6 +78,112 @@ namespace Landetix.Tests
             var rows = new ArrayList();
             for (int id = 100; id <= 110; id++) rows.Add(ModelJobTests.Row("id", id, "total", 0));
             return new Landetix.Dao.MutableDao.UserVirtualCurrency(rows);
+        }
+
+        // The war field scene's initializer, taking the steps of its ProcessRoutine that choose and resume the war field.
+        private class ResumingWarFieldInitializer : WarFieldInitializer
+        {
+            public IWarField Build()
+            {
+                var session = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>();
+                if (session == null) return CreateWarField(GetWarFieldID().Value, null, null);
+                Assert.True(IsSessionValid(session));
+                IWarField warField = CreateWarField(GetWarFieldIDBySession(session).Value, session, session);
+                warField.LoadSaveData(session);
+                return warField;
+            }
+        }
+
+        private static IWarField WarFieldScene()
+        {
+            var root = new GameObject("WarField");
+            new GameObject("Stage").transform.parent = root.transform;
+            return root.AddComponent<ResumingWarFieldInitializer>().Build();
+        }
+
+        [Fact]
+        public void AWarFieldSessionSavedAndLoadedByTheNextLoginResumesTheSameField()
+        {
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(Balances()))
+            {
+                ModelFacade.Get<UserModel>().ResetData();
+                InventoryModel.Initialize();
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                HeapManager.Add("WarField.CurrentWarFieldID", 230101u);
+                try
+                {
+                    // The war field started and saved as its scene does after its first setup.
+                    IWarField warField = WarFieldScene();
+                    warField.Run();
+                    IWaitObject save = warField.Save();
+                    string saved = MiniJSON.Json.Serialize(warField.ToSaveData());
+                    for (int frame = 0; frame < 50 && !save.IsDone; frame++) PlayerLoop.Step();
+                    Assert.True(save.IsSuccess);
+                    player.Login();
+
+                    IWarField resumed = WarFieldScene();
+                    Assert.Equal(warField.ID, resumed.ID);
+                    Assert.Equal(saved, MiniJSON.Json.Serialize(resumed.ToSaveData()));
+                }
+                finally
+                {
+                    HeapManager.Remove("WarField.CurrentWarFieldID");
+                }
+            }
+        }
+
+        // The NPC war field 230201 of the data file, built as its scene builds it.
+        private static Landetix.GameComponent.NPCWarField.Model.WarField NpcWarFieldScene()
+        {
+            var root = new GameObject("NPCWarField");
+            return (Landetix.GameComponent.NPCWarField.Model.WarField)new Landetix.GameComponent.NPCWarField.Model.WarFieldFactory()
+                .CreateWarField(root, new GameObject("Stage"), 230201, new UserModel(), new List<Landetix.Model.WarField.Loot.ILootModel>());
+        }
+
+        [Fact]
+        public void AnNpcWarFieldSessionEnteredIntoBattleComesBackWithItsBattleStatusHelperAndField()
+        {
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(Balances()))
+            {
+                ModelFacade.Get<UserModel>().ResetData();
+                InventoryModel.Initialize();
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                // The war field started and saved, then its battle entered as the ready-for-battle dialog enters it:
+                // the deck and a helper set on the war field, the session updated by the enter-into-battle command.
+                var warField = NpcWarFieldScene();
+                warField.Run();
+                warField.Save();
+                warField.SetUnitsInBattle(warField.GetPlayerBySide(1).Deck.Units[0], warField.GetPlayerBySide(2).Deck.Units[0]);
+                warField.SetCurrentBattleDeck(new Landetix.Model.Deck.UserDeckModelBuilder().BuildByID(1));
+                warField.SetSelectedHelper(new Landetix.Model.Friend.FriendCharacterModelBuilder().BuildByOnlyUserHelperDataEntry(
+                    new UserHelperDataEntry(ModelJobTests.Row("id", 2, "player_id", 2, "player_name", "B", "rank", 1, "character_id", 10200022))));
+                var command = warField.gameObject.AddComponent<Landetix.GameComponent.NPCWarField.Command.EnterIntoBattleCommand>();
+                typeof(Landetix.GameComponent.NPCWarField.Command.CommandBase).GetProperty("WarField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(command, warField);
+                bool entered = false;
+                var enter = (IEnumerator)command.GetType().GetMethod("SessionUpdater", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(command, new object[] { (Action<bool>)(success => entered = success) });
+                while (enter.MoveNext()) { }
+                Assert.True(entered);
+                Dictionary<string, object> saved = warField.ToSaveData();
+                for (int frame = 0; frame < 50 && HeapManager.IsDirtyDaoExists; frame++) PlayerLoop.Step();
+                player.Login();
+
+                // The war field's scene finds the session in battle with its helper, and builds the saved field again:
+                // its units where they stood and the battle they were in.
+                var session = new Landetix.Model.NPCWarField.UserNPCWarFieldSessionModelBuilder().Build();
+                Assert.Equal(UserNPCWarFieldSessionDataEntry.BattleStatusType.BATTLE, session.BattleStatus);
+                Assert.Equal(10200022u, Landetix.GameComponent.NPCWarField.Model.Friend.NPCFriendCharacter.GetFriendCharacterModelFromSession(session.SessionData).CharacterID);
+                Assert.Equal("230201", session.SessionData.SaveData["ID"].ToString());
+                var resumed = NpcWarFieldScene();
+                resumed.LoadSaveData(session.SessionData);
+                Dictionary<string, object> resumedField = resumed.ToSaveData();
+                foreach (string part in new[] { "ID", "AreaMap", "CurrentBattle" })
+                    Assert.Equal(MiniJSON.Json.Serialize(saved[part]), MiniJSON.Json.Serialize(resumedField[part]));
+            }
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 
 namespace TeldaRel.Transaction
@@ -46,6 +48,69 @@ namespace TeldaRel.Transaction
                 ids.Add(Convert.ToUInt32(id));
             }
             return ids;
+        }
+
+        /// <summary>
+        /// A column read back as ToSaveData writes it, as the given type: a list or dictionary (a
+        /// list or dictionary interface as List or Dictionary), a nested record by its properties'
+        /// snake-case names, an enum from its number; a JSON object or array held as an object as
+        /// Dictionary&lt;string, object&gt; or List&lt;object&gt;, the forms the game's MiniJSON gives.
+        /// </summary>
+        protected static T Read<T>(object column)
+        {
+            return (T)Read(column, typeof(T));
+        }
+
+        private static object Read(object value, Type type)
+        {
+            Type plain = Nullable.GetUnderlyingType(type) ?? type;
+            Type[] args = plain.IsGenericType ? plain.GetGenericArguments() : Type.EmptyTypes;
+            var dict = value as IDictionary;
+            var list = value as IList;
+            if (value == null)
+            {
+                return plain == type && type.IsValueType ? Activator.CreateInstance(type) : null;
+            }
+            if (plain == typeof(object))
+            {
+                return dict != null ? Read(value, typeof(Dictionary<string, object>)) : list != null ? Read(value, typeof(List<object>)) : value;
+            }
+            if (plain.IsEnum)
+            {
+                return Enum.ToObject(plain, Convert.ToInt64(value, CultureInfo.InvariantCulture));
+            }
+            if (dict != null && args.Length == 2)
+            {
+                var read = (IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(args));
+                foreach (DictionaryEntry item in dict)
+                {
+                    read[Read(item.Key, args[0])] = Read(item.Value, args[1]);
+                }
+                return read;
+            }
+            if (dict != null)
+            {
+                object record = plain.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(plain) : FormatterServices.GetUninitializedObject(plain);
+                foreach (PropertyInfo property in plain.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    string name = SnakeCase.Replace(property.Name, "_").ToLowerInvariant();
+                    if (property.CanWrite && property.GetIndexParameters().Length == 0 && dict.Contains(name))
+                    {
+                        property.SetValue(record, Read(dict[name], property.PropertyType), null);
+                    }
+                }
+                return record;
+            }
+            if (list != null && args.Length == 1)
+            {
+                var read = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(args));
+                foreach (object item in list)
+                {
+                    read.Add(Read(item, args[0]));
+                }
+                return read;
+            }
+            return Convert.ChangeType(value, plain, CultureInfo.InvariantCulture);
         }
 
         /// <summary> Reads the record from the server's JSON object. </summary>

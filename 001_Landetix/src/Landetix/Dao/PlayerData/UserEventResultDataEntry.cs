@@ -21,6 +21,7 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
+			Data = Read<Dictionary<string, object>>(dict["data"]);
 		}
 	}
 }

@@ -75,6 +75,7 @@ namespace Landetix.Dao.PlayerData
 			{
 				InheritedTraits[Convert.ToUInt32(trait.Key)] = Convert.ToUInt32(trait.Value);
 			}
+			FriendRelation = Read<Landetix.Model.Friend.FriendRelation>(dict["friend_relation"]);
 			LastPlayTime = Convert.ToInt64(dict["last_play_time"]);
 			PlayerID = Convert.ToUInt32(dict["player_id"]);
 			PlayerName = Convert.ToString(dict["player_name"]);

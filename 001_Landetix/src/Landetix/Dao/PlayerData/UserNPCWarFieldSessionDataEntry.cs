@@ -85,6 +85,9 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			BattleDeckID = Convert.ToByte(dict["battle_deck_id"]);
+			BattleStatus = Read<BattleStatusType>(dict["battle_status"]);
+			HelperInfoMap = Read<Dictionary<string, object>>(dict["helper_info_map"]);
+			SaveData = Read<Dictionary<string, object>>(dict["save_data"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			ExpiredAt = Convert.ToInt64(dict["expired_at"]);
 			FinishStatus = (FinishStatusType)Convert.ToInt32(dict["finish_status"]);

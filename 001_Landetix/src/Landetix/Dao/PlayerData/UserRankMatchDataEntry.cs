@@ -91,6 +91,8 @@ namespace Landetix.Dao.PlayerData
 			DecideGradeHistory = Ints(dict["decide_grade_history"]);
 			ParticipateEventHistory = Ints(dict["participate_event_history"]);
 			OpponentHistory = IDs(dict["opponent_history"]);
+			Opponents = Read<Dictionary<uint, OpponentData>>(dict["opponents"] ?? new Hashtable());
+			DecideGradeAvailableTimes = Read<Dictionary<int, long>>(dict["decide_grade_available_times"] ?? new Hashtable());
 			foreach (DictionaryEntry byEvent in (dict["got_reward_history"] as IDictionary) ?? new Hashtable())
 			{
 				foreach (DictionaryEntry byTerm in (IDictionary)byEvent.Value)

@@ -71,6 +71,9 @@ namespace Landetix.Dao.PlayerData
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
+			DayTotalPoints = Read<Dictionary<int, uint>>(dict["day_total_points"] ?? new Hashtable());
+			TermTotalPoints = Read<Dictionary<int, uint>>(dict["term_total_points"] ?? new Hashtable());
+			FirstBattleTimes = Read<Dictionary<int, long>>(dict["first_battle_times"] ?? new Hashtable());
 			LastBattleWinTime = Convert.ToInt64(dict["last_battle_win_time"]);
 			LastRoundWinTime = Convert.ToInt64(dict["last_round_win_time"]);
 		}

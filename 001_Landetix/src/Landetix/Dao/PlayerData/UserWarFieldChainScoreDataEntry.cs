@@ -46,6 +46,8 @@ namespace Landetix.Dao.PlayerData
 			ID = Convert.ToUInt32(dict["id"]);
 			DefeatUnitCount = Convert.ToInt32(dict["defeat_unit_count"]);
 			HighScore = Convert.ToUInt32(dict["high_score"]);
+			OccupiedAreaIDs = IDs(dict["occupied_area_ids"]);
+			RareUnitIDs = Read<List<byte>>(dict["rare_unit_ids"]);
 			Score = Convert.ToUInt32(dict["score"]);
 		}
 	}

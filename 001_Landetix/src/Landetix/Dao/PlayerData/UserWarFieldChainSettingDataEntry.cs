@@ -46,6 +46,13 @@ namespace Landetix.Dao.PlayerData
 		public override void Init(IDictionary dict)
 		{
 			ID = Convert.ToUInt32(dict["id"]);
+			AbnormalStateIDs = Read<List<int>>(dict["abnormal_state_ids"]);
+			AttributeIDs = Read<List<byte>>(dict["attribute_ids"]);
+			ClanIDs = Read<List<uint>>(dict["clan_ids"]);
+			HelpItemIDs = Read<List<uint>>(dict["help_item_ids"]);
+			InitialCutSceneID = Read<uint?>(dict["initial_cut_scene_id"]);
+			ParameterBoostSettings = Read<List<UserWarFieldParameterBoostSettingData>>(dict["parameter_boost_settings"]);
+			SpecialEffectIDs = Read<List<uint>>(dict["special_effect_ids"]);
 			BonusLootCount = Convert.ToInt32(dict["bonus_loot_count"]);
 			ChainConfigID = Convert.ToUInt32(dict["chain_config_id"]);
 			DeckID = Convert.ToByte(dict["deck_id"]);

@@ -34,6 +34,9 @@ namespace Landetix.Dao.PlayerData
 			ID = Convert.ToUInt32(dict["id"]);
 			CreatedAt = Convert.ToInt64(dict["created_at"]);
 			FinishStatus = (FinishStatusType)Convert.ToInt32(dict["finish_status"]);
+			HelperCharacterDataList = Read<List<Dictionary<string, object>>>(dict["helper_character_data_list"]);
+			SaveData = Read<Dictionary<string, object>>(dict["save_data"]);
+			Statistic = Read<StatisticData>(dict["statistic"]);
 			Result = (ResultType)Convert.ToInt32(dict["result"]);
 			UpdatedAt = Convert.ToInt64(dict["updated_at"]);
 			WarFieldID = Convert.ToUInt32(dict["war_field_id"]);
