@@ -13,6 +13,7 @@ using Landetix.GameComponent.Gacha;
 using Landetix.Model;
 using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
+using Landetix.Model.Item;
 using Landetix.TransactionObject;
 using TeldaRel;
 using TeldaRel.Transaction;
@@ -21,8 +22,9 @@ using Xunit;
 
 namespace Landetix.Tests
 {
-    // The game server stand-in's jobs through the game's own classes: a lot drawn, a product bought,
-    // a refused purchase, a ranking of saved scores, and the other players it holds.
+    // The game server stand-in's jobs through the game's own classes: a lot drawn (a gem, a box and a
+    // ticket lot), a product bought, a refused purchase, a claimed prize kept, a ranking of saved
+    // scores, and the other players it holds.
     [Collection("Engine loop")]
     public class GameServerJobTests
     {
@@ -41,7 +43,7 @@ namespace Landetix.Tests
                 SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
                 PlayerLoop.Step();
                 keys.AddRange(TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames())
-                    .Concat(new[] { typeof(GachaProductDao), typeof(GachaResultDao), typeof(ShopProductsDao) }.Select(t => t.ToString())));
+                    .Concat(new[] { typeof(GachaProductDao), typeof(GachaResultDao), typeof(ShopProductsDao), typeof(MasterLotBoxDao), typeof(PlayerLotBoxDao), typeof(UserAchievementPrizeDao) }.Select(t => t.ToString())));
                 heap = new ModelJobTests.Heap(new UserVirtualCurrency(new ArrayList
                 {
                     ModelJobTests.Row("id", 100, "total", 300), ModelJobTests.Row("id", 101, "total", 5000), ModelJobTests.Row("id", 103, "total", 0), ModelJobTests.Row("id", 105, "total", 0),
@@ -98,6 +100,81 @@ namespace Landetix.Tests
                 Assert.Contains(drawn, new uint[] { 10921001, 10921002, 10921003 });
                 Assert.Contains(TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().Entries<UserCharacterDataEntry>(), c => c.CharacterID == drawn);
                 Assert.Equal(250u, InventoryModel.Gem().Count);
+            }
+        }
+
+        [Fact]
+        public void EachBoxLotDrawTakesItsItemOutOfThePlayersBox()
+        {
+            using (new NewPlayer())
+            {
+                var gacha = ModelFacade.Get<GachaModel>();
+                var lots = TransactionManager.EnqueueAndExec(new SakashoGetLotProducts(CurrencyID.BoxGachaTicket_2nd, (int)GachaModel.ProductTypeID.BOX_GACHA));
+                Until(() => lots.IsDone);
+                // As the gacha top reads the box: its master, then the player's box after each draw.
+                Run(new TransactionJob(new SakashoGetLotBoxMaster(2106), "SakashoGetLotBoxMaster"));
+                Run(new TransactionJob(new SakashoGetLotBoxForPlayer(2106), "SakashoGetLotBoxForPlayer"));
+                var segments = gacha.GetMasterLotBoxEntry(2106);
+                var rest = segments.ToDictionary(m => m.SegmentMasterID, m => gacha.GetPlayerLotBoxEntry(m).RestCount);
+                int total = gacha.GetPlayerLotBoxRestCount(2106);
+
+                for (int draw = 1; draw <= 3; draw++)
+                {
+                    int paid = 0, refused = 0;
+                    InventoryModel.BoxGachaTicket().PurchaseGacha(2106, 1, () => paid++, () => refused++);
+                    Until(() => paid + refused > 0);
+                    Assert.Equal(1, paid);
+                    uint drawn = Assert.Single(gacha.GetGachaResult()).CharacterID;
+                    rest[segments.First(m => m.CharacterID == drawn).SegmentMasterID]--;
+                    gacha.RemovePlayerLotBoxCache();
+                    Run(new TransactionJob(new SakashoGetLotBoxForPlayer(2106), "SakashoGetLotBoxForPlayer"));
+
+                    Assert.Equal(total - draw, gacha.GetPlayerLotBoxRestCount(2106));
+                    Assert.All(segments, m => Assert.Equal(rest[m.SegmentMasterID], gacha.GetPlayerLotBoxEntry(m).RestCount));
+                }
+                Assert.Equal(0u, InventoryModel.BoxGachaTicket().Count);
+            }
+        }
+
+        [Fact]
+        public void ATicketLotDrawIsPaidWithTheTicketAndGivesTheDrawnCharacter()
+        {
+            using (new NewPlayer())
+            {
+                var lots = TransactionManager.EnqueueAndExec(new SakashoGetLotProducts(CurrencyID.Ticket));
+                Until(() => lots.IsDone);
+                var ticket = InventoryModel.GachaTicket(3);
+                ticket.SetCount(1);
+                int paid = 0, refused = 0;
+
+                ticket.PurchaseGacha(2103, 1, () => paid++, () => refused++);
+                Until(() => paid + refused > 0);
+
+                Assert.Equal(1, paid);
+                Assert.Equal(0u, ticket.Count);
+                uint drawn = Assert.Single(ModelFacade.Get<GachaModel>().GetGachaResult()).CharacterID;
+                Assert.Contains(TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().Entries<UserCharacterDataEntry>(), c => c.CharacterID == drawn);
+            }
+        }
+
+        [Fact]
+        public void AClaimedAchievementPrizeDoesNotComeBackAtTheNextLogin()
+        {
+            using (new NewPlayer())
+            {
+                // As the app review popup claims its prize: the achievement's items given, then the save.
+                Run(new TransactionJob(new SakashoGetAchievements(null), "GetAchievements"));
+                var entry = (UserAchievementPrizeDaoEntry)TeldaRel.Transaction.Dao.GetInstance<UserAchievementPrizeDao>().GetEntry("AppReviewReward001");
+                Assert.False(entry.IsReceived);
+                var prizes = new GiftBundleListModel();
+                prizes.Add(new AchievementPrizesModel(entry.Items.Select(item => new AchievementPrizeGiftModel(item, 0)).ToList(), "AppReviewReward001"));
+                prizes.Give();
+                var save = HeapManager.UpdateDirtyDao(false);
+                Until(() => save.IsDone);
+
+                Run(new TransactionJob(new SakashoGetAchievements(null), "GetAchievements"));
+
+                Assert.True(((UserAchievementPrizeDaoEntry)TeldaRel.Transaction.Dao.GetInstance<UserAchievementPrizeDao>().GetEntry("AppReviewReward001")).IsReceived);
             }
         }
 
