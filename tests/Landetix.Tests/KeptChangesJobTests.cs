@@ -283,5 +283,79 @@ namespace Landetix.Tests
                 Assert.Equal(10200023u, leader.CharacterID);
             }
         }
+
+        [Fact]
+        public void AFacilityBuiltOnANewPanelLeavesTheCastleAtItsLevel()
+        {
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(Balances()))
+            {
+                // The new player's city as the tutorial sets it up (the castle, row 1), on the shared city model taking the new player's rows;
+                // then a market built on the panel beside the castle, whose row the territory makes for it.
+                InventoryModel.Initialize();
+                ModelFacade.Get<Landetix.Model.City.CityModel>().Reinitialize();
+                new Landetix.Model.User.UserFacadeBuilder().BuildDefault().InitializeUserData();
+                var city = new Landetix.Model.City.CityModel();
+                city.CurrentTerritoryID = city.GetFirstTerritoryID();
+                city.CreateUserFacilityPanelInfoInCurrent(1, 0);
+                city.BuildFacility(1, 2);
+                player.Save();
+                player.Login();
+
+                city = new Landetix.Model.City.CityModel();
+                Assert.Equal(1, city.GetUserFacilityPanelInfo(0, Landetix.Model.City.CityModel.castlePanelID)?.FacilityLevel);
+                Assert.Equal(2, city.GetUserFacilityPanelInfo(0, 1).FacilityID);
+            }
+        }
+
+        [Fact]
+        public void TwoFeaturedContentsViewedAreBothKeptAsViewed()
+        {
+            var contents = new FeaturedGachaContentMaster(new ArrayList {
+                ModelJobTests.Row("id", 1, "is_auto_play", true, "is_valid_period", true, "start_time", 0, "end_time", 2000000000),
+                ModelJobTests.Row("id", 2, "is_auto_play", true, "is_valid_period", true, "start_time", 0, "end_time", 2000000000) });
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(contents))
+            {
+                // As the featured content scene plays each content in turn and marks it viewed.
+                var featured = new Landetix.Model.FeaturedContent.FeaturedContentModel();
+                foreach (var content in featured.GetValidAutoPlayGachaContent()) featured.UpdateGachaContentViewHistory(content);
+                player.Save();
+                player.Login();
+
+                Assert.Empty(new Landetix.Model.FeaturedContent.FeaturedContentModel().GetValidAutoPlayGachaContent());
+            }
+        }
+
+        [Fact]
+        public void ThePvpEventDataIsKeptForTheNextLogin()
+        {
+            // The models of the event data that the process holds, which a fresh start has not.
+            object models = HeapManager.Remove("UserEventDataModel");
+            try
+            {
+                using (var player = new NewPlayer())
+                {
+                    var pvp = new Landetix.Events.Common.UserEventDataModelCollection().FindByEventID(22001, true)
+                        .GetUserEventSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel>();
+                    pvp.BattleState = Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel.BattleStateType.Battle;
+                    pvp.WinCount = 3;
+                    player.Save();
+                    player.Login();
+                    HeapManager.Remove("UserEventDataModel");
+
+                    // As the PvP event reads it when it is built.
+                    var read = new Landetix.Events.Common.UserEventDataModelCollection().FindByEventID(22001, true)
+                        .GetUserEventSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel>();
+                    Assert.Equal(Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel.BattleStateType.Battle, read.BattleState);
+                    Assert.Equal(3, read.WinCount);
+                }
+            }
+            finally
+            {
+                HeapManager.Remove("UserEventDataModel");
+                if (models != null) HeapManager.Add("UserEventDataModel", models);
+            }
+        }
     }
 }
