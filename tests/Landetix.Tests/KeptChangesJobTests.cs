@@ -328,7 +328,7 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void ThePvpEventDataIsKeptForTheNextLogin()
+        public void ThePvpEventDataIsKeptForTheNextLoginBesideAnotherEventsNewRow()
         {
             // The models of the event data that the process holds, which a fresh start has not.
             object models = HeapManager.Remove("UserEventDataModel");
@@ -340,6 +340,8 @@ namespace Landetix.Tests
                         .GetUserEventSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel>();
                     pvp.BattleState = Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel.BattleStateType.Battle;
                     pvp.WinCount = 3;
+                    // Another event's row made on the device (the rank match 22002) keeps its own ID beside it.
+                    new Landetix.Events.Common.UserEventDataModelCollection().FindByEventID(22002, true);
                     player.Save();
                     player.Login();
                     HeapManager.Remove("UserEventDataModel");

@@ -3,6 +3,7 @@ using Landetix.Dao.PlayerData;
 using Landetix.Events.Common.UserEventData;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Landetix.Events.Common
 {
@@ -73,6 +74,7 @@ namespace Landetix.Events.Common
 							int current = enumerator.Current;
 							UserEventDataEntry daoEntry = new UserEventDataEntry
 							{
+								ID = instance.Entries().Select(e => e.ID).DefaultIfEmpty().Max() + 1,
 								EventID = current,
 								Data = new Dictionary<string, object>()
 							};
