@@ -37,12 +37,27 @@ namespace TeldaRel.Transaction
             get { return this.dirty || (this.kept != null && this.kept != this.SaveJson()); }
             protected internal set
             {
-                this.dirty = value;
-                if (!value && this.kept != null)
+                if (value)
                 {
-                    this.kept = this.SaveJson();
+                    this.dirty = true;
+                }
+                else
+                {
+                    this.TakeSaveJson();
                 }
             }
+        }
+
+        /// <summary> The save data to send; the Dao is no longer dirty, and a watched one keeps it as sent. </summary>
+        internal string TakeSaveJson()
+        {
+            string json = this.SaveJson();
+            this.dirty = false;
+            if (this.kept != null)
+            {
+                this.kept = json;
+            }
+            return json;
         }
 
         /// <summary> Keeps the current save data, so that any later change of the entries makes the Dao dirty. </summary>

@@ -119,8 +119,7 @@ namespace TeldaRel.Transaction
                     if (dao != null && dao.IsDirty)
                     {
                         string name = dao.GetType().Name;
-                        data[name] = dao.SaveJson();
-                        dao.IsDirty = false;
+                        data[name] = dao.TakeSaveJson();
                         this.sent.Add(dao);
                     }
                 }
