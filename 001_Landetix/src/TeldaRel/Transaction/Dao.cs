@@ -105,6 +105,17 @@ namespace TeldaRel.Transaction
             return key != null && this.entryDict.TryGetValue(key, out entry) ? entry : null;
         }
 
+        /// <summary> The ID a row made on the device takes: one past the highest ID the Dao holds (1 when it holds none). </summary>
+        public uint NextID()
+        {
+            uint max = 0;
+            foreach (DaoEntry entry in this.entryDict.Values)
+            {
+                max = Math.Max(max, entry.ID);
+            }
+            return max + 1;
+        }
+
         public List<T> Entries<T>() where T : DaoEntry
         {
             var result = new List<T>();

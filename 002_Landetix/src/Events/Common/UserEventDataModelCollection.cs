@@ -3,7 +3,6 @@ using Landetix.Dao.PlayerData;
 using Landetix.Events.Common.UserEventData;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Landetix.Events.Common
 {
@@ -74,7 +73,7 @@ namespace Landetix.Events.Common
 							int current = enumerator.Current;
 							UserEventDataEntry daoEntry = new UserEventDataEntry
 							{
-								ID = instance.Entries().Select(e => e.ID).DefaultIfEmpty().Max() + 1,
+								ID = instance.NextID(),
 								EventID = current,
 								Data = new Dictionary<string, object>()
 							};

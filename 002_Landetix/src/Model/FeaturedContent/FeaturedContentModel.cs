@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using TeldaRel.Transaction;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
@@ -108,7 +107,7 @@ namespace Landetix.Model.FeaturedContent
 			userFeaturedContentViewHistoryDataEntry.ContentID = entry.ID;
 			userFeaturedContentViewHistoryDataEntry.StartTime = entry.StartTime;
 			userFeaturedContentViewHistoryDataEntry.EndTime = entry.EndTime;
-			userFeaturedContentViewHistoryDataEntry.ID = this.userFeaturedContentViewHistoryData.Entries().Select(e => e.ID).DefaultIfEmpty().Max() + 1;
+			userFeaturedContentViewHistoryDataEntry.ID = this.userFeaturedContentViewHistoryData.NextID();
 			this.userFeaturedContentViewHistoryData.InsertEntry(userFeaturedContentViewHistoryDataEntry);
 			// The history change is only persisted here.
 			HeapManager.UpdateDirtyDao(false, null, true);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
@@ -79,7 +78,7 @@ namespace Landetix.Model.Inventory {
             }
             // The entry is written to the store before it goes into the indexes, so a later
             // UpdateList gives the same state.
-            newUserTrophyDataDataEntry.ID = userTrophyData.Entries().Select(e => e.ID).DefaultIfEmpty().Max() + 1;
+            newUserTrophyDataDataEntry.ID = userTrophyData.NextID();
             userTrophyData.InsertEntry(newUserTrophyDataDataEntry);
             AddInternalEntry(addedInventoryItemTrophy);
             addedItem = addedInventoryItemTrophy;

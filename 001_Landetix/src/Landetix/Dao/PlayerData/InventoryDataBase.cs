@@ -33,9 +33,7 @@ namespace Landetix.Dao.PlayerData
 		{
 			if (entry.ID == 0)
 			{
-				uint max = 0;
-				ForEachEntry<TEntry>(e => max = System.Math.Max(max, e.ID));
-				entry.ID = max + 1;
+				entry.ID = NextID();
 			}
 			base.InsertEntry(entry);
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
@@ -21,7 +20,7 @@ namespace Landetix.Dao.PlayerData
 			UserDeckCharacterDataEntry entry = GetFirstMatchedEntry<UserDeckCharacterDataEntry>(e => e.DeckID == deckID && e.UnitID == unitID && e.SlotID == slotID);
 			if (entry == null)
 			{
-				uint id = (uint)(Entries<UserDeckCharacterDataEntry>().Select(e => (long)e.ID).DefaultIfEmpty(0).Max() + 1);
+				uint id = NextID();
 				entry = new UserDeckCharacterDataEntry(id) { DeckID = deckID, UnitID = unitID, SlotID = slotID };
 				InsertEntry(entry);
 			}

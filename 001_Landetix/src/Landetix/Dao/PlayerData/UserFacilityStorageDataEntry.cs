@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MutableDao;
@@ -18,7 +17,7 @@ namespace Landetix.Dao.PlayerData
 		public UserFacilityStorageDataEntry(int facilityID, int facilityLevel)
 		{
 			UserFacilityStorageData stored = TeldaRel.Transaction.Dao.GetInstance<UserFacilityStorageData>();
-			ID = stored == null ? 1 : stored.Entries<UserFacilityStorageDataEntry>().Select(e => e.ID).DefaultIfEmpty(0u).Max() + 1;
+			ID = stored == null ? 1 : stored.NextID();
 			FacilityID = facilityID;
 			FacilityLevel = facilityLevel;
 		}

@@ -20,7 +20,7 @@ namespace Landetix.Dao.PlayerData
 
 		public void Insert(int opponentPlayerID, int? ratingDiff, int result, bool exceededDispMaximumRating, long createdAt)
 		{
-			uint id = (uint)(Entries<UserPvpBattleLogDataEntry>().Select(e => (long)e.ID).DefaultIfEmpty(0).Max() + 1);
+			uint id = NextID();
 			InsertEntry(new UserPvpBattleLogDataEntry(id, opponentPlayerID, ratingDiff, result, exceededDispMaximumRating, createdAt));
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using TeldaRel.Scene;
 using TeldaRel.Transaction;
@@ -259,7 +258,7 @@ namespace Landetix.GameComponent.Trophy.Controller
       {
         UserFavoriteTrophyDataEntry newEntry = new UserFavoriteTrophyDataEntry();
         newEntry.SlotID = slotID;
-        newEntry.ID = userFavoriteTrophyDataDao.Entries().Select(e => e.ID).DefaultIfEmpty().Max() + 1;
+        newEntry.ID = userFavoriteTrophyDataDao.NextID();
         userFavoriteTrophyDataDao.InsertEntry(newEntry);
         userFaroriteTrophyDataEntryBySlotID.Add(slotID, newEntry);
       }
