@@ -24,7 +24,7 @@ namespace TeldaRel.Transaction
             // properties are named; Init reads each under its snake-case name, as the saves hold it.
             var columns = new Hashtable();
             foreach (DictionaryEntry column in dict)
-                columns[column.Key is string name ? SnakeCase.Replace(name, "_").ToLowerInvariant() : column.Key] = column.Value;
+                columns[column.Key is string name ? ColumnName(name) : column.Key] = column.Value;
             this.source = columns;
             this.Init(columns);
         }
@@ -93,7 +93,7 @@ namespace TeldaRel.Transaction
                 object record = plain.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(plain) : FormatterServices.GetUninitializedObject(plain);
                 foreach (PropertyInfo property in plain.GetProperties(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    string name = SnakeCase.Replace(property.Name, "_").ToLowerInvariant();
+                    string name = ColumnName(property.Name);
                     if (property.CanWrite && property.GetIndexParameters().Length == 0 && dict.Contains(name))
                     {
                         property.SetValue(record, Read(dict[name], property.PropertyType), null);
@@ -141,7 +141,7 @@ namespace TeldaRel.Transaction
             {
                 if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
                 {
-                    dict[SnakeCase.Replace(property.Name, "_").ToLowerInvariant()] = Column(property.GetValue(record, null));
+                    dict[ColumnName(property.Name)] = Column(property.GetValue(record, null));
                 }
             }
             return dict;
@@ -182,6 +182,12 @@ namespace TeldaRel.Transaction
                 return items;
             }
             return Columns(value);
+        }
+
+        /// <summary> A property's name as its column is named: snake case (AreaID as "area_id", TypeIDs as "type_ids"). </summary>
+        private static string ColumnName(string name)
+        {
+            return SnakeCase.Replace(name, "_").ToLowerInvariant();
         }
 
         private static readonly Regex SnakeCase = new Regex("(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])(?![A-Z]s(?![a-z]))");

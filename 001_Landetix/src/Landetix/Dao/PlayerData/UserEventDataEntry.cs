@@ -22,7 +22,7 @@ namespace Landetix.Dao.PlayerData
 			ID = Convert.ToUInt32(dict["id"]);
 			EventID = Convert.ToInt32(dict["event_id"]);
 			// Saved data comes back as Hashtables and ArrayLists; its readers take MiniJSON's shape.
-			Data = (dict["data"] as Dictionary<string, object>) ?? (MiniJSON.Json.Deserialize(MiniJSON.Json.Serialize(dict["data"])) as Dictionary<string, object>) ?? new Dictionary<string, object>();
+			Data = (dict["data"] as Dictionary<string, object>) ?? Read<Dictionary<string, object>>(dict["data"]) ?? new Dictionary<string, object>();
 		}
 	}
 }
