@@ -65,8 +65,7 @@ namespace UnityEngine
         {
             if (isQuitting) return;
             isQuitting = true;
-            foreach (var mb in Lifecycle.s_Behaviours.ToArray())
-                if (!mb.m_Destroyed) Lifecycle.Call(mb, "OnApplicationQuit");
+            Lifecycle.CallAll("OnApplicationQuit");
         }
 
         public static void RegisterLogCallback(LogCallback handler) => s_LogCallback = handler;

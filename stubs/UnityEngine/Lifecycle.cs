@@ -51,6 +51,13 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message if the script has it; a coroutine it returns is started.</summary>
+        /// <summary>Sends the message to every live script, as the engine does for the application's own events.</summary>
+        internal static void CallAll(string name, object value = null)
+        {
+            foreach (var mb in s_Behaviours.ToArray())
+                if (!mb.m_Destroyed) Call(mb, name, value);
+        }
+
         internal static bool Call(MonoBehaviour mb, string name, object value = null)
         {
             if (!Invoke(mb, name, value, out var result)) return false;

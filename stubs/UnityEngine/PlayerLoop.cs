@@ -41,11 +41,7 @@ namespace UnityEngine
 
         /// <summary>Sends OnApplicationPause(paused) to every live script, as the engine does when the app goes to the
         /// background (true) or comes back (false).</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (var mb in Lifecycle.s_Behaviours.ToArray())
-                if (!mb.m_Destroyed) Lifecycle.Call(mb, "OnApplicationPause", paused);
-        }
+        public static void Pause(bool paused) => Lifecycle.CallAll("OnApplicationPause", paused);
 
         /// <summary>Runs one frame, as long as Application.targetFrameRate asks for, else FrameDeltaTime.</summary>
         public static void Step() => Step(Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : FrameDeltaTime);
