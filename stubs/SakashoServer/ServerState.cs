@@ -562,6 +562,10 @@ internal sealed class ServerState
         return new JsonObject { ["count"] = sentRequests.Count };
     }
 
+    /// <summary>The names of the saved data asked for.</summary>
+    private static List<string> Names(JsonObject request) =>
+        (request["names"] as JsonArray ?? new JsonArray()).Select(n => (string)n).ToList();
+
     private static IEnumerable<int> PlayerIds(JsonObject request) =>
         (request["playerIds"] as JsonArray ?? throw new ServerError(400, 0, "playerIds is required")).Select(i => (int)i);
 
@@ -790,7 +794,7 @@ internal sealed class ServerState
     /// </summary>
     private JsonObject GetPlayerData(JsonObject request)
     {
-        var names = (request["names"] as JsonArray ?? new JsonArray()).Select(n => (string)n).ToList();
+        var names = Names(request);
         return new JsonObject { ["players"] = new JsonArray(PlayerIds(request).Distinct().Select(id => (JsonNode)PlayerEntry(id, names)).Where(p => p != null).ToArray()) };
     }
 
@@ -821,7 +825,7 @@ internal sealed class ServerState
         var criteria = request["criteria"] as JsonObject;
         string name = (string)criteria?["name"];
         long? from = (long?)criteria?["from"], to = (long?)criteria?["to"];
-        var names = (request["names"] as JsonArray ?? new JsonArray()).Select(n => (string)n).ToList();
+        var names = Names(request);
         var found = OtherPlayers.Where(p => name == null || Column(p, name) is long value && (from == null || value >= from) && (to == null || value <= to));
         found = (string)request["order"] switch
         {
