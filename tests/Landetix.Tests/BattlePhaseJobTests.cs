@@ -114,11 +114,7 @@ namespace Landetix.Tests
         [Fact]
         public void TheNpcWarFieldsSkippedBattleIsFoughtAtOnceAndTheWarFieldTakesItsResultBack()
         {
-            PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             using (Masters())
             using (NpcWarField())
             {

@@ -21,11 +21,7 @@ namespace Landetix.Tests
             string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-gacha.json");
             System.IO.File.WriteAllText(master, "{\"master\": {}, \"sakasho\": {\"assetRevision\": \"1\", \"masterRevision\": 1, \"initialBalances\": {\"100\": 4}, \"inventories\": [], \"loginBonuses\": [],"
                 + " \"products\": [{\"id\": 7, \"currency_id\": 100, \"price\": 5, \"product_type\": 1, \"items\": [{\"item_name\": \"lot\", \"item_value\": 0, \"item_count\": 1, \"item_type\": 2}]}]}}");
-            PlayerLoop.Reset();
-            SakashoServer.Install(master);
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer(master);
             var refusals = new List<TransactionError>();
             TransactionManager.PopSwallowDialog = (error, onConfirm) => { refusals.Add(error); onConfirm(); };
             try

@@ -162,11 +162,7 @@ namespace Landetix.Tests
         [Fact]
         public void ThePlayersOwnBoardIsCachedWhenCreatedAndForgottenWhenDeleted()
         {
-            UnityEngine.PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            UnityEngine.PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             BbsModel bbs = ModelFacade.Get<BbsModel>();
             Action<SakashoTransactionObject> run = transaction =>
             {

@@ -168,11 +168,7 @@ namespace Landetix.Tests
         [Fact]
         public void TheSavedSwapBringsTheSwappedUnitBackAtAFreshLoad()
         {
-            PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             using (PlayersDeck())
             {
                 var decks = new SpecialFeatureUserDeckModelBuilder().BuildNormalByEventIds(null);

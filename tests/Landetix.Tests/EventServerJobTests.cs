@@ -124,7 +124,7 @@ namespace Landetix.Tests
             {
                 try
                 {
-                    GameServerJobTests.Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
+                    ModelJobTests.Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
                     // The entrance's steps on the event server, as RmcSceneEntrancePhase.PhaseLoop takes them.
                     bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
                     Run(RmcSystemAPI.InitializeRankMatchSystem(22002));

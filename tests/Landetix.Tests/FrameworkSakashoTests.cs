@@ -51,11 +51,7 @@ namespace Landetix.Tests
             System.IO.File.WriteAllText(master, "{\"master\": {}, \"sakasho\": {\"assetRevision\": \"1\", \"masterRevision\": 1, \"initialBalances\": {}, \"inventories\": [],"
                 + " \"loginBonuses\": [{\"id\": 4, \"max_count\": 7, \"name\": \"Week\", \"name_for_apis\": \"week\", \"repeat_with_count\": false, \"reset_at\": 0, \"open_at\": 0, \"close_at\": 4102444800,"
                 + " \"prizes\": [{\"required_count\": 1, \"inventory_message\": \"Day 1\", \"items\": [{\"item_name\": \"gem\", \"item_value\": 0, \"item_count\": 5, \"item_type\": 1}]}]}]}}");
-            PlayerLoop.Reset();
-            SakashoServer.Install(master);
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer(master);
 
             for (int login = 0; login < 2; login++)
             {
@@ -82,11 +78,7 @@ namespace Landetix.Tests
         {
             string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-ng-words.json");
             System.IO.File.WriteAllText(master, "{\"master\": {}, \"sakasho\": {\"assetRevision\": \"1\", \"masterRevision\": 1, \"initialBalances\": {}, \"inventories\": [], \"ngWords\": [\"bad\"]}}");
-            PlayerLoop.Reset();
-            SakashoServer.Install(master);
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer(master);
             var answers = new System.Collections.Generic.List<string>();
 
             foreach (string nickname in new[] { "BadKnight", "Knight" })

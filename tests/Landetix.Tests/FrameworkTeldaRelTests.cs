@@ -279,11 +279,7 @@ namespace Landetix.Tests
         [Fact]
         public void LoadPlayerDataJobPutsThePlayersDaosInTheHeapAndRefusesAnUnknownOne()
         {
-            PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             const string tickets = "Landetix.Dao.PlayerData.UserGachaTicketInventoryData";
             var logged = new List<Exception>();
 
@@ -302,11 +298,7 @@ namespace Landetix.Tests
         [Fact]
         public void UpdateDirtyDaoSavesTheChangedDaosForTheNextLoadAndKeepsThemDirtyWhenRefused()
         {
-            PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             const string calendar = "Landetix.Dao.PlayerData.UserAdventCalendarData";
             var dao = new Landetix.Dao.PlayerData.UserAdventCalendarData(new ArrayList
             {

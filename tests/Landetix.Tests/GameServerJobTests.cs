@@ -37,19 +37,15 @@ namespace Landetix.Tests
 
             public NewPlayer(string master = null)
             {
-                PlayerLoop.Reset();
-                SakashoServer.Install(master);
-                SakashoManager.CreateInstance();
-                SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-                PlayerLoop.Step();
+                ModelJobTests.NewPlayerOnServer(master);
                 keys.AddRange(TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames())
                     .Concat(new[] { typeof(GachaProductDao), typeof(GachaResultDao), typeof(ShopProductsDao), typeof(MasterLotBoxDao), typeof(PlayerLotBoxDao), typeof(UserAchievementPrizeDao) }.Select(t => t.ToString())));
                 heap = new ModelJobTests.Heap(new UserVirtualCurrency(new ArrayList
                 {
                     ModelJobTests.Row("id", 100, "total", 300), ModelJobTests.Row("id", 101, "total", 5000), ModelJobTests.Row("id", 103, "total", 0), ModelJobTests.Row("id", 105, "total", 0),
                 }));
-                Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
-                Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
+                ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+                ModelJobTests.Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
                 InventoryModel.Initialize();
             }
 
@@ -57,29 +53,11 @@ namespace Landetix.Tests
             {
                 // The queue ends before the next test: what a job sent after it (a save) is answered first.
                 var last = TransactionManager.EnqueueAndExec(new SakashoGetFriendsLimit(limit => { }));
-                Until(() => last.IsDone);
+                ModelJobTests.Until(() => last.IsDone);
                 PlayerLoop.Step();
                 foreach (string key in keys) HeapManager.Remove(key);
                 heap.Dispose();
                 InventoryModel.Initialize();
-            }
-        }
-
-        internal static void Run(IJob job)
-        {
-            JobManager.Run(job);
-            Until(() => job.IsDone);
-            Assert.True(job.IsSuccess, job.ErrorObj?.ToString());
-        }
-
-        // Steps frames until done holds; the masters are parsed on the thread pool, so this waits for them too.
-        internal static void Until(Func<bool> done)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 10000)
-            {
-                PlayerLoop.Step();
-                System.Threading.Thread.Sleep(1);
             }
         }
 
@@ -89,11 +67,11 @@ namespace Landetix.Tests
             using (new NewPlayer())
             {
                 var lots = TransactionManager.EnqueueAndExec(new SakashoGetLotProducts(CurrencyID.Gem));
-                Until(() => lots.IsDone);
+                ModelJobTests.Until(() => lots.IsDone);
                 int paid = 0, refused = 0;
 
                 GachaPurchaseManager.PurchaseGacha(2101, CurrencyID.Gem, 1, () => paid++, () => refused++);
-                Until(() => paid + refused > 0);
+                ModelJobTests.Until(() => paid + refused > 0);
 
                 Assert.Equal(1, paid);
                 uint drawn = Assert.Single(ModelFacade.Get<GachaModel>().GetGachaResult()).CharacterID;
@@ -110,10 +88,10 @@ namespace Landetix.Tests
             {
                 var gacha = ModelFacade.Get<GachaModel>();
                 var lots = TransactionManager.EnqueueAndExec(new SakashoGetLotProducts(CurrencyID.BoxGachaTicket_2nd, (int)GachaModel.ProductTypeID.BOX_GACHA));
-                Until(() => lots.IsDone);
+                ModelJobTests.Until(() => lots.IsDone);
                 // As the gacha top reads the box: its master, then the player's box after each draw.
-                Run(new TransactionJob(new SakashoGetLotBoxMaster(2106), "SakashoGetLotBoxMaster"));
-                Run(new TransactionJob(new SakashoGetLotBoxForPlayer(2106), "SakashoGetLotBoxForPlayer"));
+                ModelJobTests.Run(new TransactionJob(new SakashoGetLotBoxMaster(2106), "SakashoGetLotBoxMaster"));
+                ModelJobTests.Run(new TransactionJob(new SakashoGetLotBoxForPlayer(2106), "SakashoGetLotBoxForPlayer"));
                 var segments = gacha.GetMasterLotBoxEntry(2106);
                 var rest = segments.ToDictionary(m => m.SegmentMasterID, m => gacha.GetPlayerLotBoxEntry(m).RestCount);
                 int total = gacha.GetPlayerLotBoxRestCount(2106);
@@ -122,12 +100,12 @@ namespace Landetix.Tests
                 {
                     int paid = 0, refused = 0;
                     InventoryModel.BoxGachaTicket().PurchaseGacha(2106, 1, () => paid++, () => refused++);
-                    Until(() => paid + refused > 0);
+                    ModelJobTests.Until(() => paid + refused > 0);
                     Assert.Equal(1, paid);
                     uint drawn = Assert.Single(gacha.GetGachaResult()).CharacterID;
                     rest[segments.First(m => m.CharacterID == drawn).SegmentMasterID]--;
                     gacha.RemovePlayerLotBoxCache();
-                    Run(new TransactionJob(new SakashoGetLotBoxForPlayer(2106), "SakashoGetLotBoxForPlayer"));
+                    ModelJobTests.Run(new TransactionJob(new SakashoGetLotBoxForPlayer(2106), "SakashoGetLotBoxForPlayer"));
 
                     Assert.Equal(total - draw, gacha.GetPlayerLotBoxRestCount(2106));
                     Assert.All(segments, m => Assert.Equal(rest[m.SegmentMasterID], gacha.GetPlayerLotBoxEntry(m).RestCount));
@@ -142,13 +120,13 @@ namespace Landetix.Tests
             using (new NewPlayer())
             {
                 var lots = TransactionManager.EnqueueAndExec(new SakashoGetLotProducts(CurrencyID.Ticket));
-                Until(() => lots.IsDone);
+                ModelJobTests.Until(() => lots.IsDone);
                 var ticket = InventoryModel.GachaTicket(3);
                 ticket.SetCount(1);
                 int paid = 0, refused = 0;
 
                 ticket.PurchaseGacha(2103, 1, () => paid++, () => refused++);
-                Until(() => paid + refused > 0);
+                ModelJobTests.Until(() => paid + refused > 0);
 
                 Assert.Equal(1, paid);
                 Assert.Equal(0u, ticket.Count);
@@ -163,16 +141,16 @@ namespace Landetix.Tests
             using (new NewPlayer())
             {
                 // As the app review popup claims its prize: the achievement's items given, then the save.
-                Run(new TransactionJob(new SakashoGetAchievements(null), "GetAchievements"));
+                ModelJobTests.Run(new TransactionJob(new SakashoGetAchievements(null), "GetAchievements"));
                 var entry = (UserAchievementPrizeDaoEntry)TeldaRel.Transaction.Dao.GetInstance<UserAchievementPrizeDao>().GetEntry("AppReviewReward001");
                 Assert.False(entry.IsReceived);
                 var prizes = new GiftBundleListModel();
                 prizes.Add(new AchievementPrizesModel(entry.Items.Select(item => new AchievementPrizeGiftModel(item, 0)).ToList(), "AppReviewReward001"));
                 prizes.Give();
                 var save = HeapManager.UpdateDirtyDao(false);
-                Until(() => save.IsDone);
+                ModelJobTests.Until(() => save.IsDone);
 
-                Run(new TransactionJob(new SakashoGetAchievements(null), "GetAchievements"));
+                ModelJobTests.Run(new TransactionJob(new SakashoGetAchievements(null), "GetAchievements"));
 
                 Assert.True(((UserAchievementPrizeDaoEntry)TeldaRel.Transaction.Dao.GetInstance<UserAchievementPrizeDao>().GetEntry("AppReviewReward001")).IsReceived);
             }
@@ -187,7 +165,7 @@ namespace Landetix.Tests
                 int before = user.CharacterNum;
 
                 var purchase = TransactionManager.EnqueueAndExec(new SakashoPurchase(2201, 1, CurrencyID.Gem));
-                Until(() => purchase.IsDone);
+                ModelJobTests.Until(() => purchase.IsDone);
 
                 Assert.True(purchase.IsSuccess);
                 Assert.Equal(before + 5, user.CharacterNum);
@@ -207,7 +185,7 @@ namespace Landetix.Tests
                     // As the shop waits for a purchase: on the handle's IsSuccess, then the transaction's error.
                     var purchase = new SakashoPurchase(2204, 1, CurrencyID.In_App);
                     ITransactionRequest handle = TransactionManager.EnqueueAndExec(purchase);
-                    Until(() => handle.IsSuccess);
+                    ModelJobTests.Until(() => handle.IsSuccess);
 
                     Assert.True(handle.IsSuccess);
                     Assert.Equal(SakashoErrorId.REQUIRE_BIRTH_YEAR, purchase.ErrorObj.ErrorId);
@@ -234,12 +212,12 @@ namespace Landetix.Tests
                 var mapper = new ChallengeWarFieldSakashoRankingMapper("npc7", RankingModeType.Normal, 1000L * 1000);
                 new Landetix.Model.NPCWarField.Ranking(mapper).Update(new UserNPCWarFieldDataEntry { TotalClearArea = 5 });
                 var save = HeapManager.UpdateDirtyDao(false);
-                Until(() => save.IsDone);
+                ModelJobTests.Until(() => save.IsDone);
                 RankingRankRetriever.SakashoRankResult result = null;
 
                 var retriever = new GameObject("Ranking").AddComponent<RankingRankRetriever>();
                 retriever.GetTopRanks(mapper, r => result = r);
-                Until(() => result != null);
+                ModelJobTests.Until(() => result != null);
 
                 Assert.Null(result.ErrorID);
                 var top = Assert.Single(result.RankingPlayers).RankingRank;
@@ -256,15 +234,15 @@ namespace Landetix.Tests
             {
                 var agent = new FriendAgent(null);
                 agent.AutoSearchForPlayer(true);
-                Until(() => agent.AutoSearchForPlayerCondition != AutoSearchForPlayerCondition.Waiting);
+                ModelJobTests.Until(() => agent.AutoSearchForPlayerCondition != AutoSearchForPlayerCondition.Waiting);
                 Assert.Contains(agent.AutoSearchedPlayerModels, p => p.ID == 900001 && p.Name == "Aldric");
 
                 agent.SendFriendRequest(900001);
-                Until(() => agent.SendFriendRequestCondition != SendFriendRequestCondition.Waiting);
+                ModelJobTests.Until(() => agent.SendFriendRequestCondition != SendFriendRequestCondition.Waiting);
                 Assert.Equal(SendFriendRequestCondition.Available, agent.SendFriendRequestCondition);
 
                 agent.GetSentRequests();
-                Until(() => agent.SentRequestModelCondition != FriendRequestModelCondition.Waiting);
+                ModelJobTests.Until(() => agent.SentRequestModelCondition != FriendRequestModelCondition.Waiting);
                 Assert.Equal(FriendRequestModelCondition.Available, agent.SentRequestModelCondition);
                 var sent = Assert.Single(agent.SentRequestModels);
                 Assert.Equal(900001u, sent.ID);

@@ -28,23 +28,10 @@ namespace Landetix.Tests
 
             public NewPlayer(string master = null)
             {
-                PlayerLoop.Reset();
-                SakashoServer.Install(master);
-                SakashoManager.CreateInstance();
-                SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-                PlayerLoop.Step();
+                ModelJobTests.NewPlayerOnServer(master);
                 string[] masters = TransactionSetting.GetMasterClassFullNames();
                 foreach (string name in masters.Concat(TransactionSetting.PlayerClassFullNames)) before[name] = HeapManager.Get(name);
-                IJob load = HeapManager.CreateGetMastersJob(masters, "GetMasterDao");
-                JobManager.Run(load);
-                // The masters are parsed on the thread pool; the frames wait for them.
-                var clock = System.Diagnostics.Stopwatch.StartNew();
-                while (!load.IsDone && clock.ElapsedMilliseconds < 10000)
-                {
-                    PlayerLoop.Step();
-                    System.Threading.Thread.Sleep(1);
-                }
-                Assert.True(load.IsSuccess);
+                ModelJobTests.Run(HeapManager.CreateGetMastersJob(masters, "GetMasterDao"));
                 Login();
             }
 

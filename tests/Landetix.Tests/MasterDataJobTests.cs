@@ -22,15 +22,11 @@ namespace Landetix.Tests
 
             public Login()
             {
-                PlayerLoop.Reset();
-                SakashoServer.Install();
-                SakashoManager.CreateInstance();
-                SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-                PlayerLoop.Step();
+                ModelJobTests.NewPlayerOnServer();
                 string[] masters = TransactionSetting.GetMasterClassFullNames(), players = TransactionSetting.PlayerClassFullNames;
                 foreach (string key in masters.Concat(players).Append(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString()).Append("EventSchedule")) before[key] = HeapManager.Remove(key);
-                Run(HeapManager.CreateGetMastersJob(masters, "GetMasterDao"));
-                Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+                ModelJobTests.Run(HeapManager.CreateGetMastersJob(masters, "GetMasterDao"), 20000);
+                ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(players, "LoadPlayerDao", e => Assert.Fail(e.ToString())), 20000);
                 GetBalances();
                 InventoryModel.Initialize();
                 // The process keeps one UserModel (ModelFacade), which an earlier test may have left poorer: a new player's money and material.
@@ -54,20 +50,7 @@ namespace Landetix.Tests
 
         private static void GetBalances()
         {
-            Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null));
-        }
-
-        // Runs job over the frames; the masters are parsed on the thread pool.
-        private static void Run(IJob job)
-        {
-            JobManager.Run(job);
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!job.IsDone && clock.ElapsedMilliseconds < 20000)
-            {
-                PlayerLoop.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-            Assert.True(job.IsSuccess, job.Name);
+            ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null), 20000);
         }
 
         // The player's new character of the master's characterId, as a gift gives it.

@@ -5,7 +5,9 @@ using Landetix.Dao.MasterData;
 using Landetix.Dao.PlayerData;
 using Landetix.Model;
 using Landetix.Model.Inventory;
+using TeldaRel;
 using TeldaRel.Transaction;
+using UnityEngine;
 using Xunit;
 
 namespace Landetix.Tests
@@ -29,6 +31,35 @@ namespace Landetix.Tests
                 foreach (var held in before)
                     if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
             }
+        }
+
+        // A new player created on a new game server stand-in (with the master data file, or the one given).
+        internal static void NewPlayerOnServer(string master = null)
+        {
+            PlayerLoop.Reset();
+            SakashoServer.Install(master);
+            SakashoManager.CreateInstance();
+            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
+            PlayerLoop.Step();
+        }
+
+        // Steps frames a millisecond apart until done holds, at most the given time; the masters are parsed on the thread pool, so this waits for them too.
+        internal static void Until(Func<bool> done, int milliseconds = 10000)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < milliseconds)
+            {
+                PlayerLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        // Runs the job over the frames, at most the given time, and asserts that it succeeded.
+        internal static void Run(IJob job, int milliseconds = 10000)
+        {
+            JobManager.Run(job);
+            Until(() => job.IsDone, milliseconds);
+            Assert.True(job.IsSuccess, job.ErrorObj?.ToString());
         }
 
         internal static Hashtable Row(params object[] pairs)

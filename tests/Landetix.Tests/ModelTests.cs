@@ -246,11 +246,7 @@ namespace Landetix.Tests
         [Fact]
         public void NpcWarFieldRankingKeepsTheBestTotalInThePlayerDataThroughASaveAndALoad()
         {
-            UnityEngine.PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            UnityEngine.PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             const string scores = "Landetix.Dao.PlayerData.UserRankingScoreData";
             HeapManager.Add(scores, new Landetix.Dao.PlayerData.UserRankingScoreData(new ArrayList()));
             var ranking = new Landetix.Model.NPCWarField.Ranking(new Landetix.GameComponent.ChallengeWarField.Model.Ranking.ChallengeWarFieldSakashoRankingMapper("npc7", RankingModeType.Normal, 1000L));

@@ -18,17 +18,7 @@ namespace Landetix.Tests
             SakashoManager.CreateInstance();
             HeapManager.Remove(typeof(RankMaster).ToString());
 
-            IJob job = HeapManager.CreateGetAndMergeMastersJob(new[] { typeof(RankMaster).FullName }, "GetMasterDao");
-            JobManager.Run(job);
-            // The masters are parsed on the thread pool; the frames wait for them.
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!job.IsDone && clock.ElapsedMilliseconds < 10000)
-            {
-                PlayerLoop.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-
-            Assert.True(job.IsSuccess);
+            ModelJobTests.Run(HeapManager.CreateGetAndMergeMastersJob(new[] { typeof(RankMaster).FullName }, "GetMasterDao"));
             Assert.IsType<RankMaster>(HeapManager.Get(typeof(RankMaster).ToString()));
         }
 

@@ -32,23 +32,14 @@ namespace Landetix.Tests
         // login's jobs put them there; the heap is given back as it was.
         private static ModelJobTests.Heap NewPlayer()
         {
-            PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             string[] names = TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames()).ToArray();
             var before = names.ToDictionary(n => n, n => HeapManager.Get(n));
             IJob player = HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString()));
             IJob masters = HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao");
             JobManager.Run(player);
             JobManager.Run(masters);
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!(player.IsDone && masters.IsDone) && clock.ElapsedMilliseconds < 20000)
-            {
-                PlayerLoop.Step();
-                System.Threading.Thread.Sleep(1);
-            }
+            ModelJobTests.Until(() => player.IsDone && masters.IsDone, 20000);
             Assert.True(player.IsSuccess && masters.IsSuccess);
             var loaded = names.Select(n => HeapManager.Get(n)).OfType<TeldaRel.Transaction.Dao>().ToArray();
             foreach (var held in before)

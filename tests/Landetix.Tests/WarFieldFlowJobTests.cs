@@ -56,7 +56,7 @@ namespace Landetix.Tests
                     new TransactionJob(new SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null) })
                 {
                     JobManager.Run(job);
-                    Frames(() => job.IsDone);
+                    ModelJobTests.Until(() => job.IsDone);
                     Assert.True(job.IsSuccess);
                 }
             }
@@ -65,7 +65,7 @@ namespace Landetix.Tests
             {
                 // The game server's queue is left empty: a last save waits for what the run still sends.
                 ITransactionRequest last = HeapManager.UpdateDirtyDao(false);
-                Frames(() => last.IsDone);
+                ModelJobTests.Until(() => last.IsDone);
                 PlayerLoop.Step();
                 foreach (var held in before)
                     if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
@@ -105,16 +105,6 @@ namespace Landetix.Tests
                 target.GetType().GetField((string)pairs[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, pairs[i + 1]);
         }
 
-        private static void Frames(Func<bool> done)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 10000)
-            {
-                PlayerLoop.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-        }
-
         // The world scenario's choice of a war field of scenario 2301 with the deck the deck selection holds.
         private static void Choose(int index, byte deckID)
         {
@@ -146,18 +136,14 @@ namespace Landetix.Tests
         {
             for (int i = 0; i < 10 && !warField.IsMainOfUnitAction; i++) PlayerLoop.Step();
             Assert.True(warField.GetAreaByID(warField.ID * 10 + 2).Select());
-            Frames(() => warField.WinnerPlayer != null && !HeapManager.IsDirtyDaoExists);
+            ModelJobTests.Until(() => warField.WinnerPlayer != null && !HeapManager.IsDirtyDaoExists);
             Assert.Same(warField.GetPlayerBySide(1), warField.WinnerPlayer);
         }
 
         [Fact]
         public void AWarFieldChosenOnTheWorldMapIsWonWithTheChosenDeckGivesItsRewardsAndTheNextChoiceStartsANewField()
         {
-            PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             using (new Login())
             {
                 // Deck 1, the user's current one, is empty; deck 2, the one chosen, holds one character.
@@ -191,7 +177,7 @@ namespace Landetix.Tests
                 var root = resultScreen.AddComponent<WarFieldResultRoot>();
                 SetFields(root, "userWarFieldSessionDataEntry", session, "warFieldResultModel", result, "warFieldResultSceneParameter", new WarFieldResultSceneParameter(null));
                 var leave = (IEnumerator)typeof(WarFieldResultRoot).GetMethod("GetGotoWorldMap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(root, null);
-                Frames(() => !leave.MoveNext() || sessions.Entries<UserWarFieldSessionDataEntry>().Count == 0);
+                ModelJobTests.Until(() => !leave.MoveNext() || sessions.Entries<UserWarFieldSessionDataEntry>().Count == 0);
                 Assert.Empty(sessions.Entries<UserWarFieldSessionDataEntry>());
                 Assert.Null(HeapManager.Get("WarField.CurrentWarFieldID"));
                 Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.Finalized, session.FinishStatus);
@@ -206,11 +192,7 @@ namespace Landetix.Tests
         [Fact]
         public void AChallengeChainEnteredIsPlayedToItsEndAndFinishedWritesItsHighScore()
         {
-            PlayerLoop.Reset();
-            SakashoServer.Install();
-            SakashoManager.CreateInstance();
-            SakashoPlayer.CreatePlayer(json => { }, error => Assert.Fail(error.ToString()));
-            PlayerLoop.Step();
+            ModelJobTests.NewPlayerOnServer();
             using (new Login())
             {
                 // The challenge deck holds one character.
@@ -240,7 +222,7 @@ namespace Landetix.Tests
                 var session = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>();
                 Landetix.GameComponent.Common.Scenes? next = null;
                 scene.GetComponent<WarFieldChain>().FinalizeWarField(warField, session, (finalize, target, prefab) => next = target);
-                Frames(() => next != null);
+                ModelJobTests.Until(() => next != null);
                 Assert.Equal(Landetix.GameComponent.Common.Scenes.ChallengeWarField, next);
                 Assert.Equal(UserWarFieldChainDataEntry.StatusType.FINISHED, chain.Status);
                 Assert.Equal(UserWarFieldChainDataEntry.ResultType.WIN, chain.Result);
