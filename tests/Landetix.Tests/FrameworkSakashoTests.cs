@@ -76,19 +76,18 @@ namespace Landetix.Tests
         [Fact]
         public void ANicknameWithAListedWordIsRefusedAndAnotherPasses()
         {
-            string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-ng-words.json");
-            System.IO.File.WriteAllText(master, "{\"master\": {}, \"sakasho\": {\"assetRevision\": \"1\", \"masterRevision\": 1, \"initialBalances\": {}, \"inventories\": [], \"ngWords\": [\"bad\"]}}");
-            ModelJobTests.NewPlayerOnServer(master);
+            // The shipped master data's ngWords list "admin".
+            ModelJobTests.NewPlayerOnServer();
             var answers = new System.Collections.Generic.List<string>();
 
-            foreach (string nickname in new[] { "BadKnight", "Knight" })
+            foreach (string nickname in new[] { "AdminKnight", "Knight" })
             {
                 var texts = new System.Collections.Generic.Dictionary<string, string> { { "nickname", nickname } };
                 TeldaRel.IWaitObject check = SakashoNgWordsTransaction.Validate(texts, () => answers.Add(nickname + " ok"), () => answers.Add(nickname + " ng"));
                 for (int frame = 0; frame < 10 && !check.IsDone; frame++) PlayerLoop.Step();
             }
 
-            Assert.Equal(new[] { "BadKnight ng", "Knight ok" }, answers);
+            Assert.Equal(new[] { "AdminKnight ng", "Knight ok" }, answers);
         }
 
         [Fact]

@@ -200,30 +200,32 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void ARankingListsASavedScoreWithItsRank()
+        public void TheChallengeAndNpcWarFieldRankingsListTheSavedScoreWithItsRank()
         {
-            // The shipped master data with one ranking of the NPC war field's saved scores under "npc7".
-            var data = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "sakasho-master.json")));
-            data["sakasho"]["rankings"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"id\": 7, \"opened_at\": 1000, \"competition_closed_at\": 4102444800, \"data\": \"UserRankingScoreData\", \"key\": \"npc7\"}]");
-            string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-ranking.json");
-            System.IO.File.WriteAllText(master, data.ToJsonString());
-            using (new NewPlayer(master))
+            using (new NewPlayer())
             {
-                var mapper = new ChallengeWarFieldSakashoRankingMapper("npc7", RankingModeType.Normal, 1000L * 1000);
-                new Landetix.Model.NPCWarField.Ranking(mapper).Update(new UserNPCWarFieldDataEntry { TotalClearArea = 5 });
+                // The scores as the chain's finalizer (WarFieldChainFinalizer) and the NPC war field's battle result
+                // (SaveBattleResultCommand) write them, for challenge war field 2301 and the NPC war field event 2301.
+                var challenge = new ChallengeWarFieldSakashoRankingMapper(TeldaRel.Transaction.Dao.GetInstance<ChallengeWarFieldMaster>().GetEntry<ChallengeWarFieldMasterEntry>(2301));
+                new UserChallengeWarFieldRankingScore(challenge.RankingKey, challenge.Mode, challenge.OpenedAt).Update(7);
+                var npc = new Landetix.Events.Common.SakashoEventRankingMapper(2301);
+                new Landetix.Model.NPCWarField.Ranking(npc).Update(new UserNPCWarFieldDataEntry { TotalClearArea = 5 });
                 var save = HeapManager.UpdateDirtyDao(false);
                 ModelJobTests.Until(() => save.IsDone);
-                RankingRankRetriever.SakashoRankResult result = null;
 
                 var retriever = new GameObject("Ranking").AddComponent<RankingRankRetriever>();
-                retriever.GetTopRanks(mapper, r => result = r);
-                ModelJobTests.Until(() => result != null);
+                foreach (var (mapper, score) in new (Landetix.Model.Ranking.ISakashoRankingMapper, double)[] { (challenge, 7d), (npc, 5d) })
+                {
+                    RankingRankRetriever.SakashoRankResult result = null;
+                    retriever.GetTopRanks(mapper, r => result = r);
+                    ModelJobTests.Until(() => result != null);
 
-                Assert.Null(result.ErrorID);
-                var top = Assert.Single(result.RankingPlayers).RankingRank;
-                Assert.Equal(1, top.Rank);
-                Assert.Equal(5d, top.Score);
-                Assert.Equal((uint)SakashoLoginSetting.PlayerId, top.PlayerID);
+                    Assert.Null(result.ErrorID);
+                    var top = Assert.Single(result.RankingPlayers).RankingRank;
+                    Assert.Equal(1, top.Rank);
+                    Assert.Equal(score, top.Score);
+                    Assert.Equal((uint)SakashoLoginSetting.PlayerId, top.PlayerID);
+                }
             }
         }
 

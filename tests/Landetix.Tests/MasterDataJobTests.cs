@@ -36,6 +36,16 @@ namespace Landetix.Tests
                 user.Material = 2000;
             }
 
+            // A fresh login: what the game saved, then the player's data read again from the server.
+            public void Again()
+            {
+                ITransactionRequest save = HeapManager.UpdateDirtyDao(false);
+                ModelJobTests.Until(() => save.IsDone);
+                foreach (string key in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(key);
+                ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())), 20000);
+                InventoryModel.Initialize();
+            }
+
             public void Dispose()
             {
                 // Queued behind the saves the job sent, so that they are answered before the next test.
@@ -181,16 +191,18 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void OpeningAnAdventCalendarAreaGivesItsGiftAndMarksItOpened()
+        public void AnAdventCalendarAreaOpenedGivesItsGiftAndBothAreKeptAtTheNextLogin()
         {
-            using (new Login())
+            using (var login = new Login())
             {
-                // As the area popup does on its first opening (AdventCalendarPopupController.SaveOpened), short of the save.
+                // As the area popup does on its first opening (AdventCalendarPopupController.SaveOpened), then saved and logged in again.
                 var area = new Landetix.Model.AdventCalendar.AdventCalendarModelBuilder().BuildOpeningAdventCampaign().CurrentArea;
                 Assert.False(area.IsOpened);
                 Assert.True(area.EventModel.HasGift);
                 area.EventModel.GiftModel.Give();
                 area.IsOpened = true;
+
+                login.Again();
 
                 var again = new Landetix.Model.AdventCalendar.AdventCalendarModelBuilder().BuildOpeningAdventCampaign();
                 Assert.Equal(1, again.OpenedEventCount);

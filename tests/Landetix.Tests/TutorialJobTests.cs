@@ -102,15 +102,14 @@ namespace Landetix.Tests
         [Fact]
         public void ANewPlayersStaminaNotificationIsScheduledWhenTheGameGoesToTheBackground()
         {
-            PlayerLoop.Reset();
-            // Stamina spent just now, so its full recovery lies ahead; the settings are those a new player is given.
-            var player = new UserData(new ArrayList { ModelJobTests.Row("id", 1, "name", "A", "stamina_current", 5, "stamina_max", 20,
-                "stamina_updated_at", DateUtil.UnixTime(), "rank", 1, "honor", 0, "current_deck_id", 1) });
             var java = new List<string>();
-            using (new ModelJobTests.Heap(player, ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(300000), new UserSettingData(new ArrayList())))
+            using (NewPlayer())
             {
+                // Stamina spent just now, so its full recovery lies ahead; the settings are those a new player is given.
+                var user = new UserModel();
+                user.ReduceStamina(15);
                 UserSetting.GetOrCreateUserSettingDaoEntry();
-                Singleton<LocalNotificationManager>.Instance.AddOrReplaceStrategy(new StaminaLocalNotificationStrategy(new UserModel()));
+                Singleton<LocalNotificationManager>.Instance.AddOrReplaceStrategy(new StaminaLocalNotificationStrategy(user));
                 Application.RegisterLogCallback((text, trace, type) => { if (text.StartsWith("[Java]")) java.Add(text); });
                 try
                 {
@@ -123,7 +122,8 @@ namespace Landetix.Tests
             }
             PlayerLoop.Reset();
 
-            Assert.Contains(java, call => call.StartsWith("[Java] com.bridafen.localnotificationmanager.LNManager.ScheduleLocalNotification(") && call.EndsWith(", 4)"));
+            Assert.Contains(java, call => call.StartsWith("[Java] com.bridafen.localnotificationmanager.LNManager.ScheduleLocalNotification(")
+                && call.Contains("Your stamina is full again.") && call.EndsWith(", 4)"));
         }
     }
 }

@@ -163,8 +163,8 @@ namespace Landetix.Tests
                 Assert.Equal(UserWarFieldSessionDataEntry.ResultType.Win, session.Result);
                 Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.UnFinished, session.FinishStatus);
 
-                // The result screen gives the war field's money once, then finalizes the session: it is removed, and with it
-                // the chosen war field's key.
+                // The result screen gives the war field's money and honor once (the honor raising a new player to rank 2),
+                // then finalizes the session: it is removed, and with it the chosen war field's key.
                 long money = user.Money;
                 WarFieldResultModel result = new WarFieldResultModelBuilder().BuildBySession(session);
                 result.Win();
@@ -172,6 +172,7 @@ namespace Landetix.Tests
                 result.Win();
                 Assert.True(won > money);
                 Assert.Equal(won, user.Money);
+                Assert.Equal(2, user.Rank);
                 var resultScreen = new GameObject("WarFieldResult");
                 resultScreen.SetActive(false);
                 var root = resultScreen.AddComponent<WarFieldResultRoot>();
@@ -186,6 +187,33 @@ namespace Landetix.Tests
                 Choose(1, 2);
                 IWarField next = Start();
                 Assert.Equal(230102u, next.ID);
+            }
+        }
+
+        [Fact]
+        public void TheReinforcementScenarioListsItsWarFieldForStaminaAndForATicket()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                InventoryModel.WarFieldTicket().Increase(1);
+                // The reinforcement scenario's list for each of its two tabs, as its facade (LimitedScenarioSelectionFacade)
+                // builds it: the scenarios of its type, those in their time window listed.
+                foreach (var resource in new[] { WarFieldEntranceResource.Stamina, WarFieldEntranceResource.WarFieldTicket })
+                {
+                    var scenarios = new ScenarioListModelBuilder(new ScenarioModelBuilder()).BuildByScenarioTypeNameAndWarFieldEntranceResource(ScenarioTypeName.ReinforcementScenario, resource);
+                    ScenarioModel scenario = Assert.Single(scenarios.ScenarioModels);
+                    Assert.True(scenario.HasTimeLimitation() && scenario.IsInTimeLimitation(DateUtil.UnixTimeAsSecs()));
+                    WarFieldModel warField = Assert.Single(scenario.WarFieldListModel.WarFieldModels);
+                    Assert.Equal(230401u, warField.ID);
+                    Assert.Equal(resource == WarFieldEntranceResource.WarFieldTicket ? 1u : 0u, warField.WarFieldTicketNum);
+
+                    UserModel user = ModelFacade.Get<UserModel>();
+                    var gateKeeper = new WarFieldGateKeeperModel(user, new UserDeckModelBuilder().BuildNormal()[user.CurrentDeckID], warField, scenario, null, new CharacterFacade(), 0, InventoryModel.WarFieldTicket());
+                    Assert.Equal(new[] { WarFieldGateKeeperModel.Status.Success }, gateKeeper.CheckIfEnterable(true));
+                }
             }
         }
 

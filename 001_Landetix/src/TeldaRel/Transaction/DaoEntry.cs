@@ -139,7 +139,9 @@ namespace TeldaRel.Transaction
             var dict = new Hashtable();
             foreach (PropertyInfo property in record.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
             {
-                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
+                // A setter that a base class keeps private is seen only through the class that declares it.
+                if (property.CanRead && property.GetIndexParameters().Length == 0
+                    && property.DeclaringType.GetProperty(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).CanWrite)
                 {
                     dict[ColumnName(property.Name)] = Column(property.GetValue(record, null));
                 }
