@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Landetix.Dao.MasterData;
+using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Battle;
 using Landetix.GameComponent.Common;
@@ -25,6 +27,7 @@ namespace Landetix.Tests
         [SerializeField] private BattleEventHandler eventHandler;
         [SerializeField] private BattleCutScene cutScene;
         [SerializeField] private BattleHUD hud;
+        [SerializeField] private BattleEffect effect;
     }
 
     // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle, a battle's end of turn through its phases.
@@ -36,26 +39,10 @@ namespace Landetix.Tests
             return new ArrayList { ModelJobTests.Row(pairs) };
         }
 
-        // Character 100: a lancer with six resists of 0 and a skill that hits; AI 1 only attacks; the location skills hold only the invalid one.
-        private static ModelJobTests.Heap Masters()
-        {
-            var none = new ArrayList();
-            return new ModelJobTests.Heap(
-                new CharacterMaster(One("id", 100, "enhancement_type", 2, "exp_by_level_type", 2, "enhancement_level_max", 10, "attribute_id", 2, "belonging_to", 1,
-                    "skill_id", 1, "super_skill_id", 1, "character_type_id", 1, "rarity", 1, "luck_max", 5, "life_p_min", 100, "enhancement_life_p_max", 100,
-                    "attack_p_min", 60, "enhancement_attack_p_max", 60, "defense_p_min", 10, "enhancement_defense_p_max", 10, "battle_skill_gauge_max", 100,
-                    "resists_table", new ArrayList { 0, 0, 0, 0, 0, 0 })),
-                new AttributeMaster(One("id", 2)), new ClanMaster(One("id", 1)), new BattleActiveSkillMaster(One("id", 1, "damage_type", 1, "damage_coeff", 100, "target_type", 1)),
-                new CharacterTypeMaster(One("id", 1)), new BattlePassiveSkillMaster(One("id", 1, "is_invalid", true)),
-                new BattleAIActionMaster(One("id", 1, "battle_aiid", 1, "action_group", 1, "action_order", 1, "action_id", 1, "can_start_with", 1, "min_turn", 0, "max_life_ratio", 0, "max_living_chara", 0)),
-                new BattleSpecialActionMaster(none), new BattleLocationSkillMaster(One("id", 1, "is_invalid", true)),
-                new LimitBreakMaster(none), new CharacterLineageMaster(none), new CharacterExtraFeatureMaster(none), new CharacterTypeEffectMaster(none));
-        }
-
-        // A unit of one character 100 at level 1, with the given life (and as much at most) and AI.
+        // A unit of one shipped character 10200022 at level 1, with the given life (and as much at most) and AI.
         private static BattleInitParam.UnitData Unit(uint side, uint life, uint battleAIID)
         {
-            CharacterModel c = new CharacterBuilder().BuildByCharacterMaster(BattleCharaBuilder.GetCharaMaster(100));
+            CharacterModel c = new CharacterBuilder().BuildByCharacterMaster(BattleCharaBuilder.GetCharaMaster(10200022));
             var chara = new CharacterData(1, c.CharacterID, c.Name, c.AttributeID, c.Rarity, 1, c.EnhancementLevelMax, -1, -1, c.BelongingTo, c.JobID,
                 life, life, life, c.GetAtkOfLevel(1), c.GetDefenseOfLevel(1), c.GetWisdomOfLevel(1), battleAIID,
                 0, c.BattleSkillGaugeMax, new List<CharacterReservedLoot>(), c.TraitModel, c.ResistanceModel, 0, c.CharacterTypeID, -1, null);
@@ -65,11 +52,11 @@ namespace Landetix.Tests
         [Fact]
         public void TheAutoBattleOfASkippedBattleFightsWaveAfterWaveUntilOneSideIsBeatenAndKeepsTheResult()
         {
-            using (Masters())
+            using (TutorialJobTests.NewPlayer())
             {
-                // As the NPC war field's battle: the user's unit against three enemy units, one after another.
+                // As the NPC war field's battle: the user's unit against three enemy units, one after another, with the shipped enemy AI.
                 var waves = new List<BattleInitParam.ThreeContinuousBattleUnit>();
-                for (uint index = 1; index <= 3; index++) waves.Add(new BattleInitParam.ThreeContinuousBattleUnit(index, Unit(2, 20, 1)));
+                for (uint index = 1; index <= 3; index++) waves.Add(new BattleInitParam.ThreeContinuousBattleUnit(index, Unit(2, 20, 100001)));
                 var autoBattle = new SummarizedAutoBattle(BattleInitParam.BuildForThreeContinuousBattle("NPCWarField.BattleInitParam", Unit(1, 2000, 0), waves, new BattleInitParam.BGParam(1, 1, 1), 7, null, null));
                 autoBattle.Execute();
 
@@ -81,41 +68,25 @@ namespace Landetix.Tests
             }
         }
 
-        // NPC war field 9 of scenario 1: the user's unit 1 (character 100) in area 1, with the enemy's units 1 to 3 (enemy 1, character 100 at 20 life) there too;
-        // the user skips battles. The session's battle has begun, with a helper of character 100.
+        // The player's NPC war field 230201 (event 2301): the user's unit 1 of deck 1 holds character 10200022 at its top level, and the user skips battles;
+        // the balances the login takes from the server.
+        // The session's battle has begun, with a helper of character 10200022.
         private static ModelJobTests.Heap NpcWarField()
         {
-            var none = new ArrayList();
-            var enemies = new ArrayList();
-            for (int unit = 1; unit <= 3; unit++)
-                enemies.Add(ModelJobTests.Row("id", unit, "war_field_id", 9, "side", 2, "unit_id", unit, "war_field_area_id", 1, "enemy_map", ModelJobTests.Row("1", ModelJobTests.Row("id", 1, "lv", 1))));
-            var session = new UserNPCWarFieldSessionData(One("id", 1, "war_field_id", 9, "battle_deck_id", 1, "expired_at", long.MaxValue));
+            var session = new UserNPCWarFieldSessionData(One("id", 1, "war_field_id", 230201, "battle_deck_id", 1, "expired_at", long.MaxValue));
             var begun = session.Entries<UserNPCWarFieldSessionDataEntry>()[0];
             begun.BattleStatus = UserNPCWarFieldSessionDataEntry.BattleStatusType.BATTLE;
             begun.HelperInfoMap = new Dictionary<string, object> { { "OwnerPlayerID", 2 }, { "IsOwnerFriend", false }, { "OwnerName", "B" }, { "Rank", 1 }, { "LastPlayTime", 0 },
-                { "CharacterID", 100 }, { "CharacterExp", 0 }, { "CharacterLuck", 0 }, { "CurrentLife", 100 }, { "CurrentSkillGauge", 0 } };
-            return new ModelJobTests.Heap(ModelJobTests.Player(), ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(100000), session,
-                new WarFieldMaster(One("id", 9, "scenario_id", 1, "user_unit_max", 5, "units", One("unit_id", 1, "area_id", 1))),
-                new NPCWarFieldMaster(One("id", 1, "war_field_id", 9, "scenario_id", 1, "range", 1)), new ScenarioMaster(One("id", 1)),
-                new WarFieldAreaMaster(new ArrayList { ModelJobTests.Row("id", 1, "war_field_id", 9, "area_type", 1, "route_node_id", 1), ModelJobTests.Row("id", 2, "war_field_id", 9, "area_type", 2, "route_node_id", 2) }),
-                new WarFieldRouteNodeMaster(new ArrayList { ModelJobTests.Row("id", 1, "war_field_id", 9, "column", 1, "row", 1), ModelJobTests.Row("id", 2, "war_field_id", 9, "column", 1, "row", 3) }),
-                new WarFieldRouteEdgeMaster(One("id", 1, "war_field_id", 9, "start_node_id", 1, "end_node_id", 2)), new WarFieldEnemyUnitMaster(enemies),
-                new WarFieldEnemyMaster(One("id", 1, "character_id", 100, "attribute_id", 2, "belonging_to", 1, "job_id", 1, "battle_aiid", 1, "life_base", 20, "life_max", 20,
-                    "atk_base", 10, "atk_max", 10, "def_base", 10, "def_max", 10, "lv_max", 10, "rarity", 1, "character_type_id", 1, "resists_table", new ArrayList { 0, 0, 0, 0, 0, 0 })),
-                new UserNPCWarFieldData(One("id", 1, "scenario_id", 1, "war_field_id", 9, "is_skip_battle", true)),
-                new UserDeckCharacterData(One("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)), new UserCharacterData(One("id", 1, "character_id", 100)),
-                new UserDeckData(none), new CharacterParameterRankMaster(One("id", 1, "lower_threshold", 0)),
-                new WarFieldEventMaster(none), new UserWarFieldEventPreLotData(none), new UserWarFieldEventTriggerLotData(none), new UserWarFieldData(none), new WarFieldSkillMaster(none),
-                new WarFieldCutSceneShotMaster(none), new WarFieldBattleLotteryMaster(none), new ScenarioScheduleMaster(none), new UserCityData(none), new UserFacilityData(none),
-                new NPCWarFieldAreaRewardMaster(none), new EventNPCWarFieldMaster(One("id", 1, "event_id", 1, "scenario_id", 1)),
-                new EventScheduleMaster(One("id", 1, "event_id", 1, "schemes", none, "closed_at", long.MaxValue / 2, "expired_at", long.MaxValue / 2, "is_enabled", true)));
+                { "CharacterID", 10200022 }, { "CharacterExp", 0 }, { "CharacterLuck", 1 }, { "CurrentLife", 100 }, { "CurrentSkillGauge", 0 } };
+            return new ModelJobTests.Heap(session, new UserNPCWarFieldData(One("id", 1, "scenario_id", 2302, "war_field_id", 230201, "is_skip_battle", true)),
+                new UserDeckCharacterData(One("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)), new UserCharacterData(One("id", 1, "character_id", 10200022, "character_exp", 10000, "luck", 1)),
+                new UserVirtualCurrency(new ArrayList(new[] { 100, 101, 103, 105 }.Select(id => ModelJobTests.Row("id", id, "total", 0)).ToArray())));
         }
 
         [Fact]
         public void TheNpcWarFieldsSkippedBattleIsFoughtAtOnceAndTheWarFieldTakesItsResultBack()
         {
-            ModelJobTests.NewPlayerOnServer();
-            using (Masters())
+            using (TutorialJobTests.NewPlayer())
             using (NpcWarField())
             {
                 HeapManager.Remove("EventSchedule");
@@ -123,7 +94,7 @@ namespace Landetix.Tests
                 // The war field as its scene builds it, kept over the scene's reload to stand for the one built again there.
                 var root = new GameObject("NPCWarField");
                 Object.DontDestroyOnLoad(root);
-                var warField = (WarField)new WarFieldFactory().CreateWarField(root, new GameObject("Stage"), 9, new UserModel(), new List<ILootModel>());
+                var warField = (WarField)new WarFieldFactory().CreateWarField(root, new GameObject("Stage"), 230201, new UserModel(), new List<ILootModel>());
                 // Its controller, given the war field and the UI root's parts that the battle hides, registers the war field's commands.
                 var controller = root.AddComponent<WarFieldController>();
                 var ui = new GameObject("UI Root").AddComponent<UIRootController>();
@@ -133,19 +104,20 @@ namespace Landetix.Tests
                 typeof(WarFieldController).GetProperty("UIRootController").SetValue(controller, ui);
                 typeof(WarFieldController).GetMethod("InitializeCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, null);
 
-                // The user's unit acts and meets the enemy's units in its area (the area controllers set the start and end areas); the battle dialog's choice.
+                // The user's unit acts, goes on to the fort holding the enemy's unit and meets it there (the area controllers set the start and end areas); the battle dialog's choice.
                 IPlayer user = warField.GetPlayerBySide(1);
                 foreach (var routine in new[] { user.ProcessBeginningOfTurn(), warField.GetPlayerBySide(2).ProcessBeginningOfTurn(), user.ProcessBeginningOfUnitAction() })
                     while (routine.MoveNext()) { }
-                warField.StartArea = warField.NPCAreas.GetAreaByID(1);
-                warField.EndArea = warField.NPCAreas.GetAreaByID(2);
+                warField.StartArea = user.Deck.Units[0].CurrentArea;
+                warField.EndArea = warField.NPCAreas.GetAreaByID(2302013);
+                Assert.True(user.Deck.Units[0].ForceMoveTo(warField.EndArea));
                 warField.SetUnitsInBattle(user.Deck.Units[0], warField.GetPlayerBySide(2).Deck.Units[0]);
                 warField.SetCurrentBattleDeck(new Landetix.Model.Deck.UserDeckModelBuilder().BuildByID(1));
                 warField.SetEnemyUnitIdMap(new Dictionary<int, uint> { { 0, 1 } });
                 warField.ExecuteBattle(3);
                 for (int i = 0; i < 50 && Application.loadedLevelName != "NpcWarField"; i++) PlayerLoop.Step();
 
-                // The battle is fought at once: the user's side beats the three units, and the war field's scene is loaded again.
+                // The battle is fought at once: the user's side beats the fort's three units, and the war field's scene is loaded again.
                 var result = (BattleResult)HeapManager.Get("NPCWarField.BattleResult");
                 Assert.Equal(1u, result.GetWonSide());
                 Assert.Equal(3, result.defendingUnitIndex);
@@ -199,9 +171,9 @@ namespace Landetix.Tests
         public void AfterTheTurnThatBeatsTheEnemyTheBattleGoesOnToItsResultAndFinishesWithItInTheHeap()
         {
             PlayerLoop.Reset();
-            using (Masters())
+            using (TutorialJobTests.NewPlayer())
             {
-                var param = BattleInitParam.Build("NPCWarField.BattleInitParam", Unit(1, 100, 0), Unit(2, 1, 1), 1, new BattleInitParam.BGParam(1, 1, 1), 7);
+                var param = BattleInitParam.Build("NPCWarField.BattleInitParam", Unit(1, 100, 0), Unit(2, 1, 100001), 1, new BattleInitParam.BGParam(1, 1, 1), 7);
                 param.ResultKey = "BattlePhaseJobTests.BattleResult";
                 // A scene with no root of its own, so nothing but the test takes the result.
                 param.TransSceneOnBattleFinished = Scenes.OpeningMovie;
@@ -227,19 +199,24 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void AfterATurnThatBeatsNobodyTheBattleGoesOnThroughTheNextWaveCheckToTheNextTurn()
+        public void AfterATurnThatBeatsTheFirstWaveTheNextWaveCheckBringsInTheSecond()
         {
             PlayerLoop.Reset();
-            using (Masters())
+            using (TutorialJobTests.NewPlayer())
             {
-                var machine = BattleSceneAfterOneTurn(BattleInitParam.Build("NPCWarField.BattleInitParam", Unit(1, 100000, 0), Unit(2, 100000, 1), 1, new BattleInitParam.BGParam(1, 1, 1), 7));
+                var waves = new List<BattleInitParam.ThreeContinuousBattleUnit>();
+                for (uint index = 1; index <= 3; index++) waves.Add(new BattleInitParam.ThreeContinuousBattleUnit(index, Unit(2, 1, 100001)));
+                var machine = BattleSceneAfterOneTurn(BattleInitParam.BuildForThreeContinuousBattle("NPCWarField.BattleInitParam", Unit(1, 100000, 0), waves, new BattleInitParam.BGParam(1, 1, 1), 7, null, null));
+                Assert.Equal(1, BattleGameInfo.Instance.battle.EnemyIndex);
 
                 machine.Goto("phase_trait");
-                PlayerLoop.Step();
+                for (int i = 0; i < 60 && machine.CurrentState.StateName != "next_unit"; i++) PlayerLoop.Step();
+                for (int i = 0; i < 60 && BattleGameInfo.Instance.battle.EnemyIndex == 1; i++) PlayerLoop.Step();
 
-                // No next enemy unit to bring in: the next turn begins.
-                Assert.Equal("next_unit", machine.PreviousState.StateName);
-                Assert.Equal("pre_deploy", machine.CurrentState.StateName);
+                // No result yet: the next wave check switches to the second enemy unit.
+                Assert.Equal("phase_trait", machine.PreviousState.StateName);
+                Assert.Equal(2, BattleGameInfo.Instance.battle.EnemyIndex);
+                Assert.True(BattleGameInfo.Instance.battle.GetUnitIF(Side.B).IsAlive());
                 PlayerLoop.Reset();
             }
         }

@@ -59,27 +59,17 @@ namespace Landetix.Tests
 
         private static ArrayList Rows(params Hashtable[] rows) => new ArrayList(rows);
 
-        // The player holds characters 1, 2 and 3 (of three jobs); deck 1's unit 1 has character 1 in its leader slot, every other slot of the decks is empty.
+        // The player holds the shipped characters 10200022, 10100116 and 10100202 as characters 1, 2 and 3; deck 1's unit 1 has character 1 in its leader slot,
+        // every other slot of the decks is empty.
         private static ModelJobTests.Heap PlayersDeck()
         {
-            var none = new ArrayList();
             var slots = new ArrayList();
             foreach (byte deck in DeckConst.normalDeckIds)
                 for (int unit = 1; unit <= 2; unit++)
                     for (int slot = 1; slot <= 5; slot++)
                         slots.Add(ModelJobTests.Row("id", slots.Count + 1, "deck_id", deck, "unit_id", unit, "slot_id", slot, "user_character_id", slots.Count == 0 ? 1 : 0));
-            var characters = new ArrayList();
-            foreach (int id in new[] { 101, 102, 103 })
-                characters.Add(ModelJobTests.Row("id", id, "job_id", id, "enhancement_type", 2, "exp_by_level_type", 2, "enhancement_level_max", 10, "attribute_id", 1, "belonging_to", 1,
-                    "skill_id", 1, "super_skill_id", 1, "character_type_id", 1, "rarity", 1, "cost", 1, "luck_max", 5, "life_p_min", 100, "enhancement_life_p_max", 100));
-            return new ModelJobTests.Heap(ModelJobTests.Player(), ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(100000),
-                new UserCharacterData(Rows(ModelJobTests.Row("id", 1, "character_id", 101), ModelJobTests.Row("id", 2, "character_id", 102), ModelJobTests.Row("id", 3, "character_id", 103))),
-                new UserDeckCharacterData(slots),
-                new UserDeckData(none), new CharacterMaster(characters),
-                new AttributeMaster(Rows(ModelJobTests.Row("id", 1, "allowed_to_be_in_deck", true))), new ClanMaster(Rows(ModelJobTests.Row("id", 1))),
-                new BattleActiveSkillMaster(Rows(ModelJobTests.Row("id", 1))), new CharacterTypeMaster(Rows(ModelJobTests.Row("id", 1))),
-                new BattlePassiveSkillMaster(Rows(ModelJobTests.Row("id", 1, "is_invalid", true))), new LimitBreakMaster(none), new CharacterLineageMaster(none),
-                new CharacterExtraFeatureMaster(none), new CharacterTypeEffectMaster(none));
+            return new ModelJobTests.Heap(new UserCharacterData(Rows(ModelJobTests.Row("id", 1, "character_id", 10200022), ModelJobTests.Row("id", 2, "character_id", 10100116),
+                ModelJobTests.Row("id", 3, "character_id", 10100202))), new UserDeckCharacterData(slots));
         }
 
         // The swap screen as DeckOrganizeRoot makes it (SwapScene on the screen's controller), built from the held characters.
@@ -115,12 +105,12 @@ namespace Landetix.Tests
             return scene;
         }
 
-        // Opens the editor directly on deck 1's unit 1, its leader slot selected, as DeckOrganizeRoot does from its scene parameter.
-        private static DeckCharacterSwapController Open(IDictionary<byte, SpecialFeatureUserDeckModel> decks)
+        // Opens the editor directly on deck 1's unit 1, the given slot selected, as DeckOrganizeRoot does from its scene parameter.
+        private static DeckCharacterSwapController Open(IDictionary<byte, SpecialFeatureUserDeckModel> decks, byte slotID = 1)
         {
             var scene = SwapScreen(new List<ISpecialFeatureUserCharacter>(new SpecialFeatureUserCharacterBuilder().BuildAllAllowedInDeckByEventIds(null)));
             var deck = new TmpSpecialFeatureUserDeckBuilder().BuildBySpecialFeatureDeckModel(decks[1]);
-            scene.SetSceneParams(deck, deck.GetDeckUnit(1), Vector3.zero, 1);
+            scene.SetSceneParams(deck, deck.GetDeckUnit(1), Vector3.zero, slotID);
             var open = scene.GetOpener(null);
             while (open.MoveNext()) { }
             PlayerLoop.Run(5);
@@ -132,7 +122,7 @@ namespace Landetix.Tests
             return screen.GetComponentsInChildren<ListSpecialFeatureCharacterController>().Where(c => c.SpecialFeatureUserCharacter != null).ToList();
         }
 
-        // Character 3 for the leader: the screen asks to confirm the swap of character 1, and the confirm hands it back.
+        // Character 3 for the selected slot: where it holds character 1 the screen asks to confirm the swap, and the confirm hands it back.
         private static void SwapInCharacter3(DeckCharacterSwapController screen)
         {
             screen.SwapConfirmRequested += (request, done) => done(request.Candidates[request.DefaultCandidateIndex]);
@@ -145,6 +135,7 @@ namespace Landetix.Tests
         public void TheDeckEditorOpensOnThePlayersDeckListsEachHeldCharacterOnceAndSwapsAUnitsCharacter()
         {
             PlayerLoop.Reset();
+            using (TutorialJobTests.NewPlayer())
             using (PlayersDeck())
             {
                 var screen = Open(new SpecialFeatureUserDeckModelBuilder().BuildNormalByEventIds(null));
@@ -164,15 +155,16 @@ namespace Landetix.Tests
             }
         }
 
-        // The swap changes the deck's slot row in place; the save finds it and sends it.
+        // Setting a slot changes the deck's slot row in place; the save finds it and sends it.
         [Fact]
-        public void TheSavedSwapBringsTheSwappedUnitBackAtAFreshLoad()
+        public void TwoCharactersPutInOneUnitAreSavedAndComeBackAtAFreshLoad()
         {
-            ModelJobTests.NewPlayerOnServer();
+            using (TutorialJobTests.NewPlayer())
             using (PlayersDeck())
             {
+                // Character 3 (of another job than character 1) goes into the unit's empty second slot.
                 var decks = new SpecialFeatureUserDeckModelBuilder().BuildNormalByEventIds(null);
-                var screen = Open(decks);
+                var screen = Open(decks, 2);
                 SwapInCharacter3(screen);
 
                 // The done button's save, as DeckOrganizeRoot.DoneSwapScene makes it.
@@ -190,7 +182,8 @@ namespace Landetix.Tests
                 for (int frame = 0; frame < 20 && !load.IsDone; frame++) PlayerLoop.Step();
 
                 var unit = new SpecialFeatureUserDeckModelBuilder().BuildNormalByEventIds(null)[1].GetDeckUnit(1);
-                Assert.Equal(3u, unit.GetCharacter(1).InstanceID);
+                Assert.Equal(1u, unit.GetCharacter(1).InstanceID);
+                Assert.Equal(3u, unit.GetCharacter(2).InstanceID);
             }
         }
     }

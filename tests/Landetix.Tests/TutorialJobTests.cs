@@ -30,7 +30,7 @@ namespace Landetix.Tests
     {
         // A new player on the game server stand-in, with its player data and every shipped master in the heap as the
         // login's jobs put them there; the heap is given back as it was.
-        private static ModelJobTests.Heap NewPlayer()
+        internal static ModelJobTests.Heap NewPlayer()
         {
             ModelJobTests.NewPlayerOnServer();
             string[] names = TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames()).ToArray();
@@ -84,7 +84,7 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void TheFirstBattleBuildsFromTheShippedCharacters()
+        public void TheFirstBattleBuildsFromTheShippedCharactersAndIsFoughtToItsResult()
         {
             using (NewPlayer())
             {
@@ -95,6 +95,16 @@ namespace Landetix.Tests
                 Assert.Equal(new[] { 80000004, 80000005, 80000006 }, param.PlayerB.GetUnit().GetCharas().Select(c => c.GetCharaId()));
                 // The leader starts with its skill gauge nearly full (0.99), so its first command can be the skill.
                 Assert.Equal(99, param.PlayerA.GetUnit().GetCharas()[0].GetCurrentSkillGauge());
+
+                // Fought by the auto battle, the first battle is won; against the enemies at their top level it is lost.
+                var battle = new SummarizedAutoBattle(param);
+                battle.Execute();
+                Assert.Equal((uint)Side.A.GetIndex(), battle.Result.GetWonSide());
+                var strongerEnemies = firstBattle.EnemyTutorialCharaParam.Select(c => new TutorialCharaParam(c.characterID, 30, 0)).ToList();
+                battle = new SummarizedAutoBattle(BattleInitParam.BuildForFirstTutorialBattle("TutorialJobTests.BattleInitParam", firstBattle.UserTutorialCharaParam, strongerEnemies));
+                battle.Execute();
+                Assert.Equal((uint)Side.B.GetIndex(), battle.Result.GetWonSide());
+                Assert.All(battle.Result.AttackingUnitCharacters, c => Assert.Equal(0u, c.CurrentLife));
             }
             PlayerLoop.Reset();
         }

@@ -8,6 +8,8 @@ using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.ChallengeWarField.Controller;
 using Landetix.GameComponent.ChallengeWarField.Model;
 using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
+using Landetix.GameComponent.WarField.Command;
+using Landetix.GameComponent.WarField.Controller;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Chain;
 using Landetix.GameComponent.WarField.Scene;
@@ -186,6 +188,46 @@ namespace Landetix.Tests
                 Choose(1, 2);
                 IWarField next = Start();
                 Assert.Equal(230102u, next.ID);
+            }
+        }
+
+        [Fact]
+        public void AWarFieldsUnitFightsTheEnemyUnitOfItsFortAndTheWarFieldTakesTheResult()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                // The chosen deck holds one character at its top level.
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022, "character_exp", 10000, "luck", 1)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 2, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                Choose(0, 2);
+                IWarField warField = Start();
+                IUnit user = warField.GetPlayerBySide(1).Deck.Units[0], enemy = warField.GetPlayerBySide(2).Deck.Units[0];
+                Assert.Equal(2301013u, enemy.CurrentArea.ID);
+
+                // The war field's controller with the two units' controllers, shown on the field (the scene's content); the user skips battles.
+                var controller = Scene().AddComponent<WarFieldController>();
+                typeof(WarFieldController).GetProperty("WarField").SetValue(controller, warField);
+                var shown = new Dictionary<IUnit, UnitController>();
+                foreach (IUnit unit in new[] { user, enemy })
+                {
+                    var appearance = new GameObject("Unit").AddComponent<UnitAppearanceController>();
+                    typeof(UnitAppearanceController).GetProperty("HasAppeared").SetValue(appearance, true);
+                    shown[unit] = appearance.gameObject.AddComponent<UnitController>();
+                    SetFields(shown[unit], "appearanceController", appearance);
+                }
+                SetFields(controller, "unitControllerMap", shown);
+                warField.GetPlayerBySide(1).SkipBattleEnabled = true;
+
+                // The user's unit attacks the fort's unit (enemy 2301, with its AI): the battle command fights it at once and the war field takes the result.
+                warField.SetUnitsInBattle(user, enemy);
+                warField.CurrentBattle.FirstAttackUnit = user;
+                var command = new GameObject("BattleCommand").AddComponent<BattleCommand>();
+                command.Initialize(controller, (ModelBase)warField);
+                controller.StartCoroutine(command.Process());
+                ModelJobTests.Until(() => !command.IsProcessing && warField.CurrentBattle == null);
+                Assert.False(enemy.IsAlive());
+                Assert.True(user.IsAlive());
             }
         }
 

@@ -75,9 +75,9 @@ namespace Landetix.Tests
                 // The user's deck 1: one character in unit 1.
                 new UserDeckCharacterData(One("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)),
                 new Landetix.Dao.PlayerData.UserCharacterData(One("id", 1, "character_id", 100)),
-                new CharacterMaster(One("id", 100, "enhancement_type", 2, "exp_by_level_type", 2, "enhancement_level_max", 10, "attribute_id", 1, "belonging_to", 1,
+                new CharacterMaster(One("id", 100, "enhancement_type", 2, "exp_by_level_type", 2, "enhancement_level_max", 10, "attribute_id", 2, "belonging_to", 1,
                     "skill_id", 1, "super_skill_id", 1, "character_type_id", 1, "rarity", 1, "luck_max", 5, "life_p_min", 100, "enhancement_life_p_max", 100)),
-                new AttributeMaster(One("id", 1)), new ClanMaster(One("id", 1)), new BattleActiveSkillMaster(One("id", 1)),
+                new AttributeMaster(One("id", 2)), new ClanMaster(One("id", 1)), new BattleActiveSkillMaster(One("id", 1)),
                 new CharacterTypeMaster(One("id", 1)), new BattlePassiveSkillMaster(One("id", 1, "is_invalid", true)),
                 new LimitBreakMaster(none), new CharacterLineageMaster(none), new CharacterExtraFeatureMaster(none), new CharacterTypeEffectMaster(none)))
             {
