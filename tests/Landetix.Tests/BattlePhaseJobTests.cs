@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Battle;
@@ -68,9 +67,8 @@ namespace Landetix.Tests
             }
         }
 
-        // The player's NPC war field 230201 (event 2301): the user's unit 1 of deck 1 holds character 10200022 at its top level, and the user skips battles;
-        // the balances the login takes from the server.
-        // The session's battle has begun, with a helper of character 10200022.
+        // The player's NPC war field 230201 (event 2301): the user's unit 1 of deck 1 holds character 10200022 with 10000 exp, and the user skips battles.
+        // The session's battle has begun, with a helper of character 10200022. The balances are those the login takes from the server.
         private static ModelJobTests.Heap NpcWarField()
         {
             var session = new UserNPCWarFieldSessionData(One("id", 1, "war_field_id", 230201, "battle_deck_id", 1, "expired_at", long.MaxValue));

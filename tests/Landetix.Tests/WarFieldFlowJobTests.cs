@@ -197,7 +197,7 @@ namespace Landetix.Tests
             ModelJobTests.NewPlayerOnServer();
             using (new Login())
             {
-                // The chosen deck holds one character at its top level.
+                // The chosen deck holds one character with 10000 exp.
                 TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022, "character_exp", 10000, "luck", 1)));
                 TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 2, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
                 Choose(0, 2);
