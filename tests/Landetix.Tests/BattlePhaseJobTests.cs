@@ -102,7 +102,7 @@ namespace Landetix.Tests
                 typeof(WarFieldController).GetProperty("UIRootController").SetValue(controller, ui);
                 typeof(WarFieldController).GetMethod("InitializeCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, null);
 
-                // The user's unit acts, goes on to the fort holding the enemy's unit and meets it there (the area controllers set the start and end areas); the battle dialog's choice.
+                // The user's unit acts, goes on to the fort holding the enemy's three units and meets the first there (the area controllers set the start and end areas); the battle dialog's choice.
                 IPlayer user = warField.GetPlayerBySide(1);
                 foreach (var routine in new[] { user.ProcessBeginningOfTurn(), warField.GetPlayerBySide(2).ProcessBeginningOfTurn(), user.ProcessBeginningOfUnitAction() })
                     while (routine.MoveNext()) { }
