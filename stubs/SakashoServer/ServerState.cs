@@ -725,13 +725,13 @@ internal sealed class ServerState
 
     /// <summary>
     /// One page of the player's inventory entries (the present box), optionally only those not
-    /// received yet, of the item type asked for.
+    /// received yet, of the item type asked for (-1: any type).
     /// </summary>
     private JsonObject GetInventories(JsonObject request)
     {
         bool onlyUnreceived = (bool?)request["onlyUnreceived"] ?? false;
         int? itemType = (int?)request["itemType"];
-        var found = inventories.Where(e => (!onlyUnreceived || !((bool?)e["is_received"] ?? false)) && (itemType == null || (int?)e["item_type"] == itemType)).ToList();
+        var found = inventories.Where(e => (!onlyUnreceived || !((bool?)e["is_received"] ?? false)) && (itemType == null || itemType == -1 || (int?)e["item_type"] == itemType)).ToList();
         return Pages(new JsonObject { ["inventories"] = new JsonArray(Page(found, request).Select(e => e.DeepClone()).ToArray()) }, request, found.Count);
     }
 
