@@ -45,35 +45,6 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void LoginBonusCountsTodaysLoginOnceAndPutsThePrizeInThePresentBox()
-        {
-            string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-login-bonus.json");
-            System.IO.File.WriteAllText(master, "{\"master\": {}, \"sakasho\": {\"assetRevision\": \"1\", \"masterRevision\": 1, \"initialBalances\": {}, \"inventories\": [],"
-                + " \"loginBonuses\": [{\"id\": 4, \"max_count\": 7, \"name\": \"Week\", \"name_for_apis\": \"week\", \"repeat_with_count\": false, \"reset_at\": 0, \"open_at\": 0, \"close_at\": 4102444800,"
-                + " \"prizes\": [{\"required_count\": 1, \"inventory_message\": \"Day 1\", \"items\": [{\"item_name\": \"gem\", \"item_value\": 0, \"item_count\": 5, \"item_type\": 1}]}]}]}}");
-            ModelJobTests.NewPlayerOnServer(master);
-
-            for (int login = 0; login < 2; login++)
-            {
-                var fetch = new TeldaRel.Job(Landetix.GameComponent.Login.LoginBonus.FetchLoginBonus(), "LoginBonus");
-                TeldaRel.JobManager.Run(fetch);
-                for (int frame = 0; frame < 50 && !fetch.IsDone; frame++) PlayerLoop.Step();
-                Assert.True(fetch.IsSuccess);
-            }
-
-            Landetix.Dao.MutableDao.UserPresentBox box = null;
-            int nextPage = -1;
-            TransactionManager.EnqueueAndExec(new SakashoGetInventories(1, 10, true, 1, (presents, previous, current, next) => { box = presents; nextPage = next; }));
-            for (int frame = 0; frame < 10 && box == null; frame++) PlayerLoop.Step();
-
-            // The second login of the day counts nothing more.
-            var prize = Assert.Single(box.Entries<Landetix.Dao.MutableDao.UserPresentBoxEntry>());
-            Assert.Equal(5u, prize.ItemCount);
-            Assert.Equal("Day 1", prize.Message);
-            Assert.Equal(0, nextPage);
-        }
-
-        [Fact]
         public void ANicknameWithAListedWordIsRefusedAndAnotherPasses()
         {
             string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-ng-words.json");

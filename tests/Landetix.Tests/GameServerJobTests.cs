@@ -10,10 +10,14 @@ using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
 using Landetix.GameComponent.Common.Ranking;
 using Landetix.GameComponent.Friend;
 using Landetix.GameComponent.Gacha;
+using Landetix.GameComponent.Message;
+using Landetix.GameComponent.Shop;
 using Landetix.Model;
+using Landetix.Model.City;
 using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
 using Landetix.Model.Item;
+using Landetix.Model.Shop;
 using Landetix.TransactionObject;
 using TeldaRel;
 using TeldaRel.Transaction;
@@ -39,7 +43,7 @@ namespace Landetix.Tests
             {
                 ModelJobTests.NewPlayerOnServer(master);
                 keys.AddRange(TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames())
-                    .Concat(new[] { typeof(GachaProductDao), typeof(GachaResultDao), typeof(ShopProductsDao), typeof(MasterLotBoxDao), typeof(PlayerLotBoxDao), typeof(UserAchievementPrizeDao) }.Select(t => t.ToString())));
+                    .Concat(new[] { typeof(GachaProductDao), typeof(GachaResultDao), typeof(ShopProductsDao), typeof(MasterLotBoxDao), typeof(PlayerLotBoxDao), typeof(UserAchievementPrizeDao), typeof(UserPresentBox) }.Select(t => t.ToString())));
                 heap = new ModelJobTests.Heap(new UserVirtualCurrency(new ArrayList
                 {
                     ModelJobTests.Row("id", 100, "total", 300), ModelJobTests.Row("id", 101, "total", 5000), ModelJobTests.Row("id", 103, "total", 0), ModelJobTests.Row("id", 105, "total", 0),
@@ -47,6 +51,14 @@ namespace Landetix.Tests
                 ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
                 ModelJobTests.Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
                 InventoryModel.Initialize();
+            }
+
+            // The shop's products as the login gets them (sold for gems) and the shop lists them.
+            public void Shop()
+            {
+                var products = TransactionManager.EnqueueAndExec(new SakashoGetProducts { Currency = (int)CurrencyID.Gem });
+                ModelJobTests.Until(() => products.IsDone);
+                ShopModel.UpdateProductList();
             }
 
             public void Dispose()
@@ -157,19 +169,99 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void AShopPurchaseOfCapacityRaisesIt()
+        public void TheMailboxSyncAfterALoginListsTheLoginBonusAndAPresentAndReceivingThemMovesTheBalances()
         {
             using (new NewPlayer())
             {
+                // As the login's other jobs: the login bonus (a second login the same day counts nothing more), then the mailbox sync.
+                HeapManager.Remove(typeof(UserPresentBox).ToString());
+                for (int login = 0; login < 2; login++) ModelJobTests.Run(new Job(Landetix.GameComponent.Login.LoginBonus.FetchLoginBonus(), "FetchLoginBonus"));
+                ModelJobTests.Run(new Job(MessageTransaction.SyncMailbox(false, null), "SyncMailbox"));
+                var box = ((UserPresentBox)HeapManager.Get(typeof(UserPresentBox).ToString())).Entries<UserPresentBoxEntry>();
+                Assert.Equal(new[] { "Welcome gift", "Login bonus, day 1" }, box.Select(e => e.Message).OrderByDescending(m => m));
+
+                // As the present box receives the currencies (PresentBoxView).
+                var receive = TransactionManager.EnqueueAndExec(new SakashoReceiveVirtualCurrencyFromInventory(box.Select(e => (int)e.ID).ToArray()));
+                ModelJobTests.Until(() => receive.IsDone);
+
+                Assert.True(receive.IsSuccess);
+                Assert.Equal(350u, InventoryModel.Gem().Count);
+                Assert.Equal(5500u, InventoryModel.Gold().Count);
+            }
+        }
+
+        [Fact]
+        public void AShopPurchaseOfCapacityRaisesItAndCountsTowardItsLimit()
+        {
+            using (var player = new NewPlayer())
+            {
+                // As ShopPurchaseProduct buys the listed product: its availability, then the purchase.
+                player.Shop();
+                var capacity = Assert.Single(ShopModel.GetProducts(ShopProductType.SoldierCapacity));
+                Assert.Equal(ShopProductAvailability.Available, capacity.Availability);
                 var user = ModelFacade.Get<UserModel>();
                 int before = user.CharacterNum;
+                uint bought = user.PurchasedCharacterCapacityCount;
 
-                var purchase = TransactionManager.EnqueueAndExec(new SakashoPurchase(2201, 1, CurrencyID.Gem));
+                var purchase = TransactionManager.EnqueueAndExec(new SakashoPurchase((int)capacity.ProductID, 1, capacity.Currency));
                 ModelJobTests.Until(() => purchase.IsDone);
 
                 Assert.True(purchase.IsSuccess);
                 Assert.Equal(before + 5, user.CharacterNum);
+                Assert.Equal(bought + 5, user.PurchasedCharacterCapacityCount);
                 Assert.Equal(290u, InventoryModel.Gem().Count);
+            }
+        }
+
+        [Fact]
+        public void AHiredCarpenterIsPaidWithGemsOnTheServer()
+        {
+            using (var player = new NewPlayer())
+            {
+                player.Shop();
+                var city = ModelFacade.Get<CityModel>();
+                city.Reinitialize();
+                // The next carpenter as the carpenter dialog prices it (EmployCarpenterDialog), hired by its ShopPurchaseTakumi on the city's UI.
+                Assert.Equal(100u, city.GetNextCarpenterProduct().Price);
+                var ui = new GameObject("UI");
+                ui.AddComponent<UIPanel>();
+                var takumi = ui.AddComponent<ShopPurchaseTakumi>();
+                takumi.Run();
+                ModelJobTests.Until(() => takumi.IsFinish);
+
+                Assert.Equal(2, city.CarpenterCount());
+                Assert.Equal(200u, InventoryModel.Gem().Count);
+            }
+        }
+
+        [Fact]
+        public void AConstructionSkippedWithGemsIsChargedOnTheServer()
+        {
+            using (var player = new NewPlayer())
+            {
+                player.Shop();
+                // The castle a new player's city starts with (UserFacadeBuilder), upgraded: an hour's work, 6 gems to skip.
+                Landetix.DaoFacade.GetDao<UserFacilityData>().InsertEntry(new UserFacilityDataEntry(0, CityModel.castlePanelID, CityModel.mainCastleFacilityID, 1));
+                var city = ModelFacade.Get<CityModel>();
+                city.Reinitialize();
+                city.CurrentTerritoryID = city.GetFirstTerritoryID();
+                city.UpgradeFacility(CityModel.castlePanelID);
+                uint gems = (uint)city.GetGemForCompleteBuildFacilityByPanelID(CityModel.castlePanelID);
+                Assert.Equal(6u, gems);
+
+                // As the time skip dialog's yes does (CompleteConstructionDialog.OnYesButtonClick), with the city's ShopCompleteConstruction.
+                city.SetUnpurchasedGemForCompleteConstruction(gems);
+                city.CompleteLevelupFacilityRightNow(CityModel.castlePanelID);
+                var skip = new GameObject("City").AddComponent<ShopCompleteConstruction>();
+                skip.GemCount = gems;
+                skip.Run();
+                InventoryModel.Gem().Decrease(gems);
+                ModelJobTests.Until(() => skip.IsFinish);
+                // The balance the server holds, as the login reads it.
+                ModelJobTests.Run(new TransactionJob(new SakashoGetRemainingForCurrencyIds(new[] { 100 }), "GetVirtualCurrencyBalance", null, null));
+
+                Assert.Equal(294u, InventoryModel.Gem().Count);
+                Assert.Equal(0u, city.GetUnpurchasedGemForCompleteConstruction());
             }
         }
 

@@ -272,13 +272,13 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void AFacilityBuiltOnANewPanelLeavesTheCastleAtItsLevel()
+        public void AFacilityBuiltOnANewPanelAndTheCastleUpgradedToLevelTwoAreKept()
         {
             using (var player = new NewPlayer())
             using (new ModelJobTests.Heap(Balances()))
             {
                 // The new player's city as the tutorial sets it up (the castle, row 1), on the shared city model taking the new player's rows;
-                // then a market built on the panel beside the castle, whose row the territory makes for it.
+                // then a market built on the panel beside the castle, whose row the territory makes for it, and the castle upgraded.
                 InventoryModel.Initialize();
                 ModelFacade.Get<Landetix.Model.City.CityModel>().Reinitialize();
                 new Landetix.Model.User.UserFacadeBuilder().BuildDefault().InitializeUserData();
@@ -286,11 +286,13 @@ namespace Landetix.Tests
                 city.CurrentTerritoryID = city.GetFirstTerritoryID();
                 city.CreateUserFacilityPanelInfoInCurrent(1, 0);
                 city.BuildFacility(1, 2);
+                city.UpgradeFacility(Landetix.Model.City.CityModel.castlePanelID);
+                city.FinishLevelUpFacility(Landetix.Model.City.CityModel.castlePanelID);
                 player.Save();
                 player.Login();
 
                 city = new Landetix.Model.City.CityModel();
-                Assert.Equal(1, city.GetUserFacilityPanelInfo(0, Landetix.Model.City.CityModel.castlePanelID)?.FacilityLevel);
+                Assert.Equal(2, city.GetMainCastleLevel());
                 Assert.Equal(2, city.GetUserFacilityPanelInfo(0, 1).FacilityID);
             }
         }

@@ -214,6 +214,32 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ANewPlayersOwnProfileIsBuiltWithTheGradeANewPlayerHas()
+        {
+            using (new Login())
+            {
+                // As the profile screen opens on the player's own profile, the shared user model taking the new player's row (as the game's reset gives it).
+                ModelFacade.Get<UserModel>().ResetData();
+                var profile = new Landetix.Model.Profile.ProfileUserModel();
+
+                Assert.True(profile.IsOwn);
+                Assert.Equal("Unranked", profile.GradeName);
+            }
+        }
+
+        [Fact]
+        public void TheCityBannerToTheGemShopIsBuilt()
+        {
+            using (new Login())
+            {
+                // As the city's banner list is built on opening.
+                var banner = Assert.Single(new Landetix.Model.City.CityBanner.CityBannerModelBuilder().Build());
+
+                Assert.Equal(Landetix.Dao.MasterData.CityBannerPopup.GemShop, banner.Popup);
+            }
+        }
+
+        [Fact]
         public void AFacilityBuiltOnAFreePanelTakesItsCostAndItsHarvestComesInAnHourLater()
         {
             using (new Login())
