@@ -27,8 +27,9 @@ using Xunit;
 namespace Landetix.Tests
 {
     // The game server stand-in's jobs through the game's own classes: a lot drawn (a gem, a box and a
-    // ticket lot), a product bought, a refused purchase, a claimed prize kept, a ranking of saved
-    // scores, and the other players it holds.
+    // ticket lot), the present box after a login, a product bought, a carpenter hired and a construction
+    // skipped for gems, a refused purchase, a claimed prize kept, a ranking of saved scores, and the
+    // other players it holds.
     [Collection("Engine loop")]
     public class GameServerJobTests
     {
@@ -178,7 +179,7 @@ namespace Landetix.Tests
                 for (int login = 0; login < 2; login++) ModelJobTests.Run(new Job(Landetix.GameComponent.Login.LoginBonus.FetchLoginBonus(), "FetchLoginBonus"));
                 ModelJobTests.Run(new Job(MessageTransaction.SyncMailbox(false, null), "SyncMailbox"));
                 var box = ((UserPresentBox)HeapManager.Get(typeof(UserPresentBox).ToString())).Entries<UserPresentBoxEntry>();
-                Assert.Equal(new[] { "Welcome gift", "Login bonus, day 1" }, box.Select(e => e.Message).OrderByDescending(m => m));
+                Assert.Equal(new[] { "Welcome gift", "Login bonus, day 1" }, box.OrderBy(e => e.ID).Select(e => e.Message));
 
                 // As the present box receives the currencies (PresentBoxView).
                 var receive = TransactionManager.EnqueueAndExec(new SakashoReceiveVirtualCurrencyFromInventory(box.Select(e => (int)e.ID).ToArray()));
