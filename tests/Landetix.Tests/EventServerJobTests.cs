@@ -62,31 +62,85 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void ThePvpSearchOpensASessionAndListsTheGameServersOtherPlayersNearestInRating()
+        public void APvpBattleAgainstAListedPlayerPostsItsResultAndTheRatingComesBackChangedAndKept()
         {
-            using (new Servers())
+            object models = HeapManager.Remove("UserEventDataModel"), results = HeapManager.Remove("UserEventResultDataModel");
+            try
             {
-                // The first call posts the session itself, which no longer waits behind it (30 s).
-                var finder = new GameObject("finder").AddComponent<PvpOpponentFinder>();
-                finder.Initialize(22001, null, new List<UserBlackListDataEntry>());
-                bool found = false;
-                finder.FindOpponents(0, 1, () => found = true);
-                Servers.StepUntil(() => found);
-                Assert.NotNull(HeapManager.Get(BoumaruApiRequestFunction.SessionKey));
+                using (new Servers())
+                using (var player = new KeptChangesJobTests.NewPlayer())
+                {
+                    // A new player after the tutorial's starter deck, with the balances the login fetches.
+                    ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
+                    Landetix.Model.Inventory.InventoryModel.Initialize();
+                    new Landetix.Model.User.UserFacadeBuilder().BuildDefault().InitializeUserData();
 
-                var listing = new BoumaruGetEventBattleListingTransaction(22001, 0, 1, null);
-                var job = new TransactionJob(listing);
-                TeldaRel.JobManager.Run(job);
-                Servers.StepUntil(() => job.IsDone);
-                var listed = listing.PvpListing.Opponents.Select(o => o.PlayerID).ToList();
-                Assert.Equal(SakashoServer.OtherPlayers.Select(p => (uint)p["player_id"]).OrderBy(p => p).Take(3), listed);
-                Assert.Equal(1500, listing.PvpListing.OwnerRating.Rating);
-                // The finder's opponents are the listed players, built from the data the game server holds of them.
-                Assert.Equal(PvpOpponentFinderConditionType.Available, finder.Condition);
-                Assert.Equal(listed.OrderBy(p => p), finder.OpponentModels.Select(o => o.ID).OrderBy(p => p));
-                var named = SakashoServer.OtherPlayers.ToDictionary(p => (uint)p["player_id"], p => (string)p["nickname"]);
-                Assert.All(finder.OpponentModels, o => Assert.Equal(named[o.ID], o.User.Name));
-                Assert.All(finder.OpponentModels, o => Assert.Equal(3, o.UserDeckCharacters.Count));
+                    // The event as PvpRoot builds and runs it, with no screen handlers.
+                    var schedule = new Landetix.Events.EventScheduleBuilder().BuildOpeningEventSchedules().First(e => e.Schemes.Any(x => x is Landetix.Events.Schemes.Pvp));
+                    var root = new GameObject("PvpRoot");
+                    root.AddComponent<PvpDeckVerifier>().Initialize(1);
+                    var builder = root.AddComponent<PvpEventBuilder>();
+                    builder.Initialize(schedule);
+                    bool built = false, launched = false;
+                    builder.BuildEvent(root, new TransactionCommunication(null, null, null, null, null, null), () => built = true);
+                    Servers.StepUntil(() => built);
+                    var behaviour = root.GetComponent<PvpEventBehaviour>();
+                    behaviour.Run(() => launched = true);
+                    Servers.StepUntil(() => launched);
+                    Assert.NotNull(HeapManager.Get(BoumaruApiRequestFunction.SessionKey));
+
+                    // The opponents: the game server's other players nearest in rating, each built from its deck's first unit.
+                    var opponents = root.GetComponentInChildren<PvpEventOpponentCollection>().Opponents;
+                    Assert.Equal(SakashoServer.OtherPlayers.Select(p => (uint)p["player_id"]).OrderBy(p => p).Take(3), opponents.Select(o => o.UserID));
+                    var named = SakashoServer.OtherPlayers.ToDictionary(p => (uint)p["player_id"], p => (string)p["nickname"]);
+                    Assert.All(opponents, o => Assert.Equal(named[o.UserID], ((Component)o).GetComponent<PvpUserName>().Name));
+                    Assert.All(opponents, o => Assert.Equal(3, o.Unit.Characters.Count));
+
+                    // The player skips the battle's scene (the battle is fought at once), chooses the second and spends one battle power.
+                    var user = root.GetComponentInChildren<PvpUser>();
+                    bool skipping = false;
+                    user.GetComponent<PvpEventUserSetting>().ToggleSkipBattle(on => skipping = on);
+                    Servers.StepUntil(() => skipping);
+                    IPvpOpponent chosen = opponents[1];
+                    Assert.True(behaviour.SelectOpponent(chosen));
+                    PlayerLoop.Step();
+                    Assert.True(behaviour.DecideOpponentSelection());
+                    var rating = user.GetComponent<PvpEventUserRating>();
+                    Assert.Equal(1500, rating.Value);
+                    bool decided = false, left = false;
+                    Servers.StepUntil(() => decided || (decided = behaviour.DecideBattlePower(1)));
+
+                    // The result posted moves the rating by the event server's rule, and the result screen opens.
+                    Servers.StepUntil(() => left || (left = behaviour.FinishResult()));
+                    Assert.Equal(1500 + (user.GetComponent<PvpEventUserStatus>().WinCount == 1 ? 16 : -16), rating.Value);
+                    var fetch = new BoumaruGetEventBattleRatingTransaction(22001);
+                    ModelJobTests.Run(new TransactionJob(fetch));
+                    Assert.Equal(rating.Value, fetch.PvpRating.Rating);
+
+                    // The event data is kept: a fresh login reads the battle and the rating back.
+                    Servers.StepUntil(() => !HeapManager.IsDirtyDaoExists);
+                    player.Save();
+                    player.Login();
+                    HeapManager.Remove("UserEventDataModel");
+                    HeapManager.Remove("UserEventResultDataModel");
+                    var read = new Landetix.Events.Common.UserEventDataModelCollection().FindByEventID(22001, true)
+                        .GetUserEventSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel>();
+                    Assert.Equal(1, read.BattleCount);
+                    Assert.Equal(Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel.BattleStateType.Null, read.BattleState);
+                    var readResult = new Landetix.Events.Common.UserEventResultDataModelCollection().FindByEventID(22001, true)
+                        .GetUserEventResultSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventResultData.PvpUserEventResultSchemeDataModel>();
+                    Assert.Equal(rating.Value, readResult.Rating);
+                }
+            }
+            finally
+            {
+                // The user model all share keeps the battle power spent: it is given back for the tests after.
+                Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().BattlePower.RecoverFully();
+                HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
+                HeapManager.Remove("UserEventDataModel");
+                HeapManager.Remove("UserEventResultDataModel");
+                if (models != null) HeapManager.Add("UserEventDataModel", models);
+                if (results != null) HeapManager.Add("UserEventResultDataModel", results);
             }
         }
 
@@ -119,7 +173,7 @@ namespace Landetix.Tests
         [Fact]
         public void TheRankMatchEntranceLoadsItsMastersAndGradeAndEntersALeagueWhoseMembersTheMatchingSearchesFirst()
         {
-            using (new ModelJobTests.Heap(ModelJobTests.Player(), new UserRankMatchSessionData(new System.Collections.ArrayList()), new UserRankMatchData(new System.Collections.ArrayList())))
+            using (new ModelJobTests.Heap(ModelJobTests.Player(), new UserRankMatchSessionData(new System.Collections.ArrayList()), new UserRankMatchData(new System.Collections.ArrayList()), new UserRankMatchScoreData(new System.Collections.ArrayList())))
             using (new Servers())
             {
                 try
@@ -128,6 +182,10 @@ namespace Landetix.Tests
                     // The entrance's steps on the event server, as RmcSceneEntrancePhase.PhaseLoop takes them.
                     bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
                     Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
+                    // The entrance an interval later loads the masters again.
+                    long later = RmcTime.Now + RmcParams.UpdateBoumaruMasterIntervalTime + 1;
+                    Run(RmcTransactionAPI.GetAllBoumaruMasterIfOld(later));
+                    Assert.Equal(later, RmcSessionAPI.LastUpdateBoumaruMasterTime);
                     Run(RmcTransactionAPI.UpdateUserGradeIfOld());
                     int day = RmcEventPeriodAPI.GetDay(RmcTime.Now);
                     Assert.Equal(RmcEventState.Fighting, RmcEventPeriodAPI.GetEventState(RmcTime.Now));
@@ -153,16 +211,33 @@ namespace Landetix.Tests
                     // ranges are the grade's basic rate times each spot's percentages.
                     var spot1 = RmcMatchAPI.GetRateRangeDict(RmcUserAPI.MyGrade)[1];
                     Assert.Equal((500u, 800u), (spot1.LowerLimit, spot1.UpperLimit));
-                    Dictionary<uint, RmcOpponentModel> found = null;
-                    var matching = new TeldaRel.Job(RmcMatchAPI.SearchAndSaveOpponentsRoutine(RmcUserAPI.MyGrade, RmcSessionAPI.LastCheckedPosition, opponents => found = opponents), "RankMatch.MatchMakingTransaction");
-                    TeldaRel.JobManager.Run(matching);
-                    Servers.StepUntil(() => matching.IsDone);
-                    // Each spot holds another of the game server's players, named from their saved data.
-                    Assert.NotNull(found);
-                    Assert.Equal(new uint[] { 1, 2, 3, 4, 5 }, found.Keys.OrderBy(k => k));
+                    Dictionary<uint, RmcOpponentModel> Match()
+                    {
+                        Dictionary<uint, RmcOpponentModel> found = null;
+                        var matching = new TeldaRel.Job(RmcMatchAPI.SearchAndSaveOpponentsRoutine(RmcUserAPI.MyGrade, RmcSessionAPI.LastCheckedPosition, opponents => found = opponents), "RankMatch.MatchMakingTransaction");
+                        TeldaRel.JobManager.Run(matching);
+                        Servers.StepUntil(() => matching.IsDone);
+                        Assert.NotNull(found);
+                        return found;
+                    }
+                    var first = Match();
+                    // Each spot holds another of the game server's players in the spot's strength range, named from their saved data.
+                    Assert.Equal(new uint[] { 1, 2, 3, 4, 5 }, first.Keys.OrderBy(k => k));
                     var players = SakashoServer.OtherPlayers.ToDictionary(p => (uint)p["player_id"], p => (string)p["nickname"]);
-                    Assert.Equal(5, found.Values.Select(o => o.PlayerID).Distinct().Count());
-                    Assert.All(found.Values, o => Assert.Equal(players[o.PlayerID], o.Name));
+                    Assert.Equal(5, first.Values.Select(o => o.PlayerID).Distinct().Count());
+                    Assert.All(first.Values, o => Assert.Equal(players[o.PlayerID], o.Name));
+                    var ranges = RmcMatchAPI.GetRateRangeDict(RmcUserAPI.MyGrade);
+                    Assert.All(first, o => Assert.InRange(o.Value.MainUnitStrength, ranges[o.Key].LowerLimit, ranges[o.Key].UpperLimit));
+
+                    // The round ends with a win on the first spot: its points go to the term being fought.
+                    RmcSessionAPI.AcquiredPoint = (uint)RmcPointAPI.GetPointOfSpot(1);
+                    Assert.True(RmcSessionAPI.FixAcquiredPointInRound(RmcTime.Now));
+                    Assert.Equal((uint)RmcPointAPI.GetPointOfSpot(1), RmcPointAPI.GetTermTotalPoint(RmcSessionAPI.TermID));
+                    Assert.Equal(0u, RmcSessionAPI.AcquiredPoint);
+
+                    // A second round the same day meets five players it has not met.
+                    var second = Match();
+                    Assert.Equal(5, second.Values.Select(o => o.PlayerID).Except(first.Values.Select(o => o.PlayerID)).Count());
                 }
                 finally
                 {

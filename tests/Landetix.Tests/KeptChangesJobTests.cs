@@ -22,7 +22,7 @@ namespace Landetix.Tests
     {
         // A new player on the server stand-in, with the masters (the data file's) and the player's Daos
         // that the login's jobs put in the heap; the heap gets back what it held before at the end.
-        private sealed class NewPlayer : IDisposable
+        internal sealed class NewPlayer : IDisposable
         {
             private readonly Dictionary<string, object> before = new Dictionary<string, object>();
 

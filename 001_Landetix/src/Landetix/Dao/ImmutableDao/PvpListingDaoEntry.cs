@@ -76,10 +76,10 @@ namespace Landetix.Dao.ImmutableDao
 				return (BattleGaugeWeightData)MemberwiseClone();
 			}
 
-			/// <summary> The data in the shape its constructor reads. </summary>
+			/// <summary> The data in the shape its constructor reads, and the saved event data keeps (PvpSkillGaugeWeights). </summary>
 			public IDictionary ToDict()
 			{
-				return new Hashtable { { "gauge", Gauge }, { "weight", Weight } };
+				return new Dictionary<string, object> { { "gauge", Gauge }, { "weight", Weight } };
 			}
 		}
 	}
