@@ -107,13 +107,13 @@ namespace Landetix.Tests
                 target.GetType().GetField((string)pairs[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, pairs[i + 1]);
         }
 
-        // The world scenario's choice of a war field of scenario 2301 with the deck the deck selection holds.
-        private static void Choose(int index, byte deckID)
+        // The world scenario's choice of a war field of a scenario (2301 unless named) with the deck the deck selection holds.
+        private static void Choose(int index, byte deckID, uint scenarioID = 2301)
         {
             UserModel user = ModelFacade.Get<UserModel>();
             user.CurrentDeckID = deckID;
-            WarFieldModel warField = new WarFieldListModelBuilder().BuildByScenarioID(2301).WarFieldModels[index];
-            ScenarioModel scenario = new ScenarioModelBuilder().BuildByScenarioID(2301, warField.WarFieldEntranceResource);
+            WarFieldModel warField = new WarFieldListModelBuilder().BuildByScenarioID(scenarioID).WarFieldModels[index];
+            ScenarioModel scenario = new ScenarioModelBuilder().BuildByScenarioID(scenarioID, warField.WarFieldEntranceResource);
             UserDeckModel deck = new UserDeckModelBuilder().BuildNormal()[deckID];
             var gateKeeper = new WarFieldGateKeeperModel(user, deck, warField, scenario, null, new CharacterFacade(), 0, InventoryModel.WarFieldTicket());
             Assert.Equal(new[] { WarFieldGateKeeperModel.Status.Success }, gateKeeper.CheckIfEnterable(true));
@@ -189,6 +189,29 @@ namespace Landetix.Tests
                 Choose(1, 2);
                 IWarField next = Start();
                 Assert.Equal(230102u, next.ID);
+            }
+        }
+
+        [Fact]
+        public void WinningOneOfTheFirstScenariosTwoWarFieldsUnlocksTheEventAndReinforcementScenarios()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
+                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                var locks = new ScenarioTypeLockChecker();
+                Assert.True(locks.CheckIfEventScenarioLocked());
+                Assert.True(locks.CheckIfReinforcementScenarioLocked());
+
+                // Scenario 1001's first war field is chosen, won and its result taken: half of the scenario is cleared.
+                Choose(0, 1, 1001);
+                IWarField warField = Start();
+                Assert.Equal(100101u, warField.ID);
+                TakeTheEnemysHome(warField);
+                new WarFieldResultModelBuilder().BuildBySession(TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>()).Win();
+                Assert.False(locks.CheckIfEventScenarioLocked());
+                Assert.False(locks.CheckIfReinforcementScenarioLocked());
             }
         }
 
