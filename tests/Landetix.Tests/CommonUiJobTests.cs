@@ -1,12 +1,21 @@
 using System.Reflection;
+using Landetix.Dao.MutableDao;
+using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.InformationBarContents;
+using Landetix.GameComponent.Login;
+using Landetix.Model.Friend;
+using Landetix.SceneRoot;
+using TeldaRel.DeAL;
+using TeldaRel.Touch;
+using TeldaRel.Transaction;
 using UnityEngine;
 using Xunit;
 
 namespace Landetix.Tests
 {
-    // The common UI's main jobs: the HUD's information bar.
+    // The common UI's main jobs: the HUD's information bar, the loading scene.
     [Collection("Engine loop")]
     public class CommonUiJobTests
     {
@@ -46,6 +55,73 @@ namespace Landetix.Tests
             // The content shows for three seconds, then the next poll slides the bar out.
             Run(4f);
             Assert.Equal(new Vector3(0f, -50f, 0f), go.transform.localPosition);
+        }
+
+        // The loading scene's file: the tap sensor and the animations on its root object, put there in the fixed step
+        // that follows the scene's loading, before the scene starts.
+        private class LoadingSceneFile : MonoBehaviour
+        {
+            private void FixedUpdate()
+            {
+                var root = FindObjectOfType<LoadingRoot>();
+                if (root != null && root.GetComponent<TapSensor>() == null)
+                {
+                    root.gameObject.AddComponent<TapSensor>();
+                    root.gameObject.AddComponent<Animation>();
+                }
+            }
+        }
+
+        [Fact]
+        public void TheTitlesTapBeforeTheDownloadHasFinishedGoesThroughLoadingToTheGameOnceTheLoginIsDone()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            var handlers = (TransactionManager.PopSwallowDialog, TransactionManager.PopRetryDialog, TransactionManager.TransactionFail,
+                TransactionManager.ProcessTransactionQueueFinished, TransactionManager.BeginCommunication, TransactionManager.EndCommunication);
+            var sceneFile = new GameObject("LoadingSceneFile").AddComponent<LoadingSceneFile>();
+            Object.DontDestroyOnLoad(sceneFile.gameObject);
+            try
+            {
+                // The title's login, done by the tap: the player's data, the masters, the sound.
+                var title = LoginJobCreator.Create();
+                title.Run();
+                ModelJobTests.Until(() => title.IsAllDone, 20000);
+
+                // A tap before the login's asset download has finished, which here ends at once: a login begun again (with a
+                // heap that holds no products yet, as the lot products' first page adds to them), and Loading takes on its asset job.
+                HeapManager.Remove(typeof(GachaProductDao).FullName);
+                var login = LoginJobCreator.Create();
+                login.Run();
+                Assert.False(login.AssetBundleDownloadJob.IsDone);
+                bool shown = false;
+                SceneSwitcher.SwitchScene(Scenes.Loading, new LoadingSceneParam(login.AllAssetProcessJob, () => shown = true), "CrossFadeSceneTransition");
+                while (Object.FindObjectOfType<LoadingRoot>() == null) PlayerLoop.Step(0.1f);
+                var loading = Object.FindObjectOfType<LoadingRoot>();
+                var bar = (UIProgressBar)typeof(LoadingRoot).GetField("uiProgressBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loading);
+                Assert.Equal(0f, bar.value);
+
+                // The finish step: once the login's asset job is done, the post-login jobs, then the bar full.
+                ModelJobTests.Until(() => bar.value == 1f, 20000);
+                Assert.True(login.AllAssetProcessJob.IsSuccess);
+                Assert.NotNull(SearchedPlayerInfomation.Validate);
+                Assert.Equal(1f, bar.value);
+
+                // Tap to start (the finish animation's event): the game scene is shown.
+                loading.OnStart();
+                ModelJobTests.Until(() => shown && login.IsAllDone);
+                Assert.True(shown);
+            }
+            finally
+            {
+                // The login's error dialogs, exception handler and validators are the game's; the other tests keep their own.
+                (TransactionManager.PopSwallowDialog, TransactionManager.PopRetryDialog, TransactionManager.TransactionFail,
+                    TransactionManager.ProcessTransactionQueueFinished, TransactionManager.BeginCommunication, TransactionManager.EndCommunication) = handlers;
+                Application.RegisterLogCallback(null);
+                SearchedPlayerInfomation.Validate = null;
+                UserMainUnitDataEntry.Validate = null;
+                UserDataEntry.Validate = null;
+                Object.Destroy(sceneFile.gameObject);
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using TeldaRel.Transaction;
 using UnityEngine;
 
 namespace TeldaRel.AssetBundle
@@ -6,16 +7,28 @@ namespace TeldaRel.AssetBundle
     /// <summary>
     /// Loads the game's art by its path from the downloaded asset bundles. No asset server is
     /// reached from this build: a fetch finishes at once with nothing to download, no bundle is
-    /// saved or preloaded, and an asset loads as the engine's blank placeholder (Resources).
+    /// saved, the characters' bust-ups are what is preloaded, and an asset loads as the engine's
+    /// blank placeholder (Resources).
     /// </summary>
     public static class AssetBundleLoader
     {
         private static readonly AssetBundleInfo[] savedAssetBundleInfos = new AssetBundleInfo[0];
 
-        /// <summary> The paths of the assets loaded ahead into memory. </summary>
+        /// <summary>
+        /// The paths of the assets loaded ahead into memory: the bust-up of each character of the
+        /// master data in the heap ("Textures/Character/BustUps/ID.png"), which the loading screen shows.
+        /// </summary>
         public static string[] PreloadedPathArray
         {
-            get { return new string[0]; }
+            get
+            {
+                var characters = HeapManager.Get(TransactionSetting.MasterClassPrefix + "CharacterMaster") as Dao;
+                if (characters == null)
+                {
+                    return new string[0];
+                }
+                return characters.Entries<DaoEntry>().ConvertAll(entry => "Textures/Character/BustUps/" + entry.ID + ".png").ToArray();
+            }
         }
 
         /// <summary> The bundles saved on the device. </summary>
