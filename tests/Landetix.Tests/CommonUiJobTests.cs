@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
@@ -80,6 +81,7 @@ namespace Landetix.Tests
                 TransactionManager.ProcessTransactionQueueFinished, TransactionManager.BeginCommunication, TransactionManager.EndCommunication);
             var sceneFile = new GameObject("LoadingSceneFile").AddComponent<LoadingSceneFile>();
             Object.DontDestroyOnLoad(sceneFile.gameObject);
+            var playerDaos = TransactionSetting.PlayerClassFullNames.ToDictionary(key => key, HeapManager.Get);
             try
             {
                 // The title's login, done by the tap: the player's data, the masters, the sound.
@@ -121,6 +123,8 @@ namespace Landetix.Tests
                 UserMainUnitDataEntry.Validate = null;
                 UserDataEntry.Validate = null;
                 Object.Destroy(sceneFile.gameObject);
+                foreach (var held in playerDaos)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
             }
         }
     }
