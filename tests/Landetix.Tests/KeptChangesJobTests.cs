@@ -96,8 +96,7 @@ namespace Landetix.Tests
             {
                 ModelFacade.Get<UserModel>().ResetData();
                 InventoryModel.Initialize();
-                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
-                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                ModelJobTests.OneCharacterInDeck(1);
                 HeapManager.Add("WarField.CurrentWarFieldID", 230101u);
                 try
                 {
@@ -137,8 +136,7 @@ namespace Landetix.Tests
             {
                 ModelFacade.Get<UserModel>().ResetData();
                 InventoryModel.Initialize();
-                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
-                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                ModelJobTests.OneCharacterInDeck(1);
                 // The war field started and saved, then its battle entered as the ready-for-battle dialog enters it:
                 // the deck and a helper set on the war field, the session updated by the enter-into-battle command.
                 var warField = NpcWarFieldScene();

@@ -62,6 +62,15 @@ namespace Landetix.Tests
             Assert.True(job.IsSuccess, job.ErrorObj?.ToString());
         }
 
+        // The player's character 1 (10200022, with the columns given) alone in unit 1, slot 1 of the deck.
+        internal static void OneCharacterInDeck(object deckId, params object[] columns)
+        {
+            var character = new List<object> { "id", 1, "character_id", 10200022 };
+            character.AddRange(columns);
+            TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(Row(character.ToArray())));
+            TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(Row("id", 1, "deck_id", deckId, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+        }
+
         internal static Hashtable Row(params object[] pairs)
         {
             var row = new Hashtable();

@@ -149,8 +149,7 @@ namespace Landetix.Tests
             using (new Login())
             {
                 // Deck 1, the user's current one, is empty; deck 2, the one chosen, holds one character.
-                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
-                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 2, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                ModelJobTests.OneCharacterInDeck(2);
                 UserModel user = ModelFacade.Get<UserModel>();
                 Choose(0, 2);
                 Assert.Equal(230101u, user.LastWarFieldID);
@@ -198,8 +197,7 @@ namespace Landetix.Tests
             ModelJobTests.NewPlayerOnServer();
             using (new Login())
             {
-                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
-                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                ModelJobTests.OneCharacterInDeck(1);
                 var locks = new ScenarioTypeLockChecker();
                 Assert.True(locks.CheckIfEventScenarioLocked());
                 Assert.True(locks.CheckIfReinforcementScenarioLocked());
@@ -221,8 +219,7 @@ namespace Landetix.Tests
             ModelJobTests.NewPlayerOnServer();
             using (new Login())
             {
-                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
-                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 1, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                ModelJobTests.OneCharacterInDeck(1);
                 InventoryModel.WarFieldTicket().Increase(1);
                 // The reinforcement scenario's list for each of its two tabs, as its facade (LimitedScenarioSelectionFacade)
                 // builds it: the scenarios of its type, those in their time window listed.
@@ -249,8 +246,7 @@ namespace Landetix.Tests
             using (new Login())
             {
                 // The chosen deck holds one character with 10000 exp.
-                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022, "character_exp", 10000, "luck", 1)));
-                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", 2, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                ModelJobTests.OneCharacterInDeck(2, "character_exp", 10000, "luck", 1);
                 Choose(0, 2);
                 IWarField warField = Start();
                 IUnit user = warField.GetPlayerBySide(1).Deck.Units[0], enemy = warField.GetPlayerBySide(2).Deck.Units[0];
@@ -289,8 +285,7 @@ namespace Landetix.Tests
             using (new Login())
             {
                 // The challenge deck holds one character.
-                TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().InsertEntry(new UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022)));
-                TeldaRel.Transaction.Dao.GetInstance<UserDeckCharacterData>().InsertEntry(new UserDeckCharacterDataEntry(ModelJobTests.Row("id", 1, "deck_id", DeckConst.ChallengeWarFieldDeckId, "unit_id", 1, "slot_id", 1, "user_character_id", 1)));
+                ModelJobTests.OneCharacterInDeck(DeckConst.ChallengeWarFieldDeckId);
 
                 // Entering challenge war field 2301 as its confirmation does.
                 var master = TeldaRel.Transaction.Dao.GetInstance<ChallengeWarFieldMaster>().GetEntry<ChallengeWarFieldMasterEntry>(2301);
