@@ -133,6 +133,53 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ANewCharacterIsAtLevelOne()
+        {
+            using (new Login())
+            {
+                var character = new Landetix.Model.Character.UserCharacterBuilder().BuildByID(Give(10200022));
+                Assert.Equal(0u, character.CharacterExp);
+                Assert.Equal(1u, character.CharacterLevel);
+            }
+        }
+
+        [Fact]
+        public void ALimitBreakAtTheTopLevelRaisesItWithTheMaterialAndIsRefusedWithoutIt()
+        {
+            using (new Login())
+            {
+                // A starter swordsman at its top level, 30.
+                uint broken = Give(10100116);
+                var entry = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.PlayerData.UserCharacterData>().GetEntry<Landetix.Dao.PlayerData.UserCharacterDataEntry>(broken);
+                entry.CharacterExp = new Landetix.Model.Character.CharacterBuilder().BuildByCharacterID(10100116).GetRequiredExpOfLevel(30);
+                var limitBreak = new Landetix.Model.Character.LimitBreak.LimitBreakFacade();
+                Assert.True(limitBreak.SetBaseCharacter(broken).IsLimitBreakable);
+                Assert.False(limitBreak.IsAbleToLimitBreak);
+                Assert.Throws<Exception>(() => limitBreak.Exec());
+
+                InventoryModel.AddEntry(InventoryItemType.LimitBreakMaterial, 1);
+                limitBreak.SetBaseCharacter(broken);
+                var result = limitBreak.Exec();
+
+                Assert.Equal(30u, result.BeforeCharacterMaxLevel);
+                Assert.Equal(35u, result.AfterCharacterMaxLevel);
+                Assert.Equal(5u, entry.LimitBreakLevel);
+                Assert.Equal(0u, InventoryModel.Count(InventoryItemType.LimitBreakMaterial, 1));
+            }
+        }
+
+        [Fact]
+        public void TheEvolutionTreeOfACharacterLeadsToTheOneItEvolvesInto()
+        {
+            using (new Login())
+            {
+                var tree = new Landetix.Model.Character.Evolution.EvolutionTreeBuilder().BuildByCharacterID(10200024);
+                Assert.Equal(10200024u, tree.TopNode.CharacterModel.CharacterID);
+                Assert.Equal(10200025u, Assert.Single(tree.TopNode.Destinations).CharacterModel.CharacterID);
+            }
+        }
+
+        [Fact]
         public void InheritingATraitFromABookPutsItInTheCharactersSlotAndUsesTheBook()
         {
             using (new Login())

@@ -251,30 +251,84 @@ namespace Landetix.Tests
                 IWarField warField = Start();
                 IUnit user = warField.GetPlayerBySide(1).Deck.Units[0], enemy = warField.GetPlayerBySide(2).Deck.Units[0];
                 Assert.Equal(2301013u, enemy.CurrentArea.ID);
-
-                // The war field's controller with the two units' controllers, shown on the field (the scene's content); the user skips battles.
-                var controller = Scene().AddComponent<WarFieldController>();
-                typeof(WarFieldController).GetProperty("WarField").SetValue(controller, warField);
-                var shown = new Dictionary<IUnit, UnitController>();
-                foreach (IUnit unit in new[] { user, enemy })
-                {
-                    var appearance = new GameObject("Unit").AddComponent<UnitAppearanceController>();
-                    typeof(UnitAppearanceController).GetProperty("HasAppeared").SetValue(appearance, true);
-                    shown[unit] = appearance.gameObject.AddComponent<UnitController>();
-                    SetFields(shown[unit], "appearanceController", appearance);
-                }
-                SetFields(controller, "unitControllerMap", shown);
-                warField.GetPlayerBySide(1).SkipBattleEnabled = true;
-
-                // The user's unit attacks the fort's unit (enemy 2301, with its AI): the battle command fights it at once and the war field takes the result.
-                warField.SetUnitsInBattle(user, enemy);
-                warField.CurrentBattle.FirstAttackUnit = user;
-                var command = new GameObject("BattleCommand").AddComponent<BattleCommand>();
-                command.Initialize(controller, (ModelBase)warField);
-                controller.StartCoroutine(command.Process());
-                ModelJobTests.Until(() => !command.IsProcessing && warField.CurrentBattle == null);
+                Fight(warField, user, enemy);
                 Assert.False(enemy.IsAlive());
                 Assert.True(user.IsAlive());
+            }
+        }
+
+        // The user's unit attacks an enemy unit: the battle command fights it at once (the user skips battles) and the war field takes the result.
+        private static void Fight(IWarField warField, IUnit user, IUnit enemy)
+        {
+            // The war field's controller with the two units' controllers, shown on the field (the scene's content).
+            var controller = Scene().AddComponent<WarFieldController>();
+            typeof(WarFieldController).GetProperty("WarField").SetValue(controller, warField);
+            var shown = new Dictionary<IUnit, UnitController>();
+            foreach (IUnit unit in new[] { user, enemy })
+            {
+                var appearance = new GameObject("Unit").AddComponent<UnitAppearanceController>();
+                typeof(UnitAppearanceController).GetProperty("HasAppeared").SetValue(appearance, true);
+                shown[unit] = appearance.gameObject.AddComponent<UnitController>();
+                SetFields(shown[unit], "appearanceController", appearance);
+            }
+            SetFields(controller, "unitControllerMap", shown);
+            warField.GetPlayerBySide(1).SkipBattleEnabled = true;
+            warField.SetUnitsInBattle(user, enemy);
+            warField.CurrentBattle.FirstAttackUnit = user;
+            var command = new GameObject("BattleCommand").AddComponent<BattleCommand>();
+            command.Initialize(controller, (ModelBase)warField);
+            controller.StartCoroutine(command.Process());
+            ModelJobTests.Until(() => !command.IsProcessing && warField.CurrentBattle == null);
+        }
+
+        [Fact]
+        public void AWarFieldEnteredReservesItsEnemysLootAndTheWonBattleGivesIt()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                ModelJobTests.OneCharacterInDeck(2, "character_exp", 10000, "luck", 1);
+                Choose(0, 2);
+                // Entering draws the lot: the fort's unit (enemy 2301, always dropping) holds loot 1, a limit break stone.
+                var reserved = Assert.Single(TeldaRel.Transaction.Dao.GetInstance<UserLootData>().Entries<UserLootDataEntry>());
+                Assert.Equal(2301011u, reserved.WarFieldEnemyUnitID);
+                Assert.Equal(1u, reserved.LootID);
+
+                // The fort's unit is beaten and drops it; the war field won, its result gives it.
+                IWarField warField = Start();
+                Fight(warField, warField.GetPlayerBySide(1).Deck.Units[0], warField.GetPlayerBySide(2).Deck.Units[0]);
+                Assert.True(reserved.Dropped);
+                TakeTheEnemysHome(warField);
+                new WarFieldResultModelBuilder().BuildBySession(TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>().GetFirstEntry<UserWarFieldSessionDataEntry>()).Win();
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.LimitBreakMaterial, 1));
+            }
+        }
+
+        [Fact]
+        public void AWarFieldSkillOpenAtTheUsersRankGivesAUnitAMoveMoreOnce()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                ModelJobTests.OneCharacterInDeck(2);
+                Choose(0, 2);
+                IWarField warField = Start();
+                for (int i = 0; i < 10 && !warField.IsMainOfUnitAction; i++) PlayerLoop.Step();
+                // A new player, rank 1, holds the war field's two skills: the first open, the second (rank 2) locked, with no use.
+                IPlayer user = warField.GetPlayerBySide(1);
+                ISkill march = user.Skills[0], aid = user.Skills[1];
+                Assert.True(aid.IsLocked);
+                Assert.Null(user.PrepareSkill(aid, failed => { }));
+
+                // The first is used on the user's unit: one move and one action more, and no use left.
+                IUnit unit = user.Deck.Units[0];
+                uint moves = unit.MaxMoveCount, actions = user.ActionCountPerTurn;
+                var effect = user.PrepareSkill(march, failed => Assert.Fail("the open skill can't be used"));
+                Assert.True(effect.SelectTargetUnit(unit) && user.SelectSkill(effect) && user.InvokeSkill());
+                ModelJobTests.Until(() => user.CurrentSkillEffect == null);
+                Assert.Equal(moves + 1, unit.MaxMoveCount);
+                Assert.Equal(actions + 1, user.ActionCountPerTurn);
+                Assert.Equal(0u, march.RemainingCapacity);
             }
         }
 
