@@ -11,6 +11,7 @@ using Landetix.GameComponent.NPCWarField.Model;
 using Landetix.Model;
 using Landetix.Model.Battle;
 using Landetix.Model.Character;
+using Landetix.Model.Character.Trait;
 using Landetix.Model.WarField.Loot;
 using TeldaRel;
 using TeldaRel.Transaction;
@@ -38,13 +39,13 @@ namespace Landetix.Tests
             return new ArrayList { ModelJobTests.Row(pairs) };
         }
 
-        // A unit of one shipped character 10200022 at level 1, with the given life (and as much at most) and AI.
-        private static BattleInitParam.UnitData Unit(uint side, uint life, uint battleAIID)
+        // A unit of one shipped character (10200022 unless named) at level 1, with the given life (and as much at most), AI and skill gauge.
+        private static BattleInitParam.UnitData Unit(uint side, uint life, uint battleAIID, uint characterID = 10200022, int skillGauge = 0)
         {
-            CharacterModel c = new CharacterBuilder().BuildByCharacterMaster(BattleCharaBuilder.GetCharaMaster(10200022));
+            CharacterModel c = new CharacterBuilder().BuildByCharacterMaster(BattleCharaBuilder.GetCharaMaster(characterID));
             var chara = new CharacterData(1, c.CharacterID, c.Name, c.AttributeID, c.Rarity, 1, c.EnhancementLevelMax, -1, -1, c.BelongingTo, c.JobID,
                 life, life, life, c.GetAtkOfLevel(1), c.GetDefenseOfLevel(1), c.GetWisdomOfLevel(1), battleAIID,
-                0, c.BattleSkillGaugeMax, new List<CharacterReservedLoot>(), c.TraitModel, c.ResistanceModel, 0, c.CharacterTypeID, -1, null);
+                skillGauge, c.BattleSkillGaugeMax, new List<CharacterReservedLoot>(), c.TraitModel, c.ResistanceModel, 0, c.CharacterTypeID, -1, null);
             return new BattleInitParam.UnitData(side, 1, new List<CharacterData> { chara }, 1, null, side == 2);
         }
 
@@ -141,8 +142,8 @@ namespace Landetix.Tests
         }
 
         // The battle scene (its content as blank placeholders) with its state machine and the phases on its root object,
-        // and one turn of the battle fought as the phases fight it: the enemy's and the user's orders, the fight, the end of the turn.
-        private static BattleSceneStateMachine BattleSceneAfterOneTurn(BattleInitParam param)
+        // and one turn of the battle fought as the phases fight it: the enemy's and the user's orders (the user's skill used if asked), the fight, the end of the turn.
+        private static BattleSceneStateMachine BattleSceneAfterOneTurn(BattleInitParam param, bool useSkill = false)
         {
             Application.LoadLevel("BattlePhaseJobTests");
             PlayerLoop.Step();
@@ -159,7 +160,7 @@ namespace Landetix.Tests
             IBattleOperator battle = BattleGameInfo.Instance.battle.Operator;
             battle.InitializeOneTurn();
             battle.UpdateSelectEnemyCharaOrder();
-            battle.SpecifyUserCharaSelect(Side.A, new List<BattleUserPlayer.CharaSelect> { new BattleUserPlayer.CharaSelect(BattleGameInfo.Instance.battle.GetUnitIF(Side.A).GetCharasIF()[0], false, 0) });
+            battle.SpecifyUserCharaSelect(Side.A, new List<BattleUserPlayer.CharaSelect> { new BattleUserPlayer.CharaSelect(BattleGameInfo.Instance.battle.GetUnitIF(Side.A).GetCharasIF()[0], useSkill, 0) });
             battle.ProcessOneTurn();
             battle.FinalizeOneTurn();
             return machine;
@@ -215,6 +216,25 @@ namespace Landetix.Tests
                 Assert.Equal("phase_trait", machine.PreviousState.StateName);
                 Assert.Equal(2, BattleGameInfo.Instance.battle.EnemyIndex);
                 Assert.True(BattleGameInfo.Instance.battle.GetUnitIF(Side.B).IsAlive());
+                PlayerLoop.Reset();
+            }
+        }
+    
+        [Fact]
+        public void ASkillsPoisonLandsOnTheEnemyWhoTakesItsDamageAtTheEndOfTheTurnAndIsNotCuredAtTheFirstCheck()
+        {
+            PlayerLoop.Reset();
+            using (TutorialJobTests.NewPlayer())
+            {
+                // Character 10200026, whose skill adds poison, uses it with its gauge full on a unit of 1000 life.
+                BattleSceneAfterOneTurn(BattleInitParam.Build("NPCWarField.BattleInitParam", Unit(1, 100000, 0, 10200026, 100), Unit(2, 1000, 100001), 1, new BattleInitParam.BGParam(1, 1, 1), 7), true);
+                var enemy = (BattleChara)BattleGameInfo.Instance.battle.GetUnitIF(Side.B).GetCharasIF()[0];
+                Assert.True(enemy.IsValidAbnormalState(AbnormalStateID.Poision));
+                Assert.Equal(100, enemy.DamageOverTimeThisTurn.DamageAmount);
+
+                // The next turn's start checks its cure by the state's row: none at the first check.
+                BattleGameInfo.Instance.battle.Operator.InitializeOneTurn();
+                Assert.True(enemy.IsValidAbnormalState(AbnormalStateID.Poision));
                 PlayerLoop.Reset();
             }
         }
