@@ -789,8 +789,8 @@ internal sealed class ServerState
 
     /// <summary>
     /// The saved data of the players asked for, under the names asked for: this player's saves and
-    /// the other players' data of players.json, in the same shape; players this server does not
-    /// know are left out.
+    /// the other players' data of players.json, in the same shape (Keyed); players this server does
+    /// not know are left out.
     /// </summary>
     private JsonObject GetPlayerData(JsonObject request)
     {
@@ -808,9 +808,9 @@ internal sealed class ServerState
         foreach (var name in names)
         {
             if (id == playerId && saveData.TryGetValue(name, out string saved))
-                data[name] = saved;
+                data[name] = Keyed(saved);
             else if (other?["player_data"]?[name] is JsonNode held)
-                data[name] = held.DeepClone();
+                data[name] = Keyed(held);
         }
         return new JsonObject { ["player_id"] = id, ["updated_at"] = (long?)other?["updated_at"] ?? Now, ["player_data"] = data };
     }
@@ -853,6 +853,10 @@ internal sealed class ServerState
         var rows = saved as JsonArray ?? saved?["data"] as JsonArray;
         return rows != null ? rows.OfType<JsonObject>() : saved is JsonObject row ? new[] { row } : Enumerable.Empty<JsonObject>();
     }
+
+    /// <summary>Saved data as the game reads another player's: a JSON object of its rows, keyed by their place (1, 2, ...).</summary>
+    private static JsonObject Keyed(JsonNode saved) =>
+        new JsonObject(Rows(saved).Select((row, i) => KeyValuePair.Create((i + 1).ToString(), (JsonNode)row.DeepClone())));
 
     private static long? Column(JsonObject player, string name) =>
         (player["player_data"] as JsonObject ?? new JsonObject()).SelectMany(d => Rows(d.Value)).Select(row => (long?)row[name]).FirstOrDefault(v => v != null);
@@ -1001,7 +1005,14 @@ internal sealed class ServerState
             ["thread"] = thread.DeepClone(),
             ["thread_id"] = (int)thread["thread_id"],
             ["thread_owner_id"] = (int)thread["thread_owner_id"],
-            ["comments"] = new JsonArray(Page(found, request).Select(c => c.DeepClone()).ToArray()),
+            // A comment is answered without its thread's ids, which the thread above holds.
+            ["comments"] = new JsonArray(Page(found, request).Select(c =>
+            {
+                var comment = c.DeepClone().AsObject();
+                comment.Remove("thread_id");
+                comment.Remove("thread_owner_id");
+                return (JsonNode)comment;
+            }).ToArray()),
         };
     }
 }

@@ -201,6 +201,7 @@ namespace Landetix.Tests
                     Assert.Equal(others.Append(RmcParams.SakashoPlayerID), RmcLeagueAPI.GetLeagueMembers(day));
 
                     // The player's place in the league (no scores saved yet) picks the rival spots' weights.
+                    RmcSessionAPI.EventID = 22002; // as the launch phase keeps the open event's
                     RmcSessionAPI.TermID = RmcEventPeriodAPI.GetTermID(RmcTime.Now);
                     var position = new RmcLeagueAPI.PositionInfo();
                     Run(RmcLeagueAPI.GetUserPosition(RmcSessionAPI.TermID, position));
@@ -234,6 +235,18 @@ namespace Landetix.Tests
                     Assert.True(RmcSessionAPI.FixAcquiredPointInRound(RmcTime.Now));
                     Assert.Equal((uint)RmcPointAPI.GetPointOfSpot(1), RmcPointAPI.GetTermTotalPoint(RmcSessionAPI.TermID));
                     Assert.Equal(0u, RmcSessionAPI.AcquiredPoint);
+
+                    // Saved, the points read back from the server place the player first in its league,
+                    // and the ranking lists the league's members by name with their points.
+                    Run(RmcDaoAPI.UpdateDirtyDaoAndWait());
+                    Run(RmcLeagueAPI.GetUserPosition(RmcSessionAPI.TermID, position));
+                    Assert.Equal(((uint)RmcPointAPI.GetPointOfSpot(1), 1u), (position.Point, position.Position));
+                    var ranking = new Landetix.GameComponent.RankMatch.RmcRankingDataRetriever();
+                    ranking.StartRetrieveRankingData();
+                    Servers.StepUntil(() => ranking.HasFinishedRetrieving);
+                    var me = ranking.RankingUserModelByPlayerID[(uint)RmcParams.SakashoPlayerID];
+                    Assert.Equal(("A", (uint)RmcPointAPI.GetPointOfSpot(1), 1u), (me.Name, me.Point, me.Position));
+                    Assert.All(others, id => Assert.Equal((players[(uint)id], 0u), (ranking.RankingUserModelByPlayerID[(uint)id].Name, ranking.RankingUserModelByPlayerID[(uint)id].Point)));
 
                     // A second round the same day meets five players it has not met.
                     var second = Match();

@@ -6,6 +6,7 @@ using Landetix.Model;
 using Landetix.Model.ChallengeWarField;
 using Landetix.Model.Deck;
 using Landetix.Model.DeckUnit;
+using Landetix.Model.Inventory;
 using Landetix.Model.RankMatch;
 using Xunit;
 using Status = Landetix.Model.ChallengeWarField.ChallengeWarFieldGateKeeperModel.Status;
@@ -41,22 +42,22 @@ namespace Landetix.Tests
         [Fact]
         public void RankMatchDrumsRefillTheBattlePowerUpToTheMaxAndABattleSpendsIt()
         {
-            var items = new UserConsumptionItemInventoryData(new ArrayList { ModelJobTests.Row("id", 1, "element_id", 3, "count", 2) });
-            var drums = new ConsumptionItemMaster(new ArrayList { ModelJobTests.Row("id", 3, "name", "Drum"), ModelJobTests.Row("id", 4, "name", "Big drum") });
-            using (new ModelJobTests.Heap(items, drums))
+            using (new MasterDataJobTests.Login())
             {
+                // Two small drums (the shipped ConsumptionItemMaster 3), as a present gives them.
+                InventoryModel.AddEntry(InventoryItemType.BattlePowerRecoverItem1, 3, 2);
                 var player = new UserDataEntry { BattlePowerReferencePointTime = DateUtil.UnixTimeAsSecs() - BattlePower.RecoverInterval - 60 };
                 var power = new RmcBattlePowerModel(new BattlePower(player));
                 var used = new List<int>();
                 power.OnRecoverBattlePower += item => used.Add(item.RecoverAmount);
                 Assert.Equal(1, power.Value);
 
-                // (ConsumeItem does the same and logs it, through the whole inventory and the city.)
+                // As the drum button does (RmcRecoverBattlePowerButtonsController.OnTapRecoverBattlePowerButton).
                 Assert.True(power.CanConsumeItemBP1);
                 Assert.False(power.CanConsumeItemBP3);
-                Assert.True(power.RecoverBP1ItemModel.Consume());
-                Assert.True(power.RecoverBP1ItemModel.Consume());
-                Assert.False(power.RecoverBP1ItemModel.Consume());
+                Assert.True(power.ConsumeItem());
+                Assert.True(power.ConsumeItem());
+                Assert.False(power.ConsumeItem());
                 Assert.Equal(new[] { 1, 1 }, used);
                 Assert.Equal(3, power.Value);
                 Assert.Equal(0u, power.RecoverBP1ItemModel.ItemAmount);

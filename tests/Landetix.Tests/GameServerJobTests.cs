@@ -6,6 +6,7 @@ using Landetix.Dao.ImmutableDao;
 using Landetix.Dao.MasterData;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.Bbs;
 using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
 using Landetix.GameComponent.Common.Ranking;
 using Landetix.GameComponent.Friend;
@@ -13,6 +14,7 @@ using Landetix.GameComponent.Gacha;
 using Landetix.GameComponent.Message;
 using Landetix.GameComponent.Shop;
 using Landetix.Model;
+using Landetix.Model.Bbs;
 using Landetix.Model.City;
 using Landetix.Model.Gacha;
 using Landetix.Model.Inventory;
@@ -342,6 +344,84 @@ namespace Landetix.Tests
                 var sent = Assert.Single(agent.SentRequestModels);
                 Assert.Equal(900001u, sent.ID);
                 Assert.Equal("Aldric", sent.Name);
+            }
+        }
+    
+        [Fact]
+        public void TwoCommentsOnThePlayersBoardAreReadBackInOrderWithTheirWritersName()
+        {
+            using (new NewPlayer())
+            {
+                // The player's row as a new player's reset gives it, named as the registration does, and saved.
+                var user = ModelFacade.Get<UserModel>();
+                user.ResetData();
+                user.Name = "Writer";
+                var save = HeapManager.UpdateDirtyDao(false);
+                ModelJobTests.Until(() => save.IsDone);
+                var board = Singleton<BbsComManager>.Instance;
+                var bbs = ModelFacade.Get<BbsModel>();
+                int me = SakashoLoginSetting.PlayerId;
+                try
+                {
+                    board.CreateThread();
+                    ModelJobTests.Until(() => board.CreateThreadCondition != CreateThreadCondition.Waiting);
+                    foreach (string content in new[] { "first", "second" })
+                    {
+                        board.CreateThreadComment(bbs.SelfThreadID, me, content, me);
+                        ModelJobTests.Until(() => board.CreateThreadCommentCondition != CreateThreadCommentCondition.Waiting);
+                    }
+
+                    // As the profile's board reads them: the comments, then their writers' data.
+                    board.GetThreadComments(bbs.SelfThreadID, 1, 30);
+                    ModelJobTests.Until(() => board.GetThreadCommentsCondition != GetThreadCommentsCondition.Waiting);
+                    Assert.Equal(GetThreadCommentsCondition.Success, board.GetThreadCommentsCondition);
+                    board.GetPlayerData(bbs.SelfThreadID, bbs.GetPlayerIDsInAllComments(bbs.SelfThreadID));
+                    ModelJobTests.Until(() => board.GetPlayerDataCondition != GetPlayerDataCondition.Waiting);
+
+                    var comments = bbs.GetAllComments(bbs.SelfThreadID);
+                    Assert.Equal(new[] { "second", "first" }, comments.Select(c => c.Content));
+                    Assert.All(comments, c => Assert.Equal(("Writer", 1u), (c.WriterName, c.WriterRank)));
+                }
+                finally
+                {
+                    foreach (var dao in new[] { typeof(BbsThreadData), typeof(BbsCommentData) }) HeapManager.Remove(dao.ToString());
+                }
+            }
+        }
+
+        [Fact]
+        public void TwoBlacklistedPlayersAreListedByNameAndOneRemoved()
+        {
+            using (new NewPlayer())
+            {
+                var board = Singleton<BbsComManager>.Instance;
+                var bbs = ModelFacade.Get<BbsModel>();
+                // As the blacklist dialog lists them: the list, then the listed players' data.
+                List<string> Listed()
+                {
+                    board.GetBlacklist(1);
+                    ModelJobTests.Until(() => board.GetBlacklistCondition != GetBlacklistCondition.Waiting);
+                    board.GetPlayerDataForBlacklist(bbs.GetBlacklist().Select(e => e.PlayerID).ToArray());
+                    ModelJobTests.Until(() => board.GetPlayerDataForBLCondition != GetPlayerDataForBLCondition.Waiting);
+                    return bbs.GetBlacklist().Select(e => e.PlayerName).ToList();
+                }
+                try
+                {
+                    foreach (int id in new[] { 900001, 900002 })
+                    {
+                        board.AddToBlacklist(id, "");
+                        ModelJobTests.Until(() => board.AddToBlacklistCondition != AddToBlacklistCondition.Waiting);
+                    }
+                    Assert.Equal(new[] { "Aldric", "Berenice" }, Listed().OrderBy(n => n));
+
+                    board.RemoveFromBlacklist(900001);
+                    ModelJobTests.Until(() => board.RemoveFromBlacklistCondition != RemoveFromBlacklistCondition.Waiting);
+                    Assert.Equal(new[] { "Berenice" }, Listed());
+                }
+                finally
+                {
+                    HeapManager.Remove(typeof(BlacklistData).ToString());
+                }
             }
         }
     }

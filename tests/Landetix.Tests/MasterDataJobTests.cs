@@ -15,7 +15,7 @@ namespace Landetix.Tests
     public class MasterDataJobTests
     {
         // A new player logged in: every master and the player's data loaded as the login loads them, and taken out of the heap again at the end.
-        private sealed class Login : IDisposable
+        internal sealed class Login : IDisposable
         {
             private readonly Dictionary<string, object> before = new Dictionary<string, object>();
             private readonly int money, material;

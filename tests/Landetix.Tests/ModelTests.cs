@@ -99,13 +99,15 @@ namespace Landetix.Tests
         [Fact]
         public void AnotherPlayersDataThatIsBrokenOrRefusedGivesTheDummy()
         {
-            var userData = new Dictionary<string, object>
+            // The saved user data's rows, keyed by their place, as the server answers another player's.
+            var row = new Dictionary<string, object>
             {
-                { "Name", "Player" }, { "Rank", "12" }, { "FavoriteClanID", 3 }, { "CharacterID", 10200022 },
-                { "CharacterExp", 500 }, { "CharacterLuck", 4 }, { "CharacterRarity", 3 },
-                { "CharacterMaturedCharacterTypeIDs", new List<object> { 7 } },
-                { "InheritedTraits", new Dictionary<string, object> { { "1", 42 } } },
+                { "name", "Player" }, { "rank", "12" }, { "favorite_clan_id", 3 }, { "character_id", 10200022 },
+                { "character_exp", 500 }, { "character_luck", 4 }, { "character_rarity", 3 },
+                { "character_matured_character_type_ids", new List<object> { 7 } },
+                { "inherited_traits", new Dictionary<string, object> { { "1", 42 } } },
             };
+            var userData = new Dictionary<string, object> { { "1", row } };
 
             SearchedPlayerInfomation info = SearchedPlayerInfomation.CreateByDict(userData);
             Assert.False(info.IsDummy);
@@ -114,11 +116,11 @@ namespace Landetix.Tests
             Assert.Equal(new uint[] { 7 }, info.CharacterMaturedCharacterTypeIDs);
             Assert.Equal(42u, info.InheritedTraits[1]);
 
-            userData["Rank"] = "not a number";
+            row["rank"] = "not a number";
             Assert.True(SearchedPlayerInfomation.CreateByDict(userData).IsDummy);
             Assert.True(SearchedPlayerInfomation.CreateByDict("no dictionary").IsDummy);
 
-            userData["Rank"] = 12;
+            row["rank"] = 12;
             SearchedPlayerInfomation.Validate = candidate => candidate.FavoriteClanID != 3;
             try
             {

@@ -5,7 +5,7 @@ namespace Landetix.TransactionObject
 {
 	/// <summary>
 	/// Gets the data players saved under names; the callback gets the answer's players, each with
-	/// its "player_data" read from the saved text into JSON objects. A refusal calls onFailed.
+	/// its "player_data". A refusal calls onFailed.
 	/// </summary>
 	public class SakashoGetAnyPlayerData : SakashoTransactionObject
 	{
@@ -33,25 +33,10 @@ namespace Landetix.TransactionObject
 			players = Players(ParseSakashoResponseCommon(json));
 		}
 
-		/// <summary> The answer's players, the saved text of their "player_data" read into JSON objects. </summary>
+		/// <summary> The answer's players. </summary>
 		internal static IList Players(IDictionary answer)
 		{
-			var players = (IList)answer["players"];
-			foreach (IDictionary player in players)
-			{
-				var saved = player["player_data"] as IDictionary;
-				if (saved != null)
-				{
-					foreach (object name in new ArrayList(saved.Keys))
-					{
-						if (saved[name] is string)
-						{
-							saved[name] = global::Sakasho.JSON.MiniJSON.jsonDecode((string)saved[name]);
-						}
-					}
-				}
-			}
-			return players;
+			return (IList)answer["players"];
 		}
 
 		protected override void OnSuccess()

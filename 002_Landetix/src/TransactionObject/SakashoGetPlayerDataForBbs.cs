@@ -70,7 +70,9 @@ namespace Landetix.TransactionObject
 		/// <param name="json">Json.</param>
 		protected override void Deserialize(string json)
 		{
-			IDictionary dict = ParseSakashoResponseCommon(json);
+			ParseSakashoResponseCommon(json);
+			// Read as MiniJSON gives it (Dictionary<string, object>), as the player data is read below.
+			IDictionary dict = MiniJSON.Json.Deserialize(json) as IDictionary;
 			IList itemsList = dict["players"] as IList;
 
 			
@@ -141,7 +143,7 @@ namespace Landetix.TransactionObject
 							//ユーザーデータがなければスキップ
 							if(playerDictionary.Contains("UserData"))
 							{
-								// UserData is keyed by player ID; when it holds more than one
+								// UserData holds its rows by their keys; when it holds more than one
 								// entry, the last one read wins.
 								IDictionary<string, object> userDataDict = playerDictionary["UserData"] as Dictionary<string, object>;
 								
@@ -153,16 +155,16 @@ namespace Landetix.TransactionObject
 										Dictionary<string, object> playerInfo = pair.Value as Dictionary<string, object>;
 										if(playerInfo != null)
 										{
-											playerName = playerInfo["Name"].ToString();
+											playerName = playerInfo["name"].ToString();
 											// This throws if Name, Rank, CharacterID, CharacterExp
 											// or CharacterLuck is missing or not numeric.
-											rank = uint.Parse(playerInfo["Rank"].ToString());
-											characterID = uint.Parse(playerInfo["CharacterID"].ToString());
-											characterExp = uint.Parse(playerInfo["CharacterExp"].ToString());
-											characterLuck = uint.Parse(playerInfo["CharacterLuck"].ToString());
-											if(playerInfo.ContainsKey("CharacterLimitBreakLevel"))
+											rank = uint.Parse(playerInfo["rank"].ToString());
+											characterID = uint.Parse(playerInfo["character_id"].ToString());
+											characterExp = uint.Parse(playerInfo["character_exp"].ToString());
+											characterLuck = uint.Parse(playerInfo["character_luck"].ToString());
+											if(playerInfo.ContainsKey("character_limit_break_level"))
 											{
-												characterLimitBreakLevel = uint.Parse(playerInfo["CharacterLimitBreakLevel"].ToString());
+												characterLimitBreakLevel = uint.Parse(playerInfo["character_limit_break_level"].ToString());
 											}
 											else
 											{
@@ -172,15 +174,15 @@ namespace Landetix.TransactionObject
 											}
 											
 											//日陰者対応
-											if(playerInfo.ContainsKey("CharacterCurrentCharacterTypeID"))
+											if(playerInfo.ContainsKey("character_current_character_type_id"))
 											{
-												characterTypeID = uint.Parse(playerInfo["CharacterCurrentCharacterTypeID"].ToString());
+												characterTypeID = uint.Parse(playerInfo["character_current_character_type_id"].ToString());
 											}
 											
 											//日陰者対応
-											if(playerInfo.ContainsKey("CharacterMaturedCharacterTypeIDs") && playerInfo["CharacterMaturedCharacterTypeIDs"] != null)
+											if(playerInfo.ContainsKey("character_matured_character_type_ids") && playerInfo["character_matured_character_type_ids"] != null)
 											{
-												IList<object> characterTypeIDs = playerInfo["CharacterMaturedCharacterTypeIDs"] as List<object>;
+												IList<object> characterTypeIDs = playerInfo["character_matured_character_type_ids"] as List<object>;
 												if(characterTypeIDs != null)
 												{
 													foreach(object cTypeID in characterTypeIDs)

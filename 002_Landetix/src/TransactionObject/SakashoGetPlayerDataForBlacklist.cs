@@ -65,7 +65,9 @@ namespace Landetix.TransactionObject
 		/// <param name="json">Json.</param>
 		protected override void Deserialize(string json)
 		{
-			IDictionary dict = ParseSakashoResponseCommon(json);
+			ParseSakashoResponseCommon(json);
+			// Read as MiniJSON gives it (Dictionary<string, object>), as the player data is read below.
+			IDictionary dict = MiniJSON.Json.Deserialize(json) as IDictionary;
 			IList itemsList = dict["players"] as IList;
 			
 			BbsModel bbsModel = ModelFacade.Get<BbsModel>();
@@ -109,7 +111,7 @@ namespace Landetix.TransactionObject
 										{
 											// This throws if Name is missing; with several
 											// UserData entries, the last one wins.
-											playerName = playerInfo["Name"].ToString();
+											playerName = playerInfo["name"].ToString();
 										}
 									}
 								}

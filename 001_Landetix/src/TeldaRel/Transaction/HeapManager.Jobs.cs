@@ -104,13 +104,8 @@ namespace TeldaRel.Transaction
                     try
                     {
                         Type daoType = typeof(HeapManager).Assembly.GetType(this.classFullNames[i], true);
-                        // Saved data comes back as the JSON text it was saved as: a list of
-                        // entries, or an object that the Dao reads itself.
+                        // Saved data comes back as an object that the Dao reads itself.
                         object data = saved != null ? saved[names[i]] : null;
-                        if (data is string)
-                        {
-                            data = global::Sakasho.JSON.MiniJSON.jsonDecode((string)data);
-                        }
                         var dao = (Dao)Activator.CreateInstance(daoType, data is IList || data is IDictionary ? data : new ArrayList());
                         Add(dao.DictionaryKey, dao);
                     }

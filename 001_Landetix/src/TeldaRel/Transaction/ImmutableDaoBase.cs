@@ -1,12 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TeldaRel.Transaction
 {
     /// <summary>
     /// A Dao read from the server's JSON: a list of entry objects, or one object holding the list
-    /// under "data" (or being the only entry).
+    /// under "data", or holding the entries by their keys, as a player's saved data comes (or
+    /// being the only entry).
     /// </summary>
     public abstract class ImmutableDaoBase<TEntry> : Dao where TEntry : DaoEntry
     {
@@ -25,6 +27,11 @@ namespace TeldaRel.Transaction
             if (list != null)
             {
                 this.Load(list);
+            }
+            else if (dict != null && dict.Values.Cast<object>().All(entry => entry is IDictionary))
+            {
+                // Keyed by their place (1, 2, ...): loaded in that order.
+                this.Load(dict.Keys.Cast<object>().OrderBy(key => key.ToString().Length).ThenBy(key => key.ToString(), StringComparer.Ordinal).Select(key => dict[key]).ToList());
             }
             else if (dict != null)
             {

@@ -594,13 +594,13 @@ namespace Landetix.GameComponent.Friend
             if (ignoreRarity)
             {
                 // The lower bound of 1 with no upper bound matches any rarity from 1 up.
-                criteria = SakashoPlayerCriteria.NewCriteriaFromTo("CharacterRarity", 1, null);
+                criteria = SakashoPlayerCriteria.NewCriteriaFromTo("character_rarity", 1, null);
             }
             else
             {
                 // Range of the player's own rarity plus or minus one; e.g. rarity 3 searches 2 to
                 // 4. For rarity 1 the lower bound becomes 0.
-                criteria = SakashoPlayerCriteria.NewCriteriaFromTo("CharacterRarity", charaRarity-1, charaRarity+1);
+                criteria = SakashoPlayerCriteria.NewCriteriaFromTo("character_rarity", charaRarity-1, charaRarity+1);
             }
             
             var queryElement = new[] { "UserData" };

@@ -309,13 +309,13 @@ namespace Landetix.GameComponent.Friend
 				SakashoPlayerCriteria criteria = null;
 				if (ignoreRarity)
 				{
-					criteria = SakashoPlayerCriteria.NewCriteriaFromTo("CharacterRarity", new int?(1), null);
+					criteria = SakashoPlayerCriteria.NewCriteriaFromTo("character_rarity", new int?(1), null);
 				}
 				else
 				{
 					// Accepts players within one rarity step of the user, e.g. rarity 3 searches 2
 					// to 4.
-					criteria = SakashoPlayerCriteria.NewCriteriaFromTo("CharacterRarity", new int?(rarity - 1), new int?(rarity + 1));
+					criteria = SakashoPlayerCriteria.NewCriteriaFromTo("character_rarity", new int?(rarity - 1), new int?(rarity + 1));
 				}
 				string[] names = new string[]{
 					"UserData"

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Landetix.Model.Friend
 {
@@ -46,12 +47,12 @@ namespace Landetix.Model.Friend
 		}
 
 		/// <summary>
-		/// Reads the user data dictionary; the limit break level, the character types and the
+		/// Reads the saved user data's first row; the limit break level, the character types and the
 		/// inherited traits may be absent.
 		/// </summary>
 		public static SearchedPlayerInfomation CreateByDict(object userData)
 		{
-			IDictionary dict = userData as IDictionary;
+			IDictionary dict = (userData as IDictionary)?.Values.OfType<IDictionary>().FirstOrDefault();
 			if (dict == null) { return CreateDummy(); }
 
 			SearchedPlayerInfomation info;
@@ -59,24 +60,24 @@ namespace Landetix.Model.Friend
 			{
 				info = new SearchedPlayerInfomation
 				{
-					Name = dict["Name"].ToString(),
-					Rank = uint.Parse(dict["Rank"].ToString()),
-					FavoriteClanID = uint.Parse(dict["FavoriteClanID"].ToString()),
-					CharacterID = uint.Parse(dict["CharacterID"].ToString()),
-					CharacterExp = uint.Parse(dict["CharacterExp"].ToString()),
-					CharacterLuck = uint.Parse(dict["CharacterLuck"].ToString()),
-					CharacterRarity = uint.Parse(dict["CharacterRarity"].ToString()),
-					CharacterLimitBreakLevel = ParseOrZero(dict["CharacterLimitBreakLevel"]),
-					CharacterCurrentCharacterTypeID = ParseOrZero(dict["CharacterCurrentCharacterTypeID"]),
+					Name = dict["name"].ToString(),
+					Rank = uint.Parse(dict["rank"].ToString()),
+					FavoriteClanID = uint.Parse(dict["favorite_clan_id"].ToString()),
+					CharacterID = uint.Parse(dict["character_id"].ToString()),
+					CharacterExp = uint.Parse(dict["character_exp"].ToString()),
+					CharacterLuck = uint.Parse(dict["character_luck"].ToString()),
+					CharacterRarity = uint.Parse(dict["character_rarity"].ToString()),
+					CharacterLimitBreakLevel = ParseOrZero(dict["character_limit_break_level"]),
+					CharacterCurrentCharacterTypeID = ParseOrZero(dict["character_current_character_type_id"]),
 					CharacterMaturedCharacterTypeIDs = new List<uint>(),
 					InheritedTraits = new Dictionary<uint, uint>(),
 				};
-				IList typeIDs = dict["CharacterMaturedCharacterTypeIDs"] as IList;
+				IList typeIDs = dict["character_matured_character_type_ids"] as IList;
 				if (typeIDs != null)
 				{
 					foreach (object typeID in typeIDs) { info.CharacterMaturedCharacterTypeIDs.Add(uint.Parse(typeID.ToString())); }
 				}
-				IDictionary traits = dict["InheritedTraits"] as IDictionary;
+				IDictionary traits = dict["inherited_traits"] as IDictionary;
 				if (traits != null)
 				{
 					foreach (DictionaryEntry trait in traits) { info.InheritedTraits[uint.Parse(trait.Key.ToString())] = uint.Parse(trait.Value.ToString()); }

@@ -392,10 +392,10 @@ namespace Landetix.Model.RankMatch
 			{
 				var s = scoreByEvID.Value as Dictionary<string, object>;
 				if (s == null) continue;
-				if (!s.ContainsKey("EventID") || s["EventID"] == null) continue;
+				if (!s.ContainsKey("event_id") || s["event_id"] == null) continue;
 				// Event ids are compared as strings so that numeric JSON types of any width match.
 				// If several entries match, the last one wins.
-				if (s["EventID"].ToString() == evIDStr)
+				if (s["event_id"].ToString() == evIDStr)
 				{
 					scoreDict = s;
 				}

@@ -52,22 +52,17 @@ namespace Landetix.Dao.ImmutableDao
 		}
 
 		/// <summary>
-		/// A Dao's rows (or their JSON text): a list, an object holding them under "data", an object of rows by their
+		/// A Dao's rows: a list, an object holding them under "data", an object of rows by their
 		/// keys, or one row.
 		/// </summary>
 		internal static List<IDictionary> Rows(IDictionary playerData, string daoName)
 		{
 			object value = playerData[daoName];
-			// Saved data comes back as the JSON text it was saved as.
-			if (value is string)
-			{
-				value = Sakasho.JSON.MiniJSON.jsonDecode((string)value);
-			}
 			IDictionary dict = value as IDictionary;
 			IList list = value as IList ?? (dict?["data"] as IList);
 			if (list == null && dict != null)
 			{
-				list = dict.Values.Cast<object>().All(row => row is IDictionary) && dict.Count > 0 ? dict.Values.Cast<object>().ToList() : (IList)new object[] { dict };
+				list = dict.Values.Cast<object>().All(row => row is IDictionary) ? dict.Values.Cast<object>().ToList() : (IList)new object[] { dict };
 			}
 			List<IDictionary> rows = new List<IDictionary>();
 			foreach (object row in list ?? new object[0])

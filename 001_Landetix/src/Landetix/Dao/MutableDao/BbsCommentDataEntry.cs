@@ -14,6 +14,12 @@ namespace Landetix.Dao.MutableDao
 
 		public BbsCommentDataEntry(IDictionary dict) : base(dict) {}
 
+		/// <summary> A comment is kept by its thread and its index in the thread. </summary>
+		public override string DictionaryKey
+		{
+			get { return ThreadID + "." + Index; }
+		}
+
 		public string Content { get; private set; }
 
 		public int Index { get; private set; }
@@ -70,7 +76,7 @@ namespace Landetix.Dao.MutableDao
 		{
 			ID = Convert.ToUInt32(dict["id"]);
 			Content = Convert.ToString(dict["content"]);
-			Index = Convert.ToInt32(dict["index"]);
+			Index = Convert.ToInt32(dict["comment_index"]);
 			IsSelf = Convert.ToBoolean(dict["is_self"]);
 			ThreadID = Convert.ToInt32(dict["thread_id"]);
 			WriterCharacterCurrentCharacterTypeID = Convert.ToUInt32(dict["writer_character_current_character_type_id"]);
@@ -78,7 +84,7 @@ namespace Landetix.Dao.MutableDao
 			WriterCharacterID = Convert.ToUInt32(dict["writer_character_id"]);
 			WriterCharacterLimitBreakLevel = Convert.ToUInt32(dict["writer_character_limit_break_level"]);
 			WriterCharacterLuck = Convert.ToUInt32(dict["writer_character_luck"]);
-			WriterID = Convert.ToInt64(dict["writer_id"]);
+			WriterID = Convert.ToInt64(dict["comment_writer_id"]);
 			WriterIsFriend = Convert.ToBoolean(dict["writer_is_friend"]);
 			WriterLastPlayDate = Convert.ToInt32(dict["writer_last_play_date"]);
 			WriterName = Convert.ToString(dict["writer_name"]);

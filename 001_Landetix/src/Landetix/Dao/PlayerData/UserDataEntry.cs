@@ -110,7 +110,7 @@ namespace Landetix.Dao.PlayerData
 		/// <summary> Set after login to check the entries read from other players' data; null checks nothing. </summary>
 		public static Func<UserDataEntry, bool> Validate;
 
-		/// <summary> The entry read from the data; null when the data is not a readable entry or Validate refuses it. </summary>
+		/// <summary> The first entry of the saved data; null when the data holds no readable entry or Validate refuses it. </summary>
 		public static UserDataEntry CreateWithValidation(object data)
 		{
 			IDictionary dict = data as IDictionary;
@@ -120,8 +120,8 @@ namespace Landetix.Dao.PlayerData
 			}
 			try
 			{
-				UserDataEntry entry = new UserDataEntry(dict);
-				return Validate == null || Validate(entry) ? entry : null;
+				UserDataEntry entry = new UserData(dict).GetFirstEntry<UserDataEntry>();
+				return entry != null && (Validate == null || Validate(entry)) ? entry : null;
 			}
 			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
 			{
