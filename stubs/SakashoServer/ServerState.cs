@@ -829,7 +829,7 @@ internal sealed class ServerState
         var found = OtherPlayers.Where(p => name == null || Column(p, name) is long value && (from == null || value >= from) && (to == null || value <= to));
         found = (string)request["order"] switch
         {
-            "MAINUNIT_STRENGTH_DESC" => found.OrderByDescending(p => Column(p, "MainUnitStrength") ?? 0),
+            "MAINUNIT_STRENGTH_DESC" => found.OrderByDescending(p => Column(p, "main_unit_strength") ?? 0),
             "ActivityDesc" => found.OrderByDescending(p => (long?)p["updated_at"] ?? 0),
             _ => found.OrderBy(p => random.Next()),
         };

@@ -629,7 +629,7 @@ namespace Landetix.Model.RankMatch
 
             private void CallSakashoSearch(RmcRateRange strengthRange, int page, int ipp, SakashoSearchForRmcOpponentCallback callback)
             {
-                var criteria = SakashoPlayerCriteria.NewCriteriaFromTo("MainUnitStrength", (int)strengthRange.LowerLimit, (int)strengthRange.UpperLimit);
+                var criteria = SakashoPlayerCriteria.NewCriteriaFromTo("main_unit_strength", (int)strengthRange.LowerLimit, (int)strengthRange.UpperLimit);
                 string[] names = new[] { "UserMainUnitData", "UserFacilityData" };
                 SakashoPlayerData.SearchOrder order = SakashoPlayerData.SearchOrder.MAINUNIT_STRENGTH_DESC;
                 TransactionManager.EnqueueAndExec(new SakashoSearchForRmcOpponent(criteria, names, order, page, ipp, callback));
