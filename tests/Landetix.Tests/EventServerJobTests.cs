@@ -145,6 +145,81 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void APvpWinEarnsTheOpponentsPointsAndMoneyAndThePointRewardsItCrossesKeptAtTheNextLogin()
+        {
+            object models = HeapManager.Remove("UserEventDataModel"), results = HeapManager.Remove("UserEventResultDataModel");
+            try
+            {
+                using (new Servers())
+                using (var player = new KeptChangesJobTests.NewPlayer())
+                {
+                    ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
+                    Landetix.Model.Inventory.InventoryModel.Initialize();
+                    new Landetix.Model.User.UserFacadeBuilder().BuildDefault().InitializeUserData();
+                    var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
+                    userModel.ResetData();
+                    // The starter deck's characters grown to their level max, stronger than the first listed player's unit.
+                    foreach (var entry in TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().Entries<UserCharacterDataEntry>())
+                    {
+                        var model = new Landetix.Model.Character.UserCharacterBuilder().BuildByID(entry.ID);
+                        entry.CharacterExp = model.CharacterModel.GetRequiredExpOfLevel(model.CharacterMaxLevel);
+                    }
+                    int money = userModel.Money;
+
+                    var schedule = new Landetix.Events.EventScheduleBuilder().BuildOpeningEventSchedules().First(e => e.Schemes.Any(x => x is Landetix.Events.Schemes.Pvp));
+                    var root = new GameObject("PvpRoot");
+                    root.AddComponent<PvpDeckVerifier>().Initialize(1);
+                    var builder = root.AddComponent<PvpEventBuilder>();
+                    builder.Initialize(schedule);
+                    bool built = false, launched = false, skipping = false, decided = false, left = false;
+                    builder.BuildEvent(root, new TransactionCommunication(null, null, null, null, null, null), () => built = true);
+                    Servers.StepUntil(() => built);
+                    var behaviour = root.GetComponent<PvpEventBehaviour>();
+                    behaviour.Run(() => launched = true);
+                    Servers.StepUntil(() => launched);
+
+                    // The first listed player (rating 1500, grade B of events.json) is worth the B row's points and money.
+                    IPvpOpponent chosen = root.GetComponentInChildren<PvpEventOpponentCollection>().Opponents[0];
+                    Assert.Equal((20, 200), (chosen.AvailablePoint, chosen.AvailableMoney));
+                    var user = root.GetComponentInChildren<PvpUser>();
+                    user.GetComponent<PvpEventUserSetting>().ToggleSkipBattle(on => skipping = on);
+                    Servers.StepUntil(() => skipping);
+                    Assert.True(behaviour.SelectOpponent(chosen));
+                    PlayerLoop.Step();
+                    Assert.True(behaviour.DecideOpponentSelection());
+                    Servers.StepUntil(() => decided || (decided = behaviour.DecideBattlePower(1)));
+                    Servers.StepUntil(() => left || (left = behaviour.FinishResult()));
+
+                    // Won: the points, the money, the point reward at 10 (an evolution stone) and range 1's reward on leaving it (100 money).
+                    var status = user.GetComponent<PvpEventUserStatus>();
+                    Assert.Equal((1, 20), (status.WinCount, status.Point));
+                    Assert.Equal(money + 200 + 100, userModel.Money);
+                    Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
+
+                    Servers.StepUntil(() => !HeapManager.IsDirtyDaoExists);
+                    player.Save();
+                    player.Login();
+                    Landetix.Model.Inventory.InventoryModel.Initialize();
+                    Assert.Equal(money + 300, new Landetix.Model.UserModel().Money);
+                    Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
+                    HeapManager.Remove("UserEventResultDataModel");
+                    var readResult = new Landetix.Events.Common.UserEventResultDataModelCollection().FindByEventID(22001, true)
+                        .GetUserEventResultSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventResultData.PvpUserEventResultSchemeDataModel>();
+                    Assert.Equal(20, readResult.Point);
+                }
+            }
+            finally
+            {
+                Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().BattlePower.RecoverFully();
+                HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
+                HeapManager.Remove("UserEventDataModel");
+                HeapManager.Remove("UserEventResultDataModel");
+                if (models != null) HeapManager.Add("UserEventDataModel", models);
+                if (results != null) HeapManager.Add("UserEventResultDataModel", results);
+            }
+        }
+
+        [Fact]
         public void ACallAfterTheEventServerForgotItsSessionsFailsAsANetworkErrorAndTheNextOpensANewOne()
         {
             using (new Servers())

@@ -14,7 +14,9 @@ namespace Landetix.Dao.MasterData
 
 		public List<PvpEventPointRewardMasterEntry> FindAllByEventIDAndMinPointAndMaxPoint(int eventID, int minPoint, int maxPoint, ref List<int> rewardPoints)
 		{
-			// The rewards whose point lies in minPoint..maxPoint, both included; their points are added to rewardPoints.
+			// The rewards whose point lies in minPoint..maxPoint, both included; their points are added to rewardPoints,
+			// a new list when the caller hands none (PvpEventPointReward hands null).
+			rewardPoints = rewardPoints ?? new List<int>();
 			List<PvpEventPointRewardMasterEntry> entries = GetAllMatchedEntry<PvpEventPointRewardMasterEntry>(e => e.EventID == eventID && minPoint <= e.Point && e.Point <= maxPoint);
 			entries.Sort((a, b) => a.Point.CompareTo(b.Point));
 			foreach (PvpEventPointRewardMasterEntry entry in entries)
