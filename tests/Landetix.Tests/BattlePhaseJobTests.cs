@@ -82,13 +82,15 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void TheNpcWarFieldsSkippedBattleIsFoughtAtOnceAndTheWarFieldTakesItsResultBack()
+        public void TheNpcWarFieldsSkippedBattleIsFoughtAtOnceAndTheWarFieldTakesItsResultBackWithItsRewards()
         {
             using (TutorialJobTests.NewPlayer())
             using (NpcWarField())
             {
                 HeapManager.Remove("EventSchedule");
                 ModelFacade.Get<UserModel>().ResetData();
+                Landetix.Model.Inventory.InventoryModel.Initialize();
+                int money = ModelFacade.Get<UserModel>().Money;
                 // The war field as its scene builds it, kept over the scene's reload to stand for the one built again there.
                 var root = new GameObject("NPCWarField");
                 Object.DontDestroyOnLoad(root);
@@ -129,12 +131,30 @@ namespace Landetix.Tests
                 Assert.Equal(1u, warField.CurrentBattle.WonSide);
                 Assert.Equal(1u, warField.UserNPCWarFieldModel.userNPCWarFieldDataEntry.TotalBattleCount);
                 Assert.Equal(1u, warField.UserNPCWarFieldModel.userNPCWarFieldDataEntry.TotalClearArea);
-                Assert.Equal(UserNPCWarFieldSessionDataEntry.BattleStatusType.BattleResult, new Landetix.Model.NPCWarField.UserNPCWarFieldSessionModelBuilder().Build().BattleStatus);
+                var session = new Landetix.Model.NPCWarField.UserNPCWarFieldSessionModelBuilder().Build();
+                Assert.Equal(UserNPCWarFieldSessionDataEntry.BattleStatusType.BattleResult, session.BattleStatus);
+
+                // The fort's reward (100 money) and, the war field won, its rewards: an evolution stone the first time, 100 money each time.
+                Assert.Equal(money + 200, ModelFacade.Get<UserModel>().Money);
+                Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
+                // The result screen's model: the area's reward, range 1's rewards, and range 2 (war field 230202) next.
+                var win = new Landetix.GameComponent.NPCWarField.BattleResult.NPCBattleResultWinModelBuilder().BuildBySession(session.SessionData);
+                var areaReward = Assert.Single(win.AreaClearRewardsModel);
+                Assert.Equal((Landetix.Model.Inventory.InventoryItemType.Money, 100u), (areaReward.ItemType, areaReward.Amount));
+                Assert.Equal(2, win.RangeClearRewardsModel.Count);
+                Assert.Equal((uint)2, (uint)win.NextRoundInfo.Range);
 
                 // The war field's flow ends with its object; the saves under way are waited for.
                 Object.Destroy(root);
                 ITransactionRequest saved = HeapManager.UpdateDirtyDao(false);
                 for (int i = 0; i < 50 && !saved.IsDone; i++) PlayerLoop.Step();
+                Assert.True(saved.IsSuccess);
+                // A fresh login reads the rewards back.
+                foreach (string key in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(key);
+                ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())), 20000);
+                Landetix.Model.Inventory.InventoryModel.Initialize();
+                Assert.Equal(money + 200, new UserModel().Money);
+                Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
                 PlayerLoop.Reset();
                 foreach (string key in new[] { "NPCWarField.BattleInitParam", "NPCWarField.ForReplay.BattleInitParam", "EventSchedule" }) HeapManager.Remove(key);
             }

@@ -246,6 +246,57 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ARankMatchTermCalculatedBeforeNowGivesItsRewardToAPlayerOfItsLeagueOnceAndItIsKept()
+        {
+            using (new Servers())
+            using (var player = new KeptChangesJobTests.NewPlayer())
+            {
+                try
+                {
+                    ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
+                    Landetix.Model.Inventory.InventoryModel.Initialize();
+                    var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
+                    userModel.ResetData();
+                    int money = userModel.Money;
+                    bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
+                    Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
+                    // The player entered the league of term 2's day (day 0, calculated in 2023).
+                    Run(RmcTransactionAPI.EntryToLeague(RmcEventPeriodAPI.GetDayOfTermID(2), RmcDaoAPI.LeagueMemberData));
+
+                    // As the city checks the rank match rewards (CityController): the term's reward for the player's grade and grade change, given and noted.
+                    List<RmcRewardAPI.RewardsInfo> Check()
+                    {
+                        var rewards = new List<RmcRewardAPI.RewardsInfo>();
+                        var failed = new List<RmcRewardAPI.RewardsInfo>();
+                        Run(RmcRewardAPI.CheckRewards(RmcTime.Now, rewards, failed));
+                        RmcRewardAPI.GiveRewardsToPlayer(rewards);
+                        RmcRewardAPI.UpdateGotRewardHistory(rewards, failed);
+                        Assert.Empty(failed);
+                        return rewards;
+                    }
+                    var given = Assert.Single(Check());
+                    Assert.Equal((2, 1u), (given.TermID, given.Grade));
+                    Assert.Equal(new uint[] { 38001 }, given.GiftMasterID);
+                    Assert.Equal(money + 100, userModel.Money);
+                    Assert.Equal(new[] { 2 }, RmcRewardAPI.GetAcquiredRewards());
+
+                    // Kept at the next login; the term is not checked again.
+                    player.Save();
+                    player.Login();
+                    Assert.Equal(money + 100, new Landetix.Model.UserModel().Money);
+                    Assert.Equal(new[] { 2 }, RmcRewardAPI.GetAcquiredRewards());
+                    Assert.Empty(RmcRewardAPI.GetUncheckedRewards(RmcTime.Now));
+                }
+                finally
+                {
+                    RmcSystemAPI.FinalizeRankMatchSystem();
+                    HeapManager.Remove(typeof(Landetix.Dao.ImmutableDao.RmcLeagueMemberData).ToString());
+                    HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
+                }
+            }
+        }
+
+        [Fact]
         public void TheRankMatchEntranceLoadsItsMastersAndGradeAndEntersALeagueWhoseMembersTheMatchingSearchesFirst()
         {
             using (new ModelJobTests.Heap(ModelJobTests.Player(), new UserRankMatchSessionData(new System.Collections.ArrayList()), new UserRankMatchData(new System.Collections.ArrayList()), new UserRankMatchScoreData(new System.Collections.ArrayList())))

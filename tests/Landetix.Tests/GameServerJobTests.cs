@@ -322,6 +322,97 @@ namespace Landetix.Tests
             }
         }
 
+        // What the game saved, then (for a fresh login) the player's data read again from the server.
+        private static void Save(bool logInAgain = false)
+        {
+            var save = HeapManager.UpdateDirtyDao(false);
+            ModelJobTests.Until(() => save.IsDone);
+            Assert.True(save.IsSuccess);
+            if (!logInAgain) return;
+            foreach (string key in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(key);
+            ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
+            InventoryModel.Initialize();
+        }
+
+        [Fact]
+        public void AClosedChallengeWarFieldsRankingAndScoreRewardsAreClaimedOnceAndKept()
+        {
+            using (new NewPlayer())
+            {
+                // The shared user model the gifts pay into takes the new player's row.
+                ModelFacade.Get<UserModel>().ResetData();
+                int money = ModelFacade.Get<UserModel>().Money;
+                // The score the chain's finalizer saved while challenge war field 2302 was open (its ranking closed in 2024).
+                var field = TeldaRel.Transaction.Dao.GetInstance<ChallengeWarFieldMaster>().GetEntry<ChallengeWarFieldMasterEntry>(2302);
+                var mapper = new ChallengeWarFieldSakashoRankingMapper(field);
+                new UserChallengeWarFieldRankingScore(mapper.RankingKey, mapper.Mode, mapper.OpenedAt).Update(7);
+                Save();
+
+                // As the final result screen claims (ChallengeWarFieldFinalResultController.ProcessRewardRoutine): the field whose rewards are open now.
+                ChallengeWarFieldRewardClaimHandler Claim()
+                {
+                    var handler = new GameObject("FinalResult").AddComponent<ChallengeWarFieldRewardClaimHandler>();
+                    bool done = false;
+                    handler.Process(DateUtil.UnixTime(), () => done = true);
+                    ModelJobTests.Until(() => done);
+                    Assert.True(done);
+                    return handler;
+                }
+                var claimed = Claim();
+                Assert.True(claimed.Success);
+                Assert.Equal(2302u, claimed.ChallengeWarFieldData.ID);
+                Assert.Equal((1, 7), (claimed.Rank, claimed.Score));
+                Assert.Equal(InventoryItemType.EvolutionMaterial, Assert.Single(claimed.RankingRewardGifts).ItemType);
+                Assert.Equal(InventoryItemType.Money, Assert.Single(claimed.ScoreRewardGifts).ItemType);
+
+                // Kept at the next login, and claimed once.
+                Save(true);
+                Assert.Equal(money + 100, new UserModel().Money);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.EvolutionMaterial, 1));
+                Assert.False(Claim().Success);
+                Assert.Equal(1u, InventoryModel.Count(InventoryItemType.EvolutionMaterial, 1));
+            }
+        }
+
+        [Fact]
+        public void AClosedEventsRankingRewardIsClaimedFromTheInformationBarWhichOpensItsResultPage()
+        {
+            using (new NewPlayer())
+            {
+                // A player past the city's tutorials, whose NPC war field battle saved a score while event 2303 was open.
+                foreach (var tutorial in new[] { Landetix.GameComponent.Tutorial.TutorialID.City, Landetix.GameComponent.Tutorial.TutorialID.ReturnToWorldMapFromWarField })
+                    new Landetix.Model.Tutorial.UserTutorialModelBuilder().BuildByTutorialID((uint)tutorial).Clear();
+                new Landetix.Model.NPCWarField.Ranking(new Landetix.Events.Common.SakashoEventRankingMapper(2303)).Update(new UserNPCWarFieldDataEntry { TotalClearArea = 5 });
+                Save();
+                HeapManager.Remove("EventSchedule");
+
+                // The city's information bar shows the event's result (closed, not yet expired); a tap claims the reward and opens the result page.
+                var bar = new Landetix.GameComponent.InformationBarContents.EventResult(new GameObject("InformationBar"));
+                Assert.True(bar.IsActive());
+                try
+                {
+                    var tap = bar.Execute();
+                    while (tap.MoveNext()) { }
+                    ModelJobTests.Until(() => Time.timeScale == 0);
+                    Assert.Equal(0, Time.timeScale); // the result page started (Boumaru's dialog)
+                    Assert.Contains("EventResult.Execute", Landetix.GameComponent.Common.TouchGuardManager.NguiKeys);
+
+                    var result = TeldaRel.Transaction.Dao.GetInstance<UserRankingResultData>().FindByKey("npc2303");
+                    Assert.Equal((1, true), (result.Rank, result.IsClaimed));
+                    Save(true);
+                    Assert.Equal(1u, InventoryModel.Count(InventoryItemType.EvolutionMaterial, 1));
+                    Assert.True(TeldaRel.Transaction.Dao.GetInstance<UserRankingResultData>().FindByKey("npc2303").IsClaimed);
+                }
+                finally
+                {
+                    // The page is left as its dialog's dismissal would leave it.
+                    Landetix.GameComponent.Common.TouchGuardManager.Unguard("EventResult.Execute");
+                    Time.timeScale = 1;
+                    HeapManager.Remove("EventSchedule");
+                }
+            }
+        }
+
         [Fact]
         public void APlayerSearchFindsAnotherPlayerAndAFriendRequestToThemIsKept()
         {
