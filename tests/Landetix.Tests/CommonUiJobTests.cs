@@ -3,11 +3,14 @@ using System.Reflection;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
 using Landetix.GameComponent.Common;
+using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.InformationBarContents;
 using Landetix.GameComponent.Login;
+using Landetix.GameComponent.PlayerRegister;
 using Landetix.Model.Friend;
 using Landetix.SceneRoot;
+using Landetix.TransactionObject;
 using TeldaRel.DeAL;
 using TeldaRel.Touch;
 using TeldaRel.Transaction;
@@ -58,8 +61,36 @@ namespace Landetix.Tests
             Assert.Equal(new Vector3(0f, -50f, 0f), go.transform.localPosition);
         }
 
-        // The loading scene's file: the tap sensor and the animations on its root object, put there in the fixed step
-        // that follows the scene's loading, before the scene starts.
+        [Fact]
+        public void ANameTypedAtThePlayerRegisterIsKeptAndOneWithACharacterOutsideTheSupportedListIsRefused()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            // The register's name dialog (its prefab: the field's font, its change handler), a name typed in it and its
+            // button tapped; the name it hands on is the one the register keeps (PlayerRegisterController.ConfirmNickname).
+            string Register(string typed)
+            {
+                var dialog = DeckEditorJobTests.Blank<InputNameController>("InputName");
+                dialog.Input.label.trueTypeFont = new Font();
+                dialog.Input.onChange.Add(new EventDelegate(dialog.OnChangeValue));
+                dialog.Initialize(string.Empty);
+                string kept = null;
+                dialog.InputNickname += name => kept = name;
+                dialog.Input.isSelected = true;
+                dialog.Input.value = typed;
+                PlayerLoop.Step();
+                dialog.Input.isSelected = false;
+                dialog.GetComponentInChildren<Landetix.GameComponent.PlayerRegister.Button>().SendMessage("OnClick", SendMessageOptions.RequireReceiver);
+                ModelJobTests.Until(() => kept != null, 2000);
+                return kept;
+            }
+
+            Assert.Equal("Rowan", Register("Rowan"));
+            Assert.Null(Register("Rowän"));
+        }
+
+        // The loading scene's file: the tap sensor and the animations on its root object, and the clan mark's colour
+        // settings (none: a mark takes the plain colour), put there in the fixed step that follows the scene's loading,
+        // before the scene starts.
         private class LoadingSceneFile : MonoBehaviour
         {
             private void FixedUpdate()
@@ -69,7 +100,51 @@ namespace Landetix.Tests
                 {
                     root.gameObject.AddComponent<TapSensor>();
                     root.gameObject.AddComponent<Animation>();
+                    var clanMark = root.GetComponentInChildren<ClanMark>(true);
+                    var colors = ((GameObject)typeof(ClanMark).GetField("prefabColorSetting", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(clanMark)).AddComponent<ClanMarkColor>();
+                    foreach (var settings in new[] { "brightColorSettings", "darkColorSettings" })
+                        typeof(ClanMarkColor).GetField(settings, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(colors, new ClanMarkColor.ColorSetting[0]);
+                    foreach (var texture in new[] { "baseTexture", "lusterTexture" })
+                        ((UITexture)typeof(ClanMark).GetField(texture, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(clanMark)).material = new Material((Shader)null);
                 }
+            }
+        }
+
+        [Fact]
+        public void LoadingAtAFirstLoginShowsACharacterWithItsNameAndDescription()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            var sceneFile = new GameObject("LoadingSceneFile").AddComponent<LoadingSceneFile>();
+            Object.DontDestroyOnLoad(sceneFile.gameObject);
+            string[] names = TransactionSetting.PlayerClassFullNames.Concat(TransactionSetting.GetMasterClassFullNames()).ToArray();
+            var before = names.ToDictionary(key => key, HeapManager.Remove);
+            try
+            {
+                // A first login at the title's tap, before its asset download has finished: the player's data and the priority
+                // masters loaded as the login's Dao job loads them, the other masters not yet (they come after the download).
+                ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())), 20000);
+                ModelJobTests.Run(HeapManager.CreateGetMastersJob(TransactionSetting.GetPriorityMasterClassFullNames(), "GetPriorityMasterDao"), 20000);
+                ModelJobTests.Run(new TransactionJob(new SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 }), "GetVirtualCurrencyBalance", null, null), 20000);
+                var login = LoginJobCreator.Create();
+                SceneSwitcher.SwitchScene(Scenes.Loading, new LoadingSceneParam(login.AllAssetProcessJob, () => { }), "CrossFadeSceneTransition");
+                while (Object.FindObjectOfType<LoadingRoot>() == null) PlayerLoop.Step(0.1f);
+                var loading = Object.FindObjectOfType<LoadingRoot>();
+                var container = (Landetix.GameComponent.Loading.CharacterContainer)typeof(LoadingRoot).GetField("characterContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loading);
+                ModelJobTests.Until(() => container.IsSuccess);
+
+                var character = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.MasterData.CharacterMaster>().GetEntry(container.CharaID.ToString()) as Landetix.Dao.MasterData.CharacterMasterEntry;
+                var description = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.MasterData.LoadingMaster>().GetEntry(container.CharaID.ToString()) as Landetix.Dao.MasterData.LoadingMasterEntry;
+                T Field<T>(string name) => (T)typeof(Landetix.GameComponent.Loading.CharacterContainer).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(container);
+                Assert.Equal(character.Name, Field<UILabel>("nameText").text);
+                Assert.Equal(description.Description, Field<JapaneseHyphenationText>("descriptionText").text);
+                Assert.False(string.IsNullOrEmpty(description.Description));
+                Assert.Equal("Download complete", ((UILabel)typeof(LoadingRoot).GetField("downloadComplete", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loading)).text);
+            }
+            finally
+            {
+                Object.Destroy(sceneFile.gameObject);
+                foreach (var held in before)
+                    if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
             }
         }
 

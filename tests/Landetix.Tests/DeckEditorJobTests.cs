@@ -24,7 +24,7 @@ namespace Landetix.Tests
     public class DeckEditorJobTests
     {
         // The screen's prefabs are art: blanks filled as the engine stand-in fills a loaded scene's fields.
-        private static readonly MethodInfo FillBlanks = typeof(Application).GetMethod("FillBlanks", BindingFlags.NonPublic | BindingFlags.Static);
+        internal static readonly MethodInfo FillBlanks = typeof(Application).GetMethod("FillBlanks", BindingFlags.NonPublic | BindingFlags.Static);
 
         private static void Set(object target, params object[] pairs)
         {
@@ -37,7 +37,7 @@ namespace Landetix.Tests
             }
         }
 
-        private static T Blank<T>(string name, params object[] fields) where T : Component
+        internal static T Blank<T>(string name, params object[] fields) where T : Component
         {
             var go = new GameObject(name);
             go.SetActive(false);

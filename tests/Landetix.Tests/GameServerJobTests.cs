@@ -192,13 +192,32 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void AShopPurchaseOfCapacityRaisesItAndCountsTowardItsLimit()
+        public void TheItemShopsTypePageListsTheTypesOnSaleAndTheCapacitysLeadsToAPurchaseThatRaisesIt()
         {
             using (var player = new NewPlayer())
             {
-                // As ShopPurchaseProduct buys the listed product: its availability, then the purchase.
                 player.Shop();
-                var capacity = Assert.Single(ShopModel.GetProducts(ShopProductType.SoldierCapacity));
+                // The item shop's type page (ItemShopDialog's first state), its banners made from their prefab; a banner tapped.
+                var prefab = (GameObject)Resources.Load("Prefabs/Shop/ItemShopProductTypeBanner");
+                DeckEditorJobTests.FillBlanks.Invoke(null, new object[] { prefab.AddComponent<ItemShopProductTypeBanner>(), new List<Component>() });
+                var page = DeckEditorJobTests.Blank<ItemShopProductTypeDisplay>("ItemShopProductTypeDisplay");
+                ShopProductType chosen = ShopProductType.Gem;
+                page.OnSelectShopProductType = banner => chosen = banner.ProductType;
+                try
+                {
+                    page.Rebuild();
+                }
+                finally
+                {
+                    Resources.UnloadAsset(prefab);
+                }
+                var banners = page.GetComponentsInChildren<ItemShopProductTypeBanner>();
+                Assert.Equal(new[] { ShopProductType.SoldierCapacity, ShopProductType.StaminaRecovery, ShopProductType.CompleteConstruction }, banners.Select(banner => banner.ProductType));
+                banners[0].OnTap();
+
+                // As the product page lists the chosen type (ItemShopProductDisplay) and ShopPurchaseProduct buys the listed
+                // product: its availability, then the purchase.
+                var capacity = Assert.Single(ShopModel.GetProducts(chosen));
                 Assert.Equal(ShopProductAvailability.Available, capacity.Availability);
                 var user = ModelFacade.Get<UserModel>();
                 int before = user.CharacterNum;

@@ -281,5 +281,71 @@ namespace Landetix.Tests
                 Assert.Equal(money - 100 + 60, user.Money);
             }
         }
+
+        [Fact]
+        public void HelpOpensItsAddress()
+        {
+            using (new Login())
+            {
+                // As the city's help button does (CityController.OpenHelpUI).
+                var opened = new List<string>();
+                Application.RegisterLogCallback((text, trace, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); });
+                try
+                {
+                    Landetix.Library.WebViewManager.Instance.OpenHelp();
+                }
+                finally
+                {
+                    Application.RegisterLogCallback(null);
+                }
+
+                Assert.Equal(new[] { "http://localhost:8081/help" }, opened);
+            }
+        }
+
+        [Fact]
+        public void AProfileMessageChosenIsSavedAndKeptAtTheNextLogin()
+        {
+            using (var login = new Login())
+            {
+                // The city's profile window (its prefab: the message list's scroll view and centring grid), for the new player's
+                // row (as the game's reset gives it); the list opens on the first message, then the player scrolls to the second.
+                ModelFacade.Get<UserModel>().ResetData();
+                var scrollView = new GameObject("ScrollView").AddComponent<UIScrollView>();
+                var grid = new GameObject("Grid").AddComponent<UIGrid>();
+                grid.transform.parent = scrollView.transform;
+                var centre = grid.gameObject.AddComponent<UICenterOnChild>();
+                var selector = DeckEditorJobTests.Blank<Landetix.GameComponent.City.UserProfileMessageSelector>("MessageSelector", "grid", grid, "scrollView", scrollView);
+                DeckEditorJobTests.Blank<Landetix.GameComponent.City.CityProfilePopup>("CityProfilePopup", "messageSelector", selector);
+                ModelJobTests.Until(() => ModelFacade.Get<UserModel>().MessageID == 1, 2000);
+                Assert.Equal(1u, ModelFacade.Get<UserModel>().MessageID);
+                Assert.Equal(new[] { "Nice to meet you!", "Looking for friends.", "Let's fight together!" },
+                    grid.GetChildList().Select(cell => cell.GetComponentInChildren<UILabel>().text));
+                centre.CenterOn(grid.GetChildList()[1]);
+                ModelJobTests.Until(() => ModelFacade.Get<UserModel>().MessageID == 2, 2000);
+
+                login.Again();
+
+                Assert.Equal(2u, TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.PlayerData.UserData>().Entries<Landetix.Dao.PlayerData.UserDataEntry>()[0].MessageID);
+            }
+            PlayerLoop.Reset();
+        }
+
+        [Fact]
+        public void TheItemDialogListsTheHeldItems()
+        {
+            using (new Login())
+            {
+                InventoryModel.AddEntry(InventoryItemType.ConsumptionItem, 5);
+                // As the inventory window opens its item dialog (InventoryWindow.ItemDialog), on the dialog's prefab.
+                var dialog = DeckEditorJobTests.Blank<Landetix.GameComponent.Inventory.InventoryItemDialog>("InventoryItemDialog");
+                dialog.Rebuild();
+
+                var banners = dialog.GetComponentsInChildren<Landetix.GameComponent.Inventory.InventoryProductBanner>().Where(banner => banner.gameObject.activeSelf && banner.Item != null);
+                Assert.Equal(new[] { ("Battle power potion", 0u), ("Large battle power potion", 0u), ("War field ticket", 1u) },
+                    banners.Select(banner => (banner.Item.ItemData.ItemName, banner.Item.Count)));
+            }
+            PlayerLoop.Reset();
+        }
     }
 }

@@ -23,8 +23,17 @@ namespace TeldaRel.Transaction
         /// <summary> True: part of the master data comes in the asset bundles instead of from the server. </summary>
         public static bool EnableAssetMaster = false;
 
-        /// <summary> Master tables that the title needs before the rest. </summary>
-        public static string[] PriorityMasterClassNames = new string[0];
+        /// <summary>
+        /// Master tables that the title needs before the rest: those that Loading (its characters, their
+        /// bust-up, clan mark and description) and its page log (the player's rank, stamina, grade and
+        /// inventory) read while the asset download still runs.
+        /// </summary>
+        public static string[] PriorityMasterClassNames = new string[]
+        {
+            "AttributeMaster", "BattleActiveSkillMaster", "BattlePassiveSkillMaster", "CapacityMaster", "CharacterExtraFeatureMaster",
+            "CharacterLineageMaster", "CharacterMaster", "CharacterTypeEffectMaster", "CharacterTypeMaster", "CityConstMaster",
+            "ClanMaster", "ConsumptionItemMaster", "CurrencyMaster", "GradeMaster", "LimitBreakMaster", "LoadingMaster", "RankMaster",
+        };
 
         private static string[] playerClassFullNames;
 
