@@ -62,7 +62,7 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void APvpBattleAgainstAListedPlayerPostsItsResultAndTheRatingComesBackChangedAndKept()
+        public void APvpWinAgainstAListedPlayerPostsItsResultEarnsItsPointsMoneyAndPointRewardsAndAllIsKept()
         {
             object models = HeapManager.Remove("UserEventDataModel"), results = HeapManager.Remove("UserEventResultDataModel");
             try
@@ -74,6 +74,15 @@ namespace Landetix.Tests
                     ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
                     Landetix.Model.Inventory.InventoryModel.Initialize();
                     new Landetix.Model.User.UserFacadeBuilder().BuildDefault().InitializeUserData();
+                    var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
+                    userModel.ResetData();
+                    // The starter deck's characters grown to their level max, stronger than the first listed player's unit.
+                    foreach (var entry in TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().Entries<UserCharacterDataEntry>())
+                    {
+                        var model = new Landetix.Model.Character.UserCharacterBuilder().BuildByID(entry.ID);
+                        entry.CharacterExp = model.CharacterModel.GetRequiredExpOfLevel(model.CharacterMaxLevel);
+                    }
+                    int money = userModel.Money;
 
                     // The event as PvpRoot builds and runs it, with no screen handlers.
                     var schedule = new Landetix.Events.EventScheduleBuilder().BuildOpeningEventSchedules().First(e => e.Schemes.Any(x => x is Landetix.Events.Schemes.Pvp));
@@ -96,12 +105,14 @@ namespace Landetix.Tests
                     Assert.All(opponents, o => Assert.Equal(named[o.UserID], ((Component)o).GetComponent<PvpUserName>().Name));
                     Assert.All(opponents, o => Assert.Equal(3, o.Unit.Characters.Count));
 
-                    // The player skips the battle's scene (the battle is fought at once), chooses the second and spends one battle power.
+                    // The player skips the battle's scene (the battle is fought at once), chooses the first and spends one battle power:
+                    // the first listed player (rating 1500, grade B of events.json) is worth the B row's points and money.
                     var user = root.GetComponentInChildren<PvpUser>();
                     bool skipping = false;
                     user.GetComponent<PvpEventUserSetting>().ToggleSkipBattle(on => skipping = on);
                     Servers.StepUntil(() => skipping);
-                    IPvpOpponent chosen = opponents[1];
+                    IPvpOpponent chosen = opponents[0];
+                    Assert.Equal((20, 200), (chosen.AvailablePoint, chosen.AvailableMoney));
                     Assert.True(behaviour.SelectOpponent(chosen));
                     PlayerLoop.Step();
                     Assert.True(behaviour.DecideOpponentSelection());
@@ -112,15 +123,23 @@ namespace Landetix.Tests
 
                     // The result posted moves the rating by the event server's rule, and the result screen opens.
                     Servers.StepUntil(() => left || (left = behaviour.FinishResult()));
-                    Assert.Equal(1500 + (user.GetComponent<PvpEventUserStatus>().WinCount == 1 ? 16 : -16), rating.Value);
+                    Assert.Equal(1500 + 16, rating.Value);
+                    // Won: the points, the money, the point reward at 10 (an evolution stone) and range 1's reward on leaving it (100 money).
+                    var status = user.GetComponent<PvpEventUserStatus>();
+                    Assert.Equal((1, 20), (status.WinCount, status.Point));
+                    Assert.Equal(money + 200 + 100, userModel.Money);
+                    Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
                     var fetch = new BoumaruGetEventBattleRatingTransaction(22001);
                     ModelJobTests.Run(new TransactionJob(fetch));
                     Assert.Equal(rating.Value, fetch.PvpRating.Rating);
 
-                    // The event data is kept: a fresh login reads the battle and the rating back.
+                    // The event data is kept: a fresh login reads the battle, the rating, the points and the rewards back.
                     Servers.StepUntil(() => !HeapManager.IsDirtyDaoExists);
                     player.Save();
                     player.Login();
+                    Landetix.Model.Inventory.InventoryModel.Initialize();
+                    Assert.Equal(money + 300, new Landetix.Model.UserModel().Money);
+                    Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
                     HeapManager.Remove("UserEventDataModel");
                     HeapManager.Remove("UserEventResultDataModel");
                     var read = new Landetix.Events.Common.UserEventDataModelCollection().FindByEventID(22001, true)
@@ -129,87 +148,12 @@ namespace Landetix.Tests
                     Assert.Equal(Landetix.Events.Common.UserEventData.PvpUserEventSchemeDataModel.BattleStateType.Null, read.BattleState);
                     var readResult = new Landetix.Events.Common.UserEventResultDataModelCollection().FindByEventID(22001, true)
                         .GetUserEventResultSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventResultData.PvpUserEventResultSchemeDataModel>();
-                    Assert.Equal(rating.Value, readResult.Rating);
+                    Assert.Equal((rating.Value, 20), (readResult.Rating, readResult.Point));
                 }
             }
             finally
             {
                 // The user model all share keeps the battle power spent: it is given back for the tests after.
-                Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().BattlePower.RecoverFully();
-                HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
-                HeapManager.Remove("UserEventDataModel");
-                HeapManager.Remove("UserEventResultDataModel");
-                if (models != null) HeapManager.Add("UserEventDataModel", models);
-                if (results != null) HeapManager.Add("UserEventResultDataModel", results);
-            }
-        }
-
-        [Fact]
-        public void APvpWinEarnsTheOpponentsPointsAndMoneyAndThePointRewardsItCrossesKeptAtTheNextLogin()
-        {
-            object models = HeapManager.Remove("UserEventDataModel"), results = HeapManager.Remove("UserEventResultDataModel");
-            try
-            {
-                using (new Servers())
-                using (var player = new KeptChangesJobTests.NewPlayer())
-                {
-                    ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
-                    Landetix.Model.Inventory.InventoryModel.Initialize();
-                    new Landetix.Model.User.UserFacadeBuilder().BuildDefault().InitializeUserData();
-                    var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
-                    userModel.ResetData();
-                    // The starter deck's characters grown to their level max, stronger than the first listed player's unit.
-                    foreach (var entry in TeldaRel.Transaction.Dao.GetInstance<UserCharacterData>().Entries<UserCharacterDataEntry>())
-                    {
-                        var model = new Landetix.Model.Character.UserCharacterBuilder().BuildByID(entry.ID);
-                        entry.CharacterExp = model.CharacterModel.GetRequiredExpOfLevel(model.CharacterMaxLevel);
-                    }
-                    int money = userModel.Money;
-
-                    var schedule = new Landetix.Events.EventScheduleBuilder().BuildOpeningEventSchedules().First(e => e.Schemes.Any(x => x is Landetix.Events.Schemes.Pvp));
-                    var root = new GameObject("PvpRoot");
-                    root.AddComponent<PvpDeckVerifier>().Initialize(1);
-                    var builder = root.AddComponent<PvpEventBuilder>();
-                    builder.Initialize(schedule);
-                    bool built = false, launched = false, skipping = false, decided = false, left = false;
-                    builder.BuildEvent(root, new TransactionCommunication(null, null, null, null, null, null), () => built = true);
-                    Servers.StepUntil(() => built);
-                    var behaviour = root.GetComponent<PvpEventBehaviour>();
-                    behaviour.Run(() => launched = true);
-                    Servers.StepUntil(() => launched);
-
-                    // The first listed player (rating 1500, grade B of events.json) is worth the B row's points and money.
-                    IPvpOpponent chosen = root.GetComponentInChildren<PvpEventOpponentCollection>().Opponents[0];
-                    Assert.Equal((20, 200), (chosen.AvailablePoint, chosen.AvailableMoney));
-                    var user = root.GetComponentInChildren<PvpUser>();
-                    user.GetComponent<PvpEventUserSetting>().ToggleSkipBattle(on => skipping = on);
-                    Servers.StepUntil(() => skipping);
-                    Assert.True(behaviour.SelectOpponent(chosen));
-                    PlayerLoop.Step();
-                    Assert.True(behaviour.DecideOpponentSelection());
-                    Servers.StepUntil(() => decided || (decided = behaviour.DecideBattlePower(1)));
-                    Servers.StepUntil(() => left || (left = behaviour.FinishResult()));
-
-                    // Won: the points, the money, the point reward at 10 (an evolution stone) and range 1's reward on leaving it (100 money).
-                    var status = user.GetComponent<PvpEventUserStatus>();
-                    Assert.Equal((1, 20), (status.WinCount, status.Point));
-                    Assert.Equal(money + 200 + 100, userModel.Money);
-                    Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
-
-                    Servers.StepUntil(() => !HeapManager.IsDirtyDaoExists);
-                    player.Save();
-                    player.Login();
-                    Landetix.Model.Inventory.InventoryModel.Initialize();
-                    Assert.Equal(money + 300, new Landetix.Model.UserModel().Money);
-                    Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
-                    HeapManager.Remove("UserEventResultDataModel");
-                    var readResult = new Landetix.Events.Common.UserEventResultDataModelCollection().FindByEventID(22001, true)
-                        .GetUserEventResultSchemeData<Landetix.Events.Schemes.Pvp, Landetix.Events.Common.UserEventResultData.PvpUserEventResultSchemeDataModel>();
-                    Assert.Equal(20, readResult.Point);
-                }
-            }
-            finally
-            {
                 Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().BattlePower.RecoverFully();
                 HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
                 HeapManager.Remove("UserEventDataModel");
