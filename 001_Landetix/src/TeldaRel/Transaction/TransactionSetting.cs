@@ -33,6 +33,7 @@ namespace TeldaRel.Transaction
             "AttributeMaster", "BattleActiveSkillMaster", "BattlePassiveSkillMaster", "CapacityMaster", "CharacterExtraFeatureMaster",
             "CharacterLineageMaster", "CharacterMaster", "CharacterTypeEffectMaster", "CharacterTypeMaster", "CityConstMaster",
             "ClanMaster", "ConsumptionItemMaster", "CurrencyMaster", "GradeMaster", "LimitBreakMaster", "LoadingMaster", "RankMaster",
+            "TraitBattleParameterMaster",
         };
 
         private static string[] playerClassFullNames;
