@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TeldaRel.Transaction
 {
@@ -16,6 +17,26 @@ namespace TeldaRel.Transaction
         public string DictionaryKey
         {
             get { return this.GetType().ToString(); }
+        }
+
+        /// <summary>
+        /// The entries of a Dao's data as the server gives it: a list of entry objects, one object
+        /// holding the list under "data" or holding the entries by their place (1, 2, ...), taken in
+        /// that order, as a player's saved data comes; else the object is the only entry.
+        /// </summary>
+        internal static IList Rows(object data)
+        {
+            IDictionary dict = data as IDictionary;
+            IList list = data as IList ?? (dict?["data"] as IList);
+            if (list != null || dict == null)
+            {
+                return list ?? new object[0];
+            }
+            if (dict.Values.Cast<object>().All(entry => entry is IDictionary))
+            {
+                return dict.Keys.Cast<object>().OrderBy(key => key.ToString().Length).ThenBy(key => key.ToString(), StringComparer.Ordinal).Select(key => dict[key]).ToList();
+            }
+            return new object[] { dict };
         }
 
         private bool dirty;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace TeldaRel.Transaction
 {
@@ -23,20 +22,7 @@ namespace TeldaRel.Transaction
 
         protected ImmutableDaoBase(IDictionary dict)
         {
-            var list = dict != null ? dict["data"] as IList : null;
-            if (list != null)
-            {
-                this.Load(list);
-            }
-            else if (dict != null && dict.Values.Cast<object>().All(entry => entry is IDictionary))
-            {
-                // Keyed by their place (1, 2, ...): loaded in that order.
-                this.Load(dict.Keys.Cast<object>().OrderBy(key => key.ToString().Length).ThenBy(key => key.ToString(), StringComparer.Ordinal).Select(key => dict[key]).ToList());
-            }
-            else if (dict != null)
-            {
-                this.Load(new object[] { dict });
-            }
+            this.Load(Rows(dict));
         }
 
         /// <summary> The first entry that matches, typed as this Dao's entries. </summary>

@@ -57,19 +57,7 @@ namespace Landetix.Dao.ImmutableDao
 		/// </summary>
 		internal static List<IDictionary> Rows(IDictionary playerData, string daoName)
 		{
-			object value = playerData[daoName];
-			IDictionary dict = value as IDictionary;
-			IList list = value as IList ?? (dict?["data"] as IList);
-			if (list == null && dict != null)
-			{
-				list = dict.Values.Cast<object>().All(row => row is IDictionary) ? dict.Values.Cast<object>().ToList() : (IList)new object[] { dict };
-			}
-			List<IDictionary> rows = new List<IDictionary>();
-			foreach (object row in list ?? new object[0])
-			{
-				rows.Add((IDictionary)row);
-			}
-			return rows;
+			return TeldaRel.Transaction.Dao.Rows(playerData[daoName]).Cast<IDictionary>().ToList();
 		}
 	}
 }
