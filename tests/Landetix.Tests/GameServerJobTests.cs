@@ -194,7 +194,7 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void TheItemShopsTypePageListsTheTypesOnSaleAndTheCapacitysLeadsToAPurchaseThatRaisesIt()
+        public void TheItemShopsTypePageListsOnlyTheTypesItsPurchaseGivesAndTheCapacitysPurchaseRaisesIt()
         {
             using (var player = new NewPlayer())
             {
@@ -214,7 +214,8 @@ namespace Landetix.Tests
                     Resources.UnloadAsset(prefab);
                 }
                 var banners = page.GetComponentsInChildren<ItemShopProductTypeBanner>();
-                Assert.Equal(new[] { ShopProductType.SoldierCapacity, ShopProductType.StaminaRecovery, ShopProductType.CompleteConstruction }, banners.Select(banner => banner.ProductType));
+                // Stamina and a construction's end are bought where the game gives them (the stamina dialog, the time skip), not here.
+                Assert.Equal(new[] { ShopProductType.SoldierCapacity }, banners.Select(banner => banner.ProductType));
                 banners[0].OnTap();
 
                 // As the product page lists the chosen type (ItemShopProductDisplay) and ShopPurchaseProduct buys the listed
