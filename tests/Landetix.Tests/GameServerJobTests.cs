@@ -458,6 +458,30 @@ namespace Landetix.Tests
         }
     
         [Fact]
+        public void AnotherPlayersProfileFromThePlayerSearchShowsTheirFavouriteTrophies()
+        {
+            using (new NewPlayer())
+            {
+                var agent = new FriendAgent(null);
+                agent.AutoSearchForPlayer(true);
+                ModelJobTests.Until(() => agent.AutoSearchForPlayerCondition != AutoSearchForPlayerCondition.Waiting);
+
+                // As the profile screen builds one for another player (ProfileController.Initialize), then fills it from the server.
+                var found = new Landetix.Model.Friend.FriendCharacterModelBuilder().BuildByIFriendCellModel(agent.AutoSearchedPlayerModels.First(p => p.ID == 900001));
+                var profile = new Landetix.Model.Profile.ProfileUserModelBuilder().BuildByFrindCharacterModel(found);
+                var steps = profile.GetInitializer(null, false);
+                ModelJobTests.Until(() => !steps.MoveNext());
+
+                var icons = new[] { 1, 2, 3 }.Select(slot => DeckEditorJobTests.Blank<UITexture>("Icon" + slot)).ToArray();
+                foreach (var icon in icons) { icon.material = new Material((Shader)null); icon.enabled = false; }
+                DeckEditorJobTests.Blank<Landetix.GameComponent.Profile.Controller.ProfileUIFavoriteTrophy>("FavoriteTrophy", "trophyIconTexture", icons)
+                    .Initialize(profile.UserFavoriteTrophyDataEntries);
+                Assert.Equal(new[] { true, true, false }, icons.Select(icon => icon.enabled));
+                Assert.Equal(new uint?[] { 27001, 22002 }, profile.UserFavoriteTrophyDataEntries.OrderBy(e => e.SlotID).Select(e => e.TrophyID));
+            }
+        }
+
+        [Fact]
         public void TwoCommentsOnThePlayersBoardAreReadBackInOrderWithTheirWritersName()
         {
             using (new NewPlayer())

@@ -380,14 +380,14 @@ namespace Landetix.Model.Profile
                     if (resultUserFavoriteTrophyDataEntry == null)
                     {
                         var userFavoriteTrophyDataDict =
-                            playerDataMap["UserFavoriteTrophyData"] as Dictionary<string, object>;
+                            playerDataMap["UserFavoriteTrophyData"] as IDictionary;
                         if (userFavoriteTrophyDataDict != null)
                         {
                             resultUserFavoriteTrophyDataEntry = new List<IUserFavoriteTrophyDataEntry>();
 
-                            foreach (var kvp in userFavoriteTrophyDataDict)
+                            foreach (DictionaryEntry kvp in userFavoriteTrophyDataDict)
                             {
-                                var temp = kvp.Value as Dictionary<string, object>;
+                                var temp = kvp.Value as IDictionary;
                                 if (temp != null)
                                 {
                                     var newUserFavoriteTrophyDataEntry = new UserFavoriteTrophyDataEntry(temp);
