@@ -394,5 +394,21 @@ namespace Landetix.Tests
             }
             PlayerLoop.Reset();
         }
+
+        [Fact]
+        public void TheGachaTicketListShowsTheHeldTicketsByGroup()
+        {
+            using (new Login())
+            {
+                // As the inventory window opens its ticket dialog (InventoryWindow.GachaTicketDialog), on the dialog's prefab.
+                var dialog = DeckEditorJobTests.Blank<Landetix.GameComponent.Inventory.InventoryGachaTicketDialog>("InventoryGachaTicketDialog");
+                dialog.Rebuild();
+
+                var racks = dialog.GetComponentsInChildren<Landetix.GameComponent.Inventory.InventoryGachaTicketRack>().Where(rack => rack.gameObject.activeSelf && rack.GachaTicketDisplay != null);
+                Assert.Equal(new[] { ("Box lot (2nd)", "Box lot ticket (2nd) 3") }, racks.Select(rack => (rack.GachaTicketDisplay.GroupName,
+                    string.Join(", ", rack.GetComponentsInChildren<Landetix.GameComponent.Inventory.InventoryGachaTicketInfo>().Where(info => info.gameObject.activeSelf && info.transform.parent != rack.transform).Select(info => info.Name + " " + info.PossesionCount)))));
+            }
+            PlayerLoop.Reset();
+        }
     }
 }
