@@ -39,13 +39,13 @@ namespace Landetix.Tests
             return new ArrayList { ModelJobTests.Row(pairs) };
         }
 
-        // A unit of one shipped character (10200022 unless named) at level 1, with the given life (and as much at most), AI and skill gauge.
-        private static BattleInitParam.UnitData Unit(uint side, uint life, uint battleAIID, uint characterID = 10200022, int skillGauge = 0)
+        // A unit of one shipped character (10200022 unless named) at level 1, with the given life (and as much at most) and AI, its skill gauge empty.
+        private static BattleInitParam.UnitData Unit(uint side, uint life, uint battleAIID, uint characterID = 10200022)
         {
             CharacterModel c = new CharacterBuilder().BuildByCharacterMaster(BattleCharaBuilder.GetCharaMaster(characterID));
             var chara = new CharacterData(1, c.CharacterID, c.Name, c.AttributeID, c.Rarity, 1, c.EnhancementLevelMax, -1, -1, c.BelongingTo, c.JobID,
                 life, life, life, c.GetAtkOfLevel(1), c.GetDefenseOfLevel(1), c.GetWisdomOfLevel(1), battleAIID,
-                skillGauge, c.BattleSkillGaugeMax, new List<CharacterReservedLoot>(), c.TraitModel, c.ResistanceModel, 0, c.CharacterTypeID, -1, null);
+                0, c.BattleSkillGaugeMax, new List<CharacterReservedLoot>(), c.TraitModel, c.ResistanceModel, 0, c.CharacterTypeID, -1, null);
             return new BattleInitParam.UnitData(side, 1, new List<CharacterData> { chara }, 1, null, side == 2);
         }
 
@@ -162,8 +162,8 @@ namespace Landetix.Tests
         }
 
         // The battle scene (its content as blank placeholders) with its state machine and the phases on its root object,
-        // and one turn of the battle fought as the phases fight it: the enemy's and the user's orders (the user's skill used if asked), the fight, the end of the turn.
-        private static BattleSceneStateMachine BattleSceneAfterOneTurn(BattleInitParam param, bool useSkill = false)
+        // and one turn of the battle fought.
+        private static BattleSceneStateMachine BattleSceneAfterOneTurn(BattleInitParam param, bool swipeUp = false)
         {
             Application.LoadLevel("BattlePhaseJobTests");
             PlayerLoop.Step();
@@ -176,14 +176,21 @@ namespace Landetix.Tests
                 scene.AddComponent(phase);
             machine.Initialize();
             Assert.Equal("init", machine.CurrentState.StateName);
+            OneTurn(swipeUp);
+            return machine;
+        }
 
+        // One turn as the phases fight it: the enemy's and the user's orders, the fight, the end of the turn. A swipe up on the user's
+        // character asks for its skill, which the selector grants only when the character is able to use it (else a plain attack).
+        private static void OneTurn(bool swipeUp)
+        {
             IBattleOperator battle = BattleGameInfo.Instance.battle.Operator;
             battle.InitializeOneTurn();
             battle.UpdateSelectEnemyCharaOrder();
-            battle.SpecifyUserCharaSelect(Side.A, new List<BattleUserPlayer.CharaSelect> { new BattleUserPlayer.CharaSelect(BattleGameInfo.Instance.battle.GetUnitIF(Side.A).GetCharasIF()[0], useSkill, 0) });
+            IBattleChara chara = BattleGameInfo.Instance.battle.GetUnitIF(Side.A).GetCharasIF()[0];
+            battle.SpecifyUserCharaSelect(Side.A, new List<BattleUserPlayer.CharaSelect> { new BattleUserPlayer.CharaSelect(chara, swipeUp && chara.IsAbleSkill(), 0) });
             battle.ProcessOneTurn();
             battle.FinalizeOneTurn();
-            return machine;
         }
 
         [Fact]
@@ -241,16 +248,28 @@ namespace Landetix.Tests
         }
     
         [Fact]
-        public void ASkillsPoisonLandsOnTheEnemyWhoTakesItsDamageAtTheEndOfTheTurnAndIsNotCuredAtTheFirstCheck()
+        public void OnceTheBattleHasFilledItsGaugeASwipeUpUsesTheSkillWhosePoisonTheEnemyTakesAtTheEndOfTheTurnAndIsNotCuredAtTheFirstCheck()
         {
             PlayerLoop.Reset();
             using (TutorialJobTests.NewPlayer())
             {
-                // Character 10200026, whose skill adds poison, uses it with its gauge full on a unit of 1000 life.
-                BattleSceneAfterOneTurn(BattleInitParam.Build("NPCWarField.BattleInitParam", Unit(1, 100000, 0, 10200026, 100), Unit(2, 1000, 100001), 1, new BattleInitParam.BGParam(1, 1, 1), 7), true);
+                // Character 10200026, whose skill adds poison, on a unit of 10000 life; the player swipes it up every turn, its gauge empty at first.
+                BattleSceneAfterOneTurn(BattleInitParam.Build("NPCWarField.BattleInitParam", Unit(1, 100000, 0, 10200026), Unit(2, 10000, 100001), 1, new BattleInitParam.BGParam(1, 1, 1), 7), true);
+                var user = BattleGameInfo.Instance.battle.GetUnitIF(Side.A).GetCharasIF()[0];
                 var enemy = (BattleChara)BattleGameInfo.Instance.battle.GetUnitIF(Side.B).GetCharasIF()[0];
+
+                // While the gauge is not full, the swipe is a plain attack: no poison. The battle fills the gauge (20 at each turn's end,
+                // more for hits), so it is full after five turns at most, and the next swipe uses the skill.
+                Assert.False(enemy.IsValidAbnormalState(AbnormalStateID.Poision));
+                for (int turns = 1; !user.IsAbleSkill(); turns++)
+                {
+                    Assert.True(turns < 5);
+                    OneTurn(true);
+                    Assert.False(enemy.IsValidAbnormalState(AbnormalStateID.Poision));
+                }
+                OneTurn(true);
                 Assert.True(enemy.IsValidAbnormalState(AbnormalStateID.Poision));
-                Assert.Equal(100, enemy.DamageOverTimeThisTurn.DamageAmount);
+                Assert.Equal(1000, enemy.DamageOverTimeThisTurn.DamageAmount);
 
                 // The next turn's start checks its cure by the state's row: none at the first check.
                 BattleGameInfo.Instance.battle.Operator.InitializeOneTurn();
