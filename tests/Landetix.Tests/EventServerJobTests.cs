@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Landetix.Tests
 {
-    // The jobs on the event server: the PvP opponent search, the rank match's entrance up to its matching.
+    // The jobs on the event server: the PvP opponent search, the rank match's entrance up to its matching, its grade decided after it closes.
     [Collection("Engine loop")]
     public class EventServerJobTests
     {
@@ -235,6 +235,61 @@ namespace Landetix.Tests
                 {
                     RmcSystemAPI.FinalizeRankMatchSystem();
                     HeapManager.Remove(typeof(Landetix.Dao.ImmutableDao.RmcLeagueMemberData).ToString());
+                    HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
+                }
+            }
+        }
+
+        [Fact]
+        public void AfterTheRankMatchClosesTheCityDecidesThePlayersGradeOnceWithItsTrophyKeptAtTheNextLogin()
+        {
+            using (new Servers())
+            using (var player = new KeptChangesJobTests.NewPlayer())
+            {
+                try
+                {
+                    ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
+                    Landetix.Model.Inventory.InventoryModel.Initialize();
+                    bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
+                    Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
+                    // The launch phase notes the event played and when its grade is decided (RmcSceneLaunchPhase); a round's points are kept.
+                    RmcDaoAPI.RankSaveData.AddToParticipatedEventHistory(22002);
+                    RmcDaoAPI.RankSaveData.AddDecideGradeAvailableTime(22002, RmcEventPeriodAPI.GetFinalCalculatePeriod().Calculate);
+                    RmcSessionAPI.TermID = RmcEventPeriodAPI.GetTermID(RmcTime.Now);
+                    RmcSessionAPI.AcquiredPoint = (uint)RmcPointAPI.GetPointOfSpot(1);
+                    Assert.True(RmcSessionAPI.FixAcquiredPointInRound(RmcTime.Now));
+                    player.Save();
+                    player.Login();
+
+                    // The city's check (CityController.CheckRankMatchResults) on a city of blank placeholders, set up as its Initialize does;
+                    // the scene's overlay layer holds its panel and its camera its two-finger sensor.
+                    var overlay = DeckEditorJobTests.Blank<Landetix.GameComponent.City.OverlayEffectController>("Overlay", "normalCameras", new Camera[0], "renderTextureCameras", new Camera[0]);
+                    overlay.OverlayLayer.AddComponent<UIPanel>();
+                    var camera = DeckEditorJobTests.Blank<Landetix.GameComponent.City.CameraManager>("Camera");
+                    camera.gameObject.AddComponent<TeldaRel.Touch.TwoFingerPointerSensor>();
+                    var city = DeckEditorJobTests.Blank<Landetix.GameComponent.City.CityController>("City", "overlayEffectController", overlay, "cameraManager", camera);
+                    city.EnableTapSensorOperation();
+                    var check = typeof(Landetix.GameComponent.City.CityController).GetMethod("CheckRankMatchGradeDecided", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    System.Collections.IEnumerator Check(long time) => (System.Collections.IEnumerator)check.Invoke(city, new object[] { time });
+                    uint[] Trophies() => new Landetix.Model.Inventory.TrophyInventory().Items.Select(item => ((Landetix.Model.Inventory.IInventoryItemTrophy)item).TrophyItemData.ElementID).ToArray();
+                    // Today the season is open: nothing is decided.
+                    Run(Check(DateUtil.UnixTimeAsSecs()));
+                    Assert.Empty(RmcDaoAPI.RankSaveData.DecideGradeHistory);
+                    Assert.Empty(Trophies());
+                    // Its last term calculated, within the city's clock, the grade is decided with its trophy; checked again, it stops at once.
+                    long decided = RmcEventPeriodAPI.GetFinalCalculatePeriod().Calculate;
+                    Assert.InRange(decided, DateUtil.UnixTimeAsSecs(), int.MaxValue);
+                    Run(Check(decided));
+                    Assert.Equal(1u, Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().Grade); // the event server's, a new player's 0 before
+                    Assert.False(Check(decided).MoveNext());
+                    player.Save();
+                    player.Login();
+                    Assert.Equal(new[] { 22002 }, RmcDaoAPI.RankSaveData.DecideGradeHistory);
+                    Assert.Equal(new uint[] { 22002 }, Trophies());
+                }
+                finally
+                {
+                    RmcSystemAPI.FinalizeRankMatchSystem();
                     HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
                 }
             }
