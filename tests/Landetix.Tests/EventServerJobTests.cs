@@ -61,6 +61,9 @@ namespace Landetix.Tests
             }
         }
 
+        // Runs a routine's steps to its end on the event server (at most 10 s), as a job would.
+        private static void Run(System.Collections.IEnumerator steps) => Servers.StepUntil(() => !steps.MoveNext());
+
         [Fact]
         public void APvpWinAgainstAListedPlayerPostsItsResultEarnsItsPointsMoneyAndPointRewardsAndAllIsKept()
         {
@@ -202,7 +205,6 @@ namespace Landetix.Tests
                     var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
                     userModel.ResetData();
                     int money = userModel.Money;
-                    bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
                     Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
                     // The player entered the league of term 2's day (day 0, calculated in 2023).
                     Run(RmcTransactionAPI.EntryToLeague(RmcEventPeriodAPI.GetDayOfTermID(2), RmcDaoAPI.LeagueMemberData));
@@ -250,7 +252,6 @@ namespace Landetix.Tests
                 {
                     ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
                     Landetix.Model.Inventory.InventoryModel.Initialize();
-                    bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
                     Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
                     // The launch phase notes the event played and when its grade is decided (RmcSceneLaunchPhase); a round's points are kept.
                     RmcDaoAPI.RankSaveData.AddToParticipatedEventHistory(22002);
@@ -305,7 +306,6 @@ namespace Landetix.Tests
                 {
                     ModelJobTests.Run(HeapManager.CreateGetAndMergeMastersJob(TransactionSetting.GetMasterClassFullNames(), "GetMasterDao"));
                     // The entrance's steps on the event server, as RmcSceneEntrancePhase.PhaseLoop takes them.
-                    bool Run(System.Collections.IEnumerator steps) { Servers.StepUntil(() => !steps.MoveNext()); return true; }
                     Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
                     // The entrance an interval later loads the masters again.
                     long later = RmcTime.Now + RmcParams.UpdateBoumaruMasterIntervalTime + 1;
