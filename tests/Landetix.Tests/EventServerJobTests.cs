@@ -167,11 +167,10 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void ACallAfterTheEventServerForgotItsSessionsFailsAsANetworkErrorAndTheNextOpensANewOne()
+        public void ACallAfterTheEventServerForgotItsSessionsIsAnsweredUnauthorizedAndSentAgainWithANewOne()
         {
             using (new Servers())
             {
-                // (The PvP rating fetch sends its call again on a network error.)
                 TransactionJob Rating()
                 {
                     var job = new TransactionJob(new BoumaruGetEventBattleRatingTransaction(22001));
@@ -183,11 +182,8 @@ namespace Landetix.Tests
                 object session = HeapManager.Get(BoumaruApiRequestFunction.SessionKey);
 
                 BoumaruServer.Start();
-                TransactionJob refused = Rating();
-                Assert.Equal(TransactionJobErrorType.TransactionJobNetworkError, Assert.IsType<TransactionJobError>(refused.ErrorObj).TransactionJobErrorType);
-                Assert.Null(HeapManager.Get(BoumaruApiRequestFunction.SessionKey));
-
                 Assert.True(Rating().IsSuccess);
+                Assert.NotNull(HeapManager.Get(BoumaruApiRequestFunction.SessionKey));
                 Assert.NotEqual(session, HeapManager.Get(BoumaruApiRequestFunction.SessionKey));
             }
         }

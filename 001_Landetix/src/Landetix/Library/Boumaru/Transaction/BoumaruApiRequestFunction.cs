@@ -156,10 +156,9 @@ namespace Landetix.Library.Boumaru.Transaction
 			
 			int statusCode = 0;
 			// Status is parsed from the "STATUS" header line, e.g. "HTTP/1.1 401 Unauthorized"
-			// yields 1? No: the regex needs leading digits, so only a line like "401 Unauthorized"
-			// yields 401; anything else leaves statusCode 0.
+			// or "401 Unauthorized" yields 401; anything else leaves statusCode 0.
 			if (this.IsTimeout == false && Www.responseHeaders.ContainsKey("STATUS")) {
-				System.Text.RegularExpressions.Regex sessionRegex = new Regex(@"^([\d]+).+");
+				System.Text.RegularExpressions.Regex sessionRegex = new Regex(@"^(?:HTTP/[\d.]+\s+)?([\d]+)");
 				string statusCodeStr = Www.responseHeaders["STATUS"];
 				string statusCodeNumberPart = null;
 				Match match = sessionRegex.Match(statusCodeStr);
