@@ -213,6 +213,8 @@ namespace TeldaRel.Scene
             // The source name is captured before any load replaces the active level.
             this.SourceSceneName = Application.loadedLevelName;
             this.TargetSceneName = targetSceneName;
+            this.phase = TransitionPhase.OUT;
+            this.progress = 0f;
 
             this.OnTransitionStart(this.SourceSceneName, this.TargetSceneName, this.SceneSwitchParameter);
 
@@ -248,6 +250,7 @@ namespace TeldaRel.Scene
             yield return 0;
 
             this.OnTransitionEnd(this.SourceSceneName, this.TargetSceneName, this.SceneSwitchParameter);
+            this.phase = TransitionPhase.OUT;
 
             yield return null;
         }
