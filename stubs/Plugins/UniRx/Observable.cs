@@ -185,6 +185,12 @@ namespace UniRx
             return source.Subscribe(new AnonymousObserver<T>(onNext, Rethrow, () => { }));
         }
 
+        /// <summary>Subscribes with a value handler and an error handler.</summary>
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError)
+        {
+            return source.Subscribe(new AnonymousObserver<T>(onNext, onError, () => { }));
+        }
+
         static void Rethrow(Exception error)
         {
             throw error;

@@ -16,6 +16,8 @@ namespace TeldaRel.Transaction
 	{
 		private string[] names;
 
+		private bool deserializeFailed;
+
 		private SakashoGetMasters()
 		{
 		}
@@ -57,7 +59,15 @@ namespace TeldaRel.Transaction
 			{
 				yield return JobManager.Run( new Job( DeserializeInternal( job.AsyncResult.ResultData ) , "GetMasters DeserializeInternal" ) );
 				
-				this.Status = TransactionStatus.SUCCESS ;
+				if( this.deserializeFailed )
+				{
+					this.ErrorObj = new TransactionError( SakashoApiCode.SakashoMaster_GetMasters , job.AsyncResult.ErrorCode ) ;
+					this.Status = TransactionStatus.ERROR ;
+				}
+				else
+				{
+					this.Status = TransactionStatus.SUCCESS ;
+				}
 			}
 			else
 			{
@@ -69,6 +79,7 @@ namespace TeldaRel.Transaction
 		IEnumerator DeserializeInternal( string json )
 		{
 			var startTime = Time.realtimeSinceStartup;
+			this.deserializeFailed = false;
 
 
 			var jsonParser = new AsyncJsonParser( json );
@@ -120,8 +131,12 @@ namespace TeldaRel.Transaction
 			};
 
 			Observable.Create<Dao> ( ( observer ) => {
-				for ( var i = 0 ; i < nameList.Length ; i ++ ) {
-					observer.OnNext( convert( nameList[ i ] ) );
+				try {
+					for ( var i = 0 ; i < nameList.Length ; i ++ ) {
+						observer.OnNext( convert( nameList[ i ] ) );
+					}
+				} catch ( Exception e ) {
+					observer.OnError( e );
 				}
 				return null;
 			} ).SubscribeOn( Scheduler.ThreadPool ).ObserveOnMainThread().Subscribe( ( dao ) => {
@@ -130,12 +145,15 @@ namespace TeldaRel.Transaction
 					this.daoList.Add( dao );
 					Debug.Log( "<color=cyan> Dao parse finished: Name:" + dao + " Time:" + ( Time.realtimeSinceStartup - startTime ) + "</color>" );
 				}
+			}, ( e ) => {
+				this.deserializeFailed = true;
+				Debug.LogException( e );
 			} );
 
-			// This waits until one Dao has been added per table. With zero tables it finishes at
-			// once.
+			// This waits until one Dao has been added per table, or a conversion fails. With zero
+			// tables it finishes at once.
 			yield return new WaitWhile ( () => {
-				return daoList != null && daoList.Count != nameList.Length ;
+				return !this.deserializeFailed && daoList != null && daoList.Count != nameList.Length ;
 			} );
 		}
 	}
