@@ -1071,7 +1071,7 @@ namespace Landetix.Events.Common.UserEventData
             // 最後のコンボスキル
             if (this.data.ContainsKey("LastComboSkill")) {
                 // This keeps the stored value as text through ToString, whatever its boxed type.
-                this.lastComboSkill = this.data["LastComboSkill"].ToString();
+                this.lastComboSkill = (this.data["LastComboSkill"] == null) ? null : this.data["LastComboSkill"].ToString();
             } else {
                 // Unlike the other defaults, this sets only the field, so a missing LastComboSkill
                 // is not written into data.
