@@ -77,11 +77,11 @@ namespace Landetix.Events.Common
 								EventID = current,
 								Data = new Dictionary<string, object>()
 							};
-							// Records created here are inserted into storage and returned but not
-							// added to the shared cache, so a later lookup finds them through the
-							// storage scan instead.
+							// Records created here are inserted into storage, added to the shared
+							// cache and returned.
 							instance.InsertEntry(daoEntry);
 							IUserEventDataModel userEventDataModel2 = new UserEventDataModel(daoEntry);
+							map.Add(userEventDataModel2.EventID, userEventDataModel2);
 							dictionary.Add(userEventDataModel2.EventID, userEventDataModel2);
 						}
 					}
