@@ -56,8 +56,7 @@ namespace Landetix.Events.Common
                 
                 // create if is flagged(createIfNotFound)
                 if (createIfNotFound && 0 < eventIDNotFound.Count) {
-                    // Newly created models go into the result but not the shared map, so the next
-                    // lookup finds them through the DAO scan instead.
+                    // Newly created models go into both the result and the shared map.
                     foreach (int eventID in eventIDNotFound) {
                         UserEventResultDataEntry entry = new UserEventResultDataEntry ();
                         entry.EventID = eventID;
@@ -65,6 +64,7 @@ namespace Landetix.Events.Common
                         userEventResultDao.InsertEntry (entry);
                         
                         IUserEventResultDataModel schemeData = new UserEventResultDataModel (entry);
+                        map.Add (schemeData.EventID, schemeData);
                         found.Add (schemeData.EventID, schemeData);
                     }
                 }
