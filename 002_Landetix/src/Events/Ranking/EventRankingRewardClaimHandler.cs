@@ -282,9 +282,10 @@ namespace Landetix.Events.Ranking
             Debug.Log("EventRankingRewardClaimHandler.Finish CurrentState: " + CurrentState);
             if (callback != null)
             {
-                callback();
+                var pending = callback;
                 // Cleared so that a second Finish call cannot invoke the callback again.
                 callback = null;
+                pending();
             }
         }
     }
