@@ -49,6 +49,11 @@ public class Pvp : EventSchemeBase
             return string.Empty;
         }
 
+        if (!pvpEventMasterEntry.ScenarioID.HasValue) {
+            Debug.LogWarning("no scenario id for EventID: " + this.EventID);
+            return string.Empty;
+        }
+
         var scenarioMaster = (ScenarioMaster)HeapManager.Get(typeof(ScenarioMaster).ToString());
         this.scenarioMaster = scenarioMaster.GetByScenarioID(pvpEventMasterEntry.ScenarioID.Value);
 
