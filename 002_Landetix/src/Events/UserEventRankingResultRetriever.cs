@@ -140,7 +140,9 @@ namespace Landetix.Events
 			// Every path ends with exactly one callback whose hasNext is false, so the caller can
 			// rely on it to finish.
 			if (keys.Count == 0) {
-				requestCallback(new Dictionary<int, IUserRankingRank>(), false);
+				if (invalidRankByEventID.Count == 0) {
+					requestCallback(new Dictionary<int, IUserRankingRank>(), false);
+				}
 				return;
 			}
 			StartCoroutine(ProcessKeysRoutine(keys, (rankByKey, hasNext) => {
@@ -191,7 +193,9 @@ namespace Landetix.Events
 			}
 
 			if (keysToUpdate.Count == 0) {
-				requestCallback(new Dictionary<string, IUserRankingRank>(), false);
+				if (nonExistentUserRankingRankMap.Count == 0 && sealedUserRankingRankMap.Count == 0) {
+					requestCallback(new Dictionary<string, IUserRankingRank>(), false);
+				}
 				yield break;
 			}
 
