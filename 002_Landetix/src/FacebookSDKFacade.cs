@@ -397,14 +397,16 @@ public class FacebookSDKFacade : MonoBehaviour
             InternalGetPermissions((bool succeeded, HashSet<string> permissions) => {
                 if (!succeeded)
                 {
-                    callback(false);
+                    if (callback != null)
+                        callback(false);
                     return;
                 }
                 RewritePermissionsCache(permissions);
-                callback(true, activePermissions);
+                if (callback != null)
+                    callback(true, activePermissions);
             });
         }
-        else
+        else if (callback != null)
         {
             callback(true, activePermissions);
         }
@@ -599,7 +601,10 @@ public class FacebookSDKFacade : MonoBehaviour
         // dialog.
         if (FB.IsLoggedIn == false)
         {
-            callback(FacebookResponseState.Cancelled);
+            if (callback != null)
+            {
+                callback(FacebookResponseState.Cancelled);
+            }
             return;
         }
         // Run as a coroutine so the second FB.Login starts on a later frame rather than inside the
