@@ -422,9 +422,12 @@ namespace Landetix.GameComponent.AccountLinkage
 			UICloseDialog dialog = instance.GetComponent<UICloseDialog>();
 			if (dialog != null)
 			{
-				// Both the open animation and closing finish the flow; Close and startGameAction
-				// may run twice if both fire.
+				// Both the open animation and closing finish the flow; whichever fires first runs
+				// Close and startGameAction.
+				bool finished = false;
 				dialog.OnDialogOpenAnimationFinishAction += () => {
+					if (finished) return;
+					finished = true;
 					Close(() => {
 						isTwitterLinked = true;
 						startGameAction(isFacebookLinked, isTwitterLinked);
@@ -432,6 +435,8 @@ namespace Landetix.GameComponent.AccountLinkage
 				};
 				
 				dialog.OnDialogCloseAction += () => {
+					if (finished) return;
+					finished = true;
 					Close(() => {
 						this.isTwitterLinked = true;
 						startGameAction(isFacebookLinked, isTwitterLinked);
