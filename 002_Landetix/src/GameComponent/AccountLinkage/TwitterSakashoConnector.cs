@@ -119,9 +119,7 @@ namespace Landetix.GameComponent.AccountLinkage
 							}
 							else
 							{
-								// Player data that parses without an entry still reports
-								// AlreadyConnected, with the model's initial entry as placeholder.
-								AlreadyConnected(UserModel.InitialUserDataEntry);
+								// ParseResult has already raised GetPlayerDataFailed.
 							}
 						}, () => {
 							GetPlayerDataFailed();
@@ -170,7 +168,8 @@ namespace Landetix.GameComponent.AccountLinkage
 				userDataEntry = entry;
 			});
 			
-			return userDataEntry;
+			// Player data that parses without an entry yields the model's initial entry as placeholder.
+			return userDataEntry ?? UserModel.InitialUserDataEntry;
 		}
 
 		void StartRequestProcess()

@@ -141,11 +141,6 @@ namespace Landetix.GameComponent.Facebook
                 if (userDataEntry != null) {
                     this.AlreadyConnected(userDataEntry);
                 }
-                else {
-                    // When parsing yields nothing, AlreadyConnected still fires with the initial
-                    // user data. ParseResult may already have raised GetPlayerDataFailed by then.
-                    this.AlreadyConnected(Landetix.Model.UserModel.InitialUserDataEntry);
-                }
             }, () => {
                 this.GetPlayerDataFailed();
             }));
@@ -158,7 +153,7 @@ namespace Landetix.GameComponent.Facebook
         /// <summary>
         /// Returns null and raises GetPlayerDataFailed for an empty list, missing player_data, or
         /// no UserData key. Only the first result is read. If UserData holds several entries, the
-        /// last one wins; if it holds none, the result is null with no failure raised.
+        /// last one wins; if it holds none, the result is the initial user data as placeholder.
         /// </summary>
         private UserDataEntry ParseResult(IList resultList)
         {
@@ -181,7 +176,7 @@ namespace Landetix.GameComponent.Facebook
             userData.ForEachEntry<UserDataEntry>((UserDataEntry entry) => {
                 userDataEntry = entry;
             });
-            return userDataEntry;
+            return userDataEntry ?? Landetix.Model.UserModel.InitialUserDataEntry;
         }
 
         private void StartRequestProcess()
