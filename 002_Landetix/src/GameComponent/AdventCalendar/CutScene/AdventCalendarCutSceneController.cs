@@ -107,6 +107,7 @@ namespace Landetix.GameComponent.AdventCalendar.CutScene
 		/// </summary>
 		private void OnDestroy()
 		{
+			HistoryManager.RemoveBackableElem(this);
 			if(cutSceneController == null)
 			{
 				return;
