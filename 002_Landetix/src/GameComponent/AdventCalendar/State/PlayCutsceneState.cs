@@ -50,7 +50,7 @@ namespace Landetix.GameComponent.AdventCalendar.State
         {
             isCurrent = true;
             // Set before the hide animation so OnUpdate does not leave mid-hide; if no valid
-            // cutscene is set this stays true and the state never leaves.
+            // cutscene is set it is cleared after the hide so the state leaves.
             isPlaying = true;
             yield return StartCoroutine(uiController.HideForCutSceneAnimation());
             // A null model or an ID of zero or less plays nothing.
@@ -58,6 +58,10 @@ namespace Landetix.GameComponent.AdventCalendar.State
             {
                 isPlaying = true;
                 cutSceneController.Play(cutSceneModel.CutSceneID, FinishPlayCutScene);
+            }
+            else
+            {
+                isPlaying = false;
             }
             Debug.Log("PlayCutsceneState:OnEnter");
         }
