@@ -102,8 +102,7 @@ namespace Landetix.GameComponent.Battle
 
             if (currentBank != null)
             {
-                // A different name only logs and calls back, then falls through to the loading
-                // check below without loading anything.
+                // A different name only logs and calls back, then returns without loading anything.
                 if (currentBank.BankName != bankName)
                 {
                     Debug.LogError(string.Format("this BattleAudioBank is used. loading bank[{0}] is skip", bankName));
@@ -111,6 +110,7 @@ namespace Landetix.GameComponent.Battle
                     {
                         finishCallbak(bankName);
                     }
+                    yield break;
                 }
                 else
                 {
@@ -159,10 +159,9 @@ namespace Landetix.GameComponent.Battle
             if (dealAudioBank == null)
             {
                 Debug.LogError(string.Format("faild to get AudioBank. bankName [{0}]", bankName));
-                if (finishCallbak != null)
-                {
-                    finishCallbak(bankName);
-                }
+                loadingBankName = null;
+                AddFinishCallback(finishCallbak);
+                CallFinishCallbacks(bankName);
                 yield break;
             }
 
