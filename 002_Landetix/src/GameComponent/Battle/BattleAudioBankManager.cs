@@ -22,12 +22,12 @@ namespace Landetix.GameComponent.Battle
         /// <param name="finishCallback">全てのバンクのロードが完了した時に呼ばれる</param>
         public void LoadBank(List<string> bankNames, System.Action finishCallback)
         {
-            // A copy is taken so removals don't disturb the loop over bankNames. Duplicate names
-            // are all removed at the first callback.
+            // A copy is taken so removals don't disturb the loop over bankNames. Each callback
+            // removes one occurrence of its name.
             var waitLoadBankNames = new List<string>(bankNames);
             System.Action<string> loadFinishCallback = (_bankName) =>
                 {
-                    waitLoadBankNames.RemoveAll(x => x == _bankName);
+                    waitLoadBankNames.Remove(_bankName);
                     // An empty list never calls finishCallback. A list holding only empty names
                     // finishes right away, because those call back synchronously.
                     if (waitLoadBankNames.Count == 0 && finishCallback != null)
