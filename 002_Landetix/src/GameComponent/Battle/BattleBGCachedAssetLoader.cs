@@ -74,7 +74,7 @@ namespace Landetix.GameComponent.Battle
 
 			//material is instance...
 			if(obj is Material ) {
-				Material mat = new Material(Shader.Find(shaderName));
+				Material mat = new Material(string.IsNullOrEmpty(shaderName) ? (obj as Material).shader : Shader.Find(shaderName));
 				Material tmat = obj as Material;
 				mat.CopyPropertiesFromMaterial(tmat);
 				obj = (UnityEngine.Object)mat;
