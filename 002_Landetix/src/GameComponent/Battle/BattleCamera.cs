@@ -150,8 +150,9 @@ namespace Landetix.GameComponent.Battle {
 			interpPos.initial = GetComponent<Camera>().transform.position;
 			interpPos.elapsedTime = 0.0f;
 			interpPos.duration = Mathf.Max(time, 0.01f);
-			// Started by name, so every call adds another coroutine; earlier ones keep writing the
-			// same shared state until they finish.
+			// Started by name, so a repeat call stops the earlier coroutine before starting again
+			// on the same shared state.
+			StopCoroutine("InterpPosCoroutine");
 			StartCoroutine("InterpPosCoroutine");
 		}
 		
@@ -160,6 +161,7 @@ namespace Landetix.GameComponent.Battle {
 			interpLookAt.initial = LookAt;
 			interpLookAt.elapsedTime = 0.0f;
 			interpLookAt.duration = Mathf.Max(time, 0.01f);
+			StopCoroutine("InterpLookAtCoroutine");
 			StartCoroutine("InterpLookAtCoroutine");
 		}
 		
@@ -168,6 +170,7 @@ namespace Landetix.GameComponent.Battle {
 			interpRot.initial = GetComponent<Camera>().transform.rotation;
 			interpRot.elapsedTime = 0.0f;
 			interpRot.duration = Mathf.Max(time, 0.01f);
+			StopCoroutine("InterpRotCoroutine");
 			StartCoroutine("InterpRotCoroutine");
 		}
 		
@@ -176,6 +179,7 @@ namespace Landetix.GameComponent.Battle {
 			interpFOV.initial = GetComponent<Camera>().fieldOfView;
 			interpFOV.elapsedTime = 0.0f;
 			interpFOV.duration = Mathf.Max(time, 0.01f);
+			StopCoroutine("InterpFOVCoroutine");
 			StartCoroutine("InterpFOVCoroutine");
 		}
 		
@@ -304,7 +308,7 @@ namespace Landetix.GameComponent.Battle {
 
 		public void Shake(CameraShakeParam camShakeParam) {
 			if (camShakeParam != null && camShakeParam.isShake) {
-				Shake(camShakeParam.magHorizontal, camShakeParam.magHorizontal, camShakeParam.freq, camShakeParam.time, camShakeParam.inAttenuationRate);
+				Shake(camShakeParam.magHorizontal, camShakeParam.magVertical, camShakeParam.freq, camShakeParam.time, camShakeParam.inAttenuationRate);
 			}
 		}
 		
@@ -324,6 +328,7 @@ namespace Landetix.GameComponent.Battle {
 			// Attenuation rate is the amplitude left at the end: 1 keeps full strength, 0 fades to
 			// nothing.
 			shakeAttenuationRate = Mathf.Clamp(inAttenuationRate, 0f, 1f);
+			StopCoroutine("ShakeCoroutine");
 			StartCoroutine("ShakeCoroutine");
 		}
 		
