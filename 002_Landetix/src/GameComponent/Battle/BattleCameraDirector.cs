@@ -67,12 +67,12 @@ namespace Landetix.GameComponent.Battle {
 
 		/// <param name="index">Index.</param>
 		public void ActivateCamera(int index) {
-			if(!IsValidFixedCameraIndex(index)) { return; }
+			if(!IsValidFixedCameraIndex(index) || fixedCameras[index] == null) { return; }
 			
 			freeCamera.gameObject.SetActive(false);
 			foreach(var c in fixedCameras) {
-				// Unlike ActivateFreeCamera, this does not skip null entries in the list.
-				c.gameObject.SetActive(false);
+				// Like ActivateFreeCamera, this skips null entries in the list.
+				if(c != null) { c.gameObject.SetActive(false); }
 			}
 			
 			fixedCameras[index].gameObject.SetActive(true);
