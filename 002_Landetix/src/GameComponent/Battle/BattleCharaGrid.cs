@@ -511,6 +511,8 @@ namespace Landetix.GameComponent.Battle
 			UpdateTargetAttirbuteMatch();
 			
 			isHidden = false;
+			if (callback != null)
+				callback();
 		}
 
 		public void Hide(float time, Action callback)
@@ -525,6 +527,8 @@ namespace Landetix.GameComponent.Battle
 			ClearTargetAttirbuteMatch();
 			
 			isHidden = true;
+			if (callback != null)
+				callback();
 		}
 		
 		protected BattleCharaGridContent GetCharaButton( int battleCharaId )
