@@ -210,6 +210,17 @@ namespace Landetix.GameComponent.Battle
             }
 
             currentInputMode = InputMode.OnlyNormalInput;
+            skillInputedCalled = null;
+            var charaButtons = GetAllStatusBase();
+            foreach(var btn in charaButtons)
+            {
+                var charaButton = btn as BattleCharaSelectorButton;
+                if (charaButton == null)
+                {
+                    throw new System.Exception("charaButton is null");
+                }
+                charaButton.EnableOnlySkillInput = false;
+            }
         }
 
         private System.Action skillInputedCalled;
