@@ -123,8 +123,8 @@ namespace Landetix.GameComponent.Battle
 
             public BlinkColorParams Clone()
             {
-                // OnCycleEnd is not copied, so a blink started through SetBlinkColor runs with no
-                // end callback.
+                // OnCycleEnd is copied along with the other fields, so a blink started through
+                // SetBlinkColor keeps its end callback.
                 var param = new BlinkColorParams
                 {
                     key = this.key,
@@ -134,7 +134,8 @@ namespace Landetix.GameComponent.Battle
                     currentTime = this.currentTime,
                     cycles = this.cycles,
                     isOnlyCharaImage = this.isOnlyCharaImage,
-                    isOnce = this.isOnce
+                    isOnce = this.isOnce,
+                    OnCycleEnd = this.OnCycleEnd
                 };
                 return param;
             }
