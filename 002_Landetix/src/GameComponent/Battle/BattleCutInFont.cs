@@ -437,6 +437,17 @@ namespace Landetix.GameComponent.Battle
                     break;
             }
 
+            // Outline children left from an earlier load are not in the list, so they are removed
+            // before a new set is built.
+            for (int c = gameObject.transform.childCount - 1; c >= 0; --c)
+            {
+                var child = gameObject.transform.GetChild(c);
+                if (child.name.StartsWith("OutLine", System.StringComparison.Ordinal) && child.GetComponent<TextMesh>() != null)
+                {
+                    DestroyImmediate(child.gameObject);
+                }
+            }
+
             for (int i = 0; i < outLineNum; ++i)
             {
                 // Each copy shares the main text's layer and material so it draws with it, and
