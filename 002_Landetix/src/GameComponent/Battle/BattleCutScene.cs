@@ -714,8 +714,8 @@ namespace Landetix.GameComponent.Battle
         void StartCutInStill(IBattleChara chara, bool isSuperSkill, ActiveSkillComboInfo comboInfo, DamageType damageType ,System.Action swichCameraCallback)
         {
             var cutInInstance = GetCutInInstance(chara);
-            // With no cut-in for this side nothing plays and swichCameraCallback is never called,
-            // so the caller's finishCallback never fires.
+            // With no cut-in for this side nothing plays and swichCameraCallback is called at once,
+            // so the caller's finishCallback still fires.
             if (cutInInstance != null)
             {
                 this.cutInCamera.gameObject.SetActive(true);
@@ -728,6 +728,10 @@ namespace Landetix.GameComponent.Battle
                 };
 
                 cutInInstance.Play(cutInCamera, chara, isSuperSkill, comboInfo, damageType, swichCameraCallback, cutInFinishAction);
+            }
+            else if (swichCameraCallback != null)
+            {
+                swichCameraCallback();
             }
         }
 
