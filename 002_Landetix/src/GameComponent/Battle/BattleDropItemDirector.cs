@@ -88,6 +88,10 @@ public class BattleDropItemDirector : GameBehaviour
 			GatherDroppedItemsAll(delegate()
             {
                 TurnInfo.isFinished = true;
+                if (null != finishCallback)
+                {
+                    finishCallback();
+                }
 			});
         }
         else
