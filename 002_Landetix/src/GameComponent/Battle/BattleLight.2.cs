@@ -50,13 +50,11 @@ namespace Landetix.GameComponent.Battle
 		#endregion Field
 
 		public void Initialize() {
-			// The Light is only fetched again, and shadows only turned off, when a Light is
-			// already assigned; an unassigned field stays null.
-			if (mlight != null) {
+			// The Light is fetched when the field is unassigned, and shadows are always turned off.
+			if (mlight == null) {
 				mlight = GetComponent<Light>();
-
-				mlight.shadows = LightShadows.None;
 			}
+			mlight.shadows = LightShadows.None;
 		}
 
 		private void Update()

@@ -35,13 +35,12 @@ namespace Landetix.GameComponent.Pvp.FlagField
 
 		public void Initialize()
 		{
-			// Only looks up the light when mlight is already assigned. An unassigned mlight stays
-			// null and shadows stay unchanged.
-			if(mlight != null)
+			// The light is looked up when mlight is unassigned, and shadows are always turned off.
+			if(mlight == null)
 			{
 				this.mlight = GetComponent<Light>();
-				this.mlight.shadows = LightShadows.None;
 			}
+			this.mlight.shadows = LightShadows.None;
 		}
 
 		/// <summary>
