@@ -160,7 +160,7 @@ namespace Landetix.GameComponent.Battle
             // Width is the printed text width, capped at MaxWidth; longer text is then shrunk by
             // the label.
             int width = (int)Mathf.Min(vector2.x, (float)this.MaxWidth);
-            this.textLine.width = width;
+            this.textLineBG.width = width;
         }
 
         private Color GetBGColor(Landetix.Model.Battle.Side side)
