@@ -388,8 +388,11 @@ namespace Landetix.GameComponent.Battle
                 return null;
             }
 
-            // Throws when parent is null, which happens when no scene root exists.
-            go.transform.parent = parent.transform;
+            // Parent is null when no scene root exists; the object then stays at the scene root.
+            if (parent != null)
+            {
+                go.transform.parent = parent.transform;
+            }
             skill.cutsceneTemplate = prefab;
             return skill;
         }
@@ -441,7 +444,10 @@ namespace Landetix.GameComponent.Battle
             {
                 throw new System.Exception("battle skill cutscene data is null");
             }
-            cutsceneTemplate.transform.parent = parent.transform;
+            if (parent != null)
+            {
+                cutsceneTemplate.transform.parent = parent.transform;
+            }
 
             GameObject go = new GameObject("BattleSpecialActionStarter");
             BattleSpecialActionStarter starter = go.AddComponent<BattleSpecialActionStarter>();
@@ -450,9 +456,12 @@ namespace Landetix.GameComponent.Battle
                 Debug.LogError("failed to AddComponet BattleSkill");
                 return null;
             }
-            // Both the template and the starter are parented under the skill players object;
-            // parent must not be null.
-            starter.transform.parent = parent.transform;
+            // Both the template and the starter are parented under the skill players object
+            // when parent is not null.
+            if (parent != null)
+            {
+                starter.transform.parent = parent.transform;
+            }
             starter.CutsceneTemplate = cutsceneTemplate;
 
             return starter;
@@ -475,7 +484,7 @@ namespace Landetix.GameComponent.Battle
                 return (ComponentType)null;
             }
             GameObject go = (GameObject)GameObject.Instantiate(prefab, pos, rot);
-            return go.GetComponentInChildren<ComponentType>();
+            return go.GetComponentInChildren<ComponentType>(true);
         }
 	}
 }
