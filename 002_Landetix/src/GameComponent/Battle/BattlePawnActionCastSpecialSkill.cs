@@ -38,6 +38,7 @@ namespace Landetix.GameComponent.Battle
 		/// </summary>
 		protected override void EndAction()
 		{
+			StopCoroutine("CastSpecialSkillCoroutine");
 		}
 		
 		/// <summary>
