@@ -491,7 +491,7 @@ namespace Landetix.GameComponent.Battle
 				this.isOpen = true;
 				if(this.tweenAlpha != null)
 				{
-					GameObject.Destroy(this.tweenAlpha);
+					GameObject.DestroyImmediate(this.tweenAlpha);
 					this.tweenAlpha = null;
 				}
 				// An earlier tween is destroyed first so two tweens never fight over the alpha.
@@ -510,7 +510,7 @@ namespace Landetix.GameComponent.Battle
 				isOpen = false;
 				if(this.tweenAlpha != null)
 				{
-					GameObject.Destroy(this.tweenAlpha);
+					GameObject.DestroyImmediate(this.tweenAlpha);
 					this.tweenAlpha = null;
 				}
 				this.tweenAlpha = TweenAlpha.Begin(gameObject, 0.3f, 0);

@@ -173,7 +173,7 @@ namespace Landetix.GameComponent.Battle
             // 以前のアニメーションがかかっていたら破棄
             if (this.labelTweenAlpha != null)
             {
-                UnityEngine.Object.Destroy(this.labelTweenAlpha);
+                UnityEngine.Object.DestroyImmediate(this.labelTweenAlpha);
                 this.labelTweenAlpha = null;
             }
 

@@ -251,7 +251,7 @@ namespace Landetix.GameComponent.WarField.Controller.Chain
 				{
 					// The running tween is destroyed before a new one starts, so a reopen in the
 					// middle of a close fades from the current alpha.
-					GameObject.Destroy(this.tweenAlpha);
+					GameObject.DestroyImmediate(this.tweenAlpha);
 					this.tweenAlpha = null;
 				}
 				this.tweenAlpha = TweenAlpha.Begin(this.gameObject, 0.3f, 1);
@@ -267,7 +267,7 @@ namespace Landetix.GameComponent.WarField.Controller.Chain
 
 				if (this.tweenAlpha != null)
 				{
-					GameObject.Destroy(this.tweenAlpha);
+					GameObject.DestroyImmediate(this.tweenAlpha);
 					this.tweenAlpha = null;
 				}
 				this.tweenAlpha = TweenAlpha.Begin(this.gameObject, 0.3f, 0);
