@@ -82,7 +82,7 @@ namespace Landetix.GameComponent.Battle
 			// The source is written onto the stored info on every call, so each returned entry
 			// refers to the current composer.
 			info.From = Composer;
-			info.FromSquad = Composer.OwnerSquad;
+			info.FromSquad = Composer != null ? Composer.OwnerSquad : squadActionInfo.OwnerSquad;
 			return info;
 		}
 		

@@ -354,7 +354,7 @@ namespace Landetix.GameComponent.Battle
             // The source is stamped on every call, so each fetched damage info names the composer
             // and its squad as attacker.
             damageInfo.From = this.SkillInfo.Composer;
-            damageInfo.FromSquad = this.SkillInfo.Composer.OwnerSquad;
+            damageInfo.FromSquad = this.SkillInfo.Composer != null ? this.SkillInfo.Composer.OwnerSquad : this.SkillInfo.squadActionInfo.OwnerSquad;
             return damageInfo;
         }
 
