@@ -211,9 +211,10 @@ namespace Landetix.GameComponent.Battle {
 				return;
 			}
 			
-			// For None the backdrop keeps the parent it got in LoadBackGround and
-			// bgObjectPreParent stays unset. If Chara has no target, it also keeps that parent,
-			// but the local transform below is still applied.
+			// For None the backdrop keeps the parent it got in LoadBackGround, and
+			// bgObjectPreParent records that same parent. If Chara has no target, it also keeps
+			// that parent, but the local transform below is still applied.
+			bgObjectPreParent = bgObject.transform.parent;
 			switch(param.attachType) {
 			case BGParam.AttachType.Camera:
 				bgObjectPreParent = bgObject.transform.parent;
