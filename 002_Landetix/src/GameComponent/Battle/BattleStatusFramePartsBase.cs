@@ -63,6 +63,7 @@ namespace Landetix.GameComponent.Battle
 			// continues from the current colour without a jump. onupdate calls
 			// UpdateColorWidgetsRGB by name through a message, so that method must keep its name
 			// and its single Color parameter.
+			iTween[] existingTweens = GetComponents<iTween>();
 			iTween.ValueTo(
 				gameObject,
 				iTween.Hash(
@@ -75,7 +76,13 @@ namespace Landetix.GameComponent.Battle
 			if (iTweener == null)
 			{
 				// Keeps the iTween component just added, so the next colour change can destroy it.
-				iTweener = GetComponent<iTween>();
+				foreach (iTween tween in GetComponents<iTween>())
+				{
+					if (System.Array.IndexOf(existingTweens, tween) < 0)
+					{
+						iTweener = tween;
+					}
+				}
 			}
 		}
 
