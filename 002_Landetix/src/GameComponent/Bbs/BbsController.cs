@@ -133,6 +133,7 @@ namespace Landetix.GameComponent.Bbs
             this.onCloseCallback = onCloseCallback;
             pageNum = 1;
             hasNextPage = false;
+            bbsThreadData = null;
             gameObject.GetComponent<UIRect>().SetAnchor(anchor);
             Initialize();
         }
