@@ -82,6 +82,8 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 
 		private bool isContentHidden;
 
+		private bool isCounting;
+
 		private IList<GameObject> helpItemList;
 
 		public Action BackButtonTap = delegate
@@ -137,6 +139,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 			this.helpItemDescriptionLabel.text = Text.Get("challenge_war_field.help_item.base_description", new object[0]);
 			this.helpItemSet = new HashSet<ChallengeWarFieldHelpItemMasterEntry>();
 			// While counting is in progress the enter button starts disabled.
+			this.isCounting = isCounting;
 			this.SetEnterButton(!isCounting);
 			this.autoDeckModel.UpdateBoostParams<IUserCharacter>(this.deckController.GetCharacterBoostModel());
 			UpdateDeckView();
@@ -216,9 +219,9 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 					helpItemController.UpdateView((uint)this.totalResourceNum);
 				}
 			}
-			// Entry is allowed only while the selection does not cost more material than the
-			// player has.
-			this.SetEnterButton(this.totalResourceNum >= 0);
+			// Entry is allowed only while counting is not in progress and the selection does not
+			// cost more material than the player has.
+			this.SetEnterButton(!this.isCounting && this.totalResourceNum >= 0);
 		}
 
 		/// <summary>
