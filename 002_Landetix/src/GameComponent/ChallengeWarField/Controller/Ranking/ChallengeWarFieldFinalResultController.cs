@@ -222,11 +222,14 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
         IEnumerator ShowRankingRoutine(Action callback, Action onClosed)
         {
             // Without schedule or mapper there is nothing to rank. The indicator is hidden and
-            // only the callback is invoked.
+            // the callback and onClosed are invoked.
             if (schedule == null || sakashoRankingMapper == null) {
                 HideLoadingIndicator();
                 if (callback != null) {
                     callback();
+                }
+                if (onClosed != null) {
+                    onClosed();
                 }
                 yield break;
             }
@@ -330,6 +333,9 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
             if (schedule == null || sakashoRankingMapper == null) {
                 if (callback != null) {
                     callback();
+                }
+                if (onClosed != null) {
+                    onClosed();
                 }
                 yield break;
             }
