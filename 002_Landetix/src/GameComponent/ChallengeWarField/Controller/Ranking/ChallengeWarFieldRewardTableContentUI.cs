@@ -138,7 +138,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
 
                 if (rankRangeLabel != null)
                 {
-                    rankRangeLabel.text = string.Format(rankRangeFormat, evaluation);
+                    rankRangeLabel.text = string.Format(singleRankFormat, evaluation);
                 }
             }
             else
