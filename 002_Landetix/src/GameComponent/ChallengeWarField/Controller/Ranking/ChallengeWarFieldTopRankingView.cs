@@ -326,8 +326,11 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking
 			}
 
 			// Alpha drops to zero only after the list has finished hiding, so it animates out
-			// visibly.
-			this.panel.gameObject.GetComponent<AnimatedAlpha>().alpha = 0.0f;
+			// visibly, and only if no Show has started meanwhile.
+			if (this.isHidden)
+			{
+				this.panel.gameObject.GetComponent<AnimatedAlpha>().alpha = 0.0f;
+			}
 
 			TouchGuardManager.Unguard(touchGuardKey);
 
