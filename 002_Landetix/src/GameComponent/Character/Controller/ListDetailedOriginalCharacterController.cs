@@ -121,6 +121,7 @@ namespace Landetix.GameComponent.Character.Controller {
 				return;
 			}
 			this.switchingDetailText.Clear();
+			this.switchingLabel.Texts = this.switchingDetailText;
 			switch ( this.DetailLabelTarget ) {
 				case CharacterModel.Properties.Rarity:
 					this.switchingDetailText.Add( new SwitchingText {
