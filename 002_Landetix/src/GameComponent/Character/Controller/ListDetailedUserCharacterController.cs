@@ -187,6 +187,7 @@ namespace Landetix.GameComponent.Character.Controller {
 			}
 			
 			// Restart the cycle from the first entry, then realign with the shared timer.
+			this.switchingLabel.Texts = this.switchingDetailText;
 			this.switchingLabel.ResetAnimation();
 			this.SyncDetailLabelTiming();
 		}
