@@ -353,6 +353,10 @@ namespace Landetix.GameComponent.Character.Controller
                     tween.SetOnFinished(onFinished);
                     started = true;
                 }
+
+                // Remove the tween when it ends, so later colour tweens on this object do not
+                // reuse the pulse curve.
+                tween.AddOnFinished(() => Destroy(tween));
             }
         }
 
