@@ -230,9 +230,8 @@ namespace Landetix.GameComponent.Character.Controller
         {
             if (attributeSprite != null)
             {
-                // This reads the field without a null check, so the icon must have a character
-                // whenever the attribute sprite still exists.
-                attributeSprite.spriteName = GetAttributeMarkSpriteName(character.AttributeID);
+                // With no character the attribute mark is cleared.
+                attributeSprite.spriteName = Character == null ? "" : GetAttributeMarkSpriteName(Character.AttributeID);
             }
         }
 
