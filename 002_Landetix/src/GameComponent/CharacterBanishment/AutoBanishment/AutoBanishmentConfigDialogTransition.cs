@@ -61,10 +61,9 @@ namespace Landetix.GameComponent.CharacterBanishment.AutoBanishment
         private IEnumerator OpenRoutine(Action callback)
         {
             string clipName = this.fadeClipName;
-            // The fade state is read from this object's own Animation, but the clip is played on
-            // dialogAnimation, so the preset time and speed only take effect when both refer to
-            // the same component.
-            AnimationState state = this.GetComponent<Animation>()[clipName];
+            // The fade state is read from dialogAnimation, the component the clip is played on,
+            // so the preset time and speed take effect.
+            AnimationState state = this.dialogAnimation[clipName];
             state.time = 0;
             state.speed = 1;
 
@@ -93,7 +92,7 @@ namespace Landetix.GameComponent.CharacterBanishment.AutoBanishment
         private IEnumerator CloseRoutine(Action callback)
         {
             string clipName = this.fadeClipName;
-            AnimationState state = this.GetComponent<Animation>()[clipName];
+            AnimationState state = this.dialogAnimation[clipName];
             // Closing plays the fade backwards from its last frame, so the same clip serves for
             // both fade in and fade out.
             state.normalizedTime = 1;
