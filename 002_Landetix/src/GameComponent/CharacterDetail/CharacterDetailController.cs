@@ -446,6 +446,7 @@ namespace Landetix.GameComponent.CharacterDetail
         /// </summary>
         public void OnOpen()
         {
+            bClosing = false;
             this.containerObject.GetComponent<UIWidget>().alpha = 1.0f;
 
             anim = this.GetComponent<Animation>();
