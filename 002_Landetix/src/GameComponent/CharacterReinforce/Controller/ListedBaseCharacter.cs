@@ -330,10 +330,10 @@ namespace Landetix.GameComponent.CharacterReinforce.Controller
             this.listCharacterController.LongTapped -= this.LongTapped;
             this.listCharacterController.BeginSwipe -= this.BeginSwipe;
             this.listCharacterController.Dragging -= this.Dragging;
-            // listBaseCharacterController is not cleared here, so IsSelected keeps writing to the
-            // old cell after detach.
+            // All controller references are cleared so IsSelected no longer reaches the old cell.
             this.listCharacterController = null;
             this.listDetailedCharacterController = null;
+            this.listBaseCharacterController = null;
         }
 
         #endregion
