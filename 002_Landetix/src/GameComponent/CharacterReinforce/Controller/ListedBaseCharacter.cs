@@ -24,6 +24,11 @@ namespace Landetix.GameComponent.CharacterReinforce.Controller
         private Func<SwitchingTimingInfo> badgeSpriteTimer;
         private TimeLine timeLine;
         private bool isSelected;
+        private Action<ListUserCharacterController, bool> attachedPress;
+        private Action<ListUserCharacterController> attachedTapped;
+        private Action<ListUserCharacterController> attachedLongTapped;
+        private Action<ListUserCharacterController> attachedBeginSwipe;
+        private Action<ListUserCharacterController, Vector2> attachedDragging;
         /// <summary>
         /// The level is shown until SetDetailLabelTarget picks another property. The choice
         /// survives detach and is reapplied on the next Initialize.
@@ -284,11 +289,11 @@ namespace Landetix.GameComponent.CharacterReinforce.Controller
 
             // This subscribes the delegates as they are at this moment. Handlers added to this
             // entry's events after Initialize do not reach the cell until the next attach.
-            this.listCharacterController.Press += this.Press;
-            this.listCharacterController.Tapped += this.Tapped;
-            this.listCharacterController.LongTapped += this.LongTapped;
-            this.listCharacterController.BeginSwipe += this.BeginSwipe;
-            this.listCharacterController.Dragging += this.Dragging;
+            this.listCharacterController.Press += (this.attachedPress = this.Press);
+            this.listCharacterController.Tapped += (this.attachedTapped = this.Tapped);
+            this.listCharacterController.LongTapped += (this.attachedLongTapped = this.LongTapped);
+            this.listCharacterController.BeginSwipe += (this.attachedBeginSwipe = this.BeginSwipe);
+            this.listCharacterController.Dragging += (this.attachedDragging = this.Dragging);
 
             var subInitializer = this.listCharacterController.GetInitializer(
                 resourceCache,
@@ -325,11 +330,11 @@ namespace Landetix.GameComponent.CharacterReinforce.Controller
         {
             this.listCharacterController.OnBeingHidden();
 
-            this.listCharacterController.Press -= this.Press;
-            this.listCharacterController.Tapped -= this.Tapped;
-            this.listCharacterController.LongTapped -= this.LongTapped;
-            this.listCharacterController.BeginSwipe -= this.BeginSwipe;
-            this.listCharacterController.Dragging -= this.Dragging;
+            this.listCharacterController.Press -= this.attachedPress;
+            this.listCharacterController.Tapped -= this.attachedTapped;
+            this.listCharacterController.LongTapped -= this.attachedLongTapped;
+            this.listCharacterController.BeginSwipe -= this.attachedBeginSwipe;
+            this.listCharacterController.Dragging -= this.attachedDragging;
             // All controller references are cleared so IsSelected no longer reaches the old cell.
             this.listCharacterController = null;
             this.listDetailedCharacterController = null;

@@ -22,6 +22,11 @@ namespace Landetix.GameComponent.CharacterReinforce.Controller
         private Func<SwitchingTimingInfo> badgeSpriteTimer;
         private TimeLine timeLine;
         private UserCharacterModel.Properties detailLabelTarget = UserCharacterModel.Properties.CharacterLevel;
+        private Action<ListUserCharacterController, bool> attachedPress;
+        private Action<ListUserCharacterController> attachedTapped;
+        private Action<ListUserCharacterController> attachedLongTapped;
+        private Action<ListUserCharacterController> attachedBeginSwipe;
+        private Action<ListUserCharacterController, Vector2> attachedDragging;
 
         #region Initialize
 
@@ -233,11 +238,11 @@ namespace Landetix.GameComponent.CharacterReinforce.Controller
 
             // The current event delegates are captured at attach time. Handlers added afterward
             // are not seen by the attached cell.
-            this.listCharacterController.Press += this.Press;
-            this.listCharacterController.Tapped += this.Tapped;
-            this.listCharacterController.LongTapped += this.LongTapped;
-            this.listCharacterController.BeginSwipe += this.BeginSwipe;
-            this.listCharacterController.Dragging += this.Dragging;
+            this.listCharacterController.Press += (this.attachedPress = this.Press);
+            this.listCharacterController.Tapped += (this.attachedTapped = this.Tapped);
+            this.listCharacterController.LongTapped += (this.attachedLongTapped = this.LongTapped);
+            this.listCharacterController.BeginSwipe += (this.attachedBeginSwipe = this.BeginSwipe);
+            this.listCharacterController.Dragging += (this.attachedDragging = this.Dragging);
 
             var subInitializer = this.listCharacterController.GetInitializer(
                 resourceCache,
@@ -262,11 +267,11 @@ namespace Landetix.GameComponent.CharacterReinforce.Controller
         /// </summary>
         public override void BeforeDetach(GameObject gameObject)
         {
-            this.listCharacterController.Press -= this.Press;
-            this.listCharacterController.Tapped -= this.Tapped;
-            this.listCharacterController.LongTapped -= this.LongTapped;
-            this.listCharacterController.BeginSwipe -= this.BeginSwipe;
-            this.listCharacterController.Dragging -= this.Dragging;
+            this.listCharacterController.Press -= this.attachedPress;
+            this.listCharacterController.Tapped -= this.attachedTapped;
+            this.listCharacterController.LongTapped -= this.attachedLongTapped;
+            this.listCharacterController.BeginSwipe -= this.attachedBeginSwipe;
+            this.listCharacterController.Dragging -= this.attachedDragging;
             // Clearing both references makes every sync and update call a no-op until the next
             // Initialize.
             this.listCharacterController = null;
