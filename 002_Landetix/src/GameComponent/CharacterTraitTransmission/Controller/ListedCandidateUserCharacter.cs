@@ -324,6 +324,7 @@ namespace Landetix.GameComponent.CharacterTraitTransmission.Controller
             listCharacterController.Dragging -= ContentDragging;
             listCharacterController = null;
             listDetailedCharacterController = null;
+            listBaseCharacterController = null;
         }
 
         /// <summary>
