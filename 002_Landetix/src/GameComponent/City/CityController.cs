@@ -378,6 +378,7 @@ namespace Landetix.GameComponent.City
 			if (HudManager.IsInitialized())
 			{
 				HudManager.Header.SetCarpenterAddAction(null);
+				HudManager.Header.HonorRankUp -= SpawnHonorRankUp;
 			}
 
 		}
