@@ -371,7 +371,7 @@ namespace Landetix.GameComponent.City
                 // Sampling applies the first frame right away, so the widget doesn't show its old
                 // pose for one frame before playback.
                 animation.Sample();
-                animation.Play();
+                animation.Play(animationName);
                 if (invalidateRect != null)
                     invalidateRect.Invalidate(true);
                 // The rect is invalidated each frame because the animation moves the widgets while
