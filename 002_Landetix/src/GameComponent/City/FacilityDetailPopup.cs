@@ -264,9 +264,9 @@ namespace Landetix.GameComponent.City
             // per hour gives 3 hours. A zero GenerateSpeed would throw a divide-by-zero.
             var timeToMax = new System.TimeSpan(TimeSpan.TicksPerHour * (facilityLevelMaster.MaxStock - stockAmount) / facilityLevelMaster.GenerateSpeed);
 
-            // A zero result (store exactly full) still counts as not full and shows "1 minute" via
-            // FormatTimeLeft; only a negative result, stock over MaxStock, shows the full view.
-            if (timeToMax.TotalSeconds >= 0)
+            // A positive result counts as not full and shows the time left via FormatTimeLeft; a
+            // zero or negative result, stock at or over MaxStock, shows the full view.
+            if (timeToMax.Ticks > 0)
             {
                 resourceNotFullRoot.SetActive(true);
                 resourceFullRoot.SetActive(false);
