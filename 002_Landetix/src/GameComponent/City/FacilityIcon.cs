@@ -13,6 +13,10 @@ namespace Landetix.GameComponent.City
         [SerializeField]
         private UI2DSprite castleSprite;        // 外郭
 
+        private bool basePositionsStored;
+        private Vector3 facilityBasePos;
+        private Vector3 castleBasePos;
+
         public void SetFacility(int facilityID, int facilityLevel)
         {
             // Level 0, such as an unbuilt facility, is clamped to 1, so level-1 art is shown.
@@ -50,7 +54,13 @@ namespace Landetix.GameComponent.City
             float offsetX = (-bounds.center.x / bounds.extents.x) / 2f * sprite.width ;
             float offsetY = (-bounds.center.y / bounds.extents.y) / 2f * sprite.height;
             Vector3 scale = sprite.transform.localScale;
-            Vector3 pos = sprite.transform.localPosition;
+            if (!basePositionsStored)
+            {
+                facilityBasePos = facilitySprite.transform.localPosition;
+                castleBasePos = castleSprite.transform.localPosition;
+                basePositionsStored = true;
+            }
+            Vector3 pos = sprite == castleSprite ? castleBasePos : facilityBasePos;
             pos.x -= offsetX * scale.x;
             pos.y -= offsetY * scale.y;
             sprite.transform.localPosition = pos;
