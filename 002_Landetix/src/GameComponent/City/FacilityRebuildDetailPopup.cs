@@ -248,13 +248,6 @@ namespace Landetix.GameComponent.City
             int facilityId = this.facilityBuildModel.FacilityID;
             CityModel cityModel = ModelFacade.Get<CityModel>();
 
-            bool isMaxFacility = cityModel.IsBuildFacilityMax(facilityId);
-            
-            if (isMaxFacility == true)
-            {
-                return;
-            }
-            
             bool isBuildFacilityMax = cityModel.IsBuildFacilityMax(facilityId);
             
             if (isBuildFacilityMax == true)
