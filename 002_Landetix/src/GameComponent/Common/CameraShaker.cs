@@ -155,13 +155,13 @@ namespace Landetix.GameComponent.Common
             }
 
             InternalShaker internalShaker = new InternalShaker(shakeParam);
-            // When the loop ends, lastShakeDist keeps the final sample, which is near zero because
-            // the envelope tends to zero at the end.
+            // When the loop ends, lastShakeDist is reset to zero so no offset remains.
             while (!internalShaker.IsEnded)
             {
                 lastShakeDist = internalShaker.UpdateShakeDist(Time.deltaTime);
                 yield return null;
             }
+            lastShakeDist = Vector3.zero;
         }
 
         void OnPreCull()
