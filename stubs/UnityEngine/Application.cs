@@ -23,6 +23,11 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork = 2
     }
 
+    public enum RuntimePlatform
+    {
+        Android = 11
+    }
+
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -34,6 +39,9 @@ namespace UnityEngine
         public static bool isPlaying => true;
 
         public static bool isEditor => false;
+
+        /// <summary>The player stands for the build that does not define UNITY_IPHONE: Android.</summary>
+        public static RuntimePlatform platform => RuntimePlatform.Android;
 
         public static int targetFrameRate { get; set; } = -1;
 

@@ -167,8 +167,12 @@ namespace Landetix.GameComponent.Common
 	
 	    private LocalNotificationController CreateLocalNotificationController()
 	    {
-	        // Always returns the Android controller, whatever the platform.
-	        return new LocalNotificationController_Android();
+	        // Returns the Android controller on Android, and the logging-only base controller elsewhere.
+	        if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android)
+	        {
+	            return new LocalNotificationController_Android();
+	        }
+	        return new LocalNotificationController();
 	    }
 	
 	    /// <summary>
