@@ -214,7 +214,7 @@ namespace Landetix.GameComponent.Common.Ranking
 				waitCount++;
 				StartCoroutine(routineMaker(page));
 
-				startPos = startPos + ipp;
+				startPos = page * ipp + 1;
 			}
 
 			// Stops waiting as soon as any page reports an error, so pages still in flight may
