@@ -106,7 +106,8 @@ namespace Landetix.GameComponent.Common.Ranking
 					// 順位データあり
 					result = new VirtualUserRankingRank {
 						Key = key,
-						Status = UserRankingRankStatusType.NoRecordConfirmed
+						Status = UserRankingRankStatusType.ValidConfirmed,
+						Rank = rankingRank.Rank
 					};
 					Debug.Log("Virtual ranking rank under competition: " + result);
 				} else {
@@ -260,9 +261,14 @@ namespace Landetix.GameComponent.Common.Ranking
 				yield return null;
 			}
 
-			// Success needs both a completed request and a matched row. Any other outcome reports
+			// Success needs either a completed request with a matched row, or a known no-record,
+			// lost, ban or rule-invalid error. Any other outcome reports
 			// failure with an error ID, defaulting to UNKNOWN when none was captured.
-			if (request.IsSuccess && sakashoRankingRank != null) {
+			if ((request.IsSuccess && sakashoRankingRank != null)
+				|| errorID == SakashoErrorId.SAKASHO_RANKING_NORECORD
+				|| errorID == SakashoErrorId.SAKASHO_RANKING_LOST
+				|| errorID == SakashoErrorId.SAKASHO_RANKING_BAN
+				|| errorID == SakashoErrorId.SAKASHO_RANKING_RULEINVALID) {
 				callback(true, new SakashoRankResult {
 						RankingID = rankingID, 
 						RankingRank = sakashoRankingRank, 
