@@ -171,8 +171,8 @@ namespace Landetix.GameComponent.Common.UI
 		
 		void CreateCharacterModel()
 		{
-			// Non-character items leave any previous characterModel in place, so the stars may
-			// come from an earlier character.
+			// Non-character items leave any previous characterModel in place; the stars ignore
+			// it for such items.
 			if(itemModel.ItemType == Landetix.Model.Inventory.InventoryItemType.Character
 			   && (characterModel == null || characterModel.CharacterID != itemModel.ElementID))
 			{
@@ -198,9 +198,9 @@ namespace Landetix.GameComponent.Common.UI
 
 		void SetRarityStar(Landetix.Model.Character.CharacterModel characterModel)
 		{
-			// This dereferences characterModel with no null check, so the item must be a character
-			// or one must have been shown before.
-			var rarity = (int)characterModel.Rarity;
+			// A non-character item or a missing model shows no stars.
+			var rarity = (itemModel.ItemType == Landetix.Model.Inventory.InventoryItemType.Character
+			              && characterModel != null) ? (int)characterModel.Rarity : 0;
 			
 			// Old stars are cleared first, so calling Initialize again never stacks stars.
 			if (rarityStarGrid.transform.childCount != 0)
