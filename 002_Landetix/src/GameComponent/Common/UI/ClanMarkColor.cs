@@ -47,13 +47,13 @@ namespace Landetix.GameComponent.Common.UI
                 case Situation.Bright:
                 case Situation.Dark:
                     // Clan IDs are 1-based. An ID above the array length falls back to white
-                    // (bright) or black (dark). An ID of 0 is not caught and indexes element -1.
-                    if(situation == Situation.Bright && clanID > this.brightColorSettings.Length)
+                    // (bright) or black (dark). An ID of 0 falls back the same way.
+                    if(situation == Situation.Bright && (clanID == 0 || clanID > this.brightColorSettings.Length))
                     {
                         // Not found
                         c = Color.white;
                     }   
-                    else if(situation == Situation.Dark && clanID > this.darkColorSettings.Length)
+                    else if(situation == Situation.Dark && (clanID == 0 || clanID > this.darkColorSettings.Length))
                     {
                         // Not found
                         c = Color.black;
