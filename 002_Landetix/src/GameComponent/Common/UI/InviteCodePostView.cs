@@ -107,7 +107,7 @@ namespace Landetix.GameComponent.Common.UI
 				friendInviter.PostInvitation2Mail (this.inviteCodeRetriever.InviteCode);
 			}));
 
-			// All buttons stay disabled until RefreshInviteCodeInternal has a code to post.
+			// All buttons stay disabled until RefreshInviteCodeInternal has a result.
 			this.closeButton.isEnabled = false;
 			this.twitterInvitationButton.isEnabled = false;
 			this.lineInvitationButton.isEnabled = false;
@@ -182,8 +182,9 @@ namespace Landetix.GameComponent.Common.UI
                 if (string.IsNullOrEmpty(this.inviteCodeRetriever.InviteCode))
                 {
                     Debug.LogError("InviteCode is not valid!");
-                    // On an empty code the buttons are never enabled, including close, so the
-                    // dialog cannot be closed from its buttons.
+                    // On an empty code only the close button is enabled, so the dialog can still
+                    // be closed from its buttons.
+                    this.closeButton.isEnabled = true;
                     yield break;
                 }
             }
