@@ -176,7 +176,7 @@ namespace Landetix.GameComponent.City
                 // For example, "icons/a.png" gives the main texture "icons/a.png" and the mask
                 // "icons/a_mask.png".
                 string extension = (idx >= 0) ? thumbnailPath.Substring(idx, thumbnailPath.Length - idx) : defaultExtension;
-                string pathWithoutExt = (idx >= 0) ? thumbnailPath.Substring(0, idx) : string.Empty;
+                string pathWithoutExt = (idx >= 0) ? thumbnailPath.Substring(0, idx) : thumbnailPath;
                 string mainPath = pathWithoutExt + extension;
                 Texture2D mainTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(mainPath);
                 string maskPath = pathWithoutExt + defaultMaskSuffix + extension;

@@ -183,7 +183,7 @@ namespace Landetix.GameComponent.WarFieldResult
         /// <summary>
         /// Copies the material and sets _MainTex from the path and _MaskTex from the same path with
         /// "_mask" before its extension. For example, "a/b.png" uses "a/b.png" and "a/b_mask.png".
-        /// If there is no dot, the prefix is empty and ".png" is used. If either texture is
+        /// If there is no dot, the path is the prefix and ".png" is used. If either texture is
         /// missing, the error is logged and the copy is returned without textures.
         /// </summary>
         private Material ReplaceMaterial(Material mat, string thumbnailPath)
@@ -196,7 +196,7 @@ namespace Landetix.GameComponent.WarFieldResult
 
                 string extension = split1 >= 0 ? thumbnailPath.Substring(split1, thumbnailPath.Length - split1) : defaultExtension;
 
-                string prefix = split1 >= 0 ? thumbnailPath.Substring(0, split1) : string.Empty;
+                string prefix = split1 >= 0 ? thumbnailPath.Substring(0, split1) : thumbnailPath;
 
                 // prefix + extension
                 string pie = prefix + extension;

@@ -210,7 +210,7 @@ namespace Landetix.GameComponent.WarFieldResult
 
                 string extension = split1 >= 0 ? thumbnailPath.Substring(split1, thumbnailPath.Length - split1) : defaultExtension;
 
-                string prefix = split1 >= 0 ? thumbnailPath.Substring(0, split1) : string.Empty;
+                string prefix = split1 >= 0 ? thumbnailPath.Substring(0, split1) : thumbnailPath;
 
                 // prefix + extension
                 string pie = prefix + extension;

@@ -237,10 +237,9 @@ namespace Landetix.GameComponent.Common.UI
 			{
 				// ファイル名部分の抜き出し
 				int dotIndex = thumbnailPath.LastIndexOf(".");
-				// A path with no dot gets ".png", but its base name becomes empty, so the lookup
-				// is only the extension.
+				// A path with no dot gets ".png" and keeps the whole path as the base name.
 				string extension    = (dotIndex >= 0) ? thumbnailPath.Substring(dotIndex, thumbnailPath.Length - dotIndex) : defaultExtension;
-				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : string.Empty;
+				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : thumbnailPath;
 				string baseName  	= orgBaseName + extension;
 
 				Texture2D tex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(baseName);

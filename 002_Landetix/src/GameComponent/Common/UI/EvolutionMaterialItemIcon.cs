@@ -89,7 +89,7 @@ namespace Landetix.GameComponent.Common.UI
 				// "a/b.png" splits into base "a/b" and extension ".png", so the mask is
 				// "a/b_mask.png".
 				string extension    = (dotIndex >= 0) ? thumbnailPath.Substring(dotIndex, thumbnailPath.Length - dotIndex) : defaultExtension;
-				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : string.Empty;
+				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : thumbnailPath;
 				string baseName  	= orgBaseName + extension;
 
 				Texture2D tex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(baseName);
