@@ -367,7 +367,10 @@ namespace Landetix.GameComponent.Common.UI
             {
                 // One below the deepest depth, so the object draws behind every other panel or
                 // widget in the same scope.
-                NGUITools.AdjustDepth(obj, deepestDepth - 1);
+                UIPanel selfPanel = obj.GetComponent<UIPanel>();
+                UIWidget selfWidget = obj.GetComponent<UIWidget>();
+                int selfDepth = selfPanel != null ? selfPanel.depth : (selfWidget != null ? selfWidget.depth : 0);
+                NGUITools.AdjustDepth(obj, deepestDepth - 1 - selfDepth);
             }
 
             return obj;
