@@ -515,7 +515,7 @@ namespace Landetix.GameComponent.Common.UI
 				// The tap fires before the switch back to Idle. Setting isTapFired stops a long
 				// tap from firing in the same frame's Update.
 				if (!pressed &&
-				     isWithin) {
+				     isWithin && !isLongTapFired) {
 					// タップイベントを実行し、次のステートへ
 					Tapped();
 					isTapFired = true;
