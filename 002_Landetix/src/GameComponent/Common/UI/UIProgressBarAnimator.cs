@@ -114,12 +114,13 @@ namespace Landetix.GameComponent.Common.UI
 						value = 0f;
 						this.prevValue = value;
 						--this.targetValue;
+						this.startTime = currentTime;
 
 						if (this.reachedFullCallback != null) 
 						{
 							// startTime is set to -1 so the animation pauses until the callback
-							// returns true and restarts it. Without a callback, the old startTime
-							// keeps running.
+							// returns true and restarts it. Without a callback, the animation
+							// restarts at once from the current time.
 							this.startTime = -1f;
 							var isNext = this.reachedFullCallback();
 
