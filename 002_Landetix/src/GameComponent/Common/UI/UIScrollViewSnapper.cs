@@ -338,7 +338,7 @@ namespace Landetix.GameComponent.Common.UI
 				targetPos.x = panelPos.x;
 			}
 
-			lastSnappedTarget = snapTarget;
+			lastSnappedTarget = GetNearestSnapTarget(snapTargetPosition);
 
 			SnapToStarted();
 
