@@ -85,10 +85,11 @@ namespace Landetix.GameComponent.Common.UI
 
 		void ClearMarks()
 		{
-			foreach(Transform child in transform)
+			foreach(Transform child in transform.Cast<Transform>().ToList())
 			{
 				// Destroy is deferred to frame end, but the list is cleared now so new icons are
 				// tracked at once.
+				child.parent = null;
 				Destroy(child.gameObject);
 			}
 
