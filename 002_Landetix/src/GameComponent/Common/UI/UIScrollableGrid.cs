@@ -532,6 +532,13 @@ namespace Landetix.GameComponent.Common.UI
         {
           if (gridContent.Content.HasOriginalContent)
           {
+            // While an insert or remove animation slides, it owns the position and alpha.
+            if ((currentInsertContent != null && currentInsertContent.State == InsertContentData.StateType.Sliding)
+              || (currentRemoveContent != null && currentRemoveContent.State == RemoveContentData.StateType.Sliding))
+            {
+              continue;
+            }
+
             GameObject originalContentGO = gridContent.Content.OriginalContent;
             originalContentGO.transform.localPosition = GetAppropriatePosition(gridContent.Line, gridContent.Row); 
 
@@ -860,6 +867,11 @@ namespace Landetix.GameComponent.Common.UI
         option = new MoveContentOption();
       }
 
+      while (currentRemoveContent != null)
+      {
+        yield return null;
+      }
+
       Rect gridDrawingRect = GetDrawingRect();
 
       // Scroll contents beforehand clipping out a content.
@@ -927,6 +939,11 @@ namespace Landetix.GameComponent.Common.UI
       }
 
       // Attach the game object to finally moving content.
+      while (currentInsertContent != null)
+      {
+        yield return null;
+      }
+
       IScrollableGridContent contentInGrid = null;
       int contentCount = contents.Count;
       // Clamped so that a destination past the end appends the item. A negative destination is not
@@ -1060,7 +1077,7 @@ namespace Landetix.GameComponent.Common.UI
       go.transform.parent = gameObject.transform.parent; // Because the GameObject is top at this component's one
 
       dummyScrollWidget = go.AddComponent<UIWidget>();
-      dummyScrollWidget.pivot = pivot;
+      dummyScrollWidget.pivot = UIWidget.Pivot.TopLeft;
       // The widget covers the whole grid area, giving the scroll view bounds to measure and giving
       // drag input a collider.
       go.AddComponent<UIDragScrollView>();
