@@ -374,11 +374,12 @@ namespace Landetix.GameComponent.Common.UI
 			Decrement();
         }
         /// <summary>
-        /// Any clip move, including one caused by the snap itself, retargets the snap to the
+        /// A clip move caused by dragging or momentum retargets the snap to the
         /// nearest whole number.
         /// </summary>
         void OnMove(UIPanel panel)
         {
+            if (!spinner.isDragging && spinner.currentMomentum.magnitude <= 0.001f) return;
             moveTargetNumber = GetNumber(FocusPosition);
 
             shouldSnap = true;
