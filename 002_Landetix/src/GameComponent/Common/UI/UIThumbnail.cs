@@ -237,9 +237,9 @@ namespace Landetix.GameComponent.Common.UI{
 			if( size == inType && bForce == false ) return;
 			size = inType;
 
-			// Uses the field rather than the property, so sizing does nothing until
-			// ThumbnailTexture has been read once, as Rebuild does before this in Start.
-			if( thumbnailTexture != null )
+			// Reads the property so the UITexture is fetched and cached even when Rebuild
+			// returned before reading it.
+			if( ThumbnailTexture != null )
 			{
 				switch( size )
 				{
