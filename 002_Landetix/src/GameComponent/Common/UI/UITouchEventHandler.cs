@@ -334,7 +334,7 @@ namespace Landetix.GameComponent.Common.UI
 		}
 
 		private void AddParams(List<EventDelegate> evList , EventParameter inParam){
-			if( evList == null || inParam != null )
+			if( evList == null || inParam == null )
 				return;
 			foreach(EventDelegate evDelegate in evList){
 				if( evDelegate.parameters != null && evDelegate.parameters.Length > 0 ){
