@@ -111,8 +111,11 @@ namespace Landetix.GameComponent.Deck.Controller
 				// the next is instantiated.
 				yield return StartCoroutine(unit.GetInitializer(resourceCache, model, maxCost, timeLine, detailLabelTimer));
 
-				// The position is computed but never assigned here.
+				// The unit is parented to the deck and placed at its computed position.
 				var pos = GetUnitPosition(unitID);
+				unitGameObject.transform.parent = transform;
+				unitGameObject.transform.localScale = deckUnitPrefab.transform.localScale;
+				unitGameObject.transform.localPosition = pos;
 				unit.Pivot = UIWidget.Pivot.Center;
 				// Every child input event is routed through this controller, which adds itself as
 				// the first argument before re-raising it.
@@ -165,6 +168,9 @@ namespace Landetix.GameComponent.Deck.Controller
 					resourceCache, model, maxCost, timeLine, detailLabelTimer, rarityCost));
 
 				var pos = GetUnitPosition(unitID);
+				unitGameObject.transform.parent = transform;
+				unitGameObject.transform.localScale = deckUnitPrefab.transform.localScale;
+				unitGameObject.transform.localPosition = pos;
 				unit.Pivot = UIWidget.Pivot.Center;
 				unit.SetActionEventDelegate(ChildCharacterTapped,
 					ChildCharacterLongTapped,
