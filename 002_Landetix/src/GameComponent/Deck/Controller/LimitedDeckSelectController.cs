@@ -245,8 +245,7 @@ namespace Landetix.GameComponent.Deck.Controller
 		}
 
 		/// <summary>
-		/// Throws KeyNotFoundException for a unit that has no fade controller registered in the
-		/// map.
+		/// Throws KeyNotFoundException if deckID is not a key of baseControllerMap.
 		/// </summary>
 		public void SetDeckUnitDisabled(byte deckID, byte unitID, bool isDisabled)
 		{
@@ -283,7 +282,18 @@ namespace Landetix.GameComponent.Deck.Controller
 
 		private DeckUnitFadeController GetDeckUnitFadeControllerOf (byte deckID, byte unitID)
 		{
-			return deckUnitFadeControllerMap[GetUnitIdentifier(deckID, unitID)];
+			DeckUnitFadeController controller;
+			if (deckUnitFadeControllerMap.TryGetValue(GetUnitIdentifier(deckID, unitID), out controller))
+			{
+				return controller;
+			}
+
+			var unitController = baseControllerMap[deckID].GetUnitController(unitID);
+			var fadeObject = NGUITools.AddChild(unitController.gameObject, deckUnitFadePrefab);
+			fadeObject.transform.position = unitController.WorldCenter;
+			controller = fadeObject.GetComponent<DeckUnitFadeController>();
+			SetDeckUnitFadeControllerOf(deckID, unitID, controller);
+			return controller;
 		}
 
 		private DeckUnitDescriptionController GetDeckUnitDescriptionControllerOf(byte deckID, byte unitID)
