@@ -936,6 +936,7 @@ namespace Landetix.GameComponent.Deck.Controller
 
         private float GetSpecialFeatureBlinkAnimationTime()
         {
+            if (timeLine == null) return 0f;
             return (Time.time - timeLine.BaseTime) % specialFeatureAnimation[specialFeatureAnimationName].length;
         }
 
