@@ -172,6 +172,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
                 var difference = this.gameObjectBuffer.Count - neededGameObjectCount;
                 for (var i = 0; i < difference; i++)
                 {
+                    Destroy(this.gameObjectBuffer[0]);
                     this.gameObjectBuffer.RemoveAt(0);
                 }
             }
