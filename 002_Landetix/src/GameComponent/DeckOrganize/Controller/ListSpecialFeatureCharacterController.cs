@@ -800,6 +800,9 @@ public class ListSpecialFeatureCharacterController : GameBehaviour {
 		// The blink phase is the time since the timeline's base time, wrapped to the clip length.
 		// For example, 5.5 s elapsed with a 2 s clip gives 1.5 s, so every card shows the same
 		// phase.
+		if (timeLine == null) {
+			return 0f;
+		}
 		return (Time.time - timeLine.BaseTime) % clanNameAnimation[clanNameAnimationName].length;
 	}
 
@@ -931,6 +934,9 @@ public class ListSpecialFeatureCharacterController : GameBehaviour {
 
 	#region スペシャルエフェクト特能キャラクターの演出に関わる処理
 	private float GetSpecialFeatureBlinkAnimationTime() {
+		if (timeLine == null) {
+			return 0f;
+		}
 		return (Time.time - timeLine.BaseTime) % specialFeatureAnimation[specialFeatureAnimationName].length;
 	}
 
