@@ -46,6 +46,7 @@ namespace Landetix.GameComponent.Friend {
 			
 			int pageCount = 0;
 			while ( pageCount < maxPage ) {
+				remainingMessageQueueCount = 0;
 				IWaitObject messageQueueGetTransaction = TransactionManager.EnqueueAndExec( new SakashoGetMessageQueues( criteria, Ipp, GetMessageQueuesCallback ) );
 				while ( !messageQueueGetTransaction.IsDone ) {
 					yield return null;
