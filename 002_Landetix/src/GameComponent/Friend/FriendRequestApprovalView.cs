@@ -122,12 +122,13 @@ namespace Landetix.GameComponent.Friend
 					isDone = true;
 					onFinish.Invoke();
 					continue;
-				// A swallowed result ends the wait like success, so the success dialog and list
-				// reload below still follow.
+				// Swallowed leaves at once with no dialog, but still reloads the received requests
+				// before going back.
 				case RefuseFriendRequestCondition.Swallowed:
-					isDone = true;
+					this.friendAgent.GetReceivedRequests(this.friendAgent.CurrentPageOfReceivedRequests);
+					this.friendWindow.GoBack();
 					onFinish.Invoke();
-					continue;
+					yield break;
 				// Any other condition loops again in the same frame without yielding, so the agent
 				// must leave it by itself.
 				default:
