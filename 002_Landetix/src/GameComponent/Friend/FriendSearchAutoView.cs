@@ -182,12 +182,14 @@ namespace Landetix.GameComponent.Friend
 						loadingIndicator.Close();
 					}
 					break;
-				// A swallowed search ends the refresh early, leaving the update button turned off.
+				// A swallowed search ends the refresh early, turning the update button back on.
 				case AutoSearchForPlayerCondition.Swallowed:
 					if (loadingIndicator != null)
 					{
 						loadingIndicator.Close();
 					}
+					this.updateButton.isEnabled = true;
+					this.RefreshViewParts();
 					yield break;
 				}
 			}
