@@ -210,9 +210,12 @@ namespace Landetix.GameComponent.Friend
                         }
 
                         break;
-                    // With no requests, the grid is left unbuilt and only the message and the
-                    // summary labels are shown.
+                    // With no requests, the grid is emptied and hidden, and only the message and
+                    // the summary labels are shown.
                     case FriendRequestModelCondition.NoRequests:
+                        this.uiScrollableGrid.Contents = new List<IScrollableGridContent>();
+                        this.uiScrollableGrid.UpdateContentsImmediately();
+                        this.scrollViewPanel.alpha = 0.0f;
                         UIMisc.BeginTweenAlpha(this.noRequestMessageLabel.gameObject, 0.01f, 1f, 0.3f);
                         this.RefreshViewParts();
                         if (loadingIndicator != null)
