@@ -114,6 +114,7 @@ namespace Landetix.GameComponent.Friend
                 if (onClick == null) {
                     mainButton.isEnabled = false;
                 } else {
+                    mainButton.isEnabled = true;
                     // Listeners are added, never replaced; ClearCurrentButtonEvent must run before
                     // the cell is initialized again or earlier handlers fire too.
                     mainButton.onClick.Add(new EventDelegate(() =>
