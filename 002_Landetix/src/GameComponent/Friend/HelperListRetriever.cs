@@ -111,12 +111,14 @@ namespace Landetix.GameComponent.Friend
 
             // Create FriendCharacterModel from UserHelperDataEntry and IDSearchedPlayerDaoEntry.UpdatedAt
             var builder = new FriendCharacterModelBuilder();
-            // Looking up each entry's player by indexer throws KeyNotFoundException if the server
-            // omitted a requested ID. Output order follows the local entries, duplicates included.
+            // Entries whose player the server did not return are skipped. Output order follows the
+            // local entries, duplicates included.
             HelperModels = new List<FriendCharacterModel>();
             foreach (var userHelperDataEntry in userHelperDataEntries) {
                 SearchedPlayerModel searchedPlayerModel;
-                searchedPlayerModel = searchedPlayerModels[userHelperDataEntry.PlayerID];
+                if (!searchedPlayerModels.TryGetValue(userHelperDataEntry.PlayerID, out searchedPlayerModel)) {
+                    continue;
+                }
                 FriendCharacterModel friendCharacterModel = null;
                 userHelperDataEntry.UpdateBySearchedPlayerModel(searchedPlayerModel);
                 if (userHelperDataEntry.FriendRelation == FriendRelation.Friend) {
@@ -154,9 +156,8 @@ namespace Landetix.GameComponent.Friend
                 }
             }
             // 制限に合致するヘルパーがいなければ、先頭のHelperを追加する
-            if (MethodExtensionForMonoBehaviour.IsNullOrEmpty<FriendCharacterModel>(filteredList)) {
-                // HelperModels has at least one entry here, because an empty entry list threw
-                // earlier.
+            if (MethodExtensionForMonoBehaviour.IsNullOrEmpty<FriendCharacterModel>(filteredList) && HelperModels.Count > 0) {
+                // HelperModels has at least one entry here, checked just above.
                 var defaultHelperList = HelperModels[0];
 
                 filteredList.Add(defaultHelperList);
