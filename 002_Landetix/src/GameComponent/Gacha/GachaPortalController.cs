@@ -568,7 +568,7 @@ namespace Landetix.GameComponent.Gacha
                 HudManager.Filter.Hide(null);
                 TouchGuardManager.Unguard(this.touchGuardKey);
                 owner.gachaModel.ReInitialize();
-                owner.ChangeState(GachaPortalController.State.OutForReload);
+                owner.ChangeState(owner.isProductUpdated ? GachaPortalController.State.OutForReload : GachaPortalController.State.In);
             }
 
             public override void Exit(GachaPortalController owner)
