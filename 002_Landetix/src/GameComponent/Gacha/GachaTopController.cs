@@ -191,12 +191,13 @@ public class GachaTopController : GachaStateMachineObjectBase<GachaTopController
 				return;
 			}
 			
-			// Execute never changes state by itself. On success the state change comes from
-			// EndProcess or from the stored callback. On failure only a warning is logged.
+			// On success the state change comes from EndProcess or from the stored callback. On
+			// failure a warning is logged and the state returns to Wait.
 			if ( loadBoxJob.IsSuccess ) {
 				EndProcess ( owner );
 			} else {
 				Debug.LogWarning ( loadBoxJob.ErrorObj.ErrorCode + " : " + loadBoxJob.ErrorObj.ErrorMessage );
+				owner.ChangeState ( State.Wait );
 			}
 			loadingIndicator.Close();
 			HudManager.Filter.Hide();
