@@ -127,6 +127,7 @@ namespace Landetix.GameComponent.Gacha
 			List<GachaPortalBannerMasterEntry> gachaPortalBannerMasterEntrySet = this.gachaModel.GetValidPeriodPortalBanner();
 			foreach (var entry in gachaPortalBannerMasterEntrySet)
 			{
+				if (this.itemDictionary[entry.Class].Count > 0) continue;
 				List<GachaFeatureCharacterMasterEntry> featureCharaSet = this.gachaModel.GetShowFeatureCharacter(entry.Class);
 				for (int i = 0; i < featureCharaSet.Count; i++)
 				{
