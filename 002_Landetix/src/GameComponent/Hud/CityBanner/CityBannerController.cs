@@ -85,6 +85,8 @@ namespace Landetix.GameComponent.Hud.CityBanner
 
 		private UIPanel.OnClippingMoved onMoveCache;
 
+		private Coroutine initializerCoroutine;
+
 		private static readonly string TouchGuardKey = "CityBannerController.Guard";
 
 		/// <summary>
@@ -98,7 +100,11 @@ namespace Landetix.GameComponent.Hud.CityBanner
 			InitState();
 			if (base.gameObject.activeInHierarchy)
 			{
-				StartCoroutine(GetInitializer());
+				if (initializerCoroutine != null)
+				{
+					StopCoroutine(initializerCoroutine);
+				}
+				initializerCoroutine = StartCoroutine(GetInitializer());
 			}
 			else
 			{
