@@ -37,7 +37,7 @@ namespace Landetix.GameComponent.Hud
         {
             // The object is switched on for the duration of setup so the balloon and lock buttons
             // can be configured, and its original active state is put back at the end.
-            var isActiveOrigin = cachedGO.activeInHierarchy;
+            var isActiveOrigin = cachedGO.activeSelf;
             cachedGO.SetActive(true);
 
             if (balloon == null)
