@@ -339,7 +339,10 @@ namespace Landetix.GameComponent.Inventory
 				}
 
 				InventoryItemTimeLimitedGachaTicket item = InventoryModel.TimeLimitedGachaTicket(entry.GroupID, entry.Rarity);
-				displayFrom.AddInfo(item);
+				if (item != null)
+				{
+					displayFrom.AddInfo(item);
+				}
 
 				// データの終端
 				if (i == listEntry.Count - 1)
