@@ -69,10 +69,14 @@ public class InventoryItemDialog : UICloseDialog
 		List<InventoryListDisplayMasterEntry> entries = listDao.Entries<InventoryListDisplayMasterEntry>();
 		for (int i = 0; i < entries.Count; ++i)
 		{
-            // Only entries with IsDisplay greater than 0 are listed.
+            // Only entries with IsDisplay greater than 0 and at least one owned item are listed.
             if (entries[i].IsDisplay > 0)
             {
-                inventoryListDisplay.Add(entries[i]);
+                InventoryItemType entryType = InventoryItemType.Convert(entries[i].MasterName, (uint)entries[i].ElementID);
+                if (InventoryModel.GetInventory(entryType).Items.Any())
+                {
+                    inventoryListDisplay.Add(entries[i]);
+                }
             }
 		}
 
@@ -105,7 +109,7 @@ public class InventoryItemDialog : UICloseDialog
 			InventoryListDisplayMasterEntry entry = inventoryListDisplay[i];
             InventoryItemType type = InventoryItemType.Convert(entry.MasterName, (uint)entry.ElementID);
             IInventory target = InventoryModel.GetInventory(type);
-            // Shows the first item of each inventory. An empty inventory throws here.
+            // Shows the first item of each inventory. Empty inventories are not listed.
             IInventoryItem data = target.Items[0];
 
             banner.CanBuy = (entry.IsCanBuy > 0) ? true : false;
