@@ -666,7 +666,7 @@ namespace Landetix.GameComponent.Login
 
                 private void ErrorCallback(SakashoError error)
                 {
-                    AsyncResult.Finalized(new TransactionError(SakashoApiCode.Unknown, error));
+                    this.asyncResult.Finalized(new TransactionError(SakashoApiCode.Unknown, error));
                 }
             }
 
