@@ -150,7 +150,7 @@ namespace Landetix.GameComponent.LoginBonus
 		}
 
 		/// <summary>
-		/// On error the callback is never invoked, so the caller is not told to continue.
+		/// On error the callback is invoked once, so the caller is told to continue.
 		/// </summary>
 		private void OnError()
 		{
@@ -158,6 +158,12 @@ namespace Landetix.GameComponent.LoginBonus
 			Destroy(tipsGO);
 			this.afterCloseDialogAction();
 			TouchGuardManager.Unguard(this.touchGuardKey);
+
+			if (this.callback != null)
+			{
+				this.callback();
+				this.callback = null;
+			}
 		}
 
 		/// <summary>
