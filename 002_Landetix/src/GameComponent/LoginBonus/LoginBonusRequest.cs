@@ -230,8 +230,8 @@ namespace Landetix.GameComponent.LoginBonus {
 				coroutines.Add(co);
 			});
 				
-			// All record requests run at the same time; when one fails, errorCallback fires, but
-			// the callback still receives the models that were collected.
+			// All record requests run at the same time; when one fails, errorCallback fires, and
+			// the callback is not called.
 			IEnumerator getRecordsEnumerator = Library.Enumerator.GetParallelized(coroutines);
 			while (getRecordsEnumerator.MoveNext()) {
 				yield return getRecordsEnumerator.Current;
@@ -239,7 +239,7 @@ namespace Landetix.GameComponent.LoginBonus {
 			
 			Debug.Log("GetLoginBonusRecords end");
 			
-			if (callback != null) {
+			if (callback != null && loginBonusModels.Count == list.Count) {
 				callback(loginBonusModels);
 			}
 			yield break;
