@@ -112,7 +112,7 @@ namespace Landetix.GameComponent.NPCWarField.BattleResult
 			{
 				var nextRangeModel = new NPCWarFieldRangeModelBuilder().BuildByRange(nextWarfieldMaster.ScenarioID, (global::Landetix.Model.NPCWarField.Range)nextWarfieldMaster.Range);
 
-				uint nextRangeTotalCount  = nextRangeModel.GetEnemyAreaCountUntilRangeReward(); //次のレンジに上がるまでの合計エリア数
+				uint nextRangeTotalCount  = (nextRangeModel.Range == Landetix.Model.NPCWarField.Range.Expert) ? nextRangeModel.GetEnemyAreaCountUntilRangeReward() : nextRangeModel.GetTotalEnemyAreaCount(); //次のレンジに上がるまでの合計エリア数
 
 				// The next tier starts at round 0, so its remaining count equals its full target.
 				nextRoundInfo = new RoundInfoModel((RoundRangeType)nextWarfieldMaster.Range, 0, nextRangeTotalCount);
