@@ -145,9 +145,9 @@ namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
 
 		WarFieldController.UIRootController.NPCHudController.UpdateView();
 
-		// This uses the attacking unit before the null check below, so that check cannot guard
-		// against a null unit.
-		var others = attackingUnit.CurrentArea.GetOpponentAliveUnits(WarFieldController.WarField.GetPlayerBySide(1u));
+		// This stays null when the attacking unit has no current area; the checks below test
+		// that before they read it.
+		var others = (attackingUnit != null && attackingUnit.CurrentArea != null) ? attackingUnit.CurrentArea.GetOpponentAliveUnits(WarFieldController.WarField.GetPlayerBySide(1u)) : null;
 
 		if (attackingUnit != null && attackingUnit.CurrentArea != null && attackingUnit.Side == 1u && others.Count == 0)
 		{
