@@ -131,9 +131,13 @@ namespace Landetix.GameComponent.NPCWarField.Command
                 	warFieldResultModel.GiveWarFieldReward();
                 }
                 // ランキング
-                ISakashoRankingMapper sakashoRankingMapper = new SakashoEventRankingMapper(GetCurrentEventSchedule().EventID);
-                var ranking = new Ranking(sakashoRankingMapper);
-                ranking.Update(WarField.UserNPCWarFieldModel.userNPCWarFieldDataEntry);
+                var eventSchedule = GetCurrentEventSchedule();
+                if (eventSchedule != null)
+                {
+                    ISakashoRankingMapper sakashoRankingMapper = new SakashoEventRankingMapper(eventSchedule.EventID);
+                    var ranking = new Ranking(sakashoRankingMapper);
+                    ranking.Update(WarField.UserNPCWarFieldModel.userNPCWarFieldDataEntry);
+                }
 			}
 			else
 			{
