@@ -243,9 +243,9 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                 if (this.cameraRotationCache != Camera.main.transform.rotation
                     || this.cameraSize != Camera.main.orthographicSize) {
                     
-                    // The flag and marker are repositioned only while the flag is active, even
-                    // when only the marker is shown.
-                    if (this.areaFlagObject != null && this.areaFlagObject.activeInHierarchy) {
+                    // The flag and marker are repositioned while either of them is active.
+                    if ((this.areaFlagObject != null && this.areaFlagObject.activeInHierarchy)
+                        || (this.enemyMarkerObject != null && this.enemyMarkerObject.activeInHierarchy)) {
                         this.UpdateOnAreaSpritePosition();
                     
                         // アイコンが生成されていなかったらキャッシュを更新する
@@ -776,7 +776,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                     case AnimationState.StoppingSelectable:
                         break;
                 }
-                // The sprite swap and animation start only when coming from a non-selectable
+                // The sprite swap and body fade start only when coming from a non-selectable
                 // state; while already Selectable the loop just waits for the current clip to end
                 // and plays the next pass with the same sprite.
                 if (lastState != AnimationState.Selectable) {
@@ -790,6 +790,9 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 
                     this.bodyContentAnim.Play("AreaSelectable");
                     this.bodyAnim.Play("AreaBodyActivate");
+                }
+                else {
+                    this.bodyContentAnim.Play("AreaSelectable");
                 }
 
                 this.currentAnimationState = AnimationState.Selectable;
