@@ -25,6 +25,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		private UITexture blurUITexture;
 		private GameObject blurCameraPrefab;
 		private RenderTexture workRenderTexture;
+		private RenderTexture backgroundRenderTexture;
 
 		private void Start()
 		{
@@ -99,6 +100,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		public void ClearTexture()
 		{
 			this.blurUITexture.mainTexture = null;
+			this.ReleaseBackgroundTexture();
 		}
 
 		/// <summary>
@@ -172,6 +174,8 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			blurCamera.targetTexture = rt1;
 			yield return new WaitForEndOfFrame();
 			
+			this.ReleaseBackgroundTexture();
+			this.backgroundRenderTexture = rt1;
 			this.blurUITexture.mainTexture = rt1;
 			// Detached before the camera is destroyed so rt1, now shown as the background, is not
 			// tied to a destroyed camera.
@@ -198,8 +202,19 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			this.overlayUITexture.depth = depth + 1;
 		}
 
+		private void ReleaseBackgroundTexture()
+		{
+			if (this.backgroundRenderTexture != null)
+			{
+				this.backgroundRenderTexture.Release();
+				GameObject.Destroy(this.backgroundRenderTexture);
+				this.backgroundRenderTexture = null;
+			}
+		}
+
 		void OnDestroy()
 		{
+			this.ReleaseBackgroundTexture();
 			this.blurUITexture = null;
 			this.overlayUITexture = null;
 		}
