@@ -72,6 +72,10 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
                 Debug.LogWarning("npc warfield session data\'s battle status is invalid");
                 yield break;
             }
+            if(!(this.EnemyUnitIdMap.ContainsKey(0))) {
+                Debug.LogWarning("npc warfield enemy unit is not found");
+                yield break;
+            }
             string touchGuardKey = "NPCBattleEnemyUnitController.Play";
             // Touches stay blocked until the panel is filled; an exception before Unguard leaves
             // them blocked.
@@ -82,7 +86,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
                 characterController.transform.FindChild("CharaUnit/DefeatedIcon").gameObject.SetActive(false);
                 characterController.transform.FindChild("CharaUnit/CharacterTexture").GetComponent<UITexture>().color = Color.white;
             }
-            // Throws KeyNotFoundException if no side-2 NonUserBase unit was found in the area.
+            // Slot 0 exists here; Play leaves earlier if no side-2 NonUserBase unit was found in the area.
             uint currentEnemyUnitId = this.EnemyUnitIdMap[0];
             WarFieldEnemyUnitMaster enemyUnitMaster = ((WarFieldEnemyUnitMaster)(HeapManager.Get(typeof(WarFieldEnemyUnitMaster).ToString())));
             WarFieldEnemyUnitMasterEntry enemyUnitMasterEntry = ((WarFieldEnemyUnitMasterEntry)(enemyUnitMaster.GetEntry(currentEnemyUnitId.ToString())));
