@@ -110,7 +110,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                 state.enabled = true;
                 animation.Sample();
 
-                animation.Play();
+                animation.Play(name);
                 // Waits one frame per loop until the clip stops; the callback runs only after
                 // that.
                 while (animation.IsPlaying(name))
