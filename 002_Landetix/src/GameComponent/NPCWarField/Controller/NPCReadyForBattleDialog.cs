@@ -249,14 +249,15 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                 return;
             }
             // The flag is set before any check, so a second tap during the checks is ignored. It
-            // is not reset on the helper-null return below or on the shutdown return, so after
-            // those the battle, back, deck and friend buttons stay dead.
+            // is reset on the helper-null return below; after the shutdown return the dialog
+            // leaves for the city, so the flag stays set there.
             isTransitioningToBattle = true;
             SetButtonRoutineTouchGuard(true);
 
             if (playerController.SelectedHelper == null)
             {
                 Debug.Log("SelectedHelper is null. Wait a minute");
+                isTransitioningToBattle = false;
                 SetButtonRoutineTouchGuard(false);
                 return;
             }
@@ -563,6 +564,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                 };
                 deckSelectionController.BackButtonTapped += () =>
                 {
+                    GetComponent<UIPanel>().depth = 1200;
                     Destroy(deckSelectionController.gameObject);
                 };
                 deckSelectionController.TapDeckOrganizeButton += OnTransitToDeckOrganize;
