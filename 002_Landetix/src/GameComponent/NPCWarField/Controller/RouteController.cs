@@ -267,6 +267,11 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 					}
 					groundPoints.Add(startPos);
 				} else {
+					// A straight edge just before this curve has not been measured yet, so its
+					// length is counted here.
+					if (!isFixedCurving && groundPoints.Count > 0) {
+						totalLength += Vector3.Distance(groundPoints[groundPoints.Count - 1], startPos);
+					}
 					isFixedCurving = true;
 					Vector3 endPos = warFieldController.GetWorldPositionOfStageUV(
 						                        new Vector2(edge.EndNode.Position.x, edge.EndNode.Position.y));

@@ -245,6 +245,11 @@ namespace Landetix.GameComponent.WarField.Controller
                 }
                 else
                 {
+                    // A straight edge just before this curve is measured here.
+                    if (!isPreviousQuadraticBezierCurve && pointList.Count > 0)
+                    {
+                        approxLength += Vector3.Distance(pointList[pointList.Count - 1], worldStartNodePosition);
+                    }
                     isPreviousQuadraticBezierCurve = true;
 
                     // 制御点がある場合は曲線描画
