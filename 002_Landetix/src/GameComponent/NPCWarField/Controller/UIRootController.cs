@@ -566,11 +566,11 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			int waitCount = 1;
 			TweenAlpha tweenAlpha = TweenAlpha.Begin(dimmerWidget.gameObject, duration, 1f);
 			tweenAlpha.method = UITweener.Method.EaseOut;
-			// SetOnFinished replaces earlier finish handlers on this tweener. Only this routine's
-			// counter is decremented.
-			tweenAlpha.SetOnFinished(() => {
+			// The handler is added alongside any earlier ones on this tweener and runs once.
+			// Only this routine's counter is decremented.
+			EventDelegate.Add(tweenAlpha.onFinished, () => {
 				waitCount--;
-			});
+			}, true);
 			while(waitCount > 0)
 			{
 				yield return null;
@@ -602,10 +602,10 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			int waitCount = 1;
 			TweenAlpha tweenAlpha = TweenAlpha.Begin(dimmerWidget.gameObject, duration, 0f);
 			tweenAlpha.method = UITweener.Method.EaseIn;
-			tweenAlpha.SetOnFinished(() =>
+			EventDelegate.Add(tweenAlpha.onFinished, () =>
 			{
 				waitCount--;
-			});
+			}, true);
 			while(waitCount > 0)
 			{
 				yield return null;
