@@ -321,7 +321,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			List<IUnit> alignedUnits = this.unit.CurrentArea.GetAlignedUnitsAlive();
 			// Only the first living unit in the area's alignment, or a unit forced in front, shows
 			// its text. The others leave isTextShown true and do not wait.
-			if ((alignedUnits[0] == this.unit) || forceInFront)
+			if ((alignedUnits.Count > 0 && alignedUnits[0] == this.unit) || forceInFront)
 			{
 				// 自分が先頭の場合のみテキスト表示
 				isTextShown = false;
@@ -350,7 +350,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		
 			// バトル開始報告
 			bool isSkillEffectShown = true;
-			if (alignedUnits[0] == this.unit || forceInFront)
+			if ((alignedUnits.Count > 0 && alignedUnits[0] == this.unit) || forceInFront)
 			{
 				// 自分が先頭の場合のみテキスト表示
 				isSkillEffectShown = false;

@@ -412,7 +412,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			var alignedUnits = unit.CurrentArea.GetAlignedUnitsAlive();
 
 			// 先頭にいるとき、または強制表示が指定されているときはテキストラベルを表示する。
-			if (alignedUnits[0] == unit || forceInFront) {
+			if ((alignedUnits.Count > 0 && alignedUnits[0] == unit) || forceInFront) {
 				isTextShown = false;
 				StartCoroutine(unitController.ShowTextLabel(() => { isTextShown = true; }));
 			}
@@ -434,7 +434,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			var isSkillEffectShown = true;
 
 			// 先頭にいるとき、または強制表示が指定されているときは表示する。
-			if (alignedUnits[0] == unit || forceInFront) {
+			if ((alignedUnits.Count > 0 && alignedUnits[0] == unit) || forceInFront) {
 				isSkillEffectShown = false;
 				ShowSkillEffect(() => { isSkillEffectShown = true; });
 			}
