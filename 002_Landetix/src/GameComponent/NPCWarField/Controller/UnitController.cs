@@ -262,16 +262,14 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
 		}
 
 		/// <summary>
-		/// Loops until the icon's pulse state is back to Idle; the first pass hands the caller a
-		/// null enumerator instead of waiting, so callers must not start this while the icon is
-		/// Selectable or Stopping.
+		/// Waits until the icon's pulse state is back to Idle, then plays the leave animation.
 		/// </summary>
 		public IEnumerator LeaveUnit(Action callback) {
 			while (currentStatusAnimationState != StatusAnimationState.Idle) {
-				// The while body returns on its first pass, so it acts as a single check.
-				return null;
+				// Waits a frame per pass until the pulse state returns to Idle.
+				yield return null;
 			}
-			return appearanceController.LeaveUnit(callback);
+			yield return StartCoroutine(appearanceController.LeaveUnit(callback));
 		}
 
 		public IEnumerator AppearDefendingUnit(Action callback) {
