@@ -325,7 +325,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 
 			#endregion
 
-			if(callback != null) callback();
+			if(!isAttacking && callback != null) callback();
 		}
 
 		/// <summary>
