@@ -182,15 +182,15 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                         slideCount--;
                     }));
 
-                    // An icon kept at full width has room to show its content, so the foremost
-                    // unit plays its skill effect and label again for it.
+                    // An icon kept at full width has room to show its content, so it plays its
+                    // own skill effect and label.
                     if(offsetDelta >= defaultOffsets[unitIndex]) {
                         skillEffectShowingCount++;
-                        foremostUnitController.GetComponent<UnitAppearanceController>().ShowSkillEffect(()=>{
+                        uc.GetComponent<UnitAppearanceController>().ShowSkillEffect(()=>{
                             skillEffectShowingCount--;
                         });
                         textShowingCount++;
-                        foremostUnitController.StartCoroutine(foremostUnitController.ShowTextLabel(() => {
+                        foremostUnitController.StartCoroutine(uc.ShowTextLabel(() => {
                             textShowingCount--;
                         }));
                     }

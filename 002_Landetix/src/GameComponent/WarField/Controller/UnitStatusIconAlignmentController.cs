@@ -201,15 +201,14 @@ namespace Landetix.GameComponent.WarField.Controller
 					xOffset -= offsetDelta;					
 					foremostUnitController.StartCoroutine(uc.SlideStatusIcon(xOffset, () => { --slideCount; } ) );
 					
-					// Only icons that kept their full width get a skill effect and label, and
-					// these are shown on the foremost controller.
+					// Only icons that kept their full width get their own skill effect and label.
 					if ( offsetDelta >= defaultOffsets[unitIndex] )
 					{
 						++skillEffectShowingCount;
-					    foremostUnitController.GetComponent<UnitAppearanceController>().ShowSkillEffect(() => { --skillEffectShowingCount; });
+					    uc.GetComponent<UnitAppearanceController>().ShowSkillEffect(() => { --skillEffectShowingCount; });
 					    
 					    ++textShowingCount;
-					    foremostUnitController.StartCoroutine(foremostUnitController.ShowTextLabel(() => { --textShowingCount; }));
+					    foremostUnitController.StartCoroutine(uc.ShowTextLabel(() => { --textShowingCount; }));
 					}
 				}
 			}
