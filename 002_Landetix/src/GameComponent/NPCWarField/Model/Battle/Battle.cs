@@ -288,11 +288,11 @@ namespace Landetix.GameComponent.NPCWarField.Model.Battle {
             }
 
             // The stored value is the effective seed written by ToSaveData, which already includes
-            // BattleCount, so after a load RandomSeed adds BattleCount on top of it a second time.
+            // BattleCount, so BattleCount is taken off to get the base back.
             if(saveData.ContainsKey("RandomSeed"))
             {
                 var parsedRandomSeed = int.Parse(saveData["RandomSeed"].ToString());
-                this.randomSeed = parsedRandomSeed;
+                this.randomSeed = parsedRandomSeed - (int)BattleCount;
             }
             else
             {

@@ -339,10 +339,11 @@ namespace Landetix.GameComponent.WarField.Model.Battle {
 				this.BattleResult = null;
 			}
 			
-			// Whatever value was saved is assigned directly as the base seed field.
+			// The saved value is the effective seed, which already includes BattleCount, so
+			// BattleCount is taken off to get the base back.
 			if (saveData.ContainsKey("RandomSeed")) {
 				int randomSeed = int.Parse(saveData["RandomSeed"].ToString());
-				this.randomSeed = randomSeed;
+				this.randomSeed = randomSeed - (int)this.BattleCount;
 			} else {
 				this.randomSeed = int.MinValue;
 			}
