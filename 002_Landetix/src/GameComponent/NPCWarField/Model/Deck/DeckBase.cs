@@ -61,9 +61,9 @@ namespace Landetix.GameComponent.NPCWarField.Model.Deck
 
         public virtual IEnumerator ProcessBeginningOfTurn()
         {
-            // Shares the units list itself, so PostponeCurrentUnit also reorders units for this
-            // turn.
-            unitsSortedByActionOrder = units;
+            // Copies the units list, so PostponeCurrentUnit reorders only the action order for
+            // this turn.
+            unitsSortedByActionOrder = new List<IUnit>(units);
             yield break;
         }
 
