@@ -52,9 +52,8 @@ namespace Landetix.GameComponent.NPCWarField.Model.Graph
 
             byte distX = (byte)(cRowLimit - warFieldRouteNodeMaster.Column + warFieldRouteNodeMaster.Row);
 
-            // The sum is cast to byte, so a negative result such as -1 wraps to 255 before the
-            // float math.
-            byte distY = (byte)(-cColumnLimit + warFieldRouteNodeMaster.Column + warFieldRouteNodeMaster.Row);
+            // The sum is kept signed, so a negative result such as -1 places the node above 0.90.
+            int distY = -cColumnLimit + warFieldRouteNodeMaster.Column + warFieldRouteNodeMaster.Row;
 
             float x = 0.90f - DISTRIBUTE_X * distX;
             float y = 0.90f - DISTRIBUTE_Y * distY;
