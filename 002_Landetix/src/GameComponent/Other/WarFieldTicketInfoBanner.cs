@@ -68,8 +68,8 @@ namespace Landetix.GameComponent.Other
 		/// </summary>
 		public void Rebuild()
 		{
-			// Unlike Current, this throws when no ticket item exists.
-			if(this.warFieldTicketCountNumber != null) this.warFieldTicketCountNumber.Number = (int)WarFieldTicketItem.Count;
+			// Like Current, this shows 0 when no ticket item exists.
+			if(this.warFieldTicketCountNumber != null) this.warFieldTicketCountNumber.Number = this.Current;
 		}
 
 		/// <summary>
