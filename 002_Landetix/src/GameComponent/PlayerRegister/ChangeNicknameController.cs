@@ -157,7 +157,7 @@ namespace Landetix.GameComponent.PlayerRegister
 			
 			Landetix.GameComponent.Common.TouchGuardManager.Unguard(touchGuardKey);
 			
-			inputNameController.Close(GetConfirmAnimationEnumerator(() => HistoryManager.PopBackableElem()));
+			inputNameController.Close(GetConfirmAnimationEnumerator(() => HistoryManager.RemoveBackableElem(this)));
 		}
 
 		/// <summary>
