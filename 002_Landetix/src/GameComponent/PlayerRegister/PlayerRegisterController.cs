@@ -88,7 +88,7 @@ namespace Landetix.GameComponent.PlayerRegister{
 			inputNameController.Initialize(nickname, false);
 
 			inputNameController.InputNickname += OnInputNickname;
-			inputNameController.CloseEnd += OnInputNicknameCloseEnd;
+			inputNameController.CloseEnd += () => Destroy(inputNameGO);
 		}
 
 
@@ -109,10 +109,6 @@ namespace Landetix.GameComponent.PlayerRegister{
 			}
 			BuildConfirmNicknameDialog(nickname);
 			confirmNicknameController.Open();
-		}
-		
-		private void OnInputNicknameCloseEnd(){
-			Destroy(inputNameController.gameObject);
 		}
 
 		private void BuildConfirmNicknameDialog(string nickname){
