@@ -88,6 +88,7 @@ namespace Landetix.GameComponent.PlayerRegister{
 		{
 			TweenAlpha.Begin(gameObject, 0f, 0.01f);
 			CloseEnd();
+			Landetix.GameComponent.Common.TouchGuardManager.Unguard(touchGuardKey);
 		}
 
 		private void Start () {
