@@ -378,6 +378,7 @@ namespace Landetix.GameComponent.Profile.FavoriteCharacter
         public void Show()
         {
             ResetSelection();
+            this.selectedContent.Clear();
 
             var userModel = ModelFacade.Get<UserModel>();
             var mainCharacterID = userModel.UserCharacterID;
