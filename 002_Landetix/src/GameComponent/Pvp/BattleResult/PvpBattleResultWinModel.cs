@@ -279,7 +279,7 @@ namespace Landetix.GameComponent.Pvp.BattleResult {
 			int currentPoint = maxPoint - remainingPoint;
 
 			// Both round infos share the same point progress and differ only in range.
-			RoundInfoModel curRoundInfo = new RoundInfoModel((pointRangeReward.Range == null ? RoundRangeType.Range0 : (RoundRangeType)pointRangeReward.Range),
+			RoundInfoModel curRoundInfo = new RoundInfoModel(((pointRangeReward == null || pointRangeReward.Range == null) ? RoundRangeType.Range0 : (RoundRangeType)pointRangeReward.Range),
 															 (uint)currentPoint,
 															 (uint)maxPoint);
 			RoundInfoModel nextRoundInfo = new RoundInfoModel((nextPointRangeReward.Range == null ? RoundRangeType.Range0 : (RoundRangeType)nextPointRangeReward.Range),
