@@ -39,6 +39,10 @@ namespace Landetix.GameComponent.Pvp.Controller
 			// finishing cannot lift another's guard.
 			touchGuardKey = string.Format("{0}.{1}", base.GetType(), GetInstanceID());
 
+			if (listeningBattlePowerTick && this.user != null) {
+				this.user.BattlePowerTick -= OnBattlePowerTick;
+			}
+
 			this.user = user;
 
 			listeningBattlePowerTick = false;
@@ -88,6 +92,14 @@ namespace Landetix.GameComponent.Pvp.Controller
 		private void OnBattlePowerTick(BattlePower battlePower)
 		{
 			UpdateButton();
+		}
+
+		private void OnDestroy()
+		{
+			if (listeningBattlePowerTick && user != null) {
+				user.BattlePowerTick -= OnBattlePowerTick;
+				listeningBattlePowerTick = false;
+			}
 		}
 
 		/// <summary>
