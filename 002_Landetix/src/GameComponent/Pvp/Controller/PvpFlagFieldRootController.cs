@@ -835,10 +835,11 @@ namespace Landetix.GameComponent.Pvp.Controller
 			{
 				// 最初に設置する旗の場所までカメラを移動させる
 				SetTargetPosMove(WonFlagDeployPosList[startFlagOffset].deployPos.position.x, wonFlagParam.camPosInitialMoveSpeed, wonFlagParam.camPosInitialMoveStopThreshold);
-				// The coroutine waits until the camera is within 1.0 of the target. This is looser
+				// The coroutine waits until the camera is within 1.0 of the target, or the move is
+				// cancelled. This is looser
 				// than the move's own stop threshold of 0.01, so planting can begin while the
 				// camera is still settling.
-				while (Mathf.Abs(flagFieldCamera.transform.position.x - camPosTargetX) > 1.0f)
+				while (isValidCamPosTarget && Mathf.Abs(flagFieldCamera.transform.position.x - camPosTargetX) > 1.0f)
 				{
 					yield return null;
 				}
