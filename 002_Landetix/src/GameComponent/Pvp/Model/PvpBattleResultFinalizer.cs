@@ -87,11 +87,16 @@ namespace Landetix.GameComponent.Pvp.Model
         IEnumerator ProcessResultRoutine( Action<bool> callback )
         {
             bool didPlayerWin       = pvpUserEventSchemeDataModel.DidPlayerWin;
-            // Null when no listed opponent has CurrentOpponentUserID; the save-data steps below
-            // then fail.
+            // Null when no listed opponent has CurrentOpponentUserID; the routine then reports
+            // failure before any state changes.
             IPvpOpponent currentOpponent = pvpOpponentCollection.Opponents.Find(
                                                     opponent => opponent.UserID == pvpUserEventSchemeDataModel.CurrentOpponentUserID
                                             );
+            if( currentOpponent == null )
+            {
+                callback( false );
+                yield break;
+            }
 
             bool updatingRating             = true;
             bool updatingRatingSucceeded    = true;
