@@ -146,9 +146,14 @@ namespace Landetix.GameComponent.Pvp.Model
 				yield return null;
 			}
 			List<PvpOpponentModel> opponentModels = this.opponentFinder.OpponentModels;
-			// Empty results end here without calling callback.
+			// Empty results clear the rival list and end here after calling callback.
 			if ((opponentModels == null) || (opponentModels.Count == 0))
 			{
+				this.opponents = new List<IPvpOpponent>();
+				if (callback != null)
+				{
+					callback();
+				}
 				yield break;
 			}
 
