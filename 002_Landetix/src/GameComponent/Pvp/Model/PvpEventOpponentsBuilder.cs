@@ -212,10 +212,12 @@ namespace Landetix.GameComponent.Pvp.Model
             {
                 if (isMainCharacterSlotEmpty)
                 {
-                    // The flag only goes false once a slot-1 entry is seen, and it checks every
-                    // entry, not only deck 1 unit 1, so a main character in another deck also
-                    // keeps the selection.
-                    isMainCharacterSlotEmpty = userDeckCharacter.SlotID==1?false:true;
+                    // The flag only goes false once a slot-1 entry with a character is seen in
+                    // deck 1 unit 1.
+                    isMainCharacterSlotEmpty = (userDeckCharacter.SlotID == 1
+                                                && userDeckCharacter.DeckID == deckID
+                                                && userDeckCharacter.UnitID == unitID
+                                                && userDeckCharacter.UserCharacterID != 0u) ? false : true;
                 }
                 return (userDeckCharacter.DeckID == deckID)
                        && (userDeckCharacter.UnitID == unitID)
