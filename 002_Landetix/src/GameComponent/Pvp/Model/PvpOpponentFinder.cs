@@ -131,6 +131,12 @@ namespace Landetix.GameComponent.Pvp.Model
             }
 
             // When UseSakasho is false, pvpListing is still null here.
+            if (pvpListing == null) {
+                if (callback != null) {
+                    callback ();
+                }
+                yield break;
+            }
             var waiting = true;
             StartCoroutine (GetOpponentPlayerDataRoutine (pvpListing, () => {waiting = false;}));
             while (waiting) {
@@ -166,9 +172,9 @@ namespace Landetix.GameComponent.Pvp.Model
                         waiting = false;
                     },
                     () => {
-                        // Failure is thrown from the callback instead of clearing waiting, so this
-                        // coroutine never resumes on error.
-                        throw new Exception ("Should not swallow SakashoGetPlayerData");
+                        // On failure players stays null, so the routine resumes with an empty
+                        // opponent list.
+                        waiting = false;
                     });
                 TransactionManager.EnqueueAndExec (getPlayerData);
             }
