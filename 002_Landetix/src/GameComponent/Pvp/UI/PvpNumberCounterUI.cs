@@ -136,7 +136,7 @@ namespace Landetix.GameComponent.Pvp.UI
             while (targetNumber != currentNumber
                 && targetNumber == currentTargetNumber)
             {
-                var elapsedRate = elapsedTime / maxDuration;
+                var elapsedRate = maxDuration > 0.0f ? elapsedTime / maxDuration : 1.0f;
                 if (elapsedRate > 1.0f)
                 {
                     elapsedRate = 1.0f;
