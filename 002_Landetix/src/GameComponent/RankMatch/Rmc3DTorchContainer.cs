@@ -35,7 +35,7 @@ namespace Landetix.GameComponent.RankMatch
 			objs.Sort(
 				( GameObject a, GameObject b )
 				=>
-				(int)(a.transform.position.x - b.transform.position.x)
+				a.transform.position.x.CompareTo( b.transform.position.x )
 			);
 			
 			//! やり始める
