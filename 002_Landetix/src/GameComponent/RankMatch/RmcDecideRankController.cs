@@ -196,7 +196,7 @@ namespace Landetix.GameComponent.RankMatch
 
 			// Build grade bonus.
 			//Order: Left, Below, Right, Center
-			int itemNum = Mathf.Min(this.ItemList.Count, this.ItemNumList.Count);
+			int itemNum = (this.ItemList == null || this.ItemNumList == null) ? 0 : Mathf.Min(this.ItemList.Count, this.ItemNumList.Count);
 			// Layout by count: 1 item goes in the centre, 2 go left and right, and 3 or more go
 			// left, below and right. Items past the third are not shown. Example: 5 items and 4
 			// amounts give itemNum 4, which shows only the first 3.
