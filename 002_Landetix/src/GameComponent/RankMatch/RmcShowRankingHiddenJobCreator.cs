@@ -37,9 +37,11 @@ namespace Landetix.GameComponent.RankMatch
 
         private IEnumerator ShowRankingHidden(long finalPeriodRemainingTime, Action onCloseRankingUI)
         {
-            // The guard is released only at the end of this coroutine, so any exception thrown
-            // below leaves touch input guarded.
+            // The guard is released when this coroutine ends, whether normally or by an exception
+            // thrown below.
             TouchGuardManager.Guard("RmcShowRankingHiddenJobCreator.ShowRankingHidden");
+            try
+            {
 
             var userDataDao = HeapManager.Get(typeof(UserData).ToString()) as UserData;
             if(userDataDao == null)
@@ -84,8 +86,11 @@ namespace Landetix.GameComponent.RankMatch
             yield return null;
 
             ui.UIRankingCtrl.ShowPositionHidden(null);
-
+            }
+            finally
+            {
             TouchGuardManager.Unguard("RmcShowRankingHiddenJobCreator.ShowRankingHidden");
+            }
         }
     }
 }
