@@ -161,6 +161,33 @@ namespace Landetix.Tests
             }
         }
 
+        // The enemy's turn begins on that war field and its acting unit is put off to the end of this turn's order: the deck's own order stays.
+        [Fact]
+        public void PuttingOffTheActingUnitKeepsTheDecksOwnOrder()
+        {
+            using (TutorialJobTests.NewPlayer())
+            using (NpcWarField())
+            {
+                HeapManager.Remove("EventSchedule");
+                ModelFacade.Get<UserModel>().ResetData();
+                Landetix.Model.Inventory.InventoryModel.Initialize();
+                var root = new GameObject("NPCWarField");
+                var warField = new WarFieldFactory().CreateWarField(root, new GameObject("Stage"), 230201, new UserModel(), new List<ILootModel>());
+                IDeck enemy = warField.GetPlayerBySide(2).Deck;
+                var order = enemy.Units.Select(unit => unit.UnitID).ToList();
+                Assert.True(order.Count > 1);
+
+                var begin = enemy.ProcessBeginningOfTurn();
+                while (begin.MoveNext()) { }
+                enemy.PostponeCurrentUnit();
+
+                Assert.Equal(order, enemy.Units.Select(unit => unit.UnitID));
+                Object.Destroy(root);
+                PlayerLoop.Reset();
+                HeapManager.Remove("EventSchedule");
+            }
+        }
+
         // The battle scene (its content as blank placeholders) with its state machine and the phases on its root object,
         // and one turn of the battle fought.
         private static BattleSceneStateMachine BattleSceneAfterOneTurn(BattleInitParam param, bool swipeUp = false)
