@@ -30,6 +30,12 @@ namespace Landetix.Tests
         [SerializeField] private BattleEffect effect;
     }
 
+    // The next wave's progress marker on the HUD (a scene of the engine stand-in: its label a blank placeholder).
+    public class BattleProgressMarkerTestsRoot : MonoBehaviour
+    {
+        [SerializeField] public BattleProgressNpc3Element marker;
+    }
+
     // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle, a battle's end of turn through its phases.
     [Collection("Engine loop")]
     public class BattlePhaseJobTests
@@ -303,6 +309,27 @@ namespace Landetix.Tests
                 Assert.True(enemy.IsValidAbnormalState(AbnormalStateID.Poision));
                 PlayerLoop.Reset();
             }
+        }
+
+        [Fact]
+        public void TheProgressMarkersNextNameFadesInWhenItComesWhileTheLastNameStillFadesOut()
+        {
+            PlayerLoop.Reset();
+            Application.LoadLevel("BattleProgressMarkerTests");
+            PlayerLoop.Step();
+            var marker = Object.FindObjectOfType<BattleProgressMarkerTestsRoot>().marker;
+            var label = marker.GetComponentInChildren<UILabel>();
+
+            // As the next wave check moves the marker: the name fades out, and the next one comes before that fade has ended.
+            marker.SetName("1", 0);
+            marker.SetName(string.Empty, 0.12f);
+            PlayerLoop.Step(0.05f);
+            marker.SetName("2", 0.12f);
+            for (int i = 0; i < 10; i++) PlayerLoop.Step(0.05f);
+
+            Assert.Equal("2", label.text);
+            Assert.Equal(1f, label.alpha);
+            PlayerLoop.Reset();
         }
     }
 }
