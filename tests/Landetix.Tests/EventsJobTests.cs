@@ -13,7 +13,7 @@ using Status = Landetix.Model.ChallengeWarField.ChallengeWarFieldGateKeeperModel
 
 namespace Landetix.Tests
 {
-    // The events' main jobs: the challenge war field's gate, the rank match's battle power items.
+    // The events' main jobs: the challenge war field's gate, the rank match's battle power items, the PvP result banner.
     [Collection("Engine loop")]
     public class EventsJobTests
     {
@@ -65,6 +65,18 @@ namespace Landetix.Tests
                 Assert.True(power.Reduce(3));
                 Assert.False(power.Reduce(1));
                 Assert.False(power.CanConsumeItem);
+            }
+        }
+
+        [Fact]
+        public void PvpResultBannerHidesItselfForTheShippedEventThatNamesNoScenario()
+        {
+            using (new MasterDataJobTests.Login())
+            {
+                // The PvP event of the shipped masters (22001) has no scenario_id, so no name to show.
+                var banner = new UnityEngine.GameObject("EventResultBanner").AddComponent<Landetix.GameComponent.WorldMap.EventResultBannerController>();
+                banner.Initialize(new Landetix.Events.EventScheduleBuilder().BuildByEventID(22001));
+                Assert.False(banner.gameObject.activeSelf);
             }
         }
     }
