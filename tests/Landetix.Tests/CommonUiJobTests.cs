@@ -202,5 +202,18 @@ namespace Landetix.Tests
                     if (held.Value == null) HeapManager.Remove(held.Key); else HeapManager.Add(held.Key, held.Value);
             }
         }
+
+        [Fact]
+        public void CameraShakeLeavesNoOffsetOnceItHasEnded()
+        {
+            // The rank match's 3D scene: a shaker added to its camera, shaken with the default setting.
+            PlayerLoop.Reset();
+            var shaker = new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<CameraShaker>();
+            shaker.Shake(new CameraShaker.ShakeParam());
+            Run(0.3f);
+            Assert.NotEqual(Vector3.zero, shaker.LastShakeDist);
+            Run(1f);
+            Assert.Equal(Vector3.zero, shaker.LastShakeDist);
+        }
     }
 }
