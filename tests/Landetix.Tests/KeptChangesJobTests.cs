@@ -120,6 +120,39 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void AWarFieldSessionSavedInItsSecondBattleResumesWithTheSameBattleSeed()
+        {
+            using (var player = new NewPlayer())
+            using (new ModelJobTests.Heap(Balances()))
+            {
+                ModelFacade.Get<UserModel>().ResetData();
+                InventoryModel.Initialize();
+                ModelJobTests.OneCharacterInDeck(1);
+                HeapManager.Add("WarField.CurrentWarFieldID", 230101u);
+                try
+                {
+                    // The units in battle, its first fight played (the main phase raises the count), then saved.
+                    IWarField warField = WarFieldScene();
+                    warField.Run();
+                    warField.SetUnitsInBattle(warField.GetPlayerBySide(1).Deck.Units[0], warField.GetPlayerBySide(2).Deck.Units[0]);
+                    warField.CurrentBattle.IncrementBattleCount();
+                    IWaitObject save = warField.Save();
+                    for (int frame = 0; frame < 50 && !save.IsDone; frame++) PlayerLoop.Step();
+                    Assert.True(save.IsSuccess);
+                    player.Login();
+
+                    IWarField resumed = WarFieldScene();
+                    Assert.Equal(1u, resumed.CurrentBattle.BattleCount);
+                    Assert.Equal(warField.CurrentBattle.RandomSeed, resumed.CurrentBattle.RandomSeed);
+                }
+                finally
+                {
+                    HeapManager.Remove("WarField.CurrentWarFieldID");
+                }
+            }
+        }
+
         // The NPC war field 230201 of the data file, built as its scene builds it.
         private static Landetix.GameComponent.NPCWarField.Model.WarField NpcWarFieldScene()
         {
