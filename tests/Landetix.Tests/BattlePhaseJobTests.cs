@@ -36,7 +36,7 @@ namespace Landetix.Tests
         [SerializeField] public BattleProgressNpc3Element marker;
     }
 
-    // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle, a battle's end of turn through its phases.
+    // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle, a battle's end of turn through its phases, a skill's sound banks loaded.
     [Collection("Engine loop")]
     public class BattlePhaseJobTests
     {
@@ -330,6 +330,21 @@ namespace Landetix.Tests
             Assert.Equal("2", label.text);
             Assert.Equal(1f, label.alpha);
             PlayerLoop.Reset();
+        }
+
+        [Fact]
+        public void ASkillsSoundBanksNamingOneBankTwiceEndTheirLoadOnce()
+        {
+            PlayerLoop.Reset();
+            // As the battle sound loads a skill's banks (LoadActiveSkillBank): the bank manager on the battle's sound object.
+            var banks = new GameObject("BattleSound").AddComponent<BattleAudioBankManager>();
+            int loaded = 0;
+            banks.LoadBank(new List<string> { "WarField3DSE", "WarField3DSE" }, () => loaded++);
+            ModelJobTests.Until(() => loaded > 0);
+            for (int frame = 0; frame < 5; frame++) PlayerLoop.Step();
+            Assert.True(banks.IsAllAvailable());
+            Assert.Equal(1, loaded);
+            banks.Unload();
         }
     }
 }
