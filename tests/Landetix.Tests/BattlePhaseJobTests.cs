@@ -194,6 +194,19 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void TheNpcWarFieldsAreasStandWhereTheirRouteNodesPlaceThemOnTheStage()
+        {
+            using (TutorialJobTests.NewPlayer())
+            using (NpcWarField())
+            {
+                var warField = (WarField)new WarFieldFactory().CreateWarField(new GameObject("NPCWarField"), new GameObject("Stage"), 230201, new UserModel(), new List<ILootModel>());
+                // Nodes (1, 1), (1, 3) and (2, 3): two steps above the top line of 0.90, on it, and one step below, a step 0.044 of the stage.
+                Assert.Equal(new[] { 0.989f, 0.9f, 0.856f }, new uint[] { 2302011, 2302012, 2302013 }.Select(id => (float)System.Math.Round(warField.NPCAreas.GetAreaByID(id).Position.y, 3)));
+                PlayerLoop.Reset();
+            }
+        }
+
         // The battle scene (its content as blank placeholders) with its state machine and the phases on its root object,
         // and one turn of the battle fought.
         private static BattleSceneStateMachine BattleSceneAfterOneTurn(BattleInitParam param, bool swipeUp = false)
