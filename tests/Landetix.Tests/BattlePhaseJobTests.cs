@@ -30,7 +30,13 @@ namespace Landetix.Tests
         [SerializeField] private BattleEffect effect;
     }
 
-    // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle, a battle's end of turn through its phases.
+    // The next wave's progress marker on the HUD (a scene of the engine stand-in: its label a blank placeholder).
+    public class BattleProgressMarkerTestsRoot : MonoBehaviour
+    {
+        [SerializeField] public BattleProgressNpc3Element marker;
+    }
+
+    // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle, a battle's end of turn through its phases, a skill's sound banks loaded.
     [Collection("Engine loop")]
     public class BattlePhaseJobTests
     {
@@ -161,6 +167,46 @@ namespace Landetix.Tests
             }
         }
 
+        // The enemy's turn begins on that war field and its acting unit is put off to the end of this turn's order: the deck's own order stays.
+        [Fact]
+        public void PuttingOffTheActingUnitKeepsTheDecksOwnOrder()
+        {
+            using (TutorialJobTests.NewPlayer())
+            using (NpcWarField())
+            {
+                HeapManager.Remove("EventSchedule");
+                ModelFacade.Get<UserModel>().ResetData();
+                Landetix.Model.Inventory.InventoryModel.Initialize();
+                var root = new GameObject("NPCWarField");
+                var warField = new WarFieldFactory().CreateWarField(root, new GameObject("Stage"), 230201, new UserModel(), new List<ILootModel>());
+                IDeck enemy = warField.GetPlayerBySide(2).Deck;
+                var order = enemy.Units.Select(unit => unit.UnitID).ToList();
+                Assert.True(order.Count > 1);
+
+                var begin = enemy.ProcessBeginningOfTurn();
+                while (begin.MoveNext()) { }
+                enemy.PostponeCurrentUnit();
+
+                Assert.Equal(order, enemy.Units.Select(unit => unit.UnitID));
+                Object.Destroy(root);
+                PlayerLoop.Reset();
+                HeapManager.Remove("EventSchedule");
+            }
+        }
+
+        [Fact]
+        public void TheNpcWarFieldsAreasStandWhereTheirRouteNodesPlaceThemOnTheStage()
+        {
+            using (TutorialJobTests.NewPlayer())
+            using (NpcWarField())
+            {
+                var warField = (WarField)new WarFieldFactory().CreateWarField(new GameObject("NPCWarField"), new GameObject("Stage"), 230201, new UserModel(), new List<ILootModel>());
+                // Nodes (1, 1), (1, 3) and (2, 3): two steps above the top line of 0.90, on it, and one step below, a step 0.044 of the stage.
+                Assert.Equal(new[] { 0.989f, 0.9f, 0.856f }, new uint[] { 2302011, 2302012, 2302013 }.Select(id => (float)System.Math.Round(warField.NPCAreas.GetAreaByID(id).Position.y, 3)));
+                PlayerLoop.Reset();
+            }
+        }
+
         // The battle scene (its content as blank placeholders) with its state machine and the phases on its root object,
         // and one turn of the battle fought.
         private static BattleSceneStateMachine BattleSceneAfterOneTurn(BattleInitParam param, bool swipeUp = false)
@@ -276,6 +322,42 @@ namespace Landetix.Tests
                 Assert.True(enemy.IsValidAbnormalState(AbnormalStateID.Poision));
                 PlayerLoop.Reset();
             }
+        }
+
+        [Fact]
+        public void TheProgressMarkersNextNameFadesInWhenItComesWhileTheLastNameStillFadesOut()
+        {
+            PlayerLoop.Reset();
+            Application.LoadLevel("BattleProgressMarkerTests");
+            PlayerLoop.Step();
+            var marker = Object.FindObjectOfType<BattleProgressMarkerTestsRoot>().marker;
+            var label = marker.GetComponentInChildren<UILabel>();
+
+            // As the next wave check moves the marker: the name fades out, and the next one comes before that fade has ended.
+            marker.SetName("1", 0);
+            marker.SetName(string.Empty, 0.12f);
+            PlayerLoop.Step(0.05f);
+            marker.SetName("2", 0.12f);
+            for (int i = 0; i < 10; i++) PlayerLoop.Step(0.05f);
+
+            Assert.Equal("2", label.text);
+            Assert.Equal(1f, label.alpha);
+            PlayerLoop.Reset();
+        }
+
+        [Fact]
+        public void ASkillsSoundBanksNamingOneBankTwiceEndTheirLoadOnce()
+        {
+            PlayerLoop.Reset();
+            // As the battle sound loads a skill's banks (LoadActiveSkillBank): the bank manager on the battle's sound object.
+            var banks = new GameObject("BattleSound").AddComponent<BattleAudioBankManager>();
+            int loaded = 0;
+            banks.LoadBank(new List<string> { "WarField3DSE", "WarField3DSE" }, () => loaded++);
+            ModelJobTests.Until(() => loaded > 0);
+            for (int frame = 0; frame < 5; frame++) PlayerLoop.Step();
+            Assert.True(banks.IsAllAvailable());
+            Assert.Equal(1, loaded);
+            banks.Unload();
         }
     }
 }
