@@ -191,16 +191,7 @@ namespace Landetix.GameComponent.Battle
 
             currentInputMode = InputMode.OnlySkillInput;
             skillInputedCalled = inputtedCallback;
-            var charaButtons = GetAllStatusBase();
-            foreach(var btn in charaButtons)
-            {
-                var charaButton = btn as BattleCharaSelectorButton;
-                if (charaButton == null)
-                {
-                    throw new System.Exception("charaButton is null");
-                }
-                charaButton.EnableOnlySkillInput = true;
-            }
+            SetEnableOnlySkillInput(true);
         }
 
         public void SetOnlyNormalInput()
@@ -211,6 +202,11 @@ namespace Landetix.GameComponent.Battle
 
             currentInputMode = InputMode.OnlyNormalInput;
             skillInputedCalled = null;
+            SetEnableOnlySkillInput(false);
+        }
+
+        private void SetEnableOnlySkillInput(bool enable)
+        {
             var charaButtons = GetAllStatusBase();
             foreach(var btn in charaButtons)
             {
@@ -219,7 +215,7 @@ namespace Landetix.GameComponent.Battle
                 {
                     throw new System.Exception("charaButton is null");
                 }
-                charaButton.EnableOnlySkillInput = false;
+                charaButton.EnableOnlySkillInput = enable;
             }
         }
 

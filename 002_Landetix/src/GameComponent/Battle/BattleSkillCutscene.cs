@@ -350,12 +350,8 @@ namespace Landetix.GameComponent.Battle
                 Debug.LogWarning("failed to get damageInfo index of " + index);
                 return null;
             }
-            var damageInfo = this.SkillInfo.GetDamageInfo(index);
-            // The source is stamped on every call, so each fetched damage info names the composer
-            // and its squad as attacker.
-            damageInfo.From = this.SkillInfo.Composer;
-            damageInfo.FromSquad = this.SkillInfo.Composer != null ? this.SkillInfo.Composer.OwnerSquad : this.SkillInfo.squadActionInfo.OwnerSquad;
-            return damageInfo;
+            // BattleSkill.GetDamageInfo stamps the composer and its squad as attacker on every call.
+            return this.SkillInfo.GetDamageInfo(index);
         }
 
         private BattleSquad GetSquad(int index)
