@@ -31,6 +31,11 @@ public class GemShopDialog : ShopDialog {
   private int sortingOrderOffset;
 
   /// <summary>
+  /// Offset already added to the child panels' SortingOrder.
+  /// </summary>
+  private int appliedSortingOrderOffset;
+
+  /// <summary>
   /// ダイアログが閉じる瞬間に実行するコールバックメソッド
   /// </summary>
   private System.Action callbackOnClose;
@@ -175,16 +180,18 @@ public class GemShopDialog : ShopDialog {
     SetActiveIfDifferent (BackButton.gameObject, showCloseButton);
     SetActiveIfDifferent (CBTButton.gameObject, GlobalConfig.IsCBT);
 
-    // The offset is added again on every Rebuild, including each reopen through OnReOpenCallback.
-    // For example, an offset of 10 applied across three rebuilds moves the child panels up by 30.
-    if (sortingOrderOffset != 0) {
+    // Only the difference from the offset already applied is added, so repeated rebuilds, including
+    // each reopen through OnReOpenCallback, do not shift the child panels further.
+    int offsetDelta = sortingOrderOffset - appliedSortingOrderOffset;
+    appliedSortingOrderOffset = sortingOrderOffset;
+    if (offsetDelta != 0) {
       var shopPanel = this.GetComponent<UIPanel> ();
       var childPanels = this.GetComponentsInChildren<UIPanel> (true);
       System.Array.ForEach (childPanels, ( (UIPanel panel) => {
         // The dialog's own panel is excluded; only descendant panels, inactive ones included, are
         // shifted.
         if (panel != shopPanel) {
-          panel.sortingOrder += sortingOrderOffset;
+          panel.sortingOrder += offsetDelta;
         }
       }));
     }
@@ -282,7 +289,7 @@ public class GemShopDialog : ShopDialog {
   /// </summary>
   public void OnReOpenCallback ()
   {
-    // Reopening reruns Rebuild and the open transition, which reapplies the sorting offset.
+    // Reopening reruns Rebuild and the open transition.
     this.OnDialogOpen ();
   }
 

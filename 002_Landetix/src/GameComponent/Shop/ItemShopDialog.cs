@@ -36,6 +36,9 @@ namespace Landetix.GameComponent.Shop {
         
         private int sortingOrderOffset = 0;
 
+        // Offset already added to the child panels' sortingOrder.
+        private int appliedSortingOrderOffset = 0;
+
         public Action callbackOnClose = null;
         
         [SerializeField]
@@ -111,9 +114,11 @@ namespace Landetix.GameComponent.Shop {
             }
 
             // Moves every child panel, but not the dialog's own panel, up by the offset so the
-            // dialog draws over other UI. Because it adds to sortingOrder, each call of Rebuild
-            // shifts the panels again.
-            if (this.sortingOrderOffset != 0)
+            // dialog draws over other UI. Only the difference from the offset already applied is
+            // added, so a later Rebuild does not shift the panels again.
+            int offsetDelta = this.sortingOrderOffset - this.appliedSortingOrderOffset;
+            this.appliedSortingOrderOffset = this.sortingOrderOffset;
+            if (offsetDelta != 0)
             {
                 UIPanel shopPanel = this.GetComponent<UIPanel>();
                 Array.ForEach(this.GetComponentsInChildren<UIPanel>(true),
@@ -121,7 +126,7 @@ namespace Landetix.GameComponent.Shop {
                     {
                         if (panel != shopPanel)
                         {
-                            panel.sortingOrder += this.sortingOrderOffset;
+                            panel.sortingOrder += offsetDelta;
                         }
                     }
                 );
