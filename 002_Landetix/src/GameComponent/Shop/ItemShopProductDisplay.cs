@@ -37,6 +37,7 @@ namespace Landetix.GameComponent.Shop
 
         private List<ItemShopProductBanner> banners = new List<ItemShopProductBanner>();
         private ItemShopProductTypeBanner typeBanner;
+        private string bannerPrefabLoadPathInUse = null;
 
         private ShopProductType productTypeToDisplay = ShopProductType.SoldierCapacity;
         private Vector3 selectedBannerPosition = new Vector3();
@@ -69,8 +70,8 @@ namespace Landetix.GameComponent.Shop
         }
 
         /// <summary>
-        /// Banners are pooled: only missing ones are created, surplus ones are deactivated, never
-        /// destroyed.
+        /// Banners are pooled: only missing ones are created, surplus ones are deactivated. Banners
+        /// built from another prefab are destroyed when the category kind changes.
         /// </summary>
         public void Rebuild()
         {
@@ -91,7 +92,7 @@ namespace Landetix.GameComponent.Shop
             // バナープレファブの指定
             string productBannerPrefabLoadPath = "Prefabs/Shop/ItemShopProductBanner";
             // Composite categories use another prefab and drop out-of-period products. Switching
-            // categories reuses already created banners, which keep their original prefab.
+            // to a category of the other kind discards the banners made from the other prefab.
             if (ShopModelUtility.IsCompositeProduct(ProductTypeToDisplay))
             {
                 productBannerPrefabLoadPath = "Prefabs/Shop/ItemShopCompositeProductBanner";
@@ -106,6 +107,17 @@ namespace Landetix.GameComponent.Shop
                 }
 
                 productList = tmpList;
+            }
+
+            if (bannerPrefabLoadPathInUse != productBannerPrefabLoadPath)
+            {
+                foreach (ItemShopProductBanner oldBanner in banners)
+                {
+                    oldBanner.gameObject.SetActive(false);
+                    UnityEngine.Object.Destroy(oldBanner.gameObject);
+                }
+                banners.Clear();
+                bannerPrefabLoadPathInUse = productBannerPrefabLoadPath;
             }
 
             // バナーが足りない場合は生成
