@@ -62,16 +62,20 @@ namespace Landetix.GameComponent.Shop
 
 		public bool IsValid
 		{
-			// Returns true while the invalid filter is shown, and also when no filter is assigned.
-			get { return this.invalidBannerFilter == null || this.invalidBannerFilter.gameObject.activeSelf; }
+			// Returns true while the invalid filter is hidden, and also when no filter is assigned.
+			get { return this.invalidBannerFilter == null || !this.invalidBannerFilter.gameObject.activeSelf; }
 		}
 
 		/// <summary>
-		/// The thumbnail, name and price steps dereference product without a null check. Only the
-		/// last two steps check for null.
+		/// Nothing is rebuilt when product is null. The thumbnail, name and price steps then
+		/// dereference product directly.
 		/// </summary>
 		protected virtual void Rebuild()
 		{
+			if (this.product == null)
+			{
+				return;
+			}
 			
 			if (this.thumbnail != null)
 			{
