@@ -43,6 +43,7 @@ namespace Landetix.GameComponent.Trophy.Controller {
             // Clearing the data makes the next Setup call refresh the view, even for data that was
             // set before.
             this.trophyItemData = null;
+            UpdateButtonView();
         }
 
         /// <summary>
