@@ -679,10 +679,7 @@ namespace Landetix.GameComponent.Trophy.Controller
     /// </summary>
     public void OnClickEditOk()
     {
-      CompleteEdit(() =>
-      {
-        EditCompleted();
-      });
+      CompleteEdit(null);
     }
 
     /// <summary>
@@ -690,10 +687,7 @@ namespace Landetix.GameComponent.Trophy.Controller
     /// </summary>
     public void OnClickEditCancel()
     {
-      CancelEdit(() =>
-      {
-        EditCanceled();
-      });
+      CancelEdit(null);
     }
 
     /// <summary>
