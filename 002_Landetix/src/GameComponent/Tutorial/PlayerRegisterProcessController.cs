@@ -80,7 +80,7 @@ namespace Landetix.GameComponent.Tutorial
 			//後処理をここに移行
 			if (playerRegisterController == null) return;
 
-			Destroy(root);
+			Destroy(root.gameObject);
 		}
 
 		/// <summary>
