@@ -179,16 +179,13 @@ namespace Landetix.GameComponent.Tutorial
 			var points = polygonCollider2d.points;
 			var offset = new Vector2(polygonCollider2d.transform.localPosition.x, polygonCollider2d.transform.localPosition.y);
 			
-			// Only the first four points are moved, so the polygon is taken to have four points;
+			// Every point is moved by the offset;
 			// the array holds copies of the collider's points.
-			points[0]+= offset;
-			Debug.Log(points[0]);
-			points[1]+= offset;
-			Debug.Log(points[1]);
-			points[2]+= offset;
-			Debug.Log(points[2]);
-			points[3]+= offset;
-			Debug.Log(points[3]);
+			for(int i = 0; i<points.Length; i++)
+			{
+				points[i]+= offset;
+				Debug.Log(points[i]);
+			}
 			
 			CreatePolygonCollider2D(points);
 		}
