@@ -17,6 +17,8 @@ namespace Landetix.GameComponent.Tutorial
 		private int TutorialCameraDepthAddition = 1;
 		private string touchManagerGuardKey = "TutorialCutSceneController.TouchManagerGuardKey";
 		private string nguiGuardKey= "TutorialCutSceneController.NGUIGuardKey";
+		private bool isTouchGuarded;
+		private bool isBackKeyPushed;
 		
 		void Start()
 		{
@@ -33,6 +35,7 @@ namespace Landetix.GameComponent.Tutorial
 		public void Initialize(global::Landetix.Library.Resource.IResourceCache resourceCache)
 		{
 			TeldaRel.Scene.HistoryManager.PushBackableElem(this);
+			isBackKeyPushed = true;
 			var cutSceneInstance = Resources.Load<GameObject>("Prefabs/CutScene/CutScene");
 			var newCutScene = GameObject.Instantiate(cutSceneInstance) as GameObject;
 			// Raises the cut scene camera one step above its prefab depth so it draws over the
@@ -50,6 +53,7 @@ namespace Landetix.GameComponent.Tutorial
 			
 			TurnOffNGUITouch();
 			TurnOffTouchManager();
+			isTouchGuarded = true;
 			
 			this.cutSceneController = cutSceneController;
 		}
@@ -73,10 +77,12 @@ namespace Landetix.GameComponent.Tutorial
 			
 				TurnOnTouchManager();
 				TurnOnNGUITouch();
+				isTouchGuarded = false;
 				
 				if (callback != null)
 				{
 					TeldaRel.Scene.HistoryManager.RemoveBackableElem(this);
+					isBackKeyPushed = false;
 					callback();
 				}
 			});
@@ -84,6 +90,17 @@ namespace Landetix.GameComponent.Tutorial
 		
 		private void OnDestroy()
 		{
+			if (isTouchGuarded)
+			{
+				TurnOnTouchManager();
+				TurnOnNGUITouch();
+				isTouchGuarded = false;
+			}
+			if (isBackKeyPushed)
+			{
+				TeldaRel.Scene.HistoryManager.RemoveBackableElem(this);
+				isBackKeyPushed = false;
+			}
 			if (cutSceneController == null)
 			{
 				return;
