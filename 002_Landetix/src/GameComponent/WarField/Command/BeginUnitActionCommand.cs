@@ -34,12 +34,13 @@ namespace Landetix.GameComponent.WarField.Command
 			controller.UIRootController.ShowAutoMenuButton (null);
 			controller.UIRootController.EnableAutoMenuButton ();
 
-			// Auto players only get the HUD and buttons with buttons disabled; input is never
-			// unlocked on this path.
+			// Auto players only get the HUD and buttons with buttons disabled; input is unlocked
+			// so the auto-menu button can still be used.
 			if (player.IsAuto) {
 				controller.UIRootController.DisableButtons ();
 				while (waitCount > 0)
 					yield return null;
+				controller.UIRootController.UnlockInput ();
 			} else {
 				// Only side 1 keeps its buttons enabled while not auto; other sides see them
 				// disabled.
