@@ -20,6 +20,7 @@ namespace Landetix.GameComponent.WarField.Controller {
 		[SerializeField] public float ReferenceBlinkTime;
 
 		private bool isPlayingAnimation;
+		private bool isPlayingBlinkAnimation;
 		private int animationCount;
 
 		private Dictionary<string,Dictionary<string,long>> lastPlayTimeDict = new Dictionary<string,Dictionary<string, long>>();
@@ -36,6 +37,8 @@ namespace Landetix.GameComponent.WarField.Controller {
 			if(isPlayingAnimation){
 				return;
 			}
+
+			isPlayingAnimation = true;
 
 			System.Action<float> action = (val) => {
 				ReferenceTime = val;
@@ -55,9 +58,10 @@ namespace Landetix.GameComponent.WarField.Controller {
 
 		public void StartBlinkAnimation(float length){
 
-			if(isPlayingAnimation){
+			if(isPlayingBlinkAnimation){
 				return;
 			}
+			isPlayingBlinkAnimation = true;
 
 			System.Action<float> action = (val) => {
 				ReferenceBlinkTime = val;
@@ -80,6 +84,7 @@ namespace Landetix.GameComponent.WarField.Controller {
 			if(animationCount <= 0){
 				animationCount = 0;
 				isPlayingAnimation = false;
+				isPlayingBlinkAnimation = false;
 				
 				// Stops every tween on this object, the blink tween included.
 				global::iTween.Stop(this.gameObject);
