@@ -343,6 +343,7 @@ namespace Landetix.GameComponent.WarField.Controller
             public virtual void OnEnter(IState lastState) {
                 IsEntering = true;
 
+                StatusBarController.Message -= OnMessage;
                 StatusBarController.Message += OnMessage;
 
                 destroy += () => {
