@@ -591,7 +591,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			var waitCount = 0;
 
 			// 設定されているスキル発動効果のコントローラを取得する。
-			var skillVfxControllers = gameObject.GetComponents (typeof(ISkillVfxController));
+			var skillVfxControllers = unitController.StatusIcon.GetComponents (typeof(ISkillVfxController));
 			const float duration = 0.13333334f;
 
 			// 非表示化する。
