@@ -104,7 +104,9 @@ namespace Landetix.GameComponent.WarField.Controller
                             // Without this it can stay in the pressed look left by the long press.
                             GetComponentInChildren<UIButton>().SetState(UIButtonColor.State.Normal, true);
                         }, null);
-					}
+					} else {
+                        warFieldController.UIRootController.UnlockInput();
+                    }
                 };
 
                 characterSprite = buttonTransform.FindChild("Character").GetComponent<UI2DSprite>();
@@ -480,10 +482,12 @@ namespace Landetix.GameComponent.WarField.Controller
             if (warField.GetPlayerBySide(unit.Side).Deck.CurrentUnit != unit) {
                 if (unit.CanMove()) {
                     onClick = delegate {
-                        // Unlike the switch action above, this one does not unlock input when
+                        // Like the switch action above, this one unlocks input again when
                         // ChangeCurrentUnit fails.
                         warFieldController.UIRootController.LockInput();
-                        warField.ChangeCurrentUnit();
+                        if (! warField.ChangeCurrentUnit()) {
+                            warFieldController.UIRootController.UnlockInput();
+                        }
                     };
                 } else {
                     iconGameObject = actionCompletedIconSprite.gameObject;
