@@ -145,7 +145,7 @@ namespace Landetix.GameComponent.WarField.Controller
             {
                 yield return null;
             }
-            base.StopCoroutine(this.StopAutoLusterRoutine(null));
+            base.StartCoroutine(this.StopAutoLusterRoutine(null));
             if (callback != null)
             {
                 callback();
