@@ -1342,11 +1342,14 @@ namespace Landetix.GameComponent.WarField.Model
             // SpecialType must have a value; an event without one throws here.
             this.SpecialAreaType = (SpecialAreaType)eventMaster.SpecialType.Value;
 
-            // A group already present keeps its stored value, so a group turned off before is not
-            // switched back on here, although the special type still changes.
+            // A group already present is switched back on here, together with the special type.
             if (!this.triggerStatusByTriggerGroup.ContainsKey(eventMaster.TargetTriggerGroup))
             {
                 this.triggerStatusByTriggerGroup.Add(eventMaster.TargetTriggerGroup, true);
+            }
+            else
+            {
+                this.triggerStatusByTriggerGroup[eventMaster.TargetTriggerGroup] = true;
             }
 
             bool completed = false;
