@@ -97,6 +97,11 @@ namespace Landetix.GameComponent.WarField.Model.Chain
 			conditions = FilterEnemyUnitSetConditionsByMapGroup(conditions, chainMapData.MapGroup);
 			conditions = FilterEnemyUnitSetConditionsByChainLevel(conditions, chainLevelData);
 			conditions = FilterEnemyUnitSetConditionsByChainSetting(conditions, chainSetting, chainLevel);
+			if (conditions.Count == 0)
+			{
+				this.PrepareEnemyUnitsState = PrepareEnemyUnitsStateType.InvalidChainLevel;
+				return null;
+			}
 			// 出現条件からランダムに出す奴を決める
 			TEnemyUnitSetCondition decidedEnemyUnitSetCondition = conditions[UnityEngine.Random.Range(0, conditions.Count)];			
 			uint enemyUnitSetID = decidedEnemyUnitSetCondition.SetID;
@@ -430,9 +435,8 @@ namespace Landetix.GameComponent.WarField.Model.Chain
 			HashSet<uint> excludedEnemyUnitIDSet = new HashSet<uint>();
 			// excludedJobIDSet already holds the rare units' jobs. Each enemy unit with such a job
 			// is blocked, and that unit's other jobs are added to the set too. The set is the
-			// caller's and is changed while it is enumerated, so adding a job ID that is not
-			// already present throws InvalidOperationException.
-			foreach(uint excludedJobID in excludedJobIDSet)
+			// caller's and is changed during the loop, so a copy of it is enumerated.
+			foreach(uint excludedJobID in new List<uint>(excludedJobIDSet))
 			{
 				if (enemyUnitIDSetByJobID.ContainsKey(excludedJobID))
 				{
