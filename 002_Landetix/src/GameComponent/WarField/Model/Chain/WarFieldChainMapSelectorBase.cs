@@ -151,8 +151,12 @@ namespace Landetix.GameComponent.WarField.Model.Chain
             }
 
             // Random.Range with float arguments may return valueSum itself; the cast truncates,
-            // and a result equal to valueSum matches no bound, so First would throw.
+            // and a result at or above valueSum is clamped into the last bound.
             var randomValue = (uint)Random.Range(0, (float)valueSum);
+            if (randomValue >= valueSum)
+            {
+                randomValue = valueSum - 1;
+            }
             // The first bound above the drawn value wins. With bounds 3 and 8, values 0..2 pick
             // the first map and 3..7 the second.
             var selectedLotData = lotDataList.First(lotData => randomValue < lotData.Value);
