@@ -66,9 +66,8 @@ namespace Landetix.GameComponent.WarField.Model.Chain
                 return currentWeather;
             }
 
-            // As in map selection, a float draw equal to valueSum would find no bound and make
-            // First throw.
-            var randomValue = (uint)Random.Range(0, (float)valueSum);
+            // The integer draw excludes valueSum, so some bound always exceeds the drawn value.
+            var randomValue = (uint)Random.Range(0, (int)valueSum);
             var selectedLotData = lotDataList.First(lotData => randomValue < lotData.Value);
             return selectedLotData.Weather;
         }
