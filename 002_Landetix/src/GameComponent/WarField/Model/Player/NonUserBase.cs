@@ -298,8 +298,12 @@ namespace Landetix.GameComponent.WarField.Model.Player {
 				if (unitSpawnStandby.SpawnRound != round) {
 					continue;
 				}
-				// The area chosen here can be null and is passed on unchecked.
-				IEnumerator spawnReinforcementRoutine = this.SpawnReinforcement(nonUserUnit, SelectSpawnArea(nonUserUnit.InitialAreaID), null);
+				// The area chosen here can be null; then the unit is not spawned.
+				IArea selectedArea = this.SelectSpawnArea(nonUserUnit.InitialAreaID);
+				if (selectedArea == null) {
+					continue;
+				}
+				IEnumerator spawnReinforcementRoutine = this.SpawnReinforcement(nonUserUnit, selectedArea, null);
 				while (spawnReinforcementRoutine.MoveNext()) {
 					yield return null;
 				}
