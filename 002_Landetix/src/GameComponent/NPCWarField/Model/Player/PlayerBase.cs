@@ -379,8 +379,12 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 
 		public uint RemainingActionCount()
 		{
-			// Unsigned subtraction: if CurrentActionCount ever exceeds ActionCountPerTurn, this
-			// wraps to a very large value instead of going negative.
+			// Unsigned subtraction: if CurrentActionCount ever exceeds ActionCountPerTurn, the
+			// result is 0.
+			if (CurrentActionCount >= ActionCountPerTurn)
+			{
+				return 0u;
+			}
 			return ActionCountPerTurn - CurrentActionCount;
 		}
 

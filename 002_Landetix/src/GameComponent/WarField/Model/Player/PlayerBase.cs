@@ -485,10 +485,12 @@ namespace Landetix.GameComponent.WarField.Model.Player {
 
         /// <summary>
         /// Unsigned subtraction: if CurrentActionCount exceeds ActionCountPerTurn, for example
-        /// after ChangeActionCountPerTurn lowers it, the result wraps to a large value instead of
-        /// going negative.
+        /// after ChangeActionCountPerTurn lowers it, the result is 0.
         /// </summary>
         public uint RemainingActionCount() {
+            if (CurrentActionCount >= ActionCountPerTurn) {
+                return 0u;
+            }
             return ActionCountPerTurn - CurrentActionCount;
         }
         public void AddActionCountPerTurn(uint count) {
