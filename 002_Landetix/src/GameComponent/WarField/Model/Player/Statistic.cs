@@ -323,9 +323,9 @@ namespace Landetix.GameComponent.WarField.Model.Player{
                     }
                 }
             }
-            // The helper list is used directly, not copied, and may be null. AddHelper and
-            // RecordHelperJoin would then fail with a null reference.
-            this.helpers = statistic.Helpers;
+            // The helper list is used directly, not copied. A null saved list is replaced by an
+            // empty one.
+            this.helpers = statistic.Helpers ?? new List<UserWarFieldSessionDataEntry.Helper>();
         }
 
         /// <summary>
