@@ -184,8 +184,8 @@ namespace Landetix.GameComponent.WarField.Model.Player {
             while (playAllRoutine.MoveNext()) {
                 yield return null;
             }
-            // All special-area routines advance together, one step per frame. Each finished
-            // routine lowers waitCount once per pass. Events whose area ID is not found are
+            // All special-area routines advance together, one step per frame. Each routine
+            // lowers waitCount once, when it finishes. Events whose area ID is not found are
             // skipped.
             int waitCount = 0;
             List<IEnumerator> routines = new List<IEnumerator>();
@@ -200,10 +200,11 @@ namespace Landetix.GameComponent.WarField.Model.Player {
                 }
             }
             while (waitCount > 0) {
-                foreach (IEnumerator routine in routines) {
-                    // A finished routine still gets MoveNext on later passes and decrements again,
-                    // so the loop can end before the slower routines finish.
+                foreach (IEnumerator routine in routines.ToArray()) {
+                    // A finished routine is removed, so it decrements only once and the loop
+                    // waits for the slower routines.
                     if (!routine.MoveNext()) {
+                        routines.Remove(routine);
                         --waitCount;
                     }
                 }
