@@ -80,7 +80,7 @@ namespace Landetix.GameComponent.WarField.Model.Skill.Effect
 		public override System.Collections.IEnumerator ProcessEndingOfRound(IUnit unit)
 		{
 			// スキル効果処理
-			var baseRoutine = base.ProcessEndingOfTurn(unit);
+			var baseRoutine = base.ProcessEndingOfRound(unit);
 			while (baseRoutine.MoveNext())
 			{
 				yield return null;
