@@ -57,6 +57,11 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
 		/// <returns>エリアのインターフェイス。</returns>
 		public override IArea SelectArea()
 		{
+			if (unit.CurrentArea == null)
+			{
+				return null;
+			}
+
 			List<IArea> connectedAreas = unit.CurrentArea.ConnectedAreas;
 			if (connectedAreas.Count == 0)
 			{
