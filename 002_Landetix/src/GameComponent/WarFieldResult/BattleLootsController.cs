@@ -110,15 +110,14 @@ namespace Landetix.GameComponent.WarFieldResult
 
 		public bool HasContents()
 		{
-			// If only one of the two lists is set, the other is still dereferenced here, so
-			// Initialize must supply both.
+			// Either list may be unset; only a set list is counted here.
 			if (captureLootsViewModel != null || dropLootsViewModel != null)
 			{
-				if (captureLootsViewModel.Count > 0)
+				if (captureLootsViewModel != null && captureLootsViewModel.Count > 0)
 				{
 					return true;
 				}
-				if (dropLootsViewModel.Count > 0)
+				if (dropLootsViewModel != null && dropLootsViewModel.Count > 0)
 				{
 					return true;
 				}
