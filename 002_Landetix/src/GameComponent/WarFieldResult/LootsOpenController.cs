@@ -117,9 +117,9 @@ namespace Landetix.GameComponent.WarFieldResult
 		{
 			SkipController skipController = GetComponent<SkipController>();
 			skipController.SetEnd();
-			// Once both reveals finish, the next button is hidden; from here the close button or
-			// the back key ends the phase.
-			nextButton.gameObject.SetActive(false);
+			// Once both reveals finish, the next button is shown; from here the next button, the
+			// close button or the back key ends the phase.
+			nextButton.gameObject.SetActive(true);
 		}
 
 		public void OnNextPhase()
