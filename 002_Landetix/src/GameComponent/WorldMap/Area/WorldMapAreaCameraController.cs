@@ -77,7 +77,16 @@ namespace Landetix.GameComponent.WorldMap.Area
                 return;
             }
 
-            StartCoroutine(ChangeScaleTo(scale));
+            StartCoroutine(ChangeScaleWithCallback(callback, scale));
+        }
+
+        private IEnumerator ChangeScaleWithCallback(Action callback, float scale)
+        {
+            yield return StartCoroutine(ChangeScaleTo(scale));
+            if (callback != null)
+            {
+                callback();
+            }
         }
 
         /// <summary>
