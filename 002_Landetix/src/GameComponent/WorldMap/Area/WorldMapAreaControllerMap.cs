@@ -37,10 +37,15 @@ namespace Landetix.GameComponent.WorldMap.Area
             // new area stays hidden.
             this.currentState = State.Show;
 
-            if (this.currentActiveController != null)
+            var previousController = this.currentActiveController;
+            // An unknown ID leaves no active area; the callback still runs.
+            this.currentActiveController = GetByID(ID);
+            var targetController = this.currentActiveController;
+
+            if (previousController != null)
             {
                 ++waitCount;
-                this.currentActiveController.Hide(() =>
+                previousController.Hide(() =>
                 {
                     ++waitedCount;
                 });
@@ -51,10 +56,8 @@ namespace Landetix.GameComponent.WorldMap.Area
                 yield return null;
             }
 
-            // An unknown ID leaves no active area; the callback still runs.
-            this.currentActiveController = GetByID(ID);
-
-            if (this.currentActiveController == null)
+            // A later show replaced the area while waiting; that show hides and shows instead.
+            if (this.currentActiveController == null || this.currentActiveController != targetController)
             {
                 if (callback != null)
                 {
