@@ -33,9 +33,9 @@ namespace Landetix.GameComponent.WorldMap
       this.labelList.ForEach(
         (UILabel obj) =>
         {
-          // There must be at least as many theme texts as labels. Extra texts are never shown, and
-          // too few texts throws an out-of-range exception.
-          obj.text = textList[count];
+          // Theme texts fill the labels in order. Extra texts are never shown, and
+          // labels without a matching text are left empty.
+          obj.text = count < textList.Count ? textList[count] : string.Empty;
           count++;
         });
     }
