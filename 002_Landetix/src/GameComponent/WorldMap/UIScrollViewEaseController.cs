@@ -52,9 +52,11 @@ namespace Landetix.GameComponent.WorldMap
 
             if (passedTime >= totalTime) {
                 isDone = true;
-                // onFinished is reset to null by Begin, so it must be assigned after Begin or this
-                // call throws.
-                onFinished();
+                // onFinished is reset to null by Begin, so it is only called if assigned after
+                // Begin.
+                if (onFinished != null) {
+                    onFinished();
+                }
             }
         }
 
