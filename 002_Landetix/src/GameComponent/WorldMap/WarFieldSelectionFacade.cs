@@ -74,13 +74,13 @@ namespace Landetix.GameComponent.WorldMap {
 		public void CreateAndDisplay(LimitedScenarioViewModel viewModel, Action callback = null) {
 			CreateWarFieldSelectionListView(viewModel, null);
 
-			limitedWarFieldSelectionController.Display(callback);
+			if (viewModel != null) limitedWarFieldSelectionController.Display(callback);
 		}
 
 		public void CreateAndDisplayImmediately(LimitedScenarioViewModel viewModel) {
 			CreateWarFieldSelectionListView(viewModel, null);
 
-			this.limitedWarFieldSelectionController.DisplayImmediately();
+			if (viewModel != null) this.limitedWarFieldSelectionController.DisplayImmediately();
 		}
 
 		/// <summary>
