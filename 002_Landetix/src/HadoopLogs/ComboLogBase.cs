@@ -602,12 +602,12 @@ namespace Landetix.HadoopLogs
 		{
 			string strOsVersion = SystemInfo.operatingSystem;
 			Debug.Log("Android Version Str: "+strOsVersion);
-			// Keeps the text before the first dot, then the last space-separated word, e.g.
-			// "Android OS 9.0 / API-28" gives 9.
-			strOsVersion = strOsVersion.Split ('.')[0];//切り落とす
-
+			// Takes the first space-separated word starting with a digit (else the last word), then
+			// keeps the text before its first dot, e.g. "Android OS 9.0 / API-28" gives 9.
 			string[] strOsVers = strOsVersion.Split (' ');
-			strOsVersion = strOsVers [strOsVers.Length - 1];
+			strOsVersion = strOsVers.FirstOrDefault (w => w.Length > 0 && char.IsDigit (w [0])) ?? strOsVers [strOsVers.Length - 1];
+
+			strOsVersion = strOsVersion.Split ('.')[0];//切り落とす
 
             int platVersion = 0;
 			try{
