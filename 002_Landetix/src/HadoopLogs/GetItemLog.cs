@@ -328,9 +328,9 @@ namespace Landetix.HadoopLogs
             {
                 hadoopLog.GetItemFrom = ItemFromType.GEM_GACHA;
             }
-            else if (currencyID == TransactionObject.CurrencyID.BUY_TYPE_PLATINA)
+            else if (currencyID == TransactionObject.CurrencyID.Gold)
             {
-                // Platina draws are recorded under the gold gacha reason.
+                // Gold draws are recorded under the gold gacha reason.
                 hadoopLog.GetItemFrom = ItemFromType.GOLD_GACHA;
             }
             else if (currencyID == TransactionObject.CurrencyID.Ticket)
