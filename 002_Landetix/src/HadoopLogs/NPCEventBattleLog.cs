@@ -572,8 +572,7 @@ namespace Landetix.HadoopLogs
             // Only a win by side 1 counts as 1; a null result, a loss or any other winner gives 0.
             int result = (battleResult != null && battleResult.GetWonSide() == 1) ? 1 : 0;
 
-            // helperRarityDiff stays -1 when there is no helper data, so -1 means no helper rather
-            // than a difference.
+            // helperRarityDiff stays -1 when there is no helper data.
             int helperRarityDiff = -1;
             int helperInvoked = 0;
             string usedHelperCharacter = string.Empty;
@@ -589,9 +588,8 @@ namespace Landetix.HadoopLogs
                 {
                     maxPlayerRarity = Math.Max(maxPlayerRarity, character.Rarity);
                 }
-                // The value is only 1 or 0, depending on whether the helper's rarity is strictly
-                // above the best player rarity; the size of the gap is never recorded.
-                helperRarityDiff = friendCharacterModel.Rarity > maxPlayerRarity ? 1 : 0;
+                // The helper's rarity minus the best player rarity; negative when the helper is lower.
+                helperRarityDiff = (int)friendCharacterModel.Rarity - (int)maxPlayerRarity;
                 // helper_invoked depends only on whether a slot ID is present, so helper data
                 // without a slot still fills the other helper fields.
                 helperInvoked = helperData.SlotID.HasValue ? 1 : 0;

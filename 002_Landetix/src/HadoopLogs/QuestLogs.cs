@@ -546,9 +546,9 @@ namespace Landetix.HadoopLogs {
                 if (characterMaster != null) {
                     var helperDiff = statistic.MaxRarity;
                     var helperRarity = characterMaster.Rarity;
-                    // This is a flag, not a difference: it is 1 when the helper's rarity is above
-                    // the session's MaxRarity, and 0 otherwise.
-                    helperRarityDiff = helperRarity > helperDiff ? 1 : 0;
+                    // The helper's rarity minus the session's MaxRarity; negative when the helper
+                    // is lower.
+                    helperRarityDiff = (int)helperRarity - (int)helperDiff;
                     helperInvoked = (userHelper.SlotID != null) ? 1 : 0;
                     usedHelperCharacter = string.Format("{0},{1},{2},{3}",
                                                         userHelper.CharacterID,
