@@ -416,12 +416,13 @@ namespace Landetix.HadoopLogs {
             if (statistic.HonorBeforeResult != null && statistic.HonorAfterResult != null ) {
                 getHonor = (uint)statistic.HonorAfterResult;
                 // Honour is the gain only when the after value is larger than the before value.
-                // When the after value is equal or smaller, getHonor keeps the raw after value
-                // rather than 0 or a negative number. For example, 120 before and 150 after gives
-                // 30, but 150 before and 120 after gives 120. If either value is null, the field
-                // is 0.
+                // When the after value is equal or smaller, getHonor is 0 rather than a negative
+                // number. For example, 120 before and 150 after gives 30, but 150 before and 120
+                // after gives 0. If either value is null, the field is 0.
                 if ( getHonor > (uint)statistic.HonorBeforeResult ) {
                     getHonor = getHonor - (uint)statistic.HonorBeforeResult;
+                } else {
+                    getHonor = 0;
                 }
             }
 
