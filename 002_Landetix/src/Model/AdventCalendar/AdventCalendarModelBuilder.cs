@@ -97,7 +97,7 @@ namespace Landetix.Model.AdventCalendar
                 noticeModel,
                 helpModel,
                 cutSceneModel,
-                this.BuildAreaModelsByCampaignID(masterEntry.ID)
+                this.BuildAreaModelsByCampaignID(masterEntry.CampaignID)
             );
         }
 
