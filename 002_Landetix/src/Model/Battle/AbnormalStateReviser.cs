@@ -258,10 +258,10 @@ namespace Landetix.Model.Battle
 				if (info != null) {
 					bool isDoSleepBreak = false;
 					// 設定外の値の場合はリカバー
-					if(SleepBreakProbByDamageHit.Length <= info.currentTurn) {
+					if(SleepBreakProbByDamageHit.Length <= info.damagedCountWhileSleep) {
 						isDoSleepBreak =true;
 					} else {
-						int prob = SleepBreakProbByDamageHit[info.currentTurn];
+						int prob = SleepBreakProbByDamageHit[info.damagedCountWhileSleep];
 						int value = random.Range(1, 101);
 						if(value <= prob) {
 							isDoSleepBreak = true;
@@ -272,8 +272,8 @@ namespace Landetix.Model.Battle
 						ClearAbnormalState(checkTarget);
 						result.Add(checkTarget);
 					}
-					// リカバー確認が終わったので、ターン加算
-					info.currentTurn++;
+					// リカバー確認が終わったので、被ダメージ回数加算
+					info.damagedCountWhileSleep++;
 				}
 			}
 			return result;
