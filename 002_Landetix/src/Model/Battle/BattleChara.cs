@@ -934,7 +934,14 @@ namespace Landetix.Model.Battle
 			var skillGaugeValue = GetMaxSkillGauge() * gaugeRate;
 			var skillGaugeValueInt = (int)Math.Round(skillGaugeValue);
 			var diff = skillGaugeValueInt - GetCurrentSkillGauge();
-			AddSkillGauge(diff);
+			if (diff < 0 && HasActiveSkill())
+			{
+				SetRawCurrentSkillGauge(skillGaugeValueInt);
+			}
+			else
+			{
+				AddSkillGauge(diff);
+			}
 		}
 
 		public void SetSkillGaugeMax()
