@@ -184,6 +184,7 @@ namespace Landetix.Model.Battle
 				IsReverseAttack = this.IsReverseAttack,
 				AreaType = this.AreaType,
 				StageType = this.StageType,
+				WeatherType = this.WeatherType,
 				IsMainUnitBattle = this.IsMainUnitBattle,
 				IsWaitSceneTransition = this.IsWaitSceneTransition,
 				HelperCharacterData = (this.HelperCharacterData != null) ? this.HelperCharacterData.Clone() : null,
