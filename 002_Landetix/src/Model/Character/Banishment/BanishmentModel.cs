@@ -209,6 +209,8 @@ namespace Landetix.Model.Character.Banishment
                 return null;
             }
 
+            targetCharacterList.RemoveAll(target => !IsBanishableCharacter(target));
+
             // 資金増加
             UserModel user = ModelFacade.Get<UserModel>();
             int beforeMoney = user.Money;
