@@ -14,8 +14,8 @@ namespace Landetix.Model.Character
 		
 		/// <summary>
 		/// Assumes master entries are in ascending LowerThreshold order; the last entry whose
-		/// threshold is at or below value wins. If value is below the first threshold, the model
-		/// gets a null entry.
+		/// threshold is at or below value wins. If value is below the first threshold, the first
+		/// (lowest) entry is used.
 		/// </summary>
 		public CharacterParameterRankModel BuildByParameterValue(uint value)
 		{
@@ -26,6 +26,10 @@ namespace Landetix.Model.Character
 			{
 				if(value < entry.LowerThreshold)
 				{
+					if(foundEntry == null)
+					{
+						foundEntry = entry;
+					}
 					// Stops early because later entries have higher thresholds under the ordering
 					// assumption.
 					break;
