@@ -202,9 +202,8 @@ namespace Landetix.Model.Character.Enhancement
     {
       get
       {
-        // This returns the enhancement active skill minimum, not a maximum, even though the
-        // property is named for the maximum.
-        return this.userCharacterModel.CharacterModel.EnhancementActiveSkillLevelMin;
+        // This returns the enhancement active skill maximum.
+        return this.userCharacterModel.EnhancementActiveSkillLevelMax;
       }
     }
 
