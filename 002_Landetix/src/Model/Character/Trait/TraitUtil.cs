@@ -12,7 +12,7 @@ namespace Landetix.Model.Character.Trait
 		{
 			// Keeps the last nine decimal digits, then the top two of those. Example: 1203000045 %
 			// 1000000000 = 203000045, / 10000000 = 20, so the type value is 20.
-			return (TraitType)((int)traitID % 1000000000 / 10000000);
+			return (TraitType)(int)(traitID % 1000000000U / 10000000U);
 		}
 
 		/// <summary>
