@@ -83,6 +83,9 @@ namespace Landetix.Model.Character.TraitInheritance
 
 		private void CandidateTapped(IInheritedTraitSlotCandidateViewModel viewModel)
 		{
+			if(!viewModel.IsSelectable) {
+				return;
+			}
 			SelectedCandidate = viewModel;
 		}
 

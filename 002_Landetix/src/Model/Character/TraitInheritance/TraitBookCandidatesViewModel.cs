@@ -123,8 +123,8 @@ namespace Landetix.Model.Character.TraitInheritance
 				SelectedCandidateUpdated((ITraitBookCandidateViewModel)null);
 			}
 
-			// The Tapped handler stays attached; tapping the removed candidate can still select
-			// it.
+			// The Tapped handler stays attached; tapping the removed candidate still selects it
+			// while it is selectable.
 			candidates.Remove(viewModel);
 		}
 
@@ -148,6 +148,9 @@ namespace Landetix.Model.Character.TraitInheritance
 
 		private void CandidateTapped(ITraitBookCandidateViewModel viewModel)
 		{
+			if(!viewModel.IsSelectable) {
+				return;
+			}
 			SelectedCandidate = viewModel;
 		}
 	}
