@@ -87,8 +87,15 @@ namespace Landetix.Model.Character.TraitInheritance
 		{
 			get
 			{
-				// trait is null for an empty slot, so reading this there throws.
-				return TeldaRel.Localize.Text.Get(String.Format("trait_type.{0}", trait.TraitType));
+				// trait is null for an empty slot, so null is returned there.
+				if(trait != null)
+				{
+					return TeldaRel.Localize.Text.Get(String.Format("trait_type.{0}", trait.TraitType));
+				}
+				else
+				{
+					return null;
+				}
 			}
 		}
 
