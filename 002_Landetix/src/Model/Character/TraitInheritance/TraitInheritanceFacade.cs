@@ -121,12 +121,10 @@ namespace Landetix.Model.Character.TraitInheritance
 			get
 			{
 				// InheritedTraitSlotが頭の時点でOpenが保障されているので、TraitIDが見られればいい
-				if(!HasInheritedTraitSlotID) {
+				if(!HasInheritedTraitSlotID || !HasBaseCharacter) {
 					return null;
 				}
 
-				// Assumes BaseCharacter is set whenever a slot ID is, which the model setter
-				// guarantees at selection time.
 				var inheritedTraitSlot = BaseCharacter.GetInheritedTraitSlotByID (InheritedTraitSlotID.Value);
 
 				if (inheritedTraitSlot.TraitID == null)
@@ -237,8 +235,8 @@ namespace Landetix.Model.Character.TraitInheritance
 			);
 			traitInheritanceLog.Send();
 
-			// Reset builds a new character builder and clears BaseCharacter, so the next run needs
-			// SetBaseCharacter again.
+			// Reset builds a new character builder and clears BaseCharacter, slot and book, so the
+			// next run needs all three set again.
 			Reset();
 
 			return result;
@@ -247,6 +245,8 @@ namespace Landetix.Model.Character.TraitInheritance
 		private void Reset()
 		{
 			this.userCharacterBuilder = new UserCharacterBuilder ();
+			InheritedTraitSlotID = null;
+			TraitBookID = null;
 			BaseCharacter = null;
 			traitBookInventory = Inventory.InventoryModel.GetInventory<Inventory.TraitBookInventory>();
 		}
