@@ -60,6 +60,9 @@ namespace Landetix.Model.Character.TraitTransmission
 
 		private void CandidateTapped (ITraitCandidateViewModel viewModel)
 		{
+			if (!viewModel.IsSelectable) {
+				return;
+			}
 			SelectedCandidate = viewModel;
 		}
 	}
