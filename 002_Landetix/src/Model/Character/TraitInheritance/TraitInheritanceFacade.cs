@@ -144,7 +144,9 @@ namespace Landetix.Model.Character.TraitInheritance
 				userCharacterBuilder.Remove (BaseCharacter);
 			}
 
-			// A new character does not clear the slot and book IDs already stored on the model.
+			// A new character clears the slot ID, whose slot belongs to the previous one; the book ID
+			// is kept.
+			InheritedTraitSlotID = null;
 			BaseCharacter = userCharacterBuilder.BuildByID (id);
 
 			return BaseCharacter;

@@ -26,6 +26,10 @@ namespace Landetix.Model.Character.TraitTransmission
 			get { return baseCharacter; }
 			set
 			{
+				if (!ReferenceEquals (baseCharacter, value)) {
+					this.traitID = null;
+					this.trait = null;
+				}
 				baseCharacter = value;
 			}
 		}
