@@ -172,7 +172,7 @@ namespace Landetix.Model.Character {
                 CharacterLimitBreakLevel = newMaxLevel - CharacterModel.EnhancementLevelMax;
             }
         }
-        public uint ActiveSkillMaxLevel { get { return CharacterModel.EnhancementActiveSkillLevelMin; } }
+        public uint ActiveSkillMaxLevel { get { return CharacterModel.EnhancementActiveSkillLevelMax; } }
         public uint CharacterExp {
             get {
                 uint maxExp = CharacterModel.GetRequiredExpOfLevel(CharacterMaxLevel);

@@ -109,7 +109,7 @@ namespace Landetix.Model.RankMatch
 		/// maximum.
 		/// </summary>
 		public uint CharacterMaxLevel { get { return CharacterModel.EnhancementLevelMax + CharacterLimitBreakLevel; } }
-		public uint ActiveSkillMaxLevel { get { return CharacterModel.EnhancementActiveSkillLevelMin; } }
+		public uint ActiveSkillMaxLevel { get { return CharacterModel.EnhancementActiveSkillLevelMax; } }
 		public uint CharacterExp { get; private set; }
 		/// <summary>
 		/// Experience gained beyond the threshold of the current level. This assumes CharacterExp
