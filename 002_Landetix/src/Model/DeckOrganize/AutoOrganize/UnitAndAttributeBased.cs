@@ -68,11 +68,12 @@ namespace Landetix.Model.DeckOrganize.AutoOrganize
 			}
 			
 			//ユニットごとに処理
+			var candidates = new List<ISpecialFeatureUserCharacter>(characters);
 			foreach (var unit in GetUnitEnumerator (units, unitFinished)) {
 
 				// Candidates are taken in list order, so the caller's ordering decides priority.
 				// The filters and the comparer are not applied here.
-				var nextCharacter = GetNextCharacter(characters, allowedCost, usedJobs);
+				var nextCharacter = GetNextCharacter(candidates, allowedCost, usedJobs);
 				
 				//割り当てキャラクターがなければ終了
 				if(nextCharacter == null){
@@ -103,13 +104,16 @@ namespace Landetix.Model.DeckOrganize.AutoOrganize
 
 				cost = deck.GetDeckUnit(lastUnit.UnitID).TotalCost + nextCharacter.Cost;
 
-				// When the cost does not fit, nothing is recorded, so the same character is tried
-				// again on the next unit.
+				// When the cost does not fit, nothing is recorded and the character is dropped from
+				// the candidates: the loop above ends on the unit with the highest ID whatever the
+				// round's unit, so it would never fit on a retry.
 				if (cost <= allowedCost) {
 					deck.SetCharacter(lastUnit.UnitID, lastUnit.SlotIds.First(slotID => !lastUnit.IsSlotFilled(slotID)), nextCharacter);
 					// Recording the job here keeps GetNextCharacter from picking a second
 					// character with the same job.
 					usedJobs.Add(nextCharacter.JobID, true);	
+				} else {
+					candidates.Remove(nextCharacter);
 				}
 				yield return null;
 			}
