@@ -534,9 +534,8 @@ namespace Landetix.Model.Friend
 
         public uint ActiveSkillMaxLevel
         {
-            // Returns the minimum skill level, not the maximum, and the shown code leaves it that
-            // way.
-            get { return CharacterModel.EnhancementActiveSkillLevelMin; }
+            // Returns the maximum skill level from the master data.
+            get { return CharacterModel.EnhancementActiveSkillLevelMax; }
         }
 
         public uint CharacterExp { get; private set; }

@@ -362,11 +362,11 @@ namespace Landetix.Model.RankMatch
 			}
 		}
 		/// <summary>
-		/// This returns the active skill level minimum, not the maximum.
+		/// This returns the active skill level maximum.
 		/// </summary>
 		public uint ActiveSkillMaxLevel {
 			get {
-				return this.CharacterModel.EnhancementActiveSkillLevelMin;
+				return this.CharacterModel.EnhancementActiveSkillLevelMax;
 			}
 		}
 		
