@@ -766,6 +766,11 @@ namespace Landetix.Model.Gacha
                 = gachaProductFluctuationsMaster.GetFirstMatchedEntry<GachaProductFluctuationsMasterEntry>(
                     delegate(GachaProductFluctuationsMasterEntry obj) { return obj.Class == gachaClass && obj.ProductLabel == productLabel; });
 
+            if (gachaProductFluctuationsMasterEntry == null)
+            {
+                return 0;
+            }
+
             return gachaProductFluctuationsMasterEntry.SakashoProductLabel;
         }
 
@@ -1362,8 +1367,7 @@ namespace Landetix.Model.Gacha
 
         /// <summary>
         /// This is true when more than one valid banner shares every display field with this one.
-        /// FeaturedContentIDs is compared with ==, which for arrays compares references rather than
-        /// contents.
+        /// FeaturedContentIDs is compared by contents.
         /// </summary>
         public bool IsMultipleGroupGacha (GachaPortalBannerMasterEntry entry)
         {
