@@ -56,8 +56,8 @@ namespace Landetix.Model.Inventory
 
         private void UpdateList()
         {
-            // Rebuilds the wrapper list and the summed count together; allItemCount is only
-            // refreshed here, so it can lag behind Increase and Decrease calls.
+            // Rebuilds the wrapper list and the summed count together; ItemCount sums the stacks
+            // itself on each read.
             this.items.Clear();
             this.userData.ForEachEntry<UserConsumptionItemInventoryDataEntry>(delegate (UserConsumptionItemInventoryDataEntry e) {
                 this.items.Add(new InventoryItemConsumptionItem(e));
@@ -94,7 +94,12 @@ namespace Landetix.Model.Inventory
         {
             get
             {
-                return this.allItemCount;
+                uint total = 0;
+                foreach (IInventoryItem item in this.Items)
+                {
+                    total += item.Count;
+                }
+                return total;
             }
         }
     }
