@@ -75,7 +75,7 @@ namespace Landetix.Model.Inventory
             this.userData.ForEachEntry<UserEvolutionMaterialInventoryDataEntry>(delegate (UserEvolutionMaterialInventoryDataEntry e) {
                 this.items.Add(new InventoryItemEvolutionMaterial(e));
             });
-            // allItemsCount is only refreshed on rebuild and can lag behind direct count changes.
+            // allItemsCount is refreshed on rebuild and again whenever ItemCount is read.
             this.allItemsCount = 0;
             foreach (IInventoryItem item in this.items)
             {
@@ -107,6 +107,11 @@ namespace Landetix.Model.Inventory
         {
             get
             {
+                this.allItemsCount = 0;
+                foreach (IInventoryItem item in this.Items)
+                {
+                    this.allItemsCount += item.Count;
+                }
                 return this.allItemsCount;
             }
         }
