@@ -289,9 +289,8 @@ namespace Landetix.Model.Inventory
 				// item with the same element ID. Example: items of 2 and 4 with 5 to remove take 2
 				// from the first, leaving 3 for the second.
 				uint decreaseCount = (uint)Mathf.Min(item.Count, removeCount);
-				// Decrease receives the whole remaining count, not decreaseCount; how it handles a
-				// value larger than item.Count is left to each item type.
-				item.Decrease(removeCount);
+				// Decrease receives only decreaseCount, which never exceeds item.Count.
+				item.Decrease(decreaseCount);
 				removeCount -= decreaseCount;
 				if(removeCount == 0)
 				{
