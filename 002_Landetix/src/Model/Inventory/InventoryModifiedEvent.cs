@@ -70,7 +70,7 @@ namespace Landetix.Model.Inventory
 
         private static void Execute(List<HandleFunc> inFunctions)
         {
-            foreach (HandleFunc func in inFunctions)
+            foreach (HandleFunc func in inFunctions.ToArray())
             {
                 // Handlers run synchronously in registration order; an exception stops the
                 // remaining handlers.
