@@ -69,9 +69,9 @@ namespace Landetix.Model.Inventory
         #region 
         public uint ItemEntryCount { get { return (uint)items.Count; } }   //  all entries count.
         /// <summary>
-        /// Summed only in UpdateList, so it lags behind later Increase, Decrease or Sell calls.
+        /// Summed from the current stacks on each read.
         /// </summary>
-        public uint ItemCount { get{ return allItemsCount; } }  //  all items count.
+        public uint ItemCount { get{ uint total = 0; foreach (IInventoryItem item in Items) total += item.Count; return total; } }  //  all items count.
 
         /// <summary>
         /// Finds or creates the stack and adds count; the result of Increase is ignored, so the
