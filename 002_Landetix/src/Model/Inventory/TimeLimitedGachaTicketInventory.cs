@@ -41,8 +41,8 @@ namespace Landetix.Model.Inventory
 		}
 
 		/// <summary>
-		/// Rebuilds lazily when the underlying data reports a change; ItemEntryCount and ItemCount
-		/// read the cache and can be stale until this is read.
+		/// Rebuilds lazily when the underlying data reports a change; ItemEntryCount reads the
+		/// cache and can be stale until this is read.
 		/// </summary>
 		public List<IInventoryItem> Items
 		{
@@ -81,7 +81,15 @@ namespace Landetix.Model.Inventory
 		
 		public uint ItemCount
 		{
-			get { return allItemsCount; }
+			get
+			{
+				allItemsCount = 0;
+				foreach (var item in Items)
+				{
+					allItemsCount += item.Count;
+				}
+				return allItemsCount;
+			}
 		}
 
 		/// <summary>

@@ -71,7 +71,15 @@ namespace Landetix.Model.Inventory
 		
 		public uint ItemCount
 		{
-			get { return allItemsCount; }
+			get
+			{
+				allItemsCount = 0;
+				foreach (var item in Items)
+				{
+					allItemsCount += item.Count;
+				}
+				return allItemsCount;
+			}
 		}
 
 		/// <summary>
