@@ -22,11 +22,11 @@ namespace Landetix.Model.Inventory {
         }
 
         /// <summary>
-        /// Rebuilds only inventoryItemMap; byEventIDAndEventScheme is not cleared here, so entries
-        /// added to it stay until removed through RemoveInternalEntry.
+        /// Rebuilds both inventoryItemMap and byEventIDAndEventScheme from the store.
         /// </summary>
         public void UpdateList() {
             inventoryItemMap.Clear();
+            byEventIDAndEventScheme.Clear();
             if (userTrophyData != null) {
                 userTrophyData.ForEachEntry<UserTrophyDataEntry>((UserTrophyDataEntry userTrophyDataEntry) => {
                     IInventoryItemTrophy inventoryItemTrophy = new InventoryItemTrophy(userTrophyDataEntry);
