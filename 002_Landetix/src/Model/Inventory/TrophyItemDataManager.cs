@@ -86,9 +86,8 @@ namespace Landetix.Model.Inventory
 		}
 
 		/// <summary>
-		/// On a miss, builds every trophy of the event, including ones of other schemes, and
-		/// returns all of them, not only the requested scheme. A later call for an already cached
-		/// ID throws in AddInternal.
+		/// On a miss, builds every not yet cached trophy of the event, including ones of other
+		/// schemes, and returns only those of the requested scheme.
 		/// </summary>
 		public List<ITrophyItemData> GetItemDataInstanceList(int eventID, uint eventScheme)
 		{
@@ -101,10 +100,17 @@ namespace Landetix.Model.Inventory
 			List<TrophyMasterEntry> list = master.FindAllByEventID(eventID);
 			list.ForEach ((trophyMaster) =>
 			              {
+				if (itemDataMap.ContainsKey( trophyMaster.ID ))
+				{
+					return;
+				}
 				var item = CreateItemDataInstance( trophyMaster.ID ) as ITrophyItemData;
 				AddInternal( item );
-				itemDataList.Add( item );
 			});
+			if (byEventIDAndEventScheme.ContainsKey(eventID) && byEventIDAndEventScheme[eventID].ContainsKey(eventScheme))
+			{
+				return byEventIDAndEventScheme [eventID] [eventScheme];
+			}
 			return itemDataList;
 		}
 	}
