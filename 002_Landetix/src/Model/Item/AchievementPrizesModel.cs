@@ -40,12 +40,16 @@ namespace Landetix.Model.Item
         }
 
         /// <summary>
-        /// Only the first prize is given, then the key is claimed; an empty list makes
+        /// Every prize is given, then the key is claimed; an empty list makes
         /// GetFirstGiftModel return null and this call throw before the claim.
         /// </summary>
         public void Give()
         {
             this.GetFirstGiftModel().Give();
+            for (int i = 1; i < this.achievementPrizeGift.Count; i++)
+            {
+                this.achievementPrizeGift[i].Give();
+            }
             ClaimAchievementKeyDao.ClaimAchievement(this.achievementKey);
         }
 
