@@ -58,9 +58,10 @@ namespace Landetix.Model.RankMatch
 
 			// The second pass runs after every effect has been collected, so each character sees
 			// the full set. It resets HP to EffectiveLife, which is a full heal. Null characters
-			// skipped above are not skipped here.
+			// skipped above are skipped here as well.
 			foreach (var character in unit.Characters.Values)
 			{
+				if (character == null) { continue; }
 				RmcUserCharacterModel userCharacter = character as RmcUserCharacterModel;
 
 				userCharacter.UpdateStatus(userCharacter.EffectiveLife, userCharacter.CurrentBattleSkillGauge);
