@@ -109,11 +109,16 @@ namespace Landetix.Model.Shop
 			}
 			originalCount = int.Parse( numberStr );
 			
-			// IndexOf on the normalized ASCII digits returns -1 when the name used full-width
-			// digits, which skips the bonus parse.
-			int number_index = productName.IndexOf( numberStr );
+			// The name is searched in a copy with full-width digits and marker characters
+			// replaced one for one by ASCII, so indexes match the original name.
+			string normalizedName = productName.Replace( "（", "(" ).Replace( "＋", "+" );
+			for( int i = 0; i < numericMultiByte.Length; i++ )
+			{
+				normalizedName = normalizedName.Replace( numericMultiByte[ i ], numeric[ i ] );
+			}
+			int number_index = normalizedName.IndexOf( numberStr );
 			
-			if( productName.IndexOf( "(+" ) >= 0 && number_index >= 0 )
+			if( normalizedName.IndexOf( "(+" ) >= 0 && number_index >= 0 )
 			{
 				int additional_beginIndex = number_index + numberStr.Length;
 				
@@ -142,14 +147,14 @@ namespace Landetix.Model.Shop
 		/// </summary>
 		public static string GetDiscountAdditionalText( string productName, string preText, string postText )
 		{
-			int find_begin_index = productName.IndexOf( "(+" );
+			int find_begin_index = productName.Replace( "（", "(" ).Replace( "＋", "+" ).IndexOf( "(+" );
 			if( find_begin_index < 0 )
 			{
 				return productName;
 			}
 			
 			string subStr = productName.Substring( find_begin_index );
-			int find_end_index = subStr.IndexOf( ")" );
+			int find_end_index = subStr.Replace( "）", ")" ).IndexOf( ")" );
 			if( find_end_index < 0 )
 			{
 				return productName;
