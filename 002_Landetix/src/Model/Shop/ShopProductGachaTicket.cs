@@ -101,7 +101,7 @@ namespace Landetix.Model.Shop
 		/// <value>ショップ画面で表示するサムネイルオブジェクトへのパス.</value>
 		public string SmallThumbnailPath
 		{
-			get { return Landetix.Library.Resource.Path.Shop.BattlePowerRecoverItemIconPath( Library.Resource.Path.Shop.IconType.Small ); }
+			get { return Landetix.Library.Resource.Path.Shop.GachaTicketIconPath( 3, Library.Resource.Path.Shop.IconType.Small ); }
 		}
 
 		/// <summary>
