@@ -126,7 +126,7 @@ namespace Landetix.Model.WarField.Preparation
                 accumRateByGroup[groupNo] += preLotRate.Value / 10000f;
                 var val = new EventPreLotData() {
                     EventMaster = eventMaster,
-                    Value = accumRateByGroup[groupNo]
+                    Value = preLotRate.Value / 10000f
                 };
 
                 if(preLotDataListByGroup.ContainsKey(groupNo) == false)preLotDataListByGroup.Add(groupNo, new List<EventPreLotData>());
