@@ -133,7 +133,7 @@ namespace Landetix
 						ICutScene cutScene = cutSceneBulder.BuildCutSceneByCutSceneID((uint)CutSceneID);
 						
 						if(cutScene == null)
-						{ return; }
+						{ DonePlayAnimation(); return; }
 						
 						PlayCutScene(cutScene, DonePlayAnimation);
 					}
