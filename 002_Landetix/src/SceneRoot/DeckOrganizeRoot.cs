@@ -692,8 +692,8 @@ namespace Landetix.SceneRoot {
         controller.OnOpenCharacterTypeEffect();
       });
 
-      // 入れ替えを保存してユニット選択画面に戻る
-      this.DoneSwapScene();
+      // 検証後、入れ替えを保存してユニット選択画面に戻る
+      this.DoneButtonClickedOnSwapScene();
     }
 
     /// <summary>
