@@ -384,10 +384,10 @@ namespace Landetix.SceneRoot
 				yield break;
 			}
 
-			if (this.finishSeBank == null)
+			if (this.finishSeBank == null && this.audioProject != null)
 			{
-				// Assumes audioProject was set in StartProgress, which only happens when the audio
-				// project was available at that point.
+				// audioProject is set in StartProgress only when the audio project was available
+				// at that point; otherwise no finish sound bank is loaded.
 				this.finishSeBank = this.audioProject.GetBank(this.finishSeBankName);
 				while (this.finishSeBank.Status != AudioPartStatus.Loaded && this.finishSeBank.Status != AudioPartStatus.BrokenData)
 				{
@@ -406,7 +406,7 @@ namespace Landetix.SceneRoot
 			// すべての読み込み完了後に実行する共通の処理を呼び出す
 			IJob postLoginJob = PostLoginJobCreator.Create(this.gameObject);
 			// Post-login setup runs only after the download job has succeeded and the finish sound
-			// bank has been requested.
+			// bank has been requested when audio is available.
 			JobManager.Run(postLoginJob);
 			while (postLoginJob.IsDone == false)
 			{
@@ -474,19 +474,28 @@ namespace Landetix.SceneRoot
 			yield return null;
 			// Reuses seCompleted as a wait flag for the finishing sound; no character change runs
 			// by now.
-			seCompleted = false;
-			// Assumes both sound banks loaded. If either was set to null because its data was
-			// broken, this call or the Unload calls below fail.
-			this.finishSeBank.PlayEvent("Horagai", (notice) =>
+			seCompleted = this.finishSeBank == null;
+			// A sound bank that was set to null because its data was broken, or never loaded
+			// because audio was unavailable, is skipped here and below.
+			if (this.finishSeBank != null)
 			{
-				this.seCompleted = true;
-			});
+				this.finishSeBank.PlayEvent("Horagai", (notice) =>
+				{
+					this.seCompleted = true;
+				});
+			}
 			while (!seCompleted)
 			{
 				yield return null;
 			}
-			this.audioBank.Unload();
-			this.finishSeBank.Unload();
+			if (this.audioBank != null)
+			{
+				this.audioBank.Unload();
+			}
+			if (this.finishSeBank != null)
+			{
+				this.finishSeBank.Unload();
+			}
 
 			// Restores the sleep setting that was changed for the download, before leaving the
 			// scene.
