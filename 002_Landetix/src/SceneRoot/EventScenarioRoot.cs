@@ -382,16 +382,17 @@ namespace Landetix.SceneRoot
             if (warFieldSelectionFacade.SelectedWarFieldViewModel != null)
             {
                 deckSelectionFacade.CreateDeckSelectionView(warFieldSelectionFacade.SelectedWarFieldViewModel);
+                HideTitle();
             }
             else
             {
                 // If the stored battlefield no longer resolves to a selection, the scene falls
-                // back to the initializer. Because the parameter is non-null, this uses the
-                // off-screen background and runs no callback.
+                // back to the scenario list with the title and the HUD.
                 StartCoroutine(GetInitializer());
+                limitedScenarioSelectionFacade.Display();
+                ShowTitle();
+                StartCoroutine(ShowHudEnumerator());
             }
-
-            HideTitle();
 
             // The guard is released on both branches, so the guard key must stay paired with the
             // one at the start.

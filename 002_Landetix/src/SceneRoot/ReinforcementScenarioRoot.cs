@@ -300,11 +300,17 @@ namespace Landetix.SceneRoot
             // the cell is selected.
             while (createWarFieldSelectionEnumerator.MoveNext()) { yield return createWarFieldSelectionEnumerator.Current; }        
             if (warFieldSelectionFacade.SelectedWarFieldViewModel != null)
+            {
                 deckSelectionFacade.CreateDeckSelectionView(warFieldSelectionFacade.SelectedWarFieldViewModel);
+                HideTitle();
+            }
             else
+            {
                 StartCoroutine(GetInitializer());
-
-            HideTitle();
+                limitedScenarioSelectionFacade.Display();
+                ShowTitle();
+                StartCoroutine(ShowHudEnumerator());
+            }
             TouchGuardManager.Unguard("LimitedScenarioRoot.GetShowDeckSelectionViewFromDeckOrganize");
         }
         
