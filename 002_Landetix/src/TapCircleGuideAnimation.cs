@@ -78,10 +78,11 @@ namespace Landetix
 					time+=Time.deltaTime;
 					if(secsPerSprite <= time)
 					{
-						// time is not reset after a step, so spriteNumber advances by the whole
-						// elapsed time: with 0.35 s per sprite, 0.8 s gives 0 + 2, and then 1.0 s
-						// gives 2 + 2.
-						spriteNumber += (int)Math.Floor(time/secsPerSprite);
+						// spriteNumber advances once per elapsed interval and the remainder is
+						// kept: with 0.35 s per sprite, 0.8 s gives 0 + 2 and keeps 0.1 s.
+						int steps = (int)Math.Floor(time/secsPerSprite);
+						spriteNumber += steps;
+						time -= steps*secsPerSprite;
 						if(max<spriteNumber)
 						{
 							// Clamped so the last frame, and the wait on it, is never skipped.
