@@ -972,9 +972,8 @@ namespace Landetix.Tests.UIExample {
 
 
     /// <summary>
-    /// The resource container gets two clips in the same frame (SikiCounterOut, HelpLinkBtnOut).
-    /// With the default Play mode the second stops the first, and the routine then waits only on
-    /// the one that is still playing.
+    /// The resource container plays SikiCounterOut and then HelpLinkBtnOut, because with the
+    /// default Play mode a second clip started in the same frame would stop the first.
     /// </summary>
     private IEnumerator SelectUnitRoutine(Action callback) {
 
@@ -1006,7 +1005,10 @@ namespace Landetix.Tests.UIExample {
 
         waitCount++;
 
-        PlayAnimation(this.resourceContainer, "SikiCounterOut", () => waitCount--);
+        PlayAnimation(this.resourceContainer, "SikiCounterOut", () => {
+          waitCount--;
+          PlayAnimation(this.resourceContainer, "HelpLinkBtnOut", () => waitCount--);
+        });
 
       }
 
@@ -1015,8 +1017,6 @@ namespace Landetix.Tests.UIExample {
       {
 
         waitCount++;
-
-        PlayAnimation(this.resourceContainer, "HelpLinkBtnOut", () => waitCount--);
 
       }
 
