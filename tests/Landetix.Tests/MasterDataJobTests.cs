@@ -273,6 +273,22 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void EveryEventsTrophiesAreListedAgainAsBefore()
+        {
+            using (new Login())
+            {
+                // The trophy list's listing once every event has closed (as GetClosedEventInventoryItemTrophy then gives), opened twice:
+                // the rank match 22002 lists its own trophy.
+                var inventory = InventoryModel.GetInventory<TrophyInventory>();
+                uint[] Listed() => inventory.GetAllEventInventoryItemTrophy(true).Select(trophy => trophy.ItemData.ElementID).ToArray();
+                var first = Listed();
+
+                Assert.Contains(22002u, first);
+                Assert.Equal(first, Listed());
+            }
+        }
+
+        [Fact]
         public void ANewPlayersOwnProfileIsBuiltWithTheGradeANewPlayerHas()
         {
             using (new Login())
