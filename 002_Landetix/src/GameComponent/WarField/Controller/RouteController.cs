@@ -232,15 +232,14 @@ namespace Landetix.GameComponent.WarField.Controller
 
                 if (controlPoint == null)
                 {
-                    isPreviousQuadraticBezierCurve = false;
-
                     // 制御点がない場合は線分描画
-                    if (pointList.Count > 0)
+                    if (pointList.Count > 0 && !isPreviousQuadraticBezierCurve)
                     {
-                        // The straight segment from the last stored point to this start node is
-                        // added to the length.
+                        // After a straight edge, the segment from the last stored point to this
+                        // start node is added to the length.
                         approxLength += Vector3.Distance(pointList[pointList.Count - 1], worldStartNodePosition);
                     }
+                    isPreviousQuadraticBezierCurve = false;
                     pointList.Add(worldStartNodePosition);
                 }
                 else
