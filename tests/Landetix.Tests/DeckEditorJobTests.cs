@@ -11,6 +11,7 @@ using SpecialFeatureUserDeckCharacterController = Landetix.GameComponent.Deck.Co
 using Landetix.GameComponent.DeckOrganize.Controller;
 using Landetix.Model.Character;
 using Landetix.Model.Deck;
+using Landetix.Model.DeckOrganize.AutoOrganize;
 using Landetix.Model.DeckOrganize.InnerScene;
 using TeldaRel;
 using TeldaRel.Transaction;
@@ -184,6 +185,25 @@ namespace Landetix.Tests
                 var unit = new SpecialFeatureUserDeckModelBuilder().BuildNormalByEventIds(null)[1].GetDeckUnit(1);
                 Assert.Equal(1u, unit.GetCharacter(1).InstanceID);
                 Assert.Equal(3u, unit.GetCharacter(2).InstanceID);
+            }
+        }
+
+        // The auto-organize screen's deck (two units, as AutoOrganizeScene builds it) under a unit cost of 1, with the three
+        // held characters of cost 1: once a character is placed the next fits no more, and the organize still comes to an end.
+        [Fact]
+        public void AutoOrganizeEndsWhenTheNextCharacterNoLongerFitsUnderTheUnitCost()
+        {
+            using (TutorialJobTests.NewPlayer())
+            using (PlayersDeck())
+            {
+                var held = new List<ISpecialFeatureUserCharacter>(new SpecialFeatureUserCharacterBuilder().BuildAllAllowedInDeckByEventIds(null));
+                var deck = new TmpSpecialFeatureUserDeckBuilder().Build(1, 2, 5);
+                IEnumerator organize = new UnitAndAttributeBased().AutoOrganize(deck, held, 1);
+                int steps = 0;
+                while (steps < 100 && organize.MoveNext()) steps++;
+
+                Assert.True(steps < 100);
+                Assert.All(deck.DeckUnits, unit => Assert.True(unit.TotalCost <= 1));
             }
         }
     }
