@@ -96,6 +96,23 @@ namespace Landetix.Tests
             }
         }
 
+        // The gold lot's buttons count the bundle draws that the held gold buys at the ten-draw price (GachaTopButtonSet);
+        // the shipped gold lot sells no ten-draw, so no price is found and the screen offers the single draw.
+        [Fact]
+        public void TheGoldLotsButtonsFindNoTenDrawPriceWhereTheLotSellsNone()
+        {
+            using (new NewPlayer())
+            {
+                var lots = TransactionManager.EnqueueAndExec(new SakashoGetLotProducts(CurrencyID.Gold));
+                ModelJobTests.Until(() => lots.IsDone);
+                var gacha = ModelFacade.Get<GachaModel>();
+                gacha.ReInitialize();
+                var gold = gacha.GetPortalBannerByGroupKey(GachaModel.GoldGachaGroupKeyForTutorial);
+
+                Assert.Equal(0u, gacha.GetGachaPriceBySakashoProductLabel(gacha.GetSakashoProductLabel(gold.Class, ProductLabel.GoldNormalTenDraw)));
+            }
+        }
+
         [Fact]
         public void EachBoxLotDrawTakesItsItemOutOfThePlayersBox()
         {
