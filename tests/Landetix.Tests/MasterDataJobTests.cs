@@ -89,6 +89,26 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ACharacterLockedAfterBeingPickedForBanishmentIsKeptAndNotPaidFor()
+        {
+            using (new Login())
+            {
+                uint picked = Give(10200023);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var banishment = new Landetix.Model.Character.Banishment.BanishmentModel();
+
+                Assert.True(banishment.AddTargetCharacter(picked));
+                // The lock button of the character's detail (CharacterProtectionController).
+                new Landetix.Model.Character.UserCharacterBuilder().BuildByID(picked).IsProtected = true;
+                banishment.Banish();
+
+                Assert.Equal(money, user.Money);
+                Assert.Equal(new[] { picked }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+            }
+        }
+
+        [Fact]
         public void EnhancingACharacterWithMaterialsRaisesItsLevelAndTakesTheMoneyAndTheMaterials()
         {
             using (new Login())
