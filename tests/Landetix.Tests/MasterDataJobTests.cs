@@ -89,6 +89,26 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ACharacterLockedAfterBeingPickedForBanishmentIsKeptAndNotPaidFor()
+        {
+            using (new Login())
+            {
+                uint picked = Give(10200023);
+                var user = ModelFacade.Get<UserModel>();
+                int money = user.Money;
+                var banishment = new Landetix.Model.Character.Banishment.BanishmentModel();
+
+                Assert.True(banishment.AddTargetCharacter(picked));
+                // The lock button of the character's detail (CharacterProtectionController).
+                new Landetix.Model.Character.UserCharacterBuilder().BuildByID(picked).IsProtected = true;
+                banishment.Banish();
+
+                Assert.Equal(money, user.Money);
+                Assert.Equal(new[] { picked }, InventoryModel.GetInventoryItems(InventoryItemType.Character).Select(c => c.InstanceID));
+            }
+        }
+
+        [Fact]
         public void EnhancingACharacterWithMaterialsRaisesItsLevelAndTakesTheMoneyAndTheMaterials()
         {
             using (new Login())
@@ -269,6 +289,22 @@ namespace Landetix.Tests
                 var trophy = Assert.Single(listed);
                 Assert.Equal(27001u, trophy.ItemData.ElementID);
                 Assert.Equal(1u, InventoryModel.Count(InventoryItemType.Trophy));
+            }
+        }
+
+        [Fact]
+        public void EveryEventsTrophiesAreListedAgainAsBefore()
+        {
+            using (new Login())
+            {
+                // The trophy list's listing once every event has closed (as GetClosedEventInventoryItemTrophy then gives), opened twice:
+                // the rank match 22002 lists its own trophy.
+                var inventory = InventoryModel.GetInventory<TrophyInventory>();
+                uint[] Listed() => inventory.GetAllEventInventoryItemTrophy(true).Select(trophy => trophy.ItemData.ElementID).ToArray();
+                var first = Listed();
+
+                Assert.Contains(22002u, first);
+                Assert.Equal(first, Listed());
             }
         }
 

@@ -121,12 +121,10 @@ namespace Landetix.Model.Character.TraitInheritance
 			get
 			{
 				// InheritedTraitSlotが頭の時点でOpenが保障されているので、TraitIDが見られればいい
-				if(!HasInheritedTraitSlotID) {
+				if(!HasInheritedTraitSlotID || !HasBaseCharacter) {
 					return null;
 				}
 
-				// Assumes BaseCharacter is set whenever a slot ID is, which the model setter
-				// guarantees at selection time.
 				var inheritedTraitSlot = BaseCharacter.GetInheritedTraitSlotByID (InheritedTraitSlotID.Value);
 
 				if (inheritedTraitSlot.TraitID == null)
@@ -146,7 +144,9 @@ namespace Landetix.Model.Character.TraitInheritance
 				userCharacterBuilder.Remove (BaseCharacter);
 			}
 
-			// A new character does not clear the slot and book IDs already stored on the model.
+			// A new character clears the slot ID, whose slot belongs to the previous one; the book ID
+			// is kept.
+			InheritedTraitSlotID = null;
 			BaseCharacter = userCharacterBuilder.BuildByID (id);
 
 			return BaseCharacter;
@@ -237,8 +237,8 @@ namespace Landetix.Model.Character.TraitInheritance
 			);
 			traitInheritanceLog.Send();
 
-			// Reset builds a new character builder and clears BaseCharacter, so the next run needs
-			// SetBaseCharacter again.
+			// Reset builds a new character builder and clears BaseCharacter, slot and book, so the
+			// next run needs all three set again.
 			Reset();
 
 			return result;
@@ -247,6 +247,8 @@ namespace Landetix.Model.Character.TraitInheritance
 		private void Reset()
 		{
 			this.userCharacterBuilder = new UserCharacterBuilder ();
+			InheritedTraitSlotID = null;
+			TraitBookID = null;
 			BaseCharacter = null;
 			traitBookInventory = Inventory.InventoryModel.GetInventory<Inventory.TraitBookInventory>();
 		}
