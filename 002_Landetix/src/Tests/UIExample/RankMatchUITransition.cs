@@ -1003,20 +1003,13 @@ namespace Landetix.Tests.UIExample {
 
       {
 
-        waitCount++;
+        // One for each clip: SikiCounterOut, then HelpLinkBtnOut.
+        waitCount += 2;
 
         PlayAnimation(this.resourceContainer, "SikiCounterOut", () => {
           waitCount--;
           PlayAnimation(this.resourceContainer, "HelpLinkBtnOut", () => waitCount--);
         });
-
-      }
-
-
-
-      {
-
-        waitCount++;
 
       }
 
