@@ -11,7 +11,6 @@ namespace Landetix.Model.Inventory
     public class ConsumptionItemInventory : IInventory
     {
         private UserConsumptionItemInventoryData userData;
-        private uint allItemCount;
         private List<IInventoryItem> items = new List<IInventoryItem>();
 
         public ConsumptionItemInventory()
@@ -56,17 +55,11 @@ namespace Landetix.Model.Inventory
 
         private void UpdateList()
         {
-            // Rebuilds the wrapper list and the summed count together; ItemCount sums the stacks
-            // itself on each read.
+            // Rebuilds the wrapper list; ItemCount sums the stacks itself on each read.
             this.items.Clear();
             this.userData.ForEachEntry<UserConsumptionItemInventoryDataEntry>(delegate (UserConsumptionItemInventoryDataEntry e) {
                 this.items.Add(new InventoryItemConsumptionItem(e));
             });
-            this.allItemCount = 0;
-            foreach (IInventoryItem item in this.items)
-            {
-                this.allItemCount += item.Count;
-            }
         }
 
         public List<IInventoryItem> Items

@@ -11,7 +11,6 @@ namespace Landetix.Model.Inventory
     public class EvolutionMaterialInventory : IInventory
     {
         private UserEvolutionMaterialInventoryData userData;
-        private uint allItemsCount;
         private List<IInventoryItem> items = new List<IInventoryItem>();
 
         public EvolutionMaterialInventory()
@@ -75,12 +74,6 @@ namespace Landetix.Model.Inventory
             this.userData.ForEachEntry<UserEvolutionMaterialInventoryDataEntry>(delegate (UserEvolutionMaterialInventoryDataEntry e) {
                 this.items.Add(new InventoryItemEvolutionMaterial(e));
             });
-            // allItemsCount is refreshed on rebuild and again whenever ItemCount is read.
-            this.allItemsCount = 0;
-            foreach (IInventoryItem item in this.items)
-            {
-                this.allItemsCount += item.Count;
-            }
         }
 
         public List<IInventoryItem> Items
@@ -107,12 +100,12 @@ namespace Landetix.Model.Inventory
         {
             get
             {
-                this.allItemsCount = 0;
+                uint total = 0;
                 foreach (IInventoryItem item in this.Items)
                 {
-                    this.allItemsCount += item.Count;
+                    total += item.Count;
                 }
-                return this.allItemsCount;
+                return total;
             }
         }
     }

@@ -12,7 +12,6 @@ namespace Landetix.Model.Inventory
     {
         private UserLimitBreakMaterialInventoryData userData;
         private List<IInventoryItem> items = new List<IInventoryItem>();
-        private uint allItemsCount = 0;
 
         public LimitBreakMaterialInventory()
         {
@@ -29,10 +28,6 @@ namespace Landetix.Model.Inventory
 
             items.Clear();
             userData.ForEachEntry((UserLimitBreakMaterialInventoryDataEntry e) => { items.Add(new InventoryItemLimitBreakMaterial(e)); });
-
-            allItemsCount = 0;
-            foreach (IInventoryItem item in items)
-                allItemsCount += item.Count;
         }
 
         public List<IInventoryItem> Items

@@ -8,7 +8,6 @@ namespace Landetix.Model.Inventory
 	public class TimeLimitedGachaTicketInventory : IInventory
 	{
 		private UserGachaTicketInventoryData userData = null;
-		private uint allItemsCount = 0;
 
 		List<IInventoryItem> items  = new List<IInventoryItem>();
 
@@ -25,19 +24,13 @@ namespace Landetix.Model.Inventory
 
 		/// <summary>
 		/// Empty entries are dropped before rebuilding, so items only holds tickets with a positive
-		/// count, and the cached total is recomputed from them.
+		/// count.
 		/// </summary>
 		private void UpdateList()
 		{
 			userData.RemoveEmptyCountEntry();
 			items.Clear();
 			userData.ForEachEntry<UserGachaTicketInventoryDataEntry>((e) => { this.items.Add (new InventoryItemTimeLimitedGachaTicket( e )); });
-
-			allItemsCount = 0;
-			foreach (var item in items)
-			{
-				allItemsCount += item.Count;
-			}
 		}
 
 		/// <summary>
@@ -83,12 +76,12 @@ namespace Landetix.Model.Inventory
 		{
 			get
 			{
-				allItemsCount = 0;
+				uint total = 0;
 				foreach (var item in Items)
 				{
-					allItemsCount += item.Count;
+					total += item.Count;
 				}
-				return allItemsCount;
+				return total;
 			}
 		}
 

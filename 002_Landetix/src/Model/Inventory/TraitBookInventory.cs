@@ -8,7 +8,6 @@ namespace Landetix.Model.Inventory
 	public class TraitBookInventory : IInventory
 	{
 		private UserTraitBookInventoryData userData = null;
-		private uint allItemsCount = 0;
 
 		List<IInventoryItem> items  = new List<IInventoryItem>();
 
@@ -20,19 +19,13 @@ namespace Landetix.Model.Inventory
 		}
 
 		/// <summary>
-		/// Drops empty entries, rebuilds items and recomputes the total count.
+		/// Drops empty entries and rebuilds items.
 		/// </summary>
 		private void UpdateList()
 		{
 			userData.RemoveEmptyCountEntry();
 			items.Clear();
 			userData.ForEachEntry<UserTraitBookInventoryDataEntry>((e) => { this.items.Add (new InventoryItemTraitBook( e )); });
-
-			allItemsCount = 0;
-			foreach (var item in items)
-			{
-				allItemsCount += item.Count;
-			}
 		}
 
 		public List<IInventoryItem> Items
@@ -73,12 +66,12 @@ namespace Landetix.Model.Inventory
 		{
 			get
 			{
-				allItemsCount = 0;
+				uint total = 0;
 				foreach (var item in Items)
 				{
-					allItemsCount += item.Count;
+					total += item.Count;
 				}
-				return allItemsCount;
+				return total;
 			}
 		}
 
