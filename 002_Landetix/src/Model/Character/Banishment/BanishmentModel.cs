@@ -236,15 +236,6 @@ namespace Landetix.Model.Character.Banishment
             result.getItemLog.Add("num", ExpectedEarnMoney);
             foreach (UserCharacterModel target in targetCharacterList)
             {
-                // Banishability is checked again at removal time. A skipped character is not
-                // removed and gets no use log.
-                if (!IsBanishableCharacter(target))
-                {
-                    global::Debug.LogWarning("Deck character can't banish!");
-
-                    continue;
-                }
-
                 // DBから削除
                 userCharacterBuilder.RemoveEvenUserData(target);
 
