@@ -144,9 +144,7 @@ namespace Landetix.Model.Character.TraitInheritance
 				userCharacterBuilder.Remove (BaseCharacter);
 			}
 
-			// A new character clears the slot ID, whose slot belongs to the previous one; the book ID
-			// is kept.
-			InheritedTraitSlotID = null;
+			// The model clears the slot ID when the character changes; the book ID is kept.
 			BaseCharacter = userCharacterBuilder.BuildByID (id);
 
 			return BaseCharacter;
@@ -247,7 +245,6 @@ namespace Landetix.Model.Character.TraitInheritance
 		private void Reset()
 		{
 			this.userCharacterBuilder = new UserCharacterBuilder ();
-			InheritedTraitSlotID = null;
 			TraitBookID = null;
 			BaseCharacter = null;
 			traitBookInventory = Inventory.InventoryModel.GetInventory<Inventory.TraitBookInventory>();

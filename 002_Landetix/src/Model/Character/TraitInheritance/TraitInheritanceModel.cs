@@ -29,6 +29,13 @@ namespace Landetix.Model.Character.TraitInheritance
 
 			set
 			{
+				// A new character clears the slot, which belongs to the previous one; the book is
+				// kept.
+				if (!ReferenceEquals(baseCharacter, value))
+				{
+					this.inheritedTraitSlotID = null;
+					this.inheritedTraitSlot = null;
+				}
 				baseCharacter = value;
 			}
 		}
