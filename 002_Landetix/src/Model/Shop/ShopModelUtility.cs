@@ -88,6 +88,20 @@ namespace Landetix.Model.Shop
 			return str;
 		}
 		
+		/// <summary>
+		/// The name with full-width digits, "（", "＋" and "）" replaced one for one by ASCII, so
+		/// indexes found in it match the original name.
+		/// </summary>
+		static string ToHalfWidth( string productName )
+		{
+			string name = productName.Replace( "（", "(" ).Replace( "＋", "+" ).Replace( "）", ")" );
+			for( int i = 0; i < numericMultiByte.Length; i++ )
+			{
+				name = name.Replace( numericMultiByte[ i ], numeric[ i ] );
+			}
+			return name;
+		}
+		
 		
 		/// <summary>
 		/// ジェム数の取得.
@@ -109,13 +123,8 @@ namespace Landetix.Model.Shop
 			}
 			originalCount = int.Parse( numberStr );
 			
-			// The name is searched in a copy with full-width digits and marker characters
-			// replaced one for one by ASCII, so indexes match the original name.
-			string normalizedName = productName.Replace( "（", "(" ).Replace( "＋", "+" );
-			for( int i = 0; i < numericMultiByte.Length; i++ )
-			{
-				normalizedName = normalizedName.Replace( numericMultiByte[ i ], numeric[ i ] );
-			}
+			// The name is searched in its half-width copy, whose indexes match the original name.
+			string normalizedName = ToHalfWidth( productName );
 			int number_index = normalizedName.IndexOf( numberStr );
 			
 			if( normalizedName.IndexOf( "(+" ) >= 0 && number_index >= 0 )
@@ -147,14 +156,15 @@ namespace Landetix.Model.Shop
 		/// </summary>
 		public static string GetDiscountAdditionalText( string productName, string preText, string postText )
 		{
-			int find_begin_index = productName.Replace( "（", "(" ).Replace( "＋", "+" ).IndexOf( "(+" );
+			string normalizedName = ToHalfWidth( productName );
+			int find_begin_index = normalizedName.IndexOf( "(+" );
 			if( find_begin_index < 0 )
 			{
 				return productName;
 			}
 			
 			string subStr = productName.Substring( find_begin_index );
-			int find_end_index = subStr.Replace( "）", ")" ).IndexOf( ")" );
+			int find_end_index = normalizedName.Substring( find_begin_index ).IndexOf( ")" );
 			if( find_end_index < 0 )
 			{
 				return productName;
