@@ -202,8 +202,7 @@ namespace Landetix.Model.Character.Enhancement
     {
       get
       {
-        // This returns the enhancement active skill maximum.
-        return this.userCharacterModel.EnhancementActiveSkillLevelMax;
+        return this.userCharacterModel.ActiveSkillMaxLevel;
       }
     }
 
