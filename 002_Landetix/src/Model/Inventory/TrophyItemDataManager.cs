@@ -95,7 +95,6 @@ namespace Landetix.Model.Inventory
 			{
 				return byEventIDAndEventScheme [eventID] [eventScheme];
 			}
-			var itemDataList = new List<ITrophyItemData> ();
 			TrophyMaster master = HeapManager.Get (typeof( TrophyMaster ).ToString ()) as TrophyMaster;
 			List<TrophyMasterEntry> list = master.FindAllByEventID(eventID);
 			list.ForEach ((trophyMaster) =>
@@ -111,7 +110,7 @@ namespace Landetix.Model.Inventory
 			{
 				return byEventIDAndEventScheme [eventID] [eventScheme];
 			}
-			return itemDataList;
+			return new List<ITrophyItemData> ();
 		}
 	}
 }
