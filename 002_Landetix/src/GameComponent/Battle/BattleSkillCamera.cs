@@ -211,13 +211,12 @@ namespace Landetix.GameComponent.Battle {
 				return;
 			}
 			
-			// For None the backdrop keeps the parent it got in LoadBackGround, and
-			// bgObjectPreParent records that same parent. If Chara has no target, it also keeps
-			// that parent, but the local transform below is still applied.
+			// bgObjectPreParent records the parent the backdrop got in LoadBackGround, whatever the
+			// attach type. For None the backdrop keeps that parent. If Chara has no target, it also
+			// keeps that parent, but the local transform below is still applied.
 			bgObjectPreParent = bgObject.transform.parent;
 			switch(param.attachType) {
 			case BGParam.AttachType.Camera:
-				bgObjectPreParent = bgObject.transform.parent;
 				bgObject.transform.parent = transform;
 				break;
 				
@@ -227,7 +226,6 @@ namespace Landetix.GameComponent.Battle {
 					break;
 				}
 				
-				bgObjectPreParent = bgObject.transform.parent;
 				bgObject.transform.parent = targetObject.transform;
 				break;
 			}
