@@ -254,24 +254,21 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 				// each node only once.
 				nodePositions.Add(edge.StartNode, startPos);
 				
+				// A straight edge is measured from the previous ground point to its start, so
+				// the length of the edge before it is counted here rather than where that edge
+				// was read, whichever kind this edge is; a curve before it has already counted
+				// its own length.
+				if (!isFixedCurving && groundPoints.Count > 0) {
+					totalLength += Vector3.Distance(groundPoints[groundPoints.Count - 1], startPos);
+				}
+				
 				if (edge.ControlPoint == null) {
-					// A straight edge is measured from the previous ground point to its start, so
-					// the length of the edge before it is counted here rather than where that edge
-					// was read; a curve before it has already counted its own length.
-					if (!isFixedCurving && groundPoints.Count > 0) {
-						totalLength += Vector3.Distance(groundPoints[groundPoints.Count - 1], startPos);
-					}
 					// Records whether the edge seen last was curved. After the loop this tells
 					// whether the final leg to EndNode still has to be measured as a straight
 					// line.
 					isFixedCurving = false;
 					groundPoints.Add(startPos);
 				} else {
-					// A straight edge just before this curve has not been measured yet, so its
-					// length is counted here.
-					if (!isFixedCurving && groundPoints.Count > 0) {
-						totalLength += Vector3.Distance(groundPoints[groundPoints.Count - 1], startPos);
-					}
 					isFixedCurving = true;
 					Vector3 endPos = warFieldController.GetWorldPositionOfStageUV(
 						                        new Vector2(edge.EndNode.Position.x, edge.EndNode.Position.y));
