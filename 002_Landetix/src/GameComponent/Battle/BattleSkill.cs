@@ -80,9 +80,10 @@ namespace Landetix.GameComponent.Battle
 			
 			BattleDamageInfo info = TargetDamageInfos[targetIndex];
 			// The source is written onto the stored info on every call, so each returned entry
-			// refers to the current composer.
+			// refers to the current composer. The composer is the Instigator's general, so its
+			// squad is the Instigator.
 			info.From = Composer;
-			info.FromSquad = Composer != null ? Composer.OwnerSquad : squadActionInfo.OwnerSquad;
+			info.FromSquad = Instigator;
 			return info;
 		}
 		
