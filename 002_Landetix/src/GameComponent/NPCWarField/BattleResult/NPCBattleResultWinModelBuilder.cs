@@ -38,18 +38,7 @@ namespace Landetix.GameComponent.NPCWarField.BattleResult
 			
 			int currentEvaluation = GetCurrentEvaluation(warFieldMaster.ScenarioID);
 			
-			uint nextRangeBaseAreaCount = 0;
-			
-			// Expert counts areas only up to the tier reward instead of the full tier.
-			if(nPCWarFieldRangeModel.Range == Landetix.Model.NPCWarField.Range.Expert)
-			{
-				//最終レンジは特殊計算
-				nextRangeBaseAreaCount = nPCWarFieldRangeModel.GetEnemyAreaCountUntilRangeReward(); 
-			}
-			else
-			{
-				nextRangeBaseAreaCount  = nPCWarFieldRangeModel.GetTotalEnemyAreaCount(); //次のレンジに上がるまでの合計エリア数
-			}
+			uint nextRangeBaseAreaCount = GetRangeAreaCount(nPCWarFieldRangeModel);
 			
 			int currentRangeClearAreaRate = 0;
 			
@@ -112,7 +101,7 @@ namespace Landetix.GameComponent.NPCWarField.BattleResult
 			{
 				var nextRangeModel = new NPCWarFieldRangeModelBuilder().BuildByRange(nextWarfieldMaster.ScenarioID, (global::Landetix.Model.NPCWarField.Range)nextWarfieldMaster.Range);
 
-				uint nextRangeTotalCount  = (nextRangeModel.Range == Landetix.Model.NPCWarField.Range.Expert) ? nextRangeModel.GetEnemyAreaCountUntilRangeReward() : nextRangeModel.GetTotalEnemyAreaCount(); //次のレンジに上がるまでの合計エリア数
+				uint nextRangeTotalCount  = GetRangeAreaCount(nextRangeModel);
 
 				// The next tier starts at round 0, so its remaining count equals its full target.
 				nextRoundInfo = new RoundInfoModel((RoundRangeType)nextWarfieldMaster.Range, 0, nextRangeTotalCount);
@@ -145,6 +134,19 @@ namespace Landetix.GameComponent.NPCWarField.BattleResult
 			}
 			
         }
+		
+		/// <summary>
+		/// Expert counts areas only up to the tier reward instead of the full tier.
+		/// </summary>
+		private uint GetRangeAreaCount(NPCWarFieldRangeModel rangeModel)
+		{
+			if(rangeModel.Range == Landetix.Model.NPCWarField.Range.Expert)
+			{
+				//最終レンジは特殊計算
+				return rangeModel.GetEnemyAreaCountUntilRangeReward(); 
+			}
+			return rangeModel.GetTotalEnemyAreaCount(); //次のレンジに上がるまでの合計エリア数
+		}
 		
 		/// <summary>
 		/// Evaluation of the tier-clear trophy held for this scenario's event; 0 when the scenario
