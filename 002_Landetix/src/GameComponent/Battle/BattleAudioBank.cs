@@ -106,20 +106,12 @@ namespace Landetix.GameComponent.Battle
                 if (currentBank.BankName != bankName)
                 {
                     Debug.LogError(string.Format("this BattleAudioBank is used. loading bank[{0}] is skip", bankName));
-                    if(finishCallbak != null)
-                    {
-                        finishCallbak(bankName);
-                    }
-                    yield break;
                 }
-                else
+                if (finishCallbak != null)
                 {
-                    if (finishCallbak != null)
-                    {
-                        finishCallbak(bankName);
-                    }
-                    yield break;
+                    finishCallbak(bankName);
                 }
+                yield break;
             }
 
             if (loadingBankName != null)
