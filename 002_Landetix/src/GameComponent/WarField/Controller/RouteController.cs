@@ -230,25 +230,21 @@ namespace Landetix.GameComponent.WarField.Controller
                 // twice throws a duplicate-key error.
                 inputNodePositions.Add(startNode, worldStartNodePosition);
 
+                // After a straight edge, the segment from the last stored point to this start node
+                // is added to the length, whether this edge is straight or curved.
+                if (pointList.Count > 0 && !isPreviousQuadraticBezierCurve)
+                {
+                    approxLength += Vector3.Distance(pointList[pointList.Count - 1], worldStartNodePosition);
+                }
+
                 if (controlPoint == null)
                 {
                     // 制御点がない場合は線分描画
-                    if (pointList.Count > 0 && !isPreviousQuadraticBezierCurve)
-                    {
-                        // After a straight edge, the segment from the last stored point to this
-                        // start node is added to the length.
-                        approxLength += Vector3.Distance(pointList[pointList.Count - 1], worldStartNodePosition);
-                    }
                     isPreviousQuadraticBezierCurve = false;
                     pointList.Add(worldStartNodePosition);
                 }
                 else
                 {
-                    // A straight edge just before this curve is measured here.
-                    if (!isPreviousQuadraticBezierCurve && pointList.Count > 0)
-                    {
-                        approxLength += Vector3.Distance(pointList[pointList.Count - 1], worldStartNodePosition);
-                    }
                     isPreviousQuadraticBezierCurve = true;
 
                     // 制御点がある場合は曲線描画
