@@ -207,22 +207,15 @@ namespace Landetix.GameComponent.Pvp.Model
         {
             byte deckID = 1;
             byte unitID = 1;
-            bool isMainCharacterSlotEmpty = true;
             var userDeckCharacters = opponent.UserDeckCharacters.FindAll(userDeckCharacter =>
             {
-                if (isMainCharacterSlotEmpty)
-                {
-                    // The flag only goes false once a slot-1 entry with a character is seen in
-                    // deck 1 unit 1.
-                    isMainCharacterSlotEmpty = (userDeckCharacter.SlotID == 1
-                                                && userDeckCharacter.DeckID == deckID
-                                                && userDeckCharacter.UnitID == unitID
-                                                && userDeckCharacter.UserCharacterID != 0u) ? false : true;
-                }
                 return (userDeckCharacter.DeckID == deckID)
                        && (userDeckCharacter.UnitID == unitID)
                        && (userDeckCharacter.UserCharacterID != 0u);
             });
+            // The main character slot is filled only by a slot-1 entry with a character in deck 1
+            // unit 1, that is, by a slot-1 entry among those selected.
+            bool isMainCharacterSlotEmpty = !userDeckCharacters.Exists(userDeckCharacter => userDeckCharacter.SlotID == 1);
             // With no main character the whole deck is dropped, which sends BuildOpponent to the
             // fallback of picking the opponent's best characters.
             if (isMainCharacterSlotEmpty)
