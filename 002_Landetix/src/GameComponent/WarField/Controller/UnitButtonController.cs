@@ -345,16 +345,21 @@ namespace Landetix.GameComponent.WarField.Controller
                 yield return null;
             }
 			
-            // A switch is only offered after every fade has ended. If ChangeCurrentUnit returns
-            // false, input is unlocked again because nothing will follow that would unlock it.
-            onClick = delegate {
-                warFieldController.UIRootController.LockInput();
-                if (! warField.ChangeCurrentUnit()) {
-                    warFieldController.UIRootController.UnlockInput();
-                }
-            };
+            // A switch is only offered after every fade has ended.
+            onClick = SwitchToThisUnit;
             if (callback != null) {
                 callback();
+            }
+        }
+
+        /// <summary>
+        /// The switch action. If ChangeCurrentUnit returns false, input is unlocked again because
+        /// nothing will follow that would unlock it.
+        /// </summary>
+        private void SwitchToThisUnit() {
+            warFieldController.UIRootController.LockInput();
+            if (! warField.ChangeCurrentUnit()) {
+                warFieldController.UIRootController.UnlockInput();
             }
         }
 
@@ -481,14 +486,7 @@ namespace Landetix.GameComponent.WarField.Controller
             Action onClick = null;
             if (warField.GetPlayerBySide(unit.Side).Deck.CurrentUnit != unit) {
                 if (unit.CanMove()) {
-                    onClick = delegate {
-                        // Like the switch action above, this one unlocks input again when
-                        // ChangeCurrentUnit fails.
-                        warFieldController.UIRootController.LockInput();
-                        if (! warField.ChangeCurrentUnit()) {
-                            warFieldController.UIRootController.UnlockInput();
-                        }
-                    };
+                    onClick = SwitchToThisUnit;
                 } else {
                     iconGameObject = actionCompletedIconSprite.gameObject;
                 }
