@@ -185,9 +185,8 @@ namespace Landetix.GameComponent.WarField.Model.Player {
                 yield return null;
             }
             // All special-area routines advance together, one step per frame. Each routine
-            // lowers waitCount once, when it finishes. Events whose area ID is not found are
+            // leaves the list when it finishes. Events whose area ID is not found are
             // skipped.
-            int waitCount = 0;
             List<IEnumerator> routines = new List<IEnumerator>();
             List<IArea> targetAreas = new List<IArea>();
             foreach (WarFieldEventMasterEntry eventMaster in filteredEventMasters) {
@@ -196,18 +195,12 @@ namespace Landetix.GameComponent.WarField.Model.Player {
                     IEnumerator routine = targetArea.TurnOnSpecialArea(eventMaster);
                     routines.Add(routine);
                     targetAreas.Add(targetArea);
-                    ++waitCount;
                 }
             }
-            while (waitCount > 0) {
-                foreach (IEnumerator routine in routines.ToArray()) {
-                    // A finished routine is removed, so it decrements only once and the loop
-                    // waits for the slower routines.
-                    if (!routine.MoveNext()) {
-                        routines.Remove(routine);
-                        --waitCount;
-                    }
-                }
+            while (routines.Count > 0) {
+                // Steps each routine once, in order; a finished routine is removed, so the loop
+                // waits for the slower routines.
+                routines.RemoveAll(routine => !routine.MoveNext());
                 yield return null;
             }
 
