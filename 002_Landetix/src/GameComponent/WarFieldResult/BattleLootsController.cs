@@ -111,16 +111,13 @@ namespace Landetix.GameComponent.WarFieldResult
 		public bool HasContents()
 		{
 			// Either list may be unset; only a set list is counted here.
-			if (captureLootsViewModel != null || dropLootsViewModel != null)
+			if (captureLootsViewModel != null && captureLootsViewModel.Count > 0)
 			{
-				if (captureLootsViewModel != null && captureLootsViewModel.Count > 0)
-				{
-					return true;
-				}
-				if (dropLootsViewModel != null && dropLootsViewModel.Count > 0)
-				{
-					return true;
-				}
+				return true;
+			}
+			if (dropLootsViewModel != null && dropLootsViewModel.Count > 0)
+			{
+				return true;
 			}
 			return false;
 		}
