@@ -39,13 +39,9 @@ namespace Landetix.GameComponent.Pvp.Controller
 			// finishing cannot lift another's guard.
 			touchGuardKey = string.Format("{0}.{1}", base.GetType(), GetInstanceID());
 
-			if (listeningBattlePowerTick && this.user != null) {
-				this.user.BattlePowerTick -= OnBattlePowerTick;
-			}
+			StopListeningBattlePowerTick();
 
 			this.user = user;
-
-			listeningBattlePowerTick = false;
 		}
 
 		/// <summary>
@@ -71,10 +67,7 @@ namespace Landetix.GameComponent.Pvp.Controller
 			else {
 				// Unsubscribes once power is enough again; no tick listener is left while the
 				// button is usable.
-				if (listeningBattlePowerTick) {
-					user.BattlePowerTick -= OnBattlePowerTick;
-					listeningBattlePowerTick = false;
-				}
+				StopListeningBattlePowerTick();
 			}
 
 			// ユニット内に誰もいない場合
@@ -96,7 +89,15 @@ namespace Landetix.GameComponent.Pvp.Controller
 
 		private void OnDestroy()
 		{
-			if (listeningBattlePowerTick && user != null) {
+			StopListeningBattlePowerTick();
+		}
+
+		/// <summary>
+		/// Removes the tick listener from the user it was added to, if one is listening.
+		/// </summary>
+		private void StopListeningBattlePowerTick()
+		{
+			if (listeningBattlePowerTick) {
 				user.BattlePowerTick -= OnBattlePowerTick;
 				listeningBattlePowerTick = false;
 			}
