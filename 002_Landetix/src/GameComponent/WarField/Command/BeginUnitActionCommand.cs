@@ -34,13 +34,12 @@ namespace Landetix.GameComponent.WarField.Command
 			controller.UIRootController.ShowAutoMenuButton (null);
 			controller.UIRootController.EnableAutoMenuButton ();
 
-			// Auto players only get the HUD and buttons with buttons disabled; input is unlocked
-			// so the auto-menu button can still be used.
+			// Auto players only get the HUD and buttons with buttons disabled; input is still
+			// unlocked below so the auto-menu button can be used.
 			if (player.IsAuto) {
 				controller.UIRootController.DisableButtons ();
 				while (waitCount > 0)
 					yield return null;
-				controller.UIRootController.UnlockInput ();
 			} else {
 				// Only side 1 keeps its buttons enabled while not auto; other sides see them
 				// disabled.
@@ -85,8 +84,8 @@ namespace Landetix.GameComponent.WarField.Command
 					yield return null;
 					controller.UIRootController.EnableButtons ();
 				}
-				controller.UIRootController.UnlockInput ();
 			}
+			controller.UIRootController.UnlockInput ();
 		}
 	} 
 }
