@@ -1342,15 +1342,9 @@ namespace Landetix.GameComponent.WarField.Model
             // SpecialType must have a value; an event without one throws here.
             this.SpecialAreaType = (SpecialAreaType)eventMaster.SpecialType.Value;
 
-            // A group already present is switched back on here, together with the special type.
-            if (!this.triggerStatusByTriggerGroup.ContainsKey(eventMaster.TargetTriggerGroup))
-            {
-                this.triggerStatusByTriggerGroup.Add(eventMaster.TargetTriggerGroup, true);
-            }
-            else
-            {
-                this.triggerStatusByTriggerGroup[eventMaster.TargetTriggerGroup] = true;
-            }
+            // The group is added, or switched back on if already present, together with the
+            // special type.
+            this.triggerStatusByTriggerGroup[eventMaster.TargetTriggerGroup] = true;
 
             bool completed = false;
 
