@@ -13,18 +13,6 @@ namespace Landetix.GameComponent.City
 {
 	public class CityLoginBonusPopup : GameDialogBase
     {
-        #region Constants.
-        /// <summary>
-        /// デフォルトのマスク用テクスチャ文字列.
-        /// </summary>
-        const string defaultMaskSuffix = "_mask";
-
-        /// <summary>
-        /// デフォルトの拡張子.
-        /// </summary>
-        const string defaultExtension = ".png";
-        #endregion
-
         #region Inspector.
         [SerializeField]
         GameObject GoldSingleImage;
@@ -169,32 +157,7 @@ namespace Landetix.GameComponent.City
         {
             // The material is copied so that changing its textures does not alter the shared
             // material used by other widgets.
-            Material material = new Material(mat);
-            if (material != null)
-            {
-                int idx = thumbnailPath.LastIndexOf(".");
-                // For example, "icons/a.png" gives the main texture "icons/a.png" and the mask
-                // "icons/a_mask.png".
-                string extension = (idx >= 0) ? thumbnailPath.Substring(idx, thumbnailPath.Length - idx) : defaultExtension;
-                string pathWithoutExt = (idx >= 0) ? thumbnailPath.Substring(0, idx) : thumbnailPath;
-                string mainPath = pathWithoutExt + extension;
-                Texture2D mainTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(mainPath);
-                string maskPath = pathWithoutExt + defaultMaskSuffix + extension;
-                Texture2D maskTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(maskPath);
-
-                // The textures are replaced only when both load. Otherwise the copied material
-                // keeps its original textures and an error is logged.
-                if (mainTexture != null && maskTexture != null)
-                {
-                    material.SetTexture("_MainTex", mainTexture);
-                    material.SetTexture("_MaskTex", maskTexture);
-                }
-                else
-                {
-                    Debug.LogError("failed to load assetbundle textue : " + mainPath);
-                }
-            }
-            return material;
+            return UIMisc.SetThumbnailTextures(new Material(mat), thumbnailPath);
         }
     }
 }

@@ -13,12 +13,6 @@ namespace Landetix.GameComponent.WarFieldResult
     /// </summary>
     public class FirstTimeRewardCutinController : GameBehaviour
     {
-        // Cash shader material suffix
-        private const string defaultMaskSuffix = "_mask";
-
-        // Thumbnail image defualt extension
-        private const string defaultExtension = ".png";
-
         [SerializeField]
         private GameObject backObject;
 
@@ -188,38 +182,7 @@ namespace Landetix.GameComponent.WarFieldResult
         /// </summary>
         private Material ReplaceMaterial(Material mat, string thumbnailPath)
         {
-            Material mat1 = new Material(mat);
-
-            if (mat1 != null)
-            {
-                int split1 = thumbnailPath.LastIndexOf(".");
-
-                string extension = split1 >= 0 ? thumbnailPath.Substring(split1, thumbnailPath.Length - split1) : defaultExtension;
-
-                string prefix = split1 >= 0 ? thumbnailPath.Substring(0, split1) : thumbnailPath;
-
-                // prefix + extension
-                string pie = prefix + extension;
-
-                var diffuse = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(pie);
-
-                // prefix + MaskSuffix + extension
-                string pms = prefix + defaultMaskSuffix + extension;
-
-                var mask = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(pms);
-
-                if (diffuse != null && mask != null)
-                {
-                    mat1.SetTexture("_MainTex", diffuse);
-                    mat1.SetTexture("_MaskTex", mask);
-                }
-                else
-                {
-                    Debug.LogError("failed to load assetbundle textue : " + pie);
-                }
-            }
-
-            return mat1;
+            return UIMisc.SetThumbnailTextures(new Material(mat), thumbnailPath);
         }
     }
 }

@@ -8,9 +8,6 @@ namespace Landetix.GameComponent.Common.UI
 	/// </summary>
 	public class CharacterItemIcon : Landetix.GameBehaviour
 	{
-		const string defaultMaskSuffix = "_mask";
-		const string defaultExtension = ".png";
-		
 		[SerializeField]
 		private GameObject frameObject;
 		[SerializeField]
@@ -232,35 +229,7 @@ namespace Landetix.GameComponent.Common.UI
 		Material ReplaceMaterial(Material mat, string thumbnailPath)
 		{
 			// The masked shader is always used here; the passed material is not read.
-			Material tmpMat = new Material(Shader.Find("Custom/Unlit/Transparent Colored With Mask"));
-			if(tmpMat != null)
-			{
-				// ファイル名部分の抜き出し
-				int dotIndex = thumbnailPath.LastIndexOf(".");
-				// A path with no dot gets ".png" and keeps the whole path as the base name.
-				string extension    = (dotIndex >= 0) ? thumbnailPath.Substring(dotIndex, thumbnailPath.Length - dotIndex) : defaultExtension;
-				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : thumbnailPath;
-				string baseName  	= orgBaseName + extension;
-
-				Texture2D tex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(baseName);
-				
-				string maskName  = orgBaseName + defaultMaskSuffix + extension;
-				Texture2D maskTex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(maskName);
-				
-				// Both the image and its "_mask" twin are needed. If either is missing, the new
-				// material is returned without textures.
-				if(tex != null && maskTex != null)
-				{
-					tmpMat.SetTexture("_MainTex", tex);
-					tmpMat.SetTexture("_MaskTex", maskTex);
-				}
-				else
-				{
-					Debug.LogError("failed to load assetbundle textue : " + baseName);
-				}
-			}
-			
-			return tmpMat;
+			return UIMisc.SetThumbnailTextures(new Material(Shader.Find("Custom/Unlit/Transparent Colored With Mask")), thumbnailPath);
 		}
 	}
 }

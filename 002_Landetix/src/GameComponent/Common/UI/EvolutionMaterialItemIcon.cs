@@ -8,9 +8,6 @@ namespace Landetix.GameComponent.Common.UI
 	/// </summary>
 	public class EvolutionMaterialItemIcon : Landetix.GameBehaviour
 	{
-		const string defaultMaskSuffix = "_mask";
-		const string defaultExtension = ".png";
-
 		[SerializeField]
 		private UITexture thumbnailTexture;
 
@@ -81,35 +78,7 @@ namespace Landetix.GameComponent.Common.UI
 		{
 			// The material is copied so that setting textures never changes the shared material of
 			// other icons.
-			Material tmpMat = new Material(mat);
-			if(tmpMat != null)
-			{
-				// ファイル名部分の抜き出し
-				int dotIndex = thumbnailPath.LastIndexOf(".");
-				// "a/b.png" splits into base "a/b" and extension ".png", so the mask is
-				// "a/b_mask.png".
-				string extension    = (dotIndex >= 0) ? thumbnailPath.Substring(dotIndex, thumbnailPath.Length - dotIndex) : defaultExtension;
-				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : thumbnailPath;
-				string baseName  	= orgBaseName + extension;
-
-				Texture2D tex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(baseName);
-				
-				string maskName  = orgBaseName + defaultMaskSuffix + extension;
-				Texture2D maskTex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(maskName);
-				
-				// On a miss the copied material keeps whatever textures the original had.
-				if(tex != null && maskTex != null) 
-				{
-					tmpMat.SetTexture("_MainTex", tex);
-					tmpMat.SetTexture("_MaskTex", maskTex);
-				}
-				else
-				{
-					Debug.LogError("failed to load assetbundle textue : " + baseName);
-				}
-			}
-			
-			return tmpMat;
+			return UIMisc.SetThumbnailTextures(new Material(mat), thumbnailPath);
 		}
 	}
 }

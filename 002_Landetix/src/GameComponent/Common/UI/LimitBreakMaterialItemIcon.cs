@@ -8,9 +8,6 @@ namespace Landetix.GameComponent.Common.UI
 	/// </summary>
 	public class LimitBreakMaterialItemIcon : Landetix.GameBehaviour
 	{
-		const string defaultMaskSuffix = "_mask";
-		const string defaultExtension = ".png";
-		
 		[SerializeField]
 		private UITexture thumbnailTexture;
 		[SerializeField]
@@ -79,35 +76,7 @@ namespace Landetix.GameComponent.Common.UI
 		Material ReplaceMaterial(Material mat, string thumbnailPath)
 		{
 			// A per-icon copy, so texture changes never reach the shared material.
-			Material tmpMat = new Material(mat);
-			if(tmpMat != null)
-			{
-				// ファイル名部分の抜き出し
-				int dotIndex = thumbnailPath.LastIndexOf(".");
-				// A path without a dot gets ".png" and keeps the whole path as the base name.
-				string extension    = (dotIndex >= 0) ? thumbnailPath.Substring(dotIndex, thumbnailPath.Length - dotIndex) : defaultExtension;
-				string orgBaseName 	= (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : thumbnailPath;
-				string baseName  	= orgBaseName + extension;
-				
-				Texture2D tex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(baseName);
-				
-				string maskName  = orgBaseName + defaultMaskSuffix + extension;
-				Texture2D maskTex = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(maskName);
-				
-				// If the image or its mask is missing, the copy keeps the original textures and an
-				// error is logged.
-				if(tex != null && maskTex != null)
-				{
-					tmpMat.SetTexture("_MainTex", tex);
-					tmpMat.SetTexture("_MaskTex", maskTex);
-				}
-				else
-				{
-					Debug.LogError("failed to load assetbundle textue : " + baseName);
-				}
-			}
-			
-			return tmpMat;
+			return UIMisc.SetThumbnailTextures(new Material(mat), thumbnailPath);
 		}
 	}
 }

@@ -693,5 +693,35 @@ namespace Landetix.GameComponent.Common.UI
                 rect.Invalidate(false);
             }
         }
+
+        /// <summary>
+        /// Sets the material's _MainTex to the cached texture at thumbnailPath and its _MaskTex to
+        /// the same path with "_mask" before the extension: "a/b.png" uses "a/b.png" and
+        /// "a/b_mask.png". A path with no dot keeps the whole path as the base and gets ".png". If
+        /// either texture is missing, the material keeps its textures and an error is logged.
+        /// </summary>
+        public static Material SetThumbnailTextures(Material mat, string thumbnailPath)
+        {
+            if (mat != null)
+            {
+                int dotIndex = thumbnailPath.LastIndexOf(".");
+                string extension = (dotIndex >= 0) ? thumbnailPath.Substring(dotIndex, thumbnailPath.Length - dotIndex) : ".png";
+                string orgBaseName = (dotIndex >= 0) ? thumbnailPath.Substring(0, dotIndex) : thumbnailPath;
+                string baseName = orgBaseName + extension;
+                Texture2D tex = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(baseName);
+                Texture2D maskTex = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(orgBaseName + "_mask" + extension);
+
+                if (tex != null && maskTex != null)
+                {
+                    mat.SetTexture("_MainTex", tex);
+                    mat.SetTexture("_MaskTex", maskTex);
+                }
+                else
+                {
+                    Debug.LogError("failed to load assetbundle textue : " + baseName);
+                }
+            }
+            return mat;
+        }
     }
 }
