@@ -425,16 +425,7 @@ namespace Landetix.GameComponent.AccountLinkage
 				// Both the open animation and closing finish the flow; whichever fires first runs
 				// Close and startGameAction.
 				bool finished = false;
-				dialog.OnDialogOpenAnimationFinishAction += () => {
-					if (finished) return;
-					finished = true;
-					Close(() => {
-						isTwitterLinked = true;
-						startGameAction(isFacebookLinked, isTwitterLinked);
-					});
-				};
-				
-				dialog.OnDialogCloseAction += () => {
+				Action finish = () => {
 					if (finished) return;
 					finished = true;
 					Close(() => {
@@ -442,6 +433,8 @@ namespace Landetix.GameComponent.AccountLinkage
 						startGameAction(isFacebookLinked, isTwitterLinked);
 					});
 				};
+				dialog.OnDialogOpenAnimationFinishAction += finish;
+				dialog.OnDialogCloseAction += finish;
 			}
 
 		}
