@@ -113,13 +113,10 @@ namespace Landetix.GameComponent.AccountLinkage
 						names,
 						resultList => {
 							UserDataEntry userDataEntry = ParseResult(resultList);
+							// A null entry means ParseResult has already raised GetPlayerDataFailed.
 							if (userDataEntry != null)
 							{
 								AlreadyConnected(userDataEntry);
-							}
-							else
-							{
-								// ParseResult has already raised GetPlayerDataFailed.
 							}
 						}, () => {
 							GetPlayerDataFailed();
@@ -138,8 +135,8 @@ namespace Landetix.GameComponent.AccountLinkage
 		
 		UserDataEntry ParseResult(System.Collections.IList resultList)
 		{
-			// Every null return raises GetPlayerDataFailed here; the caller's null branch
-			// therefore never adds a second failure.
+			// Every null return raises GetPlayerDataFailed here; the caller therefore never adds
+			// a second failure.
 			if (resultList.Count == 0)
 			{
 				GetPlayerDataFailed();
