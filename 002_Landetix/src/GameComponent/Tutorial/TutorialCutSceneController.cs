@@ -18,7 +18,6 @@ namespace Landetix.GameComponent.Tutorial
 		private string touchManagerGuardKey = "TutorialCutSceneController.TouchManagerGuardKey";
 		private string nguiGuardKey= "TutorialCutSceneController.NGUIGuardKey";
 		private bool isTouchGuarded;
-		private bool isBackKeyPushed;
 		
 		void Start()
 		{
@@ -35,7 +34,6 @@ namespace Landetix.GameComponent.Tutorial
 		public void Initialize(global::Landetix.Library.Resource.IResourceCache resourceCache)
 		{
 			TeldaRel.Scene.HistoryManager.PushBackableElem(this);
-			isBackKeyPushed = true;
 			var cutSceneInstance = Resources.Load<GameObject>("Prefabs/CutScene/CutScene");
 			var newCutScene = GameObject.Instantiate(cutSceneInstance) as GameObject;
 			// Raises the cut scene camera one step above its prefab depth so it draws over the
@@ -82,7 +80,6 @@ namespace Landetix.GameComponent.Tutorial
 				if (callback != null)
 				{
 					TeldaRel.Scene.HistoryManager.RemoveBackableElem(this);
-					isBackKeyPushed = false;
 					callback();
 				}
 			});
@@ -96,11 +93,8 @@ namespace Landetix.GameComponent.Tutorial
 				TurnOnNGUITouch();
 				isTouchGuarded = false;
 			}
-			if (isBackKeyPushed)
-			{
-				TeldaRel.Scene.HistoryManager.RemoveBackableElem(this);
-				isBackKeyPushed = false;
-			}
+			// Removing an entry that is no longer on the back-key stack does nothing.
+			TeldaRel.Scene.HistoryManager.RemoveBackableElem(this);
 			if (cutSceneController == null)
 			{
 				return;
