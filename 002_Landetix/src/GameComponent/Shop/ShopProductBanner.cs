@@ -67,8 +67,7 @@ namespace Landetix.GameComponent.Shop
 		}
 
 		/// <summary>
-		/// Nothing is rebuilt when product is null. The thumbnail, name and price steps then
-		/// dereference product directly.
+		/// Nothing is rebuilt when product is null, so every step below can read product directly.
 		/// </summary>
 		protected virtual void Rebuild()
 		{
@@ -98,12 +97,12 @@ namespace Landetix.GameComponent.Shop
 			}
 			// Once the purchase limit is reached the banner is hidden. Nothing in this method
 			// shows it again.
-			if(this.product != null && this.product.Availability == ShopProductAvailability.PurchasingCountLimit)
+			if(this.product.Availability == ShopProductAvailability.PurchasingCountLimit)
 			{
 				// 購入回数上限に到達したらバナーを非表示にする。
 				gameObject.SetActive(false);
 			}
-			if(this.product != null && this.invalidBannerFilter != null)
+			if(this.invalidBannerFilter != null)
 			{
 				this.invalidBannerFilter.gameObject.SetActive(this.product.Availability != ShopProductAvailability.Available);
 			}
