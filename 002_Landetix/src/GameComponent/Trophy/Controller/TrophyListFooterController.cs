@@ -503,18 +503,16 @@ namespace Landetix.GameComponent.Trophy.Controller
     /// <summary>
     /// トロフィー編集を完了する
     /// </summary>
-    /// <param name="callback">完了時の処理</param>
-    private void CompleteEdit(Action callback)
+    private void CompleteEdit()
     {
-      StartCoroutine(CompleteEditRoutine(callback));
+      StartCoroutine(CompleteEditRoutine());
     }
 
     /// <summary>
     /// トロフィー編集を完了する : コルーチン本体
     /// </summary>
-    /// <param name="callback">完了時の処理</param>
     /// <returns>コルーチン用Enumerator</returns>
-    private IEnumerator CompleteEditRoutine(Action callback)
+    private IEnumerator CompleteEditRoutine()
     {
       var touchGuardKey = "TrophyListFooterController.CompleteEditRoutine";
       TouchGuardManager.Guard(touchGuardKey);
@@ -577,29 +575,22 @@ namespace Landetix.GameComponent.Trophy.Controller
 
       TouchGuardManager.Unguard(touchGuardKey);
 
-      if (callback != null)
-      {
-        callback();
-      }
-
       yield break;
     }
 
     /// <summary>
     /// トロフィー編集をキャンセルする
     /// </summary>
-    /// <param name="callback">キャンセル完了時の処理</param>
-    private void CancelEdit(Action callback)
+    private void CancelEdit()
     {
-      StartCoroutine(CancelEditRoutine(callback));
+      StartCoroutine(CancelEditRoutine());
     }
 
     /// <summary>
     /// トロフィー編集をキャンセルする : コルーチン本体
     /// </summary>
-    /// <param name="callback">キャンセル完了時の処理</param>
     /// <returns>コルーチン用Enumerator</returns>
-    private IEnumerator CancelEditRoutine(Action callback)
+    private IEnumerator CancelEditRoutine()
     {
       var touchGuardKey = "TrophyListFooterController.CancelEditRoutine";
       TouchGuardManager.Guard(touchGuardKey);
@@ -645,11 +636,6 @@ namespace Landetix.GameComponent.Trophy.Controller
 
       TouchGuardManager.Unguard(touchGuardKey);
 
-      if (callback != null)
-      {
-        callback();
-      }
-
       yield break;
     }
 
@@ -679,7 +665,7 @@ namespace Landetix.GameComponent.Trophy.Controller
     /// </summary>
     public void OnClickEditOk()
     {
-      CompleteEdit(null);
+      CompleteEdit();
     }
 
     /// <summary>
@@ -687,7 +673,7 @@ namespace Landetix.GameComponent.Trophy.Controller
     /// </summary>
     public void OnClickEditCancel()
     {
-      CancelEdit(null);
+      CancelEdit();
     }
 
     /// <summary>
