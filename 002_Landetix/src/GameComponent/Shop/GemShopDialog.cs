@@ -31,11 +31,6 @@ public class GemShopDialog : ShopDialog {
   private int sortingOrderOffset;
 
   /// <summary>
-  /// Offset already added to the child panels' SortingOrder.
-  /// </summary>
-  private int appliedSortingOrderOffset;
-
-  /// <summary>
   /// ダイアログが閉じる瞬間に実行するコールバックメソッド
   /// </summary>
   private System.Action callbackOnClose;
@@ -180,21 +175,9 @@ public class GemShopDialog : ShopDialog {
     SetActiveIfDifferent (BackButton.gameObject, showCloseButton);
     SetActiveIfDifferent (CBTButton.gameObject, GlobalConfig.IsCBT);
 
-    // Only the difference from the offset already applied is added, so repeated rebuilds, including
-    // each reopen through OnReOpenCallback, do not shift the child panels further.
-    int offsetDelta = sortingOrderOffset - appliedSortingOrderOffset;
-    appliedSortingOrderOffset = sortingOrderOffset;
-    if (offsetDelta != 0) {
-      var shopPanel = this.GetComponent<UIPanel> ();
-      var childPanels = this.GetComponentsInChildren<UIPanel> (true);
-      System.Array.ForEach (childPanels, ( (UIPanel panel) => {
-        // The dialog's own panel is excluded; only descendant panels, inactive ones included, are
-        // shifted.
-        if (panel != shopPanel) {
-          panel.sortingOrder += offsetDelta;
-        }
-      }));
-    }
+    // Repeated rebuilds, including each reopen through OnReOpenCallback, do not shift the child
+    // panels further.
+    ApplySortingOrderOffset (sortingOrderOffset);
   }
 
   /// <summary>

@@ -36,9 +36,6 @@ namespace Landetix.GameComponent.Shop {
         
         private int sortingOrderOffset = 0;
 
-        // Offset already added to the child panels' sortingOrder.
-        private int appliedSortingOrderOffset = 0;
-
         public Action callbackOnClose = null;
         
         [SerializeField]
@@ -114,23 +111,8 @@ namespace Landetix.GameComponent.Shop {
             }
 
             // Moves every child panel, but not the dialog's own panel, up by the offset so the
-            // dialog draws over other UI. Only the difference from the offset already applied is
-            // added, so a later Rebuild does not shift the panels again.
-            int offsetDelta = this.sortingOrderOffset - this.appliedSortingOrderOffset;
-            this.appliedSortingOrderOffset = this.sortingOrderOffset;
-            if (offsetDelta != 0)
-            {
-                UIPanel shopPanel = this.GetComponent<UIPanel>();
-                Array.ForEach(this.GetComponentsInChildren<UIPanel>(true),
-                    (UIPanel panel) =>
-                    {
-                        if (panel != shopPanel)
-                        {
-                            panel.sortingOrder += offsetDelta;
-                        }
-                    }
-                );
-            }
+            // dialog draws over other UI; a later Rebuild does not shift the panels again.
+            this.ApplySortingOrderOffset(this.sortingOrderOffset);
         }
         
         /// <summary>

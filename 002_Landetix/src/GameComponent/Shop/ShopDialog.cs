@@ -30,6 +30,11 @@ namespace Landetix.GameComponent.Shop
 		private bool 	bgColorFilterActive	= true;
 
 		/// <summary>
+		/// Offset already added to the child panels' sortingOrder.
+		/// </summary>
+		private int appliedSortingOrderOffset;
+
+		/// <summary>
 		/// true if background filter is enabled.
 		/// </summary>
 		public bool BgColorFilterActive
@@ -81,6 +86,28 @@ namespace Landetix.GameComponent.Shop
 						break;
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// Moves every descendant panel, inactive ones included, but not the dialog's own panel, up
+		/// by the offset so the dialog draws over other UI. Only the difference from the offset
+		/// already applied is added, so repeated rebuilds do not shift the panels further.
+		/// </summary>
+		protected void ApplySortingOrderOffset(int sortingOrderOffset)
+		{
+			int offsetDelta = sortingOrderOffset - this.appliedSortingOrderOffset;
+			this.appliedSortingOrderOffset = sortingOrderOffset;
+			if (offsetDelta != 0)
+			{
+				UIPanel shopPanel = this.GetComponent<UIPanel>();
+				System.Array.ForEach(this.GetComponentsInChildren<UIPanel>(true), (UIPanel panel) =>
+				{
+					if (panel != shopPanel)
+					{
+						panel.sortingOrder += offsetDelta;
+					}
+				});
 			}
 		}
 	}
