@@ -288,10 +288,7 @@ namespace Landetix.GameComponent.Deck.Controller
 				return controller;
 			}
 
-			var unitController = baseControllerMap[deckID].GetUnitController(unitID);
-			var fadeObject = NGUITools.AddChild(unitController.gameObject, deckUnitFadePrefab);
-			fadeObject.transform.position = unitController.WorldCenter;
-			controller = fadeObject.GetComponent<DeckUnitFadeController>();
+			controller = AddOverlayOnUnit(deckID, unitID, deckUnitFadePrefab).GetComponent<DeckUnitFadeController>();
 			SetDeckUnitFadeControllerOf(deckID, unitID, controller);
 			return controller;
 		}
@@ -316,14 +313,8 @@ namespace Landetix.GameComponent.Deck.Controller
 
 			// Throws if deckID is not a key of baseControllerMap, which holds only the limited
 			// unit id.
-			var baseController = baseControllerMap[deckID];
-			var unitController = baseController.GetUnitController(unitID);
+			var deckUnitDescriptionControllerObject = AddOverlayOnUnit(deckID, unitID, deckUnitDescriptionPrefab);
 
-			// デッキユニットの上から被せる
-			var deckUnitDescriptionControllerObject = NGUITools.AddChild(unitController.gameObject, deckUnitDescriptionPrefab);
-			// Centered on the unit in world space so the note covers the unit.
-			deckUnitDescriptionControllerObject.transform.position = unitController.WorldCenter;
-            
 			deckUnitDescriptionController = deckUnitDescriptionControllerObject.GetComponent<DeckUnitDescriptionController>();
 
 			if (deckUnitDescriptionController == null)
@@ -333,6 +324,19 @@ namespace Landetix.GameComponent.Deck.Controller
 
 			SetDeckUnitDescriptionControllerOf(deckID, unitID, deckUnitDescriptionController);
 			return deckUnitDescriptionController;
+		}
+
+		/// <summary>
+		/// Adds a copy of prefab under the unit, centred on the unit in world space so it covers the
+		/// unit. Throws KeyNotFoundException if deckID is not a key of baseControllerMap.
+		/// </summary>
+		private GameObject AddOverlayOnUnit(byte deckID, byte unitID, GameObject prefab)
+		{
+			var unitController = baseControllerMap[deckID].GetUnitController(unitID);
+			// デッキユニットの上から被せる
+			var overlayObject = NGUITools.AddChild(unitController.gameObject, prefab);
+			overlayObject.transform.position = unitController.WorldCenter;
+			return overlayObject;
 		}
 
 		/// <summary>
