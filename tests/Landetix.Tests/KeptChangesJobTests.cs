@@ -88,8 +88,9 @@ namespace Landetix.Tests
             return root.AddComponent<ResumingWarFieldInitializer>().Build();
         }
 
-        [Fact]
-        public void AWarFieldSessionSavedAndLoadedByTheNextLoginResumesTheSameField()
+        // A new player's war field 230101 (one character in deck 1) as its scene starts it, played and saved by the given step,
+        // then the one the scene resumes after the next login; the check is given both.
+        private static void SavedAndResumed(Func<IWarField, IWaitObject> playAndSave, Action<IWarField, IWarField> check)
         {
             using (var player = new NewPlayer())
             using (new ModelJobTests.Heap(Balances()))
@@ -100,18 +101,14 @@ namespace Landetix.Tests
                 HeapManager.Add("WarField.CurrentWarFieldID", 230101u);
                 try
                 {
-                    // The war field started and saved as its scene does after its first setup.
                     IWarField warField = WarFieldScene();
                     warField.Run();
-                    IWaitObject save = warField.Save();
-                    string saved = MiniJSON.Json.Serialize(warField.ToSaveData());
+                    IWaitObject save = playAndSave(warField);
                     for (int frame = 0; frame < 50 && !save.IsDone; frame++) PlayerLoop.Step();
                     Assert.True(save.IsSuccess);
                     player.Login();
 
-                    IWarField resumed = WarFieldScene();
-                    Assert.Equal(warField.ID, resumed.ID);
-                    Assert.Equal(saved, MiniJSON.Json.Serialize(resumed.ToSaveData()));
+                    check(warField, WarFieldScene());
                 }
                 finally
                 {
@@ -121,36 +118,36 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AWarFieldSessionSavedAndLoadedByTheNextLoginResumesTheSameField()
+        {
+            string saved = null;
+            SavedAndResumed(warField =>
+            {
+                // The war field started and saved as its scene does after its first setup.
+                IWaitObject save = warField.Save();
+                saved = MiniJSON.Json.Serialize(warField.ToSaveData());
+                return save;
+            }, (warField, resumed) =>
+            {
+                Assert.Equal(warField.ID, resumed.ID);
+                Assert.Equal(saved, MiniJSON.Json.Serialize(resumed.ToSaveData()));
+            });
+        }
+
+        [Fact]
         public void AWarFieldSessionSavedInItsSecondBattleResumesWithTheSameBattleSeed()
         {
-            using (var player = new NewPlayer())
-            using (new ModelJobTests.Heap(Balances()))
+            SavedAndResumed(warField =>
             {
-                ModelFacade.Get<UserModel>().ResetData();
-                InventoryModel.Initialize();
-                ModelJobTests.OneCharacterInDeck(1);
-                HeapManager.Add("WarField.CurrentWarFieldID", 230101u);
-                try
-                {
-                    // The units in battle, its first fight played (the main phase raises the count), then saved.
-                    IWarField warField = WarFieldScene();
-                    warField.Run();
-                    warField.SetUnitsInBattle(warField.GetPlayerBySide(1).Deck.Units[0], warField.GetPlayerBySide(2).Deck.Units[0]);
-                    warField.CurrentBattle.IncrementBattleCount();
-                    IWaitObject save = warField.Save();
-                    for (int frame = 0; frame < 50 && !save.IsDone; frame++) PlayerLoop.Step();
-                    Assert.True(save.IsSuccess);
-                    player.Login();
-
-                    IWarField resumed = WarFieldScene();
-                    Assert.Equal(1u, resumed.CurrentBattle.BattleCount);
-                    Assert.Equal(warField.CurrentBattle.RandomSeed, resumed.CurrentBattle.RandomSeed);
-                }
-                finally
-                {
-                    HeapManager.Remove("WarField.CurrentWarFieldID");
-                }
-            }
+                // The units in battle, its first fight played (the main phase raises the count), then saved.
+                warField.SetUnitsInBattle(warField.GetPlayerBySide(1).Deck.Units[0], warField.GetPlayerBySide(2).Deck.Units[0]);
+                warField.CurrentBattle.IncrementBattleCount();
+                return warField.Save();
+            }, (warField, resumed) =>
+            {
+                Assert.Equal(1u, resumed.CurrentBattle.BattleCount);
+                Assert.Equal(warField.CurrentBattle.RandomSeed, resumed.CurrentBattle.RandomSeed);
+            });
         }
 
         // The NPC war field 230201 of the data file, built as its scene builds it.
