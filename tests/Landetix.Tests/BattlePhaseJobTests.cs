@@ -157,9 +157,7 @@ namespace Landetix.Tests
                 for (int i = 0; i < 50 && !saved.IsDone; i++) PlayerLoop.Step();
                 Assert.True(saved.IsSuccess);
                 // A fresh login reads the rewards back.
-                foreach (string key in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(key);
-                ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())), 20000);
-                Landetix.Model.Inventory.InventoryModel.Initialize();
+                ModelJobTests.LoadPlayerDataAgain(20000);
                 Assert.Equal(money + 200, new UserModel().Money);
                 Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
                 PlayerLoop.Reset();

@@ -367,10 +367,7 @@ namespace Landetix.Tests
             var save = HeapManager.UpdateDirtyDao(false);
             ModelJobTests.Until(() => save.IsDone);
             Assert.True(save.IsSuccess);
-            if (!logInAgain) return;
-            foreach (string key in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(key);
-            ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())));
-            InventoryModel.Initialize();
+            if (logInAgain) ModelJobTests.LoadPlayerDataAgain();
         }
 
         [Fact]

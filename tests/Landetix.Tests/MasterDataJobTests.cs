@@ -41,9 +41,7 @@ namespace Landetix.Tests
             {
                 ITransactionRequest save = HeapManager.UpdateDirtyDao(false);
                 ModelJobTests.Until(() => save.IsDone);
-                foreach (string key in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(key);
-                ModelJobTests.Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())), 20000);
-                InventoryModel.Initialize();
+                ModelJobTests.LoadPlayerDataAgain(20000);
             }
 
             public void Dispose()

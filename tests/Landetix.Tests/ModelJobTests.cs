@@ -62,6 +62,14 @@ namespace Landetix.Tests
             Assert.True(job.IsSuccess, job.ErrorObj?.ToString());
         }
 
+        // A fresh login's read of the player data: every player Dao loaded again from the server, and the inventories built from them.
+        internal static void LoadPlayerDataAgain(int milliseconds = 10000)
+        {
+            foreach (string key in TransactionSetting.PlayerClassFullNames) HeapManager.Remove(key);
+            Run(HeapManager.CreateLoadPlayerDataJob(TransactionSetting.PlayerClassFullNames, "LoadPlayerDao", e => Assert.Fail(e.ToString())), milliseconds);
+            InventoryModel.Initialize();
+        }
+
         // The player's character 1 (10200022, with the columns given) alone in unit 1, slot 1 of the deck.
         internal static void OneCharacterInDeck(object deckId, params object[] columns)
         {
