@@ -175,8 +175,7 @@ namespace Landetix.Tests
                 HeapManager.Remove("EventSchedule");
                 ModelFacade.Get<UserModel>().ResetData();
                 Landetix.Model.Inventory.InventoryModel.Initialize();
-                var root = new GameObject("NPCWarField");
-                var warField = new WarFieldFactory().CreateWarField(root, new GameObject("Stage"), 230201, new UserModel(), new List<ILootModel>());
+                var warField = KeptChangesJobTests.NpcWarFieldScene();
                 IDeck enemy = warField.GetPlayerBySide(2).Deck;
                 var order = enemy.Units.Select(unit => unit.UnitID).ToList();
                 Assert.True(order.Count > 1);
@@ -186,7 +185,7 @@ namespace Landetix.Tests
                 enemy.PostponeCurrentUnit();
 
                 Assert.Equal(order, enemy.Units.Select(unit => unit.UnitID));
-                Object.Destroy(root);
+                Object.Destroy(warField.gameObject);
                 PlayerLoop.Reset();
                 HeapManager.Remove("EventSchedule");
             }
@@ -198,7 +197,7 @@ namespace Landetix.Tests
             using (TutorialJobTests.NewPlayer())
             using (NpcWarField())
             {
-                var warField = (WarField)new WarFieldFactory().CreateWarField(new GameObject("NPCWarField"), new GameObject("Stage"), 230201, new UserModel(), new List<ILootModel>());
+                var warField = KeptChangesJobTests.NpcWarFieldScene();
                 // Nodes (1, 1), (1, 3) and (2, 3): two steps above the top line of 0.90, on it, and one step below, a step 0.044 of the stage.
                 Assert.Equal(new[] { 0.989f, 0.9f, 0.856f }, new uint[] { 2302011, 2302012, 2302013 }.Select(id => (float)System.Math.Round(warField.NPCAreas.GetAreaByID(id).Position.y, 3)));
                 PlayerLoop.Reset();

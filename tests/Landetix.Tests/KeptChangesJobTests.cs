@@ -151,7 +151,7 @@ namespace Landetix.Tests
         }
 
         // The NPC war field 230201 of the data file, built as its scene builds it.
-        private static Landetix.GameComponent.NPCWarField.Model.WarField NpcWarFieldScene()
+        internal static Landetix.GameComponent.NPCWarField.Model.WarField NpcWarFieldScene()
         {
             var root = new GameObject("NPCWarField");
             return (Landetix.GameComponent.NPCWarField.Model.WarField)new Landetix.GameComponent.NPCWarField.Model.WarFieldFactory()
