@@ -188,8 +188,9 @@ namespace Landetix.Tests
             }
         }
 
-        [Fact]
-        public void ARankMatchTermCalculatedBeforeNowGivesItsRewardToAPlayerOfItsLeagueOnceAndItIsKept()
+        // A new player on both servers, with the balances the login fetches and the rank match system of event 22002 started;
+        // the system ended, and the league a test entered and the balances taken out of the heap, at the end.
+        private static void RankMatchPlayer(Action<KeptChangesJobTests.NewPlayer> play)
         {
             using (new Servers())
             using (var player = new KeptChangesJobTests.NewPlayer())
@@ -198,36 +199,8 @@ namespace Landetix.Tests
                 {
                     ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
                     Landetix.Model.Inventory.InventoryModel.Initialize();
-                    var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
-                    userModel.ResetData();
-                    int money = userModel.Money;
                     Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
-                    // The player entered the league of term 2's day (day 0, calculated in 2023).
-                    Run(RmcTransactionAPI.EntryToLeague(RmcEventPeriodAPI.GetDayOfTermID(2), RmcDaoAPI.LeagueMemberData));
-
-                    // As the city checks the rank match rewards (CityController): the term's reward for the player's grade and grade change, given and noted.
-                    List<RmcRewardAPI.RewardsInfo> Check()
-                    {
-                        var rewards = new List<RmcRewardAPI.RewardsInfo>();
-                        var failed = new List<RmcRewardAPI.RewardsInfo>();
-                        Run(RmcRewardAPI.CheckRewards(RmcTime.Now, rewards, failed));
-                        RmcRewardAPI.GiveRewardsToPlayer(rewards);
-                        RmcRewardAPI.UpdateGotRewardHistory(rewards, failed);
-                        Assert.Empty(failed);
-                        return rewards;
-                    }
-                    var given = Assert.Single(Check());
-                    Assert.Equal((2, 1u), (given.TermID, given.Grade));
-                    Assert.Equal(new uint[] { 38001 }, given.GiftMasterID);
-                    Assert.Equal(money + 100, userModel.Money);
-                    Assert.Equal(new[] { 2 }, RmcRewardAPI.GetAcquiredRewards());
-
-                    // Kept at the next login; the term is not checked again.
-                    player.Save();
-                    player.Login();
-                    Assert.Equal(money + 100, new Landetix.Model.UserModel().Money);
-                    Assert.Equal(new[] { 2 }, RmcRewardAPI.GetAcquiredRewards());
-                    Assert.Empty(RmcRewardAPI.GetUncheckedRewards(RmcTime.Now));
+                    play(player);
                 }
                 finally
                 {
@@ -239,57 +212,82 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ARankMatchTermCalculatedBeforeNowGivesItsRewardToAPlayerOfItsLeagueOnceAndItIsKept()
+        {
+            RankMatchPlayer(player =>
+            {
+                var userModel = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>();
+                userModel.ResetData();
+                int money = userModel.Money;
+                // The player entered the league of term 2's day (day 0, calculated in 2023).
+                Run(RmcTransactionAPI.EntryToLeague(RmcEventPeriodAPI.GetDayOfTermID(2), RmcDaoAPI.LeagueMemberData));
+
+                // As the city checks the rank match rewards (CityController): the term's reward for the player's grade and grade change, given and noted.
+                List<RmcRewardAPI.RewardsInfo> Check()
+                {
+                    var rewards = new List<RmcRewardAPI.RewardsInfo>();
+                    var failed = new List<RmcRewardAPI.RewardsInfo>();
+                    Run(RmcRewardAPI.CheckRewards(RmcTime.Now, rewards, failed));
+                    RmcRewardAPI.GiveRewardsToPlayer(rewards);
+                    RmcRewardAPI.UpdateGotRewardHistory(rewards, failed);
+                    Assert.Empty(failed);
+                    return rewards;
+                }
+                var given = Assert.Single(Check());
+                Assert.Equal((2, 1u), (given.TermID, given.Grade));
+                Assert.Equal(new uint[] { 38001 }, given.GiftMasterID);
+                Assert.Equal(money + 100, userModel.Money);
+                Assert.Equal(new[] { 2 }, RmcRewardAPI.GetAcquiredRewards());
+
+                // Kept at the next login; the term is not checked again.
+                player.Save();
+                player.Login();
+                Assert.Equal(money + 100, new Landetix.Model.UserModel().Money);
+                Assert.Equal(new[] { 2 }, RmcRewardAPI.GetAcquiredRewards());
+                Assert.Empty(RmcRewardAPI.GetUncheckedRewards(RmcTime.Now));
+            });
+        }
+
+        [Fact]
         public void AfterTheRankMatchClosesTheCityDecidesThePlayersGradeOnceWithItsTrophyKeptAtTheNextLogin()
         {
-            using (new Servers())
-            using (var player = new KeptChangesJobTests.NewPlayer())
+            RankMatchPlayer(player =>
             {
-                try
-                {
-                    ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
-                    Landetix.Model.Inventory.InventoryModel.Initialize();
-                    Run(RmcSystemAPI.InitializeRankMatchSystem(22002));
-                    // The launch phase notes the event played and when its grade is decided (RmcSceneLaunchPhase); a round's points are kept.
-                    RmcDaoAPI.RankSaveData.AddToParticipatedEventHistory(22002);
-                    RmcDaoAPI.RankSaveData.AddDecideGradeAvailableTime(22002, RmcEventPeriodAPI.GetFinalCalculatePeriod().Calculate);
-                    RmcSessionAPI.TermID = RmcEventPeriodAPI.GetTermID(RmcTime.Now);
-                    RmcSessionAPI.AcquiredPoint = (uint)RmcPointAPI.GetPointOfSpot(1);
-                    Assert.True(RmcSessionAPI.FixAcquiredPointInRound(RmcTime.Now));
-                    player.Save();
-                    player.Login();
+                // The launch phase notes the event played and when its grade is decided (RmcSceneLaunchPhase); a round's points are kept.
+                RmcDaoAPI.RankSaveData.AddToParticipatedEventHistory(22002);
+                RmcDaoAPI.RankSaveData.AddDecideGradeAvailableTime(22002, RmcEventPeriodAPI.GetFinalCalculatePeriod().Calculate);
+                RmcSessionAPI.TermID = RmcEventPeriodAPI.GetTermID(RmcTime.Now);
+                RmcSessionAPI.AcquiredPoint = (uint)RmcPointAPI.GetPointOfSpot(1);
+                Assert.True(RmcSessionAPI.FixAcquiredPointInRound(RmcTime.Now));
+                player.Save();
+                player.Login();
 
-                    // The city's check (CityController.CheckRankMatchResults) on a city of blank placeholders, set up as its Initialize does;
-                    // the scene's overlay layer holds its panel and its camera its two-finger sensor.
-                    var overlay = DeckEditorJobTests.Blank<Landetix.GameComponent.City.OverlayEffectController>("Overlay", "normalCameras", new Camera[0], "renderTextureCameras", new Camera[0]);
-                    overlay.OverlayLayer.AddComponent<UIPanel>();
-                    var camera = DeckEditorJobTests.Blank<Landetix.GameComponent.City.CameraManager>("Camera");
-                    camera.gameObject.AddComponent<TeldaRel.Touch.TwoFingerPointerSensor>();
-                    var city = DeckEditorJobTests.Blank<Landetix.GameComponent.City.CityController>("City", "overlayEffectController", overlay, "cameraManager", camera);
-                    city.EnableTapSensorOperation();
-                    var check = typeof(Landetix.GameComponent.City.CityController).GetMethod("CheckRankMatchGradeDecided", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                    System.Collections.IEnumerator Check(long time) => (System.Collections.IEnumerator)check.Invoke(city, new object[] { time });
-                    uint[] Trophies() => new Landetix.Model.Inventory.TrophyInventory().Items.Select(item => ((Landetix.Model.Inventory.IInventoryItemTrophy)item).TrophyItemData.ElementID).ToArray();
-                    // Today the season is open: nothing is decided.
-                    Run(Check(DateUtil.UnixTimeAsSecs()));
-                    Assert.Empty(RmcDaoAPI.RankSaveData.DecideGradeHistory);
-                    Assert.Empty(Trophies());
-                    // Its last term calculated, within the city's clock, the grade is decided with its trophy; checked again, it stops at once.
-                    long decided = RmcEventPeriodAPI.GetFinalCalculatePeriod().Calculate;
-                    Assert.InRange(decided, DateUtil.UnixTimeAsSecs(), int.MaxValue);
-                    Run(Check(decided));
-                    Assert.Equal(1u, Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().Grade); // the event server's, a new player's 0 before
-                    Assert.False(Check(decided).MoveNext());
-                    player.Save();
-                    player.Login();
-                    Assert.Equal(new[] { 22002 }, RmcDaoAPI.RankSaveData.DecideGradeHistory);
-                    Assert.Equal(new uint[] { 22002 }, Trophies());
-                }
-                finally
-                {
-                    RmcSystemAPI.FinalizeRankMatchSystem();
-                    HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
-                }
-            }
+                // The city's check (CityController.CheckRankMatchResults) on a city of blank placeholders, set up as its Initialize does;
+                // the scene's overlay layer holds its panel and its camera its two-finger sensor.
+                var overlay = DeckEditorJobTests.Blank<Landetix.GameComponent.City.OverlayEffectController>("Overlay", "normalCameras", new Camera[0], "renderTextureCameras", new Camera[0]);
+                overlay.OverlayLayer.AddComponent<UIPanel>();
+                var camera = DeckEditorJobTests.Blank<Landetix.GameComponent.City.CameraManager>("Camera");
+                camera.gameObject.AddComponent<TeldaRel.Touch.TwoFingerPointerSensor>();
+                var city = DeckEditorJobTests.Blank<Landetix.GameComponent.City.CityController>("City", "overlayEffectController", overlay, "cameraManager", camera);
+                city.EnableTapSensorOperation();
+                var check = typeof(Landetix.GameComponent.City.CityController).GetMethod("CheckRankMatchGradeDecided", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                System.Collections.IEnumerator Check(long time) => (System.Collections.IEnumerator)check.Invoke(city, new object[] { time });
+                uint[] Trophies() => new Landetix.Model.Inventory.TrophyInventory().Items.Select(item => ((Landetix.Model.Inventory.IInventoryItemTrophy)item).TrophyItemData.ElementID).ToArray();
+                // Today the season is open: nothing is decided.
+                Run(Check(DateUtil.UnixTimeAsSecs()));
+                Assert.Empty(RmcDaoAPI.RankSaveData.DecideGradeHistory);
+                Assert.Empty(Trophies());
+                // Its last term calculated, within the city's clock, the grade is decided with its trophy; checked again, it stops at once.
+                long decided = RmcEventPeriodAPI.GetFinalCalculatePeriod().Calculate;
+                Assert.InRange(decided, DateUtil.UnixTimeAsSecs(), int.MaxValue);
+                Run(Check(decided));
+                Assert.Equal(1u, Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().Grade); // the event server's, a new player's 0 before
+                Assert.False(Check(decided).MoveNext());
+                player.Save();
+                player.Login();
+                Assert.Equal(new[] { 22002 }, RmcDaoAPI.RankSaveData.DecideGradeHistory);
+                Assert.Equal(new uint[] { 22002 }, Trophies());
+            });
         }
 
         [Fact]
