@@ -118,11 +118,11 @@ namespace Landetix.GameComponent.Hud.CityBanner
 		/// </summary>
 		private void Clear()
 		{
-			UIPanel component = scrollView.GetComponent<UIPanel>();
-			if (component.onClipMove != null)
+			UIPanel panel = scrollView.GetComponent<UIPanel>();
+			if (panel.onClipMove != null)
 			{
-				onMoveCache = component.onClipMove;
-				component.onClipMove = null;
+				onMoveCache = panel.onClipMove;
+				panel.onClipMove = null;
 			}
 			foreach (CityBannerButtonController cityBannerButton in cityBannerButtonList)
 			{
@@ -161,8 +161,8 @@ namespace Landetix.GameComponent.Hud.CityBanner
 			slideState = SlideState.SlideOut;
 			base.transform.localPosition = slideOutPosition.transform.localPosition;
 			wrapContent.SortBasedOnScrollMovement();
-			AnimatedAlpha component = GetComponent<AnimatedAlpha>();
-			component.alpha = 0f;
+			AnimatedAlpha alpha = GetComponent<AnimatedAlpha>();
+			alpha.alpha = 0f;
 		}
 
 		/// <summary>
@@ -203,11 +203,11 @@ namespace Landetix.GameComponent.Hud.CityBanner
 						}
 					}
 					GameObject prefab = Resources.Load("Prefabs/Hud/CityBanner/CityBannerButton") as GameObject;
-					foreach (CityBannerModel item in tmpListModel)
+					foreach (CityBannerModel bannerModel in tmpListModel)
 					{
 						GameObject go = NGUITools.AddChild(wrapContent.gameObject, prefab);
 						CityBannerButtonController bannerButton = go.GetComponent<CityBannerButtonController>();
-						bannerButton.Initialize(item);
+						bannerButton.Initialize(bannerModel);
 						bannerButton.OnPressCallback = delegate(CityBannerButtonController button)
 						{
 							// A tap is ignored mid-drag, mid-scroll or while sliding. A popup
@@ -239,16 +239,16 @@ namespace Landetix.GameComponent.Hud.CityBanner
 					// two-or-more condition, so they never index the empty lamp list.
 					if (2 <= cityBannerModelList.Count)
 					{
-						GameObject prefab2 = Resources.Load("Prefabs/Hud/CityBanner/CityBannerLamp") as GameObject;
+						GameObject lampPrefab = Resources.Load("Prefabs/Hud/CityBanner/CityBannerLamp") as GameObject;
 						float lampWidth = this.lampWidth;
 						// Centres the lamp row on lampOffset. For example, 4 lamps at width 30
 						// give offsetX = -45, so lamps sit at -45, -15, 15, 45.
 						float offsetX = (float)(-(cityBannerModelList.Count - 1)) * 0.5f * lampWidth;
 						for (int i = 0; i < cityBannerModelList.Count; i++)
 						{
-							GameObject go2 = NGUITools.AddChild(lampOffset, prefab2);
-							go2.transform.localPosition = new Vector3(offsetX + (float)i * lampWidth, 0f, 0f);
-							CityBannerLampController bannerLamp = go2.GetComponent<CityBannerLampController>();
+							GameObject lampObject = NGUITools.AddChild(lampOffset, lampPrefab);
+							lampObject.transform.localPosition = new Vector3(offsetX + (float)i * lampWidth, 0f, 0f);
+							CityBannerLampController bannerLamp = lampObject.GetComponent<CityBannerLampController>();
 							bannerLamp.LightOff();
 							cityBannerLampList.Add(bannerLamp);
 						}
@@ -278,8 +278,8 @@ namespace Landetix.GameComponent.Hud.CityBanner
 		{
 			this.cityController = cityController;
 			Initialize();
-			AnimatedAlpha component = GetComponent<AnimatedAlpha>();
-			component.alpha = 1f;
+			AnimatedAlpha alpha = GetComponent<AnimatedAlpha>();
+			alpha.alpha = 1f;
 			SlideIn(null);
 		}
 
@@ -287,8 +287,8 @@ namespace Landetix.GameComponent.Hud.CityBanner
 		{
 			SlideOut(delegate
 			{
-				AnimatedAlpha component = GetComponent<AnimatedAlpha>();
-				component.alpha = 0f;
+				AnimatedAlpha alpha = GetComponent<AnimatedAlpha>();
+				alpha.alpha = 0f;
 			});
 		}
 
