@@ -198,11 +198,11 @@ namespace Landetix.GameComponent.Hud
                     // The guard key is the runtime type name, so Unguard releases the same key
                     // Guard took one frame later. This stops the tap that opened the dialog from
                     // also reaching it.
-                    string key = base.GetType().Name;
-                    TouchGuardManager.Guard(key);
+                    string guardKey = base.GetType().Name;
+                    TouchGuardManager.Guard(guardKey);
                     base.StartCoroutine(CityUITools.FrameDelayedAction(1, delegate
                     {
-                        TouchGuardManager.Unguard(key);
+                        TouchGuardManager.Unguard(guardKey);
                     }));
                     return;
                 }
@@ -211,11 +211,11 @@ namespace Landetix.GameComponent.Hud
                 if (this.cityController != null)
                 {
                     this.cityController.OpenCBTSurveyDialog();
-                    string key2 = base.GetType().Name;
-                    TouchGuardManager.Guard(key2);
+                    string guardKey = base.GetType().Name;
+                    TouchGuardManager.Guard(guardKey);
                     base.StartCoroutine(CityUITools.FrameDelayedAction(1, delegate
                     {
-                        TouchGuardManager.Unguard(key2);
+                        TouchGuardManager.Unguard(guardKey);
                     }));
                     return;
                 }
@@ -275,12 +275,12 @@ namespace Landetix.GameComponent.Hud
             this.glowAlphaTween.enabled = false;
             this.displayState = CityInformationBar.EDisplayState.Hiding;
             this.informationLabel.text = string.Empty;
-            UISprite component = base.GetComponent<UISprite>();
+            UISprite sprite = base.GetComponent<UISprite>();
             // Keeps the first atlas found as the default, so ResetBackgroundAtlas can restore it
             // after ChangeBackgroundAtlas.
-            if (component != null && this.defaultAtlas == null)
+            if (sprite != null && this.defaultAtlas == null)
             {
-                this.defaultAtlas = component.atlas;
+                this.defaultAtlas = sprite.atlas;
             }
         }
 
@@ -370,15 +370,15 @@ namespace Landetix.GameComponent.Hud
 
         public void ChangeBackgroundAtlas(UIAtlas atlas)
         {
-            UISprite component = base.GetComponent<UISprite>();
+            UISprite sprite = base.GetComponent<UISprite>();
             // The atlas comparison runs before the null check, so it assumes the UISprite exists.
-            if (component.atlas == atlas)
+            if (sprite.atlas == atlas)
             {
                 return;
             }
-            if (component != null)
+            if (sprite != null)
             {
-                component.atlas = atlas;
+                sprite.atlas = atlas;
             }
             // Changing the atlas clears the information state and hides the bar. The next poll
             // picks the content again and slides the bar back in.
