@@ -202,9 +202,9 @@ namespace Landetix.GameComponent.Common.UI
 			// Old stars are cleared first, so calling Initialize again never stacks stars.
 			if (rarityStarGrid.transform.childCount != 0)
 			{
-				foreach (Transform item in rarityStarGrid.transform)
+				foreach (Transform star in rarityStarGrid.transform)
 				{
-					Destroy(item.gameObject);
+					Destroy(star.gameObject);
 				}
 			}
 

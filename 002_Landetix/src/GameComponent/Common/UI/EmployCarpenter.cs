@@ -117,7 +117,7 @@ namespace Landetix.GameComponent.Common.UI
         {
             CityModel cityModel = ModelFacade.Get<CityModel>();
             int maxCarpenter = cityModel.MaxCarpenter();
-            string str = string.Empty;
+            string message = string.Empty;
 
             switch (messageMode)
             {
@@ -125,17 +125,17 @@ namespace Landetix.GameComponent.Common.UI
                 case EmployCarpenterMessageMode.Normal:
 
                     // Both messages include the maximum number of builders.
-                    str = TeldaRel.Localize.Text.Get("employ_carpenter_msg", maxCarpenter);
+                    message = TeldaRel.Localize.Text.Get("employ_carpenter_msg", maxCarpenter);
                     break;
 
                 // 棟梁が足りない場合のメッセージ。
                 case EmployCarpenterMessageMode.NotEnoughCarpenter:
-                    str = TeldaRel.Localize.Text.Get("not_enough_carpenter_msg", maxCarpenter);
+                    message = TeldaRel.Localize.Text.Get("not_enough_carpenter_msg", maxCarpenter);
                     break;
             }
 
             EmployCarpenterDialog employCarpenterDialog = this.employCarpenterDialogObj.GetComponent<EmployCarpenterDialog>();
-            employCarpenterDialog.SetMessage(str);
+            employCarpenterDialog.SetMessage(message);
         }
 
         /// <summary>

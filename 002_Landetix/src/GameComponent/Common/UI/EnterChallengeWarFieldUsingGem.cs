@@ -123,10 +123,10 @@ namespace Landetix.GameComponent.Common.UI
         /// </summary>
         private void SetEnterUsingGemDialogMessage()
         {
-            string str = Text.Get("challenge_war_field.enter_confirmation.enter_using_gem_msg");
+            string message = Text.Get("challenge_war_field.enter_confirmation.enter_using_gem_msg");
 
             EnterChallengeWarFieldUsingGemDialog enterFieldDialog = this.enterUsingGemDialogObj.GetComponent<EnterChallengeWarFieldUsingGemDialog>();
-            enterFieldDialog.SetMessage(str);
+            enterFieldDialog.SetMessage(message);
         }
 
         /// <summary>

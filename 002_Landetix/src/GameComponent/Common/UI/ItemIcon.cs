@@ -181,11 +181,11 @@ namespace Landetix.GameComponent.Common.UI
 		public void AddDepth(int offset)
 		{
 			// 全てのUIWidgetをチェックしplusする
-			foreach (var item in GetComponentsInChildren<UIWidget>())
+			foreach (var widget in GetComponentsInChildren<UIWidget>())
 			{
 				// This adds to every child widget's current depth, including inactive sub-icons,
 				// so repeated calls accumulate.
-				item.depth += offset;
+				widget.depth += offset;
 			}
 		}
 		

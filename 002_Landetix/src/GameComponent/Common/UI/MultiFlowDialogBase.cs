@@ -103,13 +103,13 @@ namespace Landetix.GameComponent.Common.UI
         /// </summary>
         protected GameObject SpawnPrefab(GameObject prefab)
         {
-            var obj = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
-            obj.transform.parent = this.gameObject.transform;
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.localScale = Vector3.one;
-            NGUITools.SetLayer(obj, this.gameObject.layer);
-            UIMisc.ToForefront(obj);
-            return obj;
+            var spawned = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            spawned.transform.parent = this.gameObject.transform;
+            spawned.transform.localPosition = Vector3.zero;
+            spawned.transform.localScale = Vector3.one;
+            NGUITools.SetLayer(spawned, this.gameObject.layer);
+            UIMisc.ToForefront(spawned);
+            return spawned;
         }
     }
 }
