@@ -39,9 +39,9 @@ namespace Landetix.GameComponent.Common.UI
 
 		public override void Rebuild()
 		{
-			var b = Button;
+			var button = Button;
 			var spName = SpriteName[(int)type];
-			b.normalSprite = spName;
+			button.normalSprite = spName;
 			base.Rebuild();
 		}
 

@@ -88,26 +88,26 @@ public class UICompositeButtonSpriteColor : MonoBehaviour {
 	/// </summary>
 	public void AddTargetSprite(UIBasicSprite targetSprite) {
 		bool exist = false;
-		foreach (var s in this.targetSprites) {
-			if (targetSprite == s) {
+		foreach (var sprite in this.targetSprites) {
+			if (targetSprite == sprite) {
 				exist = true;
 				break;
 			}
 		}
 		if (exist == false) {
-			var list = new List<UIBasicSprite>(this.targetSprites);
-			list.Add(targetSprite);
-			this.targetSprites = list.ToArray();
+			var sprites = new List<UIBasicSprite>(this.targetSprites);
+			sprites.Add(targetSprite);
+			this.targetSprites = sprites.ToArray();
 		}
 	}
 
 	public void RemoveTargetSprite(UIBasicSprite targetSprite) {
-		var list = new List<UIBasicSprite>(this.targetSprites);
-		list.RemoveAll((UIBasicSprite sprite) =>
+		var sprites = new List<UIBasicSprite>(this.targetSprites);
+		sprites.RemoveAll((UIBasicSprite sprite) =>
 		{
 			return sprite == targetSprite;
 		});
-		this.targetSprites = list.ToArray();
+		this.targetSprites = sprites.ToArray();
 	}
 }
 }
