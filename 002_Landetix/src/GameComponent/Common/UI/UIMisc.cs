@@ -60,14 +60,14 @@ namespace Landetix.GameComponent.Common.UI
         /// </summary>
         public static Vector2 GetUIRootResolution(UIRoot root)
         {
-            Vector2 ret = new Vector2();
+            Vector2 resolution = new Vector2();
 
             Camera cam = GetUIRootCamera(root);
             // Width is derived from the fixed virtual height. Example: activeHeight 720 with
             // aspect 16/9 gives 1280.
-            ret.x = root.activeHeight * cam.aspect;
-            ret.y = root.activeHeight;
-            return ret;
+            resolution.x = root.activeHeight * cam.aspect;
+            resolution.y = root.activeHeight;
+            return resolution;
         }
 
         public static Transform GetVisibleUITransform()
@@ -475,16 +475,16 @@ namespace Landetix.GameComponent.Common.UI
         #region AddChild
         public static GameObject AddChild(this GameObject parent, GameObject prefab)
         {            
-            GameObject gameObject = NGUITools.AddChild(parent, prefab);
+            GameObject child = NGUITools.AddChild(parent, prefab);
 
             if (parent != null)
             {
                 // The new child takes the parent's layer, because the camera of the UIRoot renders
                 // only that layer.
-                NGUITools.SetLayer(gameObject, parent.layer);
+                NGUITools.SetLayer(child, parent.layer);
             }
 
-            return gameObject;
+            return child;
         }
 
         /// <summary>
@@ -504,8 +504,7 @@ namespace Landetix.GameComponent.Common.UI
 
             // Unlike the overload that takes a parent, this one does not set the layer of the new
             // child.
-            GameObject gameObject = NGUITools.AddChild(uiRoot.gameObject, prefab);
-            return gameObject;
+            return NGUITools.AddChild(uiRoot.gameObject, prefab);
         }
 
         public static GameObject AddChildWithResourceLoad(GameObject parent, string resourcePrefabPath)
@@ -522,22 +521,22 @@ namespace Landetix.GameComponent.Common.UI
 
         public static Component AddChildAndGetComponent(GameObject parent, GameObject prefab, Type componentType)
         {
-            GameObject gameObject = AddChild(parent, prefab);
-            return gameObject.GetComponent(componentType);
+            GameObject child = AddChild(parent, prefab);
+            return child.GetComponent(componentType);
         }
 
         public static Component AddChildAndGetComponent(GameObject parent, string uiRootLayerName, Type componentType)
         {
             // This calls the layer-name overload, so parent is treated as the prefab. A failed
             // lookup returns null, and GetComponent would then throw.
-            GameObject gameObject = AddChild(parent, uiRootLayerName);
-            return gameObject.GetComponent(componentType);
+            GameObject child = AddChild(parent, uiRootLayerName);
+            return child.GetComponent(componentType);
         }
 
         public static Component AddChildWithResourceLoadAndGetComponent(GameObject parent, string resourcePrefabPath, Type componentType)
         {
-            GameObject gameObject = AddChildWithResourceLoad(parent, resourcePrefabPath);
-            return gameObject.GetComponent(componentType);
+            GameObject child = AddChildWithResourceLoad(parent, resourcePrefabPath);
+            return child.GetComponent(componentType);
         }
         #endregion
 
@@ -564,16 +563,16 @@ namespace Landetix.GameComponent.Common.UI
         public static float GetDragAmount(UIScrollView scrollView)
         {
             UIPanel panel = scrollView.GetComponent<UIPanel>();
-            Bounds b = scrollView.bounds;
+            Bounds bounds = scrollView.bounds;
             // A zero-height or zero-width content bound makes the ratio below divide by zero, so
             // float.MaxValue is returned instead as a sentinel; callers must test for it before
             // using the value as a 0..1 amount.
-            if (b.min.x == b.max.x || b.min.y == b.max.y) return float.MaxValue;
+            if (bounds.min.x == bounds.max.x || bounds.min.y == bounds.max.y) return float.MaxValue;
 
             Vector4 clip = panel.finalClipRegion;
             float hy = clip.w * 0.5f;
-            float bottomY = b.min.y + hy;
-            float topY = b.max.y - hy;
+            float bottomY = bounds.min.y + hy;
+            float topY = bounds.max.y - hy;
 
             if (panel.clipping == UIDrawCall.Clipping.SoftClip)
             {
@@ -598,13 +597,13 @@ namespace Landetix.GameComponent.Common.UI
         public static float GetRemainingScrollPixels(UIScrollView scrollView)
         {
             UIPanel panel = scrollView.GetComponent<UIPanel>();
-            Bounds b = scrollView.bounds;
-            if (b.min.x == b.max.x || b.min.y == b.max.y) return float.MaxValue;
+            Bounds bounds = scrollView.bounds;
+            if (bounds.min.x == bounds.max.x || bounds.min.y == bounds.max.y) return float.MaxValue;
 
             Vector4 clip = panel.finalClipRegion;
             float hy = clip.w * 0.5f;
-            float bottomY = b.min.y + hy;
-            float topY = b.max.y - hy;
+            float bottomY = bounds.min.y + hy;
+            float topY = bounds.max.y - hy;
 
             if (panel.clipping == UIDrawCall.Clipping.SoftClip)
             {

@@ -41,13 +41,13 @@ namespace Landetix.GameComponent.Common.UI
 		private static Vector2 GetDragAmount(UIScrollView scrollView)
 		{
 			UIPanel panel = scrollView.panel;
-			Bounds b = scrollView.bounds;
+			Bounds bounds = scrollView.bounds;
 			Vector4 clip = panel.finalClipRegion;
 			Vector2 soft = panel.clipping == UIDrawCall.Clipping.SoftClip ? panel.clipSoftness : Vector2.zero;
-			float left = b.min.x + clip.z * 0.5f - soft.x;
-			float right = b.max.x - clip.z * 0.5f + soft.x;
-			float bottom = b.min.y + clip.w * 0.5f - soft.y;
-			float top = b.max.y - clip.w * 0.5f + soft.y;
+			float left = bounds.min.x + clip.z * 0.5f - soft.x;
+			float right = bounds.max.x - clip.z * 0.5f + soft.x;
+			float bottom = bounds.min.y + clip.w * 0.5f - soft.y;
+			float top = bounds.max.y - clip.w * 0.5f + soft.y;
 			return new Vector2(Mathf.InverseLerp(left, right, clip.x), Mathf.InverseLerp(top, bottom, clip.y));
 		}
 	}
