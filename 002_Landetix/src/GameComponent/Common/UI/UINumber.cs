@@ -246,18 +246,18 @@ namespace Landetix.GameComponent.Common.UI
 		/// </summary>
 		public void Rebuild ()
 		{
-			var str = number.ToString();
+			var numberText = number.ToString();
 
 			if (format != null && format.Length > 0) {
-				str = string.Format(format, number);
+				numberText = string.Format(format, number);
 			}
 
 			if (replace != null && replace.Enable && replace.Old != null && replace.New != null) {
-				str = str.Replace(replace.Old, replace.New);
+				numberText = numberText.Replace(replace.Old, replace.New);
 			}
 
 			if (useWideNumber) {
-				str = str.ConvertNarrowNumberToWideNumber();
+				numberText = numberText.ConvertNarrowNumberToWideNumber();
 			}
 
 			// Zero gets no sign. The sign goes before any unit text but after wide-number
@@ -265,37 +265,37 @@ namespace Landetix.GameComponent.Common.UI
 			if (withSign) {
 				if (number > 0) {
 					string plusSign = replaceSign.Plus != null ? replaceSign.Plus : "+";
-					str = plusSign + str;
+					numberText = plusSign + numberText;
 				}
 				else if (number < 0) {
 					string minusSign = replaceSign.Minus != null ? replaceSign.Minus : "-";
-					str = minusSign + str;
+					numberText = minusSign + numberText;
 				}
 			} 
 
 			// Above the limit, the formatted text is replaced entirely. For example, with a limit
 			// of 99, the value 150 shows "99+" before the unit is added.
 			if (upperLimit && number > upperLimitNumber) {
-				str = upperLimitNumber.ToString() + "+";
+				numberText = upperLimitNumber.ToString() + "+";
 			}
 
 			switch (dispType) {
 				case DisplayType.None:
 					break;
 				case DisplayType.Count:
-					str = Text.Get ("number.with_unit", str);
+					numberText = Text.Get ("number.with_unit", numberText);
 					break;
 				case DisplayType.RealMoney:
-					str = Text.Get ("number.with_real_money_currency", str);
+					numberText = Text.Get ("number.with_real_money_currency", numberText);
 					break;
 				case DisplayType.RealMoney_prefix:
-					str = Text.Get ("number.with_real_money_currency_prefix", str);
+					numberText = Text.Get ("number.with_real_money_currency_prefix", numberText);
 					break;
 				default:
 					break;
 			}
 			
-			countLabel.text = str;
+			countLabel.text = numberText;
 		}
 	}
 }

@@ -14,14 +14,14 @@ namespace Landetix.GameComponent.Common.UI
 			// Expects a JSON array of strings, each made of a two-character prefix followed by hex
 			// digits. Only values that fit in a char, up to FFFF, are meaningful.
 			var json = Resources.Load ("Texts/SupportedUnicode") as TextAsset;
-			var list = MiniJSON.Json.Deserialize (json.text, false) as List<object>;
+			var entries = MiniJSON.Json.Deserialize (json.text, false) as List<object>;
 
-			foreach (var ob in list) {
-				var str = ob.ToString();
-				str = str.Substring(2);
+			foreach (var entry in entries) {
+				var hex = entry.ToString();
+				hex = hex.Substring(2);
 
-				int num = int.Parse(str, NumberStyles.AllowHexSpecifier);
-				char c = (char)num;
+				int codePoint = int.Parse(hex, NumberStyles.AllowHexSpecifier);
+				char c = (char)codePoint;
 				supportedUnicodeList.Add(c);
 			}
 		}
@@ -34,15 +34,15 @@ namespace Landetix.GameComponent.Common.UI
 		/// surrogate pair or a combining sequence, counts as unsupported.
 		/// </summary>
 		public bool HasUnsupportedString(string target) {
-			var enu = StringInfo.GetTextElementEnumerator(target);
-			while (enu.MoveNext()) {
-				string s = enu.GetTextElement ();
-				if (s.Length > 1) {
+			var textElements = StringInfo.GetTextElementEnumerator(target);
+			while (textElements.MoveNext()) {
+				string textElement = textElements.GetTextElement ();
+				if (textElement.Length > 1) {
 					return true;
 				}
 
-				if (!supportedUnicodeList.Contains (s [0])) {
-					Debug.LogWarning ( string.Format ("error string: {0}", s));
+				if (!supportedUnicodeList.Contains (textElement [0])) {
+					Debug.LogWarning ( string.Format ("error string: {0}", textElement));
 					return true;
 				}
 			}
