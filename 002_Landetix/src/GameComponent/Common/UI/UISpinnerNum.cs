@@ -310,12 +310,12 @@ namespace Landetix.GameComponent.Common.UI
 			// Update labels
 			foreach (UILabel cellLabel in numberLabels)
 			{
-				int num = GetNumberFromLabelPos( cellLabel.transform.localPosition, false );
-                if (num >= minNumber && num <= maxNumber)
+				int labelNumber = GetNumberFromLabelPos( cellLabel.transform.localPosition, false );
+                if (labelNumber >= minNumber && labelNumber <= maxNumber)
                 {
-                    cellLabel.text = num.ToString();
+                    cellLabel.text = labelNumber.ToString();
                     
-                    if( num == number ) {
+                    if( labelNumber == number ) {
 					    cellLabel.fontSize = (int)(labelFontSize * focusScale);
 				    } else {
 					    cellLabel.fontSize = labelFontSize;
@@ -354,9 +354,9 @@ namespace Landetix.GameComponent.Common.UI
 
 		}
 		
-		void AdjustToNumber( int num )
+		void AdjustToNumber( int targetNumber )
 		{
-			Vector3 targetPos = GetPosition( num );
+			Vector3 targetPos = GetPosition( targetNumber );
 				
 			spinner.MoveRelative(targetPos - spinnerClipPanel.transform.localPosition);
 			

@@ -116,17 +116,17 @@ namespace Landetix.GameComponent.Common.UI
 				UIGrid buttons = twoButtons.gameObject.GetComponent<UIGrid>();
 				for (int i=0; i<buttons.transform.childCount; i++)
 				{
-					DialogButton b = buttons.transform.GetChild(i).gameObject.GetComponent<DialogButton>();
+					DialogButton dialogButton = buttons.transform.GetChild(i).gameObject.GetComponent<DialogButton>();
 					// Labels are looked up by buttonId, so each button's id must be a valid index
 					// into labels.
-					buttons.transform.GetChild(i).gameObject.GetComponentsInChildren<UILabel>(true)[0].text = "[" + GameColor.Hex.White + "]" + labels[b.buttonId] + "[-]";
-					b.onClickHandler = action;
+					buttons.transform.GetChild(i).gameObject.GetComponentsInChildren<UILabel>(true)[0].text = "[" + GameColor.Hex.White + "]" + labels[dialogButton.buttonId] + "[-]";
+					dialogButton.onClickHandler = action;
 
 					if (imageNames != null)
 					{
-						if (b.buttonId < imageNames.Length && imageNames[b.buttonId] != null){
-							b.gameObject.GetComponent<UISprite>().spriteName = imageNames[b.buttonId];
-							b.gameObject.GetComponent<UIButton>().normalSprite = imageNames[b.buttonId];
+						if (dialogButton.buttonId < imageNames.Length && imageNames[dialogButton.buttonId] != null){
+							dialogButton.gameObject.GetComponent<UISprite>().spriteName = imageNames[dialogButton.buttonId];
+							dialogButton.gameObject.GetComponent<UIButton>().normalSprite = imageNames[dialogButton.buttonId];
 						}
 						if (imageNames.Length > 2 && imageNames[2] != null){
 							titleSprite.gameObject.GetComponent<UISprite>().spriteName = imageNames[2];
