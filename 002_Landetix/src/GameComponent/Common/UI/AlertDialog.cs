@@ -263,7 +263,7 @@ namespace Landetix.GameComponent.Common.UI
         {
             string prefabName = isErrorDialog ? errorDialogPrefabName : alertDialogPrefabName;
             // The prefab must have an AlertDialog on its root, or SetupTransform returns null.
-            Transform transform = Instantiate(Resources.Load(prefabName, typeof(Transform))) as Transform;
+            Transform dialogTransform = Instantiate(Resources.Load(prefabName, typeof(Transform))) as Transform;
 
             // ErrorDialog とそれ以外のDialogで生成するparentを分ける
             if (parent == null && !isErrorDialog)
@@ -273,7 +273,7 @@ namespace Landetix.GameComponent.Common.UI
                 parent = UIMisc.GetVisibleUITransform();
             }
 
-            return SetupTransform(parent, transform, isErrorDialog);
+            return SetupTransform(parent, dialogTransform, isErrorDialog);
         }
 
         protected static AlertDialog SetupTransform(Transform parent, Transform dialog, bool isErrorDialog = false)

@@ -122,12 +122,12 @@ namespace Landetix.GameComponent.Common.UI {
             for (uint i = 0; i < maxPage; i++) {
                 var prefab = this.pageNumberIconPrefab;
 
-                GameObject gameObject = NGUITools.AddChild(this.pageNumberIconContainer, prefab);
+                GameObject icon = NGUITools.AddChild(this.pageNumberIconContainer, prefab);
                 var x = this.iconDistance * i - width / 2;
                 var position = Vector3.zero;
                 position.x = x;
-                gameObject.transform.localPosition = position;
-                this.pageNumberIcons.Add(gameObject);
+                icon.transform.localPosition = position;
+                this.pageNumberIcons.Add(icon);
             }
         }
         
