@@ -735,16 +735,16 @@ namespace Landetix.GameComponent.Common.UI
       }
 
       var content = contents[index];
-      var gameObject = GetGameObjectOfContent(content);
+      var contentObject = GetGameObjectOfContent(content);
 
-      if (gameObject == null)
+      if (contentObject == null)
       {
         outContent = null;
         return null;
       }
 
       outContent = content;
-      return gameObject;
+      return contentObject;
     }
 
     /// <summary>
@@ -796,8 +796,8 @@ namespace Landetix.GameComponent.Common.UI
     public GameObject ClipOut(int index, GameObject parentGO, out IScrollableGridContent outContent, bool remove = false)
     {
       IScrollableGridContent content;
-      var gameObject = GetGameObjectAtIndex(index, out content);
-      if (gameObject == null)
+      var contentObject = GetGameObjectAtIndex(index, out content);
+      if (contentObject == null)
       {
         outContent = null;
         return null;
@@ -806,8 +806,8 @@ namespace Landetix.GameComponent.Common.UI
       var clippedOutGO = NGUITools.AddChild(parentGO, contentPrefab);
       content.Initialize(clippedOutGO);
 
-      clippedOutGO.transform.position = gameObject.transform.position;
-      clippedOutGO.name = gameObject.name;
+      clippedOutGO.transform.position = contentObject.transform.position;
+      clippedOutGO.name = contentObject.name;
 
       if (remove)
       {
