@@ -590,18 +590,18 @@ namespace Landetix.GameComponent.Hud
             eventSchemeTypeToDisplay = null;
 
             if (eventSchedules != null) {
-                foreach (var item in eventSchedules) {
-                    if (item != null) {
+                foreach (var eventSchedule in eventSchedules) {
+                    if (eventSchedule != null) {
                         // Within one schedule, RankMatch wins over Pvp, which wins over
                         // NPCWarField. The first non-null schedule holding any of the three
                         // decides, and later schedules are ignored.
-                        if (item.SchemesContains(EventSchemeType.RankMatch)) {
+                        if (eventSchedule.SchemesContains(EventSchemeType.RankMatch)) {
                             eventSchemeTypeToDisplay = EventSchemeType.RankMatch;
                             break;
-                        } else if (item.SchemesContains(EventSchemeType.Pvp)) {
+                        } else if (eventSchedule.SchemesContains(EventSchemeType.Pvp)) {
                             eventSchemeTypeToDisplay = EventSchemeType.Pvp;
                             break;
-                        } else if (item.SchemesContains(EventSchemeType.NPCWarField)) {
+                        } else if (eventSchedule.SchemesContains(EventSchemeType.NPCWarField)) {
                             eventSchemeTypeToDisplay = EventSchemeType.NPCWarField;
                             break;
                         }
