@@ -125,7 +125,7 @@ namespace Landetix.GameComponent.Other {
 
 				// The credit file is expected to be a JSON array of objects, each with a "title"
 				// string and a "list" array of strings.
-				var list = MiniJSON.Json.Deserialize(loadText.text,false) as IList;
+				var credits = MiniJSON.Json.Deserialize(loadText.text,false) as IList;
 				// x stays 0, so every label is left-aligned; yy is the running downward offset,
 				// applied as a negative y.
 				var x = 0;
@@ -135,8 +135,8 @@ namespace Landetix.GameComponent.Other {
 				//スタッフ名のオブジェクト
 				var tmpStaff = (Resources.Load("Prefabs/Other/StaffLabel")) as GameObject;
 
-				foreach(IDictionary text in list){
-						var title = text["title"] as string;
+				foreach(IDictionary credit in credits){
+						var title = credit["title"] as string;
 						//ポジションの座標
 						var posPosition = Vector3.zero;
 						posPosition.x = x;
@@ -153,15 +153,15 @@ namespace Landetix.GameComponent.Other {
 				
 						positionObj.transform.localPosition = posPosition;
 				
-						var pos = text["list"] as IList;
-						foreach(string str in pos){
+						var staffNames = credit["list"] as IList;
+						foreach(string staffName in staffNames){
 								//名前の座標
 								var staffPosition = Vector3.zero;
 								staffPosition.x = x;
 								staffPosition.y = -yy;
 								//スタッフオブジェクトを生成
 								var staffObj = NGUITools.AddChild(scrollView.gameObject,tmpStaff);
-								staffObj.GetComponent<UILabel>().text = str;
+								staffObj.GetComponent<UILabel>().text = staffName;
 								var staffLabelHeight = staffObj.GetComponent<UILabel>().height;
 								staffObj.transform.localPosition = staffPosition;
 								// Each name pushes the next one down by its own label height, so
@@ -180,9 +180,9 @@ namespace Landetix.GameComponent.Other {
 				this.dialogTitle.text = "CopyRight";
 				var loadText = Resources.Load("Texts/CopyRight") as TextAsset;
 
-				var tmp = (Resources.Load("Prefabs/Other/TextList")) as GameObject;
-				var obj = NGUITools.AddChild(this.gameObject,tmp);
-				obj.GetComponent<UITextList>().Add(loadText.text);
+				var textListPrefab = (Resources.Load("Prefabs/Other/TextList")) as GameObject;
+				var textList = NGUITools.AddChild(this.gameObject,textListPrefab);
+				textList.GetComponent<UITextList>().Add(loadText.text);
 				
 		}
 	}
