@@ -8,10 +8,10 @@ namespace Landetix.GameComponent.Other {
 	/// </summary>
 	public class PassPhraseTransaction {
 		public static IWaitObject GetPassPhrase(SakashoPassPhraseCallback callback) {
-			var obj = new SakashoPassPhrase(callback);
+			var request = new SakashoPassPhrase(callback);
 			// The returned wait object lets callers yield until the request finishes; the code
 			// arrives through the callback.
-			return TransactionManager.EnqueueAndExec(obj);
+			return TransactionManager.EnqueueAndExec(request);
 		}
 	}
 }
