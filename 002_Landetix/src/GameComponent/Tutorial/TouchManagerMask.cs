@@ -261,7 +261,7 @@ namespace Landetix.GameComponent.Tutorial
 		{
 			var vertexCount = (uint)vertices.Length;
 			float distance=0;
-			var index = (uint)0;
+			uint index = 0;
 			for(uint i=0;i<vertexCount;++i)
 			{
 				var d = (vertices[i] - point).magnitude;
