@@ -98,7 +98,7 @@ namespace Landetix.GameComponent.Message {
 	                                                                            new SakashoGetInformationCallback((jsonInformationList, previousPage, currentPage, nextPage) => {
 					// If there is no information, or no entry has created_at, the callback
 					// receives 0.
-					var maxCreatedDate = (long) 0;
+					long maxCreatedDate = 0;
 					
 					if (jsonInformationList != null)
 					{
