@@ -59,8 +59,7 @@ namespace Landetix.GameComponent.Common.Ranking
 			// A single gift bundle is built from every reward's gift ID for this range. Duplicate
 			// IDs are passed through unchanged.
 			GiftBundleListModel giftBundleListModel = new GiftBundleListModelBuilder().BuildByGiftIDs(giftIDs);
-			IEvaluationRangeGift range = new EvaluationRangeGift(mappingData, giftBundleListModel);
-			return range;
+			return new EvaluationRangeGift(mappingData, giftBundleListModel);
 		}
 	}
 }

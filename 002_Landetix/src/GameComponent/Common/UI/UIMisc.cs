@@ -80,8 +80,7 @@ namespace Landetix.GameComponent.Common.UI
                 Camera cam = Hud.HudManager.HudCamera;
                 if(cam.gameObject.activeInHierarchy)
                 {
-                    Transform up = cam.transform.parent;
-                    return up;
+                    return cam.transform.parent;
                 }
             }
 
