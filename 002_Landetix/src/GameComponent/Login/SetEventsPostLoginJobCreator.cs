@@ -15,8 +15,7 @@ namespace Landetix.GameComponent.Login
 	{
 		public IJob Create ()
 		{
-			var setEventsJob = new Job(SetEvents, "SetEventsPostLoginJob");
-			return setEventsJob;
+			return new Job(SetEvents, "SetEventsPostLoginJob");
 		}
 
 		//フレンド数をランクに合わせて更新するイベントを登録する。

@@ -18,8 +18,7 @@ namespace Landetix.GameComponent.Login
 		public IJob Create(GameObject root)
 		{
 			this.root = root;
-			var job = new Job(ProcessRoutine(), "UpdateRankingResultJob");
-			return job;
+			return new Job(ProcessRoutine(), "UpdateRankingResultJob");
 		}
 		
 		private IEnumerator ProcessRoutine()
