@@ -139,8 +139,7 @@ namespace Landetix.GameComponent.Message {
 		
 		
 		private static IWaitObject RetrieveInventory(int page = 1, int ipp = 10, bool onlyUnreceived = true, int type = -1, SakashoGetInventoriesCallback callback = null) {
-			var inventoryWaitObject = TransactionManager.EnqueueAndExec(new SakashoGetInventories(page, ipp, onlyUnreceived, type, callback));
-			return inventoryWaitObject;
+			return TransactionManager.EnqueueAndExec(new SakashoGetInventories(page, ipp, onlyUnreceived, type, callback));
 		}
 
 		private static void CopyPresentsToMailbox(UserPresentBox userPresentBox) {
