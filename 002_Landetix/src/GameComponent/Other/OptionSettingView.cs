@@ -300,7 +300,7 @@ namespace Landetix.GameComponent.Other
 		
 		public void OnVOVolumeChanged()
 		{
-			StartCoroutine(OnVolumeChangedInternal(voiceChannel, voVolume, () => Singleton<DeALAudio>.Instance.PlayVoice(10, voiceCharacterId)));
+			StartCoroutine(OnVolumeChangedInternal(voiceChannel, voVolume, () => Singleton<DeALAudio>.Instance.PlayVoice((int)PlayVoiceSituations.BattleUnitSelection, voiceCharacterId)));
 		}
 
 		IEnumerator OnVolumeChangedInternal(DeALAudioChannel channel, UISlider slider, System.Action Callback = null)

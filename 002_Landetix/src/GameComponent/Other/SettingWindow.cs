@@ -204,7 +204,7 @@ namespace Landetix.GameComponent.Other {
 							//同期処理開始
 							StartCoroutine(OnVolumeChangedInternal(this.voiceChannel,this.voVolume,delegate() {
 									//コールバックが呼ばれたら音声を再生
-									Singleton<DeALAudio>.Instance.PlayVoice(10,voiceCharacterId);
+									Singleton<DeALAudio>.Instance.PlayVoice((int)PlayVoiceSituations.BattleUnitSelection,voiceCharacterId);
 							}));
 					}
 			}
