@@ -59,9 +59,9 @@ namespace Landetix.GameComponent.Common.UI
 			uiGrid.repositionNow = true;
 		}
 
-		void GenerateMarks(uint num)
+		void GenerateMarks(uint markCount)
 		{
-			for (var i = 0; i < num; i++)
+			for (var i = 0; i < markCount; i++)
 			{
 				var newObj = NGUITools.AddChild(uiGrid.gameObject, statusIconPrefab);
 				var target = newObj.GetComponent<UIScrollViewSnapperStatusIcon>();
