@@ -95,8 +95,8 @@ namespace Landetix.GameComponent.Other
 				private void SetAnchor(){
 						//アンカーをパネルに設定する
 						var panel = GameObject.Find("UI Root");
-						var tmpui = this.GetComponent<UIWidget>();
-						tmpui.SetAnchor(panel,0,0,0,0);
+						var widget = this.GetComponent<UIWidget>();
+						widget.SetAnchor(panel,0,0,0,0);
 				}
 				
 				/// <summary>

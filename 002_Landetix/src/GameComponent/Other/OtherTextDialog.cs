@@ -131,9 +131,9 @@ namespace Landetix.GameComponent.Other {
 				var x = 0;
 				var yy = 0;
 				//ポジションラベルのオブジェクト
-				var tmpPosition = (Resources.Load("Prefabs/Other/PositionLabel")) as GameObject;
+				var positionLabelPrefab = (Resources.Load("Prefabs/Other/PositionLabel")) as GameObject;
 				//スタッフ名のオブジェクト
-				var tmpStaff = (Resources.Load("Prefabs/Other/StaffLabel")) as GameObject;
+				var staffLabelPrefab = (Resources.Load("Prefabs/Other/StaffLabel")) as GameObject;
 
 				foreach(IDictionary credit in credits){
 						var title = credit["title"] as string;
@@ -142,7 +142,7 @@ namespace Landetix.GameComponent.Other {
 						posPosition.x = x;
 						posPosition.y = -yy;
 						//ポジションオブジェクトを生成
-						var positionObj = NGUITools.AddChild(scrollView.gameObject,tmpPosition);
+						var positionObj = NGUITools.AddChild(scrollView.gameObject,positionLabelPrefab);
 						var positionLabel = positionObj.GetComponent<UILabel>();
 						positionLabel.text = title;
 						positionLabel.color = Color.blue;
@@ -160,7 +160,7 @@ namespace Landetix.GameComponent.Other {
 								staffPosition.x = x;
 								staffPosition.y = -yy;
 								//スタッフオブジェクトを生成
-								var staffObj = NGUITools.AddChild(scrollView.gameObject,tmpStaff);
+								var staffObj = NGUITools.AddChild(scrollView.gameObject,staffLabelPrefab);
 								staffObj.GetComponent<UILabel>().text = staffName;
 								var staffLabelHeight = staffObj.GetComponent<UILabel>().height;
 								staffObj.transform.localPosition = staffPosition;
