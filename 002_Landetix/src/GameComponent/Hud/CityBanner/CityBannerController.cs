@@ -184,26 +184,26 @@ namespace Landetix.GameComponent.Hud.CityBanner
 				if (0 < cityBannerModelList.Count)
 				{
 					frameSprite.gameObject.SetActive(value: true);
-					List<CityBannerModel> tmpListModel = new List<CityBannerModel>();
+					List<CityBannerModel> buttonModels = new List<CityBannerModel>();
 					// With exactly two banners the buttons are doubled to A,B,A,B, presumably so
 					// the wrap content has enough children to cycle. Lamps are still built from
 					// the real model list, so there are two lamps, not four.
 					if (cityBannerModelList.Count == 2)
 					{
-						tmpListModel.Add(cityBannerModelList[0]);
-						tmpListModel.Add(cityBannerModelList[1]);
-						tmpListModel.Add(cityBannerModelList[0]);
-						tmpListModel.Add(cityBannerModelList[1]);
+						buttonModels.Add(cityBannerModelList[0]);
+						buttonModels.Add(cityBannerModelList[1]);
+						buttonModels.Add(cityBannerModelList[0]);
+						buttonModels.Add(cityBannerModelList[1]);
 					}
 					else
 					{
 						foreach (CityBannerModel cityBannerModel in cityBannerModelList)
 						{
-							tmpListModel.Add(cityBannerModel);
+							buttonModels.Add(cityBannerModel);
 						}
 					}
 					GameObject prefab = Resources.Load("Prefabs/Hud/CityBanner/CityBannerButton") as GameObject;
-					foreach (CityBannerModel bannerModel in tmpListModel)
+					foreach (CityBannerModel bannerModel in buttonModels)
 					{
 						GameObject go = NGUITools.AddChild(wrapContent.gameObject, prefab);
 						CityBannerButtonController bannerButton = go.GetComponent<CityBannerButtonController>();
