@@ -145,11 +145,11 @@ namespace Landetix.GameComponent.Message {
 		private static void CopyPresentsToMailbox(UserPresentBox userPresentBox) {
 			// The first page stored becomes the shared box itself; every later page is merged into
 			// it.
-			var tempPresentBox = (UserPresentBox) HeapManager.Get(typeof(UserPresentBox).ToString());
-			if (tempPresentBox == null) {
+			var storedPresentBox = (UserPresentBox) HeapManager.Get(typeof(UserPresentBox).ToString());
+			if (storedPresentBox == null) {
 				HeapManager.Add(typeof(UserPresentBox).ToString(), userPresentBox);
 			} else {
-				tempPresentBox.Merge(userPresentBox.ToList());
+				storedPresentBox.Merge(userPresentBox.ToList());
 			}
 		}
 	}
