@@ -1793,38 +1793,32 @@ namespace Landetix.GameComponent.Hud {
 
 		public void RemoveAllInformationBarContents()
 		{
-			var w = cityInformationBar.GetComponent<CityInformationBar>();
-			w.RemoveAllContents();
+			cityInformationBar.GetComponent<CityInformationBar>().RemoveAllContents();
 		}
 
 		public void ResetAllInformationBarContents(bool hideImmediately = false)
 		{
-			var w = cityInformationBar.GetComponent<CityInformationBar>();
-			w.ResetAllContents(hideImmediately);
+			cityInformationBar.GetComponent<CityInformationBar>().ResetAllContents(hideImmediately);
 		}
 
 		public void HideInformationBar(bool immediately = false)
 		{
-			var w = cityInformationBar.GetComponent<CityInformationBar>();
-			w.Hide(immediately);
+			cityInformationBar.GetComponent<CityInformationBar>().Hide(immediately);
 		}
 
 		public void ShowInformationBar()
 		{
-			var w = cityInformationBar.GetComponent<CityInformationBar>();
-			w.Show();
+			cityInformationBar.GetComponent<CityInformationBar>().Show();
 		}
 
 		public void AddInformationBarContent(int priority, IInformationBarContent content)
 		{
-			var w = cityInformationBar.GetComponent<CityInformationBar>();
-			w.AddContent(priority, content);
+			cityInformationBar.GetComponent<CityInformationBar>().AddContent(priority, content);
 		}
 
 		public void ResetInformationBarAtlas()
 		{
-			var w = cityInformationBar.GetComponent<CityInformationBar>();
-			w.ResetBackgroundAtlas();
+			cityInformationBar.GetComponent<CityInformationBar>().ResetBackgroundAtlas();
 		}
 
 		#endregion CityInformationBar
