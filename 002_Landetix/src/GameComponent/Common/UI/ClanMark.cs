@@ -153,10 +153,10 @@ namespace Landetix.GameComponent.Common.UI
         {
             // The prefab is instantiated and destroyed on every colour lookup just to read its
             // serialized settings.
-            UnityEngine.GameObject o = UnityEngine.GameObject.Instantiate(this.prefabColorSetting) as UnityEngine.GameObject;
-            ClanMarkColor cmc = o.GetComponent<ClanMarkColor>();
-            Color c = cmc.GetColor(clanID, situation, colorType);
-            UnityEngine.Object.Destroy(o);
+            UnityEngine.GameObject colorSetting = UnityEngine.GameObject.Instantiate(this.prefabColorSetting) as UnityEngine.GameObject;
+            ClanMarkColor clanMarkColor = colorSetting.GetComponent<ClanMarkColor>();
+            Color c = clanMarkColor.GetColor(clanID, situation, colorType);
+            UnityEngine.Object.Destroy(colorSetting);
 
             return c;
         }
