@@ -140,21 +140,21 @@ namespace Landetix.GameComponent.Tutorial
 				ValidateIndex(from);
 				ValidateIndex(to);
 				var index = from;
-				List<Vector2> v = new List<Vector2>();
+				List<Vector2> path = new List<Vector2>();
 				while(index != to)
 				{
-					v.Add(vertex[index]);
+					path.Add(vertex[index]);
 					index = this.GetNextIndex(index);
 				}
-				v.Add(vertex[to]);
-				Vector2[] a = new Vector2[v.Count];
+				path.Add(vertex[to]);
+				Vector2[] pathArray = new Vector2[path.Count];
 				var i=0;
-				foreach(Vector2 vv in v)
+				foreach(Vector2 point in path)
 				{
-					a[i] = vv;
+					pathArray[i] = point;
 					i++;
 				}
-				return a;
+				return pathArray;
 			}
 		}
 		
