@@ -98,7 +98,7 @@ namespace Landetix.GameComponent.Message {
 	                                                                            new SakashoGetInformationCallback((jsonInformationList, previousPage, currentPage, nextPage) => {
 					// If there is no information, or no entry has created_at, the callback
 					// receives 0.
-					var maxCreatedDate = (long) 0;
+					long maxCreatedDate = 0;
 					
 					if (jsonInformationList != null)
 					{
@@ -139,18 +139,17 @@ namespace Landetix.GameComponent.Message {
 		
 		
 		private static IWaitObject RetrieveInventory(int page = 1, int ipp = 10, bool onlyUnreceived = true, int type = -1, SakashoGetInventoriesCallback callback = null) {
-			var inventoryWaitObject = TransactionManager.EnqueueAndExec(new SakashoGetInventories(page, ipp, onlyUnreceived, type, callback));
-			return inventoryWaitObject;
+			return TransactionManager.EnqueueAndExec(new SakashoGetInventories(page, ipp, onlyUnreceived, type, callback));
 		}
 
 		private static void CopyPresentsToMailbox(UserPresentBox userPresentBox) {
 			// The first page stored becomes the shared box itself; every later page is merged into
 			// it.
-			var tempPresentBox = (UserPresentBox) HeapManager.Get(typeof(UserPresentBox).ToString());
-			if (tempPresentBox == null) {
+			var storedPresentBox = (UserPresentBox) HeapManager.Get(typeof(UserPresentBox).ToString());
+			if (storedPresentBox == null) {
 				HeapManager.Add(typeof(UserPresentBox).ToString(), userPresentBox);
 			} else {
-				tempPresentBox.Merge(userPresentBox.ToList());
+				storedPresentBox.Merge(userPresentBox.ToList());
 			}
 		}
 	}
