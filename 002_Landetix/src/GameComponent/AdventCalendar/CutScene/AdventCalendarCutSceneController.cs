@@ -40,8 +40,8 @@ namespace Landetix.GameComponent.AdventCalendar.CutScene
 			if(cutSceneObject != null)
 			{
 				//スキップボタンをロード
-				GameObject obj = Resources.Load<GameObject>("Prefabs/CutScene/AdventCalendar/SkipCutSceneButton");
-				GameObject skipButtonObj = NGUITools.AddChild(skipOffsetObject,obj);
+				GameObject skipButtonPrefab = Resources.Load<GameObject>("Prefabs/CutScene/AdventCalendar/SkipCutSceneButton");
+				GameObject skipButtonObj = NGUITools.AddChild(skipOffsetObject,skipButtonPrefab);
 				skipCutSceneButtonController = skipButtonObj.GetComponent<SkipCutSceneButtonController>();
 				// The button is turned on for Initialize and then hidden until a cutscene plays.
 				skipCutSceneButtonController.gameObject.SetActive(true);
