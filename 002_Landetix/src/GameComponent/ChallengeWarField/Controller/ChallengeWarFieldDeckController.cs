@@ -112,13 +112,13 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
         /// </summary>
         public List<Landetix.Model.Character.IUserCharacter> GetCharacterBoostModel()
         {
-            var list = new List<Landetix.Model.Character.IUserCharacter>();
+            var characters = new List<Landetix.Model.Character.IUserCharacter>();
             foreach (var character in this.unitController.DeckUnitModel.Characters)
             {
                 if (character != null)
-                    list.Add(character.UserCharacter);
+                    characters.Add(character.UserCharacter);
             }
-            return list;
+            return characters;
         }
 
         /// <summary>
