@@ -152,23 +152,23 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 
 		public void SetEnterButton(bool isEnabled)
 		{
-			IGrayScaleComponent component = (this.enterButtonGO.GetComponent(typeof(IGrayScaleComponent)) as IGrayScaleComponent);
+			IGrayScaleComponent grayScale = (this.enterButtonGO.GetComponent(typeof(IGrayScaleComponent)) as IGrayScaleComponent);
 			// Only acts on a state change, so the grayscale is not applied twice or reverted when
 			// it was never applied.
 			if (!isEnabled && this.enterButtonGO.GetComponent<UIButton>().enabled)
 			{
-				if (component != null)
+				if (grayScale != null)
 				{
-					component.Apply(1.5f, 0f);
+					grayScale.Apply(1.5f, 0f);
 				}
 				this.enterButtonGO.GetComponent<UIPlayAnimation>().enabled = false;
 				this.enterButtonGO.GetComponent<UIButton>().enabled = false;
 			}
 			else if (isEnabled && !this.enterButtonGO.GetComponent<UIButton>().enabled)
 			{
-				if (component != null)
+				if (grayScale != null)
 				{
-					component.Revert();
+					grayScale.Revert();
 				}
 				this.enterButtonGO.GetComponent<UIPlayAnimation>().enabled = true;
 				this.enterButtonGO.GetComponent<UIButton>().enabled = true;
@@ -238,11 +238,11 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 			{
 				this.afterTotalResourceLabel.color = Color.white;
 			}
-			CountupUILabel component = this.afterTotalResourceLabel.GetComponent<CountupUILabel>();
+			CountupUILabel countupLabel = this.afterTotalResourceLabel.GetComponent<CountupUILabel>();
 			// Jump to the old total first so the count-up runs from the previous value to the new
 			// one.
-			component.SetValueWithoutAnimation((double)this.totalResourceNum);
-			component.SetValue((double)resourceNum, true);
+			countupLabel.SetValueWithoutAnimation((double)this.totalResourceNum);
+			countupLabel.SetValue((double)resourceNum, true);
 			this.totalResourceNum = resourceNum;
 			this.afterTotalResourceLabel.text = this.totalResourceNum.ToString();
 			this.resourceArrow.alpha = ((this.userModel.Material == resourceNum) ? 0 : 1);
@@ -390,28 +390,28 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 			});
 			List<UserWarFieldParameterBoostSettingData> parameterBoostSettingDatas = this.themeModel.CreateParameterBoostSettings().Cast<UserWarFieldParameterBoostSettingData>().ToList<UserWarFieldParameterBoostSettingData>();
 			List<uint> helpItemIDs = new List<uint>();
-			foreach (ChallengeWarFieldHelpItemMasterEntry current in this.helpItemSet)
+			foreach (ChallengeWarFieldHelpItemMasterEntry helpItemMaster in this.helpItemSet)
 			{
 				// Type 3 adds rounds on top of the configured initial max round. Type 4 sets the
 				// bonus loot count. Type 2 adds a life boost for side 1.
-				if (current.Type == 3u)
+				if (helpItemMaster.Type == (uint)HelpItemType.TurnBoost)
 				{
-					userWarFieldChainSettingDataEntry.InitialMaxRound += current.EffectValue;
+					userWarFieldChainSettingDataEntry.InitialMaxRound += helpItemMaster.EffectValue;
 				}
-				else if (current.Type == 4u)
+				else if (helpItemMaster.Type == (uint)HelpItemType.DropBoost)
 				{
-					userWarFieldChainSettingDataEntry.BonusLootCount = (int)current.EffectValue;
+					userWarFieldChainSettingDataEntry.BonusLootCount = (int)helpItemMaster.EffectValue;
 				}
-				else if (current.Type == 2u)
+				else if (helpItemMaster.Type == (uint)HelpItemType.LifeBoost)
 				{
 					UserWarFieldParameterBoostSettingData userWarFieldParameterBoostSettingData = new UserWarFieldParameterBoostSettingData();
 					userWarFieldParameterBoostSettingData.Side = new uint?(1u);
 					// The effect value is a percentage. Example: 20 gives a life multiplier of
 					// 1.2.
-					userWarFieldParameterBoostSettingData.Life = new float?(1f + (float)current.EffectValue * 0.01f);
+					userWarFieldParameterBoostSettingData.Life = new float?(1f + (float)helpItemMaster.EffectValue * 0.01f);
 					parameterBoostSettingDatas.Add(userWarFieldParameterBoostSettingData);
 				}
-				helpItemIDs.Add(current.ID);
+				helpItemIDs.Add(helpItemMaster.ID);
 			}
 			// The help item IDs are sent in ascending order, whatever order the set was iterated
 			// in.
