@@ -56,12 +56,12 @@ namespace Landetix.GameComponent.Pvp.BattleResult
 
 			if( this.rewardsModel != null )
 			{
-				var num = this.rewardsModel.Count;
+				var rewardCount = this.rewardsModel.Count;
 				// Leftmost x, so the row is centred on zero. Example: 3 items, span 150 gives
 				// -150, 0 and 150.
-				var diff = - ( num - 1 ) * 0.5f * iconSpan;
+				var diff = - ( rewardCount - 1 ) * 0.5f * iconSpan;
 
-				for( var index = 0; index < num; index++ )
+				for( var index = 0; index < rewardCount; index++ )
 				{
 					var model = this.rewardsModel[ index ];
 					var itemBaseObj = NGUITools.AddChild( this.offsetObject, this.itemBasePrefab );

@@ -105,24 +105,24 @@ namespace Landetix.GameComponent.Pvp.Controller
 
 			var material = new Material(shader);
 
-			var key1 = Path.Character.Thumbnail(characterID);
-			var texture1 = this.resourceCache.GetResource<Texture2D>(key1);
-			if (texture1 == null)
+			var thumbnailKey = Path.Character.Thumbnail(characterID);
+			var thumbnail = this.resourceCache.GetResource<Texture2D>(thumbnailKey);
+			if (thumbnail == null)
 			{
-				Debug.LogWarning("No texture loaded: " + key1);
+				Debug.LogWarning("No texture loaded: " + thumbnailKey);
 			}
 			// A missing texture only logs a warning. Null is still assigned, so the icon shows
 			// blank.
-			this.characterImageTexture.mainTexture = texture1;
-			material.SetTexture("_MainTex", texture1);
+			this.characterImageTexture.mainTexture = thumbnail;
+			material.SetTexture("_MainTex", thumbnail);
 
-			var key2 = Path.Character.ThumbnailMask(characterID);
-			var texture2 = this.resourceCache.GetResource<Texture2D>(key2);
-			if (texture2 == null)
+			var thumbnailMaskKey = Path.Character.ThumbnailMask(characterID);
+			var thumbnailMask = this.resourceCache.GetResource<Texture2D>(thumbnailMaskKey);
+			if (thumbnailMask == null)
 			{
-				Debug.LogWarning("No texture loaded: " + key2);
+				Debug.LogWarning("No texture loaded: " + thumbnailMaskKey);
 			}
-			material.SetTexture("_MaskTex", texture2);
+			material.SetTexture("_MaskTex", thumbnailMask);
 			material.SetTexture("_SecondMaskTex", tex2D);
 			this.characterImageTexture.material = material;
 		}

@@ -101,9 +101,9 @@ namespace Landetix.GameComponent.Pvp.Model
 				}
 				// The unit is looked up lazily and cached, so it has to exist under this object
 				// before the first access.
-				Component component =
+				Component unitComponent =
 					this.gameObject.GetComponentInChildren(typeof(IPvpUnit));
-				this.unit = component as IPvpUnit;
+				this.unit = unitComponent as IPvpUnit;
 				return this.unit;
 			}
 		}
