@@ -119,7 +119,7 @@ namespace Landetix.GameComponent.Pvp.Model
 
 		public uint TotalMaxLife()
 		{
-			var total = (uint)0;
+			uint total = 0;
 			// Sums each character's life after type effects; an empty unit gives 0.
 			this.characters.ForEach(each => { total += each.EffectiveMaxLife; });
 			return total;

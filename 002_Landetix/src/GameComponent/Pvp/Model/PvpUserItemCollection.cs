@@ -18,8 +18,7 @@ namespace Landetix.GameComponent.Pvp.Model
 		public IPvpBattlePowerRecoverItem FindBattlePowerRecoverItemByItemType(InventoryItemType itemType)
 		{
 			// Returns the first item of that type, or null if none matches.
-			var item = this.battlePowerRecoverItems.Find((eachItem) => { return eachItem.BattlePowerRecoverItemInventory.ItemType == itemType; });
-			return item;
+			return this.battlePowerRecoverItems.Find((eachItem) => { return eachItem.BattlePowerRecoverItemInventory.ItemType == itemType; });
 		}
 	}
 }
