@@ -31,9 +31,7 @@ namespace Landetix.GameComponent.RankMatch {
 			// A failed background load returns null, and Initialize then throws when it parents
 			// the background.
 			var bg = CreateBackGround( backGroundIndex );
-			var obj = Create3DRoot( bg );
-
-			return obj;
+			return Create3DRoot( bg );
 		}
 
 		public static Rmc3DRoot Load3DObjectAdditive() {
@@ -54,21 +52,21 @@ namespace Landetix.GameComponent.RankMatch {
 		static Rmc3DBackGround CreateBackGround( int backGroundIndex ) {
 
 			// Only the background loads from Resources; the other prefabs come from asset bundles.
-			var device = Rmc3DUtil.LoadMode.FromResources;
-			var prefab = Rmc3DUtil.Load( device, BackGroundPrefabLoadPath, ".prefab", string.Empty ) as GameObject;
+			var loadMode = Rmc3DUtil.LoadMode.FromResources;
+			var prefab = Rmc3DUtil.Load( loadMode, BackGroundPrefabLoadPath, ".prefab", string.Empty ) as GameObject;
 
 			if( prefab == null ){
-				Debug.LogError( string.Format( "failed to Load({0}, {1})", device, BackGroundPrefabLoadPath ) );
+				Debug.LogError( string.Format( "failed to Load({0}, {1})", loadMode, BackGroundPrefabLoadPath ) );
 				return null;
 			}
 
-			var obj = GameObject.Instantiate( prefab ) as GameObject;
-			if( obj == null ){
-				Debug.LogError( string.Format( "failed to Instantiate({1})", device, BackGroundPrefabLoadPath ) );
+			var backGroundObj = GameObject.Instantiate( prefab ) as GameObject;
+			if( backGroundObj == null ){
+				Debug.LogError( string.Format( "failed to Instantiate({1})", loadMode, BackGroundPrefabLoadPath ) );
 				return null;
 			}
 
-			var bg = obj.GetComponent<Rmc3DBackGround>();
+			var bg = backGroundObj.GetComponent<Rmc3DBackGround>();
 			if( bg == null ){
 				Debug.LogError( string.Format( "failed to GetComponent<Rmc3DBackGround>()" ) );
 				return null;
@@ -170,21 +168,21 @@ namespace Landetix.GameComponent.RankMatch {
 
 		static GameObject LoadPrefabFromAssetBundle( string prefabPath, string bundleName ) {
 			
-			var device = Rmc3DUtil.LoadMode.FromAssetBundleLoader;
-			var prefab = Rmc3DUtil.Load( device, prefabPath, ".prefab", bundleName ) as GameObject;
+			var loadMode = Rmc3DUtil.LoadMode.FromAssetBundleLoader;
+			var prefab = Rmc3DUtil.Load( loadMode, prefabPath, ".prefab", bundleName ) as GameObject;
 			
 			if( prefab == null ){
-				Debug.LogError( string.Format( "failed to Load({0}, {1})", device, prefabPath ) );
+				Debug.LogError( string.Format( "failed to Load({0}, {1})", loadMode, prefabPath ) );
 				return null;
 			}
 			
-			var obj = GameObject.Instantiate( prefab ) as GameObject;
-			if( obj == null ){
-				Debug.LogError( string.Format( "failed to Instantiate({1})", device, prefabPath ) );
+			var instance = GameObject.Instantiate( prefab ) as GameObject;
+			if( instance == null ){
+				Debug.LogError( string.Format( "failed to Instantiate({1})", loadMode, prefabPath ) );
 				return null;
 			}
 
-			return obj;
+			return instance;
 		}
 
 		#endregion
