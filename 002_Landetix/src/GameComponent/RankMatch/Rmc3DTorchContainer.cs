@@ -29,7 +29,7 @@ namespace Landetix.GameComponent.RankMatch
 		{
 			// The list is only assigned to torchList after every torch is set up, so Hide below
 			// sees the full set.
-			var list = new List<Rmc3DTorch>();
+			var torches = new List<Rmc3DTorch>();
 			
 			//! Xで整列
 			objs.Sort(
@@ -39,18 +39,18 @@ namespace Landetix.GameComponent.RankMatch
 			);
 			
 			//! やり始める
-			foreach ( GameObject obj in objs )
+			foreach ( GameObject torchObj in objs )
 			{
 				//! 最初の単体配置
-				var torch = obj.AddComponent< Rmc3DTorch >();
+				var torch = torchObj.AddComponent< Rmc3DTorch >();
 				
 				//! 初期化
 				torch.Initialize();
-				list.Add( torch );
+				torches.Add( torch );
 			}
 			
 			//! 初期化
-			torchList = list;
+			torchList = torches;
 			// isHidden is cleared first so that Hide actually runs and starts from a known state;
 			// duration 0 snaps every torch to opacity 0 on the first coroutine step.
 			isHidden = false;

@@ -26,9 +26,9 @@ namespace Landetix.GameComponent.RankMatch
 			var troopList = new List< Rmc3DTroop >();
 			
 			//! 部隊生成
-			foreach ( GameObject obj in objs )
+			foreach ( GameObject troopObj in objs )
 			{
-				troopList.Add( CreateTroop( obj, pawnMaterial ) );
+				troopList.Add( CreateTroop( troopObj, pawnMaterial ) );
 			}
 			
 			//! 部隊割り当て

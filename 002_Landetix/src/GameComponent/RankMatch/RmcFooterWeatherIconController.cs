@@ -113,10 +113,10 @@ namespace Landetix.GameComponent.RankMatch
             // the string changes.
             if (timeLabel.gameObject.activeInHierarchy)
             {
-                var str = GetFormatTimeString(GetRemainTime());
-                if (timeLabel.text != str)
+                var timeText = GetFormatTimeString(GetRemainTime());
+                if (timeLabel.text != timeText)
                 {
-                    timeLabel.text = str;
+                    timeLabel.text = timeText;
                 }
             }
         }

@@ -45,8 +45,8 @@ namespace Landetix.GameComponent.RankMatch
 				// A deck is fetched only on its first request and reused until
 				// ClearUserUnitsCache, InitializeDataCache or FinalizeDataCache drops it, so later
 				// server changes are not seen until then.
-				Dictionary<byte, IRmcUnitModel> dictionary = new RmcUserUnitRetriever().RetrieveUnits(deckID);
-				this.userDeck[deckID] = dictionary;
+				Dictionary<byte, IRmcUnitModel> units = new RmcUserUnitRetriever().RetrieveUnits(deckID);
+				this.userDeck[deckID] = units;
 			}
 
 			// Returns the cached instance itself, so a caller that edits the dictionary changes
