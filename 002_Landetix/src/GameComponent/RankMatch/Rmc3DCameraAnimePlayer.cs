@@ -52,12 +52,12 @@ namespace Landetix.GameComponent.RankMatch
          * ========================================================================================== */
         public void Initialize(Rmc3DCameraPoint[] animationDataArray)
         {
-            var list = new List<Rmc3DCameraPoint>();
+            var cameraPoints = new List<Rmc3DCameraPoint>();
             for (int i = 0; i < animationDataArray.Length; i++)
             {
-                list.Add(animationDataArray[i]);
+                cameraPoints.Add(animationDataArray[i]);
             }
-            camPoints = list;
+            camPoints = cameraPoints;
         }
 
         

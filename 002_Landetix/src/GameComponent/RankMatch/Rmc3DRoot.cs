@@ -291,9 +291,9 @@ namespace Landetix.GameComponent.RankMatch {
 		List<Rmc3DUnitFriend> friendUnits {
 			get {
 				var friends = new List<Rmc3DUnitFriend>();
-				foreach( var x in units ){
-					if( x is Rmc3DUnitFriend )
-						friends.Add( x as Rmc3DUnitFriend );
+				foreach( var unit in units ){
+					if( unit is Rmc3DUnitFriend )
+						friends.Add( unit as Rmc3DUnitFriend );
 				}
 				return friends;
 			}
@@ -301,9 +301,9 @@ namespace Landetix.GameComponent.RankMatch {
 
 		Rmc3DUnitEnemy enemyUnit{
 			get{
-				foreach( var x in units ){
-					if( x is Rmc3DUnitEnemy )
-						return x as Rmc3DUnitEnemy;
+				foreach( var unit in units ){
+					if( unit is Rmc3DUnitEnemy )
+						return unit as Rmc3DUnitEnemy;
 				}
 				// Logs an error whenever the enemy is missing, including from _PlayIntroEnemy's
 				// own null check.
@@ -314,9 +314,9 @@ namespace Landetix.GameComponent.RankMatch {
 	
 	
 		public int GetSelectedFrinedUnitIndex() {
-			foreach( var x in friendUnits ){
-				if( x.IsSelect )
-					return x.UnitIndex;
+			foreach( var friend in friendUnits ){
+				if( friend.IsSelect )
+					return friend.UnitIndex;
 			}
 			// -1 means no friend unit is selected.
 			return -1;
@@ -392,8 +392,8 @@ namespace Landetix.GameComponent.RankMatch {
 		}
 
 		public void ClearSelectUnit() {
-			foreach( var x in friendUnits ){
-				x.IsSelect = false;
+			foreach( var friend in friendUnits ){
+				friend.IsSelect = false;
 			}
 		}
 
@@ -403,12 +403,12 @@ namespace Landetix.GameComponent.RankMatch {
 		/// </summary>
 		public void SelectFrindUnit( int unitIndex ) {
 			bool found = false;
-			foreach( var x in friendUnits ){
-				if( x.UnitIndex == unitIndex ){
-					x.IsSelect = true;
+			foreach( var friend in friendUnits ){
+				if( friend.UnitIndex == unitIndex ){
+					friend.IsSelect = true;
 					found = true;
 				}else{
-					x.IsSelect = false;
+					friend.IsSelect = false;
 				}
 			}
 

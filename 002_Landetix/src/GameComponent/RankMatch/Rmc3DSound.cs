@@ -101,10 +101,10 @@ namespace Landetix.GameComponent.RankMatch {
 		void LoadDeALAudioBank( List<string> bankNames ) {
 			UnloadDeALAudioBank();
 
-			foreach( var x in bankNames ){
-				if( string.IsNullOrEmpty( x ) )
+			foreach( var bankName in bankNames ){
+				if( string.IsNullOrEmpty( bankName ) )
 					continue;
-				TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.LoadBank( x );
+				TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.LoadBank( bankName );
 			}
 
 			// Stores the very list it was passed; UnloadDeALAudioBank clears that list later.
@@ -112,26 +112,26 @@ namespace Landetix.GameComponent.RankMatch {
 		}
 
 		bool IsLoadedDeALAudioBank() {
-			bool ret = true;
-			foreach( var x in loadedBanks ){
-				if( string.IsNullOrEmpty( x ) )
+			bool allLoaded = true;
+			foreach( var bankName in loadedBanks ){
+				if( string.IsNullOrEmpty( bankName ) )
 					continue;
-				if( ! TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.IsBankLoaded( x ) ){
-					ret = false;
+				if( ! TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.IsBankLoaded( bankName ) ){
+					allLoaded = false;
 					break;
 				}
 			}
-			return ret;
+			return allLoaded;
 		}
 
 		void UnloadDeALAudioBank() {
-			foreach( var x in loadedBanks ){
-				if( string.IsNullOrEmpty( x ) )
+			foreach( var bankName in loadedBanks ){
+				if( string.IsNullOrEmpty( bankName ) )
 					continue;
 
 				// Skips unloading if the audio singleton is already gone, such as during shutdown.
 				if( TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.IsInstanceExist )
-					TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.UnloadBank( x );
+					TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.UnloadBank( bankName );
 			}
 			loadedBanks.Clear();
 		}

@@ -37,15 +37,15 @@ namespace Landetix.GameComponent.RankMatch {
 
             // 今日開催中の全RankMatchTermを取得する
             var todayDayID = RmcEventPeriodAPI.GetDayOfTermID(RmcSessionAPI.TermID);
-            var list = RmcEventPeriodAPI.GetEventPeriodsOfTheDay(todayDayID);
+            var todayTerms = RmcEventPeriodAPI.GetEventPeriodsOfTheDay(todayDayID);
             // With no term today, the label, cells and paper height keep their previous state.
-            if (list.Count == 0) {
+            if (todayTerms.Count == 0) {
                 Debug.LogError(string.Format("Found no terms today! day:{0}.", todayDayID));
                 return;
             }
 
             // The last term of the day sets the displayed end time and the reward table.
-            var lastTerm = list[list.Count - 1];
+            var lastTerm = todayTerms[todayTerms.Count - 1];
             var endDateTime = DateUtil.UnixTimeToLocalDateTime(lastTerm.End);
             // Two-digit, full-width numbers, such as 9:05 becoming "09" and "05" in wide digits.
             var hourOfTermEnd = endDateTime.Hour.ToString("00").ConvertNarrowNumberToWideNumber();
