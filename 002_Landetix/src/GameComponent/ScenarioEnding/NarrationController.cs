@@ -99,9 +99,9 @@ namespace Landetix.GameComponent.ScenarioEnding
 		{
 			// The list is swapped out before stopping, so events started meanwhile go into the new
 			// list.
-			var list = aeList;
+			var previousEvents = aeList;
 			aeList = new List<AudioEvent>();
-			foreach( var ae in list )
+			foreach( var ae in previousEvents )
 			{
 				if( ae != null)
 				{
@@ -109,7 +109,7 @@ namespace Landetix.GameComponent.ScenarioEnding
 					ae.Stop();
 				}
 			}
-			list.Clear();
+			previousEvents.Clear();
 			isStoped = true;
 		}
 

@@ -38,7 +38,7 @@ namespace Landetix.GameComponent.WorldMap
         //Unit の制御用
         public ICellController GetCellController(AbstractWarFieldViewModel viewModel)
         {
-            return cellList.Find(obj => obj.IsEqual(viewModel));
+            return cellList.Find(cell => cell.IsEqual(viewModel));
         }
 
         private void OnTapCell(GameObject go)
@@ -51,7 +51,7 @@ namespace Landetix.GameComponent.WorldMap
             this.cellList.ForEach(controller => controller.HideImmediately());
 
             // A zero-duration tween sets alpha to 0 at once.
-            this.noICellControllerList.ForEach(obj => TweenAlpha.Begin(obj, 0.0f, 0.0f));
+            this.noICellControllerList.ForEach(cellObject => TweenAlpha.Begin(cellObject, 0.0f, 0.0f));
         }
 
         /// <summary>
@@ -68,9 +68,9 @@ namespace Landetix.GameComponent.WorldMap
                 controller.Hide(() => ++waitedCount);
             });
 
-            this.noICellControllerList.ForEach(obj =>
+            this.noICellControllerList.ForEach(cellObject =>
             {
-                var tween = TweenAlpha.Begin(obj, 0.2f, 0.0f);
+                var tween = TweenAlpha.Begin(cellObject, 0.2f, 0.0f);
                 ++waitCount;
                 tween.onFinished.Add(new EventDelegate(() => ++waitedCount));
             });
@@ -106,10 +106,10 @@ namespace Landetix.GameComponent.WorldMap
                     yield return null;
                 }
             }
-            this.noICellControllerList.ForEach(obj =>
+            this.noICellControllerList.ForEach(cellObject =>
             {
                 ++waitCount;
-                var tween = TweenAlpha.Begin(obj, 0.2f, 1.0f);
+                var tween = TweenAlpha.Begin(cellObject, 0.2f, 1.0f);
                 tween.onFinished.Add(new EventDelegate(() => ++waitedCount));
             });
 
@@ -127,9 +127,9 @@ namespace Landetix.GameComponent.WorldMap
             {
                 controller.DisplayImmediately();
             }
-            foreach (var obj in this.noICellControllerList)
+            foreach (var cellObject in this.noICellControllerList)
             {
-                TweenAlpha.Begin(obj, 0.0f, 1.0f);
+                TweenAlpha.Begin(cellObject, 0.0f, 1.0f);
             }
         }
 
@@ -146,9 +146,9 @@ namespace Landetix.GameComponent.WorldMap
                 controller.Display(() => ++waitedCount);
                 ++waitCount;
             }
-            this.noICellControllerList.ForEach(obj =>
+            this.noICellControllerList.ForEach(cellObject =>
             {
-                var tween = TweenAlpha.Begin(obj, 0.2f, 1.0f);
+                var tween = TweenAlpha.Begin(cellObject, 0.2f, 1.0f);
                 ++waitCount;
                 tween.onFinished.Add(new EventDelegate(() => ++waitedCount));
             });

@@ -66,12 +66,12 @@ namespace Landetix.GameComponent.WorldMap.Area
                 // scenarios not seen before.
                 if (this.loadedAreaTextures.ContainsKey(model.ID) == false)
                 {
-                    var list = new List<Texture2D>();
-                    var baseTeture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(Path.Scenario.AreaPath(model.ID));
-                    var blinkTeture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(Path.Scenario.AreaBlinkPath(model.ID));
-                    list.Add(baseTeture);
-                    list.Add(blinkTeture);
-                    this.loadedAreaTextures.Add(model.ID, list);
+                    var areaTextures = new List<Texture2D>();
+                    var baseTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(Path.Scenario.AreaPath(model.ID));
+                    var blinkTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture2D>(Path.Scenario.AreaBlinkPath(model.ID));
+                    areaTextures.Add(baseTexture);
+                    areaTextures.Add(blinkTexture);
+                    this.loadedAreaTextures.Add(model.ID, areaTextures);
                 }
             });
 

@@ -233,8 +233,8 @@ namespace Landetix.GameComponent.WorldMap.Area
 
                 // Eases from the scale at the start to the target, e.g. 5 to 3 at progress 0.5
                 // gives a value between them along the cubic ease-out curve.
-                var current = easing(this.currentScale, scale, progress);
-                this.attachedCamera.orthographicSize = current;
+                var easedScale = easing(this.currentScale, scale, progress);
+                this.attachedCamera.orthographicSize = easedScale;
 
                 yield return null;
             }
