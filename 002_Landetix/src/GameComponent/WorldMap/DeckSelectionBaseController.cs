@@ -501,10 +501,10 @@ namespace Landetix.GameComponent.WorldMap
       var userModel = ModelFacade.Get<UserModel>();
       var costLimit = (uint)userModel.DeckCostMax;
       var deckModel = this.deckSelectionViewModel.DeckMap[this.deckSelectionViewModel.CurrentSelectedDeck];
-      var enumerator = this.deckConfirmationView.GetInitializer(this.resourceCache, deckModel, costLimit, this.helperListViewCondition);
+      var initializer = this.deckConfirmationView.GetInitializer(this.resourceCache, deckModel, costLimit, this.helperListViewCondition);
       // The key must match the Unguard key below exactly, or the guard is never lifted.
       TouchGuardManager.Guard("DeckSelectionBaseController.InitializeDeckConfirmationView");
-      Singleton<CoroutineManager>.Instance.StartCoroutine(enumerator, () => {
+      Singleton<CoroutineManager>.Instance.StartCoroutine(initializer, () => {
         TouchGuardManager.Unguard("DeckSelectionBaseController.InitializeDeckConfirmationView");
         this.deckConfirmationView.Show();
       });

@@ -54,11 +54,11 @@ namespace Landetix.GameComponent.WorldMap
       this.SimpleDeckSelectController.SnapToStarted += this.DeckSnapToStarted;
       this.SimpleDeckSelectController.CharacterTapped += this.ChildDeckCharacterTapped;
       // デッキをInitialize
-      var enumerator = this.SimpleDeckSelectController.GetInitializer(cachedResourceManager.ResourceCache, deckSelectionViewModel.DeckMap, deckID: deckID);
+      var initializer = this.SimpleDeckSelectController.GetInitializer(cachedResourceManager.ResourceCache, deckSelectionViewModel.DeckMap, deckID: deckID);
       // Touch stays blocked until the carousel has loaded every deck. InitializeDeckDone runs
       // before the guard is lifted.
       TouchGuardManager.Guard("DeckSelectionController.InitializeDeck");
-      Singleton<CoroutineManager>.Instance.StartCoroutine(enumerator, () => {
+      Singleton<CoroutineManager>.Instance.StartCoroutine(initializer, () => {
         this.InitializeDeckDone();
         TouchGuardManager.Unguard("DeckSelectionController.InitializeDeck");
       });

@@ -30,13 +30,13 @@ namespace Landetix.GameComponent.WorldMap {
         }
 
         public List<ICellController> Create(GameObject parent) {
-            var list = new List<ICellController>();
+            var cells = new List<ICellController>();
 
             listViewModel.ForEach((viewModel) => {
-                list.Add(CreateCell(parent, viewModel));
+                cells.Add(CreateCell(parent, viewModel));
             });
 
-            return list;
+            return cells;
         }
 
         public void Dispose() {

@@ -57,10 +57,10 @@ namespace Landetix.GameComponent.WorldMap.Limited
 
         public GameObject CreateCellWithPrefab(GameObject parent, GameObject prefab)
         {
-            var obj = NGUITools.AddChild(parent, prefab);
-            this.goList.Add(obj);
+            var cellObject = NGUITools.AddChild(parent, prefab);
+            this.goList.Add(cellObject);
 
-            return obj;
+            return cellObject;
         }
 
         private LimitedScenarioCellController CreateCell(GameObject parent, LimitedScenarioViewModel viewModel)

@@ -24,13 +24,13 @@ namespace Landetix.GameComponent.WorldMap.Regular
 
         public List<RegularScenarioCellController> Create(GameObject parent)
         {
-            var list = new List<RegularScenarioCellController>();
+            var cells = new List<RegularScenarioCellController>();
             listViewModel.ScenarioViewModels.ForEach(viewModel =>
             {
                 var regularScenarioCellController = CreateCell(parent, viewModel);
-                list.Add(regularScenarioCellController);
+                cells.Add(regularScenarioCellController);
             });
-            return list;
+            return cells;
         }
 
         public void Dispose()
