@@ -36,10 +36,10 @@ namespace Landetix.GameComponent.WorldMap
         /// </summary>
         public void Initialize(ToggleMode toggleMode = ToggleMode.Open)
         {
-            foreach (var b in buttons)
+            foreach (var button in buttons)
             {
-                var clicked = b;
-                b.onClick.Add(new EventDelegate(() => OnClickButton(clicked)));
+                var clicked = button;
+                button.onClick.Add(new EventDelegate(() => OnClickButton(clicked)));
             }
 
             // Setting the clip time to its length and playing shows the end pose of the on
@@ -88,17 +88,17 @@ namespace Landetix.GameComponent.WorldMap
 
             // Exactly the clicked button turns on and loses its collider; all others turn off and
             // become clickable.
-            foreach (var b in this.buttons)
+            foreach (var button in this.buttons)
             {
-                if (b == clickedButton)
+                if (button == clickedButton)
                 {
-                    b.gameObject.GetComponent<Animation>().Play(toggleOnAnimationName);
-                    b.GetComponent<Collider>().enabled = false;
+                    button.gameObject.GetComponent<Animation>().Play(toggleOnAnimationName);
+                    button.GetComponent<Collider>().enabled = false;
                 }
                 else
                 {
-                    b.gameObject.GetComponent<Animation>().Play(toggleOffAnimationName);
-                    b.GetComponent<Collider>().enabled = true;
+                    button.gameObject.GetComponent<Animation>().Play(toggleOffAnimationName);
+                    button.GetComponent<Collider>().enabled = true;
                 }
             }
         }

@@ -93,11 +93,11 @@ namespace Landetix.GameComponent.WorldMap.Regular
             this.subtitleGo.SetActive(true);
 
             // Both paths activate the title objects above, so only the animation timing differs.
-            IEnumerator enumerator = showImmediately
+            IEnumerator displayRoutine = showImmediately
                     ? this.GetDisplayImmediatelyEnumerator(callback)
                     : this.GetDisplayEnumerator(callback);
                     
-            StartCoroutine(enumerator);
+            StartCoroutine(displayRoutine);
             
             // The cleared badge is set outside the coroutine, so it appears at once even during an
             // animated display.

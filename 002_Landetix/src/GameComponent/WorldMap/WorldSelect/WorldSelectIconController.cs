@@ -209,8 +209,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
             case State.Deselected:
                 cursorGameObject.SetActive(false);
 
-                AnimationClip a= anim.GetClip(selectOrbDeselected);
-                a.wrapMode = WrapMode.Loop;
+                AnimationClip deselectedClip= anim.GetClip(selectOrbDeselected);
+                deselectedClip.wrapMode = WrapMode.Loop;
                 anim.Play(selectOrbDeselected);
 
                 Deselected(this);
@@ -219,8 +219,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
             case State.Selected:
                 cursorGameObject.SetActive(true);
 
-                AnimationClip b = anim.GetClip(selectOrbSelected);
-                b.wrapMode = WrapMode.Loop;
+                AnimationClip selectedClip = anim.GetClip(selectOrbSelected);
+                selectedClip.wrapMode = WrapMode.Loop;
                 anim.Play(selectOrbSelected);
 
                 Selected(this);
