@@ -277,7 +277,7 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller
 
 		private SimpleDeckOrganizeRestriction GetSimpleDeckOrganizeRestriction()
 		{
-			Predicate<IUserCharacter> enterableCharacterPredicate = (IUserCharacter obj) => this.themeModel.IsClearedEnterCondition(obj);
+			Predicate<IUserCharacter> enterableCharacterPredicate = (IUserCharacter character) => this.themeModel.IsClearedEnterCondition(character);
 			UnitRestrictions unitRestrictions = new UnitRestrictions();
 			// Every unit of the challenge deck other than the challenge unit is locked, with a
 			// message shown to the player.

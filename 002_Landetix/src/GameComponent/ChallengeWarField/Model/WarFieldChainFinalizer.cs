@@ -130,8 +130,8 @@ namespace Landetix.GameComponent.ChallengeWarField.Model
         private void SendHadoopLog(LootModelList lootModelList)
         {
             lootModelList.LootModels.ForEach(
-                delegate(ILootModel obj) {
-                    obj.SendHadoopLog(this.userWarFieldChainData);
+                delegate(ILootModel lootModel) {
+                    lootModel.SendHadoopLog(this.userWarFieldChainData);
                 });
         }
     }
