@@ -287,7 +287,7 @@ namespace Landetix.GameComponent.WorldMap
     private SimpleDeckOrganizeRestriction GetSimpleDeckOrganizeRestriction()
     {
       Predicate<IUserCharacter> filter = 
-        (IUserCharacter obj) => this.LimitedWarFieldThemeModel.IsClearedEnterCondition(obj);
+        (IUserCharacter character) => this.LimitedWarFieldThemeModel.IsClearedEnterCondition(character);
       ExtraFeautureParam extra = this.LimitedWarFieldThemeModel.HasEnterConditionType(EnterConditionType.ExtraFeatureToLimit) ? 
                                    new ExtraFeautureParam(this.LimitedWarFieldThemeModel.EnterConditionMaster.MatchTypeID, this.LimitedWarFieldThemeModel.EnterConditionMaster.ExtraFeatureList) 
                                    : null;

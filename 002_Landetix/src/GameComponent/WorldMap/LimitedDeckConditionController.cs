@@ -31,11 +31,11 @@ namespace Landetix.GameComponent.WorldMap
       }
       int count = 0;
       this.labelList.ForEach(
-        (UILabel obj) =>
+        (UILabel label) =>
         {
           // Theme texts fill the labels in order. Extra texts are never shown, and
           // labels without a matching text are left empty.
-          obj.text = count < textList.Count ? textList[count] : string.Empty;
+          label.text = count < textList.Count ? textList[count] : string.Empty;
           count++;
         });
     }

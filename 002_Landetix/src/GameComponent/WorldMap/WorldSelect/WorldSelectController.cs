@@ -55,8 +55,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
             this.worldSelectIconControllers = worldSelectIconControllers;
             this.currentSelectedController = currentSelectedIconController;
 
-            this.worldSelectIconControllers.ForEach((WorldSelectIconController obj) => {
-                obj.Selected += OnSelectedIcon;
+            this.worldSelectIconControllers.ForEach((WorldSelectIconController iconController) => {
+                iconController.Selected += OnSelectedIcon;
             });
 
             yield break;
@@ -79,8 +79,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
 
             showEnumerrators.Add(showEnumerator);
 
-            worldSelectIconControllers.ForEach((WorldSelectIconController obj) => {
-                showEnumerrators.Add(obj.GetShowEnumerator());
+            worldSelectIconControllers.ForEach((WorldSelectIconController iconController) => {
+                showEnumerrators.Add(iconController.GetShowEnumerator());
             });
 
             IEnumerator parallerizedInitializer = Enumerator.GetParallelized(showEnumerrators);
@@ -127,8 +127,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
             IEnumerator hideDescriptionEnumerator = worldDescriptionController.GetHideEnumerator();
             hideEnumerators.Add(hideDescriptionEnumerator);
             
-            worldSelectIconControllers.ForEach((WorldSelectIconController obj) => {
-                hideEnumerators.Add(obj.GetHideEnumerator());
+            worldSelectIconControllers.ForEach((WorldSelectIconController iconController) => {
+                hideEnumerators.Add(iconController.GetHideEnumerator());
             });
             UnityEngine.AnimationState state = footerAnimation[animationName];
             if (state != null)
@@ -182,8 +182,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
                 state.enabled = true;
             }
             footerAnimation.Play();
-            worldSelectIconControllers.ForEach((WorldSelectIconController obj) => {
-                hideEnumerators.Add(obj.GetHideEnumerator());
+            worldSelectIconControllers.ForEach((WorldSelectIconController iconController) => {
+                hideEnumerators.Add(iconController.GetHideEnumerator());
             });
             yield return StartCoroutine(Enumerator.GetParallelized(hideEnumerators));
         }

@@ -89,8 +89,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
             }
 
             //Initialize children
-            WorldModel initialWorldModel = worldModelList.Find((WorldModel obj) => {
-                return obj.ID == initialWorldID;
+            WorldModel initialWorldModel = worldModelList.Find((WorldModel world) => {
+                return world.ID == initialWorldID;
             });
 
             IEnumerator worldDescriptionInitializer = worldDescriptionController.GetInitializer(initialWorldModel, systemMessageGO.GetComponent<SystemMessageController>(),
@@ -175,7 +175,7 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
         {
             foreach (WorldModel worldModel in worldModelList)
             {
-                iconListTextures.Add(worldModel.ID, (UnityEngine.Texture2D)CachedResourceManager.Instance.ResourceCache.GetResource<UnityEngine.Texture2D>(Resource.Path.World.IconPath(worldModel.ID)));
+                iconListTextures.Add(worldModel.ID, CachedResourceManager.Instance.ResourceCache.GetResource<UnityEngine.Texture2D>(Resource.Path.World.IconPath(worldModel.ID)));
             }
             yield break;
         }
@@ -189,8 +189,8 @@ namespace Landetix.GameComponent.WorldMap.WorldSelect
         {
             Destroy(worldDescriptionGO);
             Destroy(baseGameObject);
-            worldIconSelectGOs.ForEach((UnityEngine.GameObject obj) => {
-                Destroy(obj);
+            worldIconSelectGOs.ForEach((UnityEngine.GameObject iconSelectGO) => {
+                Destroy(iconSelectGO);
             });
             iconListTextures.Clear();
         }
