@@ -93,7 +93,7 @@ namespace Landetix.GameComponent.WorldMap.EnemyUnitsDetail
             var count = 0;
 
             this.enemyUnit.AbnomalStateAttacks.ForEach(
-                obj =>
+                abnormalStateID =>
                 {
                     if (count >= tokushuSprites.Length)
                     {
@@ -107,13 +107,13 @@ namespace Landetix.GameComponent.WorldMap.EnemyUnitsDetail
                     tokushuSprites[count].SetActive(true);
                     var trait = tokushuSprites[count].GetComponentsInChildren<UISprite>();
 
-                    foreach (var t in trait)
+                    foreach (var traitSprite in trait)
                     {
-                        if (t.gameObject.name == "Tokushu")
+                        if (traitSprite.gameObject.name == "Tokushu")
                         {
                             // The sprite name is the attack's enum value as a number; for example,
                             // value 3 uses sprite "3". Only children named "Tokushu" are changed.
-                            t.spriteName = ((int)obj).ToString();
+                            traitSprite.spriteName = ((int)abnormalStateID).ToString();
                         }
                     }
 
