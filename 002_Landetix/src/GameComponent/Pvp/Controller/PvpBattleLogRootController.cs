@@ -187,10 +187,10 @@ namespace Landetix.GameComponent.Pvp.Controller
 		{
 			battleLogsScrollableGrid.Contents.ForEach((content) =>
 			{
-				GameObject gameObject = battleLogsScrollableGrid.GetGameObjectOfContent(content);
-				if (gameObject != null) {
+				GameObject contentObject = battleLogsScrollableGrid.GetGameObjectOfContent(content);
+				if (contentObject != null) {
 					// Assumes each visible row carries a PvpListBattleLogController.
-					PvpListBattleLogController battleLogController = gameObject.GetComponent<PvpListBattleLogController>();
+					PvpListBattleLogController battleLogController = contentObject.GetComponent<PvpListBattleLogController>();
 					battleLogController.Show();
 				}
 			});

@@ -237,13 +237,13 @@ namespace Landetix.GameComponent.Pvp.Controller
 		{
 			if (flagFieldInstance == null)
 			{
-				GameObject tmp = LoadPrefab(flagFieldPrefabPath);
-				if (tmp == null)
+				GameObject flagFieldPrefab = LoadPrefab(flagFieldPrefabPath);
+				if (flagFieldPrefab == null)
 				{
 					return;
 				}
 
-				var flagFieldInst = UnityEngine.Object.Instantiate(tmp) as GameObject;
+				var flagFieldInst = UnityEngine.Object.Instantiate(flagFieldPrefab) as GameObject;
 				if (flagFieldInst == null)
 				{
 					Debug.LogError("failed to instantiate gameobject flag field");
@@ -730,8 +730,8 @@ namespace Landetix.GameComponent.Pvp.Controller
 
 			var flagDeployPos = WonFlagDeployPosList[posNumber];
 
-			var tmp = UnityEngine.Object.Instantiate(WonFlagPrefab) as GameObject;
-			if (tmp == null)
+			var wonFlag = UnityEngine.Object.Instantiate(WonFlagPrefab) as GameObject;
+			if (wonFlag == null)
 			{
 				Debug.LogError(string.Format("failed to instantiate won flag"));
 				return null;
@@ -739,12 +739,12 @@ namespace Landetix.GameComponent.Pvp.Controller
 
 			// The flag becomes a child of the deploy point with an identity local transform. It
 			// takes that point's position, rotation and scale.
-			tmp.transform.parent = flagDeployPos.deployPos;
-			tmp.transform.localPosition = Vector3.zero;
-			tmp.transform.localRotation = Quaternion.identity;
-			tmp.transform.localScale = Vector3.one;
+			wonFlag.transform.parent = flagDeployPos.deployPos;
+			wonFlag.transform.localPosition = Vector3.zero;
+			wonFlag.transform.localRotation = Quaternion.identity;
+			wonFlag.transform.localScale = Vector3.one;
 
-			WonFlagInst wonFlagInst = new WonFlagInst(tmp, posNumber);
+			WonFlagInst wonFlagInst = new WonFlagInst(wonFlag, posNumber);
 			wonFlags.Add(wonFlagInst);
 
 			return wonFlagInst;
