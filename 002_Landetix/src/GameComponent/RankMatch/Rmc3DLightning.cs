@@ -307,14 +307,14 @@ namespace Landetix.GameComponent.RankMatch
         public static Rmc3DLightning CreateLightning(string prefabPath, GameObject parent = null)
         {
             var loadMode = Rmc3DUtil.LoadMode.FromResources;
-            var gameObject = Rmc3DUtil.Load(loadMode, prefabPath, ".prefab", "") as GameObject;
-            if (gameObject == null)
+            var prefab = Rmc3DUtil.Load(loadMode, prefabPath, ".prefab", "") as GameObject;
+            if (prefab == null)
             {
                 Debug.LogError(string.Format("failed to Rmc3DUtil.Load( {0}, {1}, {2}, {3} )", loadMode, prefabPath, ".prefab", ""));
                 return null;
             }
 
-            var instance = GameObject.Instantiate(gameObject) as GameObject;
+            var instance = GameObject.Instantiate(prefab) as GameObject;
 
             // The copy starts out inactive, so it shows no flashes until Play is called.
             instance.SetActive(false);

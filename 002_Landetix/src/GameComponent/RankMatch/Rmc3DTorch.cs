@@ -67,10 +67,10 @@ namespace Landetix.GameComponent.RankMatch {
 			set {
 				// Stores the clamped value, but enables the renderer from the raw value, so any
 				// value at or below 0 hides the torch.
-				var tmp = Mathf.Clamp01( value );
-				if( opacity != tmp ){
-					_renderer.material.SetFloat( "_Alpha", tmp );
-					opacity = tmp;
+				var clampedOpacity = Mathf.Clamp01( value );
+				if( opacity != clampedOpacity ){
+					_renderer.material.SetFloat( "_Alpha", clampedOpacity );
+					opacity = clampedOpacity;
 				}
 				if( value <= 0f ){
 					_renderer.enabled = false;

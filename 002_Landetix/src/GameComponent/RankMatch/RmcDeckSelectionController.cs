@@ -301,16 +301,16 @@ namespace Landetix.GameComponent.RankMatch {
 			DeALAudio.Instance.Play( "CommonUISE", "Okay" );
 
 			// 1. キャラクター詳細にはキャラ絵さえ表示できればいいので同期で作る.
-			GameObject go2 =  NGUITools.AddChild( ui.gameObject, this.characterDetailPrefab );
+			GameObject characterDetailGO =  NGUITools.AddChild( ui.gameObject, this.characterDetailPrefab );
 			
 			// High panel depth keeps the detail view above the deck picker.
-			go2.GetComponent<UIPanel>().depth = 12000;
+			characterDetailGO.GetComponent<UIPanel>().depth = 12000;
 			
 			// 2. 詳細用のポジション.
-			go2.transform.localPosition += Vector3.back;
+			characterDetailGO.transform.localPosition += Vector3.back;
 			
 			//  表示
-			var ctrl = go2.GetComponent<Landetix.GameComponent.CharacterDetail.CharacterDetailController>();
+			var ctrl = characterDetailGO.GetComponent<Landetix.GameComponent.CharacterDetail.CharacterDetailController>();
 			ctrl.Initialize( characterModel );
 		}
 
