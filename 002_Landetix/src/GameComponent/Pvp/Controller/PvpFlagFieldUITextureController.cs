@@ -79,8 +79,7 @@ namespace Landetix.GameComponent.Pvp.Controller
             scale.z = 0;
             ThisBoxCollider.size = scale;
 
-            var ret = gameObject.AddComponent<UITouchEventHandler>();
-            return ret;
+            return gameObject.AddComponent<UITouchEventHandler>();
         }
     }
 }
