@@ -44,8 +44,7 @@ namespace Landetix.GameComponent.WorldMap {
 			get {
 				// Returns null when no view model is flagged as selected, including after the list
 				// has been cleared on hide or back.
-				AbstractWarFieldViewModel result = listLimitedWarFieldViewModel.Find(obj => obj.IsSelected);
-				return result;
+				return listLimitedWarFieldViewModel.Find(viewModel => viewModel.IsSelected);
 			}
 		}
 
