@@ -443,10 +443,10 @@ internal sealed class ServerState
         string token = (string)request["token"];
         if (saveToken != null && token != null && token != saveToken)
             throw new ServerError(409, 0, "the save data changed since the token was given");
-        string text = (string)request["playerSaveData"];
-        var byName = text != null && text.TrimStart().StartsWith("{") ? JsonNode.Parse(text) as JsonObject : null;
+        string playerSaveData = (string)request["playerSaveData"];
+        var byName = playerSaveData != null && playerSaveData.TrimStart().StartsWith("{") ? JsonNode.Parse(playerSaveData) as JsonObject : null;
         foreach (var name in request["names"] as JsonArray ?? new JsonArray())
-            saveData[(string)name] = byName?[(string)name] is JsonNode part ? (part is JsonValue v && v.TryGetValue(out string s) ? s : part.ToJsonString()) : text;
+            saveData[(string)name] = byName?[(string)name] is JsonNode part ? (part is JsonValue v && v.TryGetValue(out string s) ? s : part.ToJsonString()) : playerSaveData;
         saveToken = Guid.NewGuid().ToString("N");
         firstSavedAt = firstSavedAt == 0 ? Now : firstSavedAt;
         reply["token"] = saveToken;
