@@ -39,12 +39,12 @@ namespace Landetix.GameComponent.Pvp.BattleResult
             }
             else
             {
-                int n00 = (targetCount / 10);
-                int n01 = (targetCount % 10);
+                int tensDigit = (targetCount / 10);
+                int onesDigit = (targetCount % 10);
 
                 this.spriteNumber.spriteName = string.Empty;
-                this.spriteNumber0.spriteName = NumberToString(n00);
-                this.spriteNumber1.spriteName = NumberToString(n01);
+                this.spriteNumber0.spriteName = NumberToString(tensDigit);
+                this.spriteNumber1.spriteName = NumberToString(onesDigit);
             }
         }
 

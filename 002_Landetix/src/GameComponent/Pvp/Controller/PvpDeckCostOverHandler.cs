@@ -35,8 +35,8 @@ namespace Landetix.GameComponent.Pvp.Controller
             // index.
             Action callback = delegate
             {
-                PvpSceneParameter nextSceneParameter2 = new PvpSceneParameter(PvpSceneParameter.InnerStateType.BattlePreparation, new int?(opponentIndex));
-                SceneSwitcher.SwitchScene(Scenes.Pvp, nextSceneParameter2, string.Empty);
+                PvpSceneParameter returnSceneParameter = new PvpSceneParameter(PvpSceneParameter.InnerStateType.BattlePreparation, new int?(opponentIndex));
+                SceneSwitcher.SwitchScene(Scenes.Pvp, returnSceneParameter, string.Empty);
             };
             DeckOrganizeSceneParameter nextSceneParameter = new DeckOrganizeSceneParameter(DeckOrganizeSceneParameter.InnerSceneType.Select, null, null, null, null, new List<int>
             {
