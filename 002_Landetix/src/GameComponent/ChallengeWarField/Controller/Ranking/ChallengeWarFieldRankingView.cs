@@ -641,9 +641,9 @@ namespace Landetix.GameComponent.ChallengeWarField.Controller.Ranking {
       this.rankingItemContents = new List<ChallengeWarFieldRankingItemContent>();
       int rank = 1;
       this.scrollableGrid.Contents.ForEach(c => {
-        var rankingItemContent0 = c as ChallengeWarFieldRankingItemContent;
-        this.rankingItemContents.Add(rankingItemContent0);
-        rankingItemContent0.ChangeRank(rank, duration);
+        var rankedContent = c as ChallengeWarFieldRankingItemContent;
+        this.rankingItemContents.Add(rankedContent);
+        rankedContent.ChangeRank(rank, duration);
         rank++;
       });
     }
