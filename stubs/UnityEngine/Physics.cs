@@ -138,9 +138,9 @@ namespace UnityEngine
             {
                 Vector2[] outline = Outline;
                 if (outline.Length == 0) return new Bounds(transform.TransformPoint(offset), Vector3.zero);
-                var b = new Bounds(transform.TransformPoint(offset + outline[0]), Vector3.zero);
-                foreach (var p in outline) b.Encapsulate(transform.TransformPoint(offset + p));
-                return b;
+                var outlineBounds = new Bounds(transform.TransformPoint(offset + outline[0]), Vector3.zero);
+                foreach (var point in outline) outlineBounds.Encapsulate(transform.TransformPoint(offset + point));
+                return outlineBounds;
             }
         }
 

@@ -186,9 +186,9 @@ namespace UnityEngine
         public void RecalculateBounds()
         {
             if (vertices.Length == 0) { bounds = default(Bounds); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (var v in vertices) b.Encapsulate(v);
-            bounds = b;
+            var meshBounds = new Bounds(vertices[0], Vector3.zero);
+            foreach (var vertex in vertices) meshBounds.Encapsulate(vertex);
+            bounds = meshBounds;
         }
 
         public void RecalculateNormals()

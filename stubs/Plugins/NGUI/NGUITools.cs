@@ -121,9 +121,9 @@ public static class NGUITools
         if (go == null) return null;
         BoxCollider box = go.GetComponent<BoxCollider>();
         if (box == null) box = go.AddComponent<BoxCollider>();
-        Bounds b = NGUIMath.CalculateRelativeWidgetBounds(go.transform);
-        box.center = b.center;
-        box.size = new Vector3(b.size.x, b.size.y, 0f);
+        Bounds widgetBounds = NGUIMath.CalculateRelativeWidgetBounds(go.transform);
+        box.center = widgetBounds.center;
+        box.size = new Vector3(widgetBounds.size.x, widgetBounds.size.y, 0f);
         return box;
     }
 
