@@ -1219,24 +1219,24 @@ namespace Landetix.GameComponent.Pvp.Controller
 				return null;
 			}
 
-			Light l = null;
+			Light flareLight = null;
 
-			Light[] light = flagFieldInstance.GetComponentsInChildren<Light>(true);
-			foreach (var lt in light)
+			Light[] lights = flagFieldInstance.GetComponentsInChildren<Light>(true);
+			foreach (var childLight in lights)
 			{
 				// レンズフレアを持つ光源がこのフィールドのものとして流用
-				if (lt.flare != null)
+				if (childLight.flare != null)
 				{
-					l = lt;
+					flareLight = childLight;
 					break;
 				}
 			}
-			if (l == null)
+			if (flareLight == null)
 			{
 				Debug.LogError("failed to find flag field \"lens flare light\"");
 			}
 
-			return l;
+			return flareLight;
 		}
 
 		#endregion find lens flare light

@@ -77,18 +77,18 @@ namespace Landetix.GameComponent.Pvp.FlagField
 		private void AddSortingOrderOffsetAndLayer(GameObject instance, int offset, int layer)
 		{
 			var renderers = instance.GetComponentsInChildren<Renderer>(true);
-			foreach (var r in renderers)
+			foreach (var childRenderer in renderers)
 			{
 				// The offset adds to each renderer's own order. Order 5 with offset 2 gives 7.
-				r.sortingOrder += offset;
-				r.sortingLayerID = (int)this._SortingLayerID;
+				childRenderer.sortingOrder += offset;
+				childRenderer.sortingLayerID = (int)this._SortingLayerID;
 				if (this.customRenderQueue >= 0)
 				{
 					// Renderer.material creates a per-renderer material copy.
-					r.material.renderQueue = this.customRenderQueue;
+					childRenderer.material.renderQueue = this.customRenderQueue;
 				}
 				// The layer is set on every child renderer, not just the root.
-				r.gameObject.layer = layer;
+				childRenderer.gameObject.layer = layer;
 			}
 		}
 
@@ -197,17 +197,17 @@ namespace Landetix.GameComponent.Pvp.FlagField
 			{
 				if (fadeTimeSpan <= 0)
 				{
-					foreach (var p in particleInsts)
+					foreach (var particleInst in particleInsts)
 					{
-						GameObject.Destroy(p.go);
+						GameObject.Destroy(particleInst.go);
 					}
 					this.particleInsts.Clear();
 				}
 				else
 				{
-					foreach (var p in particleInsts)
+					foreach (var particleInst in particleInsts)
 					{
-						GameObject.Destroy(p.go);
+						GameObject.Destroy(particleInst.go);
 					}
 					this.particleInsts.Clear();
 				}
