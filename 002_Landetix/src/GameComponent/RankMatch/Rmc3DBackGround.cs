@@ -19,11 +19,11 @@ namespace Landetix.GameComponent.RankMatch
         public void Initialize(int backGroundIndex)
         {
             List<Rmc3DWeatherTexture> weatherTex = new List<Rmc3DWeatherTexture>();
-            foreach (RmcFeverState t in System.Enum.GetValues(typeof(RmcFeverState)))
+            foreach (RmcFeverState feverState in System.Enum.GetValues(typeof(RmcFeverState)))
             {
-                string path = string.Format(texturePathFormat, backGroundIndex, Rmc3DWeatherData.Suffix(t));
+                string path = string.Format(texturePathFormat, backGroundIndex, Rmc3DWeatherData.Suffix(feverState));
                 Texture2D tex = Rmc3DUtil.Load(Rmc3DUtil.LoadMode.FromResources, path, ".png", string.Empty) as Texture2D;
-                weatherTex.Add(new Rmc3DWeatherTexture(t, tex));
+                weatherTex.Add(new Rmc3DWeatherTexture(feverState, tex));
             }
             Rmc3DCrossFadeWeatherMaterial material = gameObject.AddComponent<Rmc3DCrossFadeWeatherMaterial>();
             material.Initialize(weatherTex);

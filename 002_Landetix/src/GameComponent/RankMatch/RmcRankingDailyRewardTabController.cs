@@ -101,8 +101,8 @@ namespace Landetix.GameComponent.RankMatch {
 
         public void ClearAllRewardCellCtrls() {
             // Destroy is deferred to the end of the frame, so the children still exist until then.
-            foreach (Transform t in grid.transform) {
-                Destroy(t.gameObject);
+            foreach (Transform child in grid.transform) {
+                Destroy(child.gameObject);
             }
             if (rewardCellCtrls != null) {
                 rewardCellCtrls.Clear();

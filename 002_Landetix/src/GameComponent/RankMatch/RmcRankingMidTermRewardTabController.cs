@@ -62,8 +62,8 @@ namespace Landetix.GameComponent.RankMatch {
         }
 
         public void ClearAllRewardCellCtrls() {
-            foreach (Transform t in grid.transform) {
-                Destroy(t.gameObject);
+            foreach (Transform child in grid.transform) {
+                Destroy(child.gameObject);
             }
             if (rewardCellCtrls != null) {
                 rewardCellCtrls.Clear();

@@ -36,10 +36,10 @@ namespace Landetix.GameComponent.RankMatch
             List<Rmc3DWeatherTexture> weatherTexList = new List<Rmc3DWeatherTexture>();
             // One texture per enum value, so adding a new weather state also needs a matching
             // background texture in the bundle.
-            foreach (RmcFeverState t in System.Enum.GetValues(typeof(RmcFeverState)))
+            foreach (RmcFeverState feverState in System.Enum.GetValues(typeof(RmcFeverState)))
             {
-                Texture2D tex = TorchView3DBackGroundTextureLoader.Load(t);
-                weatherTexList.Add(new Rmc3DWeatherTexture(t, tex));
+                Texture2D tex = TorchView3DBackGroundTextureLoader.Load(feverState);
+                weatherTexList.Add(new Rmc3DWeatherTexture(feverState, tex));
             }
             return weatherTexList;
         }

@@ -255,9 +255,9 @@ namespace Landetix.GameComponent.RankMatch.BattleResult
             jin.SetActive(true);
             ShowNumbersInternal(jin.transform.FindChild("Jin").gameObject);
 
-            foreach (GameObject g in targetObj)
+            foreach (GameObject targetGO in targetObj)
             {
-                g.SetActive(true);
+                targetGO.SetActive(true);
             }
 
             // The ones digit always exists, so it needs no active check; the others fade only when
