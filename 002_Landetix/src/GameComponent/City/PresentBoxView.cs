@@ -170,18 +170,18 @@ namespace Landetix.GameComponent.City
 		{
 			this.unreadMessageList = new MailboxModelBuilder().BuildUnreceived();
 			// Both lists are shown newest first.
-			this.unreadMessageList = (from obj in this.unreadMessageList
-			orderby obj.CreatedAt descending
-			select obj).ToList<MailboxModel>();
+			this.unreadMessageList = (from mail in this.unreadMessageList
+			orderby mail.CreatedAt descending
+			select mail).ToList<MailboxModel>();
 			// This filter also drops models that are marked received even though they came from
 			// the unreceived build.
-			this.unreadMessageList = (from obj in this.unreadMessageList
-			where !obj.Received
-			select obj).ToList<MailboxModel>();
+			this.unreadMessageList = (from mail in this.unreadMessageList
+			where !mail.Received
+			select mail).ToList<MailboxModel>();
 			this.readMessageList = new MailboxModelBuilder().BuildReceived();
-			this.readMessageList = (from obj in this.readMessageList
-			orderby obj.CreatedAt descending
-			select obj).ToList<MailboxModel>();
+			this.readMessageList = (from mail in this.readMessageList
+			orderby mail.CreatedAt descending
+			select mail).ToList<MailboxModel>();
 		}
 
 		private void DisplayMailboxPage(int pageNumber, PresentBoxView.EMessageShowMode showMode)
@@ -204,9 +204,9 @@ namespace Landetix.GameComponent.City
 		{
 			// Cells are destroyed immediately rather than at end of frame, so listGrid.Reposition
 			// below does not still count the old children.
-			foreach (MessageBoxCell current in this.cellList)
+			foreach (MessageBoxCell cell in this.cellList)
 			{
-				UnityEngine.Object.DestroyImmediate(current.gameObject);
+				UnityEngine.Object.DestroyImmediate(cell.gameObject);
 			}
 			this.cellList.Clear();
 			// There is always at least one page, so the label shows "1/1" for an empty list. A
@@ -240,9 +240,9 @@ namespace Landetix.GameComponent.City
 
 		private void DisplayMailboxReadPage(int pageNumber)
 		{
-			foreach (MessageBoxCell current in this.cellList)
+			foreach (MessageBoxCell cell in this.cellList)
 			{
-				UnityEngine.Object.DestroyImmediate(current.gameObject);
+				UnityEngine.Object.DestroyImmediate(cell.gameObject);
 			}
 			this.cellList.Clear();
 			this.numDisplayPages = Mathf.Max(Mathf.CeilToInt((float)this.readMessageList.Count / (float)this.PageSize), 1);
@@ -327,9 +327,9 @@ namespace Landetix.GameComponent.City
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.messageCellPrefab);
 			gameObject.transform.parent = this.listGrid.gameObject.transform;
 			gameObject.transform.localScale = Vector3.one;
-			MessageBoxCell component = gameObject.GetComponent<MessageBoxCell>();
-			component.Initialize(this, mailModel, this.overlayController);
-			return component;
+			MessageBoxCell cell = gameObject.GetComponent<MessageBoxCell>();
+			cell.Initialize(this, mailModel, this.overlayController);
+			return cell;
 		}
 
 		/// <summary>
@@ -483,9 +483,9 @@ namespace Landetix.GameComponent.City
 				UserPresentBoxEntry newReceivedEntry = new UserPresentBoxEntry(cell.MailData.UserPresentBoxEntry.ID, cell.MailData.UserPresentBoxEntry.Message, cell.MailData.UserPresentBoxEntry.ItemName, cell.MailData.UserPresentBoxEntry.ItemValue, cell.MailData.UserPresentBoxEntry.ItemCount, cell.MailData.UserPresentBoxEntry.ItemType, cell.MailData.UserPresentBoxEntry.InventoryType, cell.MailData.UserPresentBoxEntry.CreatedAt, (cell.MailData.UserPresentBoxEntry.ReceivedAt > 0L) ? cell.MailData.UserPresentBoxEntry.ReceivedAt : 1L);
 				receivedEntries.Add(newReceivedEntry);
 			}
-			receivedEntries = (from obj in receivedEntries
-			orderby obj.CreatedAt descending
-			select obj).ToList<UserPresentBoxEntry>();
+			receivedEntries = (from entry in receivedEntries
+			orderby entry.CreatedAt descending
+			select entry).ToList<UserPresentBoxEntry>();
 			// The history keeps only the 100 newest entries by CreatedAt. For example, 95 stored
 			// plus 10 claimed gives 105 entries, and the 5 oldest are dropped.
 			int numReceivedEntries = receivedEntries.Count;
@@ -511,9 +511,9 @@ namespace Landetix.GameComponent.City
 			// The read list is rebuilt from the model builder rather than patched. The unread
 			// list, by contrast, has its claimed models removed by reference.
 			this.readMessageList = new MailboxModelBuilder().BuildReceived();
-			this.readMessageList = (from obj in this.readMessageList
-			orderby obj.CreatedAt descending
-			select obj).ToList<MailboxModel>();
+			this.readMessageList = (from mail in this.readMessageList
+			orderby mail.CreatedAt descending
+			select mail).ToList<MailboxModel>();
 			this.presentBoxController.UpdateNewMailCount();
 			this.isFetching = false;
 			if (callback != null)
@@ -533,26 +533,26 @@ namespace Landetix.GameComponent.City
 
 		private void AddItemsToInventory(List<UserPresentBoxEntry> entries)
 		{
-			foreach (UserPresentBoxEntry current in entries)
+			foreach (UserPresentBoxEntry entry in entries)
 			{
 				// Entries whose name and value do not convert to an inventory type are skipped for
 				// the inventory, but they are still logged in the loop below.
-				InventoryItemType inventoryItemType = InventoryItemType.Convert(current.ItemName, current.ItemValue);
+				InventoryItemType inventoryItemType = InventoryItemType.Convert(entry.ItemName, entry.ItemValue);
 				if (inventoryItemType != null)
 				{
-					InventoryModel.AddEntry(inventoryItemType, current.ItemValue, current.ItemCount);
+					InventoryModel.AddEntry(inventoryItemType, entry.ItemValue, entry.ItemCount);
 					// Soldier capacity with inventory type 108 also raises the player's purchased
 					// character capacity by the item count, on top of the inventory entry.
-					if (inventoryItemType == InventoryItemType.SoldierCapacity && current.InventoryType == 108u)
+					if (inventoryItemType == InventoryItemType.SoldierCapacity && entry.InventoryType == 108u)
 					{
 						UserModel userModel = ModelFacade.Get<UserModel>();
-						userModel.PurchasedCharacterCapacityCount += current.ItemCount;
+						userModel.PurchasedCharacterCapacityCount += entry.ItemCount;
 					}
 				}
 			}
-			foreach (UserPresentBoxEntry current2 in entries)
+			foreach (UserPresentBoxEntry entry in entries)
 			{
-				GetItemLog.SendOnPresentBox(current2.ItemName, current2.ItemValue, current2.ItemCount, current2.ItemType, current2.InventoryType);
+				GetItemLog.SendOnPresentBox(entry.ItemName, entry.ItemValue, entry.ItemCount, entry.ItemType, entry.InventoryType);
 			}
 			List<int> checkedUpdatedIDList = entries.ConvertAll<int>((UserPresentBoxEntry entry) => (int)entry.ID);
 			HeapManager.UpdateDirtyDao(false, checkedUpdatedIDList.ToArray(), true);
@@ -642,12 +642,12 @@ namespace Landetix.GameComponent.City
 		{
 			List<IItem> itemList = new List<IItem>();
 			List<int> itemCountList = new List<int>();
-			foreach (MessageBoxCell current in fetchedCells)
+			foreach (MessageBoxCell cell in fetchedCells)
 			{
-				if (current.Item != null)
+				if (cell.Item != null)
 				{
-					itemList.Add(current.Item);
-					itemCountList.Add((int)current.MailData.UserPresentBoxEntry.ItemCount);
+					itemList.Add(cell.Item);
+					itemCountList.Add((int)cell.MailData.UserPresentBoxEntry.ItemCount);
 				}
 			}
 			string type = base.GetType().Name;
@@ -665,21 +665,21 @@ namespace Landetix.GameComponent.City
 				gameObject.transform.localPosition = Vector3.zero;
 				gameObject.transform.localRotation = Quaternion.identity;
 				NGUITools.SetLayer(gameObject.gameObject, this.popupParent.gameObject.layer);
-				MailMessageGroupPopup component = gameObject.GetComponent<MailMessageGroupPopup>();
-				component.SetAnchor(this.anchor);
-				component.Initialize(itemList, itemCountList);
-				component.OnDialogOpened += delegate
+				MailMessageGroupPopup popup = gameObject.GetComponent<MailMessageGroupPopup>();
+				popup.SetAnchor(this.anchor);
+				popup.Initialize(itemList, itemCountList);
+				popup.OnDialogOpened += delegate
 				{
 					// Redraws the current page while the popup is open, so the claimed cells
 					// disappear from the unread view. The redraw clamps the page number if the
 					// page count shrank.
 					this.DisplayMailboxPage(this.currentDisplayPage, this.MessageShowMode);
 				};
-				component.OnDialogClosed += delegate
+				popup.OnDialogClosed += delegate
 				{
 					this.Show(null);
 				};
-				component.LateOpen(null);
+				popup.LateOpen(null);
 			});
 		}
 
@@ -724,15 +724,15 @@ namespace Landetix.GameComponent.City
 					gameObject.transform.localRotation = Quaternion.identity;
 					NGUITools.SetLayer(gameObject.gameObject, this.popupParent.gameObject.layer);
 				}
-				MailMessagePopup component = gameObject.GetComponent<MailMessagePopup>();
-				component.SetAnchor(this.anchor);
-				component.Initialize(mailCell.MailData.UserPresentBoxEntry, read, mailCell.Item);
-				component.OnDialogOpened += onDialogOpened;
-				component.OnDialogClosed += delegate
+				MailMessagePopup popup = gameObject.GetComponent<MailMessagePopup>();
+				popup.SetAnchor(this.anchor);
+				popup.Initialize(mailCell.MailData.UserPresentBoxEntry, read, mailCell.Item);
+				popup.OnDialogOpened += onDialogOpened;
+				popup.OnDialogClosed += delegate
 				{
 					this.Show(null);
 				};
-				component.LateOpen(null);
+				popup.LateOpen(null);
 			});
 		}
 
