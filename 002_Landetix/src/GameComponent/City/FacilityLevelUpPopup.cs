@@ -152,18 +152,18 @@ namespace Landetix.GameComponent.City
 				gameObject.transform.localPosition = Vector3.zero;
 				gameObject.transform.localRotation = Quaternion.identity;
 				NGUITools.SetLayer(gameObject, base.gameObject.layer);
-				GameDialogBase component = gameObject.GetComponent<GameDialogBase>();
-				component.SetAnchor(cityController.UIRoot.transform);
+				GameDialogBase dialog = gameObject.GetComponent<GameDialogBase>();
+				dialog.SetAnchor(cityController.UIRoot.transform);
 				// Added to the new dialog's close event, so when the list closes the header is
 				// highlighted again and this pop-up reappears.
-				component.OnDialogClosed = (Action)Delegate.Combine(component.OnDialogClosed, (Action)delegate
+				dialog.OnDialogClosed = (Action)Delegate.Combine(dialog.OnDialogClosed, (Action)delegate
 				{
 					HudManager.Header.HighlightObject(Landetix.GameComponent.Hud.Header.ObjectType.Carpenter);
 					HudManager.Header.HighlightObject(Landetix.GameComponent.Hud.Header.ObjectType.MoneyAndMeterial);
 					HudManager.Header.HighlightObject(Landetix.GameComponent.Hud.Header.ObjectType.Rank);
 					Show(null);
 				});
-				component.LateOpen();
+				dialog.LateOpen();
 				HudManager.Header.ResetObject(Landetix.GameComponent.Hud.Header.ObjectType.Rank);
 				HudManager.Header.ResetObject(Landetix.GameComponent.Hud.Header.ObjectType.Carpenter);
 				HudManager.Header.ResetObject(Landetix.GameComponent.Hud.Header.ObjectType.MoneyAndMeterial);
@@ -228,10 +228,10 @@ namespace Landetix.GameComponent.City
 				// LevelUpTime is in seconds, for example 5400 becomes a span of 1 h 30 min.
 				TimeSpan time = new TimeSpan(0, 0, nextLevelMaster.LevelUpTime);
 				timeLabel.text = CityUITools.FormattedShortTimeString(time);
-				string text = (cityModel.UserModel.Money < levelMaster.LevelUpMoneyCost) ? Landetix.GameComponent.Common.GameColor.Hex.Red : Landetix.GameComponent.Common.GameColor.Hex.Black;
-				moneyLabel.text = "[" + text + "]" + nextLevelMaster.LevelUpMoneyCost;
-				string text2 = (cityModel.UserModel.Material < levelMaster.LevelUpMaterialCost) ? Landetix.GameComponent.Common.GameColor.Hex.Red : Landetix.GameComponent.Common.GameColor.Hex.Black;
-				materialLabel.text = "[" + text2 + "]" + levelMaster.LevelUpMaterialCost;
+				string moneyColor = (cityModel.UserModel.Money < levelMaster.LevelUpMoneyCost) ? Landetix.GameComponent.Common.GameColor.Hex.Red : Landetix.GameComponent.Common.GameColor.Hex.Black;
+				moneyLabel.text = "[" + moneyColor + "]" + nextLevelMaster.LevelUpMoneyCost;
+				string materialColor = (cityModel.UserModel.Material < levelMaster.LevelUpMaterialCost) ? Landetix.GameComponent.Common.GameColor.Hex.Red : Landetix.GameComponent.Common.GameColor.Hex.Black;
+				materialLabel.text = "[" + materialColor + "]" + levelMaster.LevelUpMaterialCost;
 			}
 		}
 
@@ -257,8 +257,7 @@ namespace Landetix.GameComponent.City
 			else
 			{
 				CityModel cityModel = ModelFacade.Get<CityModel>();
-				bool flag = cityModel.CanUseCarpenter();
-				if (!flag)
+				if (!cityModel.CanUseCarpenter())
 				{
 					OnDialogClosed = (Action)Delegate.Combine(OnDialogClosed, (Action)delegate
 					{
