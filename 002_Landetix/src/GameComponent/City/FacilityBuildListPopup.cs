@@ -350,12 +350,12 @@ namespace Landetix.GameComponent.City
                     continue;
                 }
 
-                var item = UnityEngine.Object.Instantiate<GameObject>(cellPrefab);
-                item.transform.parent = grid.gameObject.transform;
-                item.transform.localScale = Vector3.one;
+                var cellObject = UnityEngine.Object.Instantiate<GameObject>(cellPrefab);
+                cellObject.transform.parent = grid.gameObject.transform;
+                cellObject.transform.localScale = Vector3.one;
 
 
-                FacilityBuildCell cell = item.GetComponent<FacilityBuildCell>();
+                FacilityBuildCell cell = cellObject.GetComponent<FacilityBuildCell>();
                 cell.OnClickCallback = OnClickCell;
                 cell.Initialize(cityFacilityModel);
 

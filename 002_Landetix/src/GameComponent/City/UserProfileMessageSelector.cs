@@ -83,7 +83,7 @@ namespace Landetix.GameComponent.City
 
             var gridTrans = grid.transform;
 
-            foreach (var item in userMessageList)
+            foreach (var messageEntry in userMessageList)
             {
                 var cell = Instantiate<UserProfileMessageListCell>(messageCellPrefab);
 
@@ -95,7 +95,7 @@ namespace Landetix.GameComponent.City
                 trans.localScale = Vector3.one;
                 NGUITools.SetLayer(trans.gameObject, gridTrans.gameObject.layer);
 
-                cell.Initialize(item.ID, item.Message);
+                cell.Initialize(messageEntry.ID, messageEntry.Message);
             }
 
             grid.Reposition();
