@@ -178,13 +178,13 @@ namespace Landetix.GameComponent.Friend
 					this.isProcessDone = true;
 					return;
 				}
-				List<int> list = new List<int>();
+				List<int> friendIDList = new List<int>();
 				foreach (FriendDaoEntry friendDaoEntry in this.userFriendDaoEntries)
 				{
-					list.Add((int)friendDaoEntry.ID);
+					friendIDList.Add((int)friendDaoEntry.ID);
 					this.parent.chosenFriendsIDSet.Add(friendDaoEntry.ID);
 				}
-				this.GetFriendPlayerData(list);
+				this.GetFriendPlayerData(friendIDList);
 			}
 
 			private void GetFriendPlayerData(List<int> idList)
@@ -214,10 +214,10 @@ namespace Landetix.GameComponent.Friend
 				};
 				while (idList.Count > 0)
 				{
-					int num = Math.Min(30, idList.Count);
-					List<int> idList2 = idList.GetRange(0, num);
-					idList.RemoveRange(0, num);
-					TransactionManager.EnqueueAndExec(new SakashoGetFriendDataByID(idList2.ToArray(), names, callback, null));
+					int batchSize = Math.Min(30, idList.Count);
+					List<int> batchIDList = idList.GetRange(0, batchSize);
+					idList.RemoveRange(0, batchSize);
+					TransactionManager.EnqueueAndExec(new SakashoGetFriendDataByID(batchIDList.ToArray(), names, callback, null));
 				}
 			}
 
@@ -274,11 +274,11 @@ namespace Landetix.GameComponent.Friend
 					}
 				}
 				// Removes per-friend records for players no longer in the friend list.
-				foreach (UserEachFriendDataEntry item in eachFriendDataDao.Entries<UserEachFriendDataEntry>())
+				foreach (UserEachFriendDataEntry eachFriendDataEntry in eachFriendDataDao.Entries<UserEachFriendDataEntry>())
 				{
-					if (this.friendDao.GetEntry(item.PlayerID.ToString()) == null)
+					if (this.friendDao.GetEntry(eachFriendDataEntry.PlayerID.ToString()) == null)
 					{
-						eachFriendDataDao.RemoveEntry(item.ID.ToString());
+						eachFriendDataDao.RemoveEntry(eachFriendDataEntry.ID.ToString());
 					}
 				}
 				this.isProcessDone = true;
@@ -333,13 +333,13 @@ namespace Landetix.GameComponent.Friend
 
 			private void SearchForPlayerCallback(SearchedPlayerDao searchedPlayerDao, int previousPage, int currentPage, int nextPage)
 			{
-				List<SearchedPlayerDaoEntry> list = searchedPlayerDao.Entries<SearchedPlayerDaoEntry>();
+				List<SearchedPlayerDaoEntry> searchedPlayerEntries = searchedPlayerDao.Entries<SearchedPlayerDaoEntry>();
 				Model.Friend.SearchedPlayerBuilder searchedPlayerBuilder = new Model.Friend.SearchedPlayerBuilder();
 				uint myID = (uint)SakashoLoginSetting.PlayerId;
 				// Slots left after friends; e.g. 5 friends chosen leaves 5.
-				int num = UpdateHelperJobCreator.MaxNum - this.parent.chosenFriends.Count;
-				int num2 = 0;
-				foreach (SearchedPlayerDaoEntry searchedPlayerDaoEntry in list)
+				int remainingSlotCount = UpdateHelperJobCreator.MaxNum - this.parent.chosenFriends.Count;
+				int addedCount = 0;
+				foreach (SearchedPlayerDaoEntry searchedPlayerDaoEntry in searchedPlayerEntries)
 				{
 					// Friends are excluded here, so the same player is not listed twice.
 					if (!this.parent.chosenFriendsIDSet.Contains(searchedPlayerDaoEntry.ID))
@@ -348,8 +348,8 @@ namespace Landetix.GameComponent.Friend
 						{
 							Model.Friend.FriendRelation relation = (!searchedPlayerDaoEntry.IsFriend) ? Model.Friend.FriendRelation.Unrelated : Model.Friend.FriendRelation.Friend;
 							this.parent.NonFriendModels.Add(searchedPlayerBuilder.BuildBySearchedPlayerInfo(searchedPlayerDaoEntry.ID, searchedPlayerDaoEntry.SearchedPlayerInfo, searchedPlayerDaoEntry.UpdatedAt, relation));
-							num2++;
-							if (num2 >= num)
+							addedCount++;
+							if (addedCount >= remainingSlotCount)
 							{
 								break;
 							}
@@ -370,7 +370,7 @@ namespace Landetix.GameComponent.Friend
 					}
 					this.parent.hasCreatedTemporaryHelpers = true;
 					// Runs only after both searches found nothing.
-					this.parent.NonFriendModels = this.CreateTemporaryNonFriendHelpers(num);
+					this.parent.NonFriendModels = this.CreateTemporaryNonFriendHelpers(remainingSlotCount);
 				}
 				this.isProcessDone = true;
 			}
@@ -381,7 +381,7 @@ namespace Landetix.GameComponent.Friend
 			/// </summary>
 			private List<Model.Friend.SearchedPlayerModel> CreateTemporaryNonFriendHelpers(int neededCount)
 			{
-				List<Model.Friend.SearchedPlayerModel> list = new List<Model.Friend.SearchedPlayerModel>();
+				List<Model.Friend.SearchedPlayerModel> temporaryHelpers = new List<Model.Friend.SearchedPlayerModel>();
 				Model.Character.CharacterBuilder characterBuilder = new Model.Character.CharacterBuilder();
 				Model.UserModel userModel = Model.ModelFacade.Get<Model.UserModel>();
 				Model.Friend.SearchedPlayerInfomation dummy = Model.Friend.SearchedPlayerInfomation.CreateDummy();
@@ -397,10 +397,10 @@ namespace Landetix.GameComponent.Friend
 					{
 						characterTypeID = characterBuilder.BuildByCharacterID(dummy.CharacterID).CharacterTypeID;
 					}
-					Model.Friend.SearchedPlayerModel item = new Model.Friend.SearchedPlayerModel((uint)SakashoLoginSetting.PlayerId, userModel.Name, (uint)userModel.Rank, userModel.FavoriteClanID, dummy.CharacterID, dummy.CharacterExp, dummy.CharacterLuck, dummy.CharacterLimitBreakLevel, characterTypeID, dummy.CharacterMaturedCharacterTypeIDs, dummy.InheritedTraits, dummy.CharacterRarity, principalLength, Model.Friend.FriendRelation.Unrelated);
-					list.Add(item);
+					Model.Friend.SearchedPlayerModel temporaryHelper = new Model.Friend.SearchedPlayerModel((uint)SakashoLoginSetting.PlayerId, userModel.Name, (uint)userModel.Rank, userModel.FavoriteClanID, dummy.CharacterID, dummy.CharacterExp, dummy.CharacterLuck, dummy.CharacterLimitBreakLevel, characterTypeID, dummy.CharacterMaturedCharacterTypeIDs, dummy.InheritedTraits, dummy.CharacterRarity, principalLength, Model.Friend.FriendRelation.Unrelated);
+					temporaryHelpers.Add(temporaryHelper);
 				}
-				return list;
+				return temporaryHelpers;
 			}
 		}
 	}
