@@ -54,21 +54,21 @@ namespace Landetix.GameComponent.Bbs
 
 		private string TrimSurrogateString(string utf8String)
 		{
-			char[] array = utf8String.ToCharArray();
-			string text = string.Empty;
-			for (int i = 0; i < array.Length; i++)
+			char[] chars = utf8String.ToCharArray();
+			string trimmed = string.Empty;
+			for (int i = 0; i < chars.Length; i++)
 			{
-				char c = array[i];
+				char c = chars[i];
 				// Surrogate halves are always dropped, so characters outside the Basic
 				// Multilingual Plane are removed. A character is kept only when the font has a
 				// glyph for it. The newline test only matches when Environment.NewLine is a single
 				// character.
 				if (c.ToString() == Environment.NewLine || (!char.IsSurrogate(c) && this.uiInput.label.trueTypeFont.HasCharacter(c)))
 				{
-					text += c.ToString();
+					trimmed += c.ToString();
 				}
 			}
-			return text;
+			return trimmed;
 		}
 
 		public void OnCancelButtonClick()
@@ -101,23 +101,23 @@ namespace Landetix.GameComponent.Bbs
 				return;
 			}
 
-			string text = this.uiInput.value;
+			string strippedText = this.uiInput.value;
 			// This copy removes ASCII spaces, full-width spaces and newlines, and is used only for
 			// the blank check. The original value is what gets validated and posted.
-			text = text.Replace(" ", string.Empty);
-			text = text.Replace("　", string.Empty);
-			text = text.Replace(Environment.NewLine, string.Empty);
+			strippedText = strippedText.Replace(" ", string.Empty);
+			strippedText = strippedText.Replace("　", string.Empty);
+			strippedText = strippedText.Replace(Environment.NewLine, string.Empty);
 			// Text made up only of spaces or newlines counts as empty and shows the same alert as
 			// no input.
-			if (string.IsNullOrEmpty(this.uiInput.value) || string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(this.uiInput.value) || string.IsNullOrEmpty(strippedText))
 			{
 				AlertDialog alertDialog = global::Landetix.GameComponent.Common.UI.AlertDialog.OpenOk(base.gameObject.transform, Text.Get("bbs.title", new object[0]), Text.Get("bbs.error.not_be_inputed", new object[0]), null, true, null, null, null, false);
 				global::Landetix.GameComponent.Common.UI.UIMisc.ToForefront(alertDialog.gameObject, false);
 			}
 			else if (this.unicodeSupportChecker.HasUnsupportedString(this.uiInput.value))
 			{
-				AlertDialog alertDialog2 = global::Landetix.GameComponent.Common.UI.AlertDialog.OpenOk(base.gameObject.transform, Text.Get("bbs.title", new object[0]), Text.Get("bbs.error.contains_incorrect_word", new object[0]), null, true, null, null, null, false);
-				global::Landetix.GameComponent.Common.UI.UIMisc.ToForefront(alertDialog2.gameObject, false);
+				AlertDialog alertDialog = global::Landetix.GameComponent.Common.UI.AlertDialog.OpenOk(base.gameObject.transform, Text.Get("bbs.title", new object[0]), Text.Get("bbs.error.contains_incorrect_word", new object[0]), null, true, null, null, null, false);
+				global::Landetix.GameComponent.Common.UI.UIMisc.ToForefront(alertDialog.gameObject, false);
 			}
 			else
 			{
