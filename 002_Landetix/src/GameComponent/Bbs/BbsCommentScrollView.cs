@@ -106,11 +106,11 @@ namespace Landetix.GameComponent.Bbs
 			{
 				// The prefab is chosen per comment. Entries marked IsSelf get the self layout and
 				// all others get the others layout.
-				GameObject gameObject = BbsUtil.SpawnPrefab((!bbsCommentData.IsSelf) ? this.prefabCommentOthers : this.prefabCommentSelf, this.commentParent);
-				BbsComment component = gameObject.GetComponent<BbsComment>();
-				component.Initialize(this.profileUserModel, bbsCommentData, this);
-				component.BbsCtrl = this.bbsCtrl;
-				this.commentObjCache.Add(gameObject);
+				GameObject commentObj = BbsUtil.SpawnPrefab((!bbsCommentData.IsSelf) ? this.prefabCommentOthers : this.prefabCommentSelf, this.commentParent);
+				BbsComment comment = commentObj.GetComponent<BbsComment>();
+				comment.Initialize(this.profileUserModel, bbsCommentData, this);
+				comment.BbsCtrl = this.bbsCtrl;
+				this.commentObjCache.Add(commentObj);
 			}
 			// The reset runs after every comment is parented, so the scroll bounds cover the full
 			// list.
@@ -119,25 +119,25 @@ namespace Landetix.GameComponent.Bbs
 
 		public void SetDeleteButtonVisible(bool isVisible)
 		{
-			foreach (GameObject gameObject in this.commentObjCache)
+			foreach (GameObject commentObj in this.commentObjCache)
 			{
-				gameObject.GetComponent<BbsComment>().SetDeleteButtonVisible(isVisible);
+				commentObj.GetComponent<BbsComment>().SetDeleteButtonVisible(isVisible);
 			}
 		}
 
 		public void EnableCharacterIconButton(bool isEnable)
 		{
-			foreach (GameObject gameObject in this.commentObjCache)
+			foreach (GameObject commentObj in this.commentObjCache)
 			{
-				gameObject.GetComponent<BbsComment>().EnableCharacterIconButton(isEnable);
+				commentObj.GetComponent<BbsComment>().EnableCharacterIconButton(isEnable);
 			}
 		}
 
 		public void SetOnCommentClickAction(Action onClickAction)
 		{
-			foreach (GameObject gameObject in this.commentObjCache)
+			foreach (GameObject commentObj in this.commentObjCache)
 			{
-				gameObject.GetComponent<BbsComment>().OnClickAction = onClickAction;
+				commentObj.GetComponent<BbsComment>().OnClickAction = onClickAction;
 			}
 		}
 
@@ -151,9 +151,9 @@ namespace Landetix.GameComponent.Bbs
 					// The button goes under the same parent as the comments. Its place in the list
 					// depends on spawn order, which StateIn controls.
 					this.nextPageButtonObj = BbsUtil.SpawnPrefab(this.prefabTurnPageButton, this.commentParent);
-					BbsTurnPageButton component = this.nextPageButtonObj.GetComponent<BbsTurnPageButton>();
-					component.Initialize(buttonType);
-					component.OnButtonClickAction = delegate()
+					BbsTurnPageButton nextPageButton = this.nextPageButtonObj.GetComponent<BbsTurnPageButton>();
+					nextPageButton.Initialize(buttonType);
+					nextPageButton.OnButtonClickAction = delegate()
 					{
 						// The null check matters because the public delegate field can be set to
 						// null from outside.
@@ -169,9 +169,9 @@ namespace Landetix.GameComponent.Bbs
 				if (this.isSpawnPrevPageButton)
 				{
 					this.prevPageButtonObj = BbsUtil.SpawnPrefab(this.prefabTurnPageButton, this.commentParent);
-					BbsTurnPageButton component2 = this.prevPageButtonObj.GetComponent<BbsTurnPageButton>();
-					component2.Initialize(buttonType);
-					component2.OnButtonClickAction = delegate()
+					BbsTurnPageButton prevPageButton = this.prevPageButtonObj.GetComponent<BbsTurnPageButton>();
+					prevPageButton.Initialize(buttonType);
+					prevPageButton.OnButtonClickAction = delegate()
 					{
 						if (this.onClickPrevPageButton != null)
 						{
@@ -201,14 +201,14 @@ namespace Landetix.GameComponent.Bbs
 
 		public void HideDeleteButton(BbsComment exceptionalBbsComment)
 		{
-			foreach (GameObject gameObject in this.commentObjCache)
+			foreach (GameObject commentObj in this.commentObjCache)
 			{
-				BbsComment component = gameObject.GetComponent<BbsComment>();
+				BbsComment comment = commentObj.GetComponent<BbsComment>();
 				// The excepted comment keeps its delete button, and every other comment hides its
 				// own.
-				if (component != null && component != exceptionalBbsComment)
+				if (comment != null && comment != exceptionalBbsComment)
 				{
-					component.HideDeleteButton();
+					comment.HideDeleteButton();
 				}
 			}
 		}
@@ -236,9 +236,9 @@ namespace Landetix.GameComponent.Bbs
 			{
 				// The view stays in In until every comment reports IsOpened. With no comments it
 				// moves to Wait on the first Execute.
-				foreach (GameObject gameObject in owner.commentObjCache)
+				foreach (GameObject commentObj in owner.commentObjCache)
 				{
-					if (!gameObject.GetComponent<BbsComment>().IsOpened)
+					if (!commentObj.GetComponent<BbsComment>().IsOpened)
 					{
 						return;
 					}
@@ -275,20 +275,20 @@ namespace Landetix.GameComponent.Bbs
 				// Touches stay blocked until every comment has finished its name toggle. Exit
 				// releases the guard with the same key.
 				global::Landetix.GameComponent.Common.TouchGuardManager.Guard(this.touchGuardKey);
-				foreach (GameObject gameObject in owner.commentObjCache)
+				foreach (GameObject commentObj in owner.commentObjCache)
 				{
-					gameObject.GetComponent<BbsComment>().ToggleName();
+					commentObj.GetComponent<BbsComment>().ToggleName();
 				}
 			}
 
 			public override void Execute(BbsCommentScrollView owner)
 			{
-				foreach (GameObject gameObject in owner.commentObjCache)
+				foreach (GameObject commentObj in owner.commentObjCache)
 				{
-					BbsComment component = gameObject.GetComponent<BbsComment>();
+					BbsComment comment = commentObj.GetComponent<BbsComment>();
 					// The view returns to Wait only once every comment is back in its own Wait
 					// state.
-					if (!component.IsCurrentState(BbsComment.State.Wait))
+					if (!comment.IsCurrentState(BbsComment.State.Wait))
 					{
 						return;
 					}
@@ -306,9 +306,9 @@ namespace Landetix.GameComponent.Bbs
 		{
 			public override void Enter(BbsCommentScrollView owner)
 			{
-				foreach (GameObject gameObject in owner.commentObjCache)
+				foreach (GameObject commentObj in owner.commentObjCache)
 				{
-					gameObject.GetComponent<BbsComment>().Close();
+					commentObj.GetComponent<BbsComment>().Close();
 				}
 				if (owner.nextPageButtonObj != null)
 				{
@@ -324,9 +324,9 @@ namespace Landetix.GameComponent.Bbs
 			{
 				// A destroyed Unity object compares equal to null, so the loop waits for each
 				// closed comment to destroy itself.
-				foreach (GameObject gameObject in owner.commentObjCache)
+				foreach (GameObject commentObj in owner.commentObjCache)
 				{
-					if (gameObject != null)
+					if (commentObj != null)
 					{
 						return;
 					}
