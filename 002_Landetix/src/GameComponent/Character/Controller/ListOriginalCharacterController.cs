@@ -175,13 +175,13 @@ namespace Landetix.GameComponent.Character.Controller
 					{
 						// Blend mode reads this widget's color, so a Blend target needs a UIWidget
 						// component.
-						UIWidget component = grayTarget.Target.gameObject.GetComponent<UIWidget>();
+						UIWidget widget = grayTarget.Target.gameObject.GetComponent<UIWidget>();
 						Color color;
 						switch (grayTarget.Mode)
 						{
 						case GrayOutTarget.GrayOutMode.Blend:
 						{
-							Color blendColor = component.color;
+							Color blendColor = widget.color;
 							// This subtracts 115/255 from each channel and leaves alpha as it is.
 							// A white widget therefore ends at 140/255, the same gray that
 							// Override uses.
@@ -381,21 +381,21 @@ namespace Landetix.GameComponent.Character.Controller
 				int x = 0;
 				// One depth above the portrait, so the stars draw over it.
 				int depth = characterTexture.depth + 1;
-				for (byte b = 0; b < Rarity.MaxRarity; b = (byte)(b + 1))
+				for (byte i = 0; i < Rarity.MaxRarity; i = (byte)(i + 1))
 				{
-					GameObject gameObject = NGUITools.AddChild(rarityStarGrid, rarityStarPrefab);
-					UIWidget component = gameObject.GetComponent<UIWidget>();
-					component.depth = depth;
-					gameObject.transform.localPosition = new Vector3(x, 0f, 0f);
+					GameObject star = NGUITools.AddChild(rarityStarGrid, rarityStarPrefab);
+					UIWidget starWidget = star.GetComponent<UIWidget>();
+					starWidget.depth = depth;
+					star.transform.localPosition = new Vector3(x, 0f, 0f);
 					x += Rarity.RarityStarInterval;
 				}
 			}
 			// Every star up to MaxRarity gets a color. Stars that are not shown are hidden by zero
 			// alpha rather than removed.
-			for (byte b2 = 0; b2 < Rarity.MaxRarity; b2 = (byte)(b2 + 1))
+			for (byte i = 0; i < Rarity.MaxRarity; i = (byte)(i + 1))
 			{
-				Transform child = rarityStarGrid.transform.GetChild(b2);
-				TweenColor.Begin(child.gameObject, 0f, GetRarityStarColorOf(b2));
+				Transform child = rarityStarGrid.transform.GetChild(i);
+				TweenColor.Begin(child.gameObject, 0f, GetRarityStarColorOf(i));
 			}
 		}
 
@@ -491,12 +491,12 @@ namespace Landetix.GameComponent.Character.Controller
 			});
 			// Only stars that are shown are added, so stars hidden by zero alpha stay hidden
 			// through gray-out and blink.
-			for (byte b = 0; b < Rarity.MaxRarity; b = (byte)(b + 1))
+			for (byte starIndex = 0; starIndex < Rarity.MaxRarity; starIndex = (byte)(starIndex + 1))
 			{
-				if (!(Character == null) && b < Character.Rarity)
+				if (!(Character == null) && starIndex < Character.Rarity)
 				{
 					// Copy the loop value so each delegate keeps its own star index.
-					byte i = b;
+					byte i = starIndex;
 					Transform child = rarityStarGrid.transform.GetChild(i);
 					grayOutTargets.Add(new GrayOutTarget
 					{
