@@ -118,22 +118,22 @@ namespace Landetix.GameComponent.CharacterEvolution.InnerScene
                 // status.
                 if ((model != null) && model.HasPupa)
                 {
-                    FavoriteCharacterDetectionModel model2 = (FavoriteCharacterDetectionModel)decks.GetFavoriteCharacter(model);
-                    if (model2 != null)
+                    FavoriteCharacterDetectionModel favoriteCharacter = (FavoriteCharacterDetectionModel)decks.GetFavoriteCharacter(model);
+                    if (favoriteCharacter != null)
                     {
-                        IEnumerator<UserCharacterModel> enumerator2 = source.GetEnumerator();
-                        while (enumerator2.MoveNext())
+                        IEnumerator<UserCharacterModel> sourceEnumerator = source.GetEnumerator();
+                        while (sourceEnumerator.MoveNext())
                         {
-                            UserCharacterModel current = enumerator2.Current;
-                            if (current == null)
+                            UserCharacterModel sourceCharacter = sourceEnumerator.Current;
+                            if (sourceCharacter == null)
                             {
                                 continue;
                             }
-                            if (current.InstanceID != model.InstanceID)
+                            if (sourceCharacter.InstanceID != model.InstanceID)
                             {
                                 continue;
                             }
-                            current.IsSupport = model2.IsSupport;
+                            sourceCharacter.IsSupport = favoriteCharacter.IsSupport;
                             // InstanceIDs are unique, so the search stops at the first match.
                             break;
                         }
@@ -297,17 +297,17 @@ namespace Landetix.GameComponent.CharacterEvolution.InnerScene
         public void OnSortOrderButtonClicked()
         {
             GameObject child = NGUITools.AddChild(this.GetComponentInParent<UIRoot>().gameObject, this.sortTypeDialogPrefab);
-            UserCharacterSortTypeDialogController component = child.GetComponent<UserCharacterSortTypeDialogController>();
+            UserCharacterSortTypeDialogController sortTypeDialog = child.GetComponent<UserCharacterSortTypeDialogController>();
             // A null sortType means the dialog was dismissed and nothing changes. When it is set,
             // order is assumed to be set as well.
-            component.SortTypeSelected += delegate(SortType? sortType, Order? order)
+            sortTypeDialog.SortTypeSelected += delegate(SortType? sortType, Order? order)
             {
                 if (sortType.HasValue)
                 {
                     this.SetSortType(sortType.Value, order.Value);
                 }
             };
-            component.Open(this.currentSortType, this.currentOrder);
+            sortTypeDialog.Open(this.currentSortType, this.currentOrder);
         }
 
         /// <summary>
