@@ -152,35 +152,35 @@ namespace Landetix.GameComponent.Gacha
             this.allObjectList.Clear();
             for (int i = 0; i < this.prefabObjects.Length; i++)
             {
-                Transform transform = null;
+                Transform parent = null;
                 switch (i)
                 {
                     case 0:
                     {
-                        transform = this.frontUITranform;
+                        parent = this.frontUITranform;
                         break;
                     }
                     case 1:
                     {
-                        transform = this.frontPanelTransfrom;
+                        parent = this.frontPanelTransfrom;
                         break;
                     }
                     case 2:
                     {
-                        transform = this.middleUITransform;
+                        parent = this.middleUITransform;
                         break;
                     }
                 }
-                GameObject item = GachaUITools.SpawnPrefab(this.prefabObjects[i], transform);
-                IGachaPortalObject component = item.GetComponent(typeof(IGachaPortalObject)) as IGachaPortalObject;
-                component.GachaPortalCtrl = this;
-                component.GachaModel = this.gachaModel;
+                GameObject spawnedObject = GachaUITools.SpawnPrefab(this.prefabObjects[i], parent);
+                IGachaPortalObject portalObject = spawnedObject.GetComponent(typeof(IGachaPortalObject)) as IGachaPortalObject;
+                portalObject.GachaPortalCtrl = this;
+                portalObject.GachaModel = this.gachaModel;
                 // Controller and model are assigned before Initialize because the frame's
                 // Initialize reads GachaModel through CheckGachaEventExist.
-                component.Initialize(transform);
+                portalObject.Initialize(parent);
                 if (i == 0)
                 {
-                    GachaPortalFrame portalFrame = item.GetComponent<GachaPortalFrame>();
+                    GachaPortalFrame portalFrame = spawnedObject.GetComponent<GachaPortalFrame>();
                     // The city button leaves through the same Out state as the back key.
                     portalFrame.OnCityButtonClickAction = () => {
                         this.Close();
@@ -188,7 +188,7 @@ namespace Landetix.GameComponent.Gacha
                 }
                 if (i == 2)
                 {
-                    GachaPortalBanner portalBanner = item.GetComponent<GachaPortalBanner>();
+                    GachaPortalBanner portalBanner = spawnedObject.GetComponent<GachaPortalBanner>();
                     // An expired banner is not opened; instead the stale-data warning is shown,
                     // which can trigger a product reload. A valid entry is stored for
                     // StateToGachaTop to launch.
@@ -202,7 +202,7 @@ namespace Landetix.GameComponent.Gacha
                         this.ChangeState(GachaPortalController.State.OutForGachaTop);
                     };
                 }
-                this.allObjectList.Add(item);
+                this.allObjectList.Add(spawnedObject);
             }
             this.gachaRoot.SpawnGlowflyEffect();
         }
@@ -375,20 +375,20 @@ namespace Landetix.GameComponent.Gacha
 
             public override void Execute(GachaPortalController owner)
             {
-                bool flag = true;
+                bool allClosed = true;
                 foreach (GameObject allObject in owner.allObjectList)
                 {
                     if (allObject.GetComponent<GachaObjectBase>().IsClosed)
                     {
                         continue;
                     }
-                    flag = false;
+                    allClosed = false;
                     break;
                 }
                 // Execute keeps running after the scene switch is requested. isExecutedOut makes
                 // the switch, tutorial step and unguard happen once. With an empty list the switch
                 // happens on the first Execute.
-                if (flag && !this.isExecutedOut)
+                if (allClosed && !this.isExecutedOut)
                 {
                     Singleton<TutorialDirector>.Instance.TryProgress(Landetix.Dao.MasterData.TutorialProcess.TutorialFlowTrigger.GachaPortalToCity, null);
                     SceneSwitcher.SwitchScene(Scenes.City, null, string.Empty);
@@ -422,17 +422,17 @@ namespace Landetix.GameComponent.Gacha
 
             public override void Execute(GachaPortalController owner)
             {
-                bool flag = true;
+                bool allClosed = true;
                 foreach (GameObject allObject in owner.allObjectList)
                 {
                     if (allObject.GetComponent<GachaObjectBase>().IsClosed)
                     {
                         continue;
                     }
-                    flag = false;
+                    allClosed = false;
                     break;
                 }
-                if (!flag)
+                if (!allClosed)
                 {
                     return;
                 }
@@ -597,17 +597,17 @@ namespace Landetix.GameComponent.Gacha
             /// </summary>
             public override void Execute(GachaPortalController owner)
             {
-                bool flag = true;
+                bool allClosed = true;
                 foreach (GameObject allObject in owner.allObjectList)
                 {
                     if (allObject.GetComponent<GachaObjectBase>().IsClosed)
                     {
                         continue;
                     }
-                    flag = false;
+                    allClosed = false;
                     break;
                 }
-                if (!flag || !owner.isProductUpdated)
+                if (!allClosed || !owner.isProductUpdated)
                 {
                     return;
                 }
