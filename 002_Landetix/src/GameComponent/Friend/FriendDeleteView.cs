@@ -44,9 +44,9 @@ namespace Landetix.GameComponent.Friend
 
 		private void InitializeCell()
 		{
-			long num = DateUtil.UnixTime() / 1000L;
+			long currentTimeInSec = DateUtil.UnixTime() / 1000L;
 			FriendListCell friendListCell = FriendUtil.InstantiateChildUI<FriendListCell>(this.cellParent, this.friendCellPrefab, default(Vector3), default(Quaternion));
-			friendListCell.Initialize(this.friendAgent.ResourceCache, this.friendModel, num, null, false, null, null);
+			friendListCell.Initialize(this.friendAgent.ResourceCache, this.friendModel, currentTimeInSec, null, false, null, null);
 		}
 
 		private void InitializeButtons()

@@ -237,11 +237,10 @@ namespace Landetix.GameComponent.Friend
 			// Starts at 0.01 rather than 0, and the cells are set the same way before their show
 			// animation.
 			UIMisc.BeginTweenAlpha(this.scrollViewPanel.gameObject, 0.01f, 1f, 0.3f, null);
-			FriendListCell[] array = this.uiScrollableGrid.GetComponentsInChildren<FriendListCell>();
-			FriendListCell[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			FriendListCell[] cells = this.uiScrollableGrid.GetComponentsInChildren<FriendListCell>();
+			for (int i = 0; i < cells.Length; i++)
 			{
-				FriendListCell friendListCell = array2[i];
+				FriendListCell friendListCell = cells[i];
 				friendListCell.MainSprite.alpha = 0.01f;
 			}
 			// Waits one frame so the cells have taken their layout positions before they are
@@ -249,10 +248,10 @@ namespace Landetix.GameComponent.Friend
 			yield return null;
 			// Sorts top to bottom. Differences are scaled by 1000 before the int cast, so a gap of
 			// 0.0005 truncates to 0 and counts as equal.
-			Array.Sort<FriendListCell>(array, (FriendListCell a, FriendListCell b) => (int)((b.YPos - a.YPos) * 1000f));
-			foreach (FriendListCell friendListCell2 in array)
+			Array.Sort<FriendListCell>(cells, (FriendListCell a, FriendListCell b) => (int)((b.YPos - a.YPos) * 1000f));
+			foreach (FriendListCell friendListCell in cells)
 			{
-				friendListCell2.PlayAnimation(FriendListCell.AnimType.ShowInList, null);
+				friendListCell.PlayAnimation(FriendListCell.AnimType.ShowInList, null);
 				// Staggers the cell animations by 0.02 s each, so 10 cells take about 0.2 s to
 				// start.
 				yield return new WaitForSeconds(0.02f);
