@@ -196,8 +196,8 @@ namespace Landetix.GameComponent.Friend
 				}
 				case AcceptFriendRequestCondition.ErrorNotEnoughCapacity:
 				{
-					AlertDialog alertDialog2 = AlertDialog.OpenOk(base.transform, string.Empty, Text.Get("friend.SakashoFriend_AcceptFriendRequest.NotEnoughCapacity", new object[0]), null, true, null, null, null, false);
-					alertDialog2.OnDialogClosed += delegate
+					AlertDialog alertDialog = AlertDialog.OpenOk(base.transform, string.Empty, Text.Get("friend.SakashoFriend_AcceptFriendRequest.NotEnoughCapacity", new object[0]), null, true, null, null, null, false);
+					alertDialog.OnDialogClosed += delegate
 					{
 						this.friendWindow.GoBack();
 					};
@@ -217,11 +217,11 @@ namespace Landetix.GameComponent.Friend
 			// both.
 			this.friendAgent.GetFriendList();
 			this.friendAgent.GetReceivedRequests(this.friendAgent.CurrentPageOfReceivedRequests);
-			AlertDialog alertDialog3 = AlertDialog.OpenOk(base.transform, string.Empty, Text.Get("friend.accept_friend_request_success_description", new object[]
+			AlertDialog successDialog = AlertDialog.OpenOk(base.transform, string.Empty, Text.Get("friend.accept_friend_request_success_description", new object[]
 			{
 				this.requestModel.Name
 			}), null, true, null, null, null, false);
-			alertDialog3.OnDialogClosed += delegate
+			successDialog.OnDialogClosed += delegate
 			{
 				this.friendWindow.GoBack();
 			};
