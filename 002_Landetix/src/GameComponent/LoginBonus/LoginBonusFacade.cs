@@ -183,9 +183,9 @@ namespace Landetix.GameComponent.LoginBonus
 				return;
 			}
 
-			ILoginBonusComponent component = loginBonusComponents[0];
+			ILoginBonusComponent loginBonusComponent = loginBonusComponents[0];
 			this.beforeOpenDialogAction();
-			component.Open();
+			loginBonusComponent.Open();
 			// Removed from the queue only after opening, so each close calls ShowDialog for the
 			// next one.
 			loginBonusComponents.RemoveAt(0);

@@ -223,18 +223,18 @@ namespace Landetix.GameComponent.Trophy.Controller
 			// precedence, and only a newly added one is given the parallel count.
 			if (userEventRankingResultRetriever == null)
 			{
-				Component component = gameObject.GetComponent(typeof(IUserEventRankingResultRetriever));
+				Component existingRetriever = gameObject.GetComponent(typeof(IUserEventRankingResultRetriever));
 
-				if (component != null)
+				if (existingRetriever != null)
 				{
-					userEventRankingResultRetriever = component as IUserEventRankingResultRetriever;
+					userEventRankingResultRetriever = existingRetriever as IUserEventRankingResultRetriever;
 				}
 				else
 				{
-					UserEventRankingResultRetriever urrr = gameObject.AddComponent<UserEventRankingResultRetriever>();
-					urrr.Initialize(parallelRankingResultRetrievingCount);
+					UserEventRankingResultRetriever addedRetriever = gameObject.AddComponent<UserEventRankingResultRetriever>();
+					addedRetriever.Initialize(parallelRankingResultRetrievingCount);
 
-					userEventRankingResultRetriever = urrr;
+					userEventRankingResultRetriever = addedRetriever;
 				}
 			}
 
