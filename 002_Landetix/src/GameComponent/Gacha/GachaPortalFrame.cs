@@ -117,10 +117,10 @@ namespace Landetix.GameComponent.Gacha
         {
             if (anchorTransform != null)
             {
-                UIWidget[] uIWidgetArray = this.anchorWidget;
-                for (int i = 0; i < uIWidgetArray.Length; i++)
+                UIWidget[] anchorWidgets = this.anchorWidget;
+                for (int i = 0; i < anchorWidgets.Length; i++)
                 {
-                    uIWidgetArray[i].SetAnchor(anchorTransform);
+                    anchorWidgets[i].SetAnchor(anchorTransform);
                 }
             }
             this.titleObj.Initialize();
@@ -237,9 +237,9 @@ namespace Landetix.GameComponent.Gacha
         private void SetCityButtonBadge()
         {
             // One timestamp is used for both the count and the next time so the two agree.
-            long num = DateUtil.UnixTime();
-            this.cityButtonBadge.SetValue(this.cityModel.GetBuildFinishedNum(num));
-            this.cityUpdateTime = this.cityModel.GetNextBuildFinishTime(num);
+            long now = DateUtil.UnixTime();
+            this.cityButtonBadge.SetValue(this.cityModel.GetBuildFinishedNum(now));
+            this.cityUpdateTime = this.cityModel.GetNextBuildFinishTime(now);
         }
 
         private class StateIn : State<GachaPortalFrame>
