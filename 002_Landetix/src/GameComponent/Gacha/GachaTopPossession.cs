@@ -138,20 +138,17 @@ namespace Landetix.GameComponent.Gacha {
 		/// </summary>
 		public void UpdatePossessionNum() {
 			
-			var posessionNum = (uint)0;
+			uint posessionNum = 0;
 			var currencyText = "quantity";
 
 			if (PortalBannerEntry.CurrencyType == CurrencyType.Gold) {
-				var item = InventoryModel.Gold();
-				posessionNum = item.Count;
+				posessionNum = InventoryModel.Gold().Count;
 
 			} else if (PortalBannerEntry.CurrencyType == CurrencyType.Gem) {
-				var item = InventoryModel.Gem();
-				posessionNum = item.Count;
+				posessionNum = InventoryModel.Gem().Count;
 				
 			} else if (PortalBannerEntry.CurrencyType == CurrencyType.BoxGachaTicket) {
-				var item = InventoryModel.BoxGachaTicket();
-				posessionNum = item.Count;
+				posessionNum = InventoryModel.BoxGachaTicket().Count;
 				// Tickets use their own localized format; gold and gem share "quantity".
 				currencyText = "number.with_paper";
 				
