@@ -292,7 +292,7 @@ namespace Landetix.GameComponent.Character.Controller
                 var positionOffset = 0;
                 var depth = this.characterTexture.depth + 1;
 
-                for (var i = (byte)0; i < Rarity.MaxRarity; i++)
+                for (byte i = 0; i < Rarity.MaxRarity; i++)
                 {
                     var rarityStar = NGUITools.AddChild(this.rarityStarGrid, this.rarityStarPrefab);
                     var widget = rarityStar.GetComponent<UIWidget>();

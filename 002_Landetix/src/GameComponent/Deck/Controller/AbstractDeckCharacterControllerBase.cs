@@ -704,7 +704,7 @@ namespace Landetix.GameComponent.Deck.Controller
 					});
 			}
 
-			for (var i = (byte)0; i < Character.Rarity.MaxRarity; i++)
+			for (byte i = 0; i < Character.Rarity.MaxRarity; i++)
 			{
 				// To avoid UIWidget unavailable at pre-Start state.
 				if (ViewModel != null && i < ViewModel.CharacterRarity)
