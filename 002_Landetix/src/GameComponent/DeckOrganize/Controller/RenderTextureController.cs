@@ -40,9 +40,9 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 		    int width = Mathf.RoundToInt(positions[2].x) - Mathf.RoundToInt(positions[1].x);
 		    
 		    // 余計UI含めないように子に撮影用オブジェクト作成
-		    GameObject temp = NGUITools.AddChild(this.gameObject, renderingTarget.gameObject);
-		    temp.gameObject.transform.position = renderingTarget.gameObject.transform.position;
-		    NGUITools.SetLayer(temp, gameObject.layer);
+		    GameObject captureObject = NGUITools.AddChild(this.gameObject, renderingTarget.gameObject);
+		    captureObject.gameObject.transform.position = renderingTarget.gameObject.transform.position;
+		    NGUITools.SetLayer(captureObject, gameObject.layer);
 		    
 		    // The clone has not run Start or Update yet, so its widgets and panel draw calls are
 		    // built by hand before rendering in the same frame.
@@ -62,7 +62,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 		    // RenderTexture.active = target; とPixel値の読み込みの間にTexture2D.Apply() を呼ぶと
 		    // 読みだしてから描画が行われるようになって被写体のみが撮影できる
 
-			Texture2D text =
+			Texture2D capturedTexture =
 				new Texture2D(
 						width, 
 						height, 
@@ -71,7 +71,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 						false);
 			
 		    RenderTexture.active = target;
-		    text.ReadPixels(
+		    capturedTexture.ReadPixels(
 		    	new Rect(
 		    		Mathf.RoundToInt(positions[0].x), 
 		    		Mathf.RoundToInt(positions[0].y), 
@@ -81,7 +81,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 		    	0);
 		    // Apply uploads the read pixels to the GPU copy; ReadPixels alone changes only the CPU
 		    // side.
-		    text.Apply();
+		    capturedTexture.Apply();
 		    
 		    targetCamera.targetTexture = null;
 		    RenderTexture.active = null;
@@ -89,10 +89,10 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
 		    // The render texture and clone are destroyed immediately so neither survives into the
 		    // next frame; the caller owns the returned texture.
 		    DestroyImmediate(target);
-		    DestroyImmediate(temp);
+		    DestroyImmediate(captureObject);
 		    
 		    GC.Collect();
-		    return text;
+		    return capturedTexture;
 	    }
 		
 	    /// <summary>
