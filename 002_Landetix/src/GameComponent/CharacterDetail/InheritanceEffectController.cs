@@ -202,8 +202,7 @@ namespace Landetix.GameComponent.CharacterDetail
 			const string prefabPath = "Prefabs/CharacterDetail/InheritanceEffect/InheritanceSuccesText";
 			GameObject origin = Resources.Load (prefabPath) as GameObject;
 
-			GameObject obj = textEffectOffset.AddChild (origin);
-			return obj;
+			return textEffectOffset.AddChild (origin);
 		}
 		
 	}

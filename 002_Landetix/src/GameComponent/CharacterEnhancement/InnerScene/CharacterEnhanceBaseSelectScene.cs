@@ -227,8 +227,8 @@ namespace Landetix.GameComponent.CharacterEnhancement.InnerScene
 
             if (1 <= count)
             {
-                IBackKeyAcceptable item = HistoryManager.PeekBackableElem();
-                if ((object)item == (object)this)
+                IBackKeyAcceptable topElement = HistoryManager.PeekBackableElem();
+                if ((object)topElement == (object)this)
                     HistoryManager.PopBackableElem();
             }
 
