@@ -119,13 +119,13 @@ public class InventoryGachaTicketRack : GameBehaviour
             int count = dataList.Count - inventoryInfoDisplay.Count;
             for (int i = 0; i < count; i++)
             {
-                GameObject item = NGUITools.AddChild(infoDisplayContainer.gameObject, infoDisplay.gameObject);
+                GameObject row = NGUITools.AddChild(infoDisplayContainer.gameObject, infoDisplay.gameObject);
                 // The index restarts at 0 each time rows are added, so names created in different
                 // rebuilds can repeat.
-                item.name = string.Format("{0:000}_{1}", i, item.name);
-                NGUITools.SetLayer(item, infoDisplayContainer.gameObject.layer);
+                row.name = string.Format("{0:000}_{1}", i, row.name);
+                NGUITools.SetLayer(row, infoDisplayContainer.gameObject.layer);
 
-                InventoryGachaTicketInfo itemController = item.GetComponent<InventoryGachaTicketInfo>();
+                InventoryGachaTicketInfo itemController = row.GetComponent<InventoryGachaTicketInfo>();
                 inventoryInfoDisplay.Add(itemController);
             }
         }
