@@ -367,7 +367,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
             }
             else
             {
-                var e = "Impossible!"; throw new Exception(e);
+                throw new Exception("Impossible!");
             }
         }
 
@@ -428,7 +428,7 @@ namespace Landetix.GameComponent.DeckOrganize.Controller
             }
             else
             {
-                var e = "Impossible!"; throw new Exception(e);
+                throw new Exception("Impossible!");
             }
             yield break;
         }

@@ -728,18 +728,18 @@ public class ListSpecialFeatureCharacterController : GameBehaviour {
 			var localPositionX = 0;
 			var depth = characterTexture.depth + 1;
 			for (byte i = 0; i < Rarity.MaxRarity; ++i) {
-				var obj = NGUITools.AddChild(rarityStarGrid, rarityStarPrefab);
-				var widget = obj.GetComponent<UIWidget>();
+				var star = NGUITools.AddChild(rarityStarGrid, rarityStarPrefab);
+				var widget = star.GetComponent<UIWidget>();
 				widget.depth = depth;
-				obj.transform.localPosition = new Vector3(localPositionX, 0, 0);
+				star.transform.localPosition = new Vector3(localPositionX, 0, 0);
 				localPositionX += Rarity.RarityStarInterval;
 			}
 		}
 		for (byte i = 0; i < Rarity.MaxRarity; ++i) {
 			// GetChild(i) assumes the grid holds exactly the MaxRarity stars created above, in
 			// order.
-			var obj = rarityStarGrid.transform.GetChild(i);
-			TweenColor.Begin(obj.gameObject, 0, GetRarityStarColorOf(i));
+			var star = rarityStarGrid.transform.GetChild(i);
+			TweenColor.Begin(star.gameObject, 0, GetRarityStarColorOf(i));
 		}
 	}
 
