@@ -336,9 +336,9 @@ namespace Landetix.GameComponent.Character.Controller
         private void UpdateCharacterType()
         {
             this.characterTypeController.ViewModel = null;
-            foreach (Transform obj in this.characterTypeButtonPlacer.transform)
+            foreach (Transform oldButton in this.characterTypeButtonPlacer.transform)
             {
-                UnityEngine.Object.Destroy(obj.gameObject);
+                UnityEngine.Object.Destroy(oldButton.gameObject);
             }
             if (this.baseCharacterViewModel == null)
             {

@@ -249,10 +249,10 @@ namespace Landetix.GameComponent.Character.Controller
                 var starAlwaysVisibleDepth = characterTexture.depth + 1;
                 for (byte i = 0; i < Rarity.MaxRarity; i++)
                 {
-                    var obj = NGUITools.AddChild(rarityStarGrid, rarityStarPrefab);
-                    var starWidget = obj.GetComponent<UIWidget>();
+                    var star = NGUITools.AddChild(rarityStarGrid, rarityStarPrefab);
+                    var starWidget = star.GetComponent<UIWidget>();
                     starWidget.depth = starAlwaysVisibleDepth;
-                    obj.transform.localPosition = new Vector3(originalX, 0, 0);
+                    star.transform.localPosition = new Vector3(originalX, 0, 0);
                     // With an interval of 14 the seven stars sit at x = 0, 14, 28 and so on up to
                     // 84.
                     originalX += Rarity.RarityStarInterval;

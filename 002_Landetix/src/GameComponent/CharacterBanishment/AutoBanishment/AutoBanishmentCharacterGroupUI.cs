@@ -24,8 +24,8 @@ namespace Landetix.GameComponent.CharacterBanishment.AutoBanishment
 				// characters one group can show.
 				this.characterPlaceholders.ForEach(placeholder =>
 				{
-					var obj = NGUITools.AddChild(placeholder.gameObject, this.itemIconPrefab);
-					var itemIcon = obj.GetComponent<ItemIcon>();
+					var iconObject = NGUITools.AddChild(placeholder.gameObject, this.itemIconPrefab);
+					var itemIcon = iconObject.GetComponent<ItemIcon>();
 					itemIcon.SetScale(ItemIcon.ScaleType.Size100);
 					this.itemIcons.Add(itemIcon);
 					itemIcon.gameObject.SetActive(false);
