@@ -59,19 +59,19 @@ namespace Landetix.GameComponent.Profile
 			var background = NGUITools.AddChild( parent, changeFavoriteCharacterPrefab );
 			UIMisc.ToForefront( background, false );
 
-			var b = background.GetComponent<ChangeFavoriteCharacterController>();
-			favoriteCharacterController=b;
+			var changeController = background.GetComponent<ChangeFavoriteCharacterController>();
+			favoriteCharacterController=changeController;
 
-			b.OnCloseCancelStart = OnCloseCancelStart;
-			b.OnCanceled = OnCanceled;
+			changeController.OnCloseCancelStart = OnCloseCancelStart;
+			changeController.OnCanceled = OnCanceled;
 
-			b.OnCloseConfirmStart = OnCloseConfirmStart;
-			b.OnConfirmed = OnConfirmed;
+			changeController.OnCloseConfirmStart = OnCloseConfirmStart;
+			changeController.OnConfirmed = OnConfirmed;
 
-			b.OnSelectCharacter = OnSelectCharacter;
+			changeController.OnSelectCharacter = OnSelectCharacter;
 
 			// The callback passed here is the one that shows the dialog on first open.
-			b.Initialize( callback );
+			changeController.Initialize( callback );
 		}
 
 		void OnSelectCharacter( UserCharacterModel userCharacterModel )

@@ -67,14 +67,14 @@ namespace Landetix.GameComponent.Profile
 		{
 			if (isEnable)
 			{
-				var b = GetComponent<UIButton>();
-				b.isEnabled=true;
+				var button = GetComponent<UIButton>();
+				button.isEnabled=true;
 
-				var tb = GetComponent<GameButton>();
-				tb.enabled=true;
+				var gameButton = GetComponent<GameButton>();
+				gameButton.enabled=true;
 
-				var c = GetComponent<BoxCollider>();
-				c.enabled = true;
+				var boxCollider = GetComponent<BoxCollider>();
+				boxCollider.enabled = true;
 
 				spriteGauge.color = guageEnabledColor;
 				spriteGauge.alpha = 1.0f;
@@ -84,14 +84,14 @@ namespace Landetix.GameComponent.Profile
 			}
 			else
 			{
-				var b = GetComponent<UIButton>();
-				b.isEnabled=false;
+				var button = GetComponent<UIButton>();
+				button.isEnabled=false;
 
-				var tb = GetComponent<GameButton>();
-				tb.enabled=false;
+				var gameButton = GetComponent<GameButton>();
+				gameButton.enabled=false;
 
-				var c = GetComponent<BoxCollider>();
-				c.enabled = false;
+				var boxCollider = GetComponent<BoxCollider>();
+				boxCollider.enabled = false;
 
 				spriteGauge.color = guageDisabledColor;
 				spriteGauge.alpha = 1.0f;

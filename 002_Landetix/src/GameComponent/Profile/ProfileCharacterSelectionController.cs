@@ -30,13 +30,13 @@ namespace Landetix.GameComponent.Profile
 		{
 			if (userModel.IsOwn)
 			{
-				var b = GetComponent<UIButton>();
-				b.isEnabled=true;
+				var button = GetComponent<UIButton>();
+				button.isEnabled=true;
 			}
 			else
 			{
-				var b = GetComponent<UIButton>();
-				b.isEnabled=false;
+				var button = GetComponent<UIButton>();
+				button.isEnabled=false;
 			}
 		}
 	}
