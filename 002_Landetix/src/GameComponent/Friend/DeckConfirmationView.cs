@@ -147,7 +147,7 @@ namespace Landetix.GameComponent.Friend
         /// </summary>
         public List<IUserCharacter> GetCharacterBoostModel()
         {
-            var list = new List<IUserCharacter>();
+            var userCharacters = new List<IUserCharacter>();
             foreach (UnitController controller in this.unitControllerMap.Values)
             {
                 foreach (IOrganizedUserCharacter character in controller.DeckUnitModel.Characters)
@@ -157,11 +157,11 @@ namespace Landetix.GameComponent.Friend
                         continue;
                     }
 
-                    list.Add(character.UserCharacter);
+                    userCharacters.Add(character.UserCharacter);
                 }
             }
 
-            return list;
+            return userCharacters;
         }
 
         /// <summary>
