@@ -127,10 +127,10 @@ namespace Landetix.GameComponent.Deck.Controller
 			}
 
 			foreach (byte key in deckMap.Keys) {
-				UserDeckModel value = deckMap[key];
+				UserDeckModel deck = deckMap[key];
 				GameObject baseContainerObject = NGUITools.AddChild(deckBaseGrid, deckBasePrefab);
 				BaseController controller = baseContainerObject.GetComponent<BaseController>();
-				controller.SetDeck(value);
+				controller.SetDeck(deck);
 
 				// The same character (the first non-null one in any deck) is handed to every base.
 				IUserCharacter dummyChara = GetDummyUserCharacter(deckMap);
@@ -157,7 +157,7 @@ namespace Landetix.GameComponent.Deck.Controller
 
 				// deckCostMax is nullable, and a lifted <= against null is false. So with no cost
 				// limit given, every deck is passed as not within cost.
-				controller.SetUsable(value.DeckID, 0, (value.TotalCost <= deckCostMax), hiddenByCostDeckIds.Contains(value.DeckID));
+				controller.SetUsable(deck.DeckID, 0, (deck.TotalCost <= deckCostMax), hiddenByCostDeckIds.Contains(deck.DeckID));
 				baseControllerMap[key] = controller;
 			}
 
