@@ -214,7 +214,7 @@ namespace Landetix.GameComponent.City
         private List<FacilityBuildModel> GetCanBuildModelList(List<FacilityBuildModel> facilityBuildModelList)
         {
             return
-            facilityBuildModelList.FindAll(obj => obj.CanBuild == true);
+            facilityBuildModelList.FindAll(buildModel => buildModel.CanBuild == true);
         }
 
         /// <summary>

@@ -132,7 +132,7 @@ namespace Landetix.GameComponent.City
       var userCityData = cityModel.GetUserCityData();
       // FindIndex gives -1 when the current ID is not in the list; minus one then gives -2, which
       // SwitchTerritory wraps to the last entry.
-      SwitchTerritory(userCityData.TerritoryIDs.FindIndex(obj => obj == cityModel.CurrentTerritoryID) - 1);
+      SwitchTerritory(userCityData.TerritoryIDs.FindIndex(territoryID => territoryID == cityModel.CurrentTerritoryID) - 1);
     }
 
 
@@ -143,7 +143,7 @@ namespace Landetix.GameComponent.City
     {
       var userCityData = cityModel.GetUserCityData();
       // If the current ID is missing, FindIndex gives -1 and plus one gives 0, the first entry.
-      SwitchTerritory(userCityData.TerritoryIDs.FindIndex(obj => obj == cityModel.CurrentTerritoryID) + 1);
+      SwitchTerritory(userCityData.TerritoryIDs.FindIndex(territoryID => territoryID == cityModel.CurrentTerritoryID) + 1);
     }
 
 
