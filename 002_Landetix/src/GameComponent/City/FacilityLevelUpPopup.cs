@@ -146,13 +146,13 @@ namespace Landetix.GameComponent.City
 			Hide(delegate
 			{
 				TouchGuardManager.Unguard(touchGuardKey);
-				GameObject gameObject = UnityEngine.Object.Instantiate(cityNextFacilityPrefab);
-				gameObject.transform.parent = base.gameObject.transform.parent.transform;
-				gameObject.transform.localScale = UnityEngine.Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.transform.localRotation = Quaternion.identity;
-				NGUITools.SetLayer(gameObject, base.gameObject.layer);
-				GameDialogBase dialog = gameObject.GetComponent<GameDialogBase>();
+				GameObject dialogObject = UnityEngine.Object.Instantiate(cityNextFacilityPrefab);
+				dialogObject.transform.parent = base.gameObject.transform.parent.transform;
+				dialogObject.transform.localScale = UnityEngine.Vector3.one;
+				dialogObject.transform.localPosition = Vector3.zero;
+				dialogObject.transform.localRotation = Quaternion.identity;
+				NGUITools.SetLayer(dialogObject, base.gameObject.layer);
+				GameDialogBase dialog = dialogObject.GetComponent<GameDialogBase>();
 				dialog.SetAnchor(cityController.UIRoot.transform);
 				// Added to the new dialog's close event, so when the list closes the header is
 				// highlighted again and this pop-up reappears.

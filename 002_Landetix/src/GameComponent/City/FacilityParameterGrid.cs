@@ -320,8 +320,8 @@ namespace Landetix.GameComponent.City
 				// and the popup uses it to pick its layout.
 				if (currentValues[k] != 0f || nextValues[k] != 0f)
 				{
-					GameObject gameObject = CityUITools.SpawnPrefab(parameterPrefab, Vector3.zero, grid.gameObject.transform);
-					FacilityDetailParameter parameter = gameObject.GetComponent<FacilityDetailParameter>();
+					GameObject parameterObject = CityUITools.SpawnPrefab(parameterPrefab, Vector3.zero, grid.gameObject.transform);
+					FacilityDetailParameter parameter = parameterObject.GetComponent<FacilityDetailParameter>();
 					parameter.SetParameter(displayTypes[k], labels[k], currentValues[k], nextValues[k], unitTypes[k]);
 					NumParams++;
 				}

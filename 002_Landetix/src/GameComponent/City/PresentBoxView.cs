@@ -324,10 +324,10 @@ namespace Landetix.GameComponent.City
 
 		private MessageBoxCell ConstructMessageCell(MailboxModel mailModel)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.messageCellPrefab);
-			gameObject.transform.parent = this.listGrid.gameObject.transform;
-			gameObject.transform.localScale = Vector3.one;
-			MessageBoxCell cell = gameObject.GetComponent<MessageBoxCell>();
+			GameObject cellObject = UnityEngine.Object.Instantiate<GameObject>(this.messageCellPrefab);
+			cellObject.transform.parent = this.listGrid.gameObject.transform;
+			cellObject.transform.localScale = Vector3.one;
+			MessageBoxCell cell = cellObject.GetComponent<MessageBoxCell>();
 			cell.Initialize(this, mailModel, this.overlayController);
 			return cell;
 		}
@@ -659,13 +659,13 @@ namespace Landetix.GameComponent.City
 				TouchGuardManager.Unguard(type);
 				// Up to 10 claimed items use the 10-slot popup, and more use the 20-slot one. A
 				// page holds at most PageSize (20) cells, so the larger popup is enough.
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>((itemList.Count <= 10) ? this.messagePopupGroup10Prefab : this.messagePopupGroup20Prefab);
-				gameObject.transform.parent = this.popupParent;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.transform.localRotation = Quaternion.identity;
-				NGUITools.SetLayer(gameObject.gameObject, this.popupParent.gameObject.layer);
-				MailMessageGroupPopup popup = gameObject.GetComponent<MailMessageGroupPopup>();
+				GameObject popupObject = UnityEngine.Object.Instantiate<GameObject>((itemList.Count <= 10) ? this.messagePopupGroup10Prefab : this.messagePopupGroup20Prefab);
+				popupObject.transform.parent = this.popupParent;
+				popupObject.transform.localScale = Vector3.one;
+				popupObject.transform.localPosition = Vector3.zero;
+				popupObject.transform.localRotation = Quaternion.identity;
+				NGUITools.SetLayer(popupObject.gameObject, this.popupParent.gameObject.layer);
+				MailMessageGroupPopup popup = popupObject.GetComponent<MailMessageGroupPopup>();
 				popup.SetAnchor(this.anchor);
 				popup.Initialize(itemList, itemCountList);
 				popup.OnDialogOpened += delegate
@@ -714,17 +714,17 @@ namespace Landetix.GameComponent.City
 			this.Hide(delegate
 			{
 				TouchGuardManager.Unguard(type);
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.messagePopupSingle);
+				GameObject popupObject = UnityEngine.Object.Instantiate<GameObject>(this.messagePopupSingle);
 				// When popupParent is null the popup keeps the prefab's own transform and layer.
 				if (this.popupParent != null)
 				{
-					gameObject.transform.parent = this.popupParent;
-					gameObject.transform.localScale = Vector3.one;
-					gameObject.transform.localPosition = Vector3.zero;
-					gameObject.transform.localRotation = Quaternion.identity;
-					NGUITools.SetLayer(gameObject.gameObject, this.popupParent.gameObject.layer);
+					popupObject.transform.parent = this.popupParent;
+					popupObject.transform.localScale = Vector3.one;
+					popupObject.transform.localPosition = Vector3.zero;
+					popupObject.transform.localRotation = Quaternion.identity;
+					NGUITools.SetLayer(popupObject.gameObject, this.popupParent.gameObject.layer);
 				}
-				MailMessagePopup popup = gameObject.GetComponent<MailMessagePopup>();
+				MailMessagePopup popup = popupObject.GetComponent<MailMessagePopup>();
 				popup.SetAnchor(this.anchor);
 				popup.Initialize(mailCell.MailData.UserPresentBoxEntry, read, mailCell.Item);
 				popup.OnDialogOpened += onDialogOpened;

@@ -306,9 +306,9 @@ namespace Landetix.GameComponent.Deck.Controller
 			{
 				BaseController baseController = baseControllerMap[deckID];
 				UnitController unitController = baseController.GetUnitController(unitID);
-				GameObject gameObject = NGUITools.AddChild(unitController.gameObject, deckUnitDescriptionPrefab);
-				gameObject.transform.position = unitController.WorldCenter;
-				deckUnitDescriptionController = gameObject.GetComponent<DeckUnitDescriptionController>();
+				GameObject descriptionObject = NGUITools.AddChild(unitController.gameObject, deckUnitDescriptionPrefab);
+				descriptionObject.transform.position = unitController.WorldCenter;
+				deckUnitDescriptionController = descriptionObject.GetComponent<DeckUnitDescriptionController>();
 				if (deckUnitDescriptionController == null) {
 					throw new Exception("no DeckUnitDescriptionController found");
 				}
