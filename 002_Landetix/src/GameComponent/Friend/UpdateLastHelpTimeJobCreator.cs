@@ -14,8 +14,7 @@ namespace Landetix.GameComponent.Friend
 	{
 		public IJob Create(Model.Friend.FriendCharacterModel friendCharacterModel)
 		{
-			IJob result = new Job(this.UpdateHelperLastHelpTime(friendCharacterModel), "UpdateLastHelpTime");
-			return result;
+			return new Job(this.UpdateHelperLastHelpTime(friendCharacterModel), "UpdateLastHelpTime");
 		}
 
 		private IEnumerator UpdateHelperLastHelpTime(Model.Friend.FriendCharacterModel friendCharacterModel)
@@ -26,7 +25,7 @@ namespace Landetix.GameComponent.Friend
 			}
 			uint ownerPlayerID = friendCharacterModel.OwnerPlayerID;
 			UserEachFriendData eachFriendDataDao = TeldaRel.Transaction.Dao.GetInstance<UserEachFriendData>();
-			UserEachFriendDataEntry userEachFriendDataEntry = eachFriendDataDao.GetFirstMatchedEntry<UserEachFriendDataEntry>((UserEachFriendDataEntry x) => x.PlayerID == ownerPlayerID);
+			UserEachFriendDataEntry userEachFriendDataEntry = eachFriendDataDao.GetFirstMatchedEntry<UserEachFriendDataEntry>((UserEachFriendDataEntry entry) => entry.PlayerID == ownerPlayerID);
 			// A missing record is logged and created, so the time is still stored.
 			if (userEachFriendDataEntry == null)
 			{
