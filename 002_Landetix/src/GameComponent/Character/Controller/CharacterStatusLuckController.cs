@@ -207,7 +207,7 @@ namespace Landetix.GameComponent.Character.Controller
         private IEnumerator<GameObject> GetWidgerEnumerator()
         {
             var index = 0;
-            var list = new List<GameObject>
+            var widgets = new List<GameObject>
             {
                 inheritedSlotOpenGameObject,
                 luckGameObject
@@ -215,9 +215,9 @@ namespace Landetix.GameComponent.Character.Controller
 
             while (true)
             {
-                yield return list[index++];
+                yield return widgets[index++];
 
-                if (list.Count <= index)
+                if (widgets.Count <= index)
                 {
                     index = 0;
                 }
