@@ -2027,15 +2027,15 @@ namespace Landetix.GameComponent.City
 		/// </summary>
 		public GameObject OpenOverlayObject(GameObject prefab)
 		{
-			GameObject obj = CityUITools.SpawnPrefab(prefab, overlayEffectController.OverlayLayer.transform);
-			OpenOverlay(obj);
-			return obj;
+			GameObject overlayObject = CityUITools.SpawnPrefab(prefab, overlayEffectController.OverlayLayer.transform);
+			OpenOverlay(overlayObject);
+			return overlayObject;
 		}
 
-		private void OpenOverlay(GameObject obj)
+		private void OpenOverlay(GameObject overlayObject)
 		{
 			DisableTapSensorOperation();
-			NGUITools.SetLayer(obj, overlayEffectController.OverlayLayer.layer);
+			NGUITools.SetLayer(overlayObject, overlayEffectController.OverlayLayer.layer);
 			overlayEffectController.Overlay(true);
 			overlayEffectController.OverlayEffect(true, overlayObjOpenCloseTime);	
 		}
