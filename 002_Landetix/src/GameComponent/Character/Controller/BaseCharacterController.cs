@@ -292,7 +292,7 @@ namespace Landetix.GameComponent.Character.Controller
                 var positionOffset = 0;
                 var depth = this.characterTexture.depth + 1;
 
-                for (var i = (byte)0; i < Rarity.MaxRarity; i++)
+                for (byte i = 0; i < Rarity.MaxRarity; i++)
                 {
                     var rarityStar = NGUITools.AddChild(this.rarityStarGrid, this.rarityStarPrefab);
                     var widget = rarityStar.GetComponent<UIWidget>();
@@ -336,9 +336,9 @@ namespace Landetix.GameComponent.Character.Controller
         private void UpdateCharacterType()
         {
             this.characterTypeController.ViewModel = null;
-            foreach (Transform obj in this.characterTypeButtonPlacer.transform)
+            foreach (Transform oldButton in this.characterTypeButtonPlacer.transform)
             {
-                UnityEngine.Object.Destroy(obj.gameObject);
+                UnityEngine.Object.Destroy(oldButton.gameObject);
             }
             if (this.baseCharacterViewModel == null)
             {
