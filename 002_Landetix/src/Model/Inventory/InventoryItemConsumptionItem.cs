@@ -32,8 +32,7 @@ namespace Landetix.Model.Inventory
             {
                 return false;
             }
-            uint num2 = this.Count - num;
-            this.userHeld.Count = num2;
+            this.userHeld.Count = this.Count - num;
             // A stack that reaches zero is dropped from its inventory, which also removes the
             // stored entry.
             if (this.userHeld.Count == 0)
@@ -47,12 +46,12 @@ namespace Landetix.Model.Inventory
         {
             // The sum can wrap past uint.MaxValue, and since MaxCount is that same value the check
             // below never rejects it.
-            uint num2 = this.Count + num;
-            if (num2 > this.MaxCount)
+            uint newCount = this.Count + num;
+            if (newCount > this.MaxCount)
             {
                 return false;
             }
-            this.userHeld.Count = num2;
+            this.userHeld.Count = newCount;
             return true;
         }
 

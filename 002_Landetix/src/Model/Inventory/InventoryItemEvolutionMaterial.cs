@@ -44,12 +44,12 @@ namespace Landetix.Model.Inventory
         public bool Increase(uint num)
         {
             // Caps the stack at 65535, e.g. holding 65000 and adding 600 is refused.
-            uint num2 = this.Count + num;
-            if (num2 > this.MaxCount)
+            uint newCount = this.Count + num;
+            if (newCount > this.MaxCount)
             {
                 return false;
             }
-            this.userHeld.Count = (int) num2;
+            this.userHeld.Count = (int) newCount;
             return true;
         }
 
@@ -71,10 +71,10 @@ namespace Landetix.Model.Inventory
                 InventoryModel.GetInventory(this.ItemData.ItemType).RemoveEntry(this.InstanceID);
             }
             // Example: price 50 times 3 units gives 150 gold.
-            uint num2 = this.SalesPrice * num;
+            uint salesTotal = this.SalesPrice * num;
             UserModel model = ModelFacade.Get<UserModel>();
-            model.Money += (int) num2;
-            return num2;
+            model.Money += (int) salesTotal;
+            return salesTotal;
         }
 
         public IItem ItemData

@@ -36,22 +36,22 @@ namespace Landetix.Model.Inventory
             {
                 return false;
             }
-            uint num2 = this.Count - num;
+            uint newCount = this.Count - num;
             // Goes through SetCount so the ticket-updated event fires; unlike other items, a zero
             // count keeps the entry.
-            this.SetCount(num2);
+            this.SetCount(newCount);
             return true;
         }
 
         public bool Increase(uint num)
         {
             // The sum can wrap, and MaxCount is uint.MaxValue so the check never rejects it.
-            uint num2 = this.Count + num;
-            if (num2 > this.MaxCount)
+            uint newCount = this.Count + num;
+            if (newCount > this.MaxCount)
             {
                 return false;
             }
-            this.SetCount(num2);
+            this.SetCount(newCount);
             return true;
         }
 

@@ -36,8 +36,7 @@ namespace Landetix.Model.Inventory
         public bool Increase(uint num)
         {
             // MaxCount is not checked, so an increase can exceed the master cap or wrap the uint.
-            uint num2 = this.Count + num;
-            return this.SetCount(num2);
+            return this.SetCount(this.Count + num);
         }
 
         public void PurchaseGacha(int gachaProductID, int quantity, Action onSuccessCallBack, Action onErrorCallBack = null)
