@@ -47,7 +47,7 @@ namespace Landetix.Model.Inventory
         /// </summary>
         public InventoryItemLimitBreakMaterial GetByElementID(uint elementID)
         {
-            IInventoryItem data = Items.Find((IInventoryItem tmp) => { return tmp.ItemData.ElementID == elementID; });
+            IInventoryItem data = Items.Find((IInventoryItem item) => { return item.ItemData.ElementID == elementID; });
 
             if (data == null){
                 UserLimitBreakMaterialInventoryDataEntry newEntry =
@@ -74,31 +74,31 @@ namespace Landetix.Model.Inventory
         /// </summary>
         public List<IInventoryItem> AddEntry(uint elementID, uint count)
         {
-            IInventoryItem s = Items.Find((IInventoryItem n) => { return n.ItemData.ElementID == elementID; });
+            IInventoryItem item = Items.Find((IInventoryItem n) => { return n.ItemData.ElementID == elementID; });
 
-            if (s == null)
+            if (item == null)
             {
                 UserLimitBreakMaterialInventoryDataEntry newEntry =
                     new UserLimitBreakMaterialInventoryDataEntry(elementID, 0);
                 userData.InsertEntry(newEntry);
-                s = new InventoryItemLimitBreakMaterial(newEntry);
-                items.Add(s);
+                item = new InventoryItemLimitBreakMaterial(newEntry);
+                items.Add(item);
             }
 
-            s.Increase(count);
-            return new List<IInventoryItem>() { s };
+            item.Increase(count);
+            return new List<IInventoryItem>() { item };
         }
 
         public IInventoryItem RemoveEntry(uint instanceID)
         {
-            IInventoryItem s = Items.Find((IInventoryItem n) => { return n.InstanceID == instanceID; });
-            if (s != null)
+            IInventoryItem item = Items.Find((IInventoryItem n) => { return n.InstanceID == instanceID; });
+            if (item != null)
             {
                 // Removes from the list and then from the player data by instance ID.
-                Items.Remove(s);
+                Items.Remove(item);
                 userData.RemoveMatchedEntries((UserLimitBreakMaterialInventoryDataEntry n) => { return n.ID == instanceID; });
             }
-            return s;
+            return item;
         }
         #endregion
 

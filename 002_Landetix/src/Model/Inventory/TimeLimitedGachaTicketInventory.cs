@@ -56,7 +56,7 @@ namespace Landetix.Model.Inventory
 		/// </summary>
 		public InventoryItemTimeLimitedGachaTicket GetByElementID(uint elementID)
 		{
-			var dhi = items.Find((tmp) => { return tmp.ItemData.ElementID == elementID; });
+			var dhi = items.Find((item) => { return item.ItemData.ElementID == elementID; });
 			if (null == dhi)
 			{
 				UserGachaTicketInventoryDataEntry dataEntry =  new UserGachaTicketInventoryDataEntry(elementID, 0);

@@ -46,7 +46,7 @@ namespace Landetix.Model.Inventory
 		/// </summary>
 		public InventoryItemTraitBook GetByElementID(uint elementID)
 		{
-			var dhi = Items.Find((tmp) => { return tmp.ItemData.ElementID == elementID; });
+			var dhi = Items.Find((item) => { return item.ItemData.ElementID == elementID; });
 			if (null == dhi)
 			{
 				UserTraitBookInventoryDataEntry dataEntry =  new UserTraitBookInventoryDataEntry(elementID, 0);
