@@ -36,8 +36,8 @@ namespace Landetix.Model.Inventory
 			if (0L != trophyItemData.EventID)
 			{
 				TrophyMaster master = HeapManager.Get (typeof( TrophyMaster ).ToString ()) as TrophyMaster;
-				List<TrophyMasterEntry> list = master.FindAllByEventID (trophyItemData.EventID);
-				list.ForEach ((trophyMaster) =>
+				List<TrophyMasterEntry> eventTrophyMasters = master.FindAllByEventID (trophyItemData.EventID);
+				eventTrophyMasters.ForEach ((trophyMaster) =>
 				{
 					if (trophyItemData.ElementID != trophyMaster.ID)
 					{
@@ -71,16 +71,16 @@ namespace Landetix.Model.Inventory
 				if (trophyItemData.EventSchemeType.HasValue)
 				{
 					var eventID = trophyItemData.EventID;
-					var eventSheme = (uint)trophyItemData.EventSchemeType.Value;
+					var eventScheme = (uint)trophyItemData.EventSchemeType.Value;
 					if (false == byEventIDAndEventScheme.ContainsKey (eventID))
 					{
 						byEventIDAndEventScheme.Add (eventID, new Dictionary<uint, List<ITrophyItemData>>());
 					}
-					if (false == byEventIDAndEventScheme[eventID].ContainsKey (eventSheme))
+					if (false == byEventIDAndEventScheme[eventID].ContainsKey (eventScheme))
 					{
-						byEventIDAndEventScheme[eventID].Add (eventSheme, new List<ITrophyItemData>());
+						byEventIDAndEventScheme[eventID].Add (eventScheme, new List<ITrophyItemData>());
 					}
-					byEventIDAndEventScheme[eventID][eventSheme].Add (trophyItemData);
+					byEventIDAndEventScheme[eventID][eventScheme].Add (trophyItemData);
 				}
 			}
 		}
@@ -96,8 +96,8 @@ namespace Landetix.Model.Inventory
 				return byEventIDAndEventScheme [eventID] [eventScheme];
 			}
 			TrophyMaster master = HeapManager.Get (typeof( TrophyMaster ).ToString ()) as TrophyMaster;
-			List<TrophyMasterEntry> list = master.FindAllByEventID(eventID);
-			list.ForEach ((trophyMaster) =>
+			List<TrophyMasterEntry> eventTrophyMasters = master.FindAllByEventID(eventID);
+			eventTrophyMasters.ForEach ((trophyMaster) =>
 			              {
 				if (itemDataMap.ContainsKey( trophyMaster.ID ))
 				{
