@@ -24,8 +24,8 @@ namespace Landetix.Model.Item
         public override string ToString()
         {
             string achievementItemsString = string.Empty;
-            this.achievementPrizeGift.ForEach(delegate (AchievementPrizeGiftModel obj) {
-                achievementItemsString = achievementItemsString + "AchievementItem:" + obj.ToString();
+            this.achievementPrizeGift.ForEach(delegate (AchievementPrizeGiftModel prizeGift) {
+                achievementItemsString = achievementItemsString + "AchievementItem:" + prizeGift.ToString();
             });
             return achievementItemsString;
         }
@@ -33,8 +33,8 @@ namespace Landetix.Model.Item
         public List<AbstractGiftModel> GetGiftList()
         {
             List<AbstractGiftModel> achievementPrizeGiftList = new List<AbstractGiftModel>();
-            this.achievementPrizeGift.ForEach(delegate (AchievementPrizeGiftModel obj) {
-                achievementPrizeGiftList.Add(obj);
+            this.achievementPrizeGift.ForEach(delegate (AchievementPrizeGiftModel prizeGift) {
+                achievementPrizeGiftList.Add(prizeGift);
             });
             return achievementPrizeGiftList;
         }

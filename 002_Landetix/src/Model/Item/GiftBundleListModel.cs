@@ -35,8 +35,8 @@ namespace Landetix.Model.Item
         public List<AbstractGiftModel> GetGiftList()
         {
             List<AbstractGiftModel> giftModeList = new List<AbstractGiftModel>();
-            this.listGiftBundleModel.ForEach(delegate (IGiftBundleModel obj) {
-                giftModeList.AddRange(obj.GetGiftList());
+            this.listGiftBundleModel.ForEach(delegate (IGiftBundleModel bundle) {
+                giftModeList.AddRange(bundle.GetGiftList());
             });
             return giftModeList;
         }
@@ -64,16 +64,16 @@ namespace Landetix.Model.Item
         /// </summary>
         public void Give()
         {
-            this.listGiftBundleModel.ForEach(delegate (IGiftBundleModel obj) {
-                obj.Give();
+            this.listGiftBundleModel.ForEach(delegate (IGiftBundleModel bundle) {
+                bundle.Give();
             });
         }
 
         public override string ToString()
         {
             string listString = string.Empty;
-            this.listGiftBundleModel.ForEach(delegate (IGiftBundleModel obj) {
-                listString = listString + "IGiftBundleModel:" + obj.ToString();
+            this.listGiftBundleModel.ForEach(delegate (IGiftBundleModel bundle) {
+                listString = listString + "IGiftBundleModel:" + bundle.ToString();
             });
             return listString;
         }

@@ -59,10 +59,10 @@ namespace Landetix.Model.Item
                     }
 
                     List<AchievementPrizeGiftModel> achievementPrizeGiftModelList = new List<AchievementPrizeGiftModel>();
-                    achievementPrizeEntry.Items.ForEach(delegate (Landetix.Dao.MutableDao.AchievementItem obj) {
+                    achievementPrizeEntry.Items.ForEach(delegate (Landetix.Dao.MutableDao.AchievementItem achievementItem) {
                         // Every prize keeps the gift master ID so the bundle can be rebuilt later
                         // through BuildByGifts.
-                        achievementPrizeGiftModelList.Add(new AchievementPrizeGiftModel(obj, giftMaster.ID));
+                        achievementPrizeGiftModelList.Add(new AchievementPrizeGiftModel(achievementItem, giftMaster.ID));
                     });
 
                     giftBundleListModel.Add(new AchievementPrizesModel(achievementPrizeGiftModelList, achievementKey));

@@ -74,11 +74,11 @@ namespace Landetix.Model.Item
         /// </summary>
         public override string ToString()
         {
-            string str = string.Empty;
-            Gifts.ForEach(delegate (AbstractGiftModel obj) {
-                str += ", " + obj.ToString();
+            string giftsString = string.Empty;
+            Gifts.ForEach(delegate (AbstractGiftModel gift) {
+                giftsString += ", " + gift.ToString();
             });
-            return string.Format("[GiftsModel: Gifts={0}]", str);
+            return string.Format("[GiftsModel: Gifts={0}]", giftsString);
         }
     }
 }

@@ -32,45 +32,45 @@ namespace Landetix.Model.Item {
 
         public List<UserItemCollectionModel> BuildAll()
         {
-            List<UserItemCollectionModel> list = new List<UserItemCollectionModel>();
+            List<UserItemCollectionModel> models = new List<UserItemCollectionModel>();
 
             UserItemCollectionData userItemCollectionData = (UserItemCollectionData)HeapManager.Get(typeof(UserItemCollectionData).ToString());
 
             var entryList = userItemCollectionData.FindAllRecords();
             foreach (var entry in entryList)
             {
-                list.Add(new UserItemCollectionModel(entry));
+                models.Add(new UserItemCollectionModel(entry));
             }
 
-            return list;
+            return models;
         }
 
         public List<UserItemCollectionModel> BuildAllOfType(InventoryItemType itemType)
         {
-            List<UserItemCollectionModel> list = new List<UserItemCollectionModel>();
+            List<UserItemCollectionModel> models = new List<UserItemCollectionModel>();
 
             UserItemCollectionData userItemCollectionData = (UserItemCollectionData)HeapManager.Get(typeof(UserItemCollectionData).ToString());
 
             var entryList = userItemCollectionData.FindRecordsOfType(itemType.MasterDataName);
             foreach (var entry in entryList)
             {
-                list.Add(new UserItemCollectionModel(entry));
+                models.Add(new UserItemCollectionModel(entry));
             }
 
-            return list;
+            return models;
         }
 
         public List<UserItemCollectionModel> BuildByUserItemCollectionData(UserItemCollectionData data)
         {
-            List<UserItemCollectionModel> list = new List<UserItemCollectionModel>();
+            List<UserItemCollectionModel> models = new List<UserItemCollectionModel>();
 
             var entryList = data.FindAllRecords();
             foreach (var entry in entryList)
             {
-                list.Add(new UserItemCollectionModel(entry));
+                models.Add(new UserItemCollectionModel(entry));
             }
 
-            return list;
+            return models;
         }
     }
 }
