@@ -29,16 +29,16 @@ namespace Landetix.Model.RankMatch
 				{
 					throw new System.Exception("failed to load UserMainUnitData dao.");
 				}
-				System.Collections.Generic.List<UserMainUnitDataEntry> list = instance.Entries<UserMainUnitDataEntry>();
+				System.Collections.Generic.List<UserMainUnitDataEntry> entries = instance.Entries<UserMainUnitDataEntry>();
 				// An empty table gets a new default entry inserted and returned, so the first
-				// access creates the row; later reads get list[0], and any extra rows are ignored.
-				if (list.Count == 0)
+				// access creates the row; later reads get entries[0], and any extra rows are ignored.
+				if (entries.Count == 0)
 				{
 					UserMainUnitDataEntry userMainUnitDataEntry = new UserMainUnitDataEntry();
 					instance.InsertEntry(userMainUnitDataEntry);
 					return userMainUnitDataEntry;
 				}
-				return list[0];
+				return entries[0];
 			}
 		}
 
@@ -52,14 +52,14 @@ namespace Landetix.Model.RankMatch
 					throw new System.Exception("failed to load UserRankMatchData dao.");
 				}
 				// Same lazy-create rule as MainUnitData: only the first entry is used.
-				System.Collections.Generic.List<UserRankMatchDataEntry> list = instance.Entries<UserRankMatchDataEntry>();
-				if (list.Count == 0)
+				System.Collections.Generic.List<UserRankMatchDataEntry> entries = instance.Entries<UserRankMatchDataEntry>();
+				if (entries.Count == 0)
 				{
 					UserRankMatchDataEntry userRankMatchDataEntry = new UserRankMatchDataEntry();
 					instance.InsertEntry(userRankMatchDataEntry);
 					return userRankMatchDataEntry;
 				}
-				return list[0];
+				return entries[0];
 			}
 		}
 
@@ -95,14 +95,14 @@ namespace Landetix.Model.RankMatch
 				{
 					throw new System.Exception("failed to load UserRankMatchSessionData dao.");
 				}
-				System.Collections.Generic.List<UserRankMatchSessionDataEntry> list = instance.Entries<UserRankMatchSessionDataEntry>();
-				if (list.Count == 0)
+				System.Collections.Generic.List<UserRankMatchSessionDataEntry> entries = instance.Entries<UserRankMatchSessionDataEntry>();
+				if (entries.Count == 0)
 				{
 					UserRankMatchSessionDataEntry userRankMatchSessionDataEntry = new UserRankMatchSessionDataEntry();
 					instance.InsertEntry(userRankMatchSessionDataEntry);
 					return userRankMatchSessionDataEntry;
 				}
-				return list[0];
+				return entries[0];
 			}
 		}
 
@@ -251,10 +251,9 @@ namespace Landetix.Model.RankMatch
 				});
 				try
 				{
-					string text = "{}";
 					dao = (TeldaRel.Transaction.Dao)constructor.Invoke(new object[1]
 					{
-						(MiniJSON.Json.Deserialize(text, false) as System.Collections.IDictionary)
+						(MiniJSON.Json.Deserialize("{}", false) as System.Collections.IDictionary)
 					});
 					// Caching comes only after construction succeeds, so a failed build is tried
 					// again on the next call.
