@@ -67,22 +67,22 @@ namespace Landetix.Model.RankMatch
 		/// </summary>
 		public static RmcUnixTimePeriod GetTotalEventPeriod()
 		{
-			List<RmcEventPeriodDataEntry> list = RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>();
-			if (list.Count == 0)
+			List<RmcEventPeriodDataEntry> eventPeriods = RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>();
+			if (eventPeriods.Count == 0)
 			{
 				global::Debug.LogWarning("no event time period data was found.");
 				return new RmcUnixTimePeriod(0L, 0L);
 			}
 			RmcUnixTimePeriod rmcUnixTimePeriod = new RmcUnixTimePeriod(long.MaxValue, long.MinValue);
-			foreach (RmcEventPeriodDataEntry item in list)
+			foreach (RmcEventPeriodDataEntry eventPeriod in eventPeriods)
 			{
-				if (item.Start < rmcUnixTimePeriod.Start)
+				if (eventPeriod.Start < rmcUnixTimePeriod.Start)
 				{
-					rmcUnixTimePeriod.Start = item.Start;
+					rmcUnixTimePeriod.Start = eventPeriod.Start;
 				}
-				if (item.End > rmcUnixTimePeriod.End)
+				if (eventPeriod.End > rmcUnixTimePeriod.End)
 				{
-					rmcUnixTimePeriod.End = item.End;
+					rmcUnixTimePeriod.End = eventPeriod.End;
 				}
 			}
 			return rmcUnixTimePeriod;
@@ -100,15 +100,15 @@ namespace Landetix.Model.RankMatch
 			// (calc 45) give 10..45.
 			RmcUnixTimePeriod dayBasedPeriod = new RmcUnixTimePeriod(0L, 0L);
 			List<RmcEventPeriodDataEntry> eventPeriodsOfTheDay = GetEventPeriodsOfTheDay(day);
-			foreach (RmcEventPeriodDataEntry item in eventPeriodsOfTheDay)
+			foreach (RmcEventPeriodDataEntry eventPeriod in eventPeriodsOfTheDay)
 			{
-				if (dayBasedPeriod.Start == 0L || dayBasedPeriod.Start > item.Start)
+				if (dayBasedPeriod.Start == 0L || dayBasedPeriod.Start > eventPeriod.Start)
 				{
-					dayBasedPeriod.Start = item.Start;
+					dayBasedPeriod.Start = eventPeriod.Start;
 				}
-				if (dayBasedPeriod.End == 0L || dayBasedPeriod.End < item.Calculate)
+				if (dayBasedPeriod.End == 0L || dayBasedPeriod.End < eventPeriod.Calculate)
 				{
-					dayBasedPeriod.End = item.Calculate;
+					dayBasedPeriod.End = eventPeriod.Calculate;
 				}
 			}
 			return dayBasedPeriod;
@@ -118,8 +118,7 @@ namespace Landetix.Model.RankMatch
 		{
 			// Takes the first entry whose window Start..Calculate holds the time; if windows
 			// overlap, table order decides.
-			RmcEventPeriodDataEntry firstMatchedEntry = RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => time >= data.Start && time <= data.Calculate);
-			return firstMatchedEntry;
+			return RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => time >= data.Start && time <= data.Calculate);
 		}
 
 		public static List<RmcEventPeriodDataEntry> GetEventPeriodsOfTheDay(int day)
@@ -129,14 +128,12 @@ namespace Landetix.Model.RankMatch
 			{
 				return new List<RmcEventPeriodDataEntry>();
 			}
-			List<RmcEventPeriodDataEntry> allMatchedEntry = RmcDaoAPI.EventPeriodData.GetAllMatchedEntry((RmcEventPeriodDataEntry data) => data.Day == day);
-			return allMatchedEntry;
+			return RmcDaoAPI.EventPeriodData.GetAllMatchedEntry((RmcEventPeriodDataEntry data) => data.Day == day);
 		}
 
 		public static RmcEventPeriodDataEntry GetEventPeriodOfTermID(int termID)
 		{
-			RmcEventPeriodDataEntry firstMatchedEntry = RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => data.TermID == termID);
-			return firstMatchedEntry;
+			return RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => data.TermID == termID);
 		}
 
 		public static List<RmcEventPeriodDataEntry> GetEventPeriodsBeforeTermID(int termID, bool bSameDayOnly = true)
@@ -153,8 +150,8 @@ namespace Landetix.Model.RankMatch
 			{
 				// Compares with a sign instead of returning the long difference, because casting
 				// it to int could overflow and flip the order.
-				long num = a.Start - b.Start;
-				return (num >= 0) ? ((num > 0) ? 1 : 0) : (-1);
+				long startDiff = a.Start - b.Start;
+				return (startDiff >= 0) ? ((startDiff > 0) ? 1 : 0) : (-1);
 			});
 			return allMatchedEntry;
 		}
@@ -170,8 +167,8 @@ namespace Landetix.Model.RankMatch
 			List<RmcEventPeriodDataEntry> allMatchedEntry = RmcDaoAPI.EventPeriodData.GetAllMatchedEntry((RmcEventPeriodDataEntry data) => data.Start >= theTermData.Start && (!bSameDayOnly || data.Day == theTermData.Day));
 			allMatchedEntry.Sort(delegate(RmcEventPeriodDataEntry a, RmcEventPeriodDataEntry b)
 			{
-				long num = a.Start - b.Start;
-				return (num >= 0) ? ((num > 0) ? 1 : 0) : (-1);
+				long startDiff = a.Start - b.Start;
+				return (startDiff >= 0) ? ((startDiff > 0) ? 1 : 0) : (-1);
 			});
 			return allMatchedEntry;
 		}
@@ -184,7 +181,7 @@ namespace Landetix.Model.RankMatch
 				return eventPeriodOfTermID.Day;
 			}
 			// Unknown terms give INVALID_DAY.
-			return -1;
+			return INVALID_DAY;
 		}
 
 		public static int GetDay(long time)
@@ -194,7 +191,7 @@ namespace Landetix.Model.RankMatch
 			{
 				return eventPeriod.Day;
 			}
-			return -1;
+			return INVALID_DAY;
 		}
 
 		public static int GetTermID(long time)
@@ -204,33 +201,33 @@ namespace Landetix.Model.RankMatch
 			{
 				return eventPeriod.TermID;
 			}
-			return -1;
+			return INVALID_TERM_ID;
 		}
 
 		public static RmcEventPeriodDataEntry GetFirstPeriod()
 		{
-			RmcEventPeriodDataEntry rmcEventPeriodDataEntry = null;
-			foreach (RmcEventPeriodDataEntry item in RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>())
+			RmcEventPeriodDataEntry firstPeriod = null;
+			foreach (RmcEventPeriodDataEntry eventPeriod in RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>())
 			{
-				if (rmcEventPeriodDataEntry == null || rmcEventPeriodDataEntry.Start > item.Start)
+				if (firstPeriod == null || firstPeriod.Start > eventPeriod.Start)
 				{
-					rmcEventPeriodDataEntry = item;
+					firstPeriod = eventPeriod;
 				}
 			}
-			return rmcEventPeriodDataEntry;
+			return firstPeriod;
 		}
 
 		public static RmcEventPeriodDataEntry GetFinalPeriod()
 		{
-			RmcEventPeriodDataEntry rmcEventPeriodDataEntry = null;
-			foreach (RmcEventPeriodDataEntry item in RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>())
+			RmcEventPeriodDataEntry finalPeriod = null;
+			foreach (RmcEventPeriodDataEntry eventPeriod in RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>())
 			{
-				if (rmcEventPeriodDataEntry == null || rmcEventPeriodDataEntry.End < item.End)
+				if (finalPeriod == null || finalPeriod.End < eventPeriod.End)
 				{
-					rmcEventPeriodDataEntry = item;
+					finalPeriod = eventPeriod;
 				}
 			}
-			return rmcEventPeriodDataEntry;
+			return finalPeriod;
 		}
 
 		public static RmcEventPeriodDataEntry GetFinalPeriodOfTheDay(int day)
@@ -240,15 +237,15 @@ namespace Landetix.Model.RankMatch
 			{
 				return null;
 			}
-			RmcEventPeriodDataEntry rmcEventPeriodDataEntry = null;
-			foreach (RmcEventPeriodDataEntry item in eventPeriodsOfTheDay)
+			RmcEventPeriodDataEntry finalPeriod = null;
+			foreach (RmcEventPeriodDataEntry eventPeriod in eventPeriodsOfTheDay)
 			{
-				if (rmcEventPeriodDataEntry == null || rmcEventPeriodDataEntry.End < item.End)
+				if (finalPeriod == null || finalPeriod.End < eventPeriod.End)
 				{
-					rmcEventPeriodDataEntry = item;
+					finalPeriod = eventPeriod;
 				}
 			}
-			return rmcEventPeriodDataEntry;
+			return finalPeriod;
 		}
 
 		public static bool IsFinalTerm(int termID)
@@ -281,15 +278,15 @@ namespace Landetix.Model.RankMatch
 			{
 				return null;
 			}
-			RmcEventPeriodDataEntry rmcEventPeriodDataEntry = null;
-			foreach (RmcEventPeriodDataEntry item in eventPeriodsOfTheDay)
+			RmcEventPeriodDataEntry firstPeriod = null;
+			foreach (RmcEventPeriodDataEntry eventPeriod in eventPeriodsOfTheDay)
 			{
-				if (rmcEventPeriodDataEntry == null || rmcEventPeriodDataEntry.Start > item.Start)
+				if (firstPeriod == null || firstPeriod.Start > eventPeriod.Start)
 				{
-					rmcEventPeriodDataEntry = item;
+					firstPeriod = eventPeriod;
 				}
 			}
-			return rmcEventPeriodDataEntry;
+			return firstPeriod;
 		}
 
 		public static bool IsFirstTermOfTheDay(int termID)
@@ -303,18 +300,17 @@ namespace Landetix.Model.RankMatch
 		/// </summary>
 		public static bool IsInTheEventPeriod(long time)
 		{
-			return GetDay(time) != -1;
+			return GetDay(time) != INVALID_DAY;
 		}
 
 		public static bool IsOutOfEventPeriod(long time)
 		{
-			return GetDay(time) == -1;
+			return GetDay(time) == INVALID_DAY;
 		}
 
 		public static RmcEventPeriodDataEntry GetFightingPeriod(long time)
 		{
-			RmcEventPeriodDataEntry firstMatchedEntry = RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => time >= data.Start && time <= data.End);
-			return firstMatchedEntry;
+			return RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => time >= data.Start && time <= data.End);
 		}
 
 		public static bool IsInFightingPeriod(long time)
@@ -326,21 +322,20 @@ namespace Landetix.Model.RankMatch
 		public static RmcEventPeriodDataEntry GetCaluculatePeriod(long time)
 		{
 			// Shares its End boundary with the fighting window, so GetEventState decides the tie.
-			RmcEventPeriodDataEntry firstMatchedEntry = RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => time >= data.End && time <= data.Calculate);
-			return firstMatchedEntry;
+			return RmcDaoAPI.EventPeriodData.GetFirstMatchedEntry((RmcEventPeriodDataEntry data) => time >= data.End && time <= data.Calculate);
 		}
 
 		public static RmcEventPeriodDataEntry GetFinalCalculatePeriod()
 		{
-			RmcEventPeriodDataEntry rmcEventPeriodDataEntry = null;
-			foreach (RmcEventPeriodDataEntry item in RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>())
+			RmcEventPeriodDataEntry finalCalculatePeriod = null;
+			foreach (RmcEventPeriodDataEntry eventPeriod in RmcDaoAPI.EventPeriodData.Entries<RmcEventPeriodDataEntry>())
 			{
-				if (rmcEventPeriodDataEntry == null || rmcEventPeriodDataEntry.Calculate < item.Calculate)
+				if (finalCalculatePeriod == null || finalCalculatePeriod.Calculate < eventPeriod.Calculate)
 				{
-					rmcEventPeriodDataEntry = item;
+					finalCalculatePeriod = eventPeriod;
 				}
 			}
-			return rmcEventPeriodDataEntry;
+			return finalCalculatePeriod;
 		}
 
 		public static bool IsInCalculateTerm(long time)
@@ -385,38 +380,37 @@ namespace Landetix.Model.RankMatch
 
 		public static RmcFevertimePeriodDataEntry GetFevertimePeriod(long time)
 		{
-			RmcFevertimePeriodDataEntry firstMatchedEntry = RmcDaoAPI.FevertimePeriodData.GetFirstMatchedEntry((RmcFevertimePeriodDataEntry data) => time >= data.Start && time <= data.End);
-			return firstMatchedEntry;
+			return RmcDaoAPI.FevertimePeriodData.GetFirstMatchedEntry((RmcFevertimePeriodDataEntry data) => time >= data.Start && time <= data.End);
 		}
 
 		public static RmcFevertimePeriodDataEntry GetNextFevertimePeriod(long time, bool bIsSameDayOnly = false)
 		{
-			RmcFevertimePeriodDataEntry rmcFevertimePeriodDataEntry = null;
-			foreach (RmcFevertimePeriodDataEntry item in RmcDaoAPI.FevertimePeriodData.Entries<RmcFevertimePeriodDataEntry>())
+			RmcFevertimePeriodDataEntry nextPeriod = null;
+			foreach (RmcFevertimePeriodDataEntry fevertimePeriod in RmcDaoAPI.FevertimePeriodData.Entries<RmcFevertimePeriodDataEntry>())
 			{
 				// Periods that have already started are skipped, and a period starting exactly at
 				// time is still counted as next.
-				if (item.Start < time)
+				if (fevertimePeriod.Start < time)
 				{
 					continue;
 				}
-				if (rmcFevertimePeriodDataEntry == null || item.Start < rmcFevertimePeriodDataEntry.Start)
+				if (nextPeriod == null || fevertimePeriod.Start < nextPeriod.Start)
 				{
-					rmcFevertimePeriodDataEntry = item;
+					nextPeriod = fevertimePeriod;
 				}
 			}
 			// The day check uses GetDay, so a time or start outside every event window gives -1.
 			// Two such times both give -1 and still count as the same day.
-			if (rmcFevertimePeriodDataEntry != null && bIsSameDayOnly)
+			if (nextPeriod != null && bIsSameDayOnly)
 			{
 				int day = GetDay(time);
-				int day2 = GetDay(rmcFevertimePeriodDataEntry.Start);
-				if (day != day2)
+				int nextPeriodDay = GetDay(nextPeriod.Start);
+				if (day != nextPeriodDay)
 				{
-					rmcFevertimePeriodDataEntry = null;
+					nextPeriod = null;
 				}
 			}
-			return rmcFevertimePeriodDataEntry;
+			return nextPeriod;
 		}
 
 		public static RmcFeverState GetFeverState(long time)
@@ -448,8 +442,8 @@ namespace Landetix.Model.RankMatch
 			{
 				throw new System.Exception("Could not get Today's FinalPeriod!");
 			}
-			long num = finalPeriodOfTheDay.End - RmcTime.Now;
-			return num < RmcParams.HideRankingTime;
+			long timeLeft = finalPeriodOfTheDay.End - RmcTime.Now;
+			return timeLeft < RmcParams.HideRankingTime;
 		}
 
 		public static long PointGatheringTimeForTheDay(int day)
