@@ -57,17 +57,17 @@ namespace Landetix.Model.RankMatch
 			// Each dictionary entry becomes one slot, with the key as the slot ID and the value as
 			// the trait ID. A null dictionary leaves the character with an empty slot array rather
 			// than a null one.
-			var list = new List<IInheritedTraitSlot>();
+			var slots = new List<IInheritedTraitSlot>();
 			if (inheritedTraits != null)
 			{
 				foreach (var inheritedTraitInfo in inheritedTraits)
 				{
 					var inheritedTraitSlotID = inheritedTraitInfo.Key;
 					var inheritedTraitID = inheritedTraitInfo.Value;
-					list.Add(new ImmutableInheritedTraitSlot(inheritedTraitSlotID, inheritedTraitID, this, inheritedTraitSlotStrategy));
+					slots.Add(new ImmutableInheritedTraitSlot(inheritedTraitSlotID, inheritedTraitID, this, inheritedTraitSlotStrategy));
 				}
 			}
-			this.inheritedTraitSlots = list.ToArray();
+			this.inheritedTraitSlots = slots.ToArray();
 			
 			// The CharacterModel getter loads the base model lazily by CharacterID, so CharacterID
 			// has to be assigned before this line runs.

@@ -46,8 +46,8 @@ namespace Landetix.Model.RankMatch {
 			/// <returns>変換された文字列</returns>
 			public override string ToString() {
 				string ret = string.Empty;
-				foreach(uint item in this.GiftMasterID) {
-					ret = ret + item.ToString() + "\n";
+				foreach(uint giftMasterID in this.GiftMasterID) {
+					ret = ret + giftMasterID.ToString() + "\n";
 				}
 				string msg = string.Format("[RewardsInfo Day:{0} TermID:{1} DayReward:{2}"
 					+ " Grade:{3} Pos:{4} GradeChange:{5} Point:{6} Items:{7}"

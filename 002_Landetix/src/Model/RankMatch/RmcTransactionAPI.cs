@@ -390,14 +390,14 @@ namespace Landetix.Model.RankMatch
 
 			foreach(var scoreByEvID in scoresByEventID)
 			{
-				var s = scoreByEvID.Value as Dictionary<string, object>;
-				if (s == null) continue;
-				if (!s.ContainsKey("event_id") || s["event_id"] == null) continue;
+				var scoreEntry = scoreByEvID.Value as Dictionary<string, object>;
+				if (scoreEntry == null) continue;
+				if (!scoreEntry.ContainsKey("event_id") || scoreEntry["event_id"] == null) continue;
 				// Event ids are compared as strings so that numeric JSON types of any width match.
 				// If several entries match, the last one wins.
-				if (s["event_id"].ToString() == evIDStr)
+				if (scoreEntry["event_id"].ToString() == evIDStr)
 				{
-					scoreDict = s;
+					scoreDict = scoreEntry;
 				}
 			}
 			if (scoreDict == null)

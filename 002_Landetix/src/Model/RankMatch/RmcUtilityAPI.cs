@@ -24,17 +24,17 @@ namespace Landetix.Model.RankMatch
                 return "NULL";
             }
 
-            string str = string.Format("Unit:{0}, Main:{1} ", unit.UnitID, unit.MainCharacter.Name);
+            string shortString = string.Format("Unit:{0}, Main:{1} ", unit.UnitID, unit.MainCharacter.Name);
 
-            str += "Members:";
+            shortString += "Members:";
             // Every member is followed by ", ", so the text always ends with a trailing separator.
             foreach (var character in unit.Characters.Values)
             {
-                str += string.Format("{0}({1}), ",
+                shortString += string.Format("{0}({1}), ",
                    character.Name, character.CurrentLife);
             }
 
-            return str;
+            return shortString;
         }
 
 
@@ -49,7 +49,7 @@ namespace Landetix.Model.RankMatch
                 return "NULL";
             }
 
-            string str =
+            string shortString =
                 string.Format("{0} Name:{1}(ID:{2}) Main:{3} {4} {5}",
                     RmcParams.SpotNameBySpotID(spotID),
                     opponent.Name, opponent.PlayerID,
@@ -57,7 +57,7 @@ namespace Landetix.Model.RankMatch
                     bShowUnitData ? "Unit: " + ToShortString(opponent.UnitModel) : string.Empty);
 
 
-      return str;
+      return shortString;
         }
 
 
@@ -67,17 +67,17 @@ namespace Landetix.Model.RankMatch
         /// </summary>
         public static string ToShortString(BattleResult result)
         {
-            string str = string.Format("{0} ", (result.GetWonSide() == 1) ? "勝利" : "敗北");
+            string shortString = string.Format("{0} ", (result.GetWonSide() == 1) ? "勝利" : "敗北");
 
-            str += "キャラクター状態\n";
+            shortString += "キャラクター状態\n";
             foreach (var attackingChara in result.AttackingUnitCharacters)
             {
-                str += string.Format("{0} HP:{1} BP:{2}\n",
+                shortString += string.Format("{0} HP:{1} BP:{2}\n",
                   attackingChara.Name, attackingChara.CurrentLife,
                   attackingChara.CurrentBtlSklGauge);
             }
 
-            return str;
+            return shortString;
         }
 
 
