@@ -41,7 +41,7 @@ namespace Landetix.Model.Inventory
         public bool Increase(uint num)
         {
             // Overflow of the uint sum is not checked, so a huge num can wrap below MaxCount.
-            uint afterCount = this.Count + (uint)num;
+            uint afterCount = this.Count + num;
             if (afterCount > this.MaxCount)
                 return false;
             userHeld.Count = (int)afterCount;
