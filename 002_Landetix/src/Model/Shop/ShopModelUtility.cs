@@ -56,12 +56,12 @@ namespace Landetix.Model.Shop
 			// Scans one character at a time, skipping non-digits until the first digit, then
 			// collecting digits until the next non-digit. For example, "ジェム２００(＋５００)" gives "200".
 			// A null input throws on Length.
-			string text = inStr;
+			string remaining = inStr;
 
-			string str = string.Empty;
-			while( text.Length > 0 )
+			string digits = string.Empty;
+			while( remaining.Length > 0 )
 			{
-				string inputNum = text.Substring( 0, 1 );
+				string inputNum = remaining.Substring( 0, 1 );
 				int indexNum = -1;
 				indexNum = Array.IndexOf( numeric, inputNum );
 				if( indexNum < 0 )
@@ -72,20 +72,20 @@ namespace Landetix.Model.Shop
 				if( indexNum >= 0 )
 				{
 					// Full-width digits are stored as ASCII so int.Parse accepts the result.
-					str += numeric[ indexNum ];
-					text = text.Remove(0, 1);
+					digits += numeric[ indexNum ];
+					remaining = remaining.Remove(0, 1);
 				}
 				else
 				{
-					if( string.IsNullOrEmpty(str) == false )
+					if( string.IsNullOrEmpty(digits) == false )
 					{
 						break;
 					}
-					text = text.Remove( 0, 1 );
+					remaining = remaining.Remove( 0, 1 );
 				}
 			}
 			
-			return str;
+			return digits;
 		}
 		
 		/// <summary>
@@ -402,27 +402,27 @@ namespace Landetix.Model.Shop
 		/// </summary>
 		public static string GetNumStringWithUnit( ShopProductType type, int num )
 		{
-			string str = string.Empty;
+			string numString = string.Empty;
 			
 			switch( type )
 			{
 			case ShopProductType.SoldierCapacity:
 			{
-				str = Text.Get("number.with_slot", num);
+				numString = Text.Get("number.with_slot", num);
 				break;
 			}
 			case ShopProductType.WarFieldTicket:
 			{
-				str = Text.Get("number.with_paper", num);
+				numString = Text.Get("number.with_paper", num);
 				break;
 			}
 			default:
 			{
-				str = Text.Get("number.with_unit", num);
+				numString = Text.Get("number.with_unit", num);
 				break;
 			}
 			}
-			return str;
+			return numString;
 		}
 		
 		/// <summary>

@@ -240,7 +240,7 @@ namespace Landetix.Model.Shop
 
 		private static List<IShopProduct> GetShopProductList( ShopProductsDaoEntry entry )
 		{
-			List<IShopProduct> list = new List<IShopProduct>();
+			List<IShopProduct> subProducts = new List<IShopProduct>();
 			
 			// The Description must be a JSON array; a null result makes the foreach throw.
 			IList jsonList = Json.Deserialize( entry.Description, false ) as IList;
@@ -300,17 +300,17 @@ namespace Landetix.Model.Shop
 					param["currency_code"] = currency_code;
 					param["amount"] = amount.ToString();
 					
-					var e = new ShopProductsDaoEntry( param );
+					var subEntry = new ShopProductsDaoEntry( param );
 					
 					// The sub-entry carries no product type of its own here, so the factory's
 					// choice depends on the entry's defaults; the factory may return null and that
 					// null is still added.
-					list.Add( ShopModelUtility.GetShopProduct( e ) );
+					subProducts.Add( ShopModelUtility.GetShopProduct( subEntry ) );
 				}
 				
 				id++;
 			}
-			return list;
+			return subProducts;
 
 		}
 	}

@@ -26,15 +26,15 @@ namespace Landetix.Model.Shop
 		{
 			entry = inEntry;
 			
-			int num = 0;
+			int ticketCount = 0;
 			// As with war-field tickets, a name without digits counts as a single ticket.
-			if( ShopModelUtility.GetFirstNumeric( entry.Name, ref num ) == false )
+			if( ShopModelUtility.GetFirstNumeric( entry.Name, ref ticketCount ) == false )
 			{
 				Debug.LogWarning("GachaTicket product name must have at least one numeric substring in the name.");
-				num = 1;
+				ticketCount = 1;
 			}
 			
-			Count = ( uint )num;
+			Count = ( uint )ticketCount;
 		}
 		
 		#region IShopProduct メンバ

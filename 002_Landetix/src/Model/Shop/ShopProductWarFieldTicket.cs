@@ -33,19 +33,19 @@ namespace Landetix.Model.Shop
 		{
 			entry = inEntry;
 			
-			int num = 0;
+			int ticketCount = 0;
 			
 			// A name with no digits falls back to 1 so the product still grants something; the
 			// warning flags the data rather than failing construction.
-			if( ShopModelUtility.GetFirstNumeric( entry.Name, ref num ) == false )
+			if( ShopModelUtility.GetFirstNumeric( entry.Name, ref ticketCount ) == false )
 			{
 				Debug.LogWarning("ShopProductWarFieldTicket product name must have at least one numeric substring in the name.");
-				num = 1;
+				ticketCount = 1;
 			}
 			
 			// The cast assumes a non-negative count; int.Parse of a digit run never yields a
 			// negative value, but a run too long for int throws.
-			countToGet = ( uint )num;
+			countToGet = ( uint )ticketCount;
 		}
 
 		#region IShopProduct メンバ
