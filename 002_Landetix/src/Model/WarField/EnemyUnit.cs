@@ -227,13 +227,13 @@ namespace Landetix.Model.WarField {
                         }
                     });
                 });
-                int[] array = new int[abnormalStateIDSet.Count];
-                abnormalStateIDSet.CopyTo(array);
-                Array.Sort<int>(array, (int a, int b) => {
+                int[] abnormalStateIDs = new int[abnormalStateIDSet.Count];
+                abnormalStateIDSet.CopyTo(abnormalStateIDs);
+                Array.Sort<int>(abnormalStateIDs, (int a, int b) => {
                     return a - b;
                 });
                 List<AbnormalStateID> abnormalStateIDList = new List<AbnormalStateID>();
-                Array.ForEach<int>(array, (int abnormalStateID) => {
+                Array.ForEach<int>(abnormalStateIDs, (int abnormalStateID) => {
                     abnormalStateIDList.Add((AbnormalStateID)abnormalStateID);
                 });
                 return abnormalStateIDList;

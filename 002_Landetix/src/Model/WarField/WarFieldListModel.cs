@@ -118,14 +118,14 @@ namespace Landetix.Model.WarField {
 		}
 
 		private List<WarFieldModel> GetUnclearedWarFields(){
-			List<WarFieldModel> list = new List<WarFieldModel> ();
+			List<WarFieldModel> unclearedWarFields = new List<WarFieldModel> ();
 			Debug.Log ("WarFieldModelの数" + WarFieldModels.Count);
-			WarFieldModels.ForEach(delegate(WarFieldModel obj) {
-				if(!obj.IsCleared){
-					list.Add(obj);
+			WarFieldModels.ForEach(delegate(WarFieldModel warField) {
+				if(!warField.IsCleared){
+					unclearedWarFields.Add(warField);
 				}
 			});
-			return list;
+			return unclearedWarFields;
 		}
 		
 	}

@@ -95,13 +95,13 @@ namespace Landetix.Model.WarField.Preparation
 					Debug.Log(lootMaster);
 					totalLootCounts++;
 					
-					// Quantity 1 marks an item drop; LotCapture uses 2 for a captured character.
-					uint num = 1;
+					// LootIDType.Master marks an item drop; LotCapture uses Character for a captured character.
+					uint lootIDType = (uint)UserLootDataEntry.LootIDType.Master;
 					UserLootDataEntry userLootData = new UserLootDataEntry(
 						this.EnemyUnitID,
 						slotID,
 						enemy.EnemyID,
-						num,
+						lootIDType,
 						lootMaster.ID,
 						false);
 					
@@ -127,14 +127,14 @@ namespace Landetix.Model.WarField.Preparation
 				var lootMaster = enemy.LotWithRate(d100);
 				if (null != lootMaster)
 				{
-					uint num = 1;
+					uint lootIDType = (uint)UserLootDataEntry.LootIDType.Master;
 					// Flags the entry as a bonus drop only when it came from the forced roll.
 					bool isRareLoot = remainingBonusCount > 0;
 					UserLootDataEntry model = new UserLootDataEntry(
 						this.EnemyUnitID,
 						slotID,
 						enemy.EnemyID,
-						num,
+						lootIDType,
 						lootMaster.ID,
 						isRareLoot);
 					
@@ -367,14 +367,14 @@ namespace Landetix.Model.WarField.Preparation
 			int limit = UnityEngine.Random.Range(0, 100);
 			if (limit < GetModifiedCaptureRate()) {
 				Debug.Log("Captured: " + this.EnemyID);
-				// Quantity 2 marks a character capture; the loot ID field carries the CharacterID
+				// LootIDType.Character marks a character capture; the loot ID field carries the CharacterID
 				// instead of a loot master ID.
-				uint num = 2;
+				uint lootIDType = (uint)UserLootDataEntry.LootIDType.Character;
 				UserLootDataEntry userLootData = new UserLootDataEntry(
 					warFieldEnemyUnitMasterID,
 					slotID,
 					this.EnemyID,
-					num,
+					lootIDType,
 					this.CharacterID,
 					false);
 				ILootModel loot = new LootModelBuilder().BuildByUserLoot(userLootData);
