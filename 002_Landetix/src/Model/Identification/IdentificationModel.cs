@@ -169,26 +169,24 @@ namespace Landetix.Model.Identification
 		//初心者の肩書き情報(1個のみ登録してある前提)
 		private IdentificationMasterEntry GetBeginnerIdentification ()
 		{
-			var masterEntries = identificationMaster.GetFirstMatchedEntry<IdentificationMasterEntry> ((obj) => {
-				return obj.Identification == Landetix.Dao.MasterData.Identification.Beginner;
+			return identificationMaster.GetFirstMatchedEntry<IdentificationMasterEntry> ((entry) => {
+				return entry.Identification == Landetix.Dao.MasterData.Identification.Beginner;
 			});
-			return masterEntries;
 		}
 
 		//復帰者の肩書き情報(1個のみ登録してある前提)
 		private IdentificationMasterEntry GetReturnerIdentification ()
 		{
-			var masterEntries = identificationMaster.GetFirstMatchedEntry<IdentificationMasterEntry> ((obj) => {
-				return obj.Identification == Landetix.Dao.MasterData.Identification.Returner;
+			return identificationMaster.GetFirstMatchedEntry<IdentificationMasterEntry> ((entry) => {
+				return entry.Identification == Landetix.Dao.MasterData.Identification.Returner;
 			});
-			return masterEntries;
 		}
 
 		//肩書きの成立情報
 		private UserIdentificationDataEntry GetUserIdentificationData (IdentificationMasterEntry entry)
 		{
-			var userIdentificationDataEntry = userIdentificationData.GetFirstMatchedEntry<UserIdentificationDataEntry> ((obj) => {
-				return obj.Identification == entry.Identification;
+			var userIdentificationDataEntry = userIdentificationData.GetFirstMatchedEntry<UserIdentificationDataEntry> ((userEntry) => {
+				return userEntry.Identification == entry.Identification;
 			});
 			return userIdentificationDataEntry;
 		}
