@@ -30,12 +30,12 @@ namespace Landetix.Model.WarField
 			
 			// 敵ユニットをコンテンツから作成する.
 			List<WarFieldEnemyUnitSet.ContentEnemyUnit> contents = new List<WarFieldEnemyUnitSet.ContentEnemyUnit>();
-			warFieldEnemyUnitMasters.ForEach(delegate(WarFieldEnemyUnitMasterEntry obj) {
+			warFieldEnemyUnitMasters.ForEach(delegate(WarFieldEnemyUnitMasterEntry unitMaster) {
 				contents.Add(new WarFieldEnemyUnitSet.ContentEnemyUnit(
-					obj.UnitID,
-					obj,
-					obj.BossFlg == 1,
-					obj.WarFieldAreaID,
+					unitMaster.UnitID,
+					unitMaster,
+					unitMaster.BossFlg == 1,
+					unitMaster.WarFieldAreaID,
 					null,
 					null
 				));
@@ -62,9 +62,9 @@ namespace Landetix.Model.WarField
 			get {
 				// そうだね、メインユニット以外だね！
 				return new List<EnemyUnit>(
-					this.units.FindAll(delegate(EnemyUnit obj) {
+					this.units.FindAll(delegate(EnemyUnit unit) {
 						// Throws if no unit is the main unit, since MainUnit is then null.
-						return obj.ID != MainUnit.ID;
+						return unit.ID != MainUnit.ID;
 					}));
 			}
 		}

@@ -75,8 +75,8 @@ namespace Landetix.Model.WarField {
                 if (!warFieldEnemyMasterMap.ContainsKey(warFieldEnemyID)) {
                     throw new Exception(string.Format("WarFieldEnemyID:{2} at Enemy[{1}] of WarFieldEnemyUnitMaster:{0} not exists.", warFieldEnemyID, slotID, warFieldEnemyUnitMaster.ID));
                 }
-                WarFieldEnemyMasterEntry warFieldEnemyMaster2 = warFieldEnemyMasterMap[warFieldEnemyID];
-                EnemyCharacter character = new EnemyCharacter(warFieldEnemyMaster2, warFieldEnemyUnitMaster.ID, this.UnitID, slotID, enemyContent, parameterBoostSettings);
+                WarFieldEnemyMasterEntry enemyMasterEntry = warFieldEnemyMasterMap[warFieldEnemyID];
+                EnemyCharacter character = new EnemyCharacter(enemyMasterEntry, warFieldEnemyUnitMaster.ID, this.UnitID, slotID, enemyContent, parameterBoostSettings);
                 characters.Add(character);
                 // Only slot 1 becomes MainCharacter; if no slot 1 exists it stays null and Name
                 // will throw.
@@ -160,7 +160,7 @@ namespace Landetix.Model.WarField {
             get {
                 // Compared by reference, so every character except the slot-1 one; all of them
                 // when there is no main character.
-                return new List<EnemyCharacter>(characters.FindAll((EnemyCharacter obj) => obj != MainCharacter));
+                return new List<EnemyCharacter>(characters.FindAll((EnemyCharacter character) => character != MainCharacter));
             }
         }
 

@@ -55,9 +55,9 @@ namespace Landetix.Model.WarField.Loot {
         /// </summary>
         public void OpenAllDropped() {
             // Only dropped loot is opened; each loot opens at most once.
-            lootModelList.ForEach((ILootModel obj) => {
-                if (obj.Dropped) {
-                    obj.Open();
+            lootModelList.ForEach((ILootModel loot) => {
+                if (loot.Dropped) {
+                    loot.Open();
                 }
             });
         }
@@ -66,9 +66,9 @@ namespace Landetix.Model.WarField.Loot {
         /// ハドゥープのログに送信
         /// </summary>
         public void SendHadoopLog(long sessionID, uint scenarioID, uint warFieldID, string warFieldTitle, bool isCleared) {
-            lootModelList.ForEach((ILootModel obj) => {
-                if (obj.Dropped) {
-                    obj.SendHadoopLog(sessionID, scenarioID, warFieldID, warFieldTitle, isCleared);
+            lootModelList.ForEach((ILootModel loot) => {
+                if (loot.Dropped) {
+                    loot.SendHadoopLog(sessionID, scenarioID, warFieldID, warFieldTitle, isCleared);
                 }
             });
             //捕縛送信
@@ -142,10 +142,10 @@ namespace Landetix.Model.WarField.Loot {
         /// </summary>
         public List<ILootModel> ContainsCaptureLoot() {
             List<ILootModel> capturedLoot = new List<ILootModel>();
-            lootModelList.ForEach((ILootModel obj) => {
+            lootModelList.ForEach((ILootModel loot) => {
                 //捕縛は取得済みか？
-                if (obj.Type == LootMasterEntry.LootType.WarFieldCaptureCharacter) {
-                    capturedLoot.Add(obj);
+                if (loot.Type == LootMasterEntry.LootType.WarFieldCaptureCharacter) {
+                    capturedLoot.Add(loot);
                 }
             });
             return capturedLoot;
@@ -184,8 +184,8 @@ namespace Landetix.Model.WarField.Loot {
                 return;
             }
 
-            luckBonusRewards.ForEach((ILootModel obj) => {
-                obj.Drop(0u);
+            luckBonusRewards.ForEach((ILootModel loot) => {
+                loot.Drop(0u);
             });
         }
 
@@ -195,16 +195,16 @@ namespace Landetix.Model.WarField.Loot {
         public void DropAll() {
             // Drop order follows list position, starting at 0: three loots get 0, 1, 2.
             uint dropOrder = 0;
-            lootModelList.ForEach((ILootModel obj) => {
-                obj.Drop(dropOrder);
+            lootModelList.ForEach((ILootModel loot) => {
+                loot.Drop(dropOrder);
                 dropOrder++;
             });
         }
 
         public override string ToString() {
             var lootModelListString = string.Empty;
-            lootModelList.ForEach((ILootModel obj) => {
-                lootModelListString += "lootModel:" + obj.ToString();
+            lootModelList.ForEach((ILootModel loot) => {
+                lootModelListString += "lootModel:" + loot.ToString();
             });
             return string.Format("[LootModelList:]" + lootModelListString);
         }

@@ -43,8 +43,8 @@ namespace Landetix.Model.WarField.Loot
 			ILootModel clearReward = null;
 			ILootModel evaluationReward = null;
 			List<ILootModel> luckBonusRewards = new List<ILootModel>();			
-			userLootDataEntries.ForEach(obj => {
-				ILootModel lootModel = this.lootModelBuilder.BuildByUserLoot(obj);	
+			userLootDataEntries.ForEach(userLootDataEntry => {
+				ILootModel lootModel = this.lootModelBuilder.BuildByUserLoot(userLootDataEntry);	
 				
 				Debug.Log ("DropType: " + lootModel.DropType);
 				if (lootModel.DropType == UserLootDataEntry.LootDropType.ClearReward) {
@@ -75,7 +75,7 @@ namespace Landetix.Model.WarField.Loot
 		public void RemoveAll() {
 			// Releases every model this builder produced through the same LootModelBuilder that
 			// created it.
-			this.listLootModels.ForEach(obj => this.lootModelBuilder.Remove(obj));
+			this.listLootModels.ForEach(lootModel => this.lootModelBuilder.Remove(lootModel));
 		}
 	}
 }

@@ -173,7 +173,7 @@ namespace Landetix.Model.WarField.Preparation
 			List<uint> capturableEnemies = new List<uint>();
 			foreach (var unit in this.enemyUnits) {
 				if (unit.HasCaptureEnemy()) {
-					unit.CapturableEnemies().ForEach(obj => capturableEnemies.Add(obj));
+					unit.CapturableEnemies().ForEach(enemyID => capturableEnemies.Add(enemyID));
 				}
 			}
 			return capturableEnemies;

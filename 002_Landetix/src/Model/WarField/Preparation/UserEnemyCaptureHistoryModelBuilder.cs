@@ -32,8 +32,8 @@ namespace Landetix.Model.WarField.Preparation
         {
             // Every entry with the same war field enemy ID is removed, not only this model's
             // instance.
-            dao.RemoveMatchedEntries<UserEnemyCaptureHistoryDataEntry>((UserEnemyCaptureHistoryDataEntry obj) => {
-                return obj.WarFieldEnemyID == userEnemyCaptureHistoryModel.UserEnemyCaptureHistoryDataEntry.WarFieldEnemyID;
+            dao.RemoveMatchedEntries<UserEnemyCaptureHistoryDataEntry>((UserEnemyCaptureHistoryDataEntry entry) => {
+                return entry.WarFieldEnemyID == userEnemyCaptureHistoryModel.UserEnemyCaptureHistoryDataEntry.WarFieldEnemyID;
             });
         }
     }
