@@ -32,9 +32,9 @@ namespace Landetix.Model.NPCWarField
         (NPCWarFieldMaster)TeldaRel.Transaction.HeapManager.Get(typeof(NPCWarFieldMaster).ToString());
       // Takes the first NPC map row whose WarFieldID matches; null if none matches.
       NPCWarFieldMasterEntry npcWarFieldMasterEntry =
-        npcWarFieldMaster.GetFirstMatchedEntry<NPCWarFieldMasterEntry>(delegate(NPCWarFieldMasterEntry obj)
+        npcWarFieldMaster.GetFirstMatchedEntry<NPCWarFieldMasterEntry>(delegate(NPCWarFieldMasterEntry npcWarField)
       {
-        return obj.WarFieldID == warFieldMasterEntry.ID;
+        return npcWarField.WarFieldID == warFieldMasterEntry.ID;
       });
 
       GiftBundleListModelBuilder giftBundleListModelBuilder = new GiftBundleListModelBuilder();

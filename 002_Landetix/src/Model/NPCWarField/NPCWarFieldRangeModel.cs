@@ -29,7 +29,7 @@ namespace Landetix.Model.NPCWarField
     public List<uint> GetWarFieldIds()
     {
       List<uint> warFieldIds = new List<uint>();
-      this.NPCWarFieldMasters.ForEach(delegate(NPCWarFieldMasterEntry obj) { warFieldIds.Add(obj.WarFieldID); });
+      this.NPCWarFieldMasters.ForEach(delegate(NPCWarFieldMasterEntry npcWarField) { warFieldIds.Add(npcWarField.WarFieldID); });
       return warFieldIds;
     }
 
@@ -37,9 +37,9 @@ namespace Landetix.Model.NPCWarField
     {
       List<WarFieldEnemyUnitMasterEntry> enemyUnits = new List<WarFieldEnemyUnitMasterEntry>();
       // Scans every map's enemy list, so an area ID matches whichever map lists it.
-      foreach (List<WarFieldEnemyUnitMasterEntry> tmpEnemyUnits in this.WarFieldEnemyUnitMastersMap.Values)
+      foreach (List<WarFieldEnemyUnitMasterEntry> enemyUnitsOfMap in this.WarFieldEnemyUnitMastersMap.Values)
       {
-        foreach (WarFieldEnemyUnitMasterEntry enemyUnit in tmpEnemyUnits)
+        foreach (WarFieldEnemyUnitMasterEntry enemyUnit in enemyUnitsOfMap)
         {
           if (enemyUnit.WarFieldAreaID == areaID)
           {
@@ -57,17 +57,17 @@ namespace Landetix.Model.NPCWarField
     public uint GetFirstWarFieldID()
     {
       List<uint> nextWarFieldIDs = new List<uint>();
-      this.NPCWarFieldMasters.ForEach(delegate(NPCWarFieldMasterEntry obj) { nextWarFieldIDs.Add(obj.NextWarFieldID); });
+      this.NPCWarFieldMasters.ForEach(delegate(NPCWarFieldMasterEntry npcWarField) { nextWarFieldIDs.Add(npcWarField.NextWarFieldID); });
 
-      NPCWarFieldMasterEntry notFound = this.NPCWarFieldMasters.Find(
-        delegate(NPCWarFieldMasterEntry obj) { return !nextWarFieldIDs.Contains(obj.WarFieldID); }
+      NPCWarFieldMasterEntry firstWarField = this.NPCWarFieldMasters.Find(
+        delegate(NPCWarFieldMasterEntry npcWarField) { return !nextWarFieldIDs.Contains(npcWarField.WarFieldID); }
       );
 
-      if (notFound == null)
+      if (firstWarField == null)
       {
         throw new Exception("first warfield is not found");
       }
-      return notFound.WarFieldID;
+      return firstWarField.WarFieldID;
     }
 
     /// <summary>
@@ -77,7 +77,7 @@ namespace Landetix.Model.NPCWarField
     public uint GetNextWarFieldID(uint warFieldID)
     {
       NPCWarFieldMasterEntry warfield = this.NPCWarFieldMasters.Find(
-        delegate(NPCWarFieldMasterEntry obj) { return obj.WarFieldID == warFieldID; }
+        delegate(NPCWarFieldMasterEntry npcWarField) { return npcWarField.WarFieldID == warFieldID; }
       );
       if (warfield == null)
       {
@@ -142,9 +142,9 @@ namespace Landetix.Model.NPCWarField
     {
       uint count = 0;
       List<WarFieldAreaMasterEntry> warFieldAreaMaster = this.WarFieldAreaMastersMap[warFieldID];
-      warFieldAreaMaster.ForEach(delegate(WarFieldAreaMasterEntry obj)
+      warFieldAreaMaster.ForEach(delegate(WarFieldAreaMasterEntry area)
       {
-        if (this.GetEnemyUnitsByArea(obj.ID).Count > 0)
+        if (this.GetEnemyUnitsByArea(area.ID).Count > 0)
         {
           count++;
         }
@@ -155,11 +155,11 @@ namespace Landetix.Model.NPCWarField
     public List<WarFieldAreaMasterEntry> GetEnemyAreaMasters(uint warFieldID)
     {
       List<WarFieldAreaMasterEntry> warFieldAreaMasters = new List<WarFieldAreaMasterEntry>();
-      this.WarFieldAreaMastersMap[warFieldID].ForEach(delegate(WarFieldAreaMasterEntry obj)
+      this.WarFieldAreaMastersMap[warFieldID].ForEach(delegate(WarFieldAreaMasterEntry area)
       {
-        if (this.GetEnemyUnitsByArea(obj.ID).Count > 0)
+        if (this.GetEnemyUnitsByArea(area.ID).Count > 0)
         {
-          warFieldAreaMasters.Add(obj);
+          warFieldAreaMasters.Add(area);
         }
       });
       return warFieldAreaMasters;
@@ -168,7 +168,7 @@ namespace Landetix.Model.NPCWarField
     public List<NPCWarFieldRewardMasterEntry> GetNPCWarFieldRewardMastersByWarFieldID(uint warFieldID)
     {
       return NPCWarFieldRewardMasters.FindAll(
-        delegate(NPCWarFieldRewardMasterEntry obj) { return obj.WarFieldID == warFieldID; }
+        delegate(NPCWarFieldRewardMasterEntry reward) { return reward.WarFieldID == warFieldID; }
       );
     }
   }

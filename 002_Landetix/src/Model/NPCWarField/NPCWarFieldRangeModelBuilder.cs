@@ -21,7 +21,7 @@ namespace Landetix.Model.NPCWarField
         npcWarFieldMaster.FindByScenarioIDAndRange(scenarioID, (uint)range);
 
       List<uint> warFieldIDs = new List<uint>();
-      npcWarFieldMasters.ForEach(delegate(NPCWarFieldMasterEntry obj) { warFieldIDs.Add(obj.WarFieldID); });
+      npcWarFieldMasters.ForEach(delegate(NPCWarFieldMasterEntry npcWarField) { warFieldIDs.Add(npcWarField.WarFieldID); });
 
       WarFieldAreaMaster warFieldAreaMaster = DaoFacade.GetDao<WarFieldAreaMaster>();
       Dictionary<uint, List<WarFieldAreaMasterEntry>> warFieldAreaMastersMap =
