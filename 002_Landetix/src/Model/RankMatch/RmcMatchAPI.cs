@@ -111,7 +111,7 @@ public static class RmcMatchAPI {
 	public static uint GetBasicRate( uint gradeID) {
 		RmcMatchMakingBasicRateDataEntry entry
 			 = RmcDaoAPI.MatchMakingBasicRateData.GetFirstMatchedEntry<RmcMatchMakingBasicRateDataEntry>(
-			entry2 => entry2.Grade == gradeID);
+			rateEntry => rateEntry.Grade == gradeID);
 		if( entry == null) {
 			throw new System.Exception( 
 				string.Format( 

@@ -86,7 +86,7 @@ namespace Landetix.Model.RankMatch
 			// list order decides which one wins.
 			var evt = nowUserEvents.Find(n =>
 			                           {
-				var scm = n.Schemes.Find(scm2 => scm2.Type == Landetix.Events.EventSchemeType.RankMatch);
+				var scm = n.Schemes.Find(scheme => scheme.Type == Landetix.Events.EventSchemeType.RankMatch);
 				return scm != null;
 			}
 									 );

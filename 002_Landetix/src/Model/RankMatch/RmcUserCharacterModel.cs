@@ -335,9 +335,9 @@ namespace Landetix.Model.RankMatch
 			{
 				foreach (KeyValuePair<uint, uint> keyValue in inheritedTraits)
 				{
-					uint slotID2 = keyValue.Key;
+					uint traitSlotID = keyValue.Key;
 					uint traitID = keyValue.Value;
-					tempTraitSlots.Add(new ImmutableInheritedTraitSlot(slotID2, traitID, this, inheritedTraitSlotStrategy));
+					tempTraitSlots.Add(new ImmutableInheritedTraitSlot(traitSlotID, traitID, this, inheritedTraitSlotStrategy));
 				}
 			}
 			inheritedTraitSlots = tempTraitSlots.ToArray();

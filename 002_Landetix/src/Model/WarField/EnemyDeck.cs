@@ -107,10 +107,10 @@ namespace Landetix.Model.WarField
 			HashSet<uint> hideEnemyUnitIDs = new HashSet<uint>();
 			foreach (KeyValuePair<uint, List<WarFieldEventMasterEntry>> pair in enemyAppearEventsByEnemyUnitID) {
 				uint enemyUnitID = pair.Key;
-				List<WarFieldEventMasterEntry> eventMasters2 = pair.Value;
+				List<WarFieldEventMasterEntry> unitEventMasters = pair.Value;
 				
 				// 存在確率が 10000 のイベントが無い場合は隠蔽キャラとして扱える.
-				WarFieldEventMasterEntry certainAppearEvent = eventMasters2.Find(delegate(WarFieldEventMasterEntry eventMaster) {
+				WarFieldEventMasterEntry certainAppearEvent = unitEventMasters.Find(delegate(WarFieldEventMasterEntry eventMaster) {
 					// A null rate counts as a certain appearance, as does any rate of 10000 or
 					// more.
 					return eventMaster.Rate == null || eventMaster.Rate >= 10000;
