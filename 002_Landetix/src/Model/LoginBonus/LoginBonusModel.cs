@@ -152,8 +152,8 @@ namespace Landetix.Model.LoginBonus
         /// </summary>
         public LoginBonusPrizeModel GetTodayPrizeModel()
         {
-            return LoginBonusPirizeModels.Find((LoginBonusPrizeModel obj) => {
-                return obj.GetReceivedType() == ReceivedType.JustReceived;
+            return LoginBonusPirizeModels.Find((LoginBonusPrizeModel prize) => {
+                return prize.GetReceivedType() == ReceivedType.JustReceived;
             });
         }
 
@@ -163,9 +163,9 @@ namespace Landetix.Model.LoginBonus
         /// </summary>
         public LoginBonusPrizeModel GetNextDayPrizeModel()
         {
-            return LoginBonusPirizeModels.Find((LoginBonusPrizeModel obj) =>
+            return LoginBonusPirizeModels.Find((LoginBonusPrizeModel prize) =>
             {
-                return obj.IsNextReceivePrize();
+                return prize.IsNextReceivePrize();
             });
         }
     }

@@ -37,8 +37,8 @@ namespace Landetix.Model.WarFieldResult
 		public override string ToString ()
 		{
 			string rewardsString = string.Empty;
-			rewardsViewModel.ForEach (obj => {
-				rewardsString += obj.ToString ();
+			rewardsViewModel.ForEach (rewardViewModel => {
+				rewardsString += rewardViewModel.ToString ();
 			});
 			return rewardsString;
 		}

@@ -37,8 +37,8 @@ namespace Landetix.Model.WarFieldResult
 			// The view models hold each character's level and experience from before any
 			// limit-break experience is added.
 			Dictionary<UserCharacterModel, uint> models = GetUserCharacterModels ();
-			foreach (UserCharacterModel key in models.Keys) {
-					userCharacterViewModelList.Add (new LimitBreakResultUserCharacterViewModel (key, models [key], resourceCache));
+			foreach (UserCharacterModel userCharacter in models.Keys) {
+					userCharacterViewModelList.Add (new LimitBreakResultUserCharacterViewModel (userCharacter, models [userCharacter], resourceCache));
 			}
 			
 			// Sorting runs only when experience was added; otherwise the list stays in session

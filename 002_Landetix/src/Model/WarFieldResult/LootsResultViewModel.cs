@@ -82,28 +82,28 @@ namespace Landetix.Model.WarFieldResult
 		public override string ToString ()
 		{
 			string captureLootsViewModelString = "捕縛Loot:";
-			captureLootsViewModel.ForEach (obj => {
-				captureLootsViewModelString += obj.ToString ();
+			captureLootsViewModel.ForEach (lootViewModel => {
+				captureLootsViewModelString += lootViewModel.ToString ();
 			});
 
 			string dropString = "ドロップLoot:";
-			dropLootsViewModel.ForEach (obj => {
-				dropString += obj.ToString ();
+			dropLootsViewModel.ForEach (lootViewModel => {
+				dropString += lootViewModel.ToString ();
 			});
 
 			string clearString = "クリアLoot:";
-			clearLootsViewModel.ForEach (obj => {
-				clearString += obj.ToString ();
+			clearLootsViewModel.ForEach (lootViewModel => {
+				clearString += lootViewModel.ToString ();
 			});
 
 			string evaluationString = "評価S Loot:";
-			evaluationLootsViewModel.ForEach (obj => {
-				evaluationString += obj.ToString ();
+			evaluationLootsViewModel.ForEach (lootViewModel => {
+				evaluationString += lootViewModel.ToString ();
 			});
 
 			string luckString = "ラックボーナスLoot:";
-			luckBonusLootsViewModel.ForEach (obj => {
-				luckString += obj.ToString ();
+			luckBonusLootsViewModel.ForEach (lootViewModel => {
+				luckString += lootViewModel.ToString ();
 			});
 
 			return captureLootsViewModelString + dropString + clearString + evaluationString + luckString;

@@ -27,10 +27,10 @@ namespace Landetix.Model.WarFieldResult
 		{
 			List<ILootModel> droppedLoots = new List<ILootModel> ();
 			
-			lootModelList.LootModels.ForEach (obj => {
+			lootModelList.LootModels.ForEach (loot => {
 				// Loot that was not dropped is left out of the result.
-				if (obj.Dropped) {
-					droppedLoots.Add (obj);
+				if (loot.Dropped) {
+					droppedLoots.Add (loot);
 				}
 			});
 			// Higher grade comes first, then earlier DropOrder. Ties keep no guaranteed order
@@ -40,8 +40,8 @@ namespace Landetix.Model.WarFieldResult
 			});
 			
 			LootsResultViewModel result = new LootsResultViewModel ();
-			droppedLoots.ForEach (obj => {
-				result.Add (new LootResultViewModel (obj));	
+			droppedLoots.ForEach (loot => {
+				result.Add (new LootResultViewModel (loot));	
 			});
 
 			return result;

@@ -137,7 +137,7 @@ namespace Landetix.Model.World
         {
             var entries = this.worldMasterDao.Entries<WorldMasterEntry>();
             var models = new List<WorldModel>();
-            entries.ForEach(obj => models.Add(this.BuildByWorldMasterEntry(obj)));
+            entries.ForEach(entry => models.Add(this.BuildByWorldMasterEntry(entry)));
             return models;
         }
 
