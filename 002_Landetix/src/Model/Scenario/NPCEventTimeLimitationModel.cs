@@ -61,8 +61,7 @@ namespace Landetix.Model.Scenario
             // ClosedAt is in milliseconds; dividing by 1000 gives seconds to compare with
             // unixTime.
             var sub = (UInt32)(schedule.ClosedAt / 1000) - (UInt32)unixTime;
-            TimeSpan ts = new TimeSpan(0, 0, (Int32)sub);
-            return ts;
+            return new TimeSpan(0, 0, (Int32)sub);
         }
 
         public override TimeSpan? GetNextOpeningRemaining(Int64 unixTime)
@@ -82,8 +81,7 @@ namespace Landetix.Model.Scenario
             }
 
             var sub = (UInt32)(schedule.OpenedAt / 1000) - (UInt32)unixTime;
-            TimeSpan ts = new TimeSpan(0, 0, (Int32)sub);
-            return ts;
+            return new TimeSpan(0, 0, (Int32)sub);
         }
     }
 }

@@ -69,8 +69,7 @@ namespace Landetix.Model.Scenario
             
             // ClosedAt is in milliseconds, unixTime in seconds.
             var sub = (UInt32)(schedule.ClosedAt / 1000) - (UInt32)unixTime;
-            TimeSpan ts = new TimeSpan(0, 0, (Int32)sub);
-            return ts;
+            return new TimeSpan(0, 0, (Int32)sub);
         }
 
         public override TimeSpan? GetNextOpeningRemaining(Int64 unixTime)
@@ -90,8 +89,7 @@ namespace Landetix.Model.Scenario
             }
 
             var sub = (UInt32)(schedule.OpenedAt / 1000) - (UInt32)unixTime;
-            TimeSpan ts = new TimeSpan(0, 0, (Int32)sub);
-            return ts;
+            return new TimeSpan(0, 0, (Int32)sub);
         }
     }
 }

@@ -32,8 +32,7 @@ namespace Landetix.Model.Scenario
 
             // EndTime 1000 at unixTime 400 gives 600 seconds.
             var sub = master.EndTime - (UInt32)unixTime;
-            TimeSpan ts = new TimeSpan(0, 0, (Int32)sub);
-            return ts;
+            return new TimeSpan(0, 0, (Int32)sub);
         }
 
         public override TimeSpan? GetNextOpeningRemaining(Int64 unixTime)
@@ -48,8 +47,7 @@ namespace Landetix.Model.Scenario
             }
 
             var sub = master.StartTime - (UInt32)unixTime;
-            TimeSpan ts = new TimeSpan(0, 0, (Int32)sub);
-            return ts;
+            return new TimeSpan(0, 0, (Int32)sub);
         }
     }
 }
