@@ -66,8 +66,7 @@ namespace Landetix.Model.WarFieldResult
                 return 0f;
             }
 
-            var x = (float)(CurrentHonor - CurrentHonorMin) / (float)(NextRankHonor - CurrentHonorMin);
-            return x;
+            return (float)(CurrentHonor - CurrentHonorMin) / (float)(NextRankHonor - CurrentHonorMin);
         } }
 
         public float GoalHonorRate { get { return this.goalHonorRate; } }
@@ -128,19 +127,19 @@ namespace Landetix.Model.WarFieldResult
         /// </summary>
         public int GetHonorFromHonorRate(float honorRate)
         {
-            var x = (int)Math.Floor(honorRate);
+            var rankOffset = (int)Math.Floor(honorRate);
 
             // An exact whole rate such as 2.0 means the top of the previous rank rather than the
             // bottom of the next, so 2.0 maps to rank start+1 with fraction 1.0. A rate of 0 stays
             // at the start rank.
-            if (x!=0 && honorRate - x == 0f)
+            if (rankOffset!=0 && honorRate - rankOffset == 0f)
             {
-                x--;
+                rankOffset--;
             }
 
-            var rank = startRank + x;
+            var rank = startRank + rankOffset;
             var honorRange = GetHonorRange(rank);
-            return honorRange.min + (int)((honorRange.max - honorRange.min) * (honorRate - x));
+            return honorRange.min + (int)((honorRange.max - honorRange.min) * (honorRate - rankOffset));
         }
 
         /// <summary>
