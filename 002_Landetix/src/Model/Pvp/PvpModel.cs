@@ -77,9 +77,9 @@ namespace Landetix.Model.Pvp
 			// Only the slot ids the strategy lists are read. Empty slots are skipped, so the list
 			// can be shorter than the number of slots.
 			foreach (var slotId in inheritedTraitSlotStrategy.SlotIds) {
-				var res = userCharacter.GetInheritedTrait(slotId);
-				if (res.HasValue) {
-					inheritedTraitIds.Add(res.Value);
+				var inheritedTraitID = userCharacter.GetInheritedTrait(slotId);
+				if (inheritedTraitID.HasValue) {
+					inheritedTraitIds.Add(inheritedTraitID.Value);
 				}
 			}
 			Trait = TraitModelBuilder.BuildByTraitIDs(innateTraitIds, inheritedTraitIds);
