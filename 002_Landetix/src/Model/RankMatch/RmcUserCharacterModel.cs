@@ -178,16 +178,16 @@ namespace Landetix.Model.RankMatch
 		/// </summary>
 		public uint GetCharacterTypeEffect(CharacterModel.Properties property)
 		{
-			uint res = 0;
+			uint total = 0;
 			
 			foreach (CharacterTypeModel.MaturedEffectModel effect in MaturedCharacterTypeEffects)
 			{
 				if (effect.ParameterType == property)
 				{
-					res += effect.Value;
+					total += effect.Value;
 				}
 			}
-			return res;
+			return total;
 		}
 
 		/// <summary>
