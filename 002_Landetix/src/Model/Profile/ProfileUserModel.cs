@@ -387,10 +387,10 @@ namespace Landetix.Model.Profile
 
                             foreach (DictionaryEntry kvp in userFavoriteTrophyDataDict)
                             {
-                                var temp = kvp.Value as IDictionary;
-                                if (temp != null)
+                                var favoriteTrophyDict = kvp.Value as IDictionary;
+                                if (favoriteTrophyDict != null)
                                 {
-                                    var newUserFavoriteTrophyDataEntry = new UserFavoriteTrophyDataEntry(temp);
+                                    var newUserFavoriteTrophyDataEntry = new UserFavoriteTrophyDataEntry(favoriteTrophyDict);
                                     resultUserFavoriteTrophyDataEntry.Add(
                                         (IUserFavoriteTrophyDataEntry) newUserFavoriteTrophyDataEntry);
                                 }
