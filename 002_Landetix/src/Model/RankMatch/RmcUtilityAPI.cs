@@ -154,7 +154,7 @@ namespace Landetix.Model.RankMatch
             }
 
             // A BattleState of 0 means there is no duel in progress, so no deck is locked.
-            if (sessionEntry.BattleState == 0)
+            if (sessionEntry.BattleState == (int)RmcBattleState.NotInRound)
             {
                 return attackingDeckIDs;
             }
