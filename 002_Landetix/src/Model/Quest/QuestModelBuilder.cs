@@ -30,9 +30,9 @@ namespace Landetix.Model.Quest
 			}
 			// An empty condition list would count as cleared, but QuestModelBuilder throws before
 			// building such a quest.
-			foreach( AbstractQuestConditionModel c in conditions )
+			foreach( AbstractQuestConditionModel condition in conditions )
 			{
-				if( !c.IsCleared() )
+				if( !condition.IsCleared() )
 				{
 					return false;
 				}
@@ -103,9 +103,8 @@ namespace Landetix.Model.Quest
 		{
 			List<QuestMasterEntry> allQuests = this.questMasterDao.FindAllValidQuests ();
 			List<QuestModel> all = new List<QuestModel> ();
-			foreach (QuestMasterEntry d in allQuests) {
-				QuestModel q = BuildByQuestMasterEntry (d);
-				all.Add (q);
+			foreach (QuestMasterEntry questMasterEntry in allQuests) {
+				all.Add (BuildByQuestMasterEntry (questMasterEntry));
 			}
 			return all;
 		}
@@ -114,11 +113,11 @@ namespace Landetix.Model.Quest
 		{
 			// The master is looked up by the id's decimal string. An unknown id throws instead of
 			// returning null.
-			QuestMasterEntry e = this.questMasterDao.GetEntry (questID.ToString ()) as QuestMasterEntry;
-			if (e == null) {
+			QuestMasterEntry questMasterEntry = this.questMasterDao.GetEntry (questID.ToString ()) as QuestMasterEntry;
+			if (questMasterEntry == null) {
 				throw new KeyNotFoundException ("questID: " + questID + " has no entry on QuestMaster");
 			}
-			return BuildByQuestMasterEntry (e);
+			return BuildByQuestMasterEntry (questMasterEntry);
 		}
 		
 		private QuestModel BuildByQuestMasterEntry (QuestMasterEntry questMasterEntry)
@@ -141,9 +140,8 @@ namespace Landetix.Model.Quest
 			
 			List<AbstractQuestConditionModel> questConditions = new List<AbstractQuestConditionModel> ();
 			
-			foreach (QuestConditionMasterEntry c in questConditionMasterEntries) {
-				AbstractQuestConditionModel q = this.questConditionModelBuilder.BuildByQuestConditionMasterEntry (c);
-				questConditions.Add (q);
+			foreach (QuestConditionMasterEntry conditionMasterEntry in questConditionMasterEntries) {
+				questConditions.Add (this.questConditionModelBuilder.BuildByQuestConditionMasterEntry (conditionMasterEntry));
 			}
 			
 			return new QuestModel (questMasterEntry, userQuestData, questConditions, this.platform);
