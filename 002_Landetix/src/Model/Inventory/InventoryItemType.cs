@@ -227,10 +227,10 @@ namespace Landetix.Model.Inventory
 				return -1;
 			}
 			
-			int d = TypeID.CompareTo(obj.TypeID);
+			int typeCompare = TypeID.CompareTo(obj.TypeID);
 			
-			if(d != 0){
-				return d;
+			if(typeCompare != 0){
+				return typeCompare;
 			}
 			
 			return ElementID.CompareTo(obj.ElementID);
