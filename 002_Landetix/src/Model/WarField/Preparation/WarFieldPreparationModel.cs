@@ -124,13 +124,13 @@ namespace Landetix.Model.WarField.Preparation
                 if(accumRateByGroup.ContainsKey(groupNo) == false)accumRateByGroup.Add(groupNo, 0f);
                 // Rates are stored in units of 1/10000, so 2500 adds 0.25 to the group total.
                 accumRateByGroup[groupNo] += preLotRate.Value / 10000f;
-                var val = new EventPreLotData() {
+                var lotData = new EventPreLotData() {
                     EventMaster = eventMaster,
                     Value = preLotRate.Value / 10000f
                 };
 
                 if(preLotDataListByGroup.ContainsKey(groupNo) == false)preLotDataListByGroup.Add(groupNo, new List<EventPreLotData>());
-                preLotDataListByGroup[groupNo].Add(val);
+                preLotDataListByGroup[groupNo].Add(lotData);
             });
 
             var eventPreLotDatas = new List<EventPreLotData>();
@@ -206,14 +206,14 @@ namespace Landetix.Model.WarField.Preparation
                 if(accumRateByGroup.ContainsKey(triggerGroup) == false)accumRateByGroup.Add(triggerGroup, new Dictionary<uint, float>());
                 if(accumRateByGroup[triggerGroup].ContainsKey(triggerSide) == false)accumRateByGroup[triggerGroup].Add(triggerSide, 0);
                 accumRateByGroup[triggerGroup][triggerSide] += (float)triggerWeight;
-                var val = new EventTriggerLotData() {
+                var lotData = new EventTriggerLotData() {
                     EventMaster = eventMaster,
                     Value = (float)triggerWeight
                 };
 
                 if(triggerLotDataListByGroup.ContainsKey(triggerGroup) == false)triggerLotDataListByGroup.Add(triggerGroup, new Dictionary<uint, List<EventTriggerLotData>>());
                 if(triggerLotDataListByGroup[triggerGroup].ContainsKey(triggerSide) == false)triggerLotDataListByGroup[triggerGroup].Add(triggerSide, new List<EventTriggerLotData>());
-                triggerLotDataListByGroup[triggerGroup][triggerSide].Add(val);
+                triggerLotDataListByGroup[triggerGroup][triggerSide].Add(lotData);
             });
 
             var eventTriggerLotDatas = new List<EventTriggerLotData>();
