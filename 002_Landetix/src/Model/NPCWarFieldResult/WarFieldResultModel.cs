@@ -76,17 +76,17 @@ namespace Landetix.Model.NPCWarFieldResult
         {
 			uint scenarioID = npcWarFieldModel.ScenarioID;
             EventNPCWarFieldMaster eventNPCWarFieldMaster = HeapManager.Get(typeof(EventNPCWarFieldMaster).ToString()) as EventNPCWarFieldMaster;
-            EventNPCWarFieldMasterEntry tempEventNPCWarFieldMasterEntry = eventNPCWarFieldMaster.FindByScenarioID(scenarioID);
+            EventNPCWarFieldMasterEntry eventNPCWarFieldMasterEntry = eventNPCWarFieldMaster.FindByScenarioID(scenarioID);
 			// Stays 0 when there is no event entry or no owned trophy, so any trophy with
 			// Evaluation above 0 still passes the filter.
 			int lastEvaluation = 0;
-			if (tempEventNPCWarFieldMasterEntry != null)
+			if (eventNPCWarFieldMasterEntry != null)
             {
 				TrophyInventory trophyInventory = InventoryModel.GetInventory<TrophyInventory>();
 				// Refreshes the list first, so an event trophy gained since the last update is
 				// counted.
 				trophyInventory.UpdateList();
-				IInventoryItemTrophy eventTrophyInventoryItem = trophyInventory.GetInventoryItemByEventIDAndEventScheme((int)tempEventNPCWarFieldMasterEntry.EventID, 4);
+				IInventoryItemTrophy eventTrophyInventoryItem = trophyInventory.GetInventoryItemByEventIDAndEventScheme((int)eventNPCWarFieldMasterEntry.EventID, 4);
 				// An item with Count 0 is treated as not owned.
 				if (eventTrophyInventoryItem != null && eventTrophyInventoryItem.Count > 0)
                 {
@@ -108,15 +108,15 @@ namespace Landetix.Model.NPCWarFieldResult
                 List<uint> firstClearRewardGiftIDList = new List<uint>();
                 List<uint> rewardGiftIDList = new List<uint>();
 
-                foreach (NPCWarFieldRewardMasterEntry tempNPCWarFieldRewardMasterEntry in npcWarFieldRewardMasterEntries)
+                foreach (NPCWarFieldRewardMasterEntry rewardMasterEntry in npcWarFieldRewardMasterEntries)
                 {
-                    if (tempNPCWarFieldRewardMasterEntry.FirstTimeOnly)
+                    if (rewardMasterEntry.FirstTimeOnly)
                     {
-                        firstClearRewardGiftIDList.Add(tempNPCWarFieldRewardMasterEntry.GiftID);
+                        firstClearRewardGiftIDList.Add(rewardMasterEntry.GiftID);
                     }
                     else
                     {
-                        rewardGiftIDList.Add(tempNPCWarFieldRewardMasterEntry.GiftID);
+                        rewardGiftIDList.Add(rewardMasterEntry.GiftID);
                     }
                 }
                 
