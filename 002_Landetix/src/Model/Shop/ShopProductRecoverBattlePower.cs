@@ -57,17 +57,17 @@ namespace Landetix.Model.Shop
 			entry = inEntry;
 
 			// アイテム名から回復アイテム数を取り出す.
-			int tempCount = 0;
+			int itemCount = 0;
 			// Unlike soldier capacity, a name with no number only logs a warning and grants 1
 			// item, so the catalog rebuild continues.
-			if( !ShopModelUtility.GetFirstNumeric( entry.Name, ref tempCount ) )
+			if( !ShopModelUtility.GetFirstNumeric( entry.Name, ref itemCount ) )
 			{
 				Debug.LogWarning( "BattlePowerRecoverItem product name must have at least one numeric substring in the name." );
-				tempCount = 1;
+				itemCount = 1;
 			}
 
 			// A negative parsed value would wrap around when cast to uint.
-			recoverItemCountToGet = (uint)tempCount;
+			recoverItemCountToGet = (uint)itemCount;
 		}
 
 		public void OnCompletePurchase()

@@ -58,15 +58,15 @@ namespace Landetix.Model.Shop
 			entry = inEntry;
 
 			// アイテム名から武将保持上限数を取り出す.
-			int tempCount = 0;
+			int capacityCount = 0;
 			// A name with no number makes construction throw, which aborts UpdateProductList.
-			if( !ShopModelUtility.GetFirstNumeric( entry.Name, ref tempCount ) )
+			if( !ShopModelUtility.GetFirstNumeric( entry.Name, ref capacityCount ) )
 			{
 				throw new Exception( "Character capacity product name must have at least one numeric substring in the name." );
 			}
 
 			// A negative parsed value would wrap around when cast to uint.
-			capacityCountToGet = (uint)tempCount;
+			capacityCountToGet = (uint)capacityCount;
 		}
 
 		public void OnCompletePurchase()
