@@ -80,26 +80,26 @@ public static class RmcMatchAPI {
 		}
 
 		// ちょっと無駄が多いけどわかりにくすぎるのでこの処理で。
-		Dictionary<uint, RmcDeterminationRivalSpotParamDataEntry> tmpSourceDict =
+		Dictionary<uint, RmcDeterminationRivalSpotParamDataEntry> entryBySpot =
 			new Dictionary<uint, RmcDeterminationRivalSpotParamDataEntry>();
 		foreach(RmcDeterminationRivalSpotParamDataEntry entry in weightList) {
 			// A duplicate Spot throws here. Together with the count check, this means each spot ID
 			// must appear exactly once.
-			tmpSourceDict.Add( entry.Spot, entry);
+			entryBySpot.Add( entry.Spot, entry);
 		}
 
 		Dictionary<uint, uint> opponentSpotWeightDict =
 			new Dictionary<uint, uint>();
 		
 		for(uint spotID = 1; spotID <= RmcParams.MaxOpponents; ++spotID) {
-			if( tmpSourceDict.ContainsKey( spotID) == false) {
+			if( entryBySpot.ContainsKey( spotID) == false) {
 				throw new System.Exception( 
 					string.Format( 
 					"Could not find RmcDeterminationRivalSpotParamDataEntry position:{0}, SpotID:{1}", 
 					position, spotID));
 			}
 			RmcDeterminationRivalSpotParamDataEntry entry = 
-				tmpSourceDict[ spotID];
+				entryBySpot[ spotID];
 			// Negative weights from master data are read as 0, which means the spot is never
 			// weighted.
 			uint weight = (uint)Mathf.Max( entry.Weight, 0);
@@ -141,10 +141,10 @@ public static class RmcMatchAPI {
 		}
 
 		// ちょっと無駄が多いけどわかりにくすぎるのでこの処理で。
-		Dictionary<uint, RmcMatchMakingParamDataEntry> tmpSourceDict =
+		Dictionary<uint, RmcMatchMakingParamDataEntry> entryBySpot =
 			new Dictionary<uint, RmcMatchMakingParamDataEntry>();
 		foreach(RmcMatchMakingParamDataEntry entry in rateParamList) {
-			tmpSourceDict.Add( entry.Spot, entry);
+			entryBySpot.Add( entry.Spot, entry);
 		}
 
 		uint basicRate = GetBasicRate( gradeID);
@@ -153,12 +153,12 @@ public static class RmcMatchAPI {
 			new Dictionary<uint, RmcRateRange>();
 		
 		for(uint spotID = 1; spotID <= RmcParams.MaxOpponents; ++spotID) {
-			if( tmpSourceDict.ContainsKey( spotID) == false) {
+			if( entryBySpot.ContainsKey( spotID) == false) {
 				throw new System.Exception( 
 					string.Format( 
 					"Could not find RmcMatchMakingParamDataEntry GradeID:{0}, SpotID:{1}", gradeID, spotID));
 			}
-			RmcMatchMakingParamDataEntry entry = tmpSourceDict[ spotID];
+			RmcMatchMakingParamDataEntry entry = entryBySpot[ spotID];
 			// The bounds are percentages of the grade's basic rate. With a basic rate of 1000, Min
 			// 80 and Max 120 give a range of 800-1200. The upperPercent and lowerPercent names are
 			// swapped relative to what they hold.
