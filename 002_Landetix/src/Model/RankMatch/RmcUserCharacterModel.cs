@@ -178,16 +178,16 @@ namespace Landetix.Model.RankMatch
 		/// </summary>
 		public uint GetCharacterTypeEffect(CharacterModel.Properties property)
 		{
-			uint res = 0;
+			uint total = 0;
 			
 			foreach (CharacterTypeModel.MaturedEffectModel effect in MaturedCharacterTypeEffects)
 			{
 				if (effect.ParameterType == property)
 				{
-					res += effect.Value;
+					total += effect.Value;
 				}
 			}
-			return res;
+			return total;
 		}
 
 		/// <summary>
@@ -335,9 +335,9 @@ namespace Landetix.Model.RankMatch
 			{
 				foreach (KeyValuePair<uint, uint> keyValue in inheritedTraits)
 				{
-					uint slotID2 = keyValue.Key;
+					uint traitSlotID = keyValue.Key;
 					uint traitID = keyValue.Value;
-					tempTraitSlots.Add(new ImmutableInheritedTraitSlot(slotID2, traitID, this, inheritedTraitSlotStrategy));
+					tempTraitSlots.Add(new ImmutableInheritedTraitSlot(traitSlotID, traitID, this, inheritedTraitSlotStrategy));
 				}
 			}
 			inheritedTraitSlots = tempTraitSlots.ToArray();

@@ -30,12 +30,12 @@ namespace Landetix.Model.WarField
 			
 			// 敵ユニットをコンテンツから作成する.
 			List<WarFieldEnemyUnitSet.ContentEnemyUnit> contents = new List<WarFieldEnemyUnitSet.ContentEnemyUnit>();
-			warFieldEnemyUnitMasters.ForEach(delegate(WarFieldEnemyUnitMasterEntry obj) {
+			warFieldEnemyUnitMasters.ForEach(delegate(WarFieldEnemyUnitMasterEntry unitMaster) {
 				contents.Add(new WarFieldEnemyUnitSet.ContentEnemyUnit(
-					obj.UnitID,
-					obj,
-					obj.BossFlg == 1,
-					obj.WarFieldAreaID,
+					unitMaster.UnitID,
+					unitMaster,
+					unitMaster.BossFlg == 1,
+					unitMaster.WarFieldAreaID,
 					null,
 					null
 				));
@@ -62,9 +62,9 @@ namespace Landetix.Model.WarField
 			get {
 				// そうだね、メインユニット以外だね！
 				return new List<EnemyUnit>(
-					this.units.FindAll(delegate(EnemyUnit obj) {
+					this.units.FindAll(delegate(EnemyUnit unit) {
 						// Throws if no unit is the main unit, since MainUnit is then null.
-						return obj.ID != MainUnit.ID;
+						return unit.ID != MainUnit.ID;
 					}));
 			}
 		}
@@ -107,10 +107,10 @@ namespace Landetix.Model.WarField
 			HashSet<uint> hideEnemyUnitIDs = new HashSet<uint>();
 			foreach (KeyValuePair<uint, List<WarFieldEventMasterEntry>> pair in enemyAppearEventsByEnemyUnitID) {
 				uint enemyUnitID = pair.Key;
-				List<WarFieldEventMasterEntry> eventMasters2 = pair.Value;
+				List<WarFieldEventMasterEntry> unitEventMasters = pair.Value;
 				
 				// 存在確率が 10000 のイベントが無い場合は隠蔽キャラとして扱える.
-				WarFieldEventMasterEntry certainAppearEvent = eventMasters2.Find(delegate(WarFieldEventMasterEntry eventMaster) {
+				WarFieldEventMasterEntry certainAppearEvent = unitEventMasters.Find(delegate(WarFieldEventMasterEntry eventMaster) {
 					// A null rate counts as a certain appearance, as does any rate of 10000 or
 					// more.
 					return eventMaster.Rate == null || eventMaster.Rate >= 10000;
