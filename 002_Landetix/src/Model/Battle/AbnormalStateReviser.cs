@@ -150,13 +150,13 @@ namespace Landetix.Model.Battle
 		/// </summary>
 		public List<AbnormalStateID> GetCurrentAbnormalState ()
 		{
-			List<AbnormalStateID> list = new List<AbnormalStateID>();
+			List<AbnormalStateID> abnormalStates = new List<AbnormalStateID>();
 			foreach (AbnormalStateID stateID in System.Enum.GetValues(typeof(AbnormalStateID))) {
 				if(DoseExistAbnormalState(stateID)) {
-					list.Add(stateID);
+					abnormalStates.Add(stateID);
 				}
 			}
-			return list;
+			return abnormalStates;
 		}
 		
 		/// <summary>

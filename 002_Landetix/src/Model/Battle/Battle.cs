@@ -654,11 +654,11 @@ namespace Landetix.Model.Battle
                     };
             foreach (Side side in turnOrderList)
             {
-                List<BattleChara> list = this.players[side.GetIndex()].GetUnit().GetCharas();
+                List<BattleChara> sideCharas = this.players[side.GetIndex()].GetUnit().GetCharas();
                 // Characters are taken first-attacking side first and then by ascending position,
                 // which fixes the order in which damage over time is applied.
-                list.Sort((a, b) => a.GetPositionIndex() - b.GetPositionIndex());
-                foreach (var chara in list)
+                sideCharas.Sort((a, b) => a.GetPositionIndex() - b.GetPositionIndex());
+                foreach (var chara in sideCharas)
                 {
                     charaList.Add(chara);
                 }

@@ -59,17 +59,17 @@ namespace Landetix.Model.Battle
         {
             BattleAIActionMasterEntry entry;
 
-            var dictionary = new Dictionary<string, string>();
-            dictionary.Add("ID", BattleAIActionModel.SubstituteAIActionMasterID.ToString());
-            dictionary.Add("BattleAIID", "1");
-            dictionary.Add("ActionOrder", BattleAIActionModel.SubstituteAIActionOrder.ToString());
-            dictionary.Add("ActionGroup", "1");
-            dictionary.Add("CanStartWith", "1");
-            dictionary.Add("ActionID", "1");
-            dictionary.Add("MinTurn", "0");
-            dictionary.Add("MaxLifeRatio", "0");
-            dictionary.Add("MaxLivingChara", "0");
-            entry = new BattleAIActionMasterEntry(dictionary);
+            var entryValues = new Dictionary<string, string>();
+            entryValues.Add("ID", BattleAIActionModel.SubstituteAIActionMasterID.ToString());
+            entryValues.Add("BattleAIID", "1");
+            entryValues.Add("ActionOrder", BattleAIActionModel.SubstituteAIActionOrder.ToString());
+            entryValues.Add("ActionGroup", "1");
+            entryValues.Add("CanStartWith", "1");
+            entryValues.Add("ActionID", "1");
+            entryValues.Add("MinTurn", "0");
+            entryValues.Add("MaxLifeRatio", "0");
+            entryValues.Add("MaxLivingChara", "0");
+            entry = new BattleAIActionMasterEntry(entryValues);
 
             return this.BuildByAIActionMaster(entry);
         }

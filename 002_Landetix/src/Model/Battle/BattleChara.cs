@@ -494,15 +494,15 @@ namespace Landetix.Model.Battle
 							{
 								foreach (var deployInfo in player.DeploymentInfo.DeploymentInfoList)
 								{
-									BattleChara current = null;
+									BattleChara ally = null;
 									if (DeploymentInfo.IsInFront(deployInfo))
 									{
-										current = deployInfo.Chara;
-										if (current != null && current != this && current.IsAlive())
+										ally = deployInfo.Chara;
+										if (ally != null && ally != this && ally.IsAlive())
 										{
-											recoveredValue = (int)(current.GetHpMax() * amountRate);
-											recoveredValue = current.AddHp(recoveredValue);
-											current.CharacterTypeCureInfoThisTurn.AddCure(0, recoveredValue);
+											recoveredValue = (int)(ally.GetHpMax() * amountRate);
+											recoveredValue = ally.AddHp(recoveredValue);
+											ally.CharacterTypeCureInfoThisTurn.AddCure(0, recoveredValue);
 										}
 									}
 								}
@@ -784,8 +784,7 @@ namespace Landetix.Model.Battle
 			var killerCoef = killerReviser.AtkCoeff(defendingChara);
 			var characterTypeUnitCoef = this.parentUnit != null ? this.parentUnit.GetCharacterTypeUnitReviser().CoefficientAtk : 0;
 			var characterTypeCoef = CharacterTypeReviser.GetAtkCoeff(defendingChara);
-			int ret = BufParam(baseAtk, passiveCoef, locationCoef, killerCoef, characterTypeUnitCoef, characterTypeCoef);
-			return ret;
+			return BufParam(baseAtk, passiveCoef, locationCoef, killerCoef, characterTypeUnitCoef, characterTypeCoef);
 		}
 
 		public int GetDef(IBattleChara defendingChara, CWFSpecialEffectReviser specialEffectReviser = null)
@@ -796,8 +795,7 @@ namespace Landetix.Model.Battle
 			var killerCoef = killerReviser.DefCoeff(defendingChara);
 			var characterTypeUnitCoef = this.parentUnit != null ? this.parentUnit.GetCharacterTypeUnitReviser().CoefficientDef : 0;
 			var characterTypeCoef = CharacterTypeReviser.GetDefCoeff(defendingChara);
-			var ret = BufParam(baseDef, passiveCoef, locationCoef, killerCoef, characterTypeUnitCoef, characterTypeCoef);
-			return ret;
+			return BufParam(baseDef, passiveCoef, locationCoef, killerCoef, characterTypeUnitCoef, characterTypeCoef);
 		}
 
 		public int GetWis(IBattleChara defendingChara, CWFSpecialEffectReviser specialEffectReviser = null)
@@ -808,8 +806,7 @@ namespace Landetix.Model.Battle
 			var killerCoef = killerReviser.WisCoeff(defendingChara);
 			var characterTypeUnitCoef = this.parentUnit != null ? this.parentUnit.GetCharacterTypeUnitReviser().CoefficientWis : 0;
 			var characterTypeCoef = CharacterTypeReviser.GetWisCoeff(defendingChara);
-			var ret = BufParam(baseWis, passiveCoef, locationCoef, killerCoef, characterTypeUnitCoef, characterTypeCoef);
-			return ret;
+			return BufParam(baseWis, passiveCoef, locationCoef, killerCoef, characterTypeUnitCoef, characterTypeCoef);
 		}
 
 		/// <summary>
@@ -1191,8 +1188,7 @@ namespace Landetix.Model.Battle
 
 		public CharacterData MakeCharacterData(bool isFinishBattle)
 		{
-			var ret = this.characterData.Clone();
-			return ret;
+			return this.characterData.Clone();
 		}
 
 		public bool IsValidSpecialFeature(SpecialFeatureType sfType)

@@ -46,11 +46,11 @@ namespace Landetix.Model.Battle {
 		/// Returns a new list each time, in table priority order, so callers may change it freely.
 		/// </summary>
 		public static List<string> GetInitialKeyListPriorized() {
-			var list = new List<string>();
+			var initialKeys = new List<string>();
 			foreach(var battleTypeParam in battleTypeTablePriorized) {
-				list.Add(battleTypeParam.key);
+				initialKeys.Add(battleTypeParam.key);
 			}
-			return list;
+			return initialKeys;
 		}
 	}
 

@@ -134,11 +134,11 @@ namespace Landetix.Model.Battle {
 		/// </summary>
 		/// <returns>対象の一覧</returns>
 		public List<IBattleChara> GetCharasIF() {
-			var list = new List<IBattleChara>();
+			var charaList = new List<IBattleChara>();
 			foreach(var chara in charas) {
-				list.Add(chara);
+				charaList.Add(chara);
 			}
-			return list;
+			return charaList;
 		}
 
 		/// <summary>
@@ -207,11 +207,11 @@ namespace Landetix.Model.Battle {
 		/// </summary>
 		/// <returns>キャラ</returns>
 		public List<IBattleChara> GetAliveCharasIF() {
-			var list = new List<IBattleChara>();
+			var aliveCharas = new List<IBattleChara>();
 			foreach(var chara in GetAliveCharas()) {
-				list.Add(chara);
+				aliveCharas.Add(chara);
 			}				
-			return list;
+			return aliveCharas;
 		}
 
 		/// <summary>

@@ -35,14 +35,14 @@ namespace Landetix.Model.Battle
 		/// </summary>
 		public static List<CharacterReservedLoot> BuildByLootList(List<ILootModel> lootModels)
 		{
-			var list = new List<CharacterReservedLoot>();
+			var reservedLoots = new List<CharacterReservedLoot>();
 
 			foreach (var lootModel in lootModels)
 			{
-				list.Add(new CharacterReservedLoot(lootModel));
+				reservedLoots.Add(new CharacterReservedLoot(lootModel));
 			}
 
-			return list;
+			return reservedLoots;
 		}
 	}
 }

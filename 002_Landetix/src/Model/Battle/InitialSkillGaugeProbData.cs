@@ -73,8 +73,8 @@ namespace Landetix.Model.Battle
                     );
                 return;
             }
-            int num = _gaugeRateArray.Length;
-            for (int i = 0; i < num; ++i)
+            int rateCount = _gaugeRateArray.Length;
+            for (int i = 0; i < rateCount; ++i)
             {
                 AddData(_gaugeRateArray[i], _weightedProbArray[i]);
             }
@@ -98,14 +98,14 @@ namespace Landetix.Model.Battle
             }
             // The value is expected to fall in 0 up to sumWeightedProb minus one, so with totals
             // 10, 40, 100 a draw of 10 lands in the second entry.
-            uint ret = (uint)random.Range(0, (int)sumWeightedProb);
+            uint draw = (uint)random.Range(0, (int)sumWeightedProb);
 
             uint target = 0;
             for (int i = 0; i < _list.Count; ++i)
             {
                 // A zero weight leaves a bound equal to the one before it, so that entry is never
                 // chosen.
-                if (ret < _list[i].WeightedProb) {
+                if (draw < _list[i].WeightedProb) {
                     target = _list[i].GaugeRate;
                     break;
                 }

@@ -25,11 +25,11 @@ namespace Landetix.Model.Battle
                 List<IDeploymentInfo> ret = new List<IDeploymentInfo>();
                 // A new list is built on each read, so adding to or removing from it does not
                 // change this order.
-                List<DeploymentInfo> _ret = FindAll((DeploymentInfo x) =>
+                List<DeploymentInfo> frontInfos = FindAll((DeploymentInfo x) =>
                 {
                     return DeploymentInfo.IsInFront(x);
                 });
-                foreach (var r in _ret)
+                foreach (var r in frontInfos)
                 {
                     ret.Add(r);
                 }
