@@ -179,17 +179,17 @@ namespace Landetix.Model.Character.LimitBreak
 		// Token: 0x060026EC RID: 9964 RVA: 0x000E0840 File Offset: 0x000DEA40
 		private IList<uint> GetMaterialItemIDs()
 		{
-			IList<uint> list = new List<uint>();
+			IList<uint> materialItemIDs = new List<uint>();
 			if (this.userRequiredItem != null)
 			{
 				// Each element is cast to the limit break material type; any other item type would
 				// throw here.
 				foreach (UserRequiredLimitBreakMaterialItemModel userRequiredLimitBreakMaterialItemModel in this.userRequiredItem)
 				{
-					list.Add(userRequiredLimitBreakMaterialItemModel.ID);
+					materialItemIDs.Add(userRequiredLimitBreakMaterialItemModel.ID);
 				}
 			}
-			return list;
+			return materialItemIDs;
 		}
 
 		// Token: 0x04001CE1 RID: 7393

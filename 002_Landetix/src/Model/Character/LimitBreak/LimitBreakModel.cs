@@ -89,9 +89,9 @@ namespace Landetix.Model.Character.LimitBreak
 			userRequiredItems.Clear();
 			if (this.requiredItemModel != null)
 			{
-				foreach (UserRequiredLimitBreakMaterialItemModel item in this.requiredItemModel.UserRequiredItem)
+				foreach (UserRequiredLimitBreakMaterialItemModel requiredItem in this.requiredItemModel.UserRequiredItem)
 				{
-					userRequiredItems.Add(item);
+					userRequiredItems.Add(requiredItem);
 				}
 			}
 		}
@@ -107,11 +107,11 @@ namespace Landetix.Model.Character.LimitBreak
 			else
 			{
 				this.characterMaxLevel = newCharacter.CharacterMaxLevel;
-				IList<LimitBreakMasterEntry> list = this.limitBreakMaster.FindByFromCharacterID(newCharacter.CharacterID);
-				if (list != null && list.Count > 0)
+				IList<LimitBreakMasterEntry> masterEntries = this.limitBreakMaster.FindByFromCharacterID(newCharacter.CharacterID);
+				if (masterEntries != null && masterEntries.Count > 0)
 				{
 					// Only the first matching master entry is used when several exist.
-					this.limitBreakMasterEntry = list[0];
+					this.limitBreakMasterEntry = masterEntries[0];
 				}
 				else
 				{

@@ -16,14 +16,14 @@ namespace Landetix.Model.Character.LimitBreak
 		public LimitBreakRequiredItemModel BuildByGroupIDAndLimitBreakLevel(uint requiredItemGroupID, uint limitBreakLevel)
 		{
 			LimitBreakRequiredItemMaster dao = DaoFacade.GetDao<LimitBreakRequiredItemMaster>();
-			List<LimitBreakRequiredItemMasterEntry> list = dao.FindByGroupID(requiredItemGroupID);
-			if (list == null || list.Count == 0)
+			List<LimitBreakRequiredItemMasterEntry> groupEntries = dao.FindByGroupID(requiredItemGroupID);
+			if (groupEntries == null || groupEntries.Count == 0)
 			{
 				// A missing group is a data error and throws rather than returning null.
 				throw new KeyNotFoundException(string.Format("RequiredItemGroupID {0} is not found in LimitBreakRequiredItemMaster.", requiredItemGroupID));
 			}
 			// Picks the entry for the exact limit break level; the first match wins.
-			LimitBreakRequiredItemMasterEntry limitBreakRequiredItemMasterEntry = list.Find((LimitBreakRequiredItemMasterEntry entry) => entry.Level == limitBreakLevel);
+			LimitBreakRequiredItemMasterEntry limitBreakRequiredItemMasterEntry = groupEntries.Find((LimitBreakRequiredItemMasterEntry entry) => entry.Level == limitBreakLevel);
 			if (limitBreakRequiredItemMasterEntry == null)
 			{
 				// The group exists but has no entry for this level.

@@ -24,8 +24,7 @@ namespace Landetix.Model.Character.LimitBreak
 				}
 				// Each required item is matched to the user's inventory entry at construction
 				// time.
-				UserRequiredLimitBreakMaterialItemModel item = userRequiredLimitBreakMaterialItemBuilder.BuildByRequiredItem(requiredItem);
-				this.userRequiredItem.Add(item);
+				this.userRequiredItem.Add(userRequiredLimitBreakMaterialItemBuilder.BuildByRequiredItem(requiredItem));
 			}
 		}
 

@@ -18,8 +18,8 @@ namespace Landetix.Model.Character.LimitBreak
 		{
 			// Removes exactly the required count; a false result means the decrease did not
 			// happen.
-			bool flag = this.userRequiredItem.Decrease(this.Num);
-			if (!flag)
+			bool isConsumed = this.userRequiredItem.Decrease(this.Num);
+			if (!isConsumed)
 			{
 				throw new Exception("Could not consume item! Maybe the user doesn't have enough items!");
 			}
