@@ -281,7 +281,7 @@ namespace Landetix.Model.Character
 				}
 
 				bool registered;
-				var itemCollection = userItemCollectionList.Find(obj => obj.ElementID == character.CharacterID);
+				var itemCollection = userItemCollectionList.Find(collection => collection.ElementID == character.CharacterID);
 				if (itemCollection != null)
 				{
 					// This runs before the duplicate checks below, so a repeated character id can

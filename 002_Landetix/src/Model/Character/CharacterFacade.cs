@@ -23,8 +23,8 @@ namespace Landetix.Model.Character
 		{
 			UserCharacterBuilder builder = new UserCharacterBuilder ();
 			IList<UserCharacterModel> characters = builder.BuildAll (IS_NEW);
-			foreach (UserCharacterModel item in characters) {
-				item.IsNew = false;
+			foreach (UserCharacterModel character in characters) {
+				character.IsNew = false;
 			}
 		}
 	}

@@ -42,7 +42,7 @@ namespace Landetix.Model.Character
         /// </summary>
         public IList<SpecialFeatureCharacterModel> BuildByEventIdsAndCharacters(IList<int> eventIds, IList<CharacterModel> characters)
         {
-            IList<SpecialFeatureCharacterModel> list = new List<SpecialFeatureCharacterModel>();
+            IList<SpecialFeatureCharacterModel> models = new List<SpecialFeatureCharacterModel>();
             IList<ISpecialFeatureContainer> containers;
             IList<ISpecialFeature> features = null;
             SpecialFeatureCharacterModel model;
@@ -72,9 +72,9 @@ namespace Landetix.Model.Character
                 {
                     model.SelectContext(new EventSpecialFeatureSelector(eventIds[0]));
                 }
-                list.Add(model);
+                models.Add(model);
             }
-            return list;
+            return models;
         }
     }
 }

@@ -158,8 +158,8 @@ namespace Landetix.Model.Character.Banishment
         {
             // Only the first matching entry is removed. The return value is its former index, or
             // -1 if none matched.
-            int index = targetCharacterList.FindIndex(obj => 
-                obj.InstanceID == userCharacterEntityId);
+            int index = targetCharacterList.FindIndex(targetCharacter => 
+                targetCharacter.InstanceID == userCharacterEntityId);
 
             if (index < 0)
             {

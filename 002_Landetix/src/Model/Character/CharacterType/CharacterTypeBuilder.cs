@@ -42,19 +42,19 @@ namespace Landetix.Model.Character.CharacterType
 		/// </summary>
 		public CharacterTypeModel BuildByID(uint id)
         {
-        	IList<CharacterTypeModel> list;
+        	IList<CharacterTypeModel> types;
         	List<uint> ids = new List<uint>();
         	ids.Add(id);
-        	list = this.BuildByIDs(ids);
+        	types = this.BuildByIDs(ids);
         	
-        	if(list.Count < 1)
+        	if(types.Count < 1)
         	{
 				ids = new List<uint>();
 				ids.Add(id);
         		throw new MasterNotFoundException(ids);
         	}
         	
-        	return list[0];
+        	return types[0];
         }
 		
         public IList<CharacterTypeModel> BuildAll()

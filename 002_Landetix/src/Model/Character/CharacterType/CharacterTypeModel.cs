@@ -69,18 +69,18 @@ namespace Landetix.Model.Character.CharacterType
             if(BasicEffects != null)
 			{
                 string msg = null;
-                int val = 0;
+                int paramValue = 0;
                 foreach(ICharacterTypeEffect effect in BasicEffects)
 				{
 					if(effect.ID == effectId) {
 						msg = effect.BattleMessage;
 						if(effect is ParameterFluctuationModel) {
 							// The value is scaled by 100 for display, so 0.25 is shown as 25.
-							val = (int)(((ParameterFluctuationModel)effect).Value * 100);
+							paramValue = (int)(((ParameterFluctuationModel)effect).Value * 100);
 						} else if (effect is CureModel) {
-							val = (int)(((CureModel)effect).Value * 100);
+							paramValue = (int)(((CureModel)effect).Value * 100);
 						} else if (effect is AbnormalStateCausingModel) {
-							val = (int)(((AbnormalStateCausingModel)effect).Value * 100f);
+							paramValue = (int)(((AbnormalStateCausingModel)effect).Value * 100f);
 						}
 						break;
 					}
@@ -90,7 +90,7 @@ namespace Landetix.Model.Character.CharacterType
                 {
                     // The type name is wrapped in colour markup tags for the UI label.
                     message = msg.Replace("$CharaTypeName$", "[FFF000]" + Name + "[-]");
-                    message = message.Replace("$ParamValue$", val.ToString());
+                    message = message.Replace("$ParamValue$", paramValue.ToString());
 				}
 			}
 			

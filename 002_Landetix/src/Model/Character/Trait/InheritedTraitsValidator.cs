@@ -37,10 +37,10 @@ public class InheritedTraitsValidator
             HashSet<uint> slotIDs = new HashSet<uint>();
             HashSet<uint> traitIDs = new HashSet<uint>();
 
-            foreach(var temp in inheritedTraits)
+            foreach(var inheritedTrait in inheritedTraits)
             {
-                uint slotID = temp.Key;
-                uint traitID = temp.Value;
+                uint slotID = inheritedTrait.Key;
+                uint traitID = inheritedTrait.Value;
 
                 //check for duplicate slot id
                 if(!slotIDs.Add(slotID))

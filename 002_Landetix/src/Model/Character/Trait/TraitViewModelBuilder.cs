@@ -8,30 +8,30 @@ namespace Landetix.Model.Character.Trait
 		// 基礎特性用ViewModelListを生成
 		public static List<ITraitViewModel> BuildInnateTraitsByTraitModel(TraitModel traitModel)
 		{
-			var list = new List<ITraitViewModel>();
+			var viewModels = new List<ITraitViewModel>();
 			var innateTraits = traitModel.InnateTraits;
 
 			foreach (var innateTrait in innateTraits)
 			{
 				// One view model is made per innate trait, in the order the model gives.
-				list.Add(new TraitViewModel(innateTrait));
+				viewModels.Add(new TraitViewModel(innateTrait));
 			}
 
-			return list;
+			return viewModels;
 		}
 
 		// 継承特性用ViewModelListを生成
 		public static List<ITraitViewModel> BuildInheritedTraitsByTraitModel(IList<IInheritedTraitSlot> slots)
 		{
-			var list = new List<ITraitViewModel>();
+			var viewModels = new List<ITraitViewModel>();
 
 			// The list follows the order of the slots passed in, empty slots included.
 			foreach (var slot in slots)
 			{
-				list.Add(new TraitViewModel(slot));
+				viewModels.Add(new TraitViewModel(slot));
 			}
 
-			return list;
+			return viewModels;
 		}
 	}
 }
