@@ -83,7 +83,7 @@ namespace Landetix.Model.City
 		/// </summary>
 		private bool IsFirstFacilityBuildMaxMasterData(FacilityBuildMaxMasterEntry entry)
 		{
-			FacilityBuildMaxMasterEntry facilityBuildMaxMasterEntry = facilityBuildMaxMasterEntryList.Find(obj => obj.FacilityID == entry.FacilityID);
+			FacilityBuildMaxMasterEntry facilityBuildMaxMasterEntry = facilityBuildMaxMasterEntryList.Find(buildMax => buildMax.FacilityID == entry.FacilityID);
 			if (facilityBuildMaxMasterEntry != null) {
 				return facilityBuildMaxMasterEntry.ID == entry.ID;	
 			}

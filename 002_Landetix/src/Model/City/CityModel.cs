@@ -114,12 +114,12 @@ namespace Landetix.Model.City
         
         public List<FacilityPanelMasterEntry> GetUnlockedFacilityPanelMaster(int rank)
         {
-            return facilityPanelMaster.GetAllMatchedEntry(obj=>obj.RequiredRank == rank);
+            return facilityPanelMaster.GetAllMatchedEntry(panel=>panel.RequiredRank == rank);
         }
         
         public int GetNextPanelUnlockRank(int rank)
         {
-            FacilityPanelMasterEntry next = facilityPanelMaster.GetFirstMatchedEntry(obj=>obj.RequiredRank > rank, (a, b)=>(a.RequiredRank - b.RequiredRank));
+            FacilityPanelMasterEntry next = facilityPanelMaster.GetFirstMatchedEntry(panel=>panel.RequiredRank > rank, (a, b)=>(a.RequiredRank - b.RequiredRank));
             return next != null ? next.RequiredRank : 0;
         }
 
@@ -607,10 +607,10 @@ namespace Landetix.Model.City
 		{
 			// A build counts as finished when it has been marked finished or when its timer has
 			// passed "now" (in milliseconds).
-			int num = facilities.GetAllMatchedEntry(p=>p.CurrentState == FacilityState.finishBuilding).Count;
-			List<UserFacilityDataEntry> list = facilities.GetAllMatchedEntry(
+			int finishedCount = facilities.GetAllMatchedEntry(p=>p.CurrentState == FacilityState.finishBuilding).Count;
+			List<UserFacilityDataEntry> timerPassedEntries = facilities.GetAllMatchedEntry(
                 e=>e.CurrentState == FacilityState.building && e.FinishUpgradingTime <= now);
-			return num + list.Count();
+			return finishedCount + timerPassedEntries.Count();
 		}
 
 		public long GetNextBuildFinishTime (long now)
@@ -633,29 +633,29 @@ namespace Landetix.Model.City
 		
 		public int GetFacilityBuildCount (int facilityID)
 		{	
-			List<UserFacilityDataEntry> list = facilities.GetAllMatchedEntry( p => p.FacilityID == facilityID);
-            return list.Count;
+			List<UserFacilityDataEntry> matchedFacilities = facilities.GetAllMatchedEntry( p => p.FacilityID == facilityID);
+            return matchedFacilities.Count;
 		}
 
         public int GetFacilityStorageCount(int facilityID)
         {
-            List<UserFacilityStorageDataEntry> list = facilityStorageData.GetAllMatchedEntry( p => p.FacilityID == facilityID);
-            return list.Count;
+            List<UserFacilityStorageDataEntry> storedFacilities = facilityStorageData.GetAllMatchedEntry( p => p.FacilityID == facilityID);
+            return storedFacilities.Count;
         }
 		
 		public bool CanUseCarpenter ()
 		{
-			int num = GetFacilityNum(FacilityState.building);
+			int buildingCount = GetFacilityNum(FacilityState.building);
 			// Each facility that is upgrading takes up one carpenter. Rebuilding does not use a
 			// carpenter.
-			return num < userCityData.CarpenterCount;
+			return buildingCount < userCityData.CarpenterCount;
 		}
 		
 		public int LeisureCarpenterNum ()
 		{
-			int num = GetFacilityNum(FacilityState.building);
+			int buildingCount = GetFacilityNum(FacilityState.building);
 			int carpenterNum = GetUserCityData().CarpenterCount;
-			return carpenterNum - num;
+			return carpenterNum - buildingCount;
 		}
 		
 		public string GetCityConstData (string key)
@@ -738,30 +738,30 @@ namespace Landetix.Model.City
 			// the last one after sorting by BuildMaxCount is taken, which gives the highest limit
 			// that is unlocked.
 			return facilityBuildMaxMaster.GetLastMatchedEntry(e=> {
-				bool res = e.FacilityID == facilityID;
-				if(res && e.CastleLevel != 0)
+				bool isUnlocked = e.FacilityID == facilityID;
+				if(isUnlocked && e.CastleLevel != 0)
 				{
-					res = e.CastleLevel <= castleLevel;
+					isUnlocked = e.CastleLevel <= castleLevel;
 				}
-				if(res && e.Rank != 0)
+				if(isUnlocked && e.Rank != 0)
 				{
-					res = e.Rank <= rank;
+					isUnlocked = e.Rank <= rank;
 				}
-				if(res && e.WarFieldID != 0)
+				if(isUnlocked && e.WarFieldID != 0)
 				{
 					UserWarFieldDataEntry u = userWarField.FindByWarFieldID(e.WarFieldID);
 					// A war-field condition only counts as met if that war field has been cleared
 					// at least once.
-					res = u != null && u.ClearCount != 0;
+					isUnlocked = u != null && u.ClearCount != 0;
 				}
-				return res;
+				return isUnlocked;
 			}, (e1, e2) => (int)(e1.BuildMaxCount - e2.BuildMaxCount));
 		}
 		
 		// その施設名の中で解禁条件が一番厳しいかどうかを確認  
 		public bool IsFirstFacilityBuildMaxMasterData (FacilityBuildMaxMasterEntry entry)
 		{
-			var first = facilityBuildMaxMaster.GetFirstMatchedEntry(obj=>obj.FacilityID == entry.FacilityID, 
+			var first = facilityBuildMaxMaster.GetFirstMatchedEntry(buildMax=>buildMax.FacilityID == entry.FacilityID, 
                 (a, b)=>(a.BuildMaxCount - b.BuildMaxCount));
 			// The reference comparison relies on the master returning the same entry instances.
 			return first == entry;
@@ -771,19 +771,19 @@ namespace Landetix.Model.City
 		{
 			// A rank of 0 or below gives an empty list, because entries with Rank 0 have no rank
 			// condition.
-			return facilityBuildMaxMaster.GetAllMatchedEntry(obj=>(honorRank > 0) && (obj.Rank == honorRank));
+			return facilityBuildMaxMaster.GetAllMatchedEntry(buildMax=>(honorRank > 0) && (buildMax.Rank == honorRank));
 		}
 		
 		public int GetNextFacilityUnlockRank (int rank)
 		{
-			var next = facilityBuildMaxMaster.GetFirstMatchedEntry(obj=>obj.Rank > rank, (a, b)=>(a.Rank - b.Rank));
+			var next = facilityBuildMaxMaster.GetFirstMatchedEntry(buildMax=>buildMax.Rank > rank, (a, b)=>(a.Rank - b.Rank));
 			return next != null ? next.Rank : 0;
 		}
 		
 		public List<FacilityBuildMaxMasterEntry> GetUnlockedFacilityDataByCastleLevel (int castleLevel)
 		{
 			if (castleLevel > 0) {
-				return facilityBuildMaxMaster.GetAllMatchedEntry(obj=>(obj.CastleLevel == castleLevel));
+				return facilityBuildMaxMaster.GetAllMatchedEntry(buildMax=>(buildMax.CastleLevel == castleLevel));
 			} else {
 				return new List<FacilityBuildMaxMasterEntry>();
 			}
@@ -791,7 +791,7 @@ namespace Landetix.Model.City
 		
 		public int GetNextFacilityUnlockCastleLevel (int castleLevel)
 		{
-			var next = facilityBuildMaxMaster.GetFirstMatchedEntry(obj=>obj.CastleLevel > castleLevel, (a, b)=>(a.CastleLevel - b.CastleLevel));
+			var next = facilityBuildMaxMaster.GetFirstMatchedEntry(buildMax=>buildMax.CastleLevel > castleLevel, (a, b)=>(a.CastleLevel - b.CastleLevel));
 			return next != null ? next.CastleLevel : 0;
 		}
 		
@@ -802,9 +802,9 @@ namespace Landetix.Model.City
 			// or by a level above that maximum, are never returned.
 			int maxCastleLevel = GetMaxLevel (mainCastleFacilityID);
 			Dictionary<int, List<FacilityBuildMaxMasterEntry>> m = new Dictionary<int, List<FacilityBuildMaxMasterEntry>> ();
-			List<FacilityBuildMaxMasterEntry> list = facilityBuildMaxMaster.Entries ();
+			List<FacilityBuildMaxMasterEntry> allEntries = facilityBuildMaxMaster.Entries ();
 			
-			foreach (FacilityBuildMaxMasterEntry entry in list) {
+			foreach (FacilityBuildMaxMasterEntry entry in allEntries) {
 				if (!m.ContainsKey (entry.CastleLevel)) {
 					m.Add (entry.CastleLevel, new List<FacilityBuildMaxMasterEntry> ());
 				}
@@ -841,27 +841,27 @@ namespace Landetix.Model.City
 		{
 			// 建物数のカウント
 			List<UserFacilityDataEntry> userFacilityPanelInfoList = facilities.GetAllMatchedEntry(
-                obj=>(obj.TerritoryID == currentTerritoryID && obj.FacilityLevel > 0));
+                facility=>(facility.TerritoryID == currentTerritoryID && facility.FacilityLevel > 0));
 			int facilityTotal = userFacilityPanelInfoList.Count;
 	
 			// 建物レベルのカウント
 			int facilityLevelTotal = 0;
-			foreach(UserFacilityDataEntry obj in userFacilityPanelInfoList) {
-				facilityLevelTotal += obj.FacilityLevel;
+			foreach(UserFacilityDataEntry facilityInfo in userFacilityPanelInfoList) {
+				facilityLevelTotal += facilityInfo.FacilityLevel;
 			}
 			
 			// This takes the last resident tier whose facility count and level total thresholds
 			// are both met. The table needs a tier every city can reach, because a null entry here
 			// throws.
 			CityResidentMasterEntry entry = cityResidentMaster.GetLastMatchedEntry(
-                obj=>facilityTotal >= obj.FacilityTotal && facilityLevelTotal >= obj.FacilityLevelTotal);
+                tier=>facilityTotal >= tier.FacilityTotal && facilityLevelTotal >= tier.FacilityLevelTotal);
 			return entry.ResidentNum;
 		}
 
 		public int GetMaxLevel (int facilityID)
 		{
 			FacilityLevelMasterEntry entry = facilityLevelMaster.GetLastMatchedEntry(
-                obj=>obj.FacilityID == facilityID );
+                levelEntry=>levelEntry.FacilityID == facilityID );
 			return entry.Level;
 		}
 		
@@ -1039,23 +1039,23 @@ namespace Landetix.Model.City
         private void InitializeData ()
         {
             UserCityData dao = Dao.GetInstance<UserCityData>();
-            List<UserCityDataEntry> list = dao.Entries();
+            List<UserCityDataEntry> cityEntries = dao.Entries();
             
             // Only one city entry may exist for each player. An empty table means this is a new
             // player and gets the initial data.
-            if (1 < list.Count)
+            if (1 < cityEntries.Count)
             {
                 throw new Exception("More than 2 entries found for UserCityDataEntry! Data is broken.");
             }
             
-            if (list.Count == 0)
+            if (cityEntries.Count == 0)
             {                
                 userCityData = new UserCityDataEntry(initialData);
 				dao.InsertEntry(userCityData);
             }
             else
             {
-                userCityData = list[0];
+                userCityData = cityEntries[0];
             }
         }
 
