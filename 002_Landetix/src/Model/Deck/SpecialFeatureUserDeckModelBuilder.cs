@@ -78,12 +78,12 @@ namespace Landetix.Model.Deck
 			// The character map is built once and shared by every deck, so the owned-character
 			// table is scanned once per call.
 			IDictionary<string, UserCharacterDataEntry> userCharacterDataEntryMap = this.BuildUserCharacterDataEntryMap();
-			Dictionary<byte, SpecialFeatureUserDeckModel> dictionary = new Dictionary<byte, SpecialFeatureUserDeckModel>();
-			foreach (byte current in deckIds)
+			Dictionary<byte, SpecialFeatureUserDeckModel> decks = new Dictionary<byte, SpecialFeatureUserDeckModel>();
+			foreach (byte deckID in deckIds)
 			{
-				dictionary[current] = this.BuildByEventIdsAndDeckID(eventIds, current, userCharacterDataEntryMap);
+				decks[deckID] = this.BuildByEventIdsAndDeckID(eventIds, deckID, userCharacterDataEntryMap);
 			}
-			return dictionary;
+			return decks;
 		}
 
 		public SpecialFeatureUserDeckModel BuildByEventIDAndDeckID(int? eventID, byte deckID, IDictionary<string, UserCharacterDataEntry> userCharacterDataEntryMap = null)
@@ -104,52 +104,50 @@ namespace Landetix.Model.Deck
 				userCharacterDataEntryMap = this.BuildUserCharacterDataEntryMap();
 			}
 			SpecialFeatureUserCharacterBuilder specialFeatureUserCharacterBuilder = new SpecialFeatureUserCharacterBuilder();
-			List<SpecialFeatureUserDeckUnitModel> list = new List<SpecialFeatureUserDeckUnitModel>();
+			List<SpecialFeatureUserDeckUnitModel> deckUnits = new List<SpecialFeatureUserDeckUnitModel>();
 			// Units 1..2 and slots 1..5 are fixed and must agree with the 2 and 5 passed to the
 			// unit and deck constructors.
-			for (byte b = 1; b <= 2; b += 1)
+			for (byte unitID = 1; unitID <= 2; unitID += 1)
 			{
 				// Each unit gets one effect model, shared by every character placed in that unit.
 				CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel = new CharacterTypeEffectApplicationModel();
-				List<IOrganizedSpecialFeatureUserCharacter> list2 = new List<IOrganizedSpecialFeatureUserCharacter>();
-				List<UserDeckCharacterDataEntry> list3 = new List<UserDeckCharacterDataEntry>();
-				for (byte b2 = 1; b2 <= 5; b2 += 1)
+				List<IOrganizedSpecialFeatureUserCharacter> userCharacters = new List<IOrganizedSpecialFeatureUserCharacter>();
+				List<UserDeckCharacterDataEntry> userDeckCharacterDataEntries = new List<UserDeckCharacterDataEntry>();
+				for (byte slotID = 1; slotID <= 5; slotID += 1)
 				{
 					// GetOrInit yields an entry for every slot. Each unit therefore gets exactly
 					// five items in both lists, kept index-aligned by slot.
-					UserDeckCharacterDataEntry orInit = userDeckCharacterData.GetOrInit(deckID, b, b2);
-					string identifierForUserCharacter = this.GetIdentifierForUserCharacter(orInit.UserCharacterID);
+					UserDeckCharacterDataEntry userDeckCharacterDataEntry = userDeckCharacterData.GetOrInit(deckID, unitID, slotID);
+					string identifierForUserCharacter = this.GetIdentifierForUserCharacter(userDeckCharacterDataEntry.UserCharacterID);
 					if (userCharacterDataEntryMap.ContainsKey(identifierForUserCharacter))
 					{
 						UserCharacterModel userCharacterModel = new UserCharacterBuilder().BuildByUserCharacterData(userCharacterDataEntryMap[identifierForUserCharacter]);
 						ISpecialFeatureUserCharacter specialFeatureUserCharacter = specialFeatureUserCharacterBuilder.BuildByEventIdsAndUserCharacter(eventIds, userCharacterModel);
-						OrganizedSpecialFeatureUserCharacterModel item = new OrganizedSpecialFeatureUserCharacterModel(specialFeatureUserCharacter, characterTypeEffectApplicationModel);
-						list2.Add(item);
-						list3.Add(orInit);
+						userCharacters.Add(new OrganizedSpecialFeatureUserCharacterModel(specialFeatureUserCharacter, characterTypeEffectApplicationModel));
+						userDeckCharacterDataEntries.Add(userDeckCharacterDataEntry);
 					}
 					else
 					{
 						// UserCharacterID 0 marks an empty slot; the null placeholder keeps later
 						// slots at their positions.
-						if (orInit.UserCharacterID == 0u)
+						if (userDeckCharacterDataEntry.UserCharacterID == 0u)
 						{
-							list2.Add(null);
-							list3.Add(orInit);
+							userCharacters.Add(null);
+							userDeckCharacterDataEntries.Add(userDeckCharacterDataEntry);
 						}
 						else
 						{
 							// Any other unmatched ID means the deck record names a character the
 							// player does not own. This throws and aborts the whole build.
-							this.ThrowNotFoundExceptionOfUserCharacter(orInit.UserCharacterID);
+							this.ThrowNotFoundExceptionOfUserCharacter(userDeckCharacterDataEntry.UserCharacterID);
 						}
 					}
 				}
-				SpecialFeatureUserDeckUnitModel item2 = new SpecialFeatureUserDeckUnitModel(characterTypeEffectApplicationModel, b, 5, list2, list3);
-				list.Add(item2);
+				deckUnits.Add(new SpecialFeatureUserDeckUnitModel(characterTypeEffectApplicationModel, unitID, 5, userCharacters, userDeckCharacterDataEntries));
 			}
 			UserDeckData dao = DaoFacade.GetDao<UserDeckData>();
 			UserDeckDataEntry userDeckDataEntry = dao.FindOrInit(deckID);
-			return new SpecialFeatureUserDeckModel(userDeckDataEntry, deckID, 2, list);
+			return new SpecialFeatureUserDeckModel(userDeckDataEntry, deckID, 2, deckUnits);
 		}
 
 		/// <summary>
@@ -159,11 +157,11 @@ namespace Landetix.Model.Deck
 		private void ThrowNotFoundExceptionOfUserCharacter(uint instanceID)
 		{
 			UserCharacterData instance = UserCharacterData.GetInstance<UserCharacterData>();
-			IList<UserCharacterDataEntry> list = instance.Entries<UserCharacterDataEntry>();
+			IList<UserCharacterDataEntry> ownedCharacters = instance.Entries<UserCharacterDataEntry>();
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (UserCharacterDataEntry current in list)
+			foreach (UserCharacterDataEntry ownedCharacter in ownedCharacters)
 			{
-				stringBuilder.Append(string.Format("chara instance id: {0}, chara id: {1}\n", current.ID, current.CharacterID));
+				stringBuilder.Append(string.Format("chara instance id: {0}, chara id: {1}\n", ownedCharacter.ID, ownedCharacter.CharacterID));
 			}
 			throw new Exception("UserDeckCharacterData is broken! Not found user character: " + instanceID + "\n" + stringBuilder.ToString());
 		}
@@ -171,9 +169,9 @@ namespace Landetix.Model.Deck
 		private IDictionary<string, UserCharacterDataEntry> BuildUserCharacterDataEntryMap()
 		{
 			UserCharacterData userCharacterData = (UserCharacterData)HeapManager.Get(typeof(UserCharacterData).ToString());
-			List<UserCharacterDataEntry> list = userCharacterData.Entries<UserCharacterDataEntry>();
+			List<UserCharacterDataEntry> userCharacterDataEntries = userCharacterData.Entries<UserCharacterDataEntry>();
 			IDictionary<string, UserCharacterDataEntry> userCharacterDataEntryMap = new Dictionary<string, UserCharacterDataEntry>();
-			list.ForEach(delegate (UserCharacterDataEntry userCharacterDataEntry)
+			userCharacterDataEntries.ForEach(delegate (UserCharacterDataEntry userCharacterDataEntry)
 			{
 				// If instance IDs repeat, the later entry overwrites the earlier one.
 				userCharacterDataEntryMap[this.GetIdentifier(userCharacterDataEntry)] = userCharacterDataEntry;

@@ -12,16 +12,16 @@ namespace Landetix.Model.Deck
 		/// </summary>
 		public TmpSpecialFeatureUserDeckModel Build(byte deckID, byte unitNum, byte slotNum)
 		{
-			IList<TmpSpecialFeatureUserDeckUnitModel> list = new List<TmpSpecialFeatureUserDeckUnitModel>();
+			IList<TmpSpecialFeatureUserDeckUnitModel> deckUnits = new List<TmpSpecialFeatureUserDeckUnitModel>();
 			TmpSpecialFeatureUserDeckUnitBuilder tmpSpecialFeatureUserDeckUnitBuilder = new TmpSpecialFeatureUserDeckUnitBuilder();
-			for (byte b = 1; b <= unitNum; b += 1)
+			for (byte unitID = 1; unitID <= unitNum; unitID += 1)
 			{
-				list.Add(tmpSpecialFeatureUserDeckUnitBuilder.BuildByUnitIDAndSlotNum(b, slotNum));
+				deckUnits.Add(tmpSpecialFeatureUserDeckUnitBuilder.BuildByUnitIDAndSlotNum(unitID, slotNum));
 			}
 			UserDeckData dao = DaoFacade.GetDao<UserDeckData>();
 			// FindOrInit supplies a deck header even when none has been stored for this ID.
 			UserDeckDataEntry userDeckDataEntry = dao.FindOrInit(deckID);
-			return new TmpSpecialFeatureUserDeckModel(userDeckDataEntry, deckID, unitNum, list);
+			return new TmpSpecialFeatureUserDeckModel(userDeckDataEntry, deckID, unitNum, deckUnits);
 		}
 
 		/// <summary>
@@ -30,14 +30,14 @@ namespace Landetix.Model.Deck
 		/// </summary>
 		public TmpSpecialFeatureUserDeckModel BuildBySpecialFeatureDeckModel(IDeck<SpecialFeatureUserDeckUnitModel, Landetix.Model.Character.IOrganizedSpecialFeatureUserCharacter, Landetix.Model.Character.ISpecialFeatureUserCharacter> deck)
 		{
-			IList<TmpSpecialFeatureUserDeckUnitModel> list = new List<TmpSpecialFeatureUserDeckUnitModel>();
+			IList<TmpSpecialFeatureUserDeckUnitModel> deckUnits = new List<TmpSpecialFeatureUserDeckUnitModel>();
 			TmpSpecialFeatureUserDeckUnitBuilder tmpSpecialFeatureUserDeckUnitBuilder = new TmpSpecialFeatureUserDeckUnitBuilder();
 			foreach (SpecialFeatureUserDeckUnitModel unit in deck.DeckUnits)
 			{
-				list.Add(tmpSpecialFeatureUserDeckUnitBuilder.BuildBySpecialFeatureDeckUnitModel(unit));
+				deckUnits.Add(tmpSpecialFeatureUserDeckUnitBuilder.BuildBySpecialFeatureDeckUnitModel(unit));
 			}
 			UserDeckDataEntry userDeckDataEntry = DaoFacade.GetDao<UserDeckData>().FindOrInit(deck.DeckID);
-			return new TmpSpecialFeatureUserDeckModel(userDeckDataEntry, deck.DeckID, deck.UnitNum, list);
+			return new TmpSpecialFeatureUserDeckModel(userDeckDataEntry, deck.DeckID, deck.UnitNum, deckUnits);
 		}
 	}
 }

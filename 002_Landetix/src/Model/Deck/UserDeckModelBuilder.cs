@@ -54,12 +54,12 @@ namespace Landetix.Model.Deck
 		{
 			// The map is built once and reused for every deck in the list.
 			IDictionary<string, UserCharacterDataEntry> userCharacterDataEntryMap = this.BuildUserCharacterDataEntryMap();
-			Dictionary<byte, UserDeckModel> dictionary = new Dictionary<byte, UserDeckModel>();
-			foreach (byte current in ids)
+			Dictionary<byte, UserDeckModel> decks = new Dictionary<byte, UserDeckModel>();
+			foreach (byte deckID in ids)
 			{
-				dictionary[current] = this.BuildByID(current, userCharacterDataEntryMap);
+				decks[deckID] = this.BuildByID(deckID, userCharacterDataEntryMap);
 			}
-			return dictionary;
+			return decks;
 		}
 
 		public UserDeckModel BuildByID(byte deckID, IDictionary<string, UserCharacterDataEntry> userCharacterDataEntryMap = null)
@@ -70,35 +70,34 @@ namespace Landetix.Model.Deck
 			{
 				userCharacterDataEntryMap = this.BuildUserCharacterDataEntryMap();
 			}
-			List<UserDeckUnitModel> list = new List<UserDeckUnitModel>();
+			List<UserDeckUnitModel> deckUnits = new List<UserDeckUnitModel>();
 			// Two units of five slots are fixed here and must agree with the 5 and 2 passed to the
 			// constructors below.
-			for (byte b = 1; b <= 2; b += 1)
+			for (byte unitID = 1; unitID <= 2; unitID += 1)
 			{
 				// One effect model per unit, shared by all characters in that unit.
 				CharacterTypeEffectApplicationModel characterTypeEffectApplicationModel = new CharacterTypeEffectApplicationModel();
-				List<IOrganizedUserCharacter> list2 = new List<IOrganizedUserCharacter>();
-				List<UserDeckCharacterDataEntry> list3 = new List<UserDeckCharacterDataEntry>();
-				for (byte b2 = 1; b2 <= 5; b2 += 1)
+				List<IOrganizedUserCharacter> userCharacters = new List<IOrganizedUserCharacter>();
+				List<UserDeckCharacterDataEntry> userDeckCharacterDataEntries = new List<UserDeckCharacterDataEntry>();
+				for (byte slotID = 1; slotID <= 5; slotID += 1)
 				{
 					// GetOrInit returns an entry for every slot, so both lists stay five long and
 					// index-aligned.
-					UserDeckCharacterDataEntry orInit = userDeckCharacterData.GetOrInit(deckID, b, b2);
-					string identifierForUserCharacter = this.GetIdentifierForUserCharacter(orInit.UserCharacterID);
+					UserDeckCharacterDataEntry userDeckCharacterDataEntry = userDeckCharacterData.GetOrInit(deckID, unitID, slotID);
+					string identifierForUserCharacter = this.GetIdentifierForUserCharacter(userDeckCharacterDataEntry.UserCharacterID);
 					if (userCharacterDataEntryMap.ContainsKey(identifierForUserCharacter))
 					{
 						UserCharacterModel userCharacterModel = new UserCharacterBuilder().BuildByUserCharacterData(userCharacterDataEntryMap[identifierForUserCharacter]);
-						IOrganizedUserCharacter item = new OrganizedUserCharacterModel(userCharacterModel, characterTypeEffectApplicationModel);
-						list2.Add(item);
-						list3.Add(orInit);
+						userCharacters.Add(new OrganizedUserCharacterModel(userCharacterModel, characterTypeEffectApplicationModel));
+						userDeckCharacterDataEntries.Add(userDeckCharacterDataEntry);
 					}
 					else
 					{
 						// ID 0 is an empty slot; null keeps the slot's position.
-						if (orInit.UserCharacterID == 0u)
+						if (userDeckCharacterDataEntry.UserCharacterID == 0u)
 						{
-							list2.Add(null);
-							list3.Add(orInit);
+							userCharacters.Add(null);
+							userDeckCharacterDataEntries.Add(userDeckCharacterDataEntry);
 						}
 						else
 						{
@@ -106,30 +105,29 @@ namespace Landetix.Model.Deck
 							// The message lists all owned characters, then the whole build is
 							// aborted.
 							UserCharacterData instance = UserCharacterData.GetInstance<UserCharacterData>();
-							IList<UserCharacterDataEntry> list4 = instance.Entries<UserCharacterDataEntry>();
+							IList<UserCharacterDataEntry> ownedCharacters = instance.Entries<UserCharacterDataEntry>();
 							StringBuilder stringBuilder = new StringBuilder();
-							foreach (UserCharacterDataEntry current in list4)
+							foreach (UserCharacterDataEntry ownedCharacter in ownedCharacters)
 							{
-								stringBuilder.Append(string.Format("chara instance id: {0}, chara id: {1}\n", current.ID, current.CharacterID));
+								stringBuilder.Append(string.Format("chara instance id: {0}, chara id: {1}\n", ownedCharacter.ID, ownedCharacter.CharacterID));
 							}
 							throw new Exception("UserDeckCharacterData is broken! Not found user character: " + identifierForUserCharacter + "\n" + stringBuilder.ToString());
 						}
 					}
 				}
-				UserDeckUnitModel item2 = new UserDeckUnitModel(characterTypeEffectApplicationModel, b, 5, list2, list3);
-				list.Add(item2);
+				deckUnits.Add(new UserDeckUnitModel(characterTypeEffectApplicationModel, unitID, 5, userCharacters, userDeckCharacterDataEntries));
 			}
 			UserDeckData dao = DaoFacade.GetDao<UserDeckData>();
 			UserDeckDataEntry userDeckDataEntry = dao.FindOrInit(deckID);
-			return new UserDeckModel(userDeckDataEntry, deckID, 2, list);
+			return new UserDeckModel(userDeckDataEntry, deckID, 2, deckUnits);
 		}
 
 		private IDictionary<string, UserCharacterDataEntry> BuildUserCharacterDataEntryMap()
 		{
 			UserCharacterData userCharacterData = (UserCharacterData)HeapManager.Get(typeof(UserCharacterData).ToString());
-			List<UserCharacterDataEntry> list = userCharacterData.Entries<UserCharacterDataEntry>();
+			List<UserCharacterDataEntry> userCharacterDataEntries = userCharacterData.Entries<UserCharacterDataEntry>();
 			IDictionary<string, UserCharacterDataEntry> userCharacterDataEntryMap = new Dictionary<string, UserCharacterDataEntry>();
-			list.ForEach(delegate (UserCharacterDataEntry userCharacterDataEntry)
+			userCharacterDataEntries.ForEach(delegate (UserCharacterDataEntry userCharacterDataEntry)
 			{
 				// Repeated instance IDs keep the last entry.
 				userCharacterDataEntryMap[this.GetIdentifier(userCharacterDataEntry)] = userCharacterDataEntry;
