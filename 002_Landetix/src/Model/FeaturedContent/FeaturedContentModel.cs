@@ -44,55 +44,55 @@ namespace Landetix.Model.FeaturedContent
 
 		public List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> GetValidAutoPlayGachaContent()
 		{
-			List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> list = this.featuredGachaContentMaster.GetAllMatchedEntry((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry obj) => obj.IsValidPeriod && obj.IsAutoPlay);
+			List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> validContents = this.featuredGachaContentMaster.GetAllMatchedEntry((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry content) => content.IsValidPeriod && content.IsAutoPlay);
 			// Nothing is valid, so the history lookups are skipped.
-			if (list.Count == 0)
+			if (validContents.Count == 0)
 			{
-				return list;
+				return validContents;
 			}
-			List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> list2 = new List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry>();
-			foreach (Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry item in list)
+			List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> unviewedContents = new List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry>();
+			foreach (Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry content in validContents)
 			{
-				if (!this.IsGachaContentViewed(item))
+				if (!this.IsGachaContentViewed(content))
 				{
-					list2.Add(item);
+					unviewedContents.Add(content);
 				}
 			}
 			// Sorted by ascending ID so the order does not depend on master data order.
-			list2.Sort((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryA, Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryB) => entryA.ID.CompareTo(entryB.ID));
-			return list2;
+			unviewedContents.Sort((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryA, Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryB) => entryA.ID.CompareTo(entryB.ID));
+			return unviewedContents;
 		}
 
 		public List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> GetGachaContentByID(List<uint> ids)
 		{
-			List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> list = new List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry>();
+			List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry> contents = new List<Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry>();
 			foreach (uint id in ids)
 			{
 				// The loop variable is copied so each lambda captures its own value; before C# 5,
 				// foreach shares one variable across iterations.
-				uint num = id;
+				uint contentID = id;
 				// IDs that are unknown or out of period are dropped; duplicate IDs give duplicate
 				// entries.
-				Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry firstMatchedEntry = this.featuredGachaContentMaster.GetFirstMatchedEntry((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry obj) => obj.ID == num && obj.IsValidPeriod);
+				Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry firstMatchedEntry = this.featuredGachaContentMaster.GetFirstMatchedEntry((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry content) => content.ID == contentID && content.IsValidPeriod);
 				if (firstMatchedEntry != null)
 				{
-					list.Add(firstMatchedEntry);
+					contents.Add(firstMatchedEntry);
 				}
 			}
-			list.Sort((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryA, Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryB) => entryA.ID.CompareTo(entryB.ID));
-			return list;
+			contents.Sort((Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryA, Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entryB) => entryA.ID.CompareTo(entryB.ID));
+			return contents;
 		}
 
 		public uint GetEvolutionCharacterID(uint characterID)
 		{
 			EvolutionSetBuilder evolutionSetBuilder = new EvolutionSetBuilder();
-			IList<Landetix.Model.Character.Evolution.EvolutionSetModel> list = evolutionSetBuilder.BuildByFromCharacterID(characterID);
+			IList<Landetix.Model.Character.Evolution.EvolutionSetModel> evolutionSets = evolutionSetBuilder.BuildByFromCharacterID(characterID);
 			// A card with no evolution maps to itself; with several, only the first is used.
-			if (list.Count < 1)
+			if (evolutionSets.Count < 1)
 			{
 				return characterID;
 			}
-			return list[0].ToCharacter;
+			return evolutionSets[0].ToCharacter;
 		}
 
 		public void UpdateGachaContentViewHistory(Landetix.Dao.MasterData.FeaturedGachaContentMasterEntry entry)
@@ -117,7 +117,7 @@ namespace Landetix.Model.FeaturedContent
 		{
 			// An entry counts as seen only if ID, start and end time all match, so the same ID
 			// rerun with a new period shows again.
-			return this.userFeaturedContentViewHistoryData.GetFirstMatchedEntry((Landetix.Dao.PlayerData.UserFeaturedContentViewHistoryDataEntry obj) => obj.ContentType == Landetix.Dao.PlayerData.FeaturedContentType.Gacha && obj.ContentID == entry.ID && obj.StartTime == entry.StartTime && obj.EndTime == entry.EndTime) != null;
+			return this.userFeaturedContentViewHistoryData.GetFirstMatchedEntry((Landetix.Dao.PlayerData.UserFeaturedContentViewHistoryDataEntry history) => history.ContentType == Landetix.Dao.PlayerData.FeaturedContentType.Gacha && history.ContentID == entry.ID && history.StartTime == entry.StartTime && history.EndTime == entry.EndTime) != null;
 		}
 	}
 }
