@@ -113,18 +113,18 @@ namespace Landetix.Model.Friend
 					
 			public int Compare(IScrollableGridContent a, IScrollableGridContent b)
 			{
-				int num = 0;
+				int comparison = 0;
 				
 				// Both items must be FriendListGridContent. Any other IScrollableGridContent
 				// throws InvalidCastException here.
 				FriendListGridContent friendModelA = (FriendListGridContent)a;
 				FriendListGridContent friendModelB = (FriendListGridContent)b;
 				
-				num = propertyComparer.Compare(friendModelA,friendModelB);
+				comparison = propertyComparer.Compare(friendModelA,friendModelB);
 				
-				if (num != 0)
+				if (comparison != 0)
 				{
-					return num;
+					return comparison;
 				}
 				
 				if (lastComparer != null)
@@ -134,7 +134,7 @@ namespace Landetix.Model.Friend
 					return lastComparer.Compare(friendModelA, friendModelB);
 				}
 				
-				return num;
+				return comparison;
 			}
 		}
 				
