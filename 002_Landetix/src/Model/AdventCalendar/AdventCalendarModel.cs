@@ -232,7 +232,7 @@ namespace Landetix.Model.AdventCalendar
 
             // An EventType of 0 means the area has no event, so EventModel stays null and HasEvent
             // is false.
-            if (this.masterEntry.EventType != 0)
+            if (this.masterEntry.EventType != (int)AdventEventType.NoEvent)
             {
                 this.EventModel = new AdventEventModel(this.masterEntry);
             }
