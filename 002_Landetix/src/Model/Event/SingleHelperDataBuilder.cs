@@ -88,9 +88,9 @@ namespace Landetix.Model.Event
                 var objList = dict["CharacterMaturedCharacterTypeIDs"] as List<object>;
                 if (objList != null)
                 {
-                    foreach (var o in objList)
+                    foreach (var characterTypeID in objList)
                     {
-                        MaturedCharacterTypeIDs.Add(uint.Parse(o.ToString()));
+                        MaturedCharacterTypeIDs.Add(uint.Parse(characterTypeID.ToString()));
                     }
                 }
             }
