@@ -10,12 +10,12 @@ namespace Landetix.Model.Character
 		public EvolvedCharacterStatusViewModel BuildByCharacterIDAndLuckAndInheritedTraitSlots(uint characterID, uint luck, IList<IInheritedTraitSlot> slots)
 		{
 			// Builds from master data by character ID, so no per-user state such as level is used.
-			CharacterModel cm = new CharacterBuilder().BuildByCharacterID(characterID);
-			IList<ITraitViewModel> innateTraitViewModels = TraitViewModelBuilder.BuildInnateTraitsByTraitModel(cm.TraitModel);
+			CharacterModel evolvedCharacter = new CharacterBuilder().BuildByCharacterID(characterID);
+			IList<ITraitViewModel> innateTraitViewModels = TraitViewModelBuilder.BuildInnateTraitsByTraitModel(evolvedCharacter.TraitModel);
 			// Inherited traits come from the caller's slots rather than the new character model.
 			IList<ITraitViewModel> inheritedTraitViewModels = TraitViewModelBuilder.BuildInheritedTraitsByTraitModel(slots);
-			IList<IResistanceViewModel> resistanceViewModels = ResistanceViewModelBuilder.BuildByResistanceModel(cm.ResistanceModel);
-			return new EvolvedCharacterStatusViewModel(cm, luck, innateTraitViewModels, inheritedTraitViewModels, resistanceViewModels);
+			IList<IResistanceViewModel> resistanceViewModels = ResistanceViewModelBuilder.BuildByResistanceModel(evolvedCharacter.ResistanceModel);
+			return new EvolvedCharacterStatusViewModel(evolvedCharacter, luck, innateTraitViewModels, inheritedTraitViewModels, resistanceViewModels);
 		}
 	}
 }
