@@ -110,9 +110,7 @@ namespace Landetix.Model.Character.TraitInheritance
 		{
 			get
 			{
-				var bl = HasBaseCharacter && HasInheritedTraitSlotID && HasTraitBookID;
-
-				return bl;
+				return HasBaseCharacter && HasInheritedTraitSlotID && HasTraitBookID;
 			}
 		}
 
