@@ -269,9 +269,9 @@ namespace Landetix.Model.DeckUnit {
 		}
 		
 		public override string ToString () {
-			var sb = new List<string>();
-			foreach (var userCharacter in this.Characters) sb.Add (null == userCharacter ? "null" : userCharacter.ToString());
-			return string.Format ("[UserDeckUnitModel: UserCharacters={0}]", string.Join(", ", sb.ToArray()));
+			var characterTexts = new List<string>();
+			foreach (var userCharacter in this.Characters) characterTexts.Add (null == userCharacter ? "null" : userCharacter.ToString());
+			return string.Format ("[UserDeckUnitModel: UserCharacters={0}]", string.Join(", ", characterTexts.ToArray()));
 		}
 		#endregion
 		
