@@ -558,9 +558,8 @@ namespace Landetix.Model.Battle
 			// The value returned is treated as the HP left after the tick, so the damage is the
 			// difference. For example, HP 500 with a result of 450 gives 50 damage. Nothing
 			// happens, and no record is made, when the difference is 0 or less.
-			var damageOverTimeFloat = abnormalStateReviser.UpdateHp(GetHp(), GetHpMax());
-			var damageOverTimeInt = (int)damageOverTimeFloat;
-			var damagePoint = GetHp() - damageOverTimeInt;
+			var hpAfterTick = abnormalStateReviser.UpdateHp(GetHp(), GetHpMax());
+			var damagePoint = GetHp() - hpAfterTick;
 			if (0 < damagePoint)
 			{
 				var validTraits = BattleParameterReviser.GetAvailableParameters(TraitInvocationType.TurnStart, BattleActionType.None, TraitBattleParamData.ParamTargetValidType.ValidOnAttack);

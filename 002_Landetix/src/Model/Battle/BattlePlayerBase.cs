@@ -235,7 +235,7 @@ namespace Landetix.Model.Battle {
         }
         public override int GetHashCode()
         {
-            return (int)this.GetIndex();
+            return this.GetIndex();
         }
         public Side Clone()
         {
