@@ -52,7 +52,7 @@ namespace Landetix.Model.Bbs
 		/// </summary>
 		public int SelfThreadID
 		{
-			get { return (int)GetThreadByOwnerID(SakashoLoginSetting.PlayerId).ThreadID; }
+			get { return GetThreadByOwnerID(SakashoLoginSetting.PlayerId).ThreadID; }
 		}
 
 		/// <summary>

@@ -238,7 +238,7 @@ namespace Landetix.Model.ChallengeWarField
 
                 if (EnemyTrendMaster.Value2 != null)
                 {
-                    state = (int)EnemyTrendMaster.Value2;
+                    state = EnemyTrendMaster.Value2;
                     if (state != 0)
                     {
                         result.Add(state);
