@@ -106,7 +106,7 @@ namespace Landetix.Model.Character.CharacterType
 					continue;
 				}
 				
-                additionalValue += (uint)effect.Value;
+                additionalValue += effect.Value;
 			}
 
             return additionalValue;

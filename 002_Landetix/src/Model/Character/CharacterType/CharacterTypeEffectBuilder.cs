@@ -37,14 +37,14 @@ namespace Landetix.Model.Character.CharacterType
             var characterTypeEffects = new List<ICharacterTypeEffect>();
 
             foreach(var master in masters){
-                if(!typeIDBuilderMap.ContainsKey((uint)master.TypeID)){
+                if(!typeIDBuilderMap.ContainsKey(master.TypeID)){
                     throw new System.Exception(string.Format("CharacterTypeEffect type id: {0} is not implemented!", master.TypeID));
                 }
 
                 // A new builder is created for each row through reflection. The mapped type
                 // therefore needs a public parameterless constructor and must implement
                 // ICharacterTypeEffectBuilder, or the cast fails.
-                ICharacterTypeEffectBuilder builder = (ICharacterTypeEffectBuilder)System.Activator.CreateInstance(typeIDBuilderMap[(uint)master.TypeID]);
+                ICharacterTypeEffectBuilder builder = (ICharacterTypeEffectBuilder)System.Activator.CreateInstance(typeIDBuilderMap[master.TypeID]);
                 characterTypeEffects.Add(builder.BuildByCharacterTypeEffectMaster(master));
             }
 

@@ -19,7 +19,7 @@ namespace Landetix.Model.Character.CharacterType
         ParameterFluctuationMasterEntry detailMaster { get; set; }
         public CharacterModel.Properties ParameterType { get; private set; }
         public float Value { get { return this.detailMaster.Value; } }
-        public CharacterTypeEffectOperatorTypes OperatorType { get { return (CharacterTypeEffectOperatorTypes)(int)this.detailMaster.OperatorType; } }
+        public CharacterTypeEffectOperatorTypes OperatorType { get { return (CharacterTypeEffectOperatorTypes)this.detailMaster.OperatorType; } }
 
         public override string ToString()
         {

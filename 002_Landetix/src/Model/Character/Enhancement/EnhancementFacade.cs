@@ -554,7 +554,7 @@ namespace Landetix.Model.Character.Enhancement
 				enhancementMaterialCharacterBuilder.RemoveEvenUserData(enhancementMaterial);
 
 				// ハドログ
-				UseItemLog log = new UseItemLog( InventoryItemType.Character.TypeID, enhancementMaterial.UserCharacter.CharacterID, useItemPurpose, 1, 0, 0, 0, enhancementMaterial.UserCharacter.Name, "", "", (uint)enhancementMaterial.UserCharacter.Rarity, 0 );
+				UseItemLog log = new UseItemLog( InventoryItemType.Character.TypeID, enhancementMaterial.UserCharacter.CharacterID, useItemPurpose, 1, 0, 0, 0, enhancementMaterial.UserCharacter.Name, "", "", enhancementMaterial.UserCharacter.Rarity, 0 );
 				log.Send();
 			}
 			else

@@ -46,7 +46,7 @@ namespace Landetix.Model.Character.TraitTransmission
 		/// <summary>
 		/// Reports zero when the player holds no copy of the book.
 		/// </summary>
-		public uint TraitBookNum { get { return (uint)(traitBookInventoryItem == null ? 0 : traitBookInventoryItem.Count); } }
+		public uint TraitBookNum { get { return traitBookInventoryItem == null ? 0 : traitBookInventoryItem.Count; } }
 
 		public bool IsSelected { get { return this.isSelected; } set { SetSelected (value); } }
 
