@@ -294,7 +294,7 @@ namespace Landetix.Model
 		{
 			get {
 				// A stored 0 is read as deck 1, so callers never receive a deck ID of 0.
-				byte id = (byte)userData.CurrentDeckID;
+				byte id = userData.CurrentDeckID;
 				if( id == 0 ) {
 					id = 1;
 				}
@@ -307,7 +307,7 @@ namespace Landetix.Model
 		public byte BeforeCurrentDeckID
 		{
 			get {
-				byte id = (byte)userData.BeforeCurrentDeckID;
+				byte id = userData.BeforeCurrentDeckID;
 				if( id == 0 ) {
 					id = 1;
 				}

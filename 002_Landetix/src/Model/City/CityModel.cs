@@ -280,7 +280,7 @@ namespace Landetix.Model.City
             FacilityLevelMasterEntry levelMasterEntry = GetFacilityLevelMasterData(panelInfo.FacilityID, panelInfo.FacilityLevel);
             if (0 < levelMasterEntry.AddStamina) 
             {
-                int value = (int)levelMasterEntry.AddStamina;
+                int value = levelMasterEntry.AddStamina;
                 userModel.StaminaMax += value;
             }
             if (0 < levelMasterEntry.AddDeckCostMax) 
@@ -380,8 +380,8 @@ namespace Landetix.Model.City
 					panelInfo.PanelID,
 					panelInfo.FacilityID,
 					userModel.Material,
-					(int) panelInfo.FacilityLevel,
-					(int) panelInfo.FacilityLevel+1,
+					panelInfo.FacilityLevel,
+					panelInfo.FacilityLevel+1,
 					levelMaster.LevelUpMoneyCost,  // this value is next level's cost
 					levelMaster.LevelUpMaterialCost,  // this value is next level's cost
 					userModel.Money).Send ();
@@ -441,7 +441,7 @@ namespace Landetix.Model.City
 			
 			int facilityID = panelInfo.FacilityID;
 			int facilityLevel = panelInfo.FacilityLevel;
-			int constructTime = (int)nextFacilityLevelMaster.LevelUpTime;
+			int constructTime = nextFacilityLevelMaster.LevelUpTime;
 			// Elapsed time is in seconds. The division by 1000 happens after the cast to int.
 			int elapsedTime = (int)(DateUtil.UnixTime () - panelInfo.StartUpgradingTime) / 1000;
 			int beforementsions = (panelInfo.FacilityLevel > 0) ? 1 : 0;
@@ -755,7 +755,7 @@ namespace Landetix.Model.City
 					isUnlocked = u != null && u.ClearCount != 0;
 				}
 				return isUnlocked;
-			}, (e1, e2) => (int)(e1.BuildMaxCount - e2.BuildMaxCount));
+			}, (e1, e2) => (e1.BuildMaxCount - e2.BuildMaxCount));
 		}
 		
 		// その施設名の中で解禁条件が一番厳しいかどうかを確認  

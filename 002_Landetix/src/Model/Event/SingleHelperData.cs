@@ -135,7 +135,7 @@ namespace Landetix.Model.Event
             // A stored luck of 0 reads as 1, so the life bonus below always gets a luck of at
             // least 1. ToDictionary saves this read value, so a 0 comes back as 1 after a round
             // trip.
-            get { return (uint)(this.characterLuck == 0 ? 1 : this.characterLuck); }
+            get { return this.characterLuck == 0 ? 1 : this.characterLuck; }
             private set { this.characterLuck = value; }
         }
 
