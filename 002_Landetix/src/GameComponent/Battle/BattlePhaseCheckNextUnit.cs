@@ -204,29 +204,29 @@ namespace Landetix.GameComponent.Battle {
         private void GetCurrentUnitAttrsAndSkillPrefabPathes(Side side, ref HashSet<PawnAttribute> unitAttrs, ref HashSet<string> unitSkillPrefabPathes) {
             unitAttrs.Clear();
             unitSkillPrefabPathes.Clear();
-            IList<IBattleChara> list = BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetUnitIF(side).GetCharasIF();
-            foreach (IBattleChara chara in list) {
+            IList<IBattleChara> charas = BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetUnitIF(side).GetCharasIF();
+            foreach (IBattleChara chara in charas) {
                 if (!unitAttrs.Contains(chara.GetAttribute())) {
                     unitAttrs.Add(chara.GetAttribute());
                 }
-                IList<string> list2 = BattleSEData.GetSkilDirectionPrefabPathes(chara);
-                foreach (string str in list2) {
-                    if (!unitSkillPrefabPathes.Contains(str)) {
-                        unitSkillPrefabPathes.Add(str);
+                IList<string> skillPrefabPathes = BattleSEData.GetSkilDirectionPrefabPathes(chara);
+                foreach (string skillPrefabPath in skillPrefabPathes) {
+                    if (!unitSkillPrefabPathes.Contains(skillPrefabPath)) {
+                        unitSkillPrefabPathes.Add(skillPrefabPath);
                     }
                 }
             }
             if ((side == Side.A) && (BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.HelperCharacterData != null)) {
                 // The helper is built from its data only to read its attribute and skill prefab
                 // paths.
-                IBattleChara chara2 = BattleCharaBuilder.BuildByCharacterData(BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.HelperCharacterData);
-                if (!unitAttrs.Contains(chara2.GetAttribute())) {
-                    unitAttrs.Add(chara2.GetAttribute());
+                IBattleChara helperChara = BattleCharaBuilder.BuildByCharacterData(BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.HelperCharacterData);
+                if (!unitAttrs.Contains(helperChara.GetAttribute())) {
+                    unitAttrs.Add(helperChara.GetAttribute());
                 }
-                IList<string> list3 = BattleSEData.GetSkilDirectionPrefabPathes(chara2);
-                foreach (string str2 in list3) {
-                    if (!unitSkillPrefabPathes.Contains(str2)) {
-                        unitSkillPrefabPathes.Add(str2);
+                IList<string> helperSkillPrefabPathes = BattleSEData.GetSkilDirectionPrefabPathes(helperChara);
+                foreach (string helperSkillPrefabPath in helperSkillPrefabPathes) {
+                    if (!unitSkillPrefabPathes.Contains(helperSkillPrefabPath)) {
+                        unitSkillPrefabPathes.Add(helperSkillPrefabPath);
                     }
                 }
             }
@@ -255,16 +255,16 @@ namespace Landetix.GameComponent.Battle {
                     BattleSoundUtil.UnloadSEBankByAttr(attribute);
                 }
             }
-            foreach (string str in oldEnemyUnitSkillPrefabPathes) {
-                if (!allSkillPrefabPathes.Contains(str)) {
-                    BattleSoundUtil.UnloadSEBankBySkillPrefab(str);
+            foreach (string skillPrefabPath in oldEnemyUnitSkillPrefabPathes) {
+                if (!allSkillPrefabPathes.Contains(skillPrefabPath)) {
+                    BattleSoundUtil.UnloadSEBankBySkillPrefab(skillPrefabPath);
                 }
             }
-            foreach (PawnAttribute attribute2 in attrsOfNextEnemyUnit) {
-                BattleSoundUtil.PreloadSEBankByAttr(attribute2);
+            foreach (PawnAttribute nextAttribute in attrsOfNextEnemyUnit) {
+                BattleSoundUtil.PreloadSEBankByAttr(nextAttribute);
             }
-            foreach (string str2 in skillPrefabPathesOfNextEnemyUnit) {
-                BattleSoundUtil.PreloadSEBankBySkillPrefab(str2);
+            foreach (string nextSkillPrefabPath in skillPrefabPathesOfNextEnemyUnit) {
+                BattleSoundUtil.PreloadSEBankBySkillPrefab(nextSkillPrefabPath);
             }
         }
 
@@ -274,40 +274,40 @@ namespace Landetix.GameComponent.Battle {
         /// unloaded.
         /// </summary>
         private void UnloadCharacterTexture(HashSet<uint> removableCharacterIds) {
-            foreach (uint num in removableCharacterIds) {
-                string key = Path.Character.BustUpStill(num);
-                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(key)) {
-                    Texture2D resource = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(key);
-                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(key);
-                    Resources.UnloadAsset(resource);
+            foreach (uint characterId in removableCharacterIds) {
+                string bustUpStillKey = Path.Character.BustUpStill(characterId);
+                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(bustUpStillKey)) {
+                    Texture2D bustUpStill = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(bustUpStillKey);
+                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(bustUpStillKey);
+                    Resources.UnloadAsset(bustUpStill);
                 }
-                string str2 = Path.Character.BustUpStillMask(num);
-                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(str2)) {
-                    Texture2D textured2 = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(str2);
-                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(str2);
-                    Resources.UnloadAsset(textured2);
+                string bustUpStillMaskKey = Path.Character.BustUpStillMask(characterId);
+                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(bustUpStillMaskKey)) {
+                    Texture2D bustUpStillMask = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(bustUpStillMaskKey);
+                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(bustUpStillMaskKey);
+                    Resources.UnloadAsset(bustUpStillMask);
                 }
-                string str3 = Path.Character.DeckMain(num);
-                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(str3)) {
-                    Texture2D textured3 = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(str3);
-                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(str3);
-                    Resources.UnloadAsset(textured3);
+                string deckMainKey = Path.Character.DeckMain(characterId);
+                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(deckMainKey)) {
+                    Texture2D deckMain = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(deckMainKey);
+                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(deckMainKey);
+                    Resources.UnloadAsset(deckMain);
                 }
-                string str4 = Path.Character.DeckMainMask(num);
-                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(str4)) {
-                    Texture2D textured4 = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(str4);
-                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(str4);
-                    Resources.UnloadAsset(textured4);
+                string deckMainMaskKey = Path.Character.DeckMainMask(characterId);
+                if (Singleton<CachedResourceManager>.Instance.ResourceCache.CachedResourceList.Contains(deckMainMaskKey)) {
+                    Texture2D deckMainMask = Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(deckMainMaskKey);
+                    Singleton<CachedResourceManager>.Instance.ResourceCache.DisposeResource(deckMainMaskKey);
+                    Resources.UnloadAsset(deckMainMask);
                 }
             }
         }
 
         private void UnloadAndPreloadVoiceBank(HashSet<uint> removableCharacterIds, HashSet<uint> newCharacterIds) {
-            foreach (uint num in removableCharacterIds) {
-                BattleSoundUtil.UnloadVoiceBank(num);
+            foreach (uint removableCharacterId in removableCharacterIds) {
+                BattleSoundUtil.UnloadVoiceBank(removableCharacterId);
             }
-            foreach (uint num2 in newCharacterIds) {
-                BattleSoundUtil.PreloadVoiceBank(num2);
+            foreach (uint newCharacterId in newCharacterIds) {
+                BattleSoundUtil.PreloadVoiceBank(newCharacterId);
             }
         }
 
@@ -315,9 +315,9 @@ namespace Landetix.GameComponent.Battle {
             HashSet<uint> set = new HashSet<uint>();
             IBattlePlayerBase playerIF = BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetPlayerIF(Side.A);
             foreach (IBattleChara chara in playerIF.GetUnitIF().GetCharasIF()) {
-                uint item = (uint) chara.GetCharaId();
-                if (!set.Contains(item)) {
-                    set.Add(item);
+                uint charaId = (uint) chara.GetCharaId();
+                if (!set.Contains(charaId)) {
+                    set.Add(charaId);
                 }
             }
             // The helper's ID is included so its voice and portraits are never treated as
@@ -335,9 +335,9 @@ namespace Landetix.GameComponent.Battle {
             HashSet<uint> set = new HashSet<uint>();
             IBattlePlayerBase playerIF = BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetPlayerIF(Side.B);
             foreach (IBattleChara chara in playerIF.GetUnitIF().GetCharasIF()) {
-                uint item = (uint) chara.GetCharaId();
-                if (!set.Contains(item)) {
-                    set.Add(item);
+                uint charaId = (uint) chara.GetCharaId();
+                if (!set.Contains(charaId)) {
+                    set.Add(charaId);
                 }
             }
             return set;
@@ -373,13 +373,13 @@ namespace Landetix.GameComponent.Battle {
             HashSet<uint> remainingCharacterIds = new HashSet<uint>();
             remainingCharacterIds.UnionWith(userUnitCharacterIds);
             remainingCharacterIds.UnionWith(currentEnemyUnitCharacterIds);
-            HashSet<uint> temp = new HashSet<uint>();
-            foreach (uint num in nextEnemyUnitCharacterIds) {
-                if (!((remainingCharacterIds.Contains(num) || temp.Contains(num)))) {
-                    temp.Add(num);
+            HashSet<uint> newCharacterIds = new HashSet<uint>();
+            foreach (uint characterId in nextEnemyUnitCharacterIds) {
+                if (!((remainingCharacterIds.Contains(characterId) || newCharacterIds.Contains(characterId)))) {
+                    newCharacterIds.Add(characterId);
                 }
             }
-            return temp;
+            return newCharacterIds;
         }
 
         /// <summary>
@@ -390,13 +390,13 @@ namespace Landetix.GameComponent.Battle {
             HashSet<uint> remainingCharacterIds = new HashSet<uint>();
             remainingCharacterIds.UnionWith(userUnitCharacterIds);
             remainingCharacterIds.UnionWith(nextEnemyUnitCharacterIds);
-            HashSet<uint> temp = new HashSet<uint>();
-            foreach (uint num in currentEnemyUnitCharacterIds) {
-                if (!((remainingCharacterIds.Contains(num) || temp.Contains(num)))) {
-                    temp.Add(num);
+            HashSet<uint> removableCharacterIds = new HashSet<uint>();
+            foreach (uint characterId in currentEnemyUnitCharacterIds) {
+                if (!((remainingCharacterIds.Contains(characterId) || removableCharacterIds.Contains(characterId)))) {
+                    removableCharacterIds.Add(characterId);
                 }
             }
-            return temp;
+            return removableCharacterIds;
         }
 
         private class BGMChangeData {
