@@ -113,16 +113,16 @@ namespace Landetix.GameComponent.Battle
 			// The icon is parented to this object first and moved under the grid later in
 			// CreateIconInstance.
 			GameObject go = NGUITools.AddChild(base.gameObject, this.prefab.gameObject);
-			UISprite component = go.GetComponent<UISprite>();
-			component.spriteName = spriteName;
-			UISpriteData sprite = component.atlas.GetSprite(spriteName);
+			UISprite iconSprite = go.GetComponent<UISprite>();
+			iconSprite.spriteName = spriteName;
+			UISpriteData sprite = iconSprite.atlas.GetSprite(spriteName);
 			// If the atlas has no entry for the name, the prefab's own size is kept.
 			if (sprite != null)
 			{
-				component.width = sprite.width;
-				component.height = sprite.height;
+				iconSprite.width = sprite.width;
+				iconSprite.height = sprite.height;
 			}
-			return component;
+			return iconSprite;
 		}
 		
 		public bool IsOpen
@@ -201,10 +201,10 @@ namespace Landetix.GameComponent.Battle
 			uisprite.depth += this.icons.Count;
 			if (this.icons.Count > 0)
 			{
-				BattleStatusPartsAbnormalIcons.IconInstance iconInstance2 = this.icons[this.icons.Count - 1];
+				BattleStatusPartsAbnormalIcons.IconInstance lastIconInstance = this.icons[this.icons.Count - 1];
 				// The new sprite starts where the current last icon sits, so with animateSmoothly
 				// it slides out from that spot.
-				uisprite.transform.position = iconInstance2.sprite.transform.position;
+				uisprite.transform.position = lastIconInstance.sprite.transform.position;
 			}
 			// The newest icon goes to the front of the list, which is the first grid slot under
 			// the custom sort.
@@ -213,7 +213,7 @@ namespace Landetix.GameComponent.Battle
 			this.grid.AddChild(uisprite.transform);
 			this.grid.Reposition();
 			// Any add or remove restarts the 3-second cycling countdown.
-			this.restIconsArrangmentTime = 3f;
+			this.restIconsArrangmentTime = PushFowardIconsArrangmentInterval;
 		}
 		
 		public void RemoveAbnormalIcon(AbnormalStateID stateID)
@@ -227,9 +227,9 @@ namespace Landetix.GameComponent.Battle
 		
 		public void RemoveAbnormalIconAll()
 		{
-			foreach (object obj in Enum.GetValues(typeof(AbnormalStateID)))
+			foreach (object stateIdValue in Enum.GetValues(typeof(AbnormalStateID)))
 			{
-				AbnormalStateID stateID = (AbnormalStateID)obj;
+				AbnormalStateID stateID = (AbnormalStateID)stateIdValue;
 				this.RemoveAbnormalIcon(stateID);
 			}
 		}
@@ -265,9 +265,9 @@ namespace Landetix.GameComponent.Battle
 		
 		public void RemoveBufIconAll()
 		{
-			foreach (object obj in Enum.GetValues(typeof(BufID)))
+			foreach (object bufIdValue in Enum.GetValues(typeof(BufID)))
 			{
-				BufID bufID = (BufID)obj;
+				BufID bufID = (BufID)bufIdValue;
 				this.RemoveBufIcon(bufID);
 			}
 		}
@@ -276,8 +276,8 @@ namespace Landetix.GameComponent.Battle
 		{
 			// The list is copied because RemoveInst takes entries out of icons while this loop
 			// runs.
-			List<BattleStatusPartsAbnormalIcons.IconInstance> list = new List<BattleStatusPartsAbnormalIcons.IconInstance>(this.icons);
-			foreach (BattleStatusPartsAbnormalIcons.IconInstance inst in list)
+			List<BattleStatusPartsAbnormalIcons.IconInstance> iconsCopy = new List<BattleStatusPartsAbnormalIcons.IconInstance>(this.icons);
+			foreach (BattleStatusPartsAbnormalIcons.IconInstance inst in iconsCopy)
 			{
 				this.RemoveInst(inst);
 			}
@@ -295,14 +295,14 @@ namespace Landetix.GameComponent.Battle
 			}
 			this.icons.Remove(inst);
 			this.grid.Reposition();
-			this.restIconsArrangmentTime = 3f;
+			this.restIconsArrangmentTime = PushFowardIconsArrangmentInterval;
 		}
 		
 		public void Initialize(bool isPivotTop)
 		{
 			this.isOpen = true;
 			this.IsPivotTop = isPivotTop;
-			this.restIconsArrangmentTime = 3f;
+			this.restIconsArrangmentTime = PushFowardIconsArrangmentInterval;
 			this.ResetGridSetting();
 		}
 		
@@ -316,8 +316,8 @@ namespace Landetix.GameComponent.Battle
 			{
 				// Example: a 40 px tall icon gives cells 26 px tall when open and 6 px tall when
 				// collapsed.
-				float num = (!this.isOpen) ? 0.15f : 0.65f;
-				this.grid.cellHeight = (int)(sprite.height * num);
+				float overlapHeightWeight = (!this.isOpen) ? OverrapHeightWeightClosed : OverrapHeightWeightOpened;
+				this.grid.cellHeight = (int)(sprite.height * overlapHeightWeight);
 				this.grid.cellWidth = sprite.width;
 			}
 			this.grid.sorting = UIGrid.Sorting.Custom;
@@ -334,13 +334,13 @@ namespace Landetix.GameComponent.Battle
 			}
 			// Sorts by position in icons, ascending for a top pivot and reversed for a bottom
 			// pivot, so icons[0] sits next to the anchor.
-			int indexOfTransform = this.GetIndexOfTransform(left);
-			int indexOfTransform2 = this.GetIndexOfTransform(right);
+			int leftIndex = this.GetIndexOfTransform(left);
+			int rightIndex = this.GetIndexOfTransform(right);
 			if (this.IsPivotTop)
 			{
-				return indexOfTransform - indexOfTransform2;
+				return leftIndex - rightIndex;
 			}
-			return indexOfTransform2 - indexOfTransform;
+			return rightIndex - leftIndex;
 		}
 		
 		private int GetIndexOfTransform(Transform trans)
@@ -359,48 +359,46 @@ namespace Landetix.GameComponent.Battle
 		// 現在の状態リストと一致するようにすべてを更新します
 		public void UpdateAbnormalIconsAll(List<AbnormalStateID> currentStateList)
 		{
-			List<AbnormalStateID> list = new List<AbnormalStateID>();
-			List<AbnormalStateID> list2 = currentStateList;
+			List<AbnormalStateID> removedStateIds = new List<AbnormalStateID>();
 			// Every ailment not in the current list is removed first, then each current one is
 			// added; entries that already have an icon are skipped.
-			foreach (object obj in Enum.GetValues(typeof(AbnormalStateID)))
+			foreach (object stateIdValue in Enum.GetValues(typeof(AbnormalStateID)))
 			{
-				AbnormalStateID item = (AbnormalStateID)obj;
-				if (!list2.Contains(item))
+				AbnormalStateID stateID = (AbnormalStateID)stateIdValue;
+				if (!currentStateList.Contains(stateID))
 				{
-					list.Add(item);
+					removedStateIds.Add(stateID);
 				}
 			}
-			foreach (AbnormalStateID stateID in list)
+			foreach (AbnormalStateID stateID in removedStateIds)
 			{
 				this.RemoveAbnormalIcon(stateID);
 			}
-			foreach (AbnormalStateID stateID2 in list2)
+			foreach (AbnormalStateID currentStateID in currentStateList)
 			{
-				this.AddAbnormalIcon(stateID2);
+				this.AddAbnormalIcon(currentStateID);
 			}
 		}
 		
 		public void UpdateBufIconsAll(List<BufInfo> currentBufs)
 		{
-			List<BufID> list = new List<BufID>();
-			List<BufInfo> list2 = currentBufs;
+			List<BufID> removedBufIds = new List<BufID>();
 			// A buff is kept only if some BufInfo carries its ID; several entries with the same ID
 			// still give one icon.
-			foreach (object obj in Enum.GetValues(typeof(BufID)))
+			foreach (object bufIdValue in Enum.GetValues(typeof(BufID)))
 			{
-				BufID bufID = (BufID)obj;
-				BufInfo item = list2.Find((BufInfo x) => x.bufID == bufID);
-				if (item == null)
+				BufID bufID = (BufID)bufIdValue;
+				BufInfo matchingBuf = currentBufs.Find((BufInfo x) => x.bufID == bufID);
+				if (matchingBuf == null)
 				{
-					list.Add(bufID);
+					removedBufIds.Add(bufID);
 				}
 			}
-			foreach (BufID bufID2 in list)
+			foreach (BufID removedBufID in removedBufIds)
 			{
-				this.RemoveBufIcon(bufID2);
+				this.RemoveBufIcon(removedBufID);
 			}
-			foreach (BufInfo bufInfo in list2)
+			foreach (BufInfo bufInfo in currentBufs)
 			{
 				this.AddBufIcon(bufInfo.bufID);
 			}
@@ -426,7 +424,7 @@ namespace Landetix.GameComponent.Battle
 			if (this.restIconsArrangmentTime <= 0f)
 			{
 				this.PushForwardIconArrangment();
-				this.restIconsArrangmentTime = 3f;
+				this.restIconsArrangmentTime = PushFowardIconsArrangmentInterval;
 			}
 		}
 		
@@ -443,20 +441,20 @@ namespace Landetix.GameComponent.Battle
 			BetterList<Transform> childList = this.grid.GetChildList();
 			// All children are detached and added back in the new list order so the grid's child
 			// list matches icons.
-			foreach (Transform transform in childList)
+			foreach (Transform child in childList)
 			{
-				transform.parent = null;
+				child.parent = null;
 			}
-			int num = 0;
-			foreach (BattleStatusPartsAbnormalIcons.IconInstance iconInstance2 in this.icons)
+			int index = 0;
+			foreach (BattleStatusPartsAbnormalIcons.IconInstance instance in this.icons)
 			{
-				Transform transform2 = iconInstance2.sprite.transform;
+				Transform iconTransform = instance.sprite.transform;
 				// Restacks the depths so the front icon is drawn on top: the depths fall by one
 				// per position.
-				iconInstance2.sprite.depth = iconInstance2.baseDepth - num;
-				transform2.parent = this.grid.transform;
-				this.grid.AddChild(transform2);
-				num++;
+				instance.sprite.depth = instance.baseDepth - index;
+				iconTransform.parent = this.grid.transform;
+				this.grid.AddChild(iconTransform);
+				index++;
 			}
 			this.grid.Reposition();
 		}
