@@ -123,18 +123,18 @@ namespace Landetix.GameComponent.Battle
             if (this.digits != null)
             {
                 foreach (BattleDamageDigit battleDamageDigit in this.digits)
-                    Object.Destroy((Object)((Component)battleDamageDigit).gameObject);
+                    Object.Destroy(battleDamageDigit.gameObject);
                 this.digits.Clear();
-                this.digits = (List<BattleDamageDigit>)null;
+                this.digits = null;
             }
         }
 
         private BattleDamageNumber.TypeParam GetTypeParam(BattleDamageNumber.DamageTextColorType damageType)
         {
-            BattleDamageNumber.TypeParam typeParam = this.typeParams.Find((System.Predicate<BattleDamageNumber.TypeParam>)(x => x.type == damageType));
+            BattleDamageNumber.TypeParam typeParam = this.typeParams.Find(x => x.type == damageType);
             if (typeParam == null)
             {
-                Debug.LogError((object)string.Format("typeParam of damageType [{0}] is not found", (object)damageType));
+                Debug.LogError(string.Format("typeParam of damageType [{0}] is not found", damageType));
                 // A missing entry falls back to default parameters: Equal type, white, scale 1.
                 typeParam = new BattleDamageNumber.TypeParam();
             }
@@ -149,20 +149,20 @@ namespace Landetix.GameComponent.Battle
             List<int> digitValues = this.DivideToDigit(damageValue);
             foreach (int number in digitValues)
             {
-                GameObject gameObject = NGUITools.AddChild(this.gameObject, ((Component)this.digitPrefab).gameObject);
-                if ((Object)gameObject != (Object)null)
+                GameObject digitObject = NGUITools.AddChild(this.gameObject, this.digitPrefab.gameObject);
+                if (digitObject != null)
                 {
-                    BattleDamageDigit component = gameObject.GetComponent<BattleDamageDigit>();
-                    if ((Object)component != (Object)null)
+                    BattleDamageDigit digit = digitObject.GetComponent<BattleDamageDigit>();
+                    if (digit != null)
                     {
-                        component.Size = digitSize;
-                        component.Number = number;
+                        digit.Size = digitSize;
+                        digit.Number = number;
                         // Final size is base times type scale times FontScale; 50 * 1.2 * 1 gives
                         // 60.
-                        component.FontSize = (int)((float)this.fontSize * typeParam.fontSizeScale * this.FontScale);
-                        component.Depth = this.digitDepth;
-                        component.FontColorRGB = typeParam.fontColorRGB;
-                        battleDamageDigitList.Add(component);
+                        digit.FontSize = (int)((float)this.fontSize * typeParam.fontSizeScale * this.FontScale);
+                        digit.Depth = this.digitDepth;
+                        digit.FontColorRGB = typeParam.fontColorRGB;
+                        battleDamageDigitList.Add(digit);
                     }
                 }
             }
@@ -185,7 +185,7 @@ namespace Landetix.GameComponent.Battle
                 // Digit 0 is the ones place and sits rightmost; each later digit steps left, and
                 // the whole row is centred on this object.
                 float centerOffset = (float)((double)totalWidth * 0.5 - (double)digitWidth * 0.5);
-                ((Component)battleDamageDigit).transform.localPosition = new Vector3(posX + centerOffset, this.digitYOffset, 0.0f);
+                battleDamageDigit.transform.localPosition = new Vector3(posX + centerOffset, this.digitYOffset, 0.0f);
                 posX -= digitWidth * this.digitWidthMarginScale;
             }
             Vector3 targetNGUIPos = IconFollowTarget.Convert3DPosToNGUIPos(position3D);
@@ -194,9 +194,9 @@ namespace Landetix.GameComponent.Battle
                 Vector2 widgetSize = new Vector2(totalWidth, digitHeight);
                 // The screen clamp works on the widget's top-left corner, so the offset is added
                 // before clamping and taken off again after.
-                Vector3 vector3 = new Vector3(widgetSize.x * -0.5f, widgetSize.y, 0.0f);
-                targetNGUIPos = IconFollowTarget.ForceEntireWidgetInScreen(widgetSize, targetNGUIPos + vector3, 20, this.TargetScreenWidth, this.TargetScreenHeight);
-                targetNGUIPos -= vector3;
+                Vector3 cornerOffset = new Vector3(widgetSize.x * -0.5f, widgetSize.y, 0.0f);
+                targetNGUIPos = IconFollowTarget.ForceEntireWidgetInScreen(widgetSize, targetNGUIPos + cornerOffset, 20, this.TargetScreenWidth, this.TargetScreenHeight);
+                targetNGUIPos -= cornerOffset;
             }
             this.transform.localPosition = targetNGUIPos;
             this.transform.localScale = Vector3.one;
@@ -207,7 +207,7 @@ namespace Landetix.GameComponent.Battle
         {
             // Brings back full alpha for the parent widget, which a previous play may have faded
             // out.
-            if ((Object)this.GetComponent<UIWidget>() != (Object)null)
+            if (this.GetComponent<UIWidget>() != null)
                 this.GetComponent<UIWidget>().alpha = 1f;
             float animeStartDelay = 0.0f;
             foreach (BattleDamageDigit digit in this.digits)
@@ -236,7 +236,7 @@ namespace Landetix.GameComponent.Battle
                     this.digits[index].Alpha = 0.0f;
                 elapsedTime += Time.deltaTime;
                 if (!toBeBreak)
-                    yield return (object)null;
+                    yield return null;
                 else
                     break;
             }
@@ -244,13 +244,13 @@ namespace Landetix.GameComponent.Battle
             foreach (BattleDamageDigit digit in this.digits)
                 digit.Alpha = 1f;
             TweenPosition tweenPos = this.GetComponent<TweenPosition>();
-            if ((Object)tweenPos != (Object)null)
+            if (tweenPos != null)
             {
                 tweenPos.from = this.transform.localPosition;
                 tweenPos.to = new Vector3(this.transform.localPosition.x, this.transform.localPosition.y + this.tweenPosUp, this.transform.localPosition.z);
             }
             UIPlayTween playTween = this.GetComponent<UIPlayTween>();
-            if ((Object)playTween != (Object)null)
+            if (playTween != null)
             {
                 playTween.Play(true);
                 // The callback is added after Play, so it fires when this tween run finishes.
@@ -265,7 +265,7 @@ namespace Landetix.GameComponent.Battle
             if (!this.AutoDestroy)
                 return;
             this.DeleteDigits();
-            Object.Destroy((Object)this.gameObject);
+            Object.Destroy(this.gameObject);
         }
 
         public BattleDamageDigit.DigitSize GetDigitSize(BattleDamageNumber.DamageTextColorType type)
