@@ -24,7 +24,7 @@ namespace Landetix.GameComponent.Battle
         {
             get
             {
-                if ((Object)this.uiLabel == (Object)null)
+                if (this.uiLabel == null)
                     this.uiLabel = this.GetComponent<UILabel>();
                 return this.uiLabel;
             }
@@ -42,8 +42,7 @@ namespace Landetix.GameComponent.Battle
                 // field changes, so text and size stay in step.
                 if (this.digitSize == value)
                     return;
-                char ch = this.ConvertDigitToChar(this.Number, value);
-                this.numLabel.text = ch.ToString();
+                this.numLabel.text = this.ConvertDigitToChar(this.Number, value).ToString();
                 this.digitSize = value;
             }
         }
@@ -132,8 +131,7 @@ namespace Landetix.GameComponent.Battle
                 // setting 0 first does nothing to the text.
                 if (this.number == value)
                     return;
-                char ch = this.ConvertDigitToChar(value, this.Size);
-                this.numLabel.text = ch.ToString();
+                this.numLabel.text = this.ConvertDigitToChar(value, this.Size).ToString();
                 this.number = value;
             }
         }
@@ -143,7 +141,7 @@ namespace Landetix.GameComponent.Battle
             // Values outside 0 to 9 log an error and show the character '0'.
             if (0 > number || number > 9)
             {
-                Debug.LogError((object)"digit number must be 0 ~ 9");
+                Debug.LogError("digit number must be 0 ~ 9");
                 return '0';
             }
             char baseChar = '0';
@@ -179,9 +177,9 @@ namespace Landetix.GameComponent.Battle
         {
             // Waits one frame so the parent has placed this digit before its local position is
             // used as the tween target.
-            yield return (object)null;
+            yield return null;
             TweenPosition tweenPos = this.GetComponent<TweenPosition>();
-            if ((Object)tweenPos != (Object)null)
+            if (tweenPos != null)
             {
                 // The digit slides in from the left by its width times the scale; a 20 wide digit
                 // at scale 7 starts 140 units left.
@@ -193,14 +191,14 @@ namespace Landetix.GameComponent.Battle
             foreach (UITweener uiTweener in tweeners)
                 uiTweener.duration = duration;
             TweenScale tweenScale = this.GetComponent<TweenScale>();
-            if ((Object)tweenScale != (Object)null)
+            if (tweenScale != null)
             {
                 // Scale-up starts halfway through the shared duration.
                 tweenScale.delay = duration * 0.5f;
                 tweenScale.to = new Vector3(this.tweenScaleXY, this.tweenScaleXY, 1f);
             }
             TweenColorRGB tweenColor = this.GetComponent<TweenColorRGB>();
-            if ((Object)tweenColor != (Object)null)
+            if (tweenColor != null)
             {
                 // The colour tween runs 1.5 times longer than the others; Recover size sets no
                 // target colour here.
@@ -220,11 +218,11 @@ namespace Landetix.GameComponent.Battle
                 }
             }
             UIPlayTween uiPlayTween = this.GetComponent<UIPlayTween>();
-            if ((Object)uiPlayTween != (Object)null)
+            if (uiPlayTween != null)
             {
                 // The delay goes through the battle speed-up utility, so tapping to speed up
                 // shortens the stagger too.
-                yield return (object)BattleTapSpeedupUtil.WaitTime(startDelay);
+                yield return BattleTapSpeedupUtil.WaitTime(startDelay);
                 uiPlayTween.Play(true);
             }
         }
