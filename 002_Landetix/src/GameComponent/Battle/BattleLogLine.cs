@@ -38,7 +38,7 @@ namespace Landetix.GameComponent.Battle
         {
             get
             {
-                if ((Object)this.uiWidgetCache == (Object)null)
+                if (this.uiWidgetCache == null)
                     this.uiWidgetCache = this.GetComponent<UIWidget>();
                 return this.uiWidgetCache;
             }
@@ -131,7 +131,7 @@ namespace Landetix.GameComponent.Battle
 
         private void SetTextColor(Landetix.Model.Battle.Side side)
         {
-            BattleLogLine.TextColor textColor = this.textColors.Find((System.Predicate<BattleLogLine.TextColor>)(x => x.side == side));
+            BattleLogLine.TextColor textColor = this.textColors.Find(x => x.side == side);
             // A side with no entry keeps the label's previous colours.
             if (textColor == null)
                 return;
@@ -156,16 +156,16 @@ namespace Landetix.GameComponent.Battle
 
         private void SetTextBGWidth(string message)
         {
-            Vector2 vector2 = NGUIText.CalculatePrintedSize(message);
+            Vector2 printedSize = NGUIText.CalculatePrintedSize(message);
             // Width is the printed text width, capped at MaxWidth; longer text is then shrunk by
             // the label.
-            int width = (int)Mathf.Min(vector2.x, (float)this.MaxWidth);
+            int width = (int)Mathf.Min(printedSize.x, (float)this.MaxWidth);
             this.textLineBG.width = width;
         }
 
         private Color GetBGColor(Landetix.Model.Battle.Side side)
         {
-            BattleLogLine.BGColor bgColor = this.bgColors.Find((System.Predicate<BattleLogLine.BGColor>)(x => x.side == side));
+            BattleLogLine.BGColor bgColor = this.bgColors.Find(x => x.side == side);
             if (bgColor == null)
                 return Color.black;
             return bgColor.color;
