@@ -48,8 +48,8 @@ namespace Landetix.GameComponent.Battle
             this.SetColor(battleChara.GetSide());
             // The initializer coroutine is drained synchronously here, so every step it yields
             // runs before this method returns instead of being spread over frames.
-            IEnumerator enumerator = base.GetInitializer(CharacterStatusViewType.Red, this.currentTraitDisplayState, new System.Action<TraitDisplayState>(this.OnChangeTraitDisplayState));
-            while (enumerator.MoveNext())
+            IEnumerator initializer = base.GetInitializer(CharacterStatusViewType.Red, this.currentTraitDisplayState, new System.Action<TraitDisplayState>(this.OnChangeTraitDisplayState));
+            while (initializer.MoveNext())
             {
             }
             // The view model is assigned only after the initializer has fully run and after
@@ -82,20 +82,20 @@ namespace Landetix.GameComponent.Battle
                 }
                 this.aiCharaDispOffs.Exp.SetActive(active);
             }
-            if (!((Object)this.aiCharaDispOffs.Luck != (Object)null))
+            if (!(this.aiCharaDispOffs.Luck != null))
                 return;
             this.aiCharaDispOffs.Luck.SetActive(!battleChara.IsAIDriven());
         }
 
         private void SetColor(Landetix.Model.Battle.Side side)
         {
-            BattleCharacterStatusController.SideColorParam sideColorParam = (BattleCharacterStatusController.SideColorParam)null;
+            BattleCharacterStatusController.SideColorParam sideColorParam = null;
             // The first entry with a matching side wins, so duplicate sides after it are ignored.
-            foreach (BattleCharacterStatusController.SideColorParam sideColorParam2 in this.sideColorParams)
+            foreach (BattleCharacterStatusController.SideColorParam colorParam in this.sideColorParams)
             {
-                if (sideColorParam2.side == side)
+                if (colorParam.side == side)
                 {
-                    sideColorParam = sideColorParam2;
+                    sideColorParam = colorParam;
                     break;
                 }
             }
@@ -103,7 +103,7 @@ namespace Landetix.GameComponent.Battle
             // an error is logged.
             if (sideColorParam == null)
             {
-                Debug.LogError((object)string.Format("failed to find side color param of [{0}]", (object)side));
+                Debug.LogError(string.Format("failed to find side color param of [{0}]", side));
             }
             else
             {
@@ -119,7 +119,7 @@ namespace Landetix.GameComponent.Battle
         {
             if (this.battleChara == null)
             {
-                Debug.LogError((object)"battleChara is null");
+                Debug.LogError("battleChara is null");
                 this.levelLabel.text = string.Empty;
             }
             else if (this.battleChara.IsAIDriven())
@@ -136,8 +136,8 @@ namespace Landetix.GameComponent.Battle
                     currentLv = this.battleChara.MaxLv;
                 this.levelLabel.text = Localize.Text.Get("character_status.level.normal", new object[2]
                 {
-                    (object) currentLv,
-                    (object) this.battleChara.MaxLv
+                    currentLv,
+                    this.battleChara.MaxLv
                 });
             }
         }
@@ -150,15 +150,15 @@ namespace Landetix.GameComponent.Battle
             }
             else if (this.characterStatusViewModel != null)
             {
-                string withIcon = (string)null;
+                string resistsString = null;
                 if (this.battleChara != null)
-                    withIcon = this.battleChara.GetResistsString();
+                    resistsString = this.battleChara.GetResistsString();
                 // Resistances are written after the trait names so they are applied on top of
                 // them; no resist string leaves just the trait names.
                 this.characterStatusTraitController.SetTraitNames(this.characterStatusViewModel.InnateTraitViewModels, this.characterStatusViewModel.InheritedTraitViewModels, null);
-                if (withIcon == null)
+                if (resistsString == null)
                     return;
-                this.characterStatusTraitController.SetResistanceTraitNames(withIcon);
+                this.characterStatusTraitController.SetResistanceTraitNames(resistsString);
             }
             else
             {
@@ -170,7 +170,7 @@ namespace Landetix.GameComponent.Battle
         {
             if (this.battleChara == null)
             {
-                Debug.LogError((object)"battleChara is null");
+                Debug.LogError("battleChara is null");
                 // Without a character the luck display falls back to zero.
                 this.luckNumber.Number = 0;
             }
