@@ -322,28 +322,28 @@ namespace Landetix.GameComponent.Battle
                 foreach (IBattleChara chara in player.GetUnitIF().GetCharasIF())
                 {
                     uint imageId = (uint)chara.GetCharaId();
-                    string path = ResourcePath.Character.BustUpStill(imageId);
+                    string bustUpStillPath = ResourcePath.Character.BustUpStill(imageId);
                     var resourceCache = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache;
-                    if (!resourceCache.CachedResourceList.Contains(path))
+                    if (!resourceCache.CachedResourceList.Contains(bustUpStillPath))
                     {
-                        resourceCache.GetResource<Texture2D>(path);
+                        resourceCache.GetResource<Texture2D>(bustUpStillPath);
                     }
 
-                    string path2 = ResourcePath.Character.BustUpStillMask(imageId);
-                    if (!resourceCache.CachedResourceList.Contains(path2))
+                    string bustUpStillMaskPath = ResourcePath.Character.BustUpStillMask(imageId);
+                    if (!resourceCache.CachedResourceList.Contains(bustUpStillMaskPath))
                     {
-                        resourceCache.GetResource<Texture2D>(path2);
+                        resourceCache.GetResource<Texture2D>(bustUpStillMaskPath);
                     }
                     // 初期表示キャラ以外にも、この後に動的にキャラカードが使用され、画像が希に消える  XRAAAAFC0RADEX3A-11847
-                    string path3 = ResourcePath.Character.DeckMain(imageId);
-                    if (!resourceCache.CachedResourceList.Contains(path3))
+                    string deckMainPath = ResourcePath.Character.DeckMain(imageId);
+                    if (!resourceCache.CachedResourceList.Contains(deckMainPath))
                     {
-                        resourceCache.GetResource<Texture2D>(path3);
+                        resourceCache.GetResource<Texture2D>(deckMainPath);
                     }
-                    string path4 = ResourcePath.Character.DeckMainMask(imageId);
-                    if (!resourceCache.CachedResourceList.Contains(path4))
+                    string deckMainMaskPath = ResourcePath.Character.DeckMainMask(imageId);
+                    if (!resourceCache.CachedResourceList.Contains(deckMainMaskPath))
                     {
-                        resourceCache.GetResource<Texture2D>(path4);
+                        resourceCache.GetResource<Texture2D>(deckMainMaskPath);
                     }
 
 
