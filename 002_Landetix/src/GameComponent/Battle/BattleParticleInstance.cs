@@ -130,17 +130,17 @@ namespace Landetix.GameComponent.Battle {
 			// 汎用メッシュで、ゲーム画面よりも上のレイヤー（カットインやデバッグなど)で使用される
 			// パーティクルはキャッシュ格納しない。
 			// 例：8004501,8046502
-			bool flag = true;
+			bool canStore = true;
 			if (isIncludeMeshParticle)
 			{
 				// NameToLayer returns -1 for an undefined layer name, which never matches.
 				if (instance.layer == LayerMask.NameToLayer("2DUI") ||
 				    instance.layer == LayerMask.NameToLayer("CutScene"))
 				{
-					flag = false;
+					canStore = false;
 				}
 			}
-			return flag;
+			return canStore;
 		}
 
 		public void Suspend()
@@ -172,16 +172,16 @@ namespace Landetix.GameComponent.Battle {
 				return false;
 			}
 
-			bool flag = false;
+			bool anyAlive = false;
 			foreach(var ps in psList)
 			{
 				if (ps.ps.IsAlive())
 				{
-					flag = true;
+					anyAlive = true;
 					break;
 				}
 			}
-			return flag;
+			return anyAlive;
 		}
 
 		/// <summary>
@@ -240,15 +240,15 @@ namespace Landetix.GameComponent.Battle {
 					// Only the first particleArrayLength live particles, at most 100, are read and
 					// rewritten.
 					ParticleSystem.Particle[] particles = new ParticleSystem.Particle[particleArrayLength];
-					int num = ps.GetParticles(particles);
-					for (int i = 0; i < num; ++i)
+					int particleCount = ps.GetParticles(particles);
+					for (int i = 0; i < particleCount; ++i)
 					{
 						Color particleColor = particles[i].color;
 						particleColor.a = color.a;
 						particles[i].color = particleColor;
 					}
 
-					ps.SetParticles(particles, num);
+					ps.SetParticles(particles, particleCount);
 				}
 			}
 
