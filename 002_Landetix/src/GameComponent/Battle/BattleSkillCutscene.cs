@@ -308,25 +308,25 @@ namespace Landetix.GameComponent.Battle
         {
             get
             {
-                var list = new List<string>();
+                var bankNames = new List<string>();
                 // Bank names are deduplicated and empty ones skipped, so each bank is preloaded
                 // once.
                 if (string.IsNullOrEmpty(this.OffenseSEParam.skillSEParam.bankName) == false &&
-                    list.Contains(this.OffenseSEParam.skillSEParam.bankName) == false)
+                    bankNames.Contains(this.OffenseSEParam.skillSEParam.bankName) == false)
                 {
-                    list.Add(this.OffenseSEParam.skillSEParam.bankName);
+                    bankNames.Add(this.OffenseSEParam.skillSEParam.bankName);
                 }
                 if (string.IsNullOrEmpty(this.DamageReactionInfo.HitSEParam.skillSEParam.bankName) == false &&
-                    list.Contains(this.DamageReactionInfo.HitSEParam.skillSEParam.bankName) == false)
+                    bankNames.Contains(this.DamageReactionInfo.HitSEParam.skillSEParam.bankName) == false)
                 {
-                    list.Add(this.DamageReactionInfo.HitSEParam.skillSEParam.bankName);
+                    bankNames.Add(this.DamageReactionInfo.HitSEParam.skillSEParam.bankName);
                 }
                 if (string.IsNullOrEmpty(this.AdditionalPreLoadSeBankName) == false &&
-                    list.Contains(this.AdditionalPreLoadSeBankName) == false)
+                    bankNames.Contains(this.AdditionalPreLoadSeBankName) == false)
                 {
-                    list.Add(this.AdditionalPreLoadSeBankName);
+                    bankNames.Add(this.AdditionalPreLoadSeBankName);
                 }
-                return list;
+                return bankNames;
             }
         }
         /// <summary>
@@ -505,7 +505,7 @@ namespace Landetix.GameComponent.Battle
         /// </summary>
         private void GetCenterTargetSquads()
         {
-            int num = 0;
+            int survivingSquadCount = 0;
             var center = new Vector3(0f, 0f, 0f);
             var angle = new Quaternion();
 
@@ -516,15 +516,15 @@ namespace Landetix.GameComponent.Battle
                 // survivors only.
                 if (targetSquad.IsCompletelyDestroyed()) continue;
                 center += targetSquad.BaryCenter;
-                ++num;
+                ++survivingSquadCount;
             }
 
             // When every squad is destroyed, the division is skipped and the origin stays at the
             // world origin.
-            if (num > 0)
+            if (survivingSquadCount > 0)
             {
                 // For example, surviving barycentres (0,0,0) and (4,0,2) give a centre of (2,0,1).
-                center /= (float)num;
+                center /= (float)survivingSquadCount;
             }
 
             this.transform.position = center;
@@ -537,7 +537,7 @@ namespace Landetix.GameComponent.Battle
         /// </summary>
         private void GetCenterOfField()
         {
-            int num = 0;
+            int unitCount = 0;
             var center = new Vector3(0, 0, 0);
             var angle = new Quaternion(0, 0, 0, 0);
 
@@ -546,19 +546,19 @@ namespace Landetix.GameComponent.Battle
                 if (BattleGameInfo.Instance.FriendUnit != null)
                 {
                     center += BattleGameInfo.Instance.FriendUnit.transform.position;
-                    ++num;
+                    ++unitCount;
                 }
                 if (BattleGameInfo.Instance.EnemyUnit != null)
                 {
                     center += BattleGameInfo.Instance.EnemyUnit.transform.position;
-                    ++num;
+                    ++unitCount;
                 }
-                if (num > 0)
+                if (unitCount > 0)
                 {
                     // The midpoint of the friend and enemy units is used, for example (0,0,0) and
                     // (10,0,4) give (5,0,2). With only one unit present, its position is used as
                     // is.
-                    center /= (float)num;
+                    center /= (float)unitCount;
                 }
             }
 
