@@ -175,20 +175,19 @@ namespace Landetix.GameComponent.Battle
 			if (skillName != null)
 			{
 				BattleCutInFont f = skillName.GetComponent<BattleCutInFont>();
-				string text = BattleCutInFont.GetSkillPlaneName(chara.GetActiveSkillIF().CurrentSkillParam.Name);
-				float fontScale = BattleCutInFont.GetFontScale(text, isSuperSkill: false);
+				string planeName = BattleCutInFont.GetSkillPlaneName(chara.GetActiveSkillIF().CurrentSkillParam.Name);
+				float fontScale = BattleCutInFont.GetFontScale(planeName, isSuperSkill: false);
 
-				f.Text = text;
+				f.Text = planeName;
 				f.gameObject.transform.localScale = new Vector3(fontScale, fontScale, 1f);
 			}
 			if (skillAbnormalName != null)
 			{
 				BattleCutInFont f = skillAbnormalName.GetComponent<BattleCutInFont>();
 				var abnormal = BattleCutInFont.GetSkillAbnormalName(chara.GetActiveSkillIF().CurrentSkillParam.Name);
-				string text = abnormal;
-				float fontScale = BattleCutInFont.GetFontScale(text, isSuperSkill: false);
+				float fontScale = BattleCutInFont.GetFontScale(abnormal, isSuperSkill: false);
 
-				f.Text = text;
+				f.Text = abnormal;
 				f.gameObject.transform.localScale = new Vector3(fontScale, fontScale, 1f);
 			}
 		}
@@ -215,22 +214,22 @@ namespace Landetix.GameComponent.Battle
 
 			if (charaName != null)
 			{
-				var text = charaName.GetComponent<TextMesh>();
-				if (text != null)
+				var textMesh = charaName.GetComponent<TextMesh>();
+				if (textMesh != null)
 				{
 					switch (align)
 					{
 						case CutInParam.Alignment.center:
-							text.anchor = TextAnchor.MiddleCenter;
-							text.alignment = TextAlignment.Center;
+							textMesh.anchor = TextAnchor.MiddleCenter;
+							textMesh.alignment = TextAlignment.Center;
 							break;
 						case CutInParam.Alignment.left:
-							text.anchor = TextAnchor.MiddleLeft;
-							text.alignment = TextAlignment.Left;
+							textMesh.anchor = TextAnchor.MiddleLeft;
+							textMesh.alignment = TextAlignment.Left;
 							break;
 						case CutInParam.Alignment.right:
-							text.anchor = TextAnchor.MiddleRight;
-							text.alignment = TextAlignment.Right;
+							textMesh.anchor = TextAnchor.MiddleRight;
+							textMesh.alignment = TextAlignment.Right;
 							break;
 					}
 				}

@@ -101,20 +101,19 @@ namespace Landetix.GameComponent.Battle
 			if (skillName != null)
 			{
 				BattleCutInFont f = skillName.GetComponent<BattleCutInFont>();
-				string text = BattleCutInFont.GetSkillPlaneName(_skillNameSrc);
-				float fontScale = BattleCutInFont.GetFontScale(text, isSuperSkill: true);
+				string planeName = BattleCutInFont.GetSkillPlaneName(_skillNameSrc);
+				float fontScale = BattleCutInFont.GetFontScale(planeName, isSuperSkill: true);
 
-				f.Text = text;
+				f.Text = planeName;
 				f.gameObject.transform.localScale = new Vector3(fontScale, fontScale, 1f);
 			}
 			if (abnormalName != null)
 			{
 				BattleCutInFont f = abnormalName.GetComponent<BattleCutInFont>();
 				var abnormal = BattleCutInFont.GetSkillAbnormalName(_skillNameSrc);
-				string text = abnormal;
-				float fontScale = BattleCutInFont.GetFontScale(text, isSuperSkill: true);
+				float fontScale = BattleCutInFont.GetFontScale(abnormal, isSuperSkill: true);
 
-				f.Text = text;
+				f.Text = abnormal;
 				f.gameObject.transform.localScale = new Vector3(fontScale, fontScale, 1f);
 			}
 		}
