@@ -105,13 +105,13 @@ namespace Landetix.GameComponent.Battle
 				this.ClearMathcType();
 				// Fallback duration, used only when the sprite has no UITweener; otherwise the
 				// last tweener's duration is used.
-				float num = 0.2f;
-				UITweener[] components = this.attrSprite.GetComponents<UITweener>();
-				foreach (UITweener uitweener in components)
+				float fadeTime = 0.2f;
+				UITweener[] tweeners = this.attrSprite.GetComponents<UITweener>();
+				foreach (UITweener uitweener in tweeners)
 				{
 					uitweener.tweenFactor = 0f;
 					uitweener.enabled = true;
-					num = uitweener.duration;
+					fadeTime = uitweener.duration;
 				}
 				// Fades the icon color from the default color to dark gray over the same time as
 				// the sprite's tweens.
@@ -122,7 +122,7 @@ namespace Landetix.GameComponent.Battle
 					"to",
 					1f,
 					"time",
-					num,
+					fadeTime,
 					"easetype",
 					iTween.EaseType.linear,
 					"onupdate",
