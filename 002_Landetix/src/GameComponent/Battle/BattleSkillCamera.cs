@@ -159,20 +159,20 @@ namespace Landetix.GameComponent.Battle {
 				return;
 			}
 			
-			GameObject obj = CreateObject(prefab);
-			if(obj == null) {
+			GameObject bgInstance = CreateObject(prefab);
+			if(bgInstance == null) {
 				Debug.LogError("failed to load super skill bg");
 				return;
 			}
 			
-			obj.SetActive(false);
-			obj.transform.parent = parent;
+			bgInstance.SetActive(false);
+			bgInstance.transform.parent = parent;
 			// The backdrop and all child renderers go onto the skill layer, so only cameras that
 			// render that layer show it.
 			int layer = LayerMask.NameToLayer(layerName);
-			obj.layer = layer;
+			bgInstance.layer = layer;
 
-			Renderer[] renderers = obj.GetComponentsInChildren<Renderer>(true);
+			Renderer[] renderers = bgInstance.GetComponentsInChildren<Renderer>(true);
 			foreach(Renderer renderer in renderers) {
 				renderer.gameObject.layer = layer;
 				// Accessing .material gives each renderer its own material instance, so the queue
@@ -180,7 +180,7 @@ namespace Landetix.GameComponent.Battle {
 				renderer.material.renderQueue = 2510;
 			}
 			
-			bgObject = obj;
+			bgObject = bgInstance;
 		}
 
 		private GameObject LoadPrefab(string resourcePath) {
@@ -194,13 +194,13 @@ namespace Landetix.GameComponent.Battle {
 		}
 
 		private GameObject CreateObject(GameObject prefab) {
-			GameObject obj = Instantiate(prefab) as GameObject;
+			GameObject instance = Instantiate(prefab) as GameObject;
 			
-			if(obj == null) {
+			if(instance == null) {
 				Debug.LogError("failed to instatiate gameobject : " + prefab);
 			}
 			
-			return obj;
+			return instance;
 		}
 
 		private void SetBGTransfrom() {
@@ -267,21 +267,21 @@ namespace Landetix.GameComponent.Battle {
 		private void CreateSkillLight() {
 			if (BattleLightDirector.Instance != null) {
 				Light mainLight = BattleLightDirector.Instance.GetMainLight();
-				GameObject obj = new GameObject();
-				if (obj != null) {
-					obj.name = "SkillCameraLight";
+				GameObject lightObject = new GameObject();
+				if (lightObject != null) {
+					lightObject.name = "SkillCameraLight";
 					// The camera parent wins when isAttachToCamera is set. The reset local pose
 					// below is applied after reparenting, but the world pose copied from the main
 					// light then overrides position and rotation.
-					obj.transform.parent = BattleLightDirector.Instance.transform;
+					lightObject.transform.parent = BattleLightDirector.Instance.transform;
 					if (this.lightParam.isAttachToCamera) {
-						obj.transform.parent = this.transform;
+						lightObject.transform.parent = this.transform;
 					}
-					obj.transform.localPosition = Vector3.zero;
-					obj.transform.localRotation = Quaternion.identity;
-					obj.transform.localScale = Vector3.one;
+					lightObject.transform.localPosition = Vector3.zero;
+					lightObject.transform.localRotation = Quaternion.identity;
+					lightObject.transform.localScale = Vector3.one;
 
-					Light light = obj.AddComponent<Light>();
+					Light light = lightObject.AddComponent<Light>();
 					if (light != null) {
 						light.type = LightType.Directional;
 						light.shadows = LightShadows.None;
@@ -301,7 +301,7 @@ namespace Landetix.GameComponent.Battle {
 						this.skillLight = light;
 					}
 
-					BattleLight bloomLight = obj.AddComponent<BattleLight>();
+					BattleLight bloomLight = lightObject.AddComponent<BattleLight>();
 					if (bloomLight != null) {
 						bloomLight.Initialize();
 						bloomLight.ambientLight = new Color(0f, 0f, 0f, 1f);
@@ -313,7 +313,7 @@ namespace Landetix.GameComponent.Battle {
 						bloomLight.fogEndDistance = 300f;
 					}
 					// The light object stays disabled until Play swaps it in for the main light.
-					obj.SetActive(false);
+					lightObject.SetActive(false);
 				}
 			}
 		}
