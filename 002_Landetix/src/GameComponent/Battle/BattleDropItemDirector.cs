@@ -189,17 +189,17 @@ public class BattleDropItemDirector : GameBehaviour
 			return;
 		}
 
-		GameObject obj = GameObject.Instantiate (usePrefab.gameObject) as GameObject;
-		if (obj == null) {
+		GameObject itemObject = GameObject.Instantiate (usePrefab.gameObject) as GameObject;
+		if (itemObject == null) {
 			Debug.LogError(string.Format("failed to instantiate [prefab:{0}] [lootGrade:{1}]", usePrefab, lootGrade));
 		}
 		
-		if ( obj != null )
+		if ( itemObject != null )
         {
-            obj.transform.parent = this.gameObject.transform;
-			obj.transform.position = pos;
+            itemObject.transform.parent = this.gameObject.transform;
+			itemObject.transform.position = pos;
 			
-			BattleDropItem item = obj.GetComponent<BattleDropItem>();
+			BattleDropItem item = itemObject.GetComponent<BattleDropItem>();
 			item.Initialize();
             item.appearDelay = delay;
 			item.lootGrade = lootGrade;

@@ -52,12 +52,12 @@ namespace Landetix.GameComponent.Battle
             {
                 if (projectiles == null)
                 {
-                    var obj = new GameObject("Projectiles");
-                    obj.transform.parent = this.gameObject.transform;
-                    obj.transform.localPosition = Vector3.zero;
-                    obj.transform.localRotation = Quaternion.identity;
-                    obj.transform.localScale = Vector3.one;
-                    projectiles = obj;
+                    var projectilesRoot = new GameObject("Projectiles");
+                    projectilesRoot.transform.parent = this.gameObject.transform;
+                    projectilesRoot.transform.localPosition = Vector3.zero;
+                    projectilesRoot.transform.localRotation = Quaternion.identity;
+                    projectilesRoot.transform.localScale = Vector3.one;
+                    projectiles = projectilesRoot;
                 }
                 return projectiles;
             }
@@ -115,12 +115,12 @@ namespace Landetix.GameComponent.Battle
             {
                 if (skillSequencePlayers == null)
                 {
-                    var obj = new GameObject("SkillSequencePlayers");
-                    obj.transform.parent = this.gameObject.transform;
-                    obj.transform.localPosition = Vector3.zero;
-                    obj.transform.localRotation = Quaternion.identity;
-                    obj.transform.localScale = Vector3.one;
-                    skillSequencePlayers = obj;
+                    var playersRoot = new GameObject("SkillSequencePlayers");
+                    playersRoot.transform.parent = this.gameObject.transform;
+                    playersRoot.transform.localPosition = Vector3.zero;
+                    playersRoot.transform.localRotation = Quaternion.identity;
+                    playersRoot.transform.localScale = Vector3.one;
+                    skillSequencePlayers = playersRoot;
                 }
                 return skillSequencePlayers;
             }
@@ -147,10 +147,10 @@ namespace Landetix.GameComponent.Battle
             {
                 if (dropItemDirector == null)
                 {
-                    var obj = new GameObject();
-                    obj.name = "DropItemDirector";
-                    obj.transform.parent = this.transform;
-                    dropItemDirector = obj.AddComponent<BattleDropItemDirector>();
+                    var directorObject = new GameObject();
+                    directorObject.name = "DropItemDirector";
+                    directorObject.transform.parent = this.transform;
+                    dropItemDirector = directorObject.AddComponent<BattleDropItemDirector>();
                     dropItemDirector.SetItemPrefabs(treasureBoxPrefab);
                 }
                 return dropItemDirector;
@@ -164,10 +164,10 @@ namespace Landetix.GameComponent.Battle
             {
                 if (dropAuraDirector == null)
                 {
-                    var obj = new GameObject();
-                    obj.name = "DropAuraDirector";
-                    obj.transform.parent = this.transform;
-                    dropAuraDirector = obj.AddComponent<BattleDropAuraDirector>();
+                    var directorObject = new GameObject();
+                    directorObject.name = "DropAuraDirector";
+                    directorObject.transform.parent = this.transform;
+                    dropAuraDirector = directorObject.AddComponent<BattleDropAuraDirector>();
                     dropAuraDirector.SetAuraPrefab(skillAuraDropPrefab);
                 }
                 return dropAuraDirector;
