@@ -260,8 +260,7 @@ namespace Landetix.GameComponent.Battle
 			{
 				string texDir = GetAssetTypeLoadBaseDir(AssetType.Material);
 				texDir += "Textures/";
-				List<TextureParam> list = BattleBGAssetSetting.GetTexParamsFromGameObjectName(rendererGameObjectName, texDir);
-				return list;
+				return BattleBGAssetSetting.GetTexParamsFromGameObjectName(rendererGameObjectName, texDir);
 			}
 
 			/// <summary>

@@ -65,24 +65,24 @@ namespace Landetix.GameComponent.Battle
 		/// </summary>
 		public UnityEngine.Object LoadWithCache(BattleBGAssetLoader.LoadMode loadMode, string basePath, string ext, string shaderName = "")
 		{
-			UnityEngine.Object cobj = GetCache(basePath + ext);
-			if(cobj != null) {
-				return cobj;
+			UnityEngine.Object cachedAsset = GetCache(basePath + ext);
+			if(cachedAsset != null) {
+				return cachedAsset;
 			}
 
-			UnityEngine.Object obj =  BattleBGAssetLoader.Load(loadMode, basePath, ext);
+			UnityEngine.Object asset =  BattleBGAssetLoader.Load(loadMode, basePath, ext);
 
 			//material is instance...
-			if(obj is Material ) {
-				Material mat = new Material(string.IsNullOrEmpty(shaderName) ? (obj as Material).shader : Shader.Find(shaderName));
-				Material tmat = obj as Material;
-				mat.CopyPropertiesFromMaterial(tmat);
-				obj = (UnityEngine.Object)mat;
+			if(asset is Material ) {
+				Material mat = new Material(string.IsNullOrEmpty(shaderName) ? (asset as Material).shader : Shader.Find(shaderName));
+				Material sourceMaterial = asset as Material;
+				mat.CopyPropertiesFromMaterial(sourceMaterial);
+				asset = mat;
 			}
 
-			SetCache(basePath + ext, obj);
+			SetCache(basePath + ext, asset);
 
-			return obj;
+			return asset;
 		}
 
 		/// <summary>

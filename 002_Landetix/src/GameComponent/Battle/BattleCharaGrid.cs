@@ -405,7 +405,7 @@ namespace Landetix.GameComponent.Battle
 		
 		public override List<BattleCharaStatusBase> GetAllStatusBase()
 		{
-			List<BattleCharaStatusBase> list = new List<BattleCharaStatusBase>();
+			List<BattleCharaStatusBase> statusList = new List<BattleCharaStatusBase>();
 			foreach( BattleCharaGridContent charaButton in charaButtons.Values )
 			{
 				if (!charaButton.gameObject.activeSelf) continue;
@@ -413,10 +413,10 @@ namespace Landetix.GameComponent.Battle
 				BattleCharaStatusBase result = charaButton as BattleCharaStatusBase;
 				if (result != null)
 				{
-					list.Add(result);
+					statusList.Add(result);
 				}
 			}
-			return list;
+			return statusList;
 		}
 		
 		private Side GetSquadSide(BattleSquad squad)

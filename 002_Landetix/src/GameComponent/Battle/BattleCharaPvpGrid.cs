@@ -121,16 +121,16 @@ namespace Landetix.GameComponent.Battle
 		    if(currentFrindPos < 0){
 				currentSkillTargetFacePos = -1;
 			}
-			var list = GetCharaButtonList();
-			foreach(var item in list){
-				IBattleChara chara = item.GetBattleChara();
+			var buttonList = GetCharaButtonList();
+			foreach(var charaButton in buttonList){
+				IBattleChara chara = charaButton.GetBattleChara();
 				if(chara == null){
 					continue;
 				}
 
-				if(item is BattleCharaPvp){
+				if(charaButton is BattleCharaPvp){
 					int pos = GetDeployPos(chara.GetId());
-					(item as BattleCharaPvp).UpdateTargetMark(pos == currentSkillTargetFacePos && currentSkillTargetFacePos >= 0);
+					(charaButton as BattleCharaPvp).UpdateTargetMark(pos == currentSkillTargetFacePos && currentSkillTargetFacePos >= 0);
 				}else{
 					Debug.LogError("content is not BattleCharaPvp");
 				}
@@ -140,9 +140,9 @@ namespace Landetix.GameComponent.Battle
 		public override void SetEnableTargetMark(bool isEnable)
 		{
 			var allCharaList = GetCharaButtonList();
-			foreach(var item in allCharaList){
-				if(item is BattleCharaPvp){
-					(item as BattleCharaPvp).SetEnableTargetMark(isEnable);
+			foreach(var charaButton in allCharaList){
+				if(charaButton is BattleCharaPvp){
+					(charaButton as BattleCharaPvp).SetEnableTargetMark(isEnable);
 				}else{
 					Debug.LogError("content is not BattleCharaPvp");
 				}
