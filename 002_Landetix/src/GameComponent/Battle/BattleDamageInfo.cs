@@ -180,7 +180,7 @@ namespace Landetix.GameComponent.Battle
         {
             // Lists concatenate as their type name, not their contents. Only the buff entries and
             // combo info are expanded below.
-            string str = "PawnType: " + PawnType +
+            string description = "PawnType: " + PawnType +
                         " DamageAmount: " + DamageAmount +
                         " DamageType: " + damageType +
                         " IsDeath: " + IsDeath +
@@ -212,18 +212,18 @@ namespace Landetix.GameComponent.Battle
 						
 			foreach (var bufInfo in this.bufInfos)
             {
-                str += " BufInfo ID : " + bufInfo.bufID;
-                str += " BufInfo Coeff : " + bufInfo.coeff;
+                description += " BufInfo ID : " + bufInfo.bufID;
+                description += " BufInfo Coeff : " + bufInfo.coeff;
             }
 			
             if(activeSkillComboInfo != null)
             {
-                str += " ActiveSkillComboInfo.comboCount : " + activeSkillComboInfo.comboCount;
-                str += " ActiveSkillComboInfo.comboIndex : " + activeSkillComboInfo.comboIndex;
-                str += " ActiveSkillComboInfo.comboType : " + activeSkillComboInfo.comboType;
+                description += " ActiveSkillComboInfo.comboCount : " + activeSkillComboInfo.comboCount;
+                description += " ActiveSkillComboInfo.comboIndex : " + activeSkillComboInfo.comboIndex;
+                description += " ActiveSkillComboInfo.comboType : " + activeSkillComboInfo.comboType;
             }
 
-            return str;
+            return description;
         }
     }
 }

@@ -1003,7 +1003,7 @@ namespace Landetix.GameComponent.Battle
 				return;
 			}
 
-			List<BattleParticleInstance.PsFader> list = new List<BattleParticleInstance.PsFader>();
+			List<BattleParticleInstance.PsFader> faders = new List<BattleParticleInstance.PsFader>();
 			var particles = stormRainEffect.GetComponentsInChildren<ParticleSystem>(true);
 
 			foreach (var particle in particles)
@@ -1013,10 +1013,10 @@ namespace Landetix.GameComponent.Battle
 					continue;
 				}
 
-				list.Add(new BattleParticleInstance.PsFader(particle));
+				faders.Add(new BattleParticleInstance.PsFader(particle));
 			}
 
-			this.stormBillboardParticleSystems = list;
+			this.stormBillboardParticleSystems = faders;
 
 			if (this.stormBillboardParticleSystems.Count == 0)
 			{
