@@ -266,8 +266,8 @@ namespace Landetix.GameComponent.Battle
 			charaButtons.Remove( chara.GetId() );
 			
 			charaButton.transform.parent = null;
-			BetterList<Transform> childList1 = this.UIGrid.GetChildList();
-			childList1.Remove(charaButton.transform);
+			BetterList<Transform> childList = this.UIGrid.GetChildList();
+			childList.Remove(charaButton.transform);
 
 			charaButton.gameObject.SetActive(false);
 			GameObject.Destroy(charaButton.gameObject);
@@ -746,19 +746,19 @@ namespace Landetix.GameComponent.Battle
 				// pop処理で、blinkは解除されているのでblinkの効果をリセット
 				// すでにblink対象が存在するなら、そのblink state
 				BattleCharaStatusBase.BlinkColorParams blinkInfo = null;
-				foreach( BattleCharaGridContent charaButton2 in charaButtons.Values )
+				foreach( BattleCharaGridContent otherButton in charaButtons.Values )
 				{
-					if (!charaButton2.gameObject.activeSelf) continue;
+					if (!otherButton.gameObject.activeSelf) continue;
 
-					if (charaButton2 == charaButton)
+					if (otherButton == charaButton)
 					{
 						// 一応すでにやってるが安全ポイ
 						continue;
 					}
 					
-					if(charaButton2.CurrentBlinkParam != null)
+					if(otherButton.CurrentBlinkParam != null)
 					{
-						blinkInfo = charaButton2.CurrentBlinkParam;
+						blinkInfo = otherButton.CurrentBlinkParam;
 						break;
 					}
 				}

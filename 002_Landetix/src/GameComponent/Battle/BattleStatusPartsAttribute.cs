@@ -149,8 +149,8 @@ namespace Landetix.GameComponent.Battle
 			{
 				this.attrStrongIcon.gameObject.SetActive(false);
 			}
-			UITweener[] components = this.attrSprite.GetComponents<UITweener>();
-			foreach (UITweener uitweener in components)
+			UITweener[] tweeners = this.attrSprite.GetComponents<UITweener>();
+			foreach (UITweener uitweener in tweeners)
 			{
 				uitweener.enabled = false;
 			}
