@@ -519,7 +519,7 @@ namespace Landetix.GameComponent.Battle
 
                 foreach ( var wig in this.WholeWidgets )
                 {
-                    #region Bug 10189
+                    #region Colour reset
                     // Resets every widget, even when the blink touched only the chara image, so
                     // leftover tints are cleared either way.
                     wig.ResetColorRGB(0.20f);
@@ -666,7 +666,6 @@ namespace Landetix.GameComponent.Battle
         public virtual void SetUnforcusOnce()
         {
             #region CansederFc
-            //  #Bug10178
             if (null != this.CurrentBlinkParam && 
                 "Unforcus" != this.CurrentBlinkParam.key
                 ) return;
@@ -820,7 +819,7 @@ namespace Landetix.GameComponent.Battle
             {
                 return;
             }
-            #region Msg 8334
+            #region Max HP change
             int newMaxHp = this.hpGauge.MaxHp + maxHpChange;
             
             // The maximum never drops below 1 so the HP rate keeps a nonzero divisor.
@@ -849,13 +848,13 @@ namespace Landetix.GameComponent.Battle
 
             if (this.battleChara.IsValidAbnormalState(AbnormalStateID.Poision))
             {
-                #region Bug 9826/9827
+                #region Poison effect
                 this.poisonDamageEffect.Show();
 
                 BattleSoundUtil.PlayAbnormalStateAdd(AbnormalStateID.Poision);
                 #endregion
             }
-            #region Bug 9351
+            #region Damage over time
             // The amount is negated because AddHp adds; a negative damage amount heals and is
             // shown without the damage tint.
             this.hpGauge.AddHp(battleChara.DamageOverTimeThisTurn.DamageAmount * -1, 0.3f);
@@ -886,7 +885,7 @@ namespace Landetix.GameComponent.Battle
             if ( null != shaker )
             {
                 // ダメージを受けたとき
-                #region Bug 8381
+                #region Damage shake
                 shaker.Shake(12.0f * intensity, 0.0f, 6.0f, 0.5f, 0.0f, () => { });
                 #endregion
             }
@@ -1170,7 +1169,7 @@ namespace Landetix.GameComponent.Battle
             if (damageInfo.IsDamageOverTime
                 && this.battleChara.IsValidAbnormalState(AbnormalStateID.Poision))
             {
-                #region Bug 9826,9827
+                #region Poison effect
                 this.poisonDamageEffect.Show();
                 this.Shake();
                 #endregion
@@ -1262,12 +1261,12 @@ namespace Landetix.GameComponent.Battle
         /// <param name="instigator"></param>
         public virtual void OnSquadTargeted(BattleSquad instigator)
         {
-            #region Bug 9870
+            #region Killer check
             var isKillered = this.IsKillered( instigator );
             #endregion
             if ( isKillered)
             {
-                #region Bug 9870
+                #region Killer effect
                 this.Shake( 1.5f );
                 this.killerEffect.Show();
                 #endregion
@@ -1296,7 +1295,7 @@ namespace Landetix.GameComponent.Battle
             if ( this.battleChara.GetSide() == targetSide ) return false;
 
 
-            #region Bug 9892
+            #region Instigator lookup
             var targetCharacter = BattleSceneSingletonBase<BattleGameInfo>.Instance.battle.GetCharaIF( instigator.SquadIndex, targetSide );
             #endregion
 
@@ -1307,7 +1306,7 @@ namespace Landetix.GameComponent.Battle
                 Debug.LogError( string.Format( "failed to get IBattleChara, SquadIndex[{0}], Side[{1}]", instigator.SquadIndex, targetSide ) );
                 return false;
             }
-            #region Bug 9870
+            #region Killer check
             // Killer applies when the instigator's chara has a killer entry against this fighter.
             if ( targetCharacter.GetTargetKiller( this.battleChara ) != null )
             {
