@@ -234,7 +234,7 @@ namespace Landetix.GameComponent.Battle
                                 {
                                     if (state != null)
                                     {
-                                        state.speed = 1.75f;
+                                        state.speed = BattleTapSpeedupUtil.TapSpeedupScale;
                                     }
                                 }
                             }
@@ -246,7 +246,7 @@ namespace Landetix.GameComponent.Battle
                         {
                             if (_animator != null)
                             {
-                                _animator.speed = 1.75f;
+                                _animator.speed = BattleTapSpeedupUtil.TapSpeedupScale;
                             }
                         }
                     }

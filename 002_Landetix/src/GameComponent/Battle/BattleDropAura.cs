@@ -178,7 +178,7 @@ namespace Landetix.GameComponent.Battle
 				
 				// Speedup multiplies elapsed time by 1.75, e.g. a 1.0 s span then finishes in
 				// about 0.57 s.
-				var deltaTime = Time.deltaTime * (isTapSpeedupped ? 1.75f : 1.0f);
+				var deltaTime = Time.deltaTime * (isTapSpeedupped ? BattleTapSpeedupUtil.TapSpeedupScale : 1.0f);
 				nowTime += deltaTime;
 
 				var t = nowTime / limittedTimeSpan;

@@ -51,7 +51,7 @@ namespace Landetix.GameComponent.Battle
 				this.isSpeedUpping = true;
 				if(BattleMainSceneRoot.DoseExist){
 					// Pawn attack speed is scaled by 1.75 while the screen is held.
-					BattleMainSceneRoot.Instance.SetPawnAttackSpeed(1.75f);
+					BattleMainSceneRoot.Instance.SetPawnAttackSpeed(BattleTapSpeedupUtil.TapSpeedupScale);
 				}
 			}
 		}
