@@ -398,11 +398,11 @@ namespace Landetix.GameComponent.Battle
             // Deletes from a copy of the list. DestroyImmediate is used so the outlines also go
             // away in edit mode, where a deferred Destroy is not allowed.
             var tempOutLines = new List<TextMesh>(outLines);
-            foreach (var item in tempOutLines)
+            foreach (var outLine in tempOutLines)
             {
-                if (item != null && item.gameObject != null)
+                if (outLine != null && outLine.gameObject != null)
                 {
-                    DestroyImmediate(item.gameObject);
+                    DestroyImmediate(outLine.gameObject);
                 }
             }
 

@@ -94,9 +94,9 @@ namespace Landetix.GameComponent.Battle
 			SetWidgetColorRGB(frameSprite, setColorRGB);
 			SetWidgetColorRGB(frameBGSprite, setColorRGB);
 
-			foreach(var item in cornerDecoSprite){
-				if(item.sprite != null){
-					SetWidgetColorRGB(item.sprite, setColorRGB);
+			foreach(var cornerDeco in cornerDecoSprite){
+				if(cornerDeco.sprite != null){
+					SetWidgetColorRGB(cornerDeco.sprite, setColorRGB);
 				}
 			}
 			if(frameSkillAvailableSprite != null){
@@ -202,21 +202,21 @@ namespace Landetix.GameComponent.Battle
 				return;
 			}
 
-			foreach(var item in cornerDecoSprite){
-				if(item.sprite == null){
-					Debug.LogError(string.Format("CornerDecoSprite pos[{0}] : sprite is null", item.pos));
+			foreach(var cornerDeco in cornerDecoSprite){
+				if(cornerDeco.sprite == null){
+					Debug.LogError(string.Format("CornerDecoSprite pos[{0}] : sprite is null", cornerDeco.pos));
 					continue;
 				}
 
 				// A cleared sprite name hides that corner: RightTop yields to the special-feature
 				// mark, and LeftTop yields to the character-type mark.
-				if(item.pos == CornerDecoPos.RightTop && chara.IsValidSpecialFeature()){
-					item.sprite.spriteName = null;
+				if(cornerDeco.pos == CornerDecoPos.RightTop && chara.IsValidSpecialFeature()){
+					cornerDeco.sprite.spriteName = null;
 				}
-				else if(item.pos == CornerDecoPos.LeftTop && chara.CharacterType != null){
-					item.sprite.spriteName = null;
+				else if(cornerDeco.pos == CornerDecoPos.LeftTop && chara.CharacterType != null){
+					cornerDeco.sprite.spriteName = null;
 				}else{
-					item.sprite.spriteName = nameBase.GetSpriteName(item.pos);
+					cornerDeco.sprite.spriteName = nameBase.GetSpriteName(cornerDeco.pos);
 				}
 			}
 		}

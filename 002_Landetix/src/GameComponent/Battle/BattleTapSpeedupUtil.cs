@@ -79,8 +79,8 @@ namespace Landetix.GameComponent.Battle
 				tapped = true;
 			}
 
-            foreach (AnimationState item in anim) {
-                item.speed = speed;
+            foreach (AnimationState state in anim) {
+                state.speed = speed;
 			}
 
 			return tapped;
