@@ -251,9 +251,9 @@ namespace Landetix.GameComponent.Battle.Prologue
                 List<CharacterModel> models = new List<CharacterModel>();
                 CharacterBuilder builder = new CharacterBuilder();
 
-                foreach (var key in charaIDs)
+                foreach (var charaId in charaIDs)
                 {
-                    models.Add(builder.BuildByCharacterID(key));
+                    models.Add(builder.BuildByCharacterID(charaId));
                 }
 
                 return models;

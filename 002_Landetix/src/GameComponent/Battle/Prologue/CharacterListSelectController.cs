@@ -25,8 +25,8 @@ namespace Landetix.GameComponent.Battle.Prologue
 		/// </summary>
 		public void Initialize( List<CharacterModel> characters )
 		{
-			foreach( var item in characterListControllers ) {
-				item.gameObject.SetActive( false );
+			foreach( var listController in characterListControllers ) {
+				listController.gameObject.SetActive( false );
 			}
 
 			int n = characters.Count;
