@@ -43,9 +43,9 @@ namespace Landetix.GameComponent.Battle
 			return null;
 		}
 
-		private void SetCache(string path, UnityEngine.Object obj)
+		private void SetCache(string path, UnityEngine.Object asset)
 		{
-			if(string.IsNullOrEmpty(path) || obj == null) {
+			if(string.IsNullOrEmpty(path) || asset == null) {
 				return;
 			}
 
@@ -55,7 +55,7 @@ namespace Landetix.GameComponent.Battle
 				return;
 			}
 
-			assetCacheDict.Add(path, obj);
+			assetCacheDict.Add(path, asset);
 		}
 
 
