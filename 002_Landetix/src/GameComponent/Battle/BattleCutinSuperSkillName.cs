@@ -134,7 +134,7 @@ namespace Landetix.GameComponent.Battle
 			// rest of the animation; once it has been applied, no further checks are made.
 			while (cutinAnime.isPlaying)
 			{
-				// APAR-183318 カットイン中にTapSpeedupボタンを押した場合を考慮してアニメーション再生中に
+				// カットイン中にTapSpeedupボタンを押した場合を考慮してアニメーション再生中に
 				// onTapSpeedupフラグを確認
 				if (!isTapSpeedUpped) {
 					isTapSpeedUpped = BattleTapSpeedupUtil.CheckAndSetTapSpeedUp(this.cutinAnime);

@@ -156,7 +156,7 @@ namespace Landetix.GameComponent.Battle
 
 		IEnumerator PlaySub(Action onFinish=null)
 		{
-			// APAR-183318 カットイン中にTapSpeedupボタンを押した場合を考慮してアニメーション再生中に
+			// カットイン中にTapSpeedupボタンを押した場合を考慮してアニメーション再生中に
 			// onTapSpeedupフラグを確認
 			var isTapSpeedUpped = BattleTapSpeedupUtil.CheckAndSetTapSpeedUp(this.cachedAnimation);
 			this.cachedAnimation.Play();

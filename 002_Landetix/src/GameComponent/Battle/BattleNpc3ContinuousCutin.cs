@@ -106,7 +106,7 @@ namespace Landetix.GameComponent.Battle
 		{
 			BattleSoundUtil.PlayHelperAppearanceCutin(0.0f);
 
-			// APAR-183318 カットイン中にTapSpeedupボタンを押した場合を考慮してアニメーション再生中に
+			// カットイン中にTapSpeedupボタンを押した場合を考慮してアニメーション再生中に
 			// onTapSpeedupフラグを確認
 			var isTapSpeedUpped = BattleTapSpeedupUtil.CheckAndSetTapSpeedUp(this.cachedAnimation);
 			this.cachedAnimation.Play();

@@ -241,7 +241,7 @@ namespace Landetix.GameComponent.Battle
 
             // 終了タイミングごとに全Squadを終わらせるので、ここで待っていると大半のsquadに対して無駄な時間を要する
             // [Coroutine] 一定以上ヘイトが動いていたら待ちといった処理をしてもよいかもしれないが、
-            // どうせここでしか使わない処理な予感がするので、いったんべたいち処理で     DVRAAAASUDDCGBH-23477
+            // どうせここでしか使わない処理な予感がするので、いったんべたいち処理で
             while (friend.HasHates() || enemy.HasHates())
             {
                 yield return null;
@@ -265,8 +265,8 @@ namespace Landetix.GameComponent.Battle
 
         /// <summary>
         /// 攻撃速度アップを反映させる処理
-        /// なぜここでやるのか                       DVRAAAASUDDCGBH-23688
-        /// Coroutineを同時に上げる瞬間があるため    DVRAAAASUDDCGBH-23478
+        /// なぜここでやるのか
+        /// Coroutineを同時に上げる瞬間があるため
         /// </summary>
         /// <returns></returns>
         private IEnumerator UpdateSquadAttackSpeed()
@@ -355,7 +355,7 @@ namespace Landetix.GameComponent.Battle
             }
             if (act.GetOwnerSquad() != null && act.GetOwnerSquad().IsFastAttack)
             {
-                // 速攻武器持ちには適用しない    DVRAAAASUDDCGBH-23682
+                // 速攻武器持ちには適用しない
                 return 0f;
             }
 

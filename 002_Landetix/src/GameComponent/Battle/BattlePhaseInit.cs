@@ -334,7 +334,7 @@ namespace Landetix.GameComponent.Battle
                     {
                         resourceCache.GetResource<Texture2D>(bustUpStillMaskPath);
                     }
-                    // 初期表示キャラ以外にも、この後に動的にキャラカードが使用され、画像が希に消える  XRAAAAFC0RADEX3A-11847
+                    // 初期表示キャラ以外にも、この後に動的にキャラカードが使用され、画像が希に消える
                     string deckMainPath = ResourcePath.Character.DeckMain(imageId);
                     if (!resourceCache.CachedResourceList.Contains(deckMainPath))
                     {

@@ -491,7 +491,7 @@ namespace Landetix.GameComponent.Hud
 				// left it shows 00:02, and with 1 ms left it shows 00:01 rather than 00:00. Only
 				// the minutes and seconds fields are shown, so any whole hours in the interval are
 				// dropped from the text.
-				TimeSpan interval = TimeSpan.FromMilliseconds(this.nextStaminaUpdate - now + 999);	// track-1 不具合 #7691 対応
+				TimeSpan interval = TimeSpan.FromMilliseconds(this.nextStaminaUpdate - now + 999);
 				// スタミナが規定値(MAX)未満は回復時間 表示 かつ、回復時間は、マイナス表示にならないように
 				if (userModel.GetCurrentStamina() < userModel.StaminaMax)
 				{

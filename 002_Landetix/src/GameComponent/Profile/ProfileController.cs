@@ -154,7 +154,6 @@ namespace Landetix.GameComponent.Profile
                 LoadingIndicator loading = LoadingIndicator.Open(null, false, LoadingIndicatorTextType.Communicating);
                 bool shouldGetFriends = false;
 
-                // Bug #11772
                 // [A・BBS]相手フレンド欄で「フレンド登録」→「キャンセル」→「フレンド申請」→「申請を取り消す」すると、
                 // 相手のフレンド欄に数秒間自分が入る。
                 if ((nFlag & (uint)ShowType.ShowOrHideFriendRequestButtonOnInitialize) != 0)
@@ -270,7 +269,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator OpenChangeNameAnimation()
         {
-            // タッチガードON　BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             // The close handler is set before the name UI opens, so the board animation can always
@@ -289,7 +288,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator CloseChangeNameAnimation()
         {
-            // タッチガードON　BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             yield return StartCoroutine(CloseBoardAnimation());
@@ -314,7 +313,7 @@ namespace Landetix.GameComponent.Profile
         /// </summary>
         private IEnumerator OpenRequestFriendAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             HideBlacklistButton();
@@ -334,7 +333,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator CloseRequestFriendAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             Animation animBackButton = backButtonObject.GetComponent<Animation>();
@@ -362,7 +361,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator OwnerInfoAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             stateController.UpdateButton(ProfileState.Character);
@@ -406,7 +405,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator NationalPowerAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             stateController.UpdateButton(ProfileState.NationalPower);
@@ -470,7 +469,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator FacilityUnlockAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             stateController.UpdateButton(ProfileState.UnlockList);
@@ -523,7 +522,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator OpenChangeTrophyAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             stateController.UpdateButton(ProfileState.Trophy);
@@ -558,7 +557,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator CloseChangeTrophyAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             Animation animBottomButtons = bottomButtonsObject.GetComponent<Animation>();
@@ -584,7 +583,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator OpenChangeCharacterAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             // The character controller starts the close transition itself through this callback.
@@ -602,7 +601,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator CloseChangeCharacterAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             yield return StartCoroutine(CloseBoardAnimation());
@@ -699,7 +698,7 @@ namespace Landetix.GameComponent.Profile
             while (!messageBoardController.IsCommunicationOver) { yield return null; }
 
             // Exactly one of Add and Delete is active, chosen by the current blacklist status.
-            if (messageBoardController.IsBlacklisted) // Bug #16356
+            if (messageBoardController.IsBlacklisted)
             {
                 addToBlacklistButtonObject.SetActive(false);
                 deleteFromBlacklistButtonObject.SetActive(true);
@@ -841,7 +840,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator OpenMessageBoardAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             // The board controller gets ready before any animation starts.
@@ -893,7 +892,7 @@ namespace Landetix.GameComponent.Profile
         /// </summary>
         public IEnumerator CloseMessageBoardAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             Animation animHeader = headerObject.GetComponent<Animation>();
@@ -952,7 +951,7 @@ namespace Landetix.GameComponent.Profile
         /// </summary>
         private IEnumerator JumpToCharacterDictionaryAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
             Animation animFooterBase = footerBaseObject.GetComponent<Animation>();
             Animation animBackButton = backButtonObject.GetComponent<Animation>();
@@ -1007,7 +1006,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator OpenAnimation(Action onOpened = null)
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             AnimatedAlpha animAlpha = GetComponent<AnimatedAlpha>();
@@ -1050,7 +1049,7 @@ namespace Landetix.GameComponent.Profile
 
         private IEnumerator CloseAnimation()
         {
-            // タッチガードON BUG #11366
+            // タッチガードON
             TouchGuardManager.Guard(touchGuardKey);
 
             Animation animFooterBase = footerBaseObject.GetComponent<Animation>();

@@ -96,7 +96,7 @@ namespace Landetix.GameComponent.RankMatch {
             // ブーストを無効化
             RmcSessionAPI.IsBoost = false;
 
-            // 編成タグのユニット選択チュートリアルを強制終了させる (終了するまでUGCボタンが押せなくなるの防止 #30594)
+            // 編成タグのユニット選択チュートリアルを強制終了させる (終了するまでUGCボタンが押せなくなるの防止)
             TutorialProcessManager tutorialProcessManager = new TutorialProcessManagerBuilder().BuildByTutorialID(16);
             // Tutorial 16 is cleared on every entry if it is still open, so players who never
             // finished it skip it here.
