@@ -3,10 +3,8 @@ using Landetix.Model.Character.Trait;
 
 namespace Landetix.Model.Character
 {
-	// Token: 0x020006D7 RID: 1751
 	public class LimitBrokenCharacterStatusViewBuilder
 	{
-		// Token: 0x0600263C RID: 9788 RVA: 0x000DA42C File Offset: 0x000D862C
 		public LimitBrokenCharacterStatusViewModel BuildByCharacterWithMaxLv(IUserCharacter character, uint maxLv)
 		{
 			// All trait and resistance views come from the user's character, including its own

@@ -1,14 +1,11 @@
 namespace Landetix.Model.Character
 {
-	// Token: 0x020008B9 RID: 2233
 	public class ListedCharacterViewModelBase
 	{
-		// Token: 0x06002EBB RID: 11963 RVA: 0x000FE45A File Offset: 0x000FC65A
 		public ListedCharacterViewModelBase()
 		{
 		}
 
-		// Token: 0x06002EBC RID: 11964 RVA: 0x000FE464 File Offset: 0x000FC664
 		public static UserCharacterModel.Properties GetPropertyForSortType(SortType sortType)
 		{
 			switch (sortType)

@@ -5,10 +5,8 @@ using Landetix.Model.Character.Evolution;
 
 namespace Landetix.Model.Character.LimitBreak
 {
-	// Token: 0x020006EC RID: 1772
 	public class LimitBreakFacade
 	{
-		// Token: 0x060026DF RID: 9951 RVA: 0x000E0679 File Offset: 0x000DE879
 		public LimitBreakFacade()
 		{
 			// The model must exist before Reset, because Reset sets BaseCharacter, which writes
@@ -17,9 +15,6 @@ namespace Landetix.Model.Character.LimitBreak
 			this.Reset();
 		}
 
-		// Token: 0x170009C3 RID: 2499
-		// (get) Token: 0x060026E0 RID: 9952 RVA: 0x000E0692 File Offset: 0x000DE892
-		// (set) Token: 0x060026E1 RID: 9953 RVA: 0x000E069A File Offset: 0x000DE89A
 		public UserCharacterModel BaseCharacter
 		{
 			get
@@ -36,8 +31,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170009C4 RID: 2500
-		// (get) Token: 0x060026E2 RID: 9954 RVA: 0x000E06C0 File Offset: 0x000DE8C0
 		public bool HasBaseCharacter
 		{
 			get
@@ -46,9 +39,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170009C5 RID: 2501
-		// (get) Token: 0x060026E3 RID: 9955 RVA: 0x000E06D1 File Offset: 0x000DE8D1
-		// (set) Token: 0x060026E4 RID: 9956 RVA: 0x000E06D9 File Offset: 0x000DE8D9
 		public IList<IUserRequiredItem> UserRequiredItem
 		{
 			get
@@ -61,8 +51,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170009C6 RID: 2502
-		// (get) Token: 0x060026E5 RID: 9957 RVA: 0x000E06E4 File Offset: 0x000DE8E4
 		public bool HasRequiredMaterials
 		{
 			get
@@ -80,8 +68,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170009C7 RID: 2503
-		// (get) Token: 0x060026E6 RID: 9958 RVA: 0x000E0744 File Offset: 0x000DE944
 		public bool IsAbleToLimitBreak
 		{
 			get
@@ -92,8 +78,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170009C8 RID: 2504
-		// (get) Token: 0x060026E7 RID: 9959 RVA: 0x000E079B File Offset: 0x000DE99B
 		public uint NextMaxLv
 		{
 			get
@@ -102,7 +86,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x060026E8 RID: 9960 RVA: 0x000E07A8 File Offset: 0x000DE9A8
 		public UserCharacterModel SetBaseCharacter(uint id)
 		{
 			if (this.BaseCharacter != null)
@@ -114,7 +97,6 @@ namespace Landetix.Model.Character.LimitBreak
 			return this.BaseCharacter;
 		}
 
-		// Token: 0x060026E9 RID: 9961 RVA: 0x000E07DA File Offset: 0x000DE9DA
 		public void UnsetBaseCharacter()
 		{
 			if (this.BaseCharacter != null)
@@ -158,7 +140,6 @@ namespace Landetix.Model.Character.LimitBreak
 			return result;
 		}
 
-		// Token: 0x060026EA RID: 9962 RVA: 0x000E0803 File Offset: 0x000DEA03
 		private void Reset()
 		{
 			this.userCharacterBuilder = new UserCharacterBuilder();
@@ -167,7 +148,6 @@ namespace Landetix.Model.Character.LimitBreak
 			this.BaseCharacter = null;
 		}
 
-		// Token: 0x060026EB RID: 9963 RVA: 0x000E0828 File Offset: 0x000DEA28
 		private void ConsumeMaterials()
 		{
 			if (this.limitBreakModel != null)
@@ -176,7 +156,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x060026EC RID: 9964 RVA: 0x000E0840 File Offset: 0x000DEA40
 		private IList<uint> GetMaterialItemIDs()
 		{
 			IList<uint> materialItemIDs = new List<uint>();
@@ -192,16 +171,12 @@ namespace Landetix.Model.Character.LimitBreak
 			return materialItemIDs;
 		}
 
-		// Token: 0x04001CE1 RID: 7393
 		private UserCharacterModel baseCharacter;
 
-		// Token: 0x04001CE2 RID: 7394
 		private UserCharacterBuilder userCharacterBuilder;
 
-		// Token: 0x04001CE3 RID: 7395
 		private IList<IUserRequiredItem> userRequiredItem;
 
-		// Token: 0x04001CE4 RID: 7396
 		private readonly LimitBreakModel limitBreakModel;
 	}
 }

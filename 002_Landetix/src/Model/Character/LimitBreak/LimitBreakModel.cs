@@ -6,19 +6,14 @@ using Landetix.Model.Character.Evolution;
 
 namespace Landetix.Model.Character.LimitBreak
 {
-	// Token: 0x020006ED RID: 1773
 	public class LimitBreakModel
 	{
-		// Token: 0x060026EE RID: 9966 RVA: 0x000E08AF File Offset: 0x000DEAAF
 		public LimitBreakModel()
 		{
 			this.requiredItemBuilder = new LimitBreakRequiredItemBuilder();
 			this.limitBreakMaster = DaoFacade.GetDao<LimitBreakMaster>();
 		}
 
-		// Token: 0x170009C9 RID: 2505
-		// (get) Token: 0x060026EF RID: 9967 RVA: 0x000E08D1 File Offset: 0x000DEAD1
-		// (set) Token: 0x060026F0 RID: 9968 RVA: 0x000E08D9 File Offset: 0x000DEAD9
 		public IUserCharacter BaseCharacter
 		{
 			get
@@ -37,8 +32,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170009CA RID: 2506
-		// (get) Token: 0x060026F1 RID: 9969 RVA: 0x000E08F4 File Offset: 0x000DEAF4
 		public uint ExpectedMaxLv
 		{
 			get
@@ -61,7 +54,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x060026F2 RID: 9970 RVA: 0x000E094C File Offset: 0x000DEB4C
 		public bool ConsumeAllItems()
 		{
 			if (this.requiredItemModel != null)
@@ -96,7 +88,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x060026F3 RID: 9971 RVA: 0x000E09F0 File Offset: 0x000DEBF0
 		private void RebuildByCharacter(IUserCharacter newCharacter)
 		{
 			if (newCharacter == null)
@@ -130,22 +121,16 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x04001CE5 RID: 7397
 		private readonly LimitBreakRequiredItemBuilder requiredItemBuilder;
 
-		// Token: 0x04001CE6 RID: 7398
 		private readonly LimitBreakMaster limitBreakMaster;
 
-		// Token: 0x04001CE7 RID: 7399
 		private IUserCharacter baseCharacter;
 
-		// Token: 0x04001CE8 RID: 7400
 		private LimitBreakRequiredItemModel requiredItemModel;
 
-		// Token: 0x04001CE9 RID: 7401
 		private LimitBreakMasterEntry limitBreakMasterEntry;
 
-		// Token: 0x04001CEA RID: 7402
 		private uint characterMaxLevel;
 	}
 }

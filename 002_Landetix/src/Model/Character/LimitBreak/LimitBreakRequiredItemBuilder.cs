@@ -3,16 +3,13 @@ using Landetix.Dao.MasterData;
 
 namespace Landetix.Model.Character.LimitBreak
 {
-	// Token: 0x020005C5 RID: 1477
 	public class LimitBreakRequiredItemBuilder
 	{
-		// Token: 0x060019C4 RID: 6596 RVA: 0x000BBE94 File Offset: 0x000BA094
 		public LimitBreakRequiredItemModel BuildByMaster(LimitBreakRequiredItemMasterEntry limitBreakRequiredItemMaster)
 		{
 			return new LimitBreakRequiredItemModel(limitBreakRequiredItemMaster);
 		}
 
-		// Token: 0x060019C5 RID: 6597 RVA: 0x000BBE9C File Offset: 0x000BA09C
 		public LimitBreakRequiredItemModel BuildByGroupIDAndLimitBreakLevel(uint requiredItemGroupID, uint limitBreakLevel)
 		{
 			LimitBreakRequiredItemMaster dao = DaoFacade.GetDao<LimitBreakRequiredItemMaster>();

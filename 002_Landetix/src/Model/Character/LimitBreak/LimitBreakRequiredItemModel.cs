@@ -5,10 +5,8 @@ using Landetix.Model.Inventory;
 
 namespace Landetix.Model.Character.LimitBreak
 {
-	// Token: 0x020005BE RID: 1470
 	public class LimitBreakRequiredItemModel
 	{
-		// Token: 0x060019A9 RID: 6569 RVA: 0x000BBB14 File Offset: 0x000B9D14
 		public LimitBreakRequiredItemModel(LimitBreakRequiredItemMasterEntry limitBreakRequiredItemMaster)
 		{
 			this.limitBreakRequiredItemMaster = limitBreakRequiredItemMaster;
@@ -28,8 +26,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170005F2 RID: 1522
-		// (get) Token: 0x060019AA RID: 6570 RVA: 0x000BBBC8 File Offset: 0x000B9DC8
 		public IList<UserRequiredLimitBreakMaterialItemModel> UserRequiredItem
 		{
 			get
@@ -38,8 +34,6 @@ namespace Landetix.Model.Character.LimitBreak
 			}
 		}
 
-		// Token: 0x170005F3 RID: 1523
-		// (get) Token: 0x060019AB RID: 6571 RVA: 0x000BBBD0 File Offset: 0x000B9DD0
 		public uint LimitBreakLevelQuantity
 		{
 			get
