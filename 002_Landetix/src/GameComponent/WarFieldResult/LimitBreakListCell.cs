@@ -134,13 +134,13 @@ namespace Landetix.GameComponent.WarFieldResult
 				SetAlpha(luckBonusStamp, 0f);
 				SetAlpha(levelUp, 0f);
 				SetDuplicateLabelApplyGradient(false);
-				float expPercentage2 = (float)viewModel.CurrentLvExp / (float)viewModel.RequiredNextLvExp;
-				expGaugeController.SetExpPercentage(expPercentage2, false, true);
+				float expPercentage = (float)viewModel.CurrentLvExp / (float)viewModel.RequiredNextLvExp;
+				expGaugeController.SetExpPercentage(expPercentage, false, true);
 				// The second call lays the luck-bonus gauge over the normal one without an instant
 				// jump.
 				if (viewModel.IsLuckBonus)
 				{
-					expGaugeController.SetExpPercentage(expPercentage2, true, false);
+					expGaugeController.SetExpPercentage(expPercentage, true, false);
 				}
 			}
 		}
@@ -190,20 +190,20 @@ namespace Landetix.GameComponent.WarFieldResult
 		private void UpdateReasonLabel(LimitBreakResultUserCharacterViewModel viewModel)
 		{
 			// Other view types leave the reason label empty.
-			string text = string.Empty;
+			string reasonText = string.Empty;
 			switch (viewModel.ViewType)
 			{
 			case LimitBreakResultViewType.Deadman:
-				text = Text.Get("warfieldresult.limit_break.reason.deadman");
+				reasonText = Text.Get("warfieldresult.limit_break.reason.deadman");
 				break;
 			case LimitBreakResultViewType.NoExp:
-				text = Text.Get("warfieldresult.limit_break.reason.no_exp");
+				reasonText = Text.Get("warfieldresult.limit_break.reason.no_exp");
 				break;
 			case LimitBreakResultViewType.NotEnhancementLevelMax:
-				text = Text.Get("warfieldresult.limit_break.reason.not_enhancement_level_max");
+				reasonText = Text.Get("warfieldresult.limit_break.reason.not_enhancement_level_max");
 				break;
 			}
-			reason.text = text;
+			reason.text = reasonText;
 		}
 
 		public void SetCellAlpha(float value)
@@ -215,20 +215,17 @@ namespace Landetix.GameComponent.WarFieldResult
 		{
 			if (type == AnimeType.Slidein)
 			{
-				Animation component = GetComponent<Animation>();
-				return component.IsPlaying("LimitBreakListCellBannerIn");
+				return GetComponent<Animation>().IsPlaying("LimitBreakListCellBannerIn");
 			}
 			if (type == AnimeType.LuckBonus)
 			{
-				Animation component2 = GetComponent<Animation>();
 				// The luck-bonus phase counts as playing until the count-up coroutine or
 				// StopAllAnimations sets isLevelUpAnimationEnd.
-				return component2.IsPlaying("LuckBonusProcess") || !isLevelUpAnimationEnd;
+				return GetComponent<Animation>().IsPlaying("LuckBonusProcess") || !isLevelUpAnimationEnd;
 			}
 			if (type == AnimeType.LevelUp)
 			{
-				Animation component3 = levelUp.GetComponent<Animation>();
-				return component3.IsPlaying("Fadein");
+				return levelUp.GetComponent<Animation>().IsPlaying("Fadein");
 			}
 			// An unknown type, including ExpCountUp, always reports true, so the caller has to
 			// rely on the other types to move on.
@@ -239,15 +236,13 @@ namespace Landetix.GameComponent.WarFieldResult
 		{
 			if (type == AnimeType.Slidein)
 			{
-				Animation component = GetComponent<Animation>();
-				component.Play("LimitBreakListCellBannerIn");
+				GetComponent<Animation>().Play("LimitBreakListCellBannerIn");
 			}
 			else if (type == AnimeType.LuckBonus)
 			{
 				if (viewModel != null && viewModel.IsAddExpCharacter && viewModel.IsLuckBonus)
 				{
-					Animation component2 = GetComponent<Animation>();
-					component2.Play("LuckBonusProcess");
+					GetComponent<Animation>().Play("LuckBonusProcess");
 				}
 				else
 				{
@@ -264,17 +259,14 @@ namespace Landetix.GameComponent.WarFieldResult
 			}
 			else if (type == AnimeType.LevelUp && viewModel != null && viewModel.IsLevelUp)
 			{
-				Animation component3 = levelUp.GetComponent<Animation>();
-				component3.Play("Fadein");
+				levelUp.GetComponent<Animation>().Play("Fadein");
 			}
 		}
 
 		public void StopAllAnimations()
 		{
-			Animation component = GetComponent<Animation>();
-			component.Stop();
-			Animation component2 = levelUp.GetComponent<Animation>();
-			component2.Stop();
+			GetComponent<Animation>().Stop();
+			levelUp.GetComponent<Animation>().Stop();
 			// Setting this also makes any running count-up coroutine leave its loop on its next
 			// frame.
 			isLevelUpAnimationEnd = true;
@@ -300,16 +292,16 @@ namespace Landetix.GameComponent.WarFieldResult
 		/// </summary>
 		private void SetAlpha(Component comp, float alpha)
 		{
-			AnimatedAlpha component = comp.GetComponent<AnimatedAlpha>();
-			if (component != null)
+			AnimatedAlpha animatedAlpha = comp.GetComponent<AnimatedAlpha>();
+			if (animatedAlpha != null)
 			{
-				component.alpha = alpha;
+				animatedAlpha.alpha = alpha;
 				return;
 			}
-			UIWidget component2 = comp.GetComponent<UIWidget>();
-			if (component2 != null)
+			UIWidget widget = comp.GetComponent<UIWidget>();
+			if (widget != null)
 			{
-				component2.alpha = alpha;
+				widget.alpha = alpha;
 			}
 		}
 
