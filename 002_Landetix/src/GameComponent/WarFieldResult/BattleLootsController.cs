@@ -131,16 +131,16 @@ namespace Landetix.GameComponent.WarFieldResult
 			{
 				if (captureLootsViewModel != null)
 				{
-					foreach (ILootResultViewModel item in captureLootsViewModel)
+					foreach (ILootResultViewModel captureLoot in captureLootsViewModel)
 					{
-						totalLootsViewModel.Add(new LootResultItemModel(item));
+						totalLootsViewModel.Add(new LootResultItemModel(captureLoot));
 					}
 				}
 				if (dropLootsViewModel != null)
 				{
-					foreach (ILootResultViewModel item2 in dropLootsViewModel)
+					foreach (ILootResultViewModel dropLoot in dropLootsViewModel)
 					{
-						totalLootsViewModel.Add(new LootResultItemModel(item2));
+						totalLootsViewModel.Add(new LootResultItemModel(dropLoot));
 					}
 				}
 			}
