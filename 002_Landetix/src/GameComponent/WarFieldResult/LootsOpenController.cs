@@ -66,8 +66,7 @@ namespace Landetix.GameComponent.WarFieldResult
 
 		public void Fadeout()
 		{
-			Animation component = GetComponent<Animation>();
-			component.Play("Fadeout");
+			GetComponent<Animation>().Play("Fadeout");
 		}
 
 		public bool HasContents()
