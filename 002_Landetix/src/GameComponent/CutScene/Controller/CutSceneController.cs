@@ -155,8 +155,8 @@ namespace Landetix.GameComponent.CutScene.Controller {
             // Component objects are destroyed here but cached prefabs are kept until the next
             // Play.
             if(this.componentGameObjectMap != null) {
-                foreach(var obj in this.componentGameObjectMap.Values) {
-                    Destroy(obj);
+                foreach(var componentGameObject in this.componentGameObjectMap.Values) {
+                    Destroy(componentGameObject);
                 }
             }
             this.componentGameObjectMap = null;
