@@ -67,34 +67,34 @@ namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 			this.isSkipping				= false;
 
 			// 初期化
-			string s1					= string.Empty;
+			string contentText					= string.Empty;
 
 			// アクション主体クラスのプロパティ取得
 			Dictionary<string,object>	cp0			= cutSceneAction.PartSetting;
-			if( null != cp0 && cp0.ContainsKey( "Content" ) ){	s1	= cp0["Content"].ToString();	}
+			if( null != cp0 && cp0.ContainsKey( "Content" ) ){	contentText	= cp0["Content"].ToString();	}
 
 			// ハードコーディングのような、直接設定された内容をシーンデータから取得する（可変長の同梱データなど）
 			Dictionary<string,object>	ca			= cutSceneAction.Setting;
 			// Values in Setting override those in PartSetting, because Setting is read last; the
 			// same order holds in every controller here.
-			if( null != ca && ca.ContainsKey( "Content" ) ){		s1	= ca["Content"].ToString();			}
+			if( null != ca && ca.ContainsKey( "Content" ) ){		contentText	= ca["Content"].ToString();			}
 
 			// 設定
-			if( null != s1 )
+			if( null != contentText )
 			{
-				this.contentLabel.text	= s1;
+				this.contentLabel.text	= contentText;
 			}
 
 		}
 
 		/// 再生
-		private string ModifyAnimation( string s )
+		private string ModifyAnimation( string animationName )
 		{
 			// While skipping, a ShowText request starts the ShowTextSkip clip instead, so a skip
 			// that arrives before Play never runs the full text animation.
-			if( this.isSkipping && s == "ShowText" ) return "ShowTextSkip";
+			if( this.isSkipping && animationName == "ShowText" ) return "ShowTextSkip";
 
-			return s;
+			return animationName;
 		}
 
 		/// 再生

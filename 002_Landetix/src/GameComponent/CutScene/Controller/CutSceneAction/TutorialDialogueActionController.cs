@@ -131,35 +131,35 @@ namespace Landetix.GameComponent.CutScene.Controller.CutSceneAction
 			this.IsPlaying				= false;
 
 			// 初期化
-			string s0					= string.Empty;
-			string s1					= string.Empty;
+			string nameText					= string.Empty;
+			string contentText					= string.Empty;
 
 			// アクション主体クラスのプロパティ取得
 			Dictionary<string,object>	cp			= cutSceneAction.PartSetting;
 			if( null != cp )
 			{
-				if( cp.ContainsKey( "Name" ) ){			s0	= cp["Name"].ToString();		}
-				if( cp.ContainsKey( "Content" ) ){		s1	= cp["Content"].ToString();	}
+				if( cp.ContainsKey( "Name" ) ){			nameText	= cp["Name"].ToString();		}
+				if( cp.ContainsKey( "Content" ) ){		contentText	= cp["Content"].ToString();	}
 			}
 
 			// ハードコーディングのような、直接設定された内容をシーンデータから取得する（可変長の同梱データなど）
 			Dictionary<string,object>	ca			= cutSceneAction.Setting;
 			if( null != ca )
 			{
-				if( ca.ContainsKey( "Name" ) ){			s0	= ca["Name"].ToString();		}
-				if( ca.ContainsKey( "Content" ) ){		s1	= ca["Content"].ToString();		}
+				if( ca.ContainsKey( "Name" ) ){			nameText	= ca["Name"].ToString();		}
+				if( ca.ContainsKey( "Content" ) ){		contentText	= ca["Content"].ToString();		}
 			}
 
 			// 設定
-			if( null != s0 )
+			if( null != nameText )
 			{
-				this.nameLabel.text		= s0;
+				this.nameLabel.text		= nameText;
 			}
-			if( null != s1 )
+			if( null != contentText )
 			{
 				// The content is a format string: {0} becomes the user's name, so literal braces
 				// in scene text must be doubled.
-				this.contentLabel.text	= string.Format( s1, userModel.Name );
+				this.contentLabel.text	= string.Format( contentText, userModel.Name );
 
 				// Kept hidden until PlayShowNextArrow activates it, so the typewriter starts on
 				// reveal.
