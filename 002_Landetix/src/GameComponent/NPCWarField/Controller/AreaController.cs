@@ -533,8 +533,8 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             }
             if(isGateway)
             {
-                var obj = GameObject.Instantiate(gateway) as GameObject;
-                this.routeGatewatController = obj.GetComponent<RouteGatewayController>();
+                var gatewayObject = GameObject.Instantiate(gateway) as GameObject;
+                this.routeGatewatController = gatewayObject.GetComponent<RouteGatewayController>();
                 this.routeGatewatController.Initialize( this, this.warFieldController );
             }
             if(this.enemyMarkerObject != null)
@@ -1265,7 +1265,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             }
             
             // 自軍の陣地に隣接しているか否か
-            if (this.Area.ConnectedAreas.FindAll(obj => obj.CurrentOwnerSide == WarFieldSide.User).Count > 0) {
+            if (this.Area.ConnectedAreas.FindAll(connectedArea => connectedArea.CurrentOwnerSide == WarFieldSide.User).Count > 0) {
                 return 1; // 自軍の陣地に隣接している
             }
             
@@ -1339,11 +1339,11 @@ namespace Landetix.GameComponent.NPCWarField.Controller
         /// </summary>
         private void UpdateAreaTypeIconPosition()
         {
-            GameObject obj = this.areaTypeIconObject;
-            obj.transform.localScale = Vector3.one;
+            GameObject iconObject = this.areaTypeIconObject;
+            iconObject.transform.localScale = Vector3.one;
 
             // サイズ取得
-            var sprite = obj.GetComponentInChildren<UISprite>();
+            var sprite = iconObject.GetComponentInChildren<UISprite>();
             var scale = sprite.transform.lossyScale; 
             var uiRootScale = this.uiRoot.transform.lossyScale;
             var spriteSize = sprite.localSize;
@@ -1357,12 +1357,12 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             objPosition = this.uiCamera.ScreenToWorldPoint(objPosition);         
             
             // アイコンの位置をGemの少し上に設定する
-            obj.transform.position = objPosition;
-            var localPos = obj.transform.localPosition;
+            iconObject.transform.position = objPosition;
+            var localPos = iconObject.transform.localPosition;
             // The icon is moved down by 0.6 of the sprite height, converted from sprite scale into
             // UIRoot local units.
             localPos.y -= spriteSize.y * scale.y / uiRootScale.y * 0.6f;
-            obj.transform.localPosition = localPos;
+            iconObject.transform.localPosition = localPos;
         }
         
         /// <summary>
@@ -1377,22 +1377,22 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             objPosition = this.uiCamera.ScreenToWorldPoint(objPosition);         
             
             if (this.areaFlagObject != null) {
-                GameObject obj = this.areaFlagObject;
-                obj.transform.localScale = Vector3.one;
-                obj.transform.position = objPosition;
+                GameObject flagObject = this.areaFlagObject;
+                flagObject.transform.localScale = Vector3.one;
+                flagObject.transform.position = objPosition;
                 
                 // Reading and writing back the same local position leaves it unchanged.
-                Vector3 pos = obj.transform.localPosition;
-                obj.transform.localPosition = pos;
+                Vector3 pos = flagObject.transform.localPosition;
+                flagObject.transform.localPosition = pos;
             }
 
             if (this.enemyMarkerObject != null) {
-                GameObject obj = this.enemyMarkerObject;
-                obj.transform.localScale = Vector3.one;
-                obj.transform.position = objPosition;
+                GameObject markerObject = this.enemyMarkerObject;
+                markerObject.transform.localScale = Vector3.one;
+                markerObject.transform.position = objPosition;
                 
-                Vector3 pos = obj.transform.localPosition;
-                obj.transform.localPosition = pos;
+                Vector3 pos = markerObject.transform.localPosition;
+                markerObject.transform.localPosition = pos;
             }
         }
         #endregion
