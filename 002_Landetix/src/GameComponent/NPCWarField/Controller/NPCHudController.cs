@@ -188,15 +188,15 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			if(null != rewards && rewards.Count > 0) {
 				List<uint> firstTimeOnlyRewardGiftIDs = new List<uint>();
 				
-				foreach(NPCWarFieldRewardMasterEntry r in rewards) {
-					if(r.FirstTimeOnly) {
-						firstTimeOnlyRewardGiftIDs.Add(r.GiftID);
+				foreach(NPCWarFieldRewardMasterEntry reward in rewards) {
+					if(reward.FirstTimeOnly) {
+						firstTimeOnlyRewardGiftIDs.Add(reward.GiftID);
 					}
 				}
 				
-				var b = new GiftBundleListModelBuilder();  
+				var bundleBuilder = new GiftBundleListModelBuilder();  
 				if(firstTimeOnlyRewardGiftIDs.Count > 0) {
-					bundle = b.BuildByGiftIDs(firstTimeOnlyRewardGiftIDs);	
+					bundle = bundleBuilder.BuildByGiftIDs(firstTimeOnlyRewardGiftIDs);	
 				}
 				if(bundle != null) {
                     List<AbstractGiftModel> giftList = bundle.GetGiftList();
@@ -249,27 +249,26 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			// below it is grayed out and shown as already given.
 			if(remainArea > 0){
 				List<UITexture> texList = new List<UITexture>(itemIcon.GetComponentsInChildren<UITexture>(false));
-				texList.ForEach((obj) => {
-					obj.color = Color.white;        // ブレンドを白にする
+				texList.ForEach((texture) => {
+					texture.color = Color.white;        // ブレンドを白にする
 				});
 				
                 List<UISprite> spriteList = new List<UISprite>(itemIcon.GetComponentsInChildren<UISprite>(false));
-                spriteList.ForEach((obj) => {
-                    obj.color = Color.white;        // ブレンドを白にする
+                spriteList.ForEach((sprite) => {
+                    sprite.color = Color.white;        // ブレンドを白にする
                 });
 				
-				string num = remainArea.ToString();
-				remainAreaCountLabel.text = TeldaRel.Localize.Text.Get("npc_war_field.remain_area_count", FriendUtil.GetWideCharNumberString(num));
+				remainAreaCountLabel.text = TeldaRel.Localize.Text.Get("npc_war_field.remain_area_count", FriendUtil.GetWideCharNumberString(remainArea.ToString()));
 			}
 			else {
 				List<UITexture> texList = new List<UITexture>(itemIcon.GetComponentsInChildren<UITexture>(false));
-				texList.ForEach((obj) => {
-					obj.color = new Color(0.5f,0.5f,0.5f);        // ブレンドを灰色にする
+				texList.ForEach((texture) => {
+					texture.color = new Color(0.5f,0.5f,0.5f);        // ブレンドを灰色にする
 				});
 				
                 List<UISprite> spriteList = new List<UISprite>(itemIcon.GetComponentsInChildren<UISprite>(false));
-                spriteList.ForEach((obj) => {
-                    obj.color = new Color(0.5f, 0.5f, 0.5f);        // ブレンドを灰色にする
+                spriteList.ForEach((sprite) => {
+                    sprite.color = new Color(0.5f, 0.5f, 0.5f);        // ブレンドを灰色にする
                 });
 				
 				remainAreaCountLabel.text = TeldaRel.Localize.Text.Get("npc_war_field.already_given");
