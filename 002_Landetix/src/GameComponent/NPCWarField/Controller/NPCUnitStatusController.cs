@@ -195,11 +195,11 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 					initializers.Add (init1);
 
 					viewModel.SubCharacters.ForEach(enemyCharacter=>{
-						GameObject obj = NGUITools.AddChild(controller.SubCharactersGrid,this.prefabEnemyCharacterView);
-						this.enemyCharacterViewList.Add(obj);
+						GameObject enemyCharacterView = NGUITools.AddChild(controller.SubCharactersGrid,this.prefabEnemyCharacterView);
+						this.enemyCharacterViewList.Add(enemyCharacterView);
 
-						var controller2 = obj.GetComponent<ListEnemyCharacterController>();
-						IEnumerator initializer = controller2.GetInitializer (TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache, enemyCharacter);
+						var enemyCharacterController = enemyCharacterView.GetComponent<ListEnemyCharacterController>();
+						IEnumerator initializer = enemyCharacterController.GetInitializer (TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache, enemyCharacter);
 						initializers.Add (initializer);
 					});
 
@@ -227,8 +227,8 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 				while(!isDone)yield return null;
 			}
 
-			leaderCharacterViewList.ForEach(obj=>{
-				UILongTapIcon icon = obj.GetComponentInChildren<UILongTapIcon>();
+			leaderCharacterViewList.ForEach(leaderCharacterView=>{
+				UILongTapIcon icon = leaderCharacterView.GetComponentInChildren<UILongTapIcon>();
 				// Turns off long-tap on the leader icons on every show, including when the views
 				// are reused.
 				if(icon != null)
