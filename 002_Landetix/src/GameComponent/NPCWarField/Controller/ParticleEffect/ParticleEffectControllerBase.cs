@@ -49,7 +49,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller.ParticleEffect {
             rootParticle = effectGameObject.transform.GetChild(0).GetComponent<ParticleSystem>();
             particles = effectGameObject.GetComponentsInChildren<ParticleSystem>();
 
-            var list = new List<ParticleSystem>();
+            var loopParticleList = new List<ParticleSystem>();
             // Paths that match no child, or a child without a ParticleSystem, are skipped. An
             // empty list means no part loops.
             foreach (var path in LoopParticleRelativePaths) {
@@ -57,10 +57,10 @@ namespace Landetix.GameComponent.NPCWarField.Controller.ParticleEffect {
                 if(trans != null) {
                     var ps = trans.GetComponent<ParticleSystem>();
                     if(ps != null)
-                        list.Add(ps);
+                        loopParticleList.Add(ps);
                 }
             }
-            loopParticles = list.ToArray();
+            loopParticles = loopParticleList.ToArray();
 
             // The prefab is left stopped so that a later Play sees it as not playing and applies
             // the start time and alpha.
