@@ -66,8 +66,8 @@ namespace Landetix.GameComponent.NPCWarField.DeckSelection {
 			// Touch stays blocked until the deck initializer coroutine finishes and
 			// OnDeckInitialized runs.
 			TouchGuardManager.Guard(SimpleDeckSelectControllerTouchGuardKey);
-			var enumerator = this.simpleDeckSelectController.GetInitializer(cachedResourceManager.ResourceCache, deckSelectionViewModel.DeckMap);
-			CoroutineManager.Instance.StartCoroutine(enumerator, OnDeckInitialized);
+			var deckInitializer = this.simpleDeckSelectController.GetInitializer(cachedResourceManager.ResourceCache, deckSelectionViewModel.DeckMap);
+			CoroutineManager.Instance.StartCoroutine(deckInitializer, OnDeckInitialized);
 
 			// Start fully transparent so Display can fade in from zero.
 			fadeInObject.GetComponent<UIWidget>().alpha = 0f;
