@@ -66,8 +66,8 @@ namespace Landetix.GameComponent.NPCWarField.Model.Friend
         /// </summary>
         public static bool CheckIfWonThreeBattles()
         {
-            var flag = HeapManager.Get("NPC.HasWonThreeBattles");
-            if (flag != null)
+            var hasWonThreeBattles = HeapManager.Get("NPC.HasWonThreeBattles");
+            if (hasWonThreeBattles != null)
             {
                 HeapManager.Remove("NPC.HasWonThreeBattles");
                 return true;
