@@ -106,10 +106,10 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 			// than throwing for a type with no drops.
 			droppedLootsMap = new Dictionary<uint, List<ILootModel>>();
 
-			IEnumerator enumerator = LootType.GetLootTypeIterator();
-			while (enumerator.MoveNext())
+			IEnumerator lootTypeIterator = LootType.GetLootTypeIterator();
+			while (lootTypeIterator.MoveNext())
 			{
-				uint lootType = (uint)enumerator.Current;
+				uint lootType = (uint)lootTypeIterator.Current;
 				droppedLootsMap[lootType] = new List<ILootModel>();
 			}
 

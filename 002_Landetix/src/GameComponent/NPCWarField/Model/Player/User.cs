@@ -191,11 +191,11 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 			warFieldEventMasters.Sort((WarFieldEventMasterEntry a, WarFieldEventMasterEntry b) => {
 				return UnityEngine.Random.Range(-1, 2);
 			});
-			using (List<WarFieldEventMasterEntry>.Enumerator enumerator = warFieldEventMasters.GetEnumerator())
+			using (List<WarFieldEventMasterEntry>.Enumerator warFieldEventMasterEnumerator = warFieldEventMasters.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (warFieldEventMasterEnumerator.MoveNext())
 				{
-					WarFieldEventMasterEntry warFieldEventMaster = enumerator.Current;
+					WarFieldEventMasterEntry warFieldEventMaster = warFieldEventMasterEnumerator.Current;
 					// Rate is out of 10000: 2500 gives a 25% chance. An entry with no rate always
 					// wins if reached.
 					uint? rate = warFieldEventMaster.Rate;
