@@ -66,9 +66,9 @@ namespace Landetix.GameComponent.NPCWarField.Model
 			});
 			List<Route> routes = new List<Route>();
 			Dictionary<uint, Node> nodeByID = new Dictionary<uint, Node>();
-			using (HashSet<List<WarFieldRouteEdgeMasterEntry>>.Enumerator enumerator = routeEdgesSet.GetEnumerator())
+			using (HashSet<List<WarFieldRouteEdgeMasterEntry>>.Enumerator routeEdgesEnumerator = routeEdgesSet.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (routeEdgesEnumerator.MoveNext())
 				{
 					List<WarFieldRouteEdgeMasterEntry> routeEdgeMastersSet = enumerator.Current;
 					List<Edge> edges = new List<Edge>();
@@ -82,8 +82,8 @@ namespace Landetix.GameComponent.NPCWarField.Model
 						}
 						if (!warFieldRouteNodeMasterMap.ContainsKey(edgeMaster.EndNodeID))
 						{
-							string message2 = string.Format("WarFieldRouteNode:{0} at EndNodeID of WarFieldRouteEdgeMasterEntry:{1} not exists", edgeMaster.EndNodeID, edgeMaster.ID);
-							throw new Exception(message2);
+							string message = string.Format("WarFieldRouteNode:{0} at EndNodeID of WarFieldRouteEdgeMasterEntry:{1} not exists", edgeMaster.EndNodeID, edgeMaster.ID);
+							throw new Exception(message);
 						}
 						WarFieldRouteNodeMasterEntry startNodeMaster = warFieldRouteNodeMasterMap[edgeMaster.StartNodeID];
 						WarFieldRouteNodeMasterEntry endNodeMaster = warFieldRouteNodeMasterMap[edgeMaster.EndNodeID];
@@ -91,44 +91,44 @@ namespace Landetix.GameComponent.NPCWarField.Model
 						// GameObject.
 						if (!nodeByID.ContainsKey(startNodeMaster.ID))
 						{
-							GameObject gameObject = null;
+							GameObject startNodeGameObject = null;
 							// Only area nodes use the area prefab; path nodes get empty objects.
 							if (areaNodeIDSet.Contains(startNodeMaster.ID))
 							{
-								gameObject = UnityEngine.Object.Instantiate<GameObject>(this.areaPrefab);
+								startNodeGameObject = UnityEngine.Object.Instantiate<GameObject>(this.areaPrefab);
 							}
 							else
 							{
-								gameObject = new GameObject();
+								startNodeGameObject = new GameObject();
 							}
-							gameObject.transform.parent = rootGameObject.transform;
-							Node node = gameObject.AddComponent<Node>();
+							startNodeGameObject.transform.parent = rootGameObject.transform;
+							Node node = startNodeGameObject.AddComponent<Node>();
 							node.Initialize(startNodeMaster);
 							nodeByID.Add(startNodeMaster.ID, node);
 						}
 						if (!nodeByID.ContainsKey(endNodeMaster.ID))
 						{
-							GameObject gameObject2 = null;
+							GameObject endNodeGameObject = null;
 							if (areaNodeIDSet.Contains(endNodeMaster.ID))
 							{
-								gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.areaPrefab);
+								endNodeGameObject = UnityEngine.Object.Instantiate<GameObject>(this.areaPrefab);
 							}
 							else
 							{
-								gameObject2 = new GameObject();
+								endNodeGameObject = new GameObject();
 							}
-							gameObject2.transform.parent = rootGameObject.transform;
-							Node node2 = gameObject2.AddComponent<Node>();
-							node2.Initialize(endNodeMaster);
-							nodeByID.Add(endNodeMaster.ID, node2);
+							endNodeGameObject.transform.parent = rootGameObject.transform;
+							Node node = endNodeGameObject.AddComponent<Node>();
+							node.Initialize(endNodeMaster);
+							nodeByID.Add(endNodeMaster.ID, node);
 						}
 						Node startNode = nodeByID[startNodeMaster.ID];
 						Node endNode = nodeByID[endNodeMaster.ID];
-						GameObject gameObject3 = new GameObject(string.Format("Edge_{0}", edgeMaster.ID));
-						gameObject3.transform.parent = rootGameObject.transform;
-						Edge item = gameObject3.AddComponent<Edge>();
-						item.Initialize(edgeMaster, startNode, endNode);
-						edges.Add(item);
+						GameObject edgeGameObject = new GameObject(string.Format("Edge_{0}", edgeMaster.ID));
+						edgeGameObject.transform.parent = rootGameObject.transform;
+						Edge edge = edgeGameObject.AddComponent<Edge>();
+						edge.Initialize(edgeMaster, startNode, endNode);
+						edges.Add(edge);
 					});
 					GameObject routeGameObject = UnityEngine.Object.Instantiate<GameObject>(this.routePrefab);
 					routeGameObject.name = string.Format("Route_{0}", edges[0].ID);
