@@ -70,7 +70,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
 			{
 				while (routeEdgesEnumerator.MoveNext())
 				{
-					List<WarFieldRouteEdgeMasterEntry> routeEdgeMastersSet = enumerator.Current;
+					List<WarFieldRouteEdgeMasterEntry> routeEdgeMastersSet = routeEdgesEnumerator.Current;
 					List<Edge> edges = new List<Edge>();
 					routeEdgeMastersSet.ForEach(delegate(WarFieldRouteEdgeMasterEntry edgeMaster)
 					{
