@@ -168,7 +168,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
 				List<CharacterData> characterData = new List<CharacterData>();
 				unit.Characters.ForEach(delegate(ICharacter character)
 				{
-					CharacterData item = new CharacterData(
+					CharacterData unitCharacter = new CharacterData(
 						character.SlotID,
 						character.CharacterID,
 						character.Name,
@@ -196,7 +196,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
 						character.CurrentCharacterTypeID,
 						character.CurrentCharacterTypeMaturity,
 						null);
-					characterData.Add(item);
+					characterData.Add(unitCharacter);
 				});
 				return characterData;
 			};
@@ -246,7 +246,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
 						continue;
 					}
 
-					CharacterData item = new CharacterData(
+					CharacterData unitCharacter = new CharacterData(
 						character.SlotID,
 						character.CharacterID,
 						character.Name,
@@ -274,7 +274,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
 						character.CurrentCharacterTypeID,
 						character.CurrentCharacterTypeMaturity,
 						null);
-					characterData.Add(item);
+					characterData.Add(unitCharacter);
 				}
 
 				return characterData;
