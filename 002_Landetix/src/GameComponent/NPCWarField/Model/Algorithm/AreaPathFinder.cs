@@ -13,14 +13,14 @@ namespace Landetix.GameComponent.NPCWarField.Model.Algorithm {
 
 			// Neighbors are linked only after every node exists, because connected areas may come
 			// later in the list.
-			foreach(var item in nodeMap) {
+			foreach(var nodeEntry in nodeMap) {
 				var neighbors = new List<INode>();
-				item.Value.Area.ConnectedAreas.ForEach(area => {
+				nodeEntry.Value.Area.ConnectedAreas.ForEach(area => {
 					// Every connected area must also be in areas, or this lookup throws
 					// KeyNotFoundException.
 					neighbors.Add(nodeMap[area.ID]);
 				});
-				item.Value.Neighbors = neighbors;
+				nodeEntry.Value.Neighbors = neighbors;
 			}
 			this.nodeMap = nodeMap;
 		}
