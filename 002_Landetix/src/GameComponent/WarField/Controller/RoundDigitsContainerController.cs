@@ -173,8 +173,8 @@ namespace Landetix.GameComponent.WarField.Controller {
 		
 		//今回の数字を表示するために、それぞれの桁にどの数字を表示する必要があるか計算させる
 		private Dictionary<RoundDigitController, string> CalcNextDigit (int targetNumber) {
-			int a = 10;
-			int b = targetNumber;
+			int numberBase = 10;
+			int remainingNumber = targetNumber;
 			int index = 0;
 			Dictionary<RoundDigitController, string> nextDigitByRoundDigitController = new Dictionary<RoundDigitController, string> ();
 			// Splits off the ones digit first, so index 0 is the ones position. For example, 47
@@ -182,10 +182,10 @@ namespace Landetix.GameComponent.WarField.Controller {
 			// dropped, and 0 still shows "0".
 			do {
 				int mod;
-				b = Math.DivRem(b, a, out mod);
+				remainingNumber = Math.DivRem(remainingNumber, numberBase, out mod);
 				nextDigitByRoundDigitController.Add(roundDigitControllerMap[index.ToString()], mod.ToString());
 				index++;
-			} while(b > 0 && index <= maxDigitIndex);
+			} while(remainingNumber > 0 && index <= maxDigitIndex);
 
 			return nextDigitByRoundDigitController;
 		}
