@@ -39,9 +39,9 @@ namespace Landetix.GameComponent.WarField.Controller
             {
                 // Buttons are told apart by the name of their parent object, so renaming YesButton
                 // or NoButton in the scene leaves that button without a handler.
-                var obj = button.transform.parent.gameObject;
+                var buttonParent = button.transform.parent.gameObject;
 
-                if (obj.name == "YesButton")
+                if (buttonParent.name == "YesButton")
                 {
                     button.Click += OnClickYes;
                     // Handlers are removed on destroy so the buttons do not keep calling into this
@@ -51,7 +51,7 @@ namespace Landetix.GameComponent.WarField.Controller
                         button.Click -= OnClickYes;
                     };
                 }
-                else if (obj.name == "NoButton")
+                else if (buttonParent.name == "NoButton")
                 {
                     button.Click += OnClickNo;
                     destroy += () =>
