@@ -315,8 +315,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			// Buttons are matched to units by GameObject name: "UnitButton1" takes unit ID 1 and
 			// "UnitButton2" takes unit ID 2. Any other name, or a missing unit, gets a null unit
 			// and is left out of unitButtonControllerByUnit.
-			UnitButtonController[] componentsInChildren = GetComponentsInChildren<UnitButtonController>();
-			foreach (UnitButtonController unitButtonController in componentsInChildren)
+			foreach (UnitButtonController unitButtonController in GetComponentsInChildren<UnitButtonController>())
 			{
 				unitButtonControllers.Add(unitButtonController);
 				IUnit unit = null;
@@ -325,8 +324,7 @@ namespace Landetix.GameComponent.WarField.Controller
 					IUnit buttonUnit1;
 					if (unitByUnitID.ContainsKey(1))
 					{
-						IUnit foundUnit1 = unitByUnitID[1];
-						buttonUnit1 = foundUnit1;
+						buttonUnit1 = unitByUnitID[1];
 					}
 					else
 					{
@@ -339,8 +337,7 @@ namespace Landetix.GameComponent.WarField.Controller
 					IUnit buttonUnit2;
 					if (unitByUnitID.ContainsKey(2))
 					{
-						IUnit foundUnit2 = unitByUnitID[2];
-						buttonUnit2 = foundUnit2;
+						buttonUnit2 = unitByUnitID[2];
 					}
 					else
 					{
@@ -474,19 +471,19 @@ namespace Landetix.GameComponent.WarField.Controller
 			// x 20, and odd sizes are rounded down.
 			weatherLabelSprite.width = (int)((float)atlasSprite.width * 0.5f);
 			weatherLabelSprite.height = (int)((float)atlasSprite.height * 0.5f);
-			IPlayer playerBySide = warField.GetPlayerBySide(1u);
-			Dictionary<uint, UILootController> dictionary = new Dictionary<uint, UILootController>();
-			UILootController[] componentsInChildren = lootContainerWidget.GetComponentsInChildren<UILootController>();
-			foreach (UILootController uILootController in componentsInChildren)
+			IPlayer userPlayer = warField.GetPlayerBySide(1u);
+			Dictionary<uint, UILootController> lootControllerByType = new Dictionary<uint, UILootController>();
+			UILootController[] lootControllers = lootContainerWidget.GetComponentsInChildren<UILootController>();
+			foreach (UILootController lootController in lootControllers)
 			{
-				uint lootType = (uint)uILootController.LootType;
+				uint lootType = (uint)lootController.LootType;
 				// Keyed by loot type. If two controllers share a type, the later one found
 				// replaces the earlier one in the map, but both are still initialized.
-				dictionary[lootType] = uILootController;
-				uILootController.Initialize();
-				uILootController.UpdateNumberLabel(playerBySide.GetDroppedLootCount(lootType));
+				lootControllerByType[lootType] = lootController;
+				lootController.Initialize();
+				lootController.UpdateNumberLabel(userPlayer.GetDroppedLootCount(lootType));
 			}
-			uiLootControllerMap = dictionary;
+			uiLootControllerMap = lootControllerByType;
 			StatusBarController = GetComponentInChildren<StatusBarController>();
 			StatusBarController.Initialize(warFieldController);
 		}
@@ -695,8 +692,7 @@ namespace Landetix.GameComponent.WarField.Controller
 		{
 			if (uiLootControllerMap.ContainsKey(lootType))
 			{
-				UILootController uILootController = uiLootControllerMap[lootType];
-				uILootController.UpdateNumberLabel(number);
+				uiLootControllerMap[lootType].UpdateNumberLabel(number);
 			}
 		}
 
@@ -1302,19 +1298,19 @@ namespace Landetix.GameComponent.WarField.Controller
 			{
 				return;
 			}
-			IPlayer playerBySide = warFieldController.WarField.GetPlayerBySide(1u);
+			IPlayer userPlayer = warFieldController.WarField.GetPlayerBySide(1u);
 			if (WarFieldAutoMenuController.IsOpen)
 			{
 				WarFieldAutoMenuController.Close();
 			}
-			else if (playerBySide.IsAuto)
+			else if (userPlayer.IsAuto)
 			{
 				LockInput();
 				WarFieldAutoMenuButtonController.HideAuto(delegate
 				{
 					// When StopAuto returns false, input is released here. Otherwise it stays
 					// locked until HandleAutoStopped runs.
-					if (!playerBySide.StopAuto())
+					if (!userPlayer.StopAuto())
 					{
 						UnlockInput();
 					}
@@ -1344,21 +1340,21 @@ namespace Landetix.GameComponent.WarField.Controller
 		/// </summary>
 		private void OnWarFieldAutoMenuClosed()
 		{
-			IPlayer playerBySide = warFieldController.WarField.GetPlayerBySide(1u);
-			bool flag = false;
-			playerBySide.SkipBattleEnabled = WarFieldAutoMenuController.SkipBattleSettingValue;
-			if (playerBySide.IsAuto)
+			IPlayer userPlayer = warFieldController.WarField.GetPlayerBySide(1u);
+			bool autoChangeStarted = false;
+			userPlayer.SkipBattleEnabled = WarFieldAutoMenuController.SkipBattleSettingValue;
+			if (userPlayer.IsAuto)
 			{
 				if (!WarFieldAutoMenuController.AutoSettingValue)
 				{
-					flag = playerBySide.StopAuto();
+					autoChangeStarted = userPlayer.StopAuto();
 				}
 			}
 			else if (WarFieldAutoMenuController.AutoSettingValue)
 			{
-				flag = playerBySide.StartAuto();
+				autoChangeStarted = userPlayer.StartAuto();
 			}
-			if (!flag)
+			if (!autoChangeStarted)
 			{
 				UnlockInput();
 				UnlockDisplacementInput();
