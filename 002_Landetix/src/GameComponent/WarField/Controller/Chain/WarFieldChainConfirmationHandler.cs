@@ -87,9 +87,9 @@ namespace Landetix.GameComponent.WarField.Controller.Chain
                 isLastChainLevel,
                 TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache);
 
-            UIRootController uIRootController = uiRoot.GetComponent<UIRootController>();
+            UIRootController uiRootController = uiRoot.GetComponent<UIRootController>();
             // The round display is hidden while the dialog is up. Nothing here shows it again.
-            uIRootController.HideRound();     
+            uiRootController.HideRound();     
 
             System.Action onOk = () =>
             {
