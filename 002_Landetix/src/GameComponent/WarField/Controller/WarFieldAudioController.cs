@@ -28,14 +28,14 @@ namespace Landetix.GameComponent.WarField.Controller
 
         public void Initialize(uint warFieldID, bool isLimited, byte weather)
         {
-            WarFieldChain component = base.GetComponent<WarFieldChain>();
-            if (component != null)
+            WarFieldChain warFieldChain = base.GetComponent<WarFieldChain>();
+            if (warFieldChain != null)
             {
                 string soundEventName = null;
                 // A chain component on the same object takes precedence and chooses the BGM from
                 // the weather; the master table and the limited or regular fallback are used only
                 // when it is absent.
-                this.bgmBankName = component.GetBgmBankName(weather, out soundEventName);
+                this.bgmBankName = warFieldChain.GetBgmBankName(weather, out soundEventName);
                 this.bgmSoundEventName = soundEventName;
                 this.LoadBankInternal(this.bgmBankName);
             }
@@ -126,10 +126,10 @@ namespace Landetix.GameComponent.WarField.Controller
         /// </summary>
         private IEnumerator PlayBgmRoutine(string bgmBankName, string bgmSoundEventName, string seBankName, string seSoundEventName, Action callback)
         {
-            bool flag = false;
+            bool hasSe = false;
             if (!string.IsNullOrEmpty(seBankName) && !string.IsNullOrEmpty(seSoundEventName))
             {
-                flag = true;
+                hasSe = true;
             }
             else
             {
@@ -139,7 +139,7 @@ namespace Landetix.GameComponent.WarField.Controller
                 seSoundEventName = null;
             }
             float bgmBankLoadWaitTime = 3f;
-            while ((bgmBankLoadWaitTime > 0f) && (!DeALAudio.Instance.IsBankLoaded(bgmBankName) || (flag && !DeALAudio.Instance.IsBankLoaded(seBankName))))
+            while ((bgmBankLoadWaitTime > 0f) && (!DeALAudio.Instance.IsBankLoaded(bgmBankName) || (hasSe && !DeALAudio.Instance.IsBankLoaded(seBankName))))
             {
                 yield return null;
                 bgmBankLoadWaitTime -= Time.deltaTime;
