@@ -320,9 +320,9 @@ namespace Landetix.GameComponent.WarField.Controller
 		{
 			return (ModelBase subject) =>
 			{
-				GameObject obj = new GameObject(type.Name);
-				obj.transform.parent = this.WarField.CommandDispatcher.gameObject.transform;
-				IControllerCommand controllerCommand = obj.AddComponent(type) as IControllerCommand;
+				GameObject commandGameObject = new GameObject(type.Name);
+				commandGameObject.transform.parent = this.WarField.CommandDispatcher.gameObject.transform;
+				IControllerCommand controllerCommand = commandGameObject.AddComponent(type) as IControllerCommand;
 				controllerCommand.Initialize(this, subject);
 				return controllerCommand;
 			};
