@@ -504,8 +504,8 @@ namespace Landetix.GameComponent.WarField.Model.Character {
 			if (saveData.ContainsKey ("MaturedCharacterTypeIDs") && saveData ["MaturedCharacterTypeIDs"] != null) {
 				IList<object> maturedCharacterTypeIDList = saveData ["MaturedCharacterTypeIDs"] as List<object>;
 				if (maturedCharacterTypeIDList != null) {
-					foreach (object obj in maturedCharacterTypeIDList) {
-						MaturedCharacterTypeIDs.Add(uint.Parse (obj.ToString ()));
+					foreach (object maturedCharacterTypeID in maturedCharacterTypeIDList) {
+						MaturedCharacterTypeIDs.Add(uint.Parse (maturedCharacterTypeID.ToString ()));
 					}
 				}
 			}
