@@ -352,8 +352,8 @@ namespace Landetix.GameComponent.WarField.Model.Player{
                 reinforcementsMap = new Dictionary<string, List<object>>();
                 foreach(KeyValuePair<uint, List<uint>> idArrEntry in ReinforcementsMap) {
                     List<object> idArr = new List<object>();
-                    foreach(uint b in idArrEntry.Value) {
-                        idArr.Add(b);
+                    foreach(uint id in idArrEntry.Value) {
+                        idArr.Add(id);
                     }
                     reinforcementsMap[idArrEntry.Key.ToString()] = idArr;
                 }
