@@ -206,12 +206,12 @@ namespace Landetix.GameComponent.WarField.Scene
 		protected virtual uint? GetWarFieldID()
 		{
 			uint? warFieldID = null;
-			object obj = HeapManager.Get("WarField.CurrentWarFieldID");
-			if (obj != null)
+			object storedWarFieldID = HeapManager.Get("WarField.CurrentWarFieldID");
+			if (storedWarFieldID != null)
 			{
 				// uint.Parse throws if the stored value is not a non-negative integer that fits a
 				// uint.
-				warFieldID = uint.Parse(obj.ToString());
+				warFieldID = uint.Parse(storedWarFieldID.ToString());
 			}
 			return warFieldID;
 		}
