@@ -1650,10 +1650,10 @@ namespace Landetix.GameComponent.WarField.Model
                 {
                     player.LoadSaveData (playerDict [key] as Dictionary<string, object>);
 
-                    var u = player as User;
-                    if (u != null)
+                    var user = player as User;
+                    if (user != null)
                     {
-                        u.Statistic.LoadSaveData (session.Statistic);
+                        user.Statistic.LoadSaveData (session.Statistic);
                     }
                 }
             });
