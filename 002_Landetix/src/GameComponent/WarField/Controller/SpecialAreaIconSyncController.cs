@@ -47,8 +47,8 @@ namespace Landetix.GameComponent.WarField.Controller {
 			// Loops ReferenceTime from 0 to 1 over one loop clip length so each icon can copy it
 			// as its normalizedTime.
 			global::iTween.ValueTo(this.gameObject,global::iTween.Hash(
-				"from",(float)0.0,
-				"to",(float)1.0,
+				"from",0.0f,
+				"to",1.0f,
 				"easetype",global::iTween.EaseType.linear,
 				"looptype",global::iTween.LoopType.loop,
 				"time",length,
@@ -68,8 +68,8 @@ namespace Landetix.GameComponent.WarField.Controller {
 			};
 			
 			global::iTween.ValueTo(this.gameObject,global::iTween.Hash(
-				"from",(float)0.0,
-				"to",(float)1.0,
+				"from",0.0f,
+				"to",1.0f,
 				"easetype",global::iTween.EaseType.linear,
 				"looptype",global::iTween.LoopType.loop,
 				"time",length,

@@ -344,10 +344,10 @@ namespace Landetix.GameComponent.WarField.Controller
 			// Tweens from 0 to offsetX over 0.8/6 ≈ 0.133 s. The completion flag below ends the
 			// wait.
 			Hashtable param = global::iTween.Hash(
-				 "from", 	(float)0.0f
-				,"to", 		(float)offsetX
+				 "from", 	0.0f
+				,"to", 		offsetX
 				,"easetype",iTween.EaseType.easeOutQuint
-				,"time", 	(float)0.8f / 6.0f
+				,"time", 	0.8f / 6.0f
 				,"onupdate",onUpdate
 				,"oncomplete",onComplete
 			);

@@ -142,10 +142,10 @@ namespace Landetix.GameComponent.WarField.Controller
 				};
 				
 				iTween.ValueTo(statusIconGameObject, iTween.Hash(
-					 "from", (float)0.0f
-					,"to", (float)1.0f
+					 "from", 0.0f
+					,"to", 1.0f
 					,"easetype",iTween.EaseType.easeInSine
-					,"time", (float)duration
+					,"time", duration
 					,"onupdate",onUpdateOtherPos
 					,"oncomplete", onComplete
 				));
