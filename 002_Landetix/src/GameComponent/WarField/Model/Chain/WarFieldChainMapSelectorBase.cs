@@ -131,7 +131,7 @@ namespace Landetix.GameComponent.WarField.Model.Chain
         {
             // Builds cumulative upper bounds. Weights 3, 0, 5 give bounds 3 and 8, and the
             // zero-weight entry is never chosen.
-            var valueSum = (uint)0;
+            uint valueSum = 0;
             var lotDataList = new List<MapLotData>();
             foreach (var chainMapData in chainMapDataList)
             {

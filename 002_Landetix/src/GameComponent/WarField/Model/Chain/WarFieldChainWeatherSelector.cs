@@ -42,7 +42,7 @@ namespace Landetix.GameComponent.WarField.Model.Chain
                 return currentWeather;
             }
 
-            var valueSum = (uint)0;
+            uint valueSum = 0;
             var lotDataList = new List<WeatherLotData>();
             // Builds cumulative bounds over the transition weights, skipping zero weights. Weights
             // {1:2, 2:6} give bounds 2 and 8.
