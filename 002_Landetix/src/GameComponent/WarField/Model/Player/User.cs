@@ -312,7 +312,7 @@ namespace Landetix.GameComponent.WarField.Model.Player {
                     uint extendRound = selectedWarFieldEventMaster.ExtendRound;
                     // The round limit is extended before the event command is dispatched, so the
                     // presentation sees the new remaining rounds.
-                    WarField.ExtendRound((uint)extendRound);
+                    WarField.ExtendRound(extendRound);
 
                     bool completed = false;
                     HandlingWarFieldEventMaster = selectedWarFieldEventMaster;
