@@ -297,7 +297,7 @@ namespace Landetix.GameComponent.WarField.Controller
                 }
 
                 var flag2Sprite = areaTypeIconObject.transform.FindChild("Flag2").GetComponent<UISprite>();
-                var player1 = warFieldController.WarField.GetPlayerBySide(1);
+                var player1 = warFieldController.WarField.GetPlayerBySide(Side.User);
                 var player1WinCondition = player1.WinCondition;
                 var isHomeAreaFlag2Display = false;
                 // Flag2 marks the target of player 1's win condition. That is side 2's home area

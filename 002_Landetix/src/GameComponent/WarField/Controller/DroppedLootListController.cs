@@ -19,7 +19,7 @@ namespace Landetix.GameComponent.WarField.Controller
         public void Setup()
         {
             // Side 1 is the side whose dropped loot is tallied here.
-            var player = warField.GetPlayerBySide(1u);
+            var player = warField.GetPlayerBySide(Side.User);
             var droppedTreasureLoots = player.GetDroppedLoots(LootType.GetLootType(typeof (TreasureLootModel)));
             var droppedTreasureLootCountByGrade = new Dictionary<int, int>();
             droppedTreasureLoots.ForEach(loot =>

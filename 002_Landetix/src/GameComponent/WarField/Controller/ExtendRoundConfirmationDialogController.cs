@@ -64,7 +64,7 @@ namespace Landetix.GameComponent.WarField.Controller
             this.warField = warFieldController.WarField;
             this.purchaseGemConfirmationDialogController = warFieldController.UIRootController.PurchaseGemConfirmationDialogController;
             this.retireConfirmationDialogController = warFieldController.UIRootController.RetireConfirmationDialogController;
-            this.gemHandler = warField.GetPlayerBySide(1u).GetGameObject().GetComponent<GemHandler>();
+            this.gemHandler = warField.GetPlayerBySide(Side.User).GetGameObject().GetComponent<GemHandler>();
         }
         #endregion
 
@@ -120,7 +120,7 @@ namespace Landetix.GameComponent.WarField.Controller
                     // 撤退処理
                     () =>
                     {
-                        var userPlayer = warField.GetPlayerBySide(1u) as User;
+                        var userPlayer = warField.GetPlayerBySide(Side.User) as User;
                         var statistic = userPlayer.Statistic;
                         // This only records retire as the finish reason.
                         statistic.AccomplishedWinConditionType = (uint) Model.WinCondition.WinConditionType.Retirement;
@@ -163,7 +163,7 @@ namespace Landetix.GameComponent.WarField.Controller
             gemConsumptionNoticeController.gameObject.SetActive(true);
             gemConsumptionNoticeController.Setup(consumedGemAmount);
 
-            var statistic = (warField.GetPlayerBySide(1u) as User).Statistic;
+            var statistic = (warField.GetPlayerBySide(Side.User) as User).Statistic;
             var remainingContinueCount = gemHandler.GetRemainingContinueCount(statistic.TotalContinueCount);
             var showLimitGuide = gemConsumptionNoticeController.ShouldShowRemainingContinueCountNotice(remainingContinueCount);
             limitGuideLabel.gameObject.SetActive(showLimitGuide);
@@ -194,7 +194,7 @@ namespace Landetix.GameComponent.WarField.Controller
                 onClickYes = () =>
                 {
                     this.UIRootController.LockInput();
-                    warField.GetPlayerBySide(1u).ExtendRound();
+                    warField.GetPlayerBySide(Side.User).ExtendRound();
                 };
             }
             else

@@ -72,7 +72,7 @@ namespace Landetix.GameComponent.WarField.Controller {
         public void Initialize(WarFieldController warFieldController) {
             this.warField = warFieldController.WarField;
             // Side 1 is taken as the local player; the same side is later cast to User.
-            this.gemHandler = this.warField.GetPlayerBySide(1).GetGameObject().GetComponent<GemHandler>();
+            this.gemHandler = this.warField.GetPlayerBySide(Side.User).GetGameObject().GetComponent<GemHandler>();
         }
 
         #endregion
@@ -122,7 +122,7 @@ namespace Landetix.GameComponent.WarField.Controller {
             this.gemStatusController.SetupResult(initialAmount, consumedGemAmount);
 
             // A side-1 player that is not a User makes this null and the next lines throw.
-            User user = this.warField.GetPlayerBySide(1) as User;
+            User user = this.warField.GetPlayerBySide(Side.User) as User;
 
             {
                 uint requiredAmount = 1;

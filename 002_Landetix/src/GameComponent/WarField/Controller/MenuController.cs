@@ -231,7 +231,7 @@ namespace Landetix.GameComponent.WarField.Controller
                 scenarioNameShadowLabel.text = scenarioName;
 
                 // 勝利条件を設定
-                winConditionLabel.text = warField.GetPlayerBySide(1).WinConditionDescriptions[0][0];
+                winConditionLabel.text = warField.GetPlayerBySide(Side.User).WinConditionDescriptions[0][0];
 
                 // Only the first description of each opponent win condition is used, one line per
                 // condition.
@@ -245,7 +245,7 @@ namespace Landetix.GameComponent.WarField.Controller
 
                 // あまりないケースですが、
                 // 敗北条件が複数ある場合を考慮します。
-                foreach (var winConditions in warField.GetPlayerBySide(2).WinConditionDescriptionsAsDefeatConditionOfOpponents)
+                foreach (var winConditions in warField.GetPlayerBySide(Side.Enemy).WinConditionDescriptionsAsDefeatConditionOfOpponents)
                 {
                     // 敗北条件
                     loseConditionDescriptions.Add(winConditions[0]);

@@ -86,7 +86,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			this.unitDetailController.Initialize(warFieldController, false, true);
 			this.purchaseGemConfirmationDialogController = warFieldController.UIRootController.PurchaseGemConfirmationDialogController;
 			this.retireConfirmationDialogController = warFieldController.UIRootController.RetireConfirmationDialogController;
-			this.gemHandler = warField.GetPlayerBySide(1u).GetGameObject().GetComponent<GemHandler>();
+			this.gemHandler = warField.GetPlayerBySide(Side.User).GetGameObject().GetComponent<GemHandler>();
 		}
 
 		public override void Back()
@@ -175,7 +175,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			this.gemConsumptionNoticeController.gameObject.SetActive(true);
 			this.gemConsumptionNoticeController.Setup(consumedGemAmount);
 
-			Model.Player.Statistic statistic = (this.warField.GetPlayerBySide(1u) as User).Statistic;
+			Model.Player.Statistic statistic = (this.warField.GetPlayerBySide(Side.User) as User).Statistic;
 			uint remainingContinueCount = gemHandler.GetRemainingContinueCount(statistic.TotalContinueCount);
 			bool showLimitGuide = gemConsumptionNoticeController.ShouldShowRemainingContinueCountNotice(remainingContinueCount);
 			this.limitGuideLabel.gameObject.SetActive(showLimitGuide);

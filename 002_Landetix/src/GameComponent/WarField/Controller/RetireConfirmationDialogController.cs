@@ -63,7 +63,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			droppedLootListController = GetComponentInChildren<DroppedLootListController>();
 			droppedLootListController.Initialize(warField);
 
-			this.gemHandler = warField.GetPlayerBySide(1u).GetGameObject().GetComponent<GemHandler>();
+			this.gemHandler = warField.GetPlayerBySide(Side.User).GetGameObject().GetComponent<GemHandler>();
 		}
 
 		public override void Back()
@@ -124,7 +124,7 @@ namespace Landetix.GameComponent.WarField.Controller
 
 		override protected IEnumerator PlayShow()
 		{
-			IPlayer player = warField.GetPlayerBySide(1u);
+			IPlayer player = warField.GetPlayerBySide(Side.User);
 			string spriteName = null;
 
 			// The title reads as a loss rather than a retreat when the player has no units left on
@@ -161,7 +161,7 @@ namespace Landetix.GameComponent.WarField.Controller
 				// The chain score board is created only once, on the first show; later shows just
 				// refresh it.
 				if (retireChainConfirmationController == null) {
-					IPlayer userPlayer = warField.GetPlayerBySide(1u);
+					IPlayer userPlayer = warField.GetPlayerBySide(Side.User);
 					IWarFieldScore score = (userPlayer as Component).GetComponent(typeof(IWarFieldScore)) as IWarFieldScore;
 					if (score != null) {
 						GameObject retireChainConfirmationPrafab = Resources.Load<GameObject>("Prefabs/WarField/Chain/RetireChainConfirmation");

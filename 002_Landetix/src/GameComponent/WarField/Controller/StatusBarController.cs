@@ -148,7 +148,7 @@ namespace Landetix.GameComponent.WarField.Controller
             WarFieldSkillStatusLabel.text = String.Empty;
             // Shows the first description of the first condition of the side-1 player. This throws
             // if either list is empty.
-            winConditionStatusLabel.text = warField.GetPlayerBySide(1).WinConditionDescriptions[0][0];
+            winConditionStatusLabel.text = warField.GetPlayerBySide(Side.User).WinConditionDescriptions[0][0];
 
             // Starts 30 units up, which is the same offset HideRoutine moves to, so the first Show
             // slides down from the hidden position.
@@ -478,7 +478,7 @@ namespace Landetix.GameComponent.WarField.Controller
                     return winConditionState;
                 }
 
-                if (currentPlayer.Side == 1) {
+                if (currentPlayer.Side == Side.User) {
                     if (currentPlayer.IsAuto) {
                         if (GetType() == typeof(AutoState)) {
                             return this;

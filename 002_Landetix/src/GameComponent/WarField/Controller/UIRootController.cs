@@ -207,7 +207,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			roundHurryIndicatorSprite = rightHudRootTransform.FindChild("RoundContainer/HurryIndicator").GetComponent<UISprite>();
 			roundHurryIndicatorAnimation = roundHurryIndicatorSprite.GetComponent<Animation>();
 			bool isTutorial = warFieldController.gameObject.GetComponent<TutorialStatus>() != null;
-			IPlayer player = this.warFieldController.WarField.GetPlayerBySide(1u);
+			IPlayer player = this.warFieldController.WarField.GetPlayerBySide(Side.User);
 			List<IUnit> units = player.Deck.Units;
 			// Maps each deck unit by UnitID. Add throws if two units share an ID, so the deck must
 			// hold unique IDs.
@@ -297,7 +297,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			MenuButtonController.Visible = true;
 			SkillButtonController.Initialize(false);
 			SkillButtonController.Visible = true;
-			WarFieldAutoMenuButtonController.Initialize(this.warFieldController.WarField.GetPlayerBySide(1u), isTutorial, OnClickAutoMenu);
+			WarFieldAutoMenuButtonController.Initialize(this.warFieldController.WarField.GetPlayerBySide(Side.User), isTutorial, OnClickAutoMenu);
 			unitButtonControllerByUnit = new Dictionary<IUnit, UnitButtonController>();
 			unitButtonControllers = new List<UnitButtonController>();
 			isUnitButtonEnabled = false;
@@ -382,7 +382,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			SkillTargetUnitDialogController = GetComponentInChildren<SkillTargetUnitDialogController>();
 			UnitSelectorController = GetComponentInChildren<UnitSelectorController>();
 			UnitStatusController = GetComponentInChildren<UnitStatusController>();
-			WarFieldAutoMenuController.Initialize(warFieldController.WarField.GetPlayerBySide(1u));
+			WarFieldAutoMenuController.Initialize(warFieldController.WarField.GetPlayerBySide(Side.User));
 			ExtendRoundConfirmationDialogController.Initialize(warFieldController);
 			GemConsumptionConfirmationDialogController.Initialize(warFieldController);
 			GemShopDialogController.Initialize(warFieldController);
@@ -391,7 +391,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			RecoverEmptyLifeConfirmationDialogController.Initialize(warFieldController);
 			RetireConfirmationDialogController.Initialize(warFieldController);
 			SerialBattleChoiceController.Initialize(warFieldController);
-			SkillPanelController.Initialize(warFieldController, warFieldController.WarField.GetPlayerBySide(1u));
+			SkillPanelController.Initialize(warFieldController, warFieldController.WarField.GetPlayerBySide(Side.User));
 			SkillTargetUnitDialogController.Initialize(warFieldController);
 			UnitSelectorController.Initialize(warFieldController);
 			UnitStatusController.Initialize(warFieldController);
@@ -471,7 +471,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			// x 20, and odd sizes are rounded down.
 			weatherLabelSprite.width = (int)((float)atlasSprite.width * 0.5f);
 			weatherLabelSprite.height = (int)((float)atlasSprite.height * 0.5f);
-			IPlayer userPlayer = warField.GetPlayerBySide(1u);
+			IPlayer userPlayer = warField.GetPlayerBySide(Side.User);
 			Dictionary<uint, UILootController> lootControllerByType = new Dictionary<uint, UILootController>();
 			UILootController[] lootControllers = lootContainerWidget.GetComponentsInChildren<UILootController>();
 			foreach (UILootController lootController in lootControllers)
@@ -1298,7 +1298,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			{
 				return;
 			}
-			IPlayer userPlayer = warFieldController.WarField.GetPlayerBySide(1u);
+			IPlayer userPlayer = warFieldController.WarField.GetPlayerBySide(Side.User);
 			if (WarFieldAutoMenuController.IsOpen)
 			{
 				WarFieldAutoMenuController.Close();
@@ -1340,7 +1340,7 @@ namespace Landetix.GameComponent.WarField.Controller
 		/// </summary>
 		private void OnWarFieldAutoMenuClosed()
 		{
-			IPlayer userPlayer = warFieldController.WarField.GetPlayerBySide(1u);
+			IPlayer userPlayer = warFieldController.WarField.GetPlayerBySide(Side.User);
 			bool autoChangeStarted = false;
 			userPlayer.SkipBattleEnabled = WarFieldAutoMenuController.SkipBattleSettingValue;
 			if (userPlayer.IsAuto)

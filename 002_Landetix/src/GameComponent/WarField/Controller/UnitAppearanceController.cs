@@ -218,7 +218,7 @@ namespace Landetix.GameComponent.WarField.Controller
 			mainUnitIconSprite.alpha = 0;
 			// After this branch the field is null unless the unit is a main unit on side 2, so
 			// later code touches the icon only for that case and it stays hidden otherwise.
-			if (unit.Side == 2u && unit.IsMainUnit) {
+			if (unit.Side == Side.Enemy && unit.IsMainUnit) {
 				mainUnitIconSprite = mainUnitIconSprite;
 			} else {
 				mainUnitIconSprite = null;

@@ -94,7 +94,7 @@ namespace Landetix.GameComponent.WarField.Controller
 
                 onLongTap = () => {
                     // The details view only opens when the player on side 1 is not on auto.
-                    if (warField.GetPlayerBySide(1u).IsAuto == false) {
+                    if (warField.GetPlayerBySide(Side.User).IsAuto == false) {
                         UnitStatusController controller = warFieldController.UIRootController.UnitStatusController;
                         controller.HideHudBeforeShow = true;
                         controller.HideFooterBeforeShow = true;

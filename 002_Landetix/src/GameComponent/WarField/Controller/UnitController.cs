@@ -1084,7 +1084,7 @@ namespace Landetix.GameComponent.WarField.Controller
                 isGalleryMode = true;
                 if (units.Count == 2)
                 {
-                    if (units.FindAll(unit => unit.Side == 1u && unit.CanMove()).Count == 2)
+                    if (units.FindAll(unit => unit.Side == Side.User && unit.CanMove()).Count == 2)
                     {
                         isGalleryMode = false;
                     }

@@ -140,10 +140,10 @@ public class UnitMoveController : GameBehaviour {
 				if (!warField.GetPlayerBySide(defendingUnit.Side).SkipBattleEnabled || !warField.GetPlayerBySide(unit.Side).SkipBattleEnabled) {
 					skipBattle = false;
 				}
-				if (unit.IsMainUnit && defendingUnit.Side == 1) {
+				if (unit.IsMainUnit && defendingUnit.Side == Side.User) {
 					skipBattle = false;
 				}
-				if (defendingUnit.IsMainUnit && unit.Side == 1) {
+				if (defendingUnit.IsMainUnit && unit.Side == Side.User) {
 					skipBattle = false;
 				}
 				if (!skipBattle) {

@@ -132,7 +132,7 @@ namespace Landetix.GameComponent.WarField.Controller
 					// active. Every other icon is squeezed to 12% of its frame width.
 					if (unitIndex > 0 )
 					{
-						if ((unit.Side != 1) || (unit.CanMove() == false && warFieldController.WarField.Players.Find((Landetix.GameComponent.WarField.Model.IPlayer player) => { return player.CurrentSkillEffect != null; }) == null))
+						if ((unit.Side != Model.Side.User) || (unit.CanMove() == false && warFieldController.WarField.Players.Find((Landetix.GameComponent.WarField.Model.IPlayer player) => { return player.CurrentSkillEffect != null; }) == null))
 						{
 							offset = offset * slideRate;
 						}

@@ -51,7 +51,7 @@ namespace Landetix.GameComponent.WarField.Controller
         public void Back()
         {
             // Only the player on side 1 is checked.
-            if (this.warField.GetPlayerBySide(1).IsAuto)
+            if (this.warField.GetPlayerBySide(Side.User).IsAuto)
             {
                 if (this.canStopAuto)
                 {
