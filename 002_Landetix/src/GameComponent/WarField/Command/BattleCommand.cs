@@ -61,7 +61,7 @@ namespace Landetix.GameComponent.WarField.Command
 			global::Landetix.Model.Battle.CharacterData attackingUnitHelperCharacterData = this.GetHelperCharacterData(attackingUnit);
 			global::Landetix.Model.Battle.CharacterData defendingUnitHelperCharacterData = this.GetHelperCharacterData(defendingUnit);
 			IArea area = defendingUnit.CurrentArea;
-			IPlayer userPlayer = this.WarField.GetPlayerBySide(1u);
+			IPlayer userPlayer = this.WarField.GetPlayerBySide(Model.Side.User);
 			// Dropped-loot count of the side 1 player for every loot type. Each type gets a key,
 			// whatever count is returned for it.
 			Dictionary<uint, uint> droppedLootCountMap = new Dictionary<uint, uint>();
@@ -72,7 +72,7 @@ namespace Landetix.GameComponent.WarField.Command
 			}
 			// Picks the unit whose ID selects the battle BGM. The attacker is used unless it is on
 			// side 1; otherwise the defender is used.
-			uint enemyUnitID = (attackingUnit.Side != 1u) ? attackingUnit.UnitID : defendingUnit.UnitID;
+			uint enemyUnitID = (attackingUnit.Side != Model.Side.User) ? attackingUnit.UnitID : defendingUnit.UnitID;
 			WarFieldBattleBGMMaster warFieldBattleBGMMasterDao = (WarFieldBattleBGMMaster)TeldaRel.Transaction.HeapManager.Get(typeof(WarFieldBattleBGMMaster).ToString());
 			List<WarFieldBattleBGMMasterEntry> warFieldBattleBGMMasters = warFieldBattleBGMMasterDao.FindAllByWarFieldID(this.WarField.ID);
 			WarFieldBattleBGMMasterEntry warFieldBattleBGMMasterEntry = warFieldBattleBGMMasters.Find((WarFieldBattleBGMMasterEntry entry) => entry.UnitID == enemyUnitID);
@@ -116,10 +116,10 @@ namespace Landetix.GameComponent.WarField.Command
 			if (!allowSkipBossBattle) {
 				// A battle between a main unit and the side 1 player always uses the battle scene,
 				// even when both players allow skipping.
-				if (attackingUnit.IsMainUnit && defendingUnit.Side == 1u) {
+				if (attackingUnit.IsMainUnit && defendingUnit.Side == Model.Side.User) {
 					switchScene = true;
 				}
-				if (defendingUnit.IsMainUnit && attackingUnit.Side == 1u) {
+				if (defendingUnit.IsMainUnit && attackingUnit.Side == Model.Side.User) {
 					switchScene = true;
 				}
 			}

@@ -131,7 +131,7 @@ namespace Landetix.GameComponent.WarField.Command
 			}
 			// If the side 1 player is in auto mode, auto play starts; otherwise that player begins
 			// unit actions.
-			if (this.WarField.GetPlayerBySide(1u).IsAuto) {
+			if (this.WarField.GetPlayerBySide(Model.Side.User).IsAuto) {
 				WarFieldController.UIRootController.StatusBarController.StartAuto(null);
 			} else {
 				WarFieldController.UIRootController.StatusBarController.BeginUnitAction(null);
@@ -155,7 +155,7 @@ namespace Landetix.GameComponent.WarField.Command
 		private bool ShouldPlayBgm(IWarField warField, object battleResultObject)
 		{
 			Model.Battle.Battle battle = warField.CurrentBattle;
-			int alivePlayerCount = warField.GetPlayerBySide(1u).Deck.UnitsOnAnyArea().Count;
+			int alivePlayerCount = warField.GetPlayerBySide(Model.Side.User).Deck.UnitsOnAnyArea().Count;
 			if (battle == null) {
 				return alivePlayerCount != 0;
 			}
@@ -165,9 +165,9 @@ namespace Landetix.GameComponent.WarField.Command
 			if (battleResultObject != null) {
 				BattleResult result = battleResultObject as BattleResult;
 				List<CharacterData> characterDataList = null;
-				if (battle.AttackingUnit.Side == 1u) {
+				if (battle.AttackingUnit.Side == Model.Side.User) {
 					characterDataList = result.AttackingUnitCharacters;
-				} else if (battle.DefendingUnit.Side == 1u) {
+				} else if (battle.DefendingUnit.Side == Model.Side.User) {
 					characterDataList = result.DefendingUnitCharacters;
 				}
 				if (characterDataList == null) {
@@ -181,9 +181,9 @@ namespace Landetix.GameComponent.WarField.Command
 				List<Model.Battle.Battle.ResultCharacterValueObject> resultCharacterValueObjectList = null;
 				Model.Battle.Battle.ResultVelueObject resultVelueObject = battle.BattleResult;
 				if (resultVelueObject != null) {
-					if (battle.AttackingUnit.Side == 1u) {
+					if (battle.AttackingUnit.Side == Model.Side.User) {
 						resultCharacterValueObjectList = battle.BattleResult.AttackingUnitCharacters;
-					} else if (battle.DefendingUnit.Side == 1u) {
+					} else if (battle.DefendingUnit.Side == Model.Side.User) {
 						resultCharacterValueObjectList = battle.BattleResult.DefendingUnitCharacters;
 					}
 				}

@@ -23,7 +23,7 @@ namespace Landetix.GameComponent.WarField.Command
 
 		public override IEnumerator Execute()
 		{
-			if (this.WarField.GetPlayerBySide(1u).IsAuto) {
+			if (this.WarField.GetPlayerBySide(Model.Side.User).IsAuto) {
 				WarFieldController.UIRootController.StatusBarController.StartAuto(null);
 			}
 			WarFieldController.UIRootController.ShowAutoMenuButton(null);

@@ -41,11 +41,11 @@ namespace Landetix.GameComponent.WarField.Command
 				while (isPlayingCutScene) {
 					yield return null;
 				}
-			} else if (currentPlayer.Side == 1u) {
+			} else if (currentPlayer.Side == Side.User) {
 				backgroundCharacterTalkController.Play(null);
 			}
 			if (!currentPlayer.IsAuto) {
-				if (currentPlayer.Side == 1u) {
+				if (currentPlayer.Side == Side.User) {
 					TeldaRel.Singleton<DeALAudio>.Instance.Play("Common3DSE", "Drum2", null);
 				}
 				// Groups movable units by area. Only areas holding two or more of them are

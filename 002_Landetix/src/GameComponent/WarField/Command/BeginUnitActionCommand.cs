@@ -43,7 +43,7 @@ namespace Landetix.GameComponent.WarField.Command
 			} else {
 				// Only side 1 keeps its buttons enabled while not auto; other sides see them
 				// disabled.
-				if (player.Side != 1u)
+				if (player.Side != Side.User)
 					controller.UIRootController.DisableButtons ();
 				if (unit != null) {
 					bool changingUnit = true;
@@ -79,7 +79,7 @@ namespace Landetix.GameComponent.WarField.Command
 					eachUnitController.EnableTouchingStatusIcon ();
 				});
 
-				if (player.Side == 1u && !player.IsAuto) {
+				if (player.Side == Side.User && !player.IsAuto) {
 					// Buttons are re-enabled one frame later than the icons.
 					yield return null;
 					controller.UIRootController.EnableButtons ();

@@ -192,7 +192,7 @@ namespace Landetix.GameComponent.WarField.Command
         /// </summary>
         private IEnumerator PlayCutInRoutine(bool isRetire, System.Action onCutInCompleted)
         {
-            var userPlayer = WarField.GetPlayerBySide(1);
+            var userPlayer = WarField.GetPlayerBySide(Side.User);
             var gemHandler = userPlayer.GetGameObject().GetComponent<GemHandler>();
             uint consumedGemAmount = 0;
             if (gemHandler != null)

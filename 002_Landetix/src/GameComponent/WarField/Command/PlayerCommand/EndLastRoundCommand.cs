@@ -48,7 +48,7 @@ namespace Landetix.GameComponent.WarField.Command.PlayerCommand
                 WarFieldController.GetComponent<WarFieldAudioController>().PlayLostBGM();
 
                 // Assumes the side-1 player is a User. A failed cast gives null here.
-                var userPlayer = WarField.GetPlayerBySide(1) as User;
+                var userPlayer = WarField.GetPlayerBySide(Side.User) as User;
                 var statistic = userPlayer.Statistic;
                 // The count is captured before the dialog opens. The wait ends when the count
                 // changes, meaning a round was added, or when the battle is retired.

@@ -29,7 +29,7 @@ namespace Landetix.GameComponent.WarField.Command.PlayerCommand
             }
             WarFieldController.UIRootController.UnlockInput();
 
-            var userPlayer = WarField.GetPlayerBySide(1);
+            var userPlayer = WarField.GetPlayerBySide(Side.User);
             if (userPlayer.IsAuto == true)
             {
                 bool stopAutoStarted = false;

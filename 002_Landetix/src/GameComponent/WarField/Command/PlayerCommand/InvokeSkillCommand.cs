@@ -25,12 +25,12 @@ namespace Landetix.GameComponent.WarField.Command.PlayerCommand
 			WarFieldController.UIRootController.StatusBarController.AddWarFieldSkill();
 			IPlayer player = WarField.GetCurrentPlayer();
 			if (player.IsAuto) {
-				if (player.Side == 1) {
+				if (player.Side == Side.User) {
 					WarFieldController.UIRootController.ShowAutoMenuButton();
 					WarFieldController.UIRootController.EnableAutoMenuButton();
 				}
 			} else {
-				if (player.Side == 1) {
+				if (player.Side == Side.User) {
 					WarFieldController.UIRootController.EnableButtons();
 				} else {
 					WarFieldController.UIRootController.DisableButtons();

@@ -129,7 +129,7 @@ namespace Landetix.GameComponent.WarField.Command.PlayerCommand
 					// Each list holds at least one unit, since a list is only created when a unit
 					// is added to it.
 					var unit = units[0];
-					if(unit.Side == 1){
+					if(unit.Side == Side.User){
 						var targetUnitsOnArea = units.FindAll(u => targetUnitSet.Contains(u));
 						if (targetUnitsOnArea.Count > 0) {
 							++aliginingCount;

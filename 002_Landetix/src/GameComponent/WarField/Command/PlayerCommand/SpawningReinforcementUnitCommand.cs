@@ -87,9 +87,9 @@ namespace Landetix.GameComponent.WarField.Command.PlayerCommand
 				seBank = "BattleUISE";
 				seEvent = "ItemDrop";
 			} else if (handlingEventMaster != null && handlingEventMaster.Type == 501) {
-				if (unit.Side == 2) {
+				if (unit.Side == Side.Enemy) {
 					effectPrefabPath = "Prefabs/WarField/Effects/fx_exclamation_red01";
-				} else if (unit.Side == 3) {
+				} else if (unit.Side == Side.Helper) {
 					effectPrefabPath = "Prefabs/WarField/Effects/fx_exclamation_green01";
 				}
 			}
