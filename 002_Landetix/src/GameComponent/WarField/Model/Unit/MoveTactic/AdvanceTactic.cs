@@ -56,14 +56,14 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
         {
             // A unit on side 2 looks up side 2's objective. Every other side value is treated as
             // side 1.
-            var targetSide = (uint)(unit.Side == 2 ? 2 : 1);
+            var targetSide = unit.Side == Side.Enemy ? Side.Enemy : Side.User;
             var area = warField.GetObjectiveAreaBySide(targetSide);
 
             if (area == null)
             {
                 // The fallback aims at the opposing home area. A side-2 unit heads for side 1's
                 // home, and any other unit heads for side 2's.
-                targetSide = (uint)(unit.Side == 2 ? 1 : 2);
+                targetSide = unit.Side == Side.Enemy ? Side.User : Side.Enemy;
                 area = warField.GetHomeAreaBySide(targetSide);
             }
 

@@ -54,7 +54,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
         {
             // This is the unit's own home. Side 2 uses side 2, and every other side value uses
             // side 1.
-            return warField.GetHomeAreaBySide((uint)(unit.Side == 2 ? 2 : 1));
+            return warField.GetHomeAreaBySide(unit.Side == Side.Enemy ? Side.Enemy : Side.User);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
 		public override IArea SelectArea()
 		{
 			// Any side other than 2 targets side 2, so sides 1 and 2 face each other.
-			uint targetSide = (uint)(unit.Side == 2u ? 1 : 2);
+			uint targetSide = unit.Side == Side.Enemy ? Side.User : Side.Enemy;
 
 			IPlayer opponentPlayer = opponentPlayers.Find((player) => { return player.Side == targetSide; });
 			if (opponentPlayer == null)
@@ -55,7 +55,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
 			}
 			
 			List<byte> prioritizedUnitIDs = null;
-			if(unit.Side == 2u)
+			if(unit.Side == Side.Enemy)
 			{
 				// Side 2 units always chase IDs 1 then 2 and skip the main-unit search.
 				prioritizedUnitIDs = new List<byte>(){1, 2};

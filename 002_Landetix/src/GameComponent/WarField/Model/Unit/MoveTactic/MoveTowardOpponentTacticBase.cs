@@ -69,7 +69,7 @@ namespace Landetix.GameComponent.WarField.Model.Unit.MoveTactic
         protected IArea SelectAreaByPrioritizedUnitIDs(List<byte> unitIDs)
         {
             // Only sides 1 and 2 are handled. Any side other than 2 targets side 2.
-            uint targetSide = unit.Side == 2 ? (uint)1 : (uint)2;
+            uint targetSide = unit.Side == Side.Enemy ? Side.User : Side.Enemy;
             var opponentPlayer = opponentPlayers.Find((player) => player.Side == targetSide);
             if (opponentPlayer == null)
             {
