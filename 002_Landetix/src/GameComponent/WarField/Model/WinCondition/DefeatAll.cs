@@ -52,7 +52,7 @@ namespace Landetix.GameComponent.WarField.Model.WinCondition
       // opponents at all.
       var OpponentPlayers = WarField.GetOpponentPlayersBySide(this.Player.Side).FindAll(player => player.Deck.UnitsOnAnyArea().Count > 0);
       if (OpponentPlayers.Count == 0) {
-        (WarField.GetPlayerBySide(1u) as Landetix.GameComponent.WarField.Model.Player.User).Statistic.AccomplishedWinConditionType = 2u;
+        (WarField.GetPlayerBySide(Side.User) as Landetix.GameComponent.WarField.Model.Player.User).Statistic.AccomplishedWinConditionType = (uint)WinConditionType.DefeatAll;
         IsSatisfied = true;
         return true;
       }

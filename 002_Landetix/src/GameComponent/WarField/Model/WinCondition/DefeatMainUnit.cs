@@ -78,7 +78,7 @@ namespace Landetix.GameComponent.WarField.Model.WinCondition
             {
                 // The win type is recorded on the user's statistics even when the owner of this
                 // condition is another side.
-                User user = this.WarField.GetPlayerBySide((uint)Side.User) as User;
+                User user = this.WarField.GetPlayerBySide(Side.User) as User;
                 user.Statistic.AccomplishedWinConditionType = (uint)WinConditionType.DefeatMainUnit;
                 this.IsSatisfied = true;
                 return true;

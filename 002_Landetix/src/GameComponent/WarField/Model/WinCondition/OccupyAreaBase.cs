@@ -41,9 +41,9 @@ namespace Landetix.GameComponent.WarField.Model.WinCondition
 
             // The enemy side needs the area owned by the enemy; every other side, including the
             // helper, needs it owned by the user.
-            if ((int)this.ObjectiveArea.CurrentOwnerSide == ((this.Player.Side == (uint)Side.Enemy) ? (uint)Side.Enemy : (uint)Side.User))
+            if ((int)this.ObjectiveArea.CurrentOwnerSide == ((this.Player.Side == Side.Enemy) ? Side.Enemy : Side.User))
             {
-                User user = this.WarField.GetPlayerBySide((uint)Side.User) as User;
+                User user = this.WarField.GetPlayerBySide(Side.User) as User;
                 user.Statistic.AccomplishedWinConditionType = (uint)this.WinConditionType;
                 this.IsSatisfied = true;
                 return true;

@@ -43,7 +43,7 @@ namespace Landetix.GameComponent.WarField.Model.WinCondition
     protected override IArea GetObjectiveArea(IPlayer player, IWarField warField)
     {
       // Side 2 aims at side 1's home; every other side value, including 1, aims at side 2's home.
-      return WarField.GetHomeAreaBySide(player.Side == 2u ? 1u : 2u);
+      return WarField.GetHomeAreaBySide(player.Side == Side.Enemy ? Side.User : Side.Enemy);
     }
 
   }

@@ -42,7 +42,7 @@ namespace Landetix.GameComponent.WarField.Model.WinCondition
             // Fires as the last round ends. A remaining count of zero or below also counts.
             if (WarField.RemainingRound <= 1)
             {
-                ((WarField.GetPlayerBySide(1u) as Player.User).Statistic.AccomplishedWinConditionType) = 3u;
+                ((WarField.GetPlayerBySide(Side.User) as Player.User).Statistic.AccomplishedWinConditionType) = (uint)WinConditionType.RoundLimit;
                 IsSatisfied = true;
                 return true;
             }
@@ -72,7 +72,7 @@ namespace Landetix.GameComponent.WarField.Model.WinCondition
 
             if (opponentPlayers.Count == 0)
             {
-                ((WarField.GetPlayerBySide(1u) as Player.User).Statistic.AccomplishedWinConditionType) = 2u;
+                ((WarField.GetPlayerBySide(Side.User) as Player.User).Statistic.AccomplishedWinConditionType) = (uint)WinConditionType.DefeatAll;
                 IsSatisfied = true;
                 return true;
             }
