@@ -1305,11 +1305,11 @@ namespace Landetix.GameComponent.WarField.Model
         public float GetLifeRecoveryRate(IUnit unit)
         {
             // Sides 1 and 2 recover only in their own headquarters; every other case gives 0.
-            if (unit.Side == 1 && this.AreaType == (uint)AreaTypeInMaster.UserCastle)
+            if (unit.Side == Side.User && this.AreaType == (uint)AreaTypeInMaster.UserCastle)
             {
                 return this.lifeRecoveryRate;
             }
-            else if (unit.Side == 2 && this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
+            else if (unit.Side == Side.Enemy && this.AreaType == (uint)AreaTypeInMaster.EnemyCastle)
             {
                 return this.lifeRecoveryRate;
             }

@@ -1015,7 +1015,7 @@ namespace Landetix.GameComponent.WarField.Model
             // repeat of the same battle (BattleCount > 0), or on the first exchange if it carries
             // a ForceFirstAttackEffect. The effect is matched by its exact type, so subclasses do
             // not count.
-            if (defendingUnit.Side == 1u)
+            if (defendingUnit.Side == Side.User)
             {
                 if (CurrentBattle.BattleCount > 0)
                 {
@@ -1100,7 +1100,7 @@ namespace Landetix.GameComponent.WarField.Model
 
         private IEnumerator ProcessEndingOfBattle()
         {
-            var userPlayer = GetPlayerBySide(1u);
+            var userPlayer = GetPlayerBySide(Side.User);
             var attackingUnit = CurrentBattle.AttackingUnit;
             var defendingUnit = CurrentBattle.DefendingUnit;
             var shouldOutputLog = false;
@@ -1112,12 +1112,12 @@ namespace Landetix.GameComponent.WarField.Model
             uint unitLifeAfterBattle = 0;
             uint enemyID = 0;
             bool isMainUnit = false;
-            if (attackingUnit.Side == 1u || defendingUnit.Side == 1u)
+            if (attackingUnit.Side == Side.User || defendingUnit.Side == Side.User)
             {
                 shouldOutputLog = true;
 
                 NonUserBase enemyUnit = null;
-                if (attackingUnit.Side == 1u)
+                if (attackingUnit.Side == Side.User)
                 {
                     userUnit = attackingUnit;
                     enemyUnit = defendingUnit as NonUserBase;
@@ -1205,7 +1205,7 @@ namespace Landetix.GameComponent.WarField.Model
                     StartCoroutine(ProcessEndingOfTurn());
                 }
             }
-            else if (AttackingUnit.Side != 1u)
+            else if (AttackingUnit.Side != Side.User)
             {
                 SelectSerialBattleChoice(true);
             }
@@ -1523,7 +1523,7 @@ namespace Landetix.GameComponent.WarField.Model
 
             if (WinnerPlayer == null)
             {
-                SetWinnerPlayer(GetPlayerBySide(2u));
+                SetWinnerPlayer(GetPlayerBySide(Side.Enemy));
                 IsRetired = true;
             }
             IsExpired = isExpired;
@@ -1871,7 +1871,7 @@ namespace Landetix.GameComponent.WarField.Model
             var session = HeapManager.Get(typeof(UserWarFieldSessionData).ToString()) as UserWarFieldSessionData;
             var sessions = session != null ? session.Entries<UserWarFieldSessionDataEntry>() : null;
             UserWarFieldSessionDataEntry entry;
-            var userPlayer = GetPlayerBySide(1u);
+            var userPlayer = GetPlayerBySide(Side.User);
             var isFirstSave = false;
             if (sessions == null || sessions.Count == 0 || sessions[0].FinishStatus == UserWarFieldSessionDataEntry.FinishStatusType.Discarded)
             {
@@ -1926,7 +1926,7 @@ namespace Landetix.GameComponent.WarField.Model
             {
                 entry.Result = UserWarFieldSessionDataEntry.ResultType.Retired;
             }
-            else if (WinnerPlayer.Side == 1u)
+            else if (WinnerPlayer.Side == Side.User)
             {
                 entry.Result = UserWarFieldSessionDataEntry.ResultType.Win;
             }

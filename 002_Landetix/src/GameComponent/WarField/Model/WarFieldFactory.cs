@@ -163,7 +163,7 @@ namespace Landetix.GameComponent.WarField.Model
             PlayerFactory playerFactory = new PlayerFactory(playerPrefab);
 
             // プレイヤー
-            uint playerSide = (uint)Side.User;
+            uint playerSide = Side.User;
             GameObject playerObj = new GameObject(String.Format("Player_{0}", playerSide));
             playerObj.transform.parent = rootGameObject.transform;
             User player = playerFactory.CreateUser(playerObj, stageGameObject, playerSide, warFieldEntry.UserUnitMax, unitEntries, charaEntries, userModel.Rank, warFieldEntry.WinCondition, warFieldEntry.WinConditionText, reservedLoots, warFieldEventMasters, preLotEntries, triggerLotEntries, helperCharacters, helperCharacterDicts, powerUpParams, enableContinue, FilterParameterBoostSettings(parameterBoostSettings, playerSide));
@@ -179,14 +179,14 @@ namespace Landetix.GameComponent.WarField.Model
             }
 
             // 敵
-            uint enemySide = (uint)Side.Enemy;
+            uint enemySide = Side.Enemy;
             GameObject enemyObj = new GameObject(String.Format("Player_{0}", enemySide));
             enemyObj.transform.parent = rootGameObject.transform;
             Enemy enemy = playerFactory.CreateEnemy(enemyObj, stageGameObject, warFieldEntry.ID, enemySide, warFieldEventMasters, preLotEntries, triggerLotEntries, warFieldEntry.WinCondition, reservedLoots, enemyUnitSet, FilterParameterBoostSettings(parameterBoostSettings, enemySide));
             players.Add(enemy);
 
             // ヘルパー
-            uint helperSide = (uint)Side.Helper;
+            uint helperSide = Side.Helper;
             Player.Friend helper = null;
             // The helper side exists only when the master data gives it an action count per turn,
             // so helper stays null otherwise.

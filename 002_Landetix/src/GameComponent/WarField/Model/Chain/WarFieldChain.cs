@@ -137,7 +137,7 @@ namespace Landetix.GameComponent.WarField.Model.Chain
 		private IEnumerator FinalizeWarFieldRoutine(IWarField warField, UserWarFieldSessionDataEntry session, Action<bool, Scenes?, string> callback)
 		{
 			// Side 1 is the user and side 2 the enemy throughout this routine.
-			IPlayer userPlayer = warField.GetPlayerBySide(1);
+			IPlayer userPlayer = warField.GetPlayerBySide(Side.User);
 			// Throws if the user player is not a Component, because the cast gives null and
 			// GetComponent is then called on it.
 			IWarFieldScore score = (userPlayer as Component).GetComponent(typeof(IWarFieldScore)) as IWarFieldScore;
@@ -145,7 +145,7 @@ namespace Landetix.GameComponent.WarField.Model.Chain
 			bool didUserWin = false;
 			if (warField.WinnerPlayer != null)
 			{
-				if (warField.GetPlayerBySide(1) == warField.WinnerPlayer)
+				if (warField.GetPlayerBySide(Side.User) == warField.WinnerPlayer)
 				{
 					didUserWin = true;
 				}
@@ -176,8 +176,8 @@ namespace Landetix.GameComponent.WarField.Model.Chain
 				currentRemainingRound--;
 			}
 
-			IPlayer enmeyPlayer = warField.GetPlayerBySide(2);
-			UserWarFieldChainDataEntry chainData = ProcessResult(userPlayer, warField.GetPlayerBySide(2), didUserWin, currentRemainingRound, warField.Weather);
+			IPlayer enmeyPlayer = warField.GetPlayerBySide(Side.Enemy);
+			UserWarFieldChainDataEntry chainData = ProcessResult(userPlayer, warField.GetPlayerBySide(Side.Enemy), didUserWin, currentRemainingRound, warField.Weather);
 
 			// Read now because the else branch below overwrites chainData.RemainingRound.
 			uint nextRemainingRound = chainData.RemainingRound;

@@ -140,7 +140,7 @@ namespace Landetix.GameComponent.WarField.Model.Character
                 targetCharacterIDSetBySide.Add(player.Side, MakeCharacterIDSet(player));
                 // Side 1 supplies the speaking characters. If no player has side 1, the source set
                 // is passed as null.
-                if (player.Side == 1u)
+                if (player.Side == Side.User)
                 {
                     sourceCharacterIDSet = targetCharacterIDSetBySide[player.Side];
                 }

@@ -160,7 +160,7 @@ namespace Landetix.GameComponent.WarField.Model.Player {
 		public override IEnumerator SpawnReinforcementsOnOccupyArea(IArea area) {
 			// Reacts only when the area is owned by side 1; null areas and any other owner are
 			// ignored.
-			if (area == null || area.CurrentOwnerSide != 1) {
+			if (area == null || area.CurrentOwnerSide != Model.Side.User) {
 				yield break;
 			}
 			uint areaID = area.ID;

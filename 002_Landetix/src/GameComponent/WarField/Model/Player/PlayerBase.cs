@@ -161,14 +161,14 @@ namespace Landetix.GameComponent.WarField.Model.Player {
                     // Winner is chosen by side: when side 2's condition is satisfied, side 2 wins;
                     // for any other side, the player of side 1 is declared the winner. The same
                     // rule is used at every check point.
-                    WarField.SetWinnerPlayer(Side == 2 ? this as IPlayer : WarField.GetPlayerBySide(1));
+                    WarField.SetWinnerPlayer(Side == Model.Side.Enemy ? this as IPlayer : WarField.GetPlayerBySide(Model.Side.User));
                 }
             }
         }
         public virtual IEnumerator FinishEndingOfRound() {
             if (WinCondition.FinishEndingOfRound() == true) {
                 if (WinCondition.IsSatisfied) {
-                    WarField.SetWinnerPlayer(Side == 2 ? this as IPlayer : WarField.GetPlayerBySide(1));
+                    WarField.SetWinnerPlayer(Side == Model.Side.Enemy ? this as IPlayer : WarField.GetPlayerBySide(Model.Side.User));
                 }
             }
             yield break;
@@ -221,7 +221,7 @@ namespace Landetix.GameComponent.WarField.Model.Player {
             
             if (WinCondition.ProcessEndingOfUnitAction() == true) {
                 if (WinCondition.IsSatisfied) {
-                    WarField.SetWinnerPlayer(Side == 2 ? this as IPlayer : WarField.GetPlayerBySide(1));
+                    WarField.SetWinnerPlayer(Side == Model.Side.Enemy ? this as IPlayer : WarField.GetPlayerBySide(Model.Side.User));
                 }
             }
         }
@@ -277,7 +277,7 @@ namespace Landetix.GameComponent.WarField.Model.Player {
                 character.SetCurrentBtlSklGauge(resultCharacter.CurrentBtlSklGauge);
             };
 
-            var userPlayer = WarField.GetPlayerBySide(1);
+            var userPlayer = WarField.GetPlayerBySide(Model.Side.User);
             var buddyUnit = WarField.AttackingUnit;
             // Remaining life is captured before results are applied so the score receives
             // pre-battle totals for both units.
