@@ -284,12 +284,12 @@ namespace Landetix.GameComponent.NPCWarField.Command
             }
 
             // バトル終了後の味方リソースをセーブ
-            if (this.WarField.AttackingUnit.Side == (uint)Model.WarFieldSide.Player)
+            if (this.WarField.AttackingUnit.Side == Model.WarFieldSide.Player)
             {
                 bool isDone = false;
                 // Only a Player-side attacker gets its life restored and saved; an NPC-side
                 // attacker skips this step.
-                this.WarField.GetPlayerBySide((uint)Model.WarFieldSide.Player).RecoverEmptyLife(this.WarField.AttackingUnit, () => { isDone = true; });
+                this.WarField.GetPlayerBySide(Model.WarFieldSide.Player).RecoverEmptyLife(this.WarField.AttackingUnit, () => { isDone = true; });
                 while (!isDone) { yield return null; }
             }
 
@@ -395,7 +395,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
                 player.CurrentArea.SortUnits();
 
                 //バトル終了後の味方リソースをセーブ
-                Model.IPlayer playerPlayer = this.WarField.GetPlayerBySide((uint)Model.WarFieldSide.Player);
+                Model.IPlayer playerPlayer = this.WarField.GetPlayerBySide(Model.WarFieldSide.Player);
                 bool isDone = false;
                 playerPlayer.RecoverEmptyLife(player, () => { isDone = true; });
                 while (!isDone) { yield return null; }

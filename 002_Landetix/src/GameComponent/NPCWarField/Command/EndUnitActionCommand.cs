@@ -24,7 +24,7 @@ namespace Landetix.GameComponent.NPCWarField.Command
             // The pinch talk runs only for a Player unit that is placed in an area and can no
             // longer move.
             if (unit != null
-                && unit.Side == (uint)Model.WarFieldSide.Player
+                && unit.Side == Model.WarFieldSide.Player
                 && unit.CurrentArea != null
                 && !unit.CanMove())
             {

@@ -344,11 +344,11 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 				return WarFieldSide.Neutral;
 			}
 			
-			if (area.CurrentOwnerSide == (UInt32)WarFieldSide.User) {
-				return (UInt32)WarFieldSide.User;
+			if (area.CurrentOwnerSide == WarFieldSide.User) {
+				return WarFieldSide.User;
 			}
 			
-			return (UInt32)WarFieldSide.Enemy;
+			return WarFieldSide.Enemy;
 
 		}
 		
