@@ -44,7 +44,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		public void Setup()
 		{
 			// Side 1 is taken as the local player's side here.
-			IPlayer player = warField.GetPlayerBySide(1u);
+			IPlayer player = warField.GetPlayerBySide(WarFieldSide.User);
 			
 			List<ILootModel> loots = player.GetDroppedLoots(LootType.GetLootType(typeof(TreasureLootModel)));
 			Dictionary<int, int> droppedTreasureLootCountByGrade = new Dictionary<int, int>();

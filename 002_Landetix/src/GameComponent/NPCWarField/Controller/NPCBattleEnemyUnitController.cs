@@ -118,7 +118,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
             units.ForEach(delegate(NPCWarField.Model.IUnit unit) {
                 // Side 2 marks the enemy side here. Units on that side that are not NonUserBase
                 // are skipped and take no slot, so the slots stay numbered 0, 1, 2 with no gaps.
-                if ((unit.Side == 2)) {
+                if ((unit.Side == Model.WarFieldSide.Enemy)) {
                     var blueUnit = (unit as NPCWarField.Model.Unit.NonUserBase);
                     if((blueUnit != null)) {
                         this.EnemyUnitIdMap.Add(indexRef, blueUnit.EnemeyUnitID);

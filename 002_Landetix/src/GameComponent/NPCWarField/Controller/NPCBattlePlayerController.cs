@@ -520,7 +520,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 
 				// The recovery is for side 1; the callback runs when it completes, which then
 				// triggers UpdateView.
-				this.WarField.GetPlayerBySide(1).RecoverEmptyLifeWithoutSklGauge(this.WarField.AttackingUnit, callback);
+				this.WarField.GetPlayerBySide(WarFieldSide.User).RecoverEmptyLifeWithoutSklGauge(this.WarField.AttackingUnit, callback);
 			}
 			else
 			{

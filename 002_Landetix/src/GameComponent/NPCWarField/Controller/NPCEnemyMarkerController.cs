@@ -252,7 +252,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             }
 
 			//全ての敵ユニットの中で一番先に生成されたやつのステータスを表示する
-			List<NWF.IUnit> units = areaController.Area.GetOpponentAllUnits(warFieldController.WarField.GetPlayerBySide(1));
+			List<NWF.IUnit> units = areaController.Area.GetOpponentAllUnits(warFieldController.WarField.GetPlayerBySide(Model.WarFieldSide.User));
 
 			// With no opposing units there is nothing to show.
 			if(units.Count < 1)

@@ -110,7 +110,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             warFieldController.UIRootController.ShowUnitStatusView();
             warFieldController.UIRootController.ShowAreaFlags();
             warfield.ClearBattle();
-            IUnit unit = warfield.GetPlayerBySide(1).Deck.Units[0];
+            IUnit unit = warfield.GetPlayerBySide(WarFieldSide.User).Deck.Units[0];
             unit.MoveBack();
             warFieldController.UIRootController.HideDimmer();
 

@@ -202,17 +202,17 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			UpdatePosition();
 			
 			// 輸送路の色依存処理 (タイプで切り分けても良いが面倒なので区域確保の有無によるものとする)
-			if (DestinationAreaController.Area.CurrentOwnerSide == 1 && SourceAreaController.Area.CurrentOwnerSide == 2 &&
+			if (DestinationAreaController.Area.CurrentOwnerSide == WarFieldSide.User && SourceAreaController.Area.CurrentOwnerSide == WarFieldSide.Enemy &&
 				DestinationAreaController.Area.AreaType == 1) {
 				currentBodyColorMult = new Color(1, 0, 0, 1);
 				transitionBodyColorMult = new Color(1, 0, 0, 1);
-			} else if (SourceAreaController.Area.CurrentOwnerSide == 1  && DestinationAreaController.Area.CurrentOwnerSide == 2) {
+			} else if (SourceAreaController.Area.CurrentOwnerSide == WarFieldSide.User  && DestinationAreaController.Area.CurrentOwnerSide == WarFieldSide.Enemy) {
 				currentBodyColorMult = new Color(1, 0, 0, 1);
 				transitionBodyColorMult = new Color(1, 0, 0, 1);
-			} else if (SourceAreaController.Area.CurrentOwnerSide == 2  && DestinationAreaController.Area.CurrentOwnerSide == 2) {
+			} else if (SourceAreaController.Area.CurrentOwnerSide == WarFieldSide.Enemy  && DestinationAreaController.Area.CurrentOwnerSide == WarFieldSide.Enemy) {
 				currentBodyColorMult = new Color(1, 0, 0, 1);
 				transitionBodyColorMult = new Color(1, 0, 0, 1);
-			} else if (SourceAreaController.Area.CurrentOwnerSide == 1  && DestinationAreaController.Area.CurrentOwnerSide == 1) {
+			} else if (SourceAreaController.Area.CurrentOwnerSide == WarFieldSide.User  && DestinationAreaController.Area.CurrentOwnerSide == WarFieldSide.User) {
 				currentBodyColorMult = new Color(1, 1, 1, 1);
 				transitionBodyColorMult = new Color(1, 1, 1, 1);
 			}

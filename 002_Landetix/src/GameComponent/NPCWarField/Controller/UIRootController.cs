@@ -133,7 +133,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			this.warFieldController = warFieldController;
 
 			// ユニット情報を辞書化
-			Model.IPlayer player = this.warFieldController.WarField.GetPlayerBySide(1u);
+			Model.IPlayer player = this.warFieldController.WarField.GetPlayerBySide(Model.WarFieldSide.User);
 			List<Model.IUnit> units = player.Deck.Units;
 			Dictionary<byte, Model.IUnit> unitByUnitID = new Dictionary<byte, Model.IUnit>();
 			// Dictionary.Add throws if two units share a UnitID, which stops initialization at

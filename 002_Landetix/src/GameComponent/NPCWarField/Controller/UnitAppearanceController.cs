@@ -123,7 +123,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			mainUnitIconSprite.alpha = 0f;
 			// The main-unit mark is kept only for a side-2 main unit. It starts at alpha 0 and
 			// only ShowTextLabel makes it visible.
-			if(this.unit.Side == 2 && this.unit.IsMainUnit)
+			if(this.unit.Side == WarFieldSide.Enemy && this.unit.IsMainUnit)
 			{
 				this.mainUnitIconSprite = mainUnitIconSprite;
 			}
@@ -294,7 +294,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 
 			// This applies only on the first entry of a side-1 unit into the start area.
 			// isInitAppearMoved stops the offset from being applied again on later appearances.
-			if(this.unitController.Unit.Side == 1u && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.StartArea.ID && (this.isInitAppearMoved == false))
+			if(this.unitController.Unit.Side == WarFieldSide.User && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.StartArea.ID && (this.isInitAppearMoved == false))
 			{
 				initUnitPosOffset = this.warFieldController.NPCWarField.GetInitUnitPosOffset();
 				if(initUnitPosOffset != Vector3.zero)
@@ -365,7 +365,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			}
 
 			// Fieldに初めて召喚された時は、召喚エフェクトを再生してから移動する
-			if(this.unitController.Unit.Side == 1u && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.StartArea.ID && (initUnitPosOffset != Vector3.zero) && (this.isInitAppearMoved == false))
+			if(this.unitController.Unit.Side == WarFieldSide.User && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.StartArea.ID && (initUnitPosOffset != Vector3.zero) && (this.isInitAppearMoved == false))
 			{
 				bool isDone = false;
 				Action onComplete = delegate()
@@ -407,12 +407,12 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			Vector3 initUnitPosOffset = Vector3.zero;
 			// This applies only to a side-1 unit leaving from the end area. A zero offset skips
 			// the slide entirely.
-			if(this.unitController.Unit.Side == 1u && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.EndArea.ID)
+			if(this.unitController.Unit.Side == WarFieldSide.User && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.EndArea.ID)
 			{
 				initUnitPosOffset = this.warFieldController.NPCWarField.GetLeaveUnitPosOffset();
 			}
 			
-			if(this.unitController.Unit.Side == 1u && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.EndArea.ID && (initUnitPosOffset != Vector3.zero))
+			if(this.unitController.Unit.Side == WarFieldSide.User && this.unitController.Unit.CurrentArea.ID == this.warFieldController.WarField.EndArea.ID && (initUnitPosOffset != Vector3.zero))
 			{
 				bool isDone = false;
 				Action onComplete = delegate()

@@ -857,10 +857,10 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
 			}
 			// Units of side 1 never open the detail view; the listed units are the opponents of
 			// side 1's player in this area.
-			if (Unit.Side == 1u) {
+			if (Unit.Side == WarFieldSide.User) {
 				return;
 			}
-			var units = Unit.CurrentArea.GetOpponentAllUnits(warFieldController.WarField.GetPlayerBySide(1u));
+			var units = Unit.CurrentArea.GetOpponentAllUnits(warFieldController.WarField.GetPlayerBySide(WarFieldSide.User));
 			if (units.Count < 1) {
 				return;
 			}

@@ -100,7 +100,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			{
 				// Side 1 is checked directly here, not the opponent's side. So the cut-in and flag
 				// play only when no unit opposing side 1 is left alive in this area.
-				var others = unit.CurrentArea.GetOpponentAliveUnits(warFieldController.WarField.GetPlayerBySide(1));
+				var others = unit.CurrentArea.GetOpponentAliveUnits(warFieldController.WarField.GetPlayerBySide(WarFieldSide.User));
 				if(others.Count == 0)
 				{
 					var cutInGameObject = NGUITools.AddChild(statusIconGameObject, cutInPrefab);

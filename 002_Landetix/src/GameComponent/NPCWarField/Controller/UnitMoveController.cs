@@ -210,7 +210,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 						};
 
 					// The HUD is hidden only when side 1 is involved in the fight.
-					if(defendingUnit.Side == 1 || unit.Side == 1)
+					if(defendingUnit.Side == WarFieldSide.User || unit.Side == WarFieldSide.User)
 					{
 						warFieldController.UIRootController.HideHud();
 						warFieldController.UIRootController.HideButtons(() =>

@@ -116,7 +116,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                         // Later icons keep their full width only when they are on side 1 and can
                         // move; otherwise they are squeezed to the slide rate. The Find predicate
                         // never matches, so that part of the test always holds.
-                        if(unit.Side != 1 || (!unit.CanMove() && warFieldController.WarField.Players.Find(player => false) == null)) {
+                        if(unit.Side != WarFieldSide.User || (!unit.CanMove() && warFieldController.WarField.Players.Find(player => false) == null)) {
                             offset *= slideRate;
                         }
                     }
