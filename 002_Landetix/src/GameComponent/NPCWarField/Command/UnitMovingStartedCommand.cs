@@ -66,7 +66,7 @@ namespace Landetix.GameComponent.NPCWarField.Command {
 					uc.StartCoroutine(uc.BackAfterBattle(() => isDone = true));
 				}
 			}
-			if (unit.Side == 1u) {
+			if (unit.Side == WarFieldSide.User) {
 				//自分側の攻撃の時は相手守備の位置は振り分けられているので相手攻撃の位置を消す
 				if (opponentUnits.Count > 0) {
 					Debug.Log("UnitMovingStartedCommand:opponentUnits.RemoveAt(0);");

@@ -30,7 +30,7 @@ namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
 			var attackingUnitIsDead = !attackingUnit.IsAlive();
 			var defendingUnitIsDead = !defendingUnit.IsAlive();
 
-			var userPlayer = WarField.GetPlayerBySide(1u);
+			var userPlayer = WarField.GetPlayerBySide(WarFieldSide.User);
 			var unitsAlive = userPlayer.Deck.UnitsOnAnyArea();
 			// Each pending animation raises a counter and its callback lowers it; the loop below
 			// waits until both counters reach zero before any cut scene plays.
@@ -147,9 +147,9 @@ namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
 
 		// This stays null when the attacking unit has no current area; the checks below test
 		// that before they read it.
-		var others = (attackingUnit != null && attackingUnit.CurrentArea != null) ? attackingUnit.CurrentArea.GetOpponentAliveUnits(WarFieldController.WarField.GetPlayerBySide(1u)) : null;
+		var others = (attackingUnit != null && attackingUnit.CurrentArea != null) ? attackingUnit.CurrentArea.GetOpponentAliveUnits(WarFieldController.WarField.GetPlayerBySide(WarFieldSide.User)) : null;
 
-		if (attackingUnit != null && attackingUnit.CurrentArea != null && attackingUnit.Side == 1u && others.Count == 0)
+		if (attackingUnit != null && attackingUnit.CurrentArea != null && attackingUnit.Side == WarFieldSide.User && others.Count == 0)
 		{
 			// This ends as the ID of the last connected area, in list order, that side 1 owns. It
 			// stays 0 when there is none, and then no route matches.
@@ -157,7 +157,7 @@ namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
 			var targetAreaController = WarFieldController.GetAreaControllerByAreaID(attackingUnit.CurrentArea.ID);
 
 			targetAreaController.Area.ConnectedAreas.ForEach(new Action<IArea>(area => {
-				if (area.CurrentOwnerSide == 1u)
+				if (area.CurrentOwnerSide == WarFieldSide.User)
 				{
 					lastClearedAreaID = area.ID;
 				}
@@ -186,7 +186,7 @@ namespace Landetix.GameComponent.NPCWarField.Command.PlayerCommand
 
 		// The user unit leaves the map only after clearing the end area, and only after the route
 		// occupation above has finished.
-		if (attackingUnit != null && attackingUnit.CurrentArea != null && attackingUnit.Side == 1u && WarField.EndArea != null && attackingUnit.CurrentArea.ID == WarField.EndArea.ID && others.Count == 0)
+		if (attackingUnit != null && attackingUnit.CurrentArea != null && attackingUnit.Side == WarFieldSide.User && WarField.EndArea != null && attackingUnit.CurrentArea.ID == WarField.EndArea.ID && others.Count == 0)
 		{
 			var isDone = false;
 			var uc = WarFieldController.GetUnitControllerByUnit(attackingUnit);
