@@ -653,7 +653,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
                     if (unit.IsAlive())
                     {
                         /* PCの味方陣営は1 */
-                        if (unit.Side == 1)
+                        if (unit.Side == WarFieldSide.User)
                         {
                             unitsSide1.Add(unit);
                         }
@@ -729,7 +729,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
                 (unit) =>
                 {
                     /* PCの味方陣営は1 */
-                    if (unit.Side == 1)
+                    if (unit.Side == WarFieldSide.User)
                     {
                         unitsSide1.Add(unit);
                     }
@@ -828,11 +828,11 @@ namespace Landetix.GameComponent.NPCWarField.Model
         /// </summary>
         public float GetLifeRecoveryRate(IUnit unit)
         {
-            if (unit.Side == 1 && this.AreaType == 1)
+            if (unit.Side == WarFieldSide.User && this.AreaType == 1)
             {
                 return this.lifeRecoveryRate;
             }
-            else if (unit.Side == 2 && this.AreaType == 2)
+            else if (unit.Side == WarFieldSide.Enemy && this.AreaType == 2)
             {
                 return this.lifeRecoveryRate;
             }
@@ -959,7 +959,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
                 IUnit unit = this.currentUnits[i];
                 // Every unit not on side 1 has each of its characters take damage equal to its
                 // current life.
-                if (unit.Side != 1)
+                if (unit.Side != WarFieldSide.User)
                 {
                     unit.Characters.ForEach(
                         (character) =>

@@ -183,11 +183,11 @@ namespace Landetix.GameComponent.NPCWarField.Model
         /// <summary>
         /// 陣営、PC
         /// </summary>
-        private readonly uint playerSide = 1;
+        private readonly uint playerSide = WarFieldSide.Player;
 
         /// <summary>
         /// 陣営、敵
         /// </summary>
-        private readonly uint enemySide = 2;
+        private readonly uint enemySide = WarFieldSide.Enemy;
 	}
 }

@@ -741,7 +741,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
             IUnit defendingUnit = CurrentBattle.DefendingUnit;
             // When the defender is on side 1 and this battle has already been fought at least once
             // (BattleCount > 0), the defender strikes first instead.
-            if (defendingUnit.Side == 1u && CurrentBattle.BattleCount > 0)
+            if (defendingUnit.Side == WarFieldSide.User && CurrentBattle.BattleCount > 0)
             {
                 firstAttackUnit = defendingUnit;
             }
@@ -855,7 +855,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
             
             // Side 2 winning means the attacker lost. The attacker is captured now because
             // AttackingUnit reads CurrentBattle, which may be cleared on the next lines.
-            if (CurrentBattle.WonSide == 2u)
+            if (CurrentBattle.WonSide == WarFieldSide.Enemy)
             {
 				IUnit _unit = AttackingUnit;
 				onSave += () => 
@@ -949,7 +949,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
         {
             CurrentBattle = null;
             CurrentBattleState = BattleState.Null;
-            var player = GetPlayerBySide(1u);
+            var player = GetPlayerBySide(WarFieldSide.User);
             var unit = player.Deck.Units[0];
             unit.MoveBack();
             isRetiring = false;
@@ -1114,7 +1114,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
         public bool ForcedToWin()
         {
             Debug.Log("ForcedToWin");
-            SetWinnerPlayer(GetPlayerBySide(1));
+            SetWinnerPlayer(GetPlayerBySide(WarFieldSide.User));
             StartCoroutine(ProcessFinalizing());
             return true;
         }
@@ -1223,7 +1223,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
             uint nextAreaID = 0;
             currentArea.ConnectedAreas.ForEach(connectedArea =>
             {
-                if (connectedArea.CurrentOwnerSide == 2u)
+                if (connectedArea.CurrentOwnerSide == WarFieldSide.Enemy)
                 {
                     nextAreaID = connectedArea.ID;
                 }
@@ -1559,7 +1559,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
             {
                 sessionEntry.Result = UserNPCWarFieldSessionDataEntry.ResultType.Playing;
             }
-            else if (WinnerPlayer.Side == 1)
+            else if (WinnerPlayer.Side == WarFieldSide.User)
             {
                 sessionEntry.Result = UserNPCWarFieldSessionDataEntry.ResultType.Win;
             }

@@ -120,7 +120,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Character
             Dictionary<uint, HashSet<uint>> targetCharacterIDSetBySide = new Dictionary<uint, HashSet<uint>>();
             players.ForEach((IPlayer player) => {
                 targetCharacterIDSetBySide.Add(player.Side, MakeCharacterIDSet(player));
-                if( player.Side == 1 ){
+                if( player.Side == WarFieldSide.User ){
                     sourceCharacterIDSet = targetCharacterIDSetBySide[player.Side];
                 }
             });

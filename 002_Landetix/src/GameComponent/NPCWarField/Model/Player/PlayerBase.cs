@@ -178,7 +178,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 			{
 				if (WinCondition.IsSatisfied)
 				{
-					WarField.SetWinnerPlayer(Side == 2u ? this : WarField.GetPlayerBySide(1u));
+					WarField.SetWinnerPlayer(Side == WarFieldSide.Enemy ? this : WarField.GetPlayerBySide(WarFieldSide.User));
 				}
 			}
 		}
@@ -234,7 +234,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 
 			// Side 1's units on any area are taken before results and dead units are applied, so
 			// the check below sees the state at battle start.
-			IPlayer userPlayer = WarField.GetPlayerBySide(1u);
+			IPlayer userPlayer = WarField.GetPlayerBySide(WarFieldSide.User);
 			List<IUnit> unitsAlive = userPlayer.Deck.UnitsOnAnyArea();
 
 			IUnit buddyUnit = WarField.AttackingUnit;
@@ -246,7 +246,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Player
 
 			// When side 1 wins, the defenders are marked dead instead of having their results
 			// applied.
-			if (WarField.CurrentBattle.WonSide == 1u)
+			if (WarField.CurrentBattle.WonSide == WarFieldSide.User)
 			{
 				buddyUnit.CurrentArea.ApplyDeadToDefendingUnits();
 			}

@@ -27,7 +27,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.WinCondition
 
 			// Side 2 must own the area for the enemy; any other side is compared against owner
 			// side 1.
-			if ((int)ObjectiveArea.CurrentOwnerSide == (Player.Side == 2u ? 2 : 1))
+			if ((int)ObjectiveArea.CurrentOwnerSide == (Player.Side == WarFieldSide.Enemy ? WarFieldSide.Enemy : WarFieldSide.User))
 			{
 				IsSatisfied = true;
 				return true;

@@ -35,7 +35,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.WinCondition
 		{
 			// The target is the opposing home area: side 2 aims at side 1's home, and every other
 			// side value, including 1, aims at side 2's.
-			return WarField.NPCAreas.GetHomeAreaBySide(player.Side == 2 ? 1u : 2u);
+			return WarField.NPCAreas.GetHomeAreaBySide(player.Side == WarFieldSide.Enemy ? WarFieldSide.User : WarFieldSide.Enemy);
 		}
 	}
 }
