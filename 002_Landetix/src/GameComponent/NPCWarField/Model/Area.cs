@@ -266,7 +266,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
                 throw new Exception(message);
             }
 
-			this.CurrentOwnerSide = 0;
+			this.CurrentOwnerSide = WarFieldSide.Neutral;
 			this.CurrentOwnerPlayer = null;
 
 			this.currentUnits = new List<IUnit>();
@@ -303,7 +303,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
 
             this.RouteNode = routeNode;
 
-            this.CurrentOwnerSide = 0;
+            this.CurrentOwnerSide = WarFieldSide.Neutral;
             this.CurrentOwnerPlayer = null;
 
             this.currentUnits = new List<IUnit>();
@@ -497,9 +497,9 @@ namespace Landetix.GameComponent.NPCWarField.Model
 					ownerChanged = true;
 				}
 			}
-			else if (this.CurrentOwnerSide != 0)
+			else if (this.CurrentOwnerSide != WarFieldSide.Neutral)
 			{
-				this.CurrentOwnerSide = 0;
+				this.CurrentOwnerSide = WarFieldSide.Neutral;
 				this.CurrentOwnerPlayer = null;
 				ownerChanged = true;
 			}
@@ -911,7 +911,7 @@ namespace Landetix.GameComponent.NPCWarField.Model
             }
             else
             {
-                this.CurrentOwnerSide = 0;
+                this.CurrentOwnerSide = WarFieldSide.Neutral;
                 this.CurrentOwnerPlayer = null;
             }
         }
