@@ -64,7 +64,7 @@ namespace Landetix.GameComponent.NPCWarField.BattleResult
 			//リワードマスター
 			var npcWarFieldAreaRewardMaster = (NPCWarFieldAreaRewardMaster)HeapManager.Get(typeof(NPCWarFieldAreaRewardMaster).ToString());
 
-			var npcWarFieldAreaRewardMasterEntries = npcWarFieldAreaRewardMaster.GetAllMatchedEntry<NPCWarFieldAreaRewardMasterEntry>(obj => obj.AreaID == session.GetCurrentAreaID());
+			var npcWarFieldAreaRewardMasterEntries = npcWarFieldAreaRewardMaster.GetAllMatchedEntry<NPCWarFieldAreaRewardMasterEntry>(areaReward => areaReward.AreaID == session.GetCurrentAreaID());
 			
 			//レンジの報酬を取得
 			var rangeRewardMasters = nPCWarFieldRangeModel.NPCWarFieldRewardMasters;

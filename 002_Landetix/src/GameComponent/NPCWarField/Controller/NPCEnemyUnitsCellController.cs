@@ -103,7 +103,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
             }
             
             int count = 0;
-            this.enemyUnit.AbnomalStateAttacks.ForEach((AbnormalStateID obj) => 
+            this.enemyUnit.AbnomalStateAttacks.ForEach((AbnormalStateID abnormalStateID) => 
             {
                 // Only as many effects as there are slots are shown; the rest are skipped with a
                 // warning.
@@ -122,7 +122,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller
                     // name is the numeric abnormal state ID.
                     if (sprite.gameObject.name == "Tokushu")
                     {
-                        sprite.spriteName = ((int)obj).ToString();
+                        sprite.spriteName = ((int)abnormalStateID).ToString();
                     }
                 }
                 count++;

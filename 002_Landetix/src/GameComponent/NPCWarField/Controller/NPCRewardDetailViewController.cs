@@ -94,16 +94,16 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 			/* 報酬の表示 */
 
 
-			gifts.GetGiftList().ForEach(obj=>{
+			gifts.GetGiftList().ForEach(gift=>{
 				// Null gifts get no cell and are not counted, so they do not affect the centering
 				// offset.
-				if(obj != null)
+				if(gift != null)
 				{
 					lootCount++;
 					GameObject parent = NGUITools.AddChild(this.controller.GetParentRootForLootCandidates(),this.prefabLootCellView);
 					GameObject itemIconRoot = NGUITools.AddChild(parent,prefabItemIcon);
 					NPCRewardDetailLootCellController controller = parent.GetComponent<NPCRewardDetailLootCellController>();
-					IEnumerator cellInitializer = controller.GetInitializer(obj,itemIconRoot.GetComponent<ItemIcon>());
+					IEnumerator cellInitializer = controller.GetInitializer(gift,itemIconRoot.GetComponent<ItemIcon>());
 					initializers.Add (cellInitializer);
 
 				}

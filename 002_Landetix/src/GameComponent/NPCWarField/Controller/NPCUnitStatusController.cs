@@ -98,12 +98,12 @@ namespace Landetix.GameComponent.NPCWarField.Controller
 		/// </summary>
 		private void OnClickClose()
 		{
-			enemyCharacterViewList.ForEach(obj=>{
-				GameObject.Destroy(obj);
+			enemyCharacterViewList.ForEach(enemyCharacterView=>{
+				GameObject.Destroy(enemyCharacterView);
 			});
 			
-			leaderCharacterViewList.ForEach(obj=>{
-				GameObject.Destroy(obj);
+			leaderCharacterViewList.ForEach(leaderCharacterView=>{
+				GameObject.Destroy(leaderCharacterView);
 			});
 			this.isInitialized = false;
 			this.enemyCharacterViewList.Clear();

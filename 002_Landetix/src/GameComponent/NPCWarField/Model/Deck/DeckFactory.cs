@@ -56,8 +56,8 @@ namespace Landetix.GameComponent.NPCWarField.Model.Deck
             Landetix.Model.NPCWarField.UserNPCWarFieldModel userNPCWarFieldModel = new Landetix.Model.NPCWarField.UserNPCWarFieldBuilder().BuildByScenarioID(scenarioID, warFieldID);
             // Keeps only the enemy units whose area ID is greater than the player's area, for
             // example area 3 keeps units in areas 4 and up.
-            List<Landetix.Model.WarField.EnemyUnit> enemyUnits = partyAIDeck.Units.FindAll((Landetix.Model.WarField.EnemyUnit obj) => {
-                return obj.WarFieldAreaID > userNPCWarFieldModel.userNPCWarFieldDataEntry.AreaID;} );
+            List<Landetix.Model.WarField.EnemyUnit> enemyUnits = partyAIDeck.Units.FindAll((Landetix.Model.WarField.EnemyUnit enemyUnit) => {
+                return enemyUnit.WarFieldAreaID > userNPCWarFieldModel.userNPCWarFieldDataEntry.AreaID;} );
 
             UnitFactory unitFactory = new UnitFactory(unitPrefab);
 
