@@ -269,7 +269,7 @@ namespace Landetix.GameComponent.NPCWarField.Controller {
             timerLabelWidget.alpha = 0;
         }
 
-        #region #260 クリソウミ用に炎を常に表示しておくよう変更
+        #region クリソウミ用に炎を常に表示しておくよう変更
 
         /// <summary>
         /// Activates all three flame objects up front so the particle controllers can be found as
