@@ -43,20 +43,20 @@ namespace Landetix.Dao.Extensions {
 			}
         }
 
-        List<TOut> list = new List<TOut>();
+        List<TOut> convertedList = new List<TOut>();
         // Every element goes through converter, nulls included, so the converter must handle null
         // entries itself.
-        foreach (object obj in boxedList) {
-          list.Add(converter(obj));
+        foreach (object element in boxedList) {
+          convertedList.Add(converter(element));
 		}
 
 		// A present but empty list is treated like a non-list value under the Null policy, so
 		// callers see null rather than an empty list.
-		if (list.Count == 0 && convertEmptyType == ConvertEmptyType.Null) {
+		if (convertedList.Count == 0 && convertEmptyType == ConvertEmptyType.Null) {
 			return null;
 		}
 				
-		return list;
+		return convertedList;
       }
 
 		/// <summary>
@@ -162,8 +162,8 @@ namespace Landetix.Dao.Extensions {
       // Results are stored as List<object>, the shape ConvertList reads back.
       List<object> convertedList = new List<object>();
       
-      foreach (TIn obj in list) {
-        convertedList.Add(converter(obj));
+      foreach (TIn element in list) {
+        convertedList.Add(converter(element));
       }
 			
 			targetDict[key] = convertedList;

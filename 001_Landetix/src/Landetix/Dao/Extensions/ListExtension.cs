@@ -14,8 +14,8 @@ namespace Landetix.Dao.Extensions {
 
 			List<string> strList = new List<string>();
 
-			foreach (var obj in list) {
-				strList.Add(obj.ToString());
+			foreach (var element in list) {
+				strList.Add(element.ToString());
 			}
 
 			return string.Format(format, string.Join(separator, strList.ToArray()));
