@@ -40,13 +40,11 @@ namespace Landetix.Dao.MutableDao {
 		}
 
     public override string ToString () {
-      string s = "GachaItemSetDaoEntry : {" + 
+      return "GachaItemSetDaoEntry : {" + 
         "  ID : " + ID + 
           "  CharacterID : " + CharacterID +
           "  Weight : " + Weight +
           "  ItemSetName : " + ItemSetName;
-      
-      return s;
     }
 	}
 }

@@ -107,18 +107,18 @@ namespace Landetix.Dao.MutableDao {
       }
       
       if (dict.Contains(ItemSetNameForAPIJsonKey) && dict[ItemSetNameForAPIJsonKey] != null) {
-        List<string> list = new List<string>();
+        List<string> itemSetNames = new List<string>();
         
         IList itemSetNameList = (IList)dict[ItemSetNameForAPIJsonKey];
         // Duplicate names are dropped and first-seen order is kept; for example, [a, b, a] gives
         // [a, b].
         foreach (string name in itemSetNameList) {
-          if (!list.Contains(name)) {
-            list.Add(name);
+          if (!itemSetNames.Contains(name)) {
+            itemSetNames.Add(name);
           }
         }    
         
-        ItemSetName = list.ToArray(); 
+        ItemSetName = itemSetNames.ToArray(); 
       }
 		}
 
@@ -127,7 +127,7 @@ namespace Landetix.Dao.MutableDao {
     }
 
     public override string ToString () {
-      string s = "GachaProductDaoEntry : {" + 
+      string description = "GachaProductDaoEntry : {" + 
                   "  ProductID : " + ProductID + 
                   "  ProductType : " + ProductType +
                   "  SakashoProductLabel : " + SakashoProductLabel +
@@ -137,17 +137,17 @@ namespace Landetix.Dao.MutableDao {
       
       if (ItemSetName != null) {
         for (int i = 0; i < ItemSetName.Length; i++) {
-          s += "  ItemSetName[ " + i + " ] : " + ItemSetName[i];
+          description += "  ItemSetName[ " + i + " ] : " + ItemSetName[i];
         }
       }
       
-      s += "  GroupKey : " + GroupKey;
+      description += "  GroupKey : " + GroupKey;
       // Divided back to seconds before conversion because the stored value is in milliseconds.
-      s += "  OpenedAt : " + DateUtil.UnixTimeToLocalDateTime(OpenedAt / oneSencond);
-      s += "  ClosedAt : " + DateUtil.UnixTimeToLocalDateTime(ClosedAt / oneSencond);
-      s += " }";
+      description += "  OpenedAt : " + DateUtil.UnixTimeToLocalDateTime(OpenedAt / oneSencond);
+      description += "  ClosedAt : " + DateUtil.UnixTimeToLocalDateTime(ClosedAt / oneSencond);
+      description += " }";
       
-      return s;
+      return description;
     }
 
     /// <summary>
