@@ -158,10 +158,10 @@ namespace Landetix.Library.Boumaru.Transaction
 			// Status is parsed from the "STATUS" header line, e.g. "HTTP/1.1 401 Unauthorized"
 			// or "401 Unauthorized" yields 401; anything else leaves statusCode 0.
 			if (this.IsTimeout == false && Www.responseHeaders.ContainsKey("STATUS")) {
-				System.Text.RegularExpressions.Regex sessionRegex = new Regex(@"^(?:HTTP/[\d.]+\s+)?([\d]+)");
+				System.Text.RegularExpressions.Regex statusCodeRegex = new Regex(@"^(?:HTTP/[\d.]+\s+)?([\d]+)");
 				string statusCodeStr = Www.responseHeaders["STATUS"];
 				string statusCodeNumberPart = null;
-				Match match = sessionRegex.Match(statusCodeStr);
+				Match match = statusCodeRegex.Match(statusCodeStr);
 				if (match.Success) {
 					statusCodeNumberPart = match.Groups[1].Value;
 				}
