@@ -14,11 +14,11 @@ public static class EventUIHudBuilder {
 
         // The prefab must exist at Resources/Prefabs/EventUIHud. A prefab without
         // EventUIController is returned uninitialized.
-        var obj = Object.Instantiate(Resources.Load("Prefabs/EventUIHud")) as GameObject;
-        instance = obj.GetComponent<EventUIController>();
+        var hud = Object.Instantiate(Resources.Load("Prefabs/EventUIHud")) as GameObject;
+        instance = hud.GetComponent<EventUIController>();
         if (instance != null) {
             instance.Initialize();
         }
-        return obj;
+        return hud;
     }
 }

@@ -31,11 +31,11 @@ public class FacebookSDKFacade : MonoBehaviour
             {
                 // Created lazily by the first access to Instance, so callers never place this
                 // component in a scene themselves.
-                var obj = new GameObject("_FacebookSDKFacade");
-                instance = obj.AddComponent<FacebookSDKFacade>();
+                var facadeObject = new GameObject("_FacebookSDKFacade");
+                instance = facadeObject.AddComponent<FacebookSDKFacade>();
                 // HideAndDontSave keeps the object out of the hierarchy and stops scene unloads
                 // from destroying it, so the cached permissions last for the whole run.
-                obj.hideFlags = HideFlags.HideAndDontSave;
+                facadeObject.hideFlags = HideFlags.HideAndDontSave;
 
             }
             return instance;
@@ -795,12 +795,12 @@ public class FacebookSDKFacade : MonoBehaviour
                 return;
             }
         }
-        object obj;
+        object idObject;
         string resultID = string.Empty;
-        if(responseObject.TryGetValue ("id", out obj))
+        if(responseObject.TryGetValue ("id", out idObject))
         {
            // A missing "id" still reports Succeeded, with an empty id.
-           resultID = (string)obj;
+           resultID = (string)idObject;
         }
 
         Trace("FacebookSDKFacade: post on feed succeeded");
