@@ -47,7 +47,7 @@ namespace Landetix
         {
             get
             {
-                return listLimitedScenarioViewModel.Find(obj => obj.IsSelected);
+                return listLimitedScenarioViewModel.Find(scenario => scenario.IsSelected);
             }
         }
 

@@ -86,9 +86,9 @@ namespace Landetix
 				public void Initialize(ScenarioEndingModel model)
 				{
 					var i = 0;
-					foreach(var obj in characterObjects)
+					foreach(var characterObject in characterObjects)
 					{
-						var controller = obj.GetComponent<CharacterLoadController>();
+						var controller = characterObject.GetComponent<CharacterLoadController>();
 						controller.Initialize(model.CharacterList[i]);
 						++i;
 					}

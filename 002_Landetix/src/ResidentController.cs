@@ -89,7 +89,7 @@ namespace Landetix
 				ResidentsAI residentAI = SpawnResidentCommon(residentPrefab, ResidentsAI.Type.Carpenter);
 				residentAI.gameObject.transform.position = generationNode.gameObject.transform.position;
 				// The destination comes from Find and is null when no node has that ID.
-				residentAI.ChangeToMoveForBuliding(generationNode, navigationSystem.AllNodeList.Find((PathNode obj) => { return obj.NodeID == destinationNodeID; }));
+				residentAI.ChangeToMoveForBuliding(generationNode, navigationSystem.AllNodeList.Find((PathNode pathNode) => { return pathNode.NodeID == destinationNodeID; }));
 				carpenterList.Add(destinationNodeID, residentAI);
 			}
 		}
@@ -107,7 +107,7 @@ namespace Landetix
 
 				GameObject residentPrefab = Resources.Load<GameObject>(residentPrefabPath + "Carpenter");
 				ResidentsAI residentAI = SpawnResidentCommon(residentPrefab, ResidentsAI.Type.Carpenter);
-				PathNode node = navigationSystem.AllNodeList.Find((PathNode obj) => { return obj.NodeID == destinationNodeID; });
+				PathNode node = navigationSystem.AllNodeList.Find((PathNode pathNode) => { return pathNode.NodeID == destinationNodeID; });
 				// Spawned directly at the site rather than at the generation node; an unknown node
 				// ID gives null here and throws.
 				residentAI.gameObject.transform.position = node.gameObject.transform.position;
