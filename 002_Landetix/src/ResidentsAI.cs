@@ -375,19 +375,19 @@ public class ResidentsAI : GameBehaviour {
 		Vector3 dir = new Vector3(dir3D.x, dir3D.y, 0.0f);
 		dir.Normalize();
 
-		// Despite its name this holds an angle in radians from south, 0 to π.
-		float cos = Mathf.Acos(Vector3.Dot(southVector, dir));
+		// The angle in radians from south, 0 to π.
+		float angle = Mathf.Acos(Vector3.Dot(southVector, dir));
 		
 		if (dir3D.x > 0.0f)
 		{
 			// なす角が0～180度(0～π)の範囲で出てしまうので、
 			// 180～360度の時は0～180度で出した結果の対称点にプロットする。
-			cos = (float)(2 * Mathf.PI) - cos;
+			angle = 2 * Mathf.PI - angle;
 		}
 		
 		// Angle scaled to eighths of a turn; e.g. due east gives 3π/2 → 6, and angles near 2π
 		// round to 8, which SwitchDireciton wraps to 0.
-		int directionIndex = Mathf.RoundToInt((cos / (float)(2 * Mathf.PI)) * 8.0f);
+		int directionIndex = Mathf.RoundToInt((angle / (2 * Mathf.PI)) * 8.0f);
 		return directionIndex;
 	}
 
