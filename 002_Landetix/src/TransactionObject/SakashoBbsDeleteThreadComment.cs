@@ -19,7 +19,7 @@ namespace Landetix.TransactionObject
 		int commentIndex;
 		
 		System.Action onSuccessCallBack = ()=>{};
-		System.Action<SakashoErrorId> onSwallowCallBack = (SakashoErrorId)=>{};
+		System.Action<SakashoErrorId> onSwallowCallBack = (errorId)=>{};
 		System.Action onErrorCallBack = ()=>{};
 		
 		public SakashoBbsDeleteThreadComment(
@@ -62,7 +62,7 @@ namespace Landetix.TransactionObject
 			{
 				if (this.ErrorObj == null)
 				{
-					onSwallowCallBack((SakashoErrorId)0);
+					onSwallowCallBack(SakashoErrorId.Unknown);
 				}
 				else
 				{

@@ -22,7 +22,7 @@ namespace Landetix.TransactionObject
 		SakashoBbsCommentCriteria commentCriteria;
 		
 		System.Action onSuccessCallBack = ()=>{};
-		System.Action<SakashoErrorId> onSwallowCallBack = (SakashoErrorId)=>{};
+		System.Action<SakashoErrorId> onSwallowCallBack = (errorId)=>{};
 		System.Action onErrorCallBack = ()=>{};
 		System.Action<int> onDeserializeCallBack = (numberOfGottenComments)=>{};
 		
@@ -77,7 +77,7 @@ namespace Landetix.TransactionObject
 			{
 				if (this.ErrorObj == null)
 				{
-					onSwallowCallBack((SakashoErrorId)0);
+					onSwallowCallBack(SakashoErrorId.Unknown);
 				}
 				else
 				{

@@ -16,7 +16,7 @@ namespace Landetix.TransactionObject
 		private CurrencyID currencyID;
 		private int lotProductType;
 		private int page;
-		private System.Action<int> onDeserializeCallBack = (a) => {};
+		private System.Action<int> onDeserializeCallBack = (nextPage) => {};
 
 		public SakashoGetLotProducts
 		(

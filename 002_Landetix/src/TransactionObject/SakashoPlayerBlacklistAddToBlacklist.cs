@@ -21,7 +21,7 @@ namespace Landetix.TransactionObject
 		/// <summary>
 		/// The swallow callback receives error ID 0 when no error object has been set.
 		/// </summary>
-		private Action<SakashoErrorId> onSwallowCallBack = (a) => {};
+		private Action<SakashoErrorId> onSwallowCallBack = (errorId) => {};
 		private Action onErrorCallBack = () => {};
 
 		public SakashoPlayerBlacklistAddToBlacklist(
@@ -57,7 +57,7 @@ namespace Landetix.TransactionObject
 			if (onSwallowCallBack != null)
 			{
 				if(ErrorObj == null){
-					onSwallowCallBack(0);
+					onSwallowCallBack(SakashoErrorId.Unknown);
 				}else{
 					onSwallowCallBack(ErrorObj.ErrorId);
 				}

@@ -14,7 +14,7 @@ namespace Landetix.TransactionObject
 		private int playerID;
 		private System.Action onSuccessCallBack = () => {};
 		private System.Action onErrorCallBack = () => {};
-		private System.Action<bool> onDeserializeCallBack = (a) => {};
+		private System.Action<bool> onDeserializeCallBack = (isBlacklisted) => {};
 		
 		public SakashoPlayerBlacklistIsBlacklisted
 		(
