@@ -67,10 +67,10 @@ namespace Landetix.TransactionObject
 			// response already carries "id" or "item_set_name".
 			uint uniqueID = (uint)startUniqueID;
 
-			foreach (IDictionary dictionary in itemsList)
+			foreach (IDictionary record in itemsList)
 			{
-				dictionary.Add("id", uniqueID);
-				dictionary.Add("item_set_name", itemSetName);
+				record.Add("id", uniqueID);
+				record.Add("item_set_name", itemSetName);
 				++uniqueID;
 			}
 

@@ -98,9 +98,9 @@ namespace Landetix.TransactionObject
 		
 		private IList AddAdditioalData(IList itemsList, int lotProductType)
 		{
-			foreach (IDictionary dictionary in itemsList)
+			foreach (IDictionary product in itemsList)
 			{
-				dictionary.Add("product_type", lotProductType);
+				product.Add("product_type", lotProductType);
 			}
 			
 			return itemsList;

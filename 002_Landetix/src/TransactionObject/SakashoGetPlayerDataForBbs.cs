@@ -77,14 +77,14 @@ namespace Landetix.TransactionObject
 
 			
 			BbsModel bbsModel = ModelFacade.Get<BbsModel>();
-			List<BbsCommentDataEntry> commentEntry = bbsModel.GetAllComments(threadID);
+			List<BbsCommentDataEntry> commentEntries = bbsModel.GetAllComments(threadID);
 			
 			// Only comments this thread already holds are updated; a player with no comment in the
 			// thread is parsed but not applied.
-			foreach (IDictionary dictionary in itemsList)
+			foreach (IDictionary playerRecord in itemsList)
 			{
-				int playerID = Int32.Parse(dictionary["player_id"].ToString());
-				long playerUpdatedAt = Convert.ToInt64(dictionary["updated_at"].ToString());
+				int playerID = Int32.Parse(playerRecord["player_id"].ToString());
+				long playerUpdatedAt = Convert.ToInt64(playerRecord["updated_at"].ToString());
 				
 				string playerName = string.Empty;
 				// MaxValue and the unspecified type ID mark a field as not loaded yet; they also
@@ -97,10 +97,10 @@ namespace Landetix.TransactionObject
 				uint characterTypeID = CharacterTypeModel.UNSPECIFIED_CHARACTER_TYPE_ID;
 				IList<uint> characterTypeIDList = new List<uint>();
 
-				List<BbsCommentDataEntry> playerCommentEntries = commentEntry.FindAll(
-					delegate(BbsCommentDataEntry obj)
+				List<BbsCommentDataEntry> playerCommentEntries = commentEntries.FindAll(
+					delegate(BbsCommentDataEntry comment)
 					{
-						return obj.WriterID == playerID;
+						return comment.WriterID == playerID;
 					}
 				);
 				
@@ -139,7 +139,7 @@ namespace Landetix.TransactionObject
 							 *  }
 							 *}
 							 * */
-							IDictionary playerDictionary = dictionary["player_data"] as IDictionary;
+							IDictionary playerDictionary = playerRecord["player_data"] as IDictionary;
 							//ユーザーデータがなければスキップ
 							if(playerDictionary.Contains("UserData"))
 							{

@@ -71,31 +71,31 @@ namespace Landetix.TransactionObject
 			IList itemsList = dict["players"] as IList;
 			
 			BbsModel bbsModel = ModelFacade.Get<BbsModel>();
-			List<BlacklistDataEntry> blacklistEntry = bbsModel.GetBlacklist();
+			List<BlacklistDataEntry> blacklistEntries = bbsModel.GetBlacklist();
 			
-			foreach (IDictionary dictionary in itemsList)
+			foreach (IDictionary playerRecord in itemsList)
 			{
-				int playerID = Int32.Parse(dictionary["player_id"].ToString());
+				int playerID = Int32.Parse(playerRecord["player_id"].ToString());
 
 				string playerName = string.Empty;
 
-				List<BlacklistDataEntry> playerCommentEntries = blacklistEntry.FindAll(
-					delegate(BlacklistDataEntry obj)
+				List<BlacklistDataEntry> playerBlacklistEntries = blacklistEntries.FindAll(
+					delegate(BlacklistDataEntry blacklistEntry)
 					{
-						return obj.PlayerID == playerID;
+						return blacklistEntry.PlayerID == playerID;
 					}
 					);
 				
 				//ブラックリスト情報を更新
-				if(playerCommentEntries != null)
+				if(playerBlacklistEntries != null)
 				{
-					foreach(BlacklistDataEntry entry in playerCommentEntries)
+					foreach(BlacklistDataEntry entry in playerBlacklistEntries)
 					{
 						// The name is parsed only once per player and reused for every entry with
 						// the same player ID.
 						if(string.IsNullOrEmpty(playerName))
 						{
-							IDictionary playerDictionary = dictionary["player_data"] as IDictionary;
+							IDictionary playerDictionary = playerRecord["player_data"] as IDictionary;
 							//ユーザーデータがなければスキップ
 							if(playerDictionary.Contains("UserData"))
 							{

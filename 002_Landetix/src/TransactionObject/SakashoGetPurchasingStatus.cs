@@ -57,9 +57,9 @@ namespace Landetix.TransactionObject
 
 			// If recoverable_products is missing or not a list, productList is null and the loop
 			// throws.
-			foreach (IDictionary dictionary in productList)
+			foreach (IDictionary product in productList)
 			{
-				string productId = dictionary["product_id"].ToString();
+				string productId = product["product_id"].ToString();
 
 				productIds.Add(Int32.Parse(productId));
 			}

@@ -67,9 +67,9 @@ namespace Landetix.TransactionObject
 
 		protected override void Deserialize(string json)
 		{
-			IDictionary dictionary = ParseSakashoResponseCommon(json);
+			IDictionary response = ParseSakashoResponseCommon(json);
 			// Balances are taken from the common response body and stored.
-			SakashoPurchaseUtility.DeserializeBalances(dictionary);
+			SakashoPurchaseUtility.DeserializeBalances(response);
 		}
 	}
 }
