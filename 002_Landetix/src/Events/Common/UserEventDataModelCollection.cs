@@ -13,32 +13,32 @@ namespace Landetix.Events.Common
 		}
 		public IUserEventDataModel FindByEventID(int eventID, bool createIfNotFound)
 		{
-			Dictionary<int, IUserEventDataModel> dictionary = this.FindAllByEventIDs(new List<int>
+			Dictionary<int, IUserEventDataModel> models = this.FindAllByEventIDs(new List<int>
 			{
 				eventID
 			}, createIfNotFound);
 			// Without createIfNotFound an event with no stored record is absent from the result,
 			// so this returns null.
-			if (!dictionary.ContainsKey(eventID))
+			if (!models.ContainsKey(eventID))
 			{
 				return null;
 			}
-			return dictionary[eventID];
+			return models[eventID];
 		}
 		public Dictionary<int, IUserEventDataModel> FindAllByEventIDs(List<int> eventIDs, bool createIfNotFound)
 		{
-			Dictionary<int, IUserEventDataModel> map = this.FindOrCreateHeapData();
-			Dictionary<int, IUserEventDataModel> dictionary = new Dictionary<int, IUserEventDataModel>();
+			Dictionary<int, IUserEventDataModel> cache = this.FindOrCreateHeapData();
+			Dictionary<int, IUserEventDataModel> result = new Dictionary<int, IUserEventDataModel>();
 			HashSet<int> eventIDNotFound = new HashSet<int>();
 			// Duplicate IDs in the input are collapsed, so each event appears at most once in the
 			// result.
 			eventIDs.ForEach(delegate(int eventID)
 			{
-				if (map.ContainsKey(eventID))
+				if (cache.ContainsKey(eventID))
 				{
-					if (!dictionary.ContainsKey(eventID))
+					if (!result.ContainsKey(eventID))
 					{
-						dictionary.Add(eventID, map[eventID]);
+						result.Add(eventID, cache[eventID]);
 					}
 				}
 				else
@@ -51,16 +51,16 @@ namespace Landetix.Events.Common
 			});
 			if (eventIDNotFound.Count > 0)
 			{
-				Landetix.Dao.PlayerData.UserEventData instance = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.PlayerData.UserEventData>();
+				Landetix.Dao.PlayerData.UserEventData userEventData = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.PlayerData.UserEventData>();
 				// Records loaded from storage go into both the shared cache and the result, and
 				// each found ID leaves the missing set.
-				instance.ForEachEntry<UserEventDataEntry>(delegate(UserEventDataEntry entry)
+				userEventData.ForEachEntry<UserEventDataEntry>(delegate(UserEventDataEntry entry)
 				{
 					if (eventIDNotFound.Contains(entry.EventID))
 					{
-						IUserEventDataModel userEventDataModel = new UserEventDataModel(entry);
-						map.Add(userEventDataModel.EventID, userEventDataModel);
-						dictionary.Add(userEventDataModel.EventID, userEventDataModel);
+						IUserEventDataModel loadedModel = new UserEventDataModel(entry);
+						cache.Add(loadedModel.EventID, loadedModel);
+						result.Add(loadedModel.EventID, loadedModel);
 						eventIDNotFound.Remove(entry.EventID);
 					}
 				});
@@ -70,37 +70,37 @@ namespace Landetix.Events.Common
 					{
 						while (enumerator.MoveNext())
 						{
-							int current = enumerator.Current;
+							int missingEventID = enumerator.Current;
 							UserEventDataEntry daoEntry = new UserEventDataEntry
 							{
-								ID = instance.NextID(),
-								EventID = current,
+								ID = userEventData.NextID(),
+								EventID = missingEventID,
 								Data = new Dictionary<string, object>()
 							};
 							// Records created here are inserted into storage, added to the shared
 							// cache and returned.
-							instance.InsertEntry(daoEntry);
-							IUserEventDataModel userEventDataModel2 = new UserEventDataModel(daoEntry);
-							map.Add(userEventDataModel2.EventID, userEventDataModel2);
-							dictionary.Add(userEventDataModel2.EventID, userEventDataModel2);
+							userEventData.InsertEntry(daoEntry);
+							IUserEventDataModel createdModel = new UserEventDataModel(daoEntry);
+							cache.Add(createdModel.EventID, createdModel);
+							result.Add(createdModel.EventID, createdModel);
 						}
 					}
 				}
 			}
-			return dictionary;
+			return result;
 		}
 		public void DeleteByEventID(int eventID)
 		{
-			Dictionary<int, IUserEventDataModel> dictionary = this.FindOrCreateHeapData();
+			Dictionary<int, IUserEventDataModel> cache = this.FindOrCreateHeapData();
 			// Only records already in the shared cache can be deleted; an event never looked up is
 			// left in storage.
-			if (dictionary.ContainsKey(eventID))
+			if (cache.ContainsKey(eventID))
 			{
-				Landetix.Dao.PlayerData.UserEventData instance = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.PlayerData.UserEventData>();
-				IUserEventDataModel userEventDataModel = dictionary[eventID];
+				Landetix.Dao.PlayerData.UserEventData userEventData = TeldaRel.Transaction.Dao.GetInstance<Landetix.Dao.PlayerData.UserEventData>();
+				IUserEventDataModel userEventDataModel = cache[eventID];
 				// Storage is keyed by the record ID as a string, not by the event ID.
-				instance.RemoveEntry(userEventDataModel.ID.ToString());
-				dictionary.Remove(eventID);
+				userEventData.RemoveEntry(userEventDataModel.ID.ToString());
+				cache.Remove(eventID);
 			}
 		}
 		private Dictionary<int, IUserEventDataModel> FindOrCreateHeapData()
@@ -108,13 +108,13 @@ namespace Landetix.Events.Common
 			// The cache lives in HeapManager under this fixed name, so every collection instance
 			// shares one map.
 			string name = "UserEventDataModel";
-			Dictionary<int, IUserEventDataModel> dictionary = HeapManager.Get(name) as Dictionary<int, IUserEventDataModel>;
-			if (dictionary == null)
+			Dictionary<int, IUserEventDataModel> cache = HeapManager.Get(name) as Dictionary<int, IUserEventDataModel>;
+			if (cache == null)
 			{
-				dictionary = new Dictionary<int, IUserEventDataModel>();
-				HeapManager.Add(name, dictionary);
+				cache = new Dictionary<int, IUserEventDataModel>();
+				HeapManager.Add(name, cache);
 			}
-			return dictionary;
+			return cache;
 		}
 	}
 }
