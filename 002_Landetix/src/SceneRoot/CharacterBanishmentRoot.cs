@@ -562,11 +562,9 @@ namespace Landetix.SceneRoot
                             UpdateBanishmentTargetView(content);
                         };
 
-                    uint flag = 16u;
-
                     
                     // 初期化
-                    controller.Initialize(character, flag);
+                    controller.Initialize(character, (uint)CharacterDetailController.ShowType.PROTECTION_BUTTON);
                 };
 
                 // Deck members and favourites get no tap handler. They can only be opened with a
@@ -1322,7 +1320,7 @@ namespace Landetix.SceneRoot
         {
             // 解雇候補リストの各要素作成
             List<IScrollableGridContent> detailBandGridContents = new List<IScrollableGridContent>();
-            int num = 1;
+            int selectedIndex = 1;
             foreach (UserCharacterModel target in banishmentTargetCharacters)
             {
                 // 除外ボタン押下で呼び出される関数
@@ -1335,7 +1333,7 @@ namespace Landetix.SceneRoot
                     DeALAudio.Instance.Play("CommonUISE", "Cancel", null);
                     RemoveBanishmentTarget(removedTarget, forceRemove: false);
                 };
-                var content = new CharacterDetailBandGridContent(resourceCache, target, num++, removeCallback,
+                var content = new CharacterDetailBandGridContent(resourceCache, target, selectedIndex++, removeCallback,
                             switchTimingSprite.GetTimingInfo, () => this.currentTraitDisplayState, this.OnChangeTraitDisplayState);
                 detailBandGridContents.Add(content);
             }
