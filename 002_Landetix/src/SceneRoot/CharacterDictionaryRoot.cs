@@ -254,13 +254,11 @@ public class CharacterDictionaryRoot : SceneRoot, IBackKeyAcceptable {
 		yield return new WaitForSeconds(0.075f);
 		
 		var tappedCharacter = tappedObj.Character;
-		var obj = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
-		var detail = obj.GetComponent<CharacterDetailController>();
+		var detailObject = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
+		var detail = detailObject.GetComponent<CharacterDetailController>();
 		
 		detail.IsUnloadTexture = true;
-		uint nFlag = 4;
-		
-		detail.Initialize(tappedCharacter, nFlag);
+		detail.Initialize(tappedCharacter, (uint)CharacterDetailController.ShowType.PARAM_MAX);
 		
 		TouchGuardManager.Unguard("CharacterDictionaryRoot.CallCharacterDetail.Tap");
 	}
@@ -272,13 +270,11 @@ public class CharacterDictionaryRoot : SceneRoot, IBackKeyAcceptable {
 		yield return new WaitForSeconds(0.075f);
 		
 		var tappedCharacter = tappedObj.Character;
-		var obj = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
-		var detail = obj.GetComponent<CharacterDetailController>();
+		var detailObject = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
+		var detail = detailObject.GetComponent<CharacterDetailController>();
 		
 		detail.IsUnloadTexture = true;
-		uint nFlag = 4;
-
-		detail.Initialize(tappedCharacter, nFlag);
+		detail.Initialize(tappedCharacter, (uint)CharacterDetailController.ShowType.PARAM_MAX);
 		
 		TouchGuardManager.Unguard("CharacterDictionaryRoot.CallCharacterDetail.LongTap");
 	}
@@ -384,8 +380,8 @@ public class CharacterDictionaryRoot : SceneRoot, IBackKeyAcceptable {
 	/// </summary>
 	private void UnloadUnusedResources() {
 		IList<uint> iconIDs = new List<uint>();
-		foreach(DictionaryCharacterListGridContent obj in uiScrollableGrid.ShownContents) {
-			iconIDs.Add(obj.Character.CharacterID);
+		foreach(DictionaryCharacterListGridContent content in uiScrollableGrid.ShownContents) {
+			iconIDs.Add(content.Character.CharacterID);
 		}
 		
 		IList<string> resources = new List<string>();
