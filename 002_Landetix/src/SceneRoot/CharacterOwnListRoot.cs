@@ -70,7 +70,7 @@ namespace Landetix.SceneRoot
 		private DecksModel decks;
 		
 		// BGM/SEの操作をまとめたもの
-		private AudioEvent ae;
+		private AudioEvent bgmEvent;
 		
 		/// <summary>
 		/// Initializes a new instance of the CharacterOwnListRoot.
@@ -95,7 +95,7 @@ namespace Landetix.SceneRoot
 			HudManager.ShowFooter(HudMode.CharacterOwnList, false);	// Android対応で戻るボタンをフッターに移動
 			
 			// 背景テクスチャの設定
-			backgroundTexture.mainTexture = ((CachedResourceManager)CachedResourceManager.Instance).ResourceCache.GetResource<Texture>("Textures/CharacterList/BG/back_board.png");
+			backgroundTexture.mainTexture = CachedResourceManager.Instance.ResourceCache.GetResource<Texture>("Textures/CharacterList/BG/back_board.png");
 			
 			// Decks must be built before InitializeCharacterCollection, which queries them for
 			// each character's deck mark.
@@ -116,9 +116,9 @@ namespace Landetix.SceneRoot
 		/// </summary>
 		protected override void OnSceneUnloadStarted()
 		{
-			if (ae != null) {
-				ae.Stop();
-				ae = null;
+			if (bgmEvent != null) {
+				bgmEvent.Stop();
+				bgmEvent = null;
 			}
 			
 			// Music is stopped before the banks are unloaded, so nothing is still playing from an
@@ -126,8 +126,8 @@ namespace Landetix.SceneRoot
 			UnloadBank();
 			
 			// キャッシュを破棄
-			((CachedResourceManager)CachedResourceManager.Instance).DisposeAllQueue();
-			((CachedResourceManager)CachedResourceManager.Instance).DisposeAllResource();
+			CachedResourceManager.Instance.DisposeAllQueue();
+			CachedResourceManager.Instance.DisposeAllResource();
 		}
 		
 		public IEnumerator GetInitializer ()
@@ -140,7 +140,7 @@ namespace Landetix.SceneRoot
 			currentOrder = DEFAULT_ORDER;
 			
 			// リソースマネージャー
-			resourceCache = ((CachedResourceManager)CachedResourceManager.Instance).ResourceCache;
+			resourceCache = CachedResourceManager.Instance.ResourceCache;
 			
 			// キャラクター比較クラスのインスタンスを取得
 			characterComparer = new CharacterComparer<CharacterOwnListGridContent>(CharacterComparer<CharacterOwnListGridContent>.CharacterAttributeWeightType.Default, null);
@@ -155,7 +155,7 @@ namespace Landetix.SceneRoot
 			}
 			
 			// BGMの初回の演奏
-			ae = ((DeALAudio)DeALAudio.Instance).Play("CommonNormalBGM", "BGM", (Action<PlayCompletedAudioNotice>)null);
+			bgmEvent = DeALAudio.Instance.Play("CommonNormalBGM", "BGM", null);
 			
 			// カメラ座標を初期化
 			UIPanel clipPanel = uiScrollableGrid.transform.parent.GetComponent<UIPanel>();
@@ -189,8 +189,8 @@ namespace Landetix.SceneRoot
 			// アイコンからの操作を抑制
 			TouchGuardManager.Guard("CharacterOwnListRoot.SortOrderButtonClicked");
 			
-			GameObject obj = NGUITools.AddChild(GetComponentInChildren<UIRoot>().gameObject, sortTypeDialogPrefab);
-			UserCharacterSortTypeDialogController controller = obj.GetComponent<UserCharacterSortTypeDialogController>();
+			GameObject sortTypeDialogObject = NGUITools.AddChild(GetComponentInChildren<UIRoot>().gameObject, sortTypeDialogPrefab);
+			UserCharacterSortTypeDialogController controller = sortTypeDialogObject.GetComponent<UserCharacterSortTypeDialogController>();
 			
 			controller.SortTypeSelected += delegate (SortType? sortType, Order? order) {
 				if (sortType != null) {
@@ -311,14 +311,14 @@ namespace Landetix.SceneRoot
 			TouchGuardManager.Guard("CharacterOwnListRoot.CallCharacterDetail.Tap");
 			
 			// 音源の演奏
-			((DeALAudio)DeALAudio.Instance).Play("CommonUISE", "Okay", (Action<PlayCompletedAudioNotice>)null);
+			DeALAudio.Instance.Play("CommonUISE", "Okay", null);
 			
 			// 少し待たないとモーションが途中で止まって見える
 			yield return new WaitForSeconds(0.075f);
 			
 			UserCharacterModel tappedCharacter = tappedObj.Character;
-			GameObject obj = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
-			CharacterDetailController characterDetailController = obj.GetComponent<CharacterDetailController>();
+			GameObject characterDetailObject = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
+			CharacterDetailController characterDetailController = characterDetailObject.GetComponent<CharacterDetailController>();
 			
 			// Only the tap path asks the detail screen to unload its texture; the long-tap path
 			// leaves it loaded.
@@ -339,14 +339,14 @@ namespace Landetix.SceneRoot
 			TouchGuardManager.Guard("CharacterOwnListRoot.CallCharacterDetail.LongTap");
 			
 			// 音源の演奏
-			((DeALAudio)DeALAudio.Instance).Play("CommonUISE", "Okay", (Action<PlayCompletedAudioNotice>)null);
+			DeALAudio.Instance.Play("CommonUISE", "Okay", null);
 			
 			// 少し待たないとモーションが途中で止まって見える
 			yield return new WaitForSeconds(0.075f);
 			
 			UserCharacterModel tappedCharacter = tappedObj.Character;
-			GameObject obj = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
-			CharacterDetailController characterDetailController = obj.GetComponent<CharacterDetailController>();
+			GameObject characterDetailObject = NGUITools.AddChild(uiRoot.gameObject, characterDetailPrefab);
+			CharacterDetailController characterDetailController = characterDetailObject.GetComponent<CharacterDetailController>();
 			
 			characterDetailController.Closing += delegate { tappedObj.UpdateBadge(); };
 			
@@ -451,14 +451,14 @@ namespace Landetix.SceneRoot
 		
 		private IEnumerator LoadBank ()
 		{
-			((DeALAudio)DeALAudio.Instance).LoadBank("CommonUISE");
-			((DeALAudio)DeALAudio.Instance).LoadBank("CommonNormalBGM");
+			DeALAudio.Instance.LoadBank("CommonUISE");
+			DeALAudio.Instance.LoadBank("CommonNormalBGM");
 			
-			while(((DeALAudio)DeALAudio.Instance).IsBankLoaded("CommonUISE") == false) {
+			while(DeALAudio.Instance.IsBankLoaded("CommonUISE") == false) {
 				yield return 0;
 			}
 			
-			while(((DeALAudio)DeALAudio.Instance).IsBankLoaded("CommonNormalBGM") == false) {
+			while(DeALAudio.Instance.IsBankLoaded("CommonNormalBGM") == false) {
 				yield return 0;
 			}
 			
@@ -467,8 +467,8 @@ namespace Landetix.SceneRoot
 		
 		private void UnloadBank ()
 		{
-			((DeALAudio)DeALAudio.Instance).UnloadBank("CommonNormalBGM");
-			((DeALAudio)DeALAudio.Instance).UnloadBank("CommonUISE");
+			DeALAudio.Instance.UnloadBank("CommonNormalBGM");
+			DeALAudio.Instance.UnloadBank("CommonUISE");
 		}
 
 		/// <summary>
@@ -514,7 +514,7 @@ namespace Landetix.SceneRoot
 			foreach (string unloadableItem in unloadableTexturePathList) {
 				Debug.Log(string.Format("unloading unused asset: {0}", unloadableItem));
 				
-				((CachedResourceManager)CachedResourceManager.Instance).DisposeResource(unloadableItem);
+				CachedResourceManager.Instance.DisposeResource(unloadableItem);
 			}
 		}
     }
