@@ -92,7 +92,7 @@ namespace Landetix.SceneRoot
 		
 		private void Awake()
 		{
-			((Component)this.dialogPanel).gameObject.HideByZ(-10000.0f);
+			this.dialogPanel.gameObject.HideByZ(-10000.0f);
 
 			// Subscribed in Awake, before Initialize starts the coroutine that waits on this flag,
 			// so a bank that finishes early still sets it.
@@ -481,9 +481,9 @@ namespace Landetix.SceneRoot
 			// and the tween component is destroyed so the next Begin makes a fresh one.
 			TouchGuardManager.Guard("CharacterEvolutionRoot.ShowDialogPanel");
 
-			((Component)this.dialogPanel).gameObject.ShowByZ(0.0f);
+			this.dialogPanel.gameObject.ShowByZ(0.0f);
 			this.dialogPanel.alpha = 0;
-			var tweenAlpha = TweenAlpha.Begin(((Component)this.dialogPanel).gameObject, 0.1f, 1);
+			var tweenAlpha = TweenAlpha.Begin(this.dialogPanel.gameObject, 0.1f, 1);
 			EventDelegate.Set(tweenAlpha.onFinished, delegate()
 				{
 					UnityEngine.Object.Destroy(tweenAlpha);
@@ -494,10 +494,10 @@ namespace Landetix.SceneRoot
 		// ダイアログパネルを非表示にする
 		private void HideDialogPanel()
 		{
-			var tweenAlpha = TweenAlpha.Begin(((Component)this.dialogPanel).gameObject, 0.1f, 0);
+			var tweenAlpha = TweenAlpha.Begin(this.dialogPanel.gameObject, 0.1f, 0);
 			EventDelegate.Set(tweenAlpha.onFinished, delegate()
 				{
-					((Component)this.dialogPanel).gameObject.HideByZ(-10000);
+					this.dialogPanel.gameObject.HideByZ(-10000);
 					UnityEngine.Object.Destroy(tweenAlpha);
 				});
 		}
@@ -523,7 +523,7 @@ namespace Landetix.SceneRoot
 			this.ShowDialogPanel();
 			// Each dialog is created as a child of the shared dialog panel; its handlers hide that
 			// panel before calling the caller's action.
-			var dialogObject = NGUITools.AddChild(((Component)this.dialogPanel).gameObject, characterDetailPrefab);
+			var dialogObject = NGUITools.AddChild(this.dialogPanel.gameObject, characterDetailPrefab);
 			var dialog = dialogObject.GetComponent<CharacterDetailController>();
 			// The character voice id is passed straight to the detail dialog.
 			uint initCharacterVoiceId = 16u;
@@ -568,7 +568,7 @@ namespace Landetix.SceneRoot
 		private void ShowInheritanceConfirmationDialog(string traitBookName, Action yesAction, Action noAction)
 		{
 			this.ShowDialogPanel();
-			var dialogObject = NGUITools.AddChild(((Component)this.dialogPanel).gameObject, inheritanceConfirmationDialogPrefab);
+			var dialogObject = NGUITools.AddChild(this.dialogPanel.gameObject, inheritanceConfirmationDialogPrefab);
 			var dialog = dialogObject.GetComponent<InheritanceConfirmationDialogController>();
 			dialog.YesSelected += () =>
 			{
@@ -593,7 +593,7 @@ namespace Landetix.SceneRoot
 		private void ShowInheritanceOverrideConfirmationDialog(string traitBookName, string beforeTraitName, string afterTraitName, Action yesAction, Action noAction)
 		{
 			this.ShowDialogPanel();
-			var dialogObject = NGUITools.AddChild(((Component)this.dialogPanel).gameObject, inheritanceOverrideConfirmationDialogPrefab);
+			var dialogObject = NGUITools.AddChild(this.dialogPanel.gameObject, inheritanceOverrideConfirmationDialogPrefab);
 			var dialog = dialogObject.GetComponent<InheritanceOverrideConfirmationDialogController>();
 			dialog.YesSelected += () =>
 			{
@@ -617,7 +617,7 @@ namespace Landetix.SceneRoot
 		private void ShowFilterDialog(TraitBookCandidatesViewModel.FilterType filterType, Action<TraitBookCandidatesViewModel.FilterType> yesAction, Action noAction)
 		{
 			this.ShowDialogPanel();
-			var dialogObject = NGUITools.AddChild(((Component)this.dialogPanel).gameObject, filterDialogPrefab);
+			var dialogObject = NGUITools.AddChild(this.dialogPanel.gameObject, filterDialogPrefab);
 			var dialog = dialogObject.GetComponent<FilterDialogController>();
 			dialog.YesSelected += selectedFilterType =>
 			{
