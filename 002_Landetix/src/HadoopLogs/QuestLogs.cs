@@ -611,16 +611,15 @@ namespace Landetix.HadoopLogs {
             if (statistic.SkillInvocationCountMap == null) {
                 trap = string.Empty;
             } else {
-                var warFieldssModel = HeapManager.Get( typeof(WarFieldSkillMaster).ToString ()) as WarFieldSkillMaster;
+                var warFieldSkillMaster = HeapManager.Get( typeof(WarFieldSkillMaster).ToString ()) as WarFieldSkillMaster;
                 
-                var warFieldSkillsTemp = warFieldssModel.Entries<WarFieldSkillMasterEntry>();
+                var warFieldSkills = warFieldSkillMaster.Entries<WarFieldSkillMasterEntry>();
                 // The skills are sorted by RequiredRank so that every position in the comma list
                 // always stands for the same skill. Skills with equal rank keep no guaranteed
                 // order, because List.Sort is not stable.
-                warFieldSkillsTemp.Sort(delegate(WarFieldSkillMasterEntry a, WarFieldSkillMasterEntry b) {
+                warFieldSkills.Sort(delegate(WarFieldSkillMasterEntry a, WarFieldSkillMasterEntry b) {
                     return (a.RequiredRank - b.RequiredRank);
                 });
-                var warFieldSkills = warFieldSkillsTemp;
                 
                 var trapArray = new List<string>();
                 var trapFlgMap = statistic.SkillInvocationCountMap;
@@ -630,7 +629,7 @@ namespace Landetix.HadoopLogs {
                         // The value is 1 if the skill appears in the invocation map at all,
                         // whatever its count, and 0 if it does not. For example, three skills
                         // where only the second was invoked give "0,1,0".
-                        trapArray.Add( (trapFlgMap.ContainsKey(warFieldSkillId)) ? ((int)1).ToString () : ((int)0).ToString ());
+                        trapArray.Add( (trapFlgMap.ContainsKey(warFieldSkillId)) ? 1.ToString () : 0.ToString ());
                     }
                 }
                 trap = string.Join(",", trapArray.ToArray());
