@@ -232,31 +232,31 @@ namespace Landetix.HadoopLogs
             List<EventSchedule> openingEventSchedules = new EventScheduleBuilder().BuildOpeningEventSchedules();
             // Only events open at this moment count, so the same player can log different flags
             // before and after an event closes.
-            openingEventSchedules.ForEach(obj => validEventIds.Add(obj.EventID));
+            openingEventSchedules.ForEach(schedule => validEventIds.Add(schedule.EventID));
 
             EventNPCWarFieldMaster eventNPCWarFieldMaster =
                 (EventNPCWarFieldMaster)TeldaRel.Transaction.HeapManager.Get(typeof(EventNPCWarFieldMaster).ToString());
             List<EventNPCWarFieldMasterEntry> openingEventNPCWarFieldMasterEntry = eventNPCWarFieldMaster.GetAllMatchedEntry<
                                                                                                       EventNPCWarFieldMasterEntry>
-                (obj => validEventIds.Contains((int)obj.EventID));
+                (entry => validEventIds.Contains((int)entry.EventID));
 
             List<uint> validScenarioIds = new List<uint>();
-            openingEventNPCWarFieldMasterEntry.ForEach(obj => validScenarioIds.Add(obj.ScenarioID));
+            openingEventNPCWarFieldMasterEntry.ForEach(entry => validScenarioIds.Add(entry.ScenarioID));
 
             UserNPCWarFieldData userNPCWarFieldData =
                 (UserNPCWarFieldData)TeldaRel.Transaction.HeapManager.Get(typeof(UserNPCWarFieldData).ToString());
-            List<UserNPCWarFieldDataEntry> result = userNPCWarFieldData.GetAllMatchedEntry<UserNPCWarFieldDataEntry>(obj =>
+            List<UserNPCWarFieldDataEntry> result = userNPCWarFieldData.GetAllMatchedEntry<UserNPCWarFieldDataEntry>(userData =>
                                                                                                                      validScenarioIds.
                                                                                                                          Contains
-                                                                                                                         (obj.
+                                                                                                                         (userData.
                                                                                                                               ScenarioID));
             // With several flagged scenarios the last one in list order wins; the flags are not
             // summed or combined.
-            result.ForEach(obj =>
+            result.ForEach(userData =>
             {
-                if (obj.BattleLoseFlag != 0)
+                if (userData.BattleLoseFlag != 0)
                 {
-                    battleLoseFlag = obj.BattleLoseFlag;
+                    battleLoseFlag = userData.BattleLoseFlag;
                 }
             });
 

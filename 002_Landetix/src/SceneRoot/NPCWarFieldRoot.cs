@@ -71,8 +71,8 @@ namespace Landetix.SceneRoot
             var eventScheduleBuilder = new EventScheduleBuilder();
             // Both opening and closed schedules are gathered, so a session that outlived its event
             // can still be matched to a schedule by CanPlay.
-            eventScheduleBuilder.BuildOpeningEventSchedules().ForEach(obj => schedules.Add(obj));
-            eventScheduleBuilder.BuildClosedEventSchedules().ForEach(obj => schedules.Add(obj));
+            eventScheduleBuilder.BuildOpeningEventSchedules().ForEach(schedule => schedules.Add(schedule));
+            eventScheduleBuilder.BuildClosedEventSchedules().ForEach(schedule => schedules.Add(schedule));
             eventMasterDao = (EventNPCWarFieldMaster)HeapManager.Get(typeof(EventNPCWarFieldMaster).ToString());
             userDataDao = (UserNPCWarFieldData)HeapManager.Get(typeof(UserNPCWarFieldData).ToString());
 
@@ -142,7 +142,7 @@ namespace Landetix.SceneRoot
             {
 
                 // 開催中のEventマスターを検索する
-                var eventMaster = eventMasterDao.GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(obj => obj.EventID == eventSchedule.EventID);
+                var eventMaster = eventMasterDao.GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(entry => entry.EventID == eventSchedule.EventID);
 
                 // Event内に開催中のイベントが無い、もしくは開催中のイベント内に有効なNPCWarFieldがない(開発か運用の設定ミス)
                 NPCWarFieldMaster masterDao = (NPCWarFieldMaster)HeapManager.Get(typeof(NPCWarFieldMaster).ToString());
@@ -394,16 +394,16 @@ namespace Landetix.SceneRoot
             // Progress counts only for scenarios of events in the opening or closed schedules;
             // records from other events are ignored, which makes a new event start fresh.
             List<uint> validEventIds = new List<uint>();
-            schedules.ForEach(obj => validEventIds.Add((uint)obj.EventID));
+            schedules.ForEach(schedule => validEventIds.Add((uint)schedule.EventID));
 
             EventNPCWarFieldMaster eventNPCWarFieldMaster = (EventNPCWarFieldMaster)HeapManager.Get(typeof(EventNPCWarFieldMaster).ToString());
             List<EventNPCWarFieldMasterEntry> eventNPCWarFieldMasterEntries = eventNPCWarFieldMaster.GetAllMatchedEntry<EventNPCWarFieldMasterEntry>(
-                obj => validEventIds.Contains(obj.EventID));
+                entry => validEventIds.Contains(entry.EventID));
 
             List<uint> validScenarioIds = new List<uint>();
-            eventNPCWarFieldMasterEntries.ForEach(obj => validScenarioIds.Add(obj.ScenarioID));
+            eventNPCWarFieldMasterEntries.ForEach(entry => validScenarioIds.Add(entry.ScenarioID));
 
-            return userDataDao.GetFirstMatchedEntry<UserNPCWarFieldDataEntry>(obj => validScenarioIds.Contains(obj.ScenarioID));
+            return userDataDao.GetFirstMatchedEntry<UserNPCWarFieldDataEntry>(userData => validScenarioIds.Contains(userData.ScenarioID));
         }
 
         /// <summary>
@@ -578,7 +578,7 @@ namespace Landetix.SceneRoot
             });
 
             // 開催中のEventマスターを検索
-            var eventMaster = eventMasterDao.GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(obj => obj.EventID == eventSchedule.EventID);
+            var eventMaster = eventMasterDao.GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(entry => entry.EventID == eventSchedule.EventID);
 
            
             if (eventMaster == null)
