@@ -305,7 +305,7 @@ namespace Landetix.HadoopLogs
                 GachaProductDao gachaProductDao = TeldaRel.Transaction.Dao.GetInstance<GachaProductDao>();
                 if (gachaProductDao != null)
                 {
-                    GachaProductDaoEntry gachaProductEntry = gachaProductDao.GetFirstMatchedEntry((GachaProductDaoEntry obj) => obj.ProductID == shopProductID);
+                    GachaProductDaoEntry gachaProductEntry = gachaProductDao.GetFirstMatchedEntry((GachaProductDaoEntry entry) => entry.ProductID == shopProductID);
                     if (gachaProductEntry != null)
                     {
                         PurchaseLog log = new PurchaseLog();

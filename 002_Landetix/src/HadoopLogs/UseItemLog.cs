@@ -264,7 +264,7 @@ namespace Landetix.HadoopLogs
 			if (gachaProductDao != null)
 			{
 				GachaProductDaoEntry gachaEntry = gachaProductDao.GetFirstMatchedEntry<GachaProductDaoEntry>(
-									(GachaProductDaoEntry obj) => { return obj.ProductID == shopProductID; });
+									(GachaProductDaoEntry entry) => { return entry.ProductID == shopProductID; });
 
 				if (gachaEntry != null)
 				{
