@@ -436,7 +436,7 @@ namespace Landetix.SceneRoot
             warFieldSelectionController.WarFieldSelected += OnWarFieldSelected;
 
             // Viewで同期を取るためのロジック
-            AbstractWarFieldViewModel currentWarFieldViewModel = listRegularWarFieldModel.Find(obj => obj.IsSelected);
+            AbstractWarFieldViewModel currentWarFieldViewModel = listRegularWarFieldModel.Find(warFieldViewModel => warFieldViewModel.IsSelected);
 
             // enable切りかえと、SelectCell(currentWarFieldViewModel)がほぼ同時のタイミングなので、
             // まずはenable切りかえしたうえで
