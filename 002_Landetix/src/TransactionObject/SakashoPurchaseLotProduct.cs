@@ -75,7 +75,7 @@ namespace Landetix.TransactionObject
             GachaProductDao gachaProductDao = Dao.GetInstance<GachaProductDao>();
             // The product is looked up only by ID; if no entry matches and the currency is gems,
             // product.Price throws.
-            GachaProductDaoEntry product = gachaProductDao.GetFirstMatchedEntry<GachaProductDaoEntry>(obj => obj.ProductID == productID);
+            GachaProductDaoEntry product = gachaProductDao.GetFirstMatchedEntry<GachaProductDaoEntry>(entry => entry.ProductID == productID);
             if (currencyID == CurrencyID.Gem)
             {
                 UserModel userModel = ModelFacade.Get<UserModel>();
