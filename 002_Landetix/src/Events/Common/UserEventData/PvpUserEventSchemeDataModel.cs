@@ -932,8 +932,8 @@ namespace Landetix.Events.Common.UserEventData
                 // resulting list, because the cast uses "as".
                 List<object> opponentsObj = this.data["Opponents"] as List<object>;
                 List<Dictionary<string, object>> opponents = new List<Dictionary<string, object>>();
-                opponentsObj.ForEach(delegate(object obj) {
-                    opponents.Add(obj as Dictionary<string, object>);
+                opponentsObj.ForEach(delegate(object opponent) {
+                    opponents.Add(opponent as Dictionary<string, object>);
                 });
 
                 this.opponents = opponents;
