@@ -38,11 +38,10 @@ namespace Landetix
 				/// </summary>
 				void Update()
 				{
-					float h = Height;
-					float tmp = h / 2.0f;
+					float halfHeight = Height / 2.0f;
 
-					topTarget.transform.localPosition = new Vector3(0.0f, offsetStartY - tmp, 0.0f);
-					bottomTarget.transform.localPosition = new Vector3(0.0f, offsetEndY + tmp, 0.0f);
+					topTarget.transform.localPosition = new Vector3(0.0f, offsetStartY - halfHeight, 0.0f);
+					bottomTarget.transform.localPosition = new Vector3(0.0f, offsetEndY + halfHeight, 0.0f);
 				}
 			}
 		}

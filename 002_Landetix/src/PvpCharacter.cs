@@ -96,15 +96,15 @@ namespace Landetix
                 /// </summary>
                 public uint GetCharacterTypeEffect(CharacterModel.Properties property)
                 {
-                    uint ret = 0;                        
+                    uint total = 0;                        
                     foreach (var effect in MaturedCharacterTypeEffects)
                     {
                         if (effect.ParameterType == property)
                         {
-                            ret += effect.Value;
+                            total += effect.Value;
                         }
                     }
-                    return ret;
+                    return total;
                 }
                 
                 public void Initialize( UserDeckCharacterDataEntry userDeckCharacter, Landetix.Model.Character.UserCharacterModel userCharacterModel, CityModel.PowerUpParams? cityPowerUpParams )

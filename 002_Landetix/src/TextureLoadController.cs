@@ -47,8 +47,7 @@ namespace Landetix
 					// Only the last dot is cut, so "a/b.c.png" becomes "a/b.c"; a path with no dot
 					// is kept whole.
 					var lastIndex = thumbnailPath.LastIndexOf(".");
-					var ret = lastIndex >= 0 ? thumbnailPath.Substring(0, lastIndex) : thumbnailPath;
-					return ret;
+					return lastIndex >= 0 ? thumbnailPath.Substring(0, lastIndex) : thumbnailPath;
 				}
 
 				Material ReplaceMaterial(Material mat, string path)
