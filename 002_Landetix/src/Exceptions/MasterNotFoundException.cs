@@ -33,10 +33,10 @@ namespace Landetix.Exceptions
         }
         
         public string GetJoinedIds(string separator) {
-            string[] array = new string[Ids.Count];
+            string[] idTexts = new string[Ids.Count];
             int i = 0;
-            foreach(uint id in Ids) { array[i++] = id.ToString (); }
-            return string.Join(separator, array);
+            foreach(uint id in Ids) { idTexts[i++] = id.ToString (); }
+            return string.Join(separator, idTexts);
         }
     }
     
