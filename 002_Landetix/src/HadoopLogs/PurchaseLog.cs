@@ -262,19 +262,19 @@ namespace Landetix.HadoopLogs
                 PurchaseLog log = new PurchaseLog();
                 
                 PurchaseType type;
-                // The shop currency is matched by its integer value: 100 is gem, 101 is gold and 2
-                // is money. Any other value is logged as Free.
-                switch ((int)product.Currency)
+                // Gem, gold and in-app (money) purchases map to their purchase types; any other
+                // currency is logged as Free.
+                switch (product.Currency)
                 {
-                    case 100:
+                    case TransactionObject.CurrencyID.Gem:
                         type = PurchaseType.Gem;
                         break;
                     
-                    case 101:
+                    case TransactionObject.CurrencyID.Gold:
                         type = PurchaseType.Gold;
                         break;
                     
-                    case 2:
+                    case TransactionObject.CurrencyID.In_App:
                         type = PurchaseType.Money;
                         break;
                     
