@@ -30,8 +30,7 @@ namespace Landetix.PushStrategy
 	
 	    protected override System.DateTime GetFireDate()
 	    {
-	        var fireDate = DateUtil.UnixTimeToDateTime(this.fireDateUnixTime);
-	        return fireDate;
+	        return DateUtil.UnixTimeToDateTime(this.fireDateUnixTime);
 	    }
 	
 	    protected override int GetApplicationIconBadgeNumber()

@@ -37,8 +37,7 @@ namespace Landetix.PushStrategy
 	        // If stamina is already full, that time is not in the future, so Pause will not
 	        // schedule the reminder.
 	        var staminaFullTime = this.user.GetStaminaFullRecoverTime(0) / 1000;
-	        var fireDate = DateUtil.UnixTimeToDateTime(staminaFullTime);
-	        return fireDate;
+	        return DateUtil.UnixTimeToDateTime(staminaFullTime);
 	    }
 	
 	    protected override int GetApplicationIconBadgeNumber()
