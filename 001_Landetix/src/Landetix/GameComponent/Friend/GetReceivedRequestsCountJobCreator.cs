@@ -17,8 +17,7 @@ namespace Landetix.GameComponent.Friend
 		public IJob Create(Action onFinish)
 		{
 			this.onFinish = onFinish;
-			IJob job = new TeldaRel.Job (GetReceivedRequestsCount (), "GetReceivedRequestsCount");
-			return job;
+			return new TeldaRel.Job (GetReceivedRequestsCount (), "GetReceivedRequestsCount");
 		}
 
 		IEnumerator GetReceivedRequestsCount()
