@@ -68,8 +68,7 @@ namespace Landetix
                     // loaded.
                     var pvpEventBgMaster    = HeapManager.Get( typeof( PvpEventBgMaster ).ToString() ) as PvpEventBgMaster;
                     int range               = userStatus.GetPointRangeByPoint( point );
-                    var eventBgMaster       = pvpEventBgMaster.FindByEventIDAndRange( eventID, range );
-                    return eventBgMaster;
+                    return pvpEventBgMaster.FindByEventIDAndRange( eventID, range );
                 }
 
                 string GetTexturePathByBgMaster( PvpEventBgMasterEntry bgMaster )
