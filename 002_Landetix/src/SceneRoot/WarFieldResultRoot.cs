@@ -418,8 +418,7 @@ namespace Landetix.SceneRoot
         private UserWarFieldSessionDataEntry GetUserWarFieldSessesionDataEntry()
         {
             var userWarFieldSessionDataDao = (UserWarFieldSessionData)TeldaRel.Transaction.HeapManager.Get(typeof(UserWarFieldSessionData).ToString());
-            var entry = userWarFieldSessionDataDao.GetFirstMatchedEntry<UserWarFieldSessionDataEntry>(e => true);
-            return entry;
+            return userWarFieldSessionDataDao.GetFirstMatchedEntry<UserWarFieldSessionDataEntry>(e => true);
         }
 
 
