@@ -123,8 +123,7 @@ namespace Landetix.Library.Boumaru.Transaction
 				
 				// The response holds a single object, so the first entry is the listing; it stays
 				// null when the response is empty.
-				PvpListingDaoEntry p = dao.GetFirstMatchedEntry<PvpListingDaoEntry>( (e)=>{return true;} );
-				this.PvpListing = p;
+				this.PvpListing = dao.GetFirstMatchedEntry<PvpListingDaoEntry>( (e)=>{return true;} );
 			}
 		}
 	}

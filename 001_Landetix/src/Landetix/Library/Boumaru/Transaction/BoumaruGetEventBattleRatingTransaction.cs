@@ -28,8 +28,7 @@ namespace Landetix.Library.Boumaru.Transaction
 				daoList.Add(dao);
 				
 				// The response is a single object; with an empty response PvpRating stays null.
-				PvpRatingDaoEntry p = dao.GetFirstMatchedEntry<PvpRatingDaoEntry>( (PvpRatingDaoEntry e)=> {return true;} );
-				this.PvpRating = p;
+				this.PvpRating = dao.GetFirstMatchedEntry<PvpRatingDaoEntry>( (PvpRatingDaoEntry e)=> {return true;} );
 			}
 		}
 	}

@@ -37,11 +37,11 @@ namespace Landetix.Library.Boumaru.Transaction
 			this.Grades = new Dictionary<int, uint>();
 			if(dict != null && dict.Contains("UserGrades"))
 			{
-				List<object> success = dict["UserGrades"] as List<object>;
-				foreach (object o in success) {
-					IDictionary d = o as IDictionary;
-					int playerId = int.Parse(d["PlayerID"].ToString());
-					uint grade = uint.Parse(d["Grade"].ToString());
+				List<object> userGrades = dict["UserGrades"] as List<object>;
+				foreach (object userGradeObject in userGrades) {
+					IDictionary userGrade = userGradeObject as IDictionary;
+					int playerId = int.Parse(userGrade["PlayerID"].ToString());
+					uint grade = uint.Parse(userGrade["Grade"].ToString());
 					this.Grades.Add(playerId, grade);
 				}
 			}
