@@ -93,27 +93,27 @@ namespace Landetix.Dao.Extensions {
 				}
 			}
     
-    	Dictionary<TOutKey, TOutValue> d = new Dictionary<TOutKey, TOutValue>();
+    	Dictionary<TOutKey, TOutValue> convertedDict = new Dictionary<TOutKey, TOutValue>();
     		
 		foreach (KeyValuePair<string, object> pair in boxedDict) {
         	// Two source keys can convert to the same key; only the first one met survives and
         	// later values are dropped, which depends on the source enumeration order.
-        	TOutKey k = keyConverter(pair.Key);
+        	TOutKey convertedKey = keyConverter(pair.Key);
         	
-        	if (!d.ContainsKey(k)) {
+        	if (!convertedDict.ContainsKey(convertedKey)) {
         		// keyConverter runs a second time here, so it should give the same result for the
         		// same input.
-        		d.Add(keyConverter(pair.Key), valueConverter(pair.Value));
+        		convertedDict.Add(keyConverter(pair.Key), valueConverter(pair.Value));
 			}
       	}
       
 			// An empty child, or one whose pairs all collided into nothing, gives null under the
 			// Null policy.
-			if (d.Count == 0 && convertEmptyType == ConvertEmptyType.Null) {
+			if (convertedDict.Count == 0 && convertEmptyType == ConvertEmptyType.Null) {
 				return null;
 			}
 			
-      return d;
+      return convertedDict;
     }
     
 		
@@ -216,12 +216,12 @@ namespace Landetix.Dao.Extensions {
       Dictionary<string, object> convertedDict = new Dictionary<string, object>();
         
 	  foreach (KeyValuePair<TInKey, TInValue> pair in dict) {
-    	string k = keyConverter(pair.Key);
+    	string convertedKey = keyConverter(pair.Key);
     	
     	// When converted keys collide, the first pair wins; for example, keys 1 and "1" that both
     	// convert to "1" keep the value of whichever comes first.
-    	if (!convertedDict.ContainsKey(k)) {
-    		convertedDict.Add(k, valueConverter(pair.Value));
+    	if (!convertedDict.ContainsKey(convertedKey)) {
+    		convertedDict.Add(convertedKey, valueConverter(pair.Value));
 		}
       }
 
