@@ -29,15 +29,15 @@ namespace Landetix.Dao.PlayerData
 			Characters = new Dictionary<byte, MinimalCharacterData>();
 			foreach (DictionaryEntry slot in (dict["characters"] as IDictionary) ?? new Hashtable())
 			{
-				IDictionary c = (IDictionary)slot.Value;
+				IDictionary character = (IDictionary)slot.Value;
 				Dictionary<uint, uint> traits = new Dictionary<uint, uint>();
-				foreach (DictionaryEntry trait in (c["inherited_traits"] as IDictionary) ?? new Hashtable())
+				foreach (DictionaryEntry trait in (character["inherited_traits"] as IDictionary) ?? new Hashtable())
 				{
 					traits[Convert.ToUInt32(trait.Key)] = Convert.ToUInt32(trait.Value);
 				}
-				Characters[Convert.ToByte(slot.Key)] = new MinimalCharacterData(Convert.ToUInt32(c["character_id"]), Convert.ToUInt32(c["character_exp"]),
-					Convert.ToUInt32(c["character_luck"]), Convert.ToUInt32(c["character_limit_break_level"]), Convert.ToUInt32(c["character_current_character_type_id"]),
-					((c["character_matured_character_type_ids"] as IList) ?? new object[0]).Cast<object>().Select(id => Convert.ToUInt32(id)).ToList(), traits);
+				Characters[Convert.ToByte(slot.Key)] = new MinimalCharacterData(Convert.ToUInt32(character["character_id"]), Convert.ToUInt32(character["character_exp"]),
+					Convert.ToUInt32(character["character_luck"]), Convert.ToUInt32(character["character_limit_break_level"]), Convert.ToUInt32(character["character_current_character_type_id"]),
+					((character["character_matured_character_type_ids"] as IList) ?? new object[0]).Cast<object>().Select(id => Convert.ToUInt32(id)).ToList(), traits);
 			}
 		}
 	}
