@@ -38,7 +38,7 @@ namespace Landetix.TransactionObject
 			// the construction gem deduction below is skipped.
 			if (TeldaRel.Transaction.Dao.GetInstance<UserVirtualCurrency>() != null)
 			{
-				//ジェムが巻き戻ってしまうのを対応 #423
+				//ジェムが巻き戻ってしまうのを対応
 				SakashoPurchaseUtility.DeserializeBalances(json);
 				return;
 			}
@@ -49,7 +49,6 @@ namespace Landetix.TransactionObject
 			UserVirtualCurrency userVirtualCurrency = new UserVirtualCurrency(items);
 			HeapManager.Add(userVirtualCurrency.DictionaryKey, userVirtualCurrency);
 
-			//#1152で追加
 			CityModel cityModel = ModelFacade.Get<CityModel>();
 			//建設中の建物があれば減らしてやる
 			uint gemForCompleteConstruction = cityModel.GetUnpurchasedGemForCompleteConstruction();
