@@ -12,14 +12,14 @@ namespace Landetix.Dao.MasterData
 		public CharacterLineageMaster(IList list) : base(list) {}
 		public CharacterLineageMaster(IDictionary dict) : base(dict) {}
 
-		public CharacterLineageMasterEntry FindByCharacterID(uint arg0)
+		public CharacterLineageMasterEntry FindByCharacterID(uint characterID)
 		{
-			return GetFirstMatchedEntry<CharacterLineageMasterEntry>(e => e.CharacterID == arg0);
+			return GetFirstMatchedEntry<CharacterLineageMasterEntry>(e => e.CharacterID == characterID);
 		}
 
-		public List<CharacterLineageMasterEntry> FindByLineageID(uint arg0)
+		public List<CharacterLineageMasterEntry> FindByLineageID(uint lineageID)
 		{
-			return GetAllMatchedEntry<CharacterLineageMasterEntry>(e => e.LineageID == arg0);
+			return GetAllMatchedEntry<CharacterLineageMasterEntry>(e => e.LineageID == lineageID);
 		}
 
 	}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public CharacterMaster(IList list) : base(list) {}
 		public CharacterMaster(IDictionary dict) : base(dict) {}
 
-		public List<CharacterMasterEntry> FindByIDs(IList<uint> arg0)
+		public List<CharacterMasterEntry> FindByIDs(IList<uint> ids)
 		{
-			return GetAllMatchedEntry<CharacterMasterEntry>(e => arg0.Contains(e.ID));
+			return GetAllMatchedEntry<CharacterMasterEntry>(e => ids.Contains(e.ID));
 		}
 
 		public List<CharacterMasterEntry> FindByJobID(uint jobID)

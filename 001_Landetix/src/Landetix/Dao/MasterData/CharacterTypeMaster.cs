@@ -12,14 +12,14 @@ namespace Landetix.Dao.MasterData
 		public CharacterTypeMaster(IList list) : base(list) {}
 		public CharacterTypeMaster(IDictionary dict) : base(dict) {}
 
-		public IList<CharacterTypeMasterEntry> FindByCategory(CharacterTypeMasterEntry.CharacterTypeCategory arg0)
+		public IList<CharacterTypeMasterEntry> FindByCategory(CharacterTypeMasterEntry.CharacterTypeCategory category)
 		{
-			return GetAllMatchedEntry<CharacterTypeMasterEntry>(e => e.Category == arg0);
+			return GetAllMatchedEntry<CharacterTypeMasterEntry>(e => e.Category == category);
 		}
 
-		public IList<CharacterTypeMasterEntry> FindByIDs(IList<uint> arg0)
+		public IList<CharacterTypeMasterEntry> FindByIDs(IList<uint> ids)
 		{
-			return GetAllMatchedEntry<CharacterTypeMasterEntry>(e => arg0.Contains(e.ID));
+			return GetAllMatchedEntry<CharacterTypeMasterEntry>(e => ids.Contains(e.ID));
 		}
 
 	}

@@ -17,9 +17,9 @@ namespace Landetix.Dao.MasterData
 			return GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(e => e.EventID == eventID);
 		}
 
-		public EventNPCWarFieldMasterEntry FindByScenarioID(uint arg0)
+		public EventNPCWarFieldMasterEntry FindByScenarioID(uint scenarioID)
 		{
-			return GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(e => e.ScenarioID == arg0);
+			return GetFirstMatchedEntry<EventNPCWarFieldMasterEntry>(e => e.ScenarioID == scenarioID);
 		}
 
 	}

@@ -12,14 +12,14 @@ namespace Landetix.Dao.MasterData
 		public NPCWarFieldMaster(IList list) : base(list) {}
 		public NPCWarFieldMaster(IDictionary dict) : base(dict) {}
 
-		public List<NPCWarFieldMasterEntry> FindByScenarioIDAndRange(uint arg0, uint arg1)
+		public List<NPCWarFieldMasterEntry> FindByScenarioIDAndRange(uint scenarioID, uint range)
 		{
-			return GetAllMatchedEntry<NPCWarFieldMasterEntry>(e => e.ScenarioID == arg0 && e.Range == arg1);
+			return GetAllMatchedEntry<NPCWarFieldMasterEntry>(e => e.ScenarioID == scenarioID && e.Range == range);
 		}
 
-		public NPCWarFieldMasterEntry FindByWarFieldID(uint arg0)
+		public NPCWarFieldMasterEntry FindByWarFieldID(uint warFieldID)
 		{
-			return GetFirstMatchedEntry<NPCWarFieldMasterEntry>(e => e.WarFieldID == arg0);
+			return GetFirstMatchedEntry<NPCWarFieldMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 		public NPCWarFieldMasterEntry FindFirstWarFieldByRange(uint scenarioID, uint range)

@@ -12,14 +12,14 @@ namespace Landetix.Dao.MasterData
 		public NPCWarFieldRewardMaster(IList list) : base(list) {}
 		public NPCWarFieldRewardMaster(IDictionary dict) : base(dict) {}
 
-		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldID(uint arg0)
+		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldID(uint warFieldID)
 		{
-			return GetAllMatchedEntry<NPCWarFieldRewardMasterEntry>(e => e.WarFieldID == arg0);
+			return GetAllMatchedEntry<NPCWarFieldRewardMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
-		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldIDs(List<uint> arg0)
+		public List<NPCWarFieldRewardMasterEntry> FindAllByWarFieldIDs(List<uint> warFieldIDs)
 		{
-			return GetAllMatchedEntry<NPCWarFieldRewardMasterEntry>(e => arg0.Contains(e.WarFieldID));
+			return GetAllMatchedEntry<NPCWarFieldRewardMasterEntry>(e => warFieldIDs.Contains(e.WarFieldID));
 		}
 
 	}

@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public PvpEventMaster(IList list) : base(list) {}
 		public PvpEventMaster(IDictionary dict) : base(dict) {}
 
-		public PvpEventMasterEntry FindByEventID(int arg0)
+		public PvpEventMasterEntry FindByEventID(int eventID)
 		{
-			return GetFirstMatchedEntry<PvpEventMasterEntry>(e => e.EventID == arg0);
+			return GetFirstMatchedEntry<PvpEventMasterEntry>(e => e.EventID == eventID);
 		}
 
 	}

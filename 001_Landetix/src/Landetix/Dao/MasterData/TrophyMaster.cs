@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public TrophyMaster(IList list) : base(list) {}
 		public TrophyMaster(IDictionary dict) : base(dict) {}
 
-		public List<TrophyMasterEntry> FindAllByEventID(int arg0)
+		public List<TrophyMasterEntry> FindAllByEventID(int eventID)
 		{
-			return GetAllMatchedEntry<TrophyMasterEntry>(e => e.EventID == arg0);
+			return GetAllMatchedEntry<TrophyMasterEntry>(e => e.EventID == eventID);
 		}
 
 	}

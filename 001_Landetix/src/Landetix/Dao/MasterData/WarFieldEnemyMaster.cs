@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldEnemyMaster(IList list) : base(list) {}
 		public WarFieldEnemyMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldEnemyMasterEntry> FindAllByIDs(List<uint> arg0)
+		public List<WarFieldEnemyMasterEntry> FindAllByIDs(List<uint> ids)
 		{
-			return GetAllMatchedEntry<WarFieldEnemyMasterEntry>(e => arg0.Contains(e.ID));
+			return GetAllMatchedEntry<WarFieldEnemyMasterEntry>(e => ids.Contains(e.ID));
 		}
 
 	}

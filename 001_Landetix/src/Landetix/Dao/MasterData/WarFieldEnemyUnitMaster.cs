@@ -12,9 +12,9 @@ namespace Landetix.Dao.MasterData
 		public WarFieldEnemyUnitMaster(IList list) : base(list) {}
 		public WarFieldEnemyUnitMaster(IDictionary dict) : base(dict) {}
 
-		public List<WarFieldEnemyUnitMasterEntry> FindAllByWarFieldID(uint arg0)
+		public List<WarFieldEnemyUnitMasterEntry> FindAllByWarFieldID(uint warFieldID)
 		{
-			return GetAllMatchedEntry<WarFieldEnemyUnitMasterEntry>(e => e.WarFieldID == arg0);
+			return GetAllMatchedEntry<WarFieldEnemyUnitMasterEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 	}

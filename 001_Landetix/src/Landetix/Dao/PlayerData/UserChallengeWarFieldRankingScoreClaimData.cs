@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserChallengeWarFieldRankingScoreClaimData(IList list) : base(list) {}
 		public UserChallengeWarFieldRankingScoreClaimData(IDictionary dict) : base(dict) {}
 
-		public UserChallengeWarFieldRankingScoreClaimDataEntry FindByKey(string arg0)
+		public UserChallengeWarFieldRankingScoreClaimDataEntry FindByKey(string key)
 		{
-			return GetFirstMatchedEntry<UserChallengeWarFieldRankingScoreClaimDataEntry>(e => e.Key == arg0);
+			return GetFirstMatchedEntry<UserChallengeWarFieldRankingScoreClaimDataEntry>(e => e.Key == key);
 		}
 
 	}

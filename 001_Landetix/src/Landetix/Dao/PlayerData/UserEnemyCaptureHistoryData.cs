@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserEnemyCaptureHistoryData(IList list) : base(list) {}
 		public UserEnemyCaptureHistoryData(IDictionary dict) : base(dict) {}
 
-		public UserEnemyCaptureHistoryDataEntry FindByWarFieldEnemyID(uint arg0)
+		public UserEnemyCaptureHistoryDataEntry FindByWarFieldEnemyID(uint warFieldEnemyID)
 		{
-			return GetFirstMatchedEntry<UserEnemyCaptureHistoryDataEntry>(e => e.WarFieldEnemyID == arg0);
+			return GetFirstMatchedEntry<UserEnemyCaptureHistoryDataEntry>(e => e.WarFieldEnemyID == warFieldEnemyID);
 		}
 
 	}

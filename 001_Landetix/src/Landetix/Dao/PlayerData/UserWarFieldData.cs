@@ -12,9 +12,9 @@ namespace Landetix.Dao.PlayerData
 		public UserWarFieldData(IList list) : base(list) {}
 		public UserWarFieldData(IDictionary dict) : base(dict) {}
 
-		public UserWarFieldDataEntry FindByWarFieldID(uint arg0)
+		public UserWarFieldDataEntry FindByWarFieldID(uint warFieldID)
 		{
-			return GetFirstMatchedEntry<UserWarFieldDataEntry>(e => e.WarFieldID == arg0);
+			return GetFirstMatchedEntry<UserWarFieldDataEntry>(e => e.WarFieldID == warFieldID);
 		}
 
 	}
