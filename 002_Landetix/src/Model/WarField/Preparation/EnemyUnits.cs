@@ -173,7 +173,7 @@ namespace Landetix.Model.WarField.Preparation
 			List<uint> capturableEnemies = new List<uint>();
 			foreach (var unit in this.enemyUnits) {
 				if (unit.HasCaptureEnemy()) {
-					unit.CapturableEnemies().ForEach(enemyID => capturableEnemies.Add(enemyID));
+					unit.CapturableEnemies().ForEach(characterID => capturableEnemies.Add(characterID));
 				}
 			}
 			return capturableEnemies;
