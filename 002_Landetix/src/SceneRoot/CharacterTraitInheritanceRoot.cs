@@ -525,10 +525,10 @@ namespace Landetix.SceneRoot
 			// panel before calling the caller's action.
 			var dialogObject = NGUITools.AddChild(this.dialogPanel.gameObject, characterDetailPrefab);
 			var dialog = dialogObject.GetComponent<CharacterDetailController>();
-			// The character voice id is passed straight to the detail dialog.
-			uint initCharacterVoiceId = 16u;
+			// The detail dialog is opened with its protection button.
+			uint detailShowType = (uint)CharacterDetailController.ShowType.PROTECTION_BUTTON;
 			dialog.IsUnloadTexture = true;
-			dialog.Initialize(userCharacter, initCharacterVoiceId);
+			dialog.Initialize(userCharacter, detailShowType);
 			// The dialog is drawn one depth above the panel so it sits over the panel's backdrop.
 			dialog.SetPanelDepth(dialogPanel.depth + 1);
 			dialog.Closing += CloseCharacterDetail;
