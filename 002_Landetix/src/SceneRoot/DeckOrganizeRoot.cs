@@ -1640,7 +1640,7 @@ namespace Landetix.SceneRoot {
       };
       // The voice bank is unloaded only after the completion notice; if the callback never fires
       // the coroutine waits forever and the bank stays loaded.
-      DeALAudio.Instance.PlayVoice(17, (int)characterID, voiceCallback);
+      DeALAudio.Instance.PlayVoice((int)PlayVoiceSituations.DeckOrganizeSetCharacter, (int)characterID, voiceCallback);
 
       // 終了を検知する
       while (!played) {

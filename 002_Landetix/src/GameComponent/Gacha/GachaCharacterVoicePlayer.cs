@@ -47,7 +47,7 @@ namespace Landetix.GameComponent.Gacha
 
         public static AudioEvent PlayVoice(uint characterID)
         {
-            return DeALAudio.Instance.PlayVoice(12, (int)characterID);
+            return DeALAudio.Instance.PlayVoice((int)PlayVoiceSituations.GachaCharacterAppear, (int)characterID);
         }
 
         public static void UnloadVoiceBank()
