@@ -343,6 +343,26 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void TheHudPanelShownWithATweenFadesOutWhenItIsHiddenWithOne()
+        {
+            PlayerLoop.Reset();
+            // Hidden at once, as Initialize leaves it (whose auto mode UI needs the battle).
+            var panel = DeckEditorJobTests.Blank<BattleHUDPanelBase>("Panel");
+            panel.Hide(0f);
+            panel.Show(0.2f);
+            for (int i = 0; i < 10; i++) PlayerLoop.Step(0.05f);
+            var widget = panel.GetComponentInChildren<BattleUIPanelFix>().GetComponent<UIWidget>();
+            Assert.Equal(1f, widget.alpha);
+
+            panel.Hide(0.2f);
+            PlayerLoop.Step(0.05f);
+            Assert.InRange(widget.alpha, 0.5f, 0.9f);
+            for (int i = 0; i < 10; i++) PlayerLoop.Step(0.05f);
+            Assert.Equal(0f, widget.alpha);
+            PlayerLoop.Reset();
+        }
+
+        [Fact]
         public void ASkillsSoundBanksNamingOneBankTwiceEndTheirLoadOnce()
         {
             PlayerLoop.Reset();

@@ -703,8 +703,7 @@ namespace Landetix.GameComponent.Battle
       InitTweener();
       ResetTo(Vector3.one, 1f, true);
       tweenDirection = TweenDirection.Open;
-      // tweenDirection is set to Open first so the close below takes the Open branch.
-      // CloseInternal then sets the direction back to Open for the next OpenInternal.
+      // CloseInternal then sets the direction to Close, so the next OpenInternal resets its factor.
       CloseInternal(0, 0, true);
       autoModeUI.Initialize();
       if (logWindow != null)
@@ -827,9 +826,8 @@ namespace Landetix.GameComponent.Battle
         TweenTo(Vector3.one, 1, duration, delay, onlyAlphaAnime,
           tweenDirection == TweenDirection.Close);
       }
-      // After opening, the next expected direction is Close. This value decides whether the next
-      // tween resets its factor.
-      tweenDirection = TweenDirection.Close;
+      // The panel now heads Open. The next tween resets its factor only when it heads the other way.
+      tweenDirection = TweenDirection.Open;
     }
 
     /// <summary>
@@ -856,7 +854,7 @@ namespace Landetix.GameComponent.Battle
           StartCoroutine("CloseToNoneActive");
         }
       }
-      tweenDirection = TweenDirection.Open;
+      tweenDirection = TweenDirection.Close;
     }
     /// <summary>
     /// The panel is deactivated only after every tweener has disabled itself, which the Once style
