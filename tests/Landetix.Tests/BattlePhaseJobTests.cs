@@ -363,6 +363,18 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void TheHelperIconOfACharacterWhoseThumbnailIsNotLoadedStillShowsItsAttribute()
+        {
+            using (TutorialJobTests.NewPlayer())
+            {
+                var icon = DeckEditorJobTests.Blank<BattleHelperIcon>("HelperIcon");
+                icon.Initialize(10200022);
+                Assert.Null(icon.GetComponentInChildren<UI2DSprite>().sprite2D);
+                Assert.StartsWith("btl_attr_", icon.GetComponentInChildren<UISprite>().spriteName);
+            }
+        }
+
+        [Fact]
         public void ASkillsSoundBanksNamingOneBankTwiceEndTheirLoadOnce()
         {
             PlayerLoop.Reset();

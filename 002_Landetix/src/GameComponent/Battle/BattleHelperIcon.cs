@@ -170,18 +170,19 @@ namespace Landetix.GameComponent.Battle
 			string spritePath = Path.Character.Thumbnail(characterID);
 			Texture2D spriteTexture = TeldaRel.Singleton<CachedResourceManager>.Instance.ResourceCache.GetResource<Texture2D>(spritePath);
 
-			// Only a warning is logged, and execution continues to spriteTexture.width below even
-			// when the texture is null.
+			// A missing texture is only logged, and the sprite and its main texture stay unset.
 			if (spriteTexture == null)
 			{
 				Debug.LogWarning("No texture loaded: " + spritePath);
 			}
+			else
+			{
+				Rect rect = new Rect(0, 0, spriteTexture.width, spriteTexture.height);
+				Sprite sprite = Sprite.Create(spriteTexture, rect, new Vector2(0.5f, 0.5f), 100);
+				characterSprite.sprite2D = sprite;
 
-			Rect rect = new Rect(0, 0, spriteTexture.width, spriteTexture.height);
-			Sprite sprite = Sprite.Create(spriteTexture, rect, new Vector2(0.5f, 0.5f), 100);
-			characterSprite.sprite2D = sprite;
-
-			material.SetTexture("_MainTex", spriteTexture);
+				material.SetTexture("_MainTex", spriteTexture);
+			}
 
 			// マスク反映
 			string maskPath = Path.Character.ThumbnailMask(characterID);
