@@ -375,6 +375,23 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void TheWarFieldsCharacterSpritesOfUnloadedImagesGetTheirMaterialAndNoSprite()
+        {
+            var helper = new Landetix.GameComponent.NPCWarField.Helper.CharacterSpriteHelper(new ResourceCache());
+            var thumbnail = DeckEditorJobTests.Blank<UI2DSprite>("Thumbnail");
+            var circle = DeckEditorJobTests.Blank<UI2DSprite>("Circle");
+            var bustUp = DeckEditorJobTests.Blank<UI2DSprite>("BustUp");
+            helper.LoadThumbnail(thumbnail, 10200022);
+            helper.LoadCircleThumbnail(circle, 10200022);
+            helper.LoadBustUpWithMask(bustUp, 10200022, new Texture2D(1, 1));
+            foreach (var sprite in new[] { thumbnail, circle, bustUp })
+            {
+                Assert.NotNull(sprite.material);
+                Assert.Null(sprite.sprite2D);
+            }
+        }
+
+        [Fact]
         public void ASkillsSoundBanksNamingOneBankTwiceEndTheirLoadOnce()
         {
             PlayerLoop.Reset();

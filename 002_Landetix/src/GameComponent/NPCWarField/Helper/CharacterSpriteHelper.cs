@@ -51,16 +51,17 @@ namespace Landetix.GameComponent.NPCWarField.Helper {
 			var material = new Material(MaskedSpriteShader);
 			var cachePath = Path.Character.Thumbnail(characterID);
 			var mainTex   = resourceCache.GetResource<Texture2D>(cachePath);
-			// Only a warning is logged; execution continues and the next line reads mainTex.width.
+			// A missing texture is only logged, and the sprite and its main texture stay unset.
 			if (mainTex == null) {
 				Debug.LogWarning("No texture loaded: " + cachePath);
+			} else {
+				var rect      = new Rect(0f, 0f, mainTex.width, mainTex.height);
+				// Pivot at the centre and 100 pixels per unit; the rect covers the whole texture, for
+				// example 256 by 256.
+				var sprite    = Sprite.Create(mainTex, rect, new Vector2(0.5f, 0.5f), 100);
+				characterSprite.sprite2D = sprite;
+				material.SetTexture("_MainTex", mainTex);
 			}
-			var rect      = new Rect(0f, 0f, mainTex.width, mainTex.height);
-			// Pivot at the centre and 100 pixels per unit; the rect covers the whole texture, for
-			// example 256 by 256.
-			var sprite    = Sprite.Create(mainTex, rect, new Vector2(0.5f, 0.5f), 100);
-			characterSprite.sprite2D = sprite;
-			material.SetTexture("_MainTex", mainTex);
 
 			var maskPath = Path.Character.ThumbnailMask(characterID);
 			var maskTex = resourceCache.GetResource<Texture2D>(maskPath);
@@ -80,11 +81,12 @@ namespace Landetix.GameComponent.NPCWarField.Helper {
 			var mainTex   = resourceCache.GetResource<Texture2D>(cachePath);
 			if (mainTex == null) {
 				Debug.LogWarning("No texture loaded: " + cachePath);
+			} else {
+				var rect      = new Rect(0f, 0f, mainTex.width, mainTex.height);
+				var sprite    = Sprite.Create(mainTex, rect, new Vector2(0.5f, 0.5f), 100);
+				characterSprite.sprite2D = sprite;
+				material.SetTexture("_MainTex", mainTex);
 			}
-			var rect      = new Rect(0f, 0f, mainTex.width, mainTex.height);
-			var sprite    = Sprite.Create(mainTex, rect, new Vector2(0.5f, 0.5f), 100);
-			characterSprite.sprite2D = sprite;
-			material.SetTexture("_MainTex", mainTex);
 
 			var maskPath = Path.Character.ThumbnailMask(characterID);
 			var maskTex = resourceCache.GetResource<Texture2D>(maskPath);
@@ -107,11 +109,12 @@ namespace Landetix.GameComponent.NPCWarField.Helper {
 			var mainTex   = resourceCache.GetResource<Texture2D>(cachePath);
 			if (mainTex == null) {
 				Debug.LogWarning("No texture loaded: " + cachePath);
+			} else {
+				var rect      = new Rect(0f, 0f, mainTex.width, mainTex.height);
+				var sprite    = Sprite.Create(mainTex, rect, new Vector2(0.5f, 0.5f), 100);
+				characterSprite.sprite2D = sprite;
+				material.SetTexture("_MainTex", mainTex);
 			}
-			var rect      = new Rect(0f, 0f, mainTex.width, mainTex.height);
-			var sprite    = Sprite.Create(mainTex, rect, new Vector2(0.5f, 0.5f), 100);
-			characterSprite.sprite2D = sprite;
-			material.SetTexture("_MainTex", mainTex);
 
 			var maskPath = Path.Character.BustUpStillMask(characterID);
 			var maskTex = resourceCache.GetResource<Texture2D>(maskPath);
