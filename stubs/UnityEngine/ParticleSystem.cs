@@ -1,6 +1,6 @@
 // Stand-in for the game engine (UnityEngine): particle systems and trail renderers. No particle
-// is simulated or drawn here: a system keeps its settings and its playing state, which ends (for a
-// system that does not loop) when its duration has run on the game clock.
+// is simulated or drawn here: a system keeps its settings, the particles last set on it, and its
+// playing state, which ends (for a system that does not loop) when its duration has run on the game clock.
 using System.Linq;
 
 namespace UnityEngine
@@ -107,9 +107,22 @@ namespace UnityEngine
         }
 
 
-        public int GetParticles(Particle[] particles) => 0;
+        Particle[] m_Particles = new Particle[0];
 
-        public void SetParticles(Particle[] particles, int size) { }
+        public int particleCount => m_Particles.Length;
+
+        public int GetParticles(Particle[] particles)
+        {
+            int count = Mathf.Min(particles.Length, m_Particles.Length);
+            System.Array.Copy(m_Particles, particles, count);
+            return count;
+        }
+
+        public void SetParticles(Particle[] particles, int size)
+        {
+            m_Particles = new Particle[size];
+            System.Array.Copy(particles, m_Particles, size);
+        }
     }
 
     public class TrailRenderer : Renderer

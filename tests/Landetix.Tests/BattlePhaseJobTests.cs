@@ -392,6 +392,18 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AnEffectFadedAtOnceKeepsAndFadesEachOfItsLiveParticlesPastAHundred()
+        {
+            // As the storm's fade (BattleLightDirector) takes its billboards' particles to half their alpha.
+            var rain = new GameObject("Rain").AddComponent<ParticleSystem>();
+            rain.SetParticles(new ParticleSystem.Particle[150], 150);
+            new BattleParticleInstance.PsFader(rain).Fade(0.5f, true, 100);
+            var particles = new ParticleSystem.Particle[150];
+            Assert.Equal(150, rain.GetParticles(particles));
+            Assert.InRange(particles[149].color.a, 127, 128);
+        }
+
+        [Fact]
         public void ASkillsSoundBanksNamingOneBankTwiceEndTheirLoadOnce()
         {
             PlayerLoop.Reset();

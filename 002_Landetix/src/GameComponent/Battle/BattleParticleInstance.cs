@@ -237,9 +237,9 @@ namespace Landetix.GameComponent.Battle {
 						particleArrayLength = MAX_EMITTED_PARTICLES;
 					}
 
-					// Only the first particleArrayLength live particles, at most 100, are read and
-					// rewritten.
-					ParticleSystem.Particle[] particles = new ParticleSystem.Particle[particleArrayLength];
+					// SetParticles replaces the live set with what it is given, so the buffer holds every
+					// live particle even past particleArrayLength (at most 100).
+					ParticleSystem.Particle[] particles = new ParticleSystem.Particle[Mathf.Max(particleArrayLength, ps.particleCount)];
 					int particleCount = ps.GetParticles(particles);
 					for (int i = 0; i < particleCount; ++i)
 					{
