@@ -343,6 +343,67 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void TheHudPanelShownWithATweenFadesOutWhenItIsHiddenWithOne()
+        {
+            PlayerLoop.Reset();
+            // Hidden at once, as Initialize leaves it (whose auto mode UI needs the battle).
+            var panel = DeckEditorJobTests.Blank<BattleHUDPanelBase>("Panel");
+            panel.Hide(0f);
+            panel.Show(0.2f);
+            for (int i = 0; i < 10; i++) PlayerLoop.Step(0.05f);
+            var widget = panel.GetComponentInChildren<BattleUIPanelFix>().GetComponent<UIWidget>();
+            Assert.Equal(1f, widget.alpha);
+
+            panel.Hide(0.2f);
+            PlayerLoop.Step(0.05f);
+            Assert.InRange(widget.alpha, 0.5f, 0.9f);
+            for (int i = 0; i < 10; i++) PlayerLoop.Step(0.05f);
+            Assert.Equal(0f, widget.alpha);
+            PlayerLoop.Reset();
+        }
+
+        [Fact]
+        public void TheHelperIconOfACharacterWhoseThumbnailIsNotLoadedStillShowsItsAttribute()
+        {
+            using (TutorialJobTests.NewPlayer())
+            {
+                var icon = DeckEditorJobTests.Blank<BattleHelperIcon>("HelperIcon");
+                icon.Initialize(10200022);
+                Assert.Null(icon.GetComponentInChildren<UI2DSprite>().sprite2D);
+                Assert.StartsWith("btl_attr_", icon.GetComponentInChildren<UISprite>().spriteName);
+            }
+        }
+
+        [Fact]
+        public void TheWarFieldsCharacterSpritesOfUnloadedImagesGetTheirMaterialAndNoSprite()
+        {
+            var helper = new Landetix.GameComponent.NPCWarField.Helper.CharacterSpriteHelper(new ResourceCache());
+            var thumbnail = DeckEditorJobTests.Blank<UI2DSprite>("Thumbnail");
+            var circle = DeckEditorJobTests.Blank<UI2DSprite>("Circle");
+            var bustUp = DeckEditorJobTests.Blank<UI2DSprite>("BustUp");
+            helper.LoadThumbnail(thumbnail, 10200022);
+            helper.LoadCircleThumbnail(circle, 10200022);
+            helper.LoadBustUpWithMask(bustUp, 10200022, new Texture2D(1, 1));
+            foreach (var sprite in new[] { thumbnail, circle, bustUp })
+            {
+                Assert.NotNull(sprite.material);
+                Assert.Null(sprite.sprite2D);
+            }
+        }
+
+        [Fact]
+        public void AnEffectFadedAtOnceKeepsAndFadesEachOfItsLiveParticlesPastAHundred()
+        {
+            // As the storm's fade (BattleLightDirector) takes its billboards' particles to half their alpha.
+            var rain = new GameObject("Rain").AddComponent<ParticleSystem>();
+            rain.SetParticles(new ParticleSystem.Particle[150], 150);
+            new BattleParticleInstance.PsFader(rain).Fade(0.5f, true, 100);
+            var particles = new ParticleSystem.Particle[150];
+            Assert.Equal(150, rain.GetParticles(particles));
+            Assert.InRange(particles[149].color.a, 127, 128);
+        }
+
+        [Fact]
         public void ASkillsSoundBanksNamingOneBankTwiceEndTheirLoadOnce()
         {
             PlayerLoop.Reset();
