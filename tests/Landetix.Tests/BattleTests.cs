@@ -1,12 +1,17 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Landetix.Dao.MasterData;
+using Landetix.GameComponent.Battle;
 using Landetix.Model.Battle;
 using Landetix.Model.Character.Trait;
+using UnityEngine;
 using Xunit;
 using ValidType = Landetix.Model.Battle.TraitBattleParamData.ParamTargetValidType;
 
 namespace Landetix.Tests
 {
-    // The battle's rules in Model/Battle.
+    // The battle's rules in Model/Battle, and the battle scene's pawns and effects.
+    [Collection("Engine loop")]
     public class BattleTests
     {
         [Fact]
@@ -25,6 +30,28 @@ namespace Landetix.Tests
             Assert.False(AbnormalStateIDUtil.IsValidAbnormalStateID(AbnormalStateID.none));
             Assert.False(AbnormalStateIDUtil.IsValidAbnormalStateID(AbnormalStateID.InvalidID));
             Assert.Equal(string.Empty, AbnormalStateIDUtil.GetAbnormalStateName(AbnormalStateID.none));
+        }
+
+        [Fact]
+        public void AnInstantMotionTurnsToItsTargetOnlyAfterItsDelay()
+        {
+            PlayerLoop.Reset();
+            var squadObject = new GameObject("Target");
+            squadObject.SetActive(false);
+            var squad = squadObject.AddComponent<BattleSquad>();
+            typeof(BattleSquad).GetField("spawnPoints", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(squad, new List<GameObject>());
+            squadObject.transform.position = new Vector3(10f, 0f, 0f);
+            var pawn = new GameObject("Pawn");
+            pawn.AddComponent<Animation>();
+            pawn.AddComponent<BattlePawn>();
+            var action = pawn.AddComponent<BattlePawnActionInstantMotion>();
+            action.targetSquad = squad;
+            action.motionParam.AnimDelayTime = 1f;
+
+            for (int i = 0; i < 15; i++) PlayerLoop.Step();
+            Assert.Equal(Vector3.forward, pawn.transform.forward);
+            for (int i = 0; i < 30; i++) PlayerLoop.Step();
+            Assert.True(Vector3.Angle(pawn.transform.forward, Vector3.right) < 1f);
         }
     }
 }

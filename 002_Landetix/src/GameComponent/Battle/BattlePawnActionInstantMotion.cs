@@ -44,8 +44,7 @@ namespace Landetix.GameComponent.Battle
 			if(null != targetSquad)
 			{
 				PointToLookAt = targetSquad.BaryCenter;
-				StartCoroutine("Rotate");
-				// The flag lets EndAction stop Rotate only when it was started.
+				// ActionSequence starts Rotate after the delay; the flag lets EndAction stop it.
 				isRotating = true;
 			}
 						
@@ -80,7 +79,7 @@ namespace Landetix.GameComponent.Battle
 			// The animation waits until the rotation has completed.
 			if(null != targetSquad)
 			{
-				yield return StartCoroutine(Rotate());
+				yield return StartCoroutine("Rotate");
 			}
 			
 			// When the clip is missing or already playing, neither the sound nor the animation
