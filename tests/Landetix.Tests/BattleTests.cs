@@ -53,5 +53,23 @@ namespace Landetix.Tests
             for (int i = 0; i < 30; i++) PlayerLoop.Step();
             Assert.True(Vector3.Angle(pawn.transform.forward, Vector3.right) < 1f);
         }
+
+        [Fact]
+        public void AColourTweenShorterThanAFrameStillReachesItsColour()
+        {
+            PlayerLoop.Reset();
+            var effect = new GameObject("Effect");
+            effect.SetActive(false);
+            var renderer = effect.AddComponent<MeshRenderer>();
+            renderer.material = new Material((Shader)null);
+            var tween = effect.AddComponent<BattleTweenColor>();
+            tween.fromColor = Color.black;
+            tween.toColor = Color.red;
+            tween.duration = 0.01f;
+
+            effect.SetActive(true);
+            PlayerLoop.Step();
+            Assert.Equal(Color.red, renderer.material.GetColor(tween.ColorPropertyName));
+        }
     }
 }

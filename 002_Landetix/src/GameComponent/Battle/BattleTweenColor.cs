@@ -89,9 +89,11 @@ namespace Landetix.GameComponent.Battle
 
             while (true)
             {
+                elapsedTime += Time.deltaTime;
+
                 // The colour lerps from the current colour rather than a fixed start, so the
                 // motion eases out. With a duration of 1, t is 0.5 at half time, and the colour is
-                // already most of the way there.
+                // already most of the way there; the last frame, at t 1, reaches the target.
                 nowColor = Color.Lerp(nowColor, targetColor, elapsedTime / duration);
                 if (!GetComponent<Renderer>().enabled)
                 {
@@ -100,8 +102,6 @@ namespace Landetix.GameComponent.Battle
                     GetComponent<Renderer>().enabled = true;
                 }
                 GetComponent<Renderer>().material.SetColor(ColorPropertyName, nowColor);
-
-                elapsedTime += Time.deltaTime;
 
                 if (elapsedTime >= duration)
                 {
