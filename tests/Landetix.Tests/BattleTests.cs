@@ -71,5 +71,24 @@ namespace Landetix.Tests
             PlayerLoop.Step();
             Assert.Equal(Color.red, renderer.material.GetColor(tween.ColorPropertyName));
         }
+
+        [Fact]
+        public void AnEffectShownAgainDuringItsFadeOutLeavesNoOldCopyOnScreen()
+        {
+            PlayerLoop.Reset();
+            var prefab = (GameObject)Resources.Load("Prefabs/Battle/Effects/UIEffect/BattleTestsGlow", typeof(GameObject));
+            prefab.AddComponent<ParticleSystem>();
+            prefab.AddComponent<ParticleSystemRenderer>().material = new Material((Shader)null);
+            var player = new GameObject("Player").AddComponent<BattleUIParticlePlayer>();
+            player.fadeDuration = 0.5f;
+            player.Show("BattleTestsGlow");
+            player.GetComponentInChildren<ParticleSystem>().Play();
+
+            player.Hide();
+            PlayerLoop.Step();
+            player.Show("BattleTestsGlow");
+            for (int i = 0; i < 30; i++) PlayerLoop.Step();
+            Assert.Single(player.GetComponentsInChildren<ParticleSystemRenderer>(true), renderer => renderer.enabled);
+        }
     }
 }

@@ -353,6 +353,11 @@ namespace Landetix.GameComponent.Battle
             if (!isForceShow && IsShowing(ParticleName)) {
                 return ;
             }
+            // The fade-in below cancels a running fade-out before its end, so the instances it
+            // was hiding go back to the cache now, as its end would have put them.
+            if (isFadeouting && particleManager != null) {
+                particleManager.StoreToCacheAll();
+            }
 
             BattleParticleInstance inst = CreateInst(ParticleName);
             if (inst == null) {
