@@ -36,7 +36,7 @@ namespace Landetix.Tests
         [SerializeField] public BattleProgressNpc3Element marker;
     }
 
-    // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle, a battle's end of turn through its phases, a skill's sound banks loaded.
+    // The battle's main jobs: the auto battle of a skipped battle, the NPC war field's skipped battle and its end when the last save fails, a battle's end of turn through its phases, a skill's sound banks loaded.
     [Collection("Engine loop")]
     public class BattlePhaseJobTests
     {
@@ -162,6 +162,42 @@ namespace Landetix.Tests
                 Assert.Equal(1u, Landetix.Model.Inventory.InventoryModel.Count(Landetix.Model.Inventory.InventoryItemType.EvolutionMaterial, 1));
                 PlayerLoop.Reset();
                 foreach (string key in new[] { "NPCWarField.BattleInitParam", "NPCWarField.ForReplay.BattleInitParam", "EventSchedule" }) HeapManager.Remove(key);
+            }
+        }
+
+        // The war field's end when its last save gets no answer in time and is not tried again: the finalize command still ends.
+        [Fact]
+        public void TheNpcWarFieldsFinalizeCommandEndsWhenItsSaveFails()
+        {
+            using (TutorialJobTests.NewPlayer())
+            using (NpcWarField())
+            {
+                HeapManager.Remove("EventSchedule");
+                ModelFacade.Get<UserModel>().ResetData();
+                var warField = KeptChangesJobTests.NpcWarFieldScene();
+                var controller = warField.gameObject.AddComponent<WarFieldController>();
+                warField.gameObject.AddComponent<BackgroundCharacterTalkController>();
+                typeof(WarFieldController).GetProperty("WarField").SetValue(controller, warField);
+                var command = warField.gameObject.AddComponent<Landetix.GameComponent.NPCWarField.Command.FinalizedCommand>();
+                command.Initialize(controller, null);
+                // The server's answers are held back (the SDK's object off) past a timeout of nothing.
+                var sdk = Object.FindObjectOfType<SakashoManager>();
+                sdk.enabled = false;
+                TransactionSetting.Timeout = 0f;
+                try
+                {
+                    controller.StartCoroutine(command.Process());
+                    for (int i = 0; i < 60 && command.IsProcessing; i++) PlayerLoop.Step();
+                    Assert.False(command.IsProcessing);
+                }
+                finally
+                {
+                    TransactionSetting.Timeout = 30f;
+                    sdk.enabled = true;
+                    Object.Destroy(warField.gameObject);
+                    PlayerLoop.Reset();
+                    HeapManager.Remove("EventSchedule");
+                }
             }
         }
 

@@ -132,10 +132,11 @@ namespace Landetix.GameComponent.NPCWarField.Command
 			};
 
 			// The scene switch starts before the save flush and runs alongside it. This coroutine
-			// waits only for the flush.
+			// waits only for the flush to end; a failed flush is reported by the transaction's
+			// own error path.
 			onFinalize();
 			IWaitObject waitObject = HeapManager.UpdateDirtyDao(false, null, true);
-			while (!waitObject.IsSuccess)
+			while (!waitObject.IsDone)
 			{
 				yield return null;
 			}
