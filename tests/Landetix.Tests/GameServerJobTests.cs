@@ -450,6 +450,25 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AClosedEventsRankingResultWhoseRankingsFetchFailsEndsWithoutMarkingItLost()
+        {
+            // A server without the rankings: their fetch fails (a fault of the server) and is given up.
+            var data = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "sakasho-master.json")));
+            data["sakasho"].AsObject().Remove("rankings");
+            string master = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "landetix-no-rankings.json");
+            System.IO.File.WriteAllText(master, data.ToJsonString());
+            using (new NewPlayer(master))
+            {
+                // The login's ranking result step for the closed event 2303: its last answer still comes, with no result kept.
+                bool ended = false;
+                new GameObject("Ranking").AddComponent<Landetix.Events.UserEventRankingResultRetriever>().Process(new List<int> { 2303 }, true, (ranks, hasNext) => ended |= !hasNext);
+                ModelJobTests.Until(() => ended, 3000);
+                Assert.True(ended);
+                Assert.Null(TeldaRel.Transaction.Dao.GetInstance<UserRankingResultData>().FindByKey("npc2303"));
+            }
+        }
+
+        [Fact]
         public void APlayerSearchFindsAnotherPlayerAndAFriendRequestToThemIsKept()
         {
             using (new NewPlayer())

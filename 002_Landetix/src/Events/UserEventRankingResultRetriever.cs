@@ -212,6 +212,9 @@ namespace Landetix.Events
 
 			StartCoroutine(GetRankingsRoutine((resultSakashoRankings) => {
 				waitingGetRankings = false;
+				if (resultSakashoRankings == null) {
+					return;
+				}
 
 				resultSakashoRankings.ForEach(sakashoRanking => {
 					// Server rankings report OpenedAt in seconds while mapper keys hold it in
@@ -680,12 +683,12 @@ namespace Landetix.Events
 			});
 
 			ITransactionRequest transactionRequest = TransactionManager.EnqueueAndExec(sakashoGetRankings);
-			// Waits for success rather than completion, so the callback runs only after the
-			// rankings have been fetched.
-			while (!transactionRequest.IsSuccess) {
+			// Waits for completion; a fetch given up hands back null instead of the rankings, so
+			// the caller ends without taking its keys as out of term.
+			while (!transactionRequest.IsDone) {
 				yield return null;
 			}
-			callback(sakashoRankings);
+			callback(transactionRequest.IsSuccess ? sakashoRankings : null);
 			
 			yield break;
 		}
