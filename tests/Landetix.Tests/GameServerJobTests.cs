@@ -450,7 +450,7 @@ namespace Landetix.Tests
         }
 
         [Fact]
-        public void AClosedEventsRankingResultWhoseRankingsFetchFailsEndsWithoutMarkingItLost()
+        public void RankingReadersWhoseRankingsFetchFailsAnswerWithoutMarkingAResult()
         {
             // A server without the rankings: their fetch fails (a fault of the server) and is given up.
             var data = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "sakasho-master.json")));
@@ -459,12 +459,20 @@ namespace Landetix.Tests
             System.IO.File.WriteAllText(master, data.ToJsonString());
             using (new NewPlayer(master))
             {
-                // The login's ranking result step for the closed event 2303: its last answer still comes, with no result kept.
-                bool ended = false;
-                new GameObject("Ranking").AddComponent<Landetix.Events.UserEventRankingResultRetriever>().Process(new List<int> { 2303 }, true, (ranks, hasNext) => ended |= !hasNext);
-                ModelJobTests.Until(() => ended, 3000);
-                Assert.True(ended);
+                // The login's ranking result step for the closed event 2303, the closed challenge war field 2302's result
+                // update and a ranking's top ranks: each answers, and no result is kept.
+                bool ended = false, updated = false;
+                RankingRankRetriever.SakashoRankResult top = null;
+                var go = new GameObject("Ranking");
+                go.AddComponent<Landetix.Events.UserEventRankingResultRetriever>().Process(new List<int> { 2303 }, true, (ranks, hasNext) => ended |= !hasNext);
+                var field = TeldaRel.Transaction.Dao.GetInstance<ChallengeWarFieldMaster>().GetEntry<ChallengeWarFieldMasterEntry>(2302);
+                go.AddComponent<ChallengeWarFieldRankingResultUpdater>().Process(new ChallengeWarFieldSakashoRankingMapper(field), rank => updated = true);
+                go.AddComponent<RankingRankRetriever>().GetTopRanks(new Landetix.Events.Common.SakashoEventRankingMapper(2303), r => top = r);
+                ModelJobTests.Until(() => ended && updated && top != null, 3000);
+                Assert.True(ended && updated);
+                Assert.Equal(SakashoErrorId.HighscoreUnavailable, top?.ErrorID);
                 Assert.Null(TeldaRel.Transaction.Dao.GetInstance<UserRankingResultData>().FindByKey("npc2303"));
+                Assert.Empty(TeldaRel.Transaction.Dao.GetInstance<UserChallengeWarFieldRankingResultData>().Entries<UserChallengeWarFieldRankingResultDataEntry>());
             }
         }
 

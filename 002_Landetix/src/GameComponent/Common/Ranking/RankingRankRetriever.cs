@@ -422,9 +422,9 @@ namespace Landetix.GameComponent.Common.Ranking
 			);
 
 			ITransactionRequest transactionRequest = TransactionManager.EnqueueAndExec(sakashoGetRankings);
-			// Waits on IsSuccess rather than IsDone, and the error callback throws, so a failed
-			// request never reaches the callback and the caller keeps waiting.
-			while(!transactionRequest.IsSuccess) {
+			// Waits on IsDone: a fetch given up calls back with no rankings, so the caller ends
+			// with HighscoreUnavailable instead of waiting.
+			while(!transactionRequest.IsDone) {
 				yield return null;
 			}
 

@@ -304,13 +304,13 @@ namespace Landetix.GameComponent.Common.Ranking
 				});
 
 			ITransactionRequest request = TransactionManager.EnqueueAndExec (sakashoGetRankings);
-			// The loop waits on IsSuccess rather than IsDone. Because a swallowed error throws,
-			// the callback runs only after a successful download.
-			while (request.IsSuccess == false) {
+			// The loop waits on IsDone. Because a swallowed error throws, the rankings reach the
+			// callback only after a successful download; a download given up hands back null.
+			while (request.IsDone == false) {
 				yield return null;
 			}
 
-			callback(sakashoRankings);
+			callback(request.IsSuccess ? sakashoRankings : null);
 		}
 
 		private IEnumerator ProcessRoutine(ISakashoRankingMapper rankingMapper, Action<IUserRankingRank> requestCallback)
@@ -343,6 +343,9 @@ namespace Landetix.GameComponent.Common.Ranking
 
 				StartCoroutine(GetRankingsRoutine (delegate (List<ISakashoRanking> resultSakashoRankings) {
 					downloadingSakashoRankings = false;
+					if (resultSakashoRankings == null) {
+						return;
+					}
 
 					// 対象のランキングを抽出する
 					resultSakashoRankings.ForEach(delegate(ISakashoRanking resultSakashoRanking) {
