@@ -166,6 +166,69 @@ namespace Landetix.Tests
             }
         }
 
+        // A new player after the tutorial's starter deck on both servers and the PvP event built as PvpRoot builds it, with
+        // no screen handlers but those play adds before running it; the event data and the battle power given back at the end.
+        private static void PvpPlayer(Action<GameObject, PvpEventBehaviour> play)
+        {
+            object models = HeapManager.Remove("UserEventDataModel"), results = HeapManager.Remove("UserEventResultDataModel");
+            try
+            {
+                using (new Servers())
+                using (new KeptChangesJobTests.NewPlayer())
+                {
+                    ModelJobTests.Run(new TransactionJob(new Landetix.TransactionObject.SakashoGetRemainingForCurrencyIds(new[] { 100, 101, 103, 105 })));
+                    Landetix.Model.Inventory.InventoryModel.Initialize();
+                    new Landetix.Model.User.UserFacadeBuilder().BuildDefault().InitializeUserData();
+                    Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().ResetData();
+                    var schedule = new Landetix.Events.EventScheduleBuilder().BuildOpeningEventSchedules().First(e => e.Schemes.Any(x => x is Landetix.Events.Schemes.Pvp));
+                    var root = new GameObject("PvpRoot");
+                    root.AddComponent<PvpDeckVerifier>().Initialize(1);
+                    var builder = root.AddComponent<PvpEventBuilder>();
+                    builder.Initialize(schedule);
+                    bool built = false;
+                    builder.BuildEvent(root, new TransactionCommunication(null, null, null, null, null, null), () => built = true);
+                    Servers.StepUntil(() => built);
+                    play(root, root.GetComponent<PvpEventBehaviour>());
+                    // The queue ends before the next test: what the event sent last (a save) is answered first.
+                    var last = TransactionManager.EnqueueAndExec(new Landetix.TransactionObject.SakashoGetFriendsLimit(limit => { }));
+                    Servers.StepUntil(() => last.IsDone);
+                }
+            }
+            finally
+            {
+                Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().BattlePower.RecoverFully();
+                HeapManager.Remove(typeof(Landetix.Dao.MutableDao.UserVirtualCurrency).ToString());
+                HeapManager.Remove("UserEventDataModel");
+                HeapManager.Remove("UserEventResultDataModel");
+                if (models != null) HeapManager.Add("UserEventDataModel", models);
+                if (results != null) HeapManager.Add("UserEventResultDataModel", results);
+            }
+        }
+
+        // The launch screen, shown while another device saves the player's data (so the server takes no save with the token before).
+        private sealed class OtherDeviceSavesAtLaunch : GameBehaviour, IPvpEnterLaunchHandler
+        {
+            public System.Collections.IEnumerator Execute(IPvpUserRating userRating, bool isInitialVisit, bool isOpponentsUpdated, bool isRatingGradehanged, bool isOpponentsExpired, bool isAfterBattle)
+            {
+                bool saved = false;
+                SakashoPlayerData.SavePlayerData(new string[0], "{}", null, false, null, json => saved = true, error => saved = true);
+                while (!saved) yield return null;
+            }
+        }
+
+        [Fact]
+        public void APvpFirstVisitWhoseLastSaveIsRefusedEndsItsSetupAsFailed()
+        {
+            PvpPlayer((root, behaviour) =>
+            {
+                root.AddComponent<OtherDeviceSavesAtLaunch>();
+                bool launched = false;
+                behaviour.Run(() => launched = true);
+                Servers.StepUntil(() => root.GetComponent<PvpEventUserInitializer>() == null);
+                Assert.False(launched);
+            });
+        }
+
         [Fact]
         public void ACallAfterTheEventServerForgotItsSessionsIsAnsweredUnauthorizedAndSentAgainWithANewOne()
         {

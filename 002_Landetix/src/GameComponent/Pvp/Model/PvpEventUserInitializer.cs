@@ -185,9 +185,9 @@ namespace Landetix.GameComponent.Pvp.Model
 			this.pvpUserEventSchemeDataModel.UserState = PvpUserEventSchemeDataModel.UserStateType.Initialized;
 			
 			IWaitObject waitObject = HeapManager.UpdateDirtyDao();
-			while(!waitObject.IsSuccess) yield return null;
+			while(!waitObject.IsDone) yield return null;
 			
-			onFinished(true);
+			onFinished(waitObject.IsSuccess);
 		}
 		
 		private void ProcessRating(Action<bool> callback)
@@ -269,7 +269,7 @@ namespace Landetix.GameComponent.Pvp.Model
 			this.pvpUserEventSchemeDataModel.InitState = PvpUserEventSchemeDataModel.InitStateType.Rating;
 			
 			IWaitObject waitObject = HeapManager.UpdateDirtyDao();
-			while(!waitObject.IsSuccess) yield return null;
+			while(!waitObject.IsDone) yield return null;
 			
 			callback(waitObject.IsSuccess);
 		}
@@ -299,7 +299,7 @@ namespace Landetix.GameComponent.Pvp.Model
 			this.pvpUserEventSchemeDataModel.InitState = PvpUserEventSchemeDataModel.InitStateType.Opponents;
 			
 			IWaitObject waitObject = HeapManager.UpdateDirtyDao();
-			while(!waitObject.IsSuccess) yield return null;
+			while(!waitObject.IsDone) yield return null;
 			this.IsOpponentsUpdated = true;
 			
 			callback(waitObject.IsSuccess);
