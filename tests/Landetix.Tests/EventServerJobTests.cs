@@ -229,6 +229,46 @@ namespace Landetix.Tests
             });
         }
 
+        // The result screen, which keeps the opponent it shows.
+        private sealed class ResultScreen : GameBehaviour, IPvpEnterResultHandler
+        {
+            public IPvpOpponent Shown;
+
+            public System.Collections.IEnumerator Execute(bool didUserWin, IPvpOpponent lastOpponent, IPvpPointReward pointReward, IPvpPointRangeReward pointRangeReward, IPvpNextPointRangeReward nextPointRangeReward)
+            {
+                Shown = lastOpponent;
+                yield break;
+            }
+        }
+
+        [Fact]
+        public void APvpBattleAfterWhichTheListingFindsNoOneStillEndsInItsResult()
+        {
+            PvpPlayer((root, behaviour) =>
+            {
+                var result = root.AddComponent<ResultScreen>();
+                bool launched = false, skipping = false, decided = false;
+                behaviour.Run(() => launched = true);
+                Servers.StepUntil(() => launched);
+                var user = root.GetComponentInChildren<PvpUser>();
+                user.GetComponent<PvpEventUserSetting>().ToggleSkipBattle(on => skipping = on);
+                Servers.StepUntil(() => skipping);
+                var opponents = root.GetComponentInChildren<PvpEventOpponentCollection>();
+                IPvpOpponent chosen = opponents.Opponents[0];
+                Assert.True(behaviour.SelectOpponent(chosen));
+                PlayerLoop.Step();
+                Assert.True(behaviour.DecideOpponentSelection());
+
+                // The other players leave the game server, so the listing after the battle finds no one.
+                ((List<System.Text.Json.Nodes.JsonObject>)SakashoServer.OtherPlayers).Clear();
+                Servers.StepUntil(() => decided || (decided = behaviour.DecideBattlePower(1)));
+                Servers.StepUntil(() => result.Shown != null);
+                Assert.Equal(chosen.UserID, result.Shown.UserID);
+                Assert.Empty(opponents.Opponents);
+                Assert.Equal(1, user.GetComponent<PvpEventUserStatus>().BattleCount);
+            });
+        }
+
         [Fact]
         public void ACallAfterTheEventServerForgotItsSessionsIsAnsweredUnauthorizedAndSentAgainWithANewOne()
         {

@@ -166,13 +166,9 @@ namespace Landetix.GameComponent.Pvp.Model
                 yield return null;
             }
 
-            // An empty opponent list after Reset counts as failure, but the snapshot and the
-            // cleared opponent ID are already written at this point.
-            if( pvpOpponentCollection.Opponents.Count == 0 )
-            {
-                callback( false );
-                yield break;
-            }
+            // An empty opponent list after Reset (no one found) is no failure: the rating, status
+            // and snapshot are already written, and the opponent selection that follows handles a
+            // list without valid opponents.
 
             // Removes the old last-opponent object so only one exists after the rebuild.
             var lastOpponentComponent = this.gameObject.GetComponentInChildren( typeof( IPvpLastOpponent ) );
