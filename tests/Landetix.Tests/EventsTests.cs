@@ -255,6 +255,36 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void PvpBgmAskedForDuringAnotherOnesFadeGivesWayToTheLaterOneWhichStillStops()
+        {
+            PlayerLoop.Reset();
+            TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.LoadBank("PvpBGM");
+            TeldaRel.Singleton<Landetix.GameComponent.Common.Sound.DeALAudio>.Instance.LoadBank("NPCWarFieldBGM");
+            PlayerLoop.Run(10);
+            var root = Inactive("PvpRoot");
+            var audio = root.AddComponent<PvpAudioController>();
+            SetFields(audio, "audioBankLoader", root.AddComponent<Landetix.GameComponent.Common.Sound.DeALAudioBankLoader>());
+            root.SetActive(true);
+            var field = typeof(PvpAudioController).GetField("bgmAudioEvent", BindingFlags.NonPublic | BindingFlags.Instance);
+            TeldaRel.DeAL.AudioEvent Bgm() => (TeldaRel.DeAL.AudioEvent)field.GetValue(audio);
+
+            // The event's BGM (the device's sounds play on while paused), a fade from it to the battle's BGM, and
+            // halfway through the fade another BGM asked for at once.
+            audio.PlayBgm("PvpBGM", "BGM");
+            Bgm().Pause();
+            audio.PlayBgm("NPCWarFieldBGM", "BGMBeforeBattle", 1f);
+            PlayerLoop.Step(0.5f);
+            audio.PlayBgm("NPCWarFieldBGM", "MapBGM");
+            var last = Bgm();
+            last.Pause();
+            for (int i = 0; i < 40; i++) PlayerLoop.Step(0.1f);
+
+            Assert.Same(last, Bgm());
+            audio.StopBgm();
+            Assert.True(last.IsEternalStatus);
+        }
+
+        [Fact]
         public void PvpDeckSelectionOpensOnTheDeckAndSendsTheDeckTheCarouselSnappedTo()
         {
             PlayerLoop.Reset();

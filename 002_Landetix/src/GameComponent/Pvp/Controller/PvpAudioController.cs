@@ -18,6 +18,8 @@ namespace Landetix.GameComponent.Pvp.Controller
 		private bool allBankLoaded;
 
 		private DeAL.AudioEvent bgmAudioEvent;
+		// Counts the PlayBgm calls that play; a call still waiting gives way to a later one.
+		private int bgmRequestCount;
 
 		// Use this for initialization
 		private void Awake()
@@ -67,6 +69,7 @@ namespace Landetix.GameComponent.Pvp.Controller
 				// Requesting the BGM that is already playing does nothing.
 				if(this.bgmAudioEvent.BankName != bankName || this.bgmAudioEvent.EventName != eventName)
 				{
+					int request = ++this.bgmRequestCount;
 					// The wait is at least 3 seconds, or twice a longer fade. For example, a fade
 					// of 2 gives 3 s, and a fade of 4 gives 8 s.
 					float wait = 3.0f;
@@ -88,23 +91,35 @@ namespace Landetix.GameComponent.Pvp.Controller
 						yield return null;
 						wait -= Time.deltaTime;
 					}
+					if(request != this.bgmRequestCount)
+					{
+						yield break;
+					}
 
 					this.bgmAudioEvent =
 					Singleton<DeALAudio>.Instance.Play(bankName, eventName,
 					                                   (notice) =>
 					                                   {
-						// Clearing the field on end lets a later PlayBgm start without waiting.
-						this.bgmAudioEvent = null;
+						// Clearing the field on end lets a later PlayBgm start without waiting; an
+						// old event that ends late leaves the one playing now in place.
+						if(this.bgmAudioEvent == notice.AudioEvent)
+						{
+							this.bgmAudioEvent = null;
+						}
 					});
 				}
 			}
 			else 
 			{
+				++this.bgmRequestCount;
 				this.bgmAudioEvent =
 				Singleton<DeALAudio>.Instance.Play(bankName, eventName,
 				                                   (notice) =>
 				                                   {
-					this.bgmAudioEvent = null;
+					if(this.bgmAudioEvent == notice.AudioEvent)
+					{
+						this.bgmAudioEvent = null;
+					}
 				});
 			}
 		}
