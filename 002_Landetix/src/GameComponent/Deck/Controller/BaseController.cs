@@ -314,8 +314,7 @@ namespace Landetix.GameComponent.Deck.Controller
 		/// <summary>
 		/// Told whether the deck is within the cost limit and whether it is hidden by cost. Nothing
 		/// in the project shows what an unusable deck or unit looks like (UnitController.IsLocked
-		/// is not derived from it: no caller passes a cost limit, so every deck would be locked),
-		/// so the values are not read.
+		/// is not derived from it), so the values are not read.
 		/// </summary>
 		public void SetUsable(byte deckID, byte unitID, bool isWithinCost, bool isHiddenByCost)
 		{

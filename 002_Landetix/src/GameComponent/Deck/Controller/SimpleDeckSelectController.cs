@@ -155,9 +155,8 @@ namespace Landetix.GameComponent.Deck.Controller
 				                              	userDeckCharacterController.IsLongTapIconEnabled = false;
 				                              }));
 
-				// deckCostMax is nullable, and a lifted <= against null is false. So with no cost
-				// limit given, every deck is passed as not within cost.
-				controller.SetUsable(deck.DeckID, 0, (deck.TotalCost <= deckCostMax), hiddenByCostDeckIds.Contains(deck.DeckID));
+				// With no cost limit given (null), every deck is within cost.
+				controller.SetUsable(deck.DeckID, 0, (!deckCostMax.HasValue || deck.TotalCost <= deckCostMax), hiddenByCostDeckIds.Contains(deck.DeckID));
 				baseControllerMap[key] = controller;
 			}
 
