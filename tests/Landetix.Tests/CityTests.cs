@@ -81,6 +81,23 @@ namespace Landetix.Tests
             Assert.True(carpenter == null);
         }
 
+        [Fact]
+        public void AFacilityPopupButtonTappedWhileTouchIsGuardedDoesNothing()
+        {
+            PlayerLoop.Reset();
+            var go = new GameObject("Cancel");
+            var button = go.AddComponent<UIButton>();
+            go.AddComponent<FacilityPopupButtonCancel>();
+            TouchGuardManager.Guard("other");
+            try
+            {
+                // Past the guard the cancel would stop construction: with no city here, it throws.
+                EventDelegate.Execute(button.onClick);
+                Assert.True(button.isEnabled);
+            }
+            finally { TouchGuardManager.Unguard("other"); }
+        }
+
         private static T Child<T>(GameObject parent, string name) where T : Component
         {
             var child = new GameObject(name);

@@ -78,7 +78,11 @@ namespace Landetix.GameComponent.City
             this.button = this.gameObject.GetComponent<UIButton>();
             this.button.onClick.Add(new EventDelegate(() =>
             {
-                FacilityOnClick();
+                // Checked here too, as the subclasses act after base.FacilityOnClick returns.
+                if (!TouchGuardManager.IsNGUIGuarded)
+                {
+                    FacilityOnClick();
+                }
             }));
         }
     }
