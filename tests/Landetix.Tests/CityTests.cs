@@ -249,6 +249,55 @@ namespace Landetix.Tests
             }
         }
 
+        [Fact]
+        public void SpecialFeatureDeckCarouselPlacesTheUnitsItsPagesBuild()
+        {
+            PlayerLoop.Reset();
+            var unitPrefab = new GameObject("DeckUnit");
+            unitPrefab.SetActive(false);
+            unitPrefab.AddComponent<UIWidget>();
+            SetField(unitPrefab.AddComponent<SpecialFeatureUserDeckUnitController>(), "unitLabelSprite", unitPrefab.AddComponent<UISprite>());
+            SetField(unitPrefab.GetComponent<SpecialFeatureUserDeckUnitController>(), "leaderSkillLabel", unitPrefab.AddComponent<UILabel>());
+            unitPrefab.SetActive(true);
+            var page = Resources.Load<GameObject>("Prefabs/NPCWarField/Deck/DeckSelectDeckPage");
+            page.SetActive(false);
+            if (page.GetComponent<UIWidget>() == null) page.AddComponent<UIWidget>();
+            SetField(page.GetComponent<SpecialFeatureUserDeckBaseController>() ?? page.AddComponent<SpecialFeatureUserDeckBaseController>(), "deckUnitPrefab", unitPrefab);
+            page.SetActive(true);
+            var fadePrefab = new GameObject("Fade");
+            fadePrefab.AddComponent<UIWidget>();
+            fadePrefab.AddComponent<DeckUnitFadeController>();
+            new GameObject("Camera").AddComponent<Camera>();
+
+            var scroll = new GameObject("Scroll");
+            scroll.AddComponent<UIPanel>();
+            var grid = new GameObject("Grid");
+            grid.AddComponent<UIGrid>();
+            grid.transform.parent = scroll.transform;
+            var carousel = new GameObject("Carousel");
+            carousel.SetActive(false);
+            carousel.AddComponent<UIWidget>();
+            var controller = carousel.AddComponent<SimpleSpecialFeatureDeckSelectController>();
+            object[] fields = { "uiScrollPanel", scroll.GetComponent<UIPanel>(), "deckScrollViewSnapper", scroll.AddComponent<UIScrollViewSnapper>(),
+                "deckBaseGrid", grid, "deckScrollView", scroll.AddComponent<UIScrollView>(), "deckUnitFadePrefab", fadePrefab };
+            for (int i = 0; i < fields.Length; i += 2) SetField(controller, (string)fields[i], fields[i + 1]);
+            carousel.SetActive(true);
+            PlayerLoop.Step();
+
+            using (new ModelJobTests.Heap(new UserData(new ArrayList()), new RankMaster(new ArrayList()), ModelJobTests.StaminaInterval(300)))
+            {
+                var unit = new SpecialFeatureUserDeckUnitModel(new Landetix.Model.Character.CharacterType.CharacterTypeEffectApplicationModel(), 1, 0, new List<Landetix.Model.Character.IOrganizedSpecialFeatureUserCharacter>(), new List<UserDeckCharacterDataEntry>());
+                var deckMap = new Dictionary<byte, SpecialFeatureUserDeckModel> {
+                    { 2, new SpecialFeatureUserDeckModel(new UserDeckDataEntry(2), 2, 0, new List<SpecialFeatureUserDeckUnitModel> { unit }) } };
+                controller.StartCoroutine(controller.GetInitializer(Singleton<CachedResourceManager>.Instance.ResourceCache, deckMap, null, null));
+                PlayerLoop.Run(30);
+
+                var built = grid.GetComponentInChildren<SpecialFeatureUserDeckUnitController>();
+                Assert.Equal(2, built.Position.DeckID);
+                Assert.Equal(0, built.Position.UnitIndex);
+            }
+        }
+
         private class Sortable : Landetix.GameComponent.Character.ICharacterSortable, IScrollableGridContent
         {
             public uint CharacterID { get; set; }

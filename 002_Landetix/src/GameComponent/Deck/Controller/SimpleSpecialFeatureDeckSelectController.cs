@@ -200,18 +200,20 @@ namespace Landetix.GameComponent.Deck.Controller
                     timeLine,
                     deckUnitFadePrefab,
                     null));
-
-                // Runs before the page initializer coroutines have executed. It only reaches units
-                // that already exist at this point. The byte cast truncates unit indexes above
-                // 255.
-                deckBaseController.ForEachUnit((uint unitIndex, SpecialFeatureUserDeckUnitController unitController) => {
-                    unitController.UpdatePosition(new UnitPosition(key, (byte)unitIndex));
-                    unitController.IsLongTapIconEnabled = false;
-                });
             }
 
             // 子の準備コルーチンを並列に実行する
             yield return StartCoroutine(Enumerator.GetParallelized(childCoroutines));
+
+            // Runs once the page initializers have built the units. The byte cast truncates unit
+            // indexes above 255.
+            foreach (byte key in deckIDList)
+            {
+                baseControllerMap[key].ForEachUnit((uint unitIndex, SpecialFeatureUserDeckUnitController unitController) => {
+                    unitController.UpdatePosition(new UnitPosition(key, (byte)unitIndex));
+                    unitController.IsLongTapIconEnabled = false;
+                });
+            }
 
             // ユニットごとにフェード制御を配置する
             Vector3 panelWorldCenter = GetPanelWorldCenter(uiScrollPanel);
