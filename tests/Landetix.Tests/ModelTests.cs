@@ -9,6 +9,8 @@ using Landetix.Model.Friend;
 using Landetix.Model.Level;
 using Landetix.Model.Character;
 using Landetix.Model.Character.Enhancement;
+using Landetix.Model.Character.CharacterType;
+using Landetix.Model.Character.Trait;
 using Landetix.Dao.MasterData;
 using TeldaRel.Transaction;
 using Landetix.GameComponent.Common.UI;
@@ -266,6 +268,25 @@ namespace Landetix.Tests
             Assert.Equal(5f, new Landetix.Model.Ranking.UserRankingScore("npc7").Get());
             Assert.Equal(0f, new Landetix.Model.Ranking.UserRankingScore("npc8").Get());
             HeapManager.Remove(scores);
+        }
+
+        [Fact]
+        public void RankedMatchCharactersPrintWithoutTheInstanceIDTheyDoNotHave()
+        {
+            using (TutorialJobTests.NewPlayer())
+            {
+                uint type = new CharacterBuilder().BuildByCharacterID(10200022).CharacterTypeID;
+                var strategy = new InheritedTraitSlotStrategyBuilder().Build();
+                var none = new List<CharacterTypeModel.MaturedEffectModel>();
+                var opponent = new Landetix.Model.RankMatch.RmcOpponentCharacterModel(10200022, 0, 1, 0, type, new List<uint>(), none, 1, null, strategy,
+                    TraitModelBuilder.BuildByTraitIDs, new CharacterTypeEffectApplicationModel());
+                var user = new Landetix.Model.RankMatch.RmcUserCharacterModel(10200022, 0, 1, 0, type, 0, new List<uint>(), none, null, 1, 1, null, strategy,
+                    TraitModelBuilder.BuildByTraitIDs, new CharacterTypeBuilder().BuildByID(type),
+                    new CharacterTypeEffectApplicationModel());
+
+                Assert.Contains("CharacterID=10200022", opponent.ToString());
+                Assert.Contains("InstanceID=none", user.ToString());
+            }
         }
 
         [Fact]
