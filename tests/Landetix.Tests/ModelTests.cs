@@ -190,6 +190,19 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AnEnhancementWithABaseAndNoMaterialListYetCostsNothing()
+        {
+            using (TutorialJobTests.NewPlayer())
+            {
+                var entry = new Landetix.Dao.PlayerData.UserCharacterDataEntry(ModelJobTests.Row("id", 1, "character_id", 10200022));
+                var model = new EnhancementModel { BaseCharacter = new UserCharacterBuilder().BuildByUserCharacterData(entry) };
+
+                Assert.Equal(0u, model.RequiredMoney);
+                Assert.Equal(0u, model.RequiredMoneyIfAdded(null));
+            }
+        }
+
+        [Fact]
         public void TheInformationBarAdvertisesTheLatestGachaCampaignInItsPeriod()
         {
             var campaigns = new GachaCampaignBannerMaster(new ArrayList

@@ -31,14 +31,13 @@ namespace Landetix.Model.Character.Enhancement
     {
       get
       {
-        if (this.BaseCharacter == null)
+        if (this.BaseCharacter == null || this.Materials == null)
         {
           return 0;
         }
 
         if (this.BaseCharacter.IsCharacterOnMaturePhase)
         {
-          // Materials must not be null here: the count is read without a check.
           return this.GetRequiredMoneyForMaturityEnhancement(this.Materials.Count);
         }
         else
@@ -256,11 +255,11 @@ namespace Landetix.Model.Character.Enhancement
       if (this.BaseCharacter.IsCharacterOnMaturePhase)
       {
         // A null material adds nothing to the count, so it gives the current cost.
-        return this.GetRequiredMoneyForMaturityEnhancement(this.Materials.Count + (enhancementMaterial != null ? 1 : 0));
+        return this.GetRequiredMoneyForMaturityEnhancement((this.Materials != null ? this.Materials.Count : 0) + (enhancementMaterial != null ? 1 : 0));
       }
       else
       {
-        return this.GetRequiredMoneyForRegularEnhancement(this.Materials.Count + (enhancementMaterial != null ? 1 : 0));
+        return this.GetRequiredMoneyForRegularEnhancement((this.Materials != null ? this.Materials.Count : 0) + (enhancementMaterial != null ? 1 : 0));
       }
     }
 
