@@ -10,8 +10,10 @@ using Landetix.GameComponent.ChallengeWarField.Model;
 using Landetix.GameComponent.ChallengeWarField.Model.Ranking;
 using Landetix.GameComponent.WarField.Command;
 using Landetix.GameComponent.WarField.Controller;
+using Landetix.GameComponent.WarField.Controller.SkillEffect;
 using Landetix.GameComponent.WarField.Model;
 using Landetix.GameComponent.WarField.Model.Chain;
+using Landetix.GameComponent.WarField.Model.Skill.Effect;
 using Landetix.GameComponent.WarField.Scene;
 using Landetix.Model;
 using Landetix.Model.ChallengeWarField;
@@ -329,6 +331,41 @@ namespace Landetix.Tests
                 Assert.Equal(moves + 1, unit.MaxMoveCount);
                 Assert.Equal(actions + 1, user.ActionCountPerTurn);
                 Assert.Equal(0u, march.RemainingCapacity);
+            }
+        }
+
+        [Fact]
+        public void AMoveMoreSkillOnAUnitWithNoButtonGoesOnWithoutWaitingForItsSwitch()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                ModelJobTests.OneCharacterInDeck(2);
+                Choose(0, 2);
+                IWarField warField = Start();
+                for (int i = 0; i < 10 && !warField.IsMainOfUnitAction; i++) PlayerLoop.Step();
+                IPlayer user = warField.GetPlayerBySide(1);
+                IUnit unit = user.Deck.Units[0];
+                // The skill goes to the unit when it is not the acting one (its action has ended).
+                user.Deck.FinishEndingOfUnitAction().MoveNext();
+                var effect = (AddUnitExtraMoveCountEffect)user.PrepareSkill(user.Skills[0], failed => { });
+                Assert.True(effect.SelectTargetUnit(unit));
+
+                // The war field's controller with the unit shown, and a UI root whose unit buttons are off (as in a chain): no button for the unit.
+                var controller = Scene().AddComponent<WarFieldController>();
+                typeof(WarFieldController).GetProperty("WarField").SetValue(controller, warField);
+                typeof(WarFieldController).GetProperty("UIRootController").SetValue(controller, new GameObject("UI Root").AddComponent<UIRootController>());
+                var shown = new GameObject("Unit").AddComponent<UnitController>();
+                SetFields(shown, "statusIconGameObject", new GameObject("StatusIcon"));
+                SetFields(controller, "unitControllerMap", new Dictionary<IUnit, UnitController> { { unit, shown } });
+                controller.gameObject.AddComponent<AddUnitExtraMoveCountEffectController>().Initialize(controller, effect);
+                // The effect's prefab (scene content) with its root particle.
+                new GameObject("fx").AddComponent<ParticleSystem>().transform.parent = Resources.Load<GameObject>("Prefabs/WarField/Effects/fx_ui_plot_quick_move01").transform;
+
+                IEnumerator before = effect.OnBeforeAddExtraMoveCountRoutineBuilder();
+                int frames = 0;
+                while (frames < 10 && before.MoveNext()) frames++;
+                Assert.True(frames < 10);
             }
         }
 

@@ -71,12 +71,11 @@ namespace Landetix.GameComponent.WarField.Controller.SkillEffect
 				// are waited on.
 				if(currentUnit != unit)
 				{
-					// Counted before the null check, so a unit without a button controller never
-					// decrements and the wait below would not end.
-					++waitCount;
+					// Only units with a button controller show a switch, so only those are counted.
 					var buttonController = WarFieldController.UIRootController.GetUnitButtonControllerByUnit(unit);
 					if(null != buttonController)
 					{
+						++waitCount;
 						buttonController.ShowSwitch(() => --waitCount);
 					}
 				}
