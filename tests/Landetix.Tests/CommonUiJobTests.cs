@@ -62,6 +62,20 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ALotProductsPageTheServerRefusesEndsTheLoadInsteadOfAskingForThePageAgain()
+        {
+            // No player is logged in on the server, so it refuses every page.
+            PlayerLoop.Reset();
+            SakashoServer.Install();
+            SakashoManager.CreateInstance();
+            var load = new TeldaRel.Job(new Landetix.GameComponent.Master.Getter.GetNormalLotProducts(CurrencyID.Gem).Do(), "GachaProducts::GetInfo::NormalLot.Gem");
+
+            TeldaRel.JobManager.Run(load);
+            ModelJobTests.Until(() => load.IsDone, 2000);
+            Assert.True(load.IsDone);
+        }
+
+        [Fact]
         public void ANameTypedAtThePlayerRegisterIsKeptAndOneWithACharacterOutsideTheSupportedListIsRefused()
         {
             ModelJobTests.NewPlayerOnServer();

@@ -6,7 +6,7 @@ using Landetix.TransactionObject;
 
 namespace Landetix.GameComponent.Master.Getter {
 	/// <summary>
-	/// Runs one page per pass and re-runs itself until the server reports no next page.
+	/// Runs one page per pass and re-runs itself until the server reports no next page or a page fails.
 	/// </summary>
 	public abstract class MultipleLoadJob {
 		protected int pageNo = 1;
@@ -30,9 +30,9 @@ namespace Landetix.GameComponent.Master.Getter {
 			while (!serializeJob.IsDone) {
 				yield return null;
 			}
-			// Recursion relies on the deserialize callback overwriting pageNo; if the callback
-			// never fires, pageNo stays unchanged and the same page is requested again.
-			if (pageNo != NoNextPage) {
+			// The next page number comes from the deserialize callback, which a failed page never
+			// runs; so a failed page (its transaction reports the error) ends the run here.
+			if (serializeJob.IsSuccess && pageNo != NoNextPage) {
 				yield return Singleton<JobManager>.Instance.StartCoroutine(Do());
 			}
 		}
