@@ -2,12 +2,14 @@ using System.Linq;
 using System.Reflection;
 using Landetix.Dao.MutableDao;
 using Landetix.Dao.PlayerData;
+using Landetix.GameComponent.City;
 using Landetix.GameComponent.Common;
 using Landetix.GameComponent.Common.UI;
 using Landetix.GameComponent.Hud;
 using Landetix.GameComponent.InformationBarContents;
 using Landetix.GameComponent.Login;
 using Landetix.GameComponent.PlayerRegister;
+using Landetix.Model;
 using Landetix.Model.Friend;
 using Landetix.SceneRoot;
 using Landetix.TransactionObject;
@@ -28,10 +30,9 @@ namespace Landetix.Tests
             for (float t = 0f; t < seconds; t += 0.1f) PlayerLoop.Step(0.1f);
         }
 
-        [Fact]
-        public void InformationBarSlidesInWithTheTopContentsBannerAndOutOnceTheContentIsDone()
+        // The HUD's information bar, hidden 50 below its place, with its slide, glow and label, emptied of contents.
+        private static CityInformationBar InformationBar(out UILabel label)
         {
-            PlayerLoop.Reset();
             var go = new GameObject("CityInformationBar");
             go.SetActive(false);
             var bar = go.AddComponent<CityInformationBar>();
@@ -41,14 +42,24 @@ namespace Landetix.Tests
             slide.duration = 0.5f;
             slide.AddOnFinished(bar.OnMotionTweenFinished);
             var glow = new GameObject("Glow").AddComponent<TweenAlpha>();
-            var label = new GameObject("Label").AddComponent<UILabel>();
-            foreach (var field in new (string, object)[] { ("slideInTween", slide), ("glowAlphaTween", glow), ("informationLabel", label) })
+            label = new GameObject("Label").AddComponent<UILabel>();
+            foreach (var field in new (string, object)[] { ("slideInTween", slide), ("glowAlphaTween", glow), ("informationLabel", label), ("newInformationLocalization", "information_bar.new_information") })
                 typeof(CityInformationBar).GetField(field.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bar, field.Item2);
             go.SetActive(true);
-
-            // The way the pvp scene drives it through the footer: its own content only.
             bar.ResetAllContents(true);
             bar.RemoveAllContents();
+            return bar;
+        }
+
+        [Fact]
+        public void InformationBarSlidesInWithTheTopContentsBannerAndOutOnceTheContentIsDone()
+        {
+            PlayerLoop.Reset();
+            UILabel label;
+            var bar = InformationBar(out label);
+            var go = bar.gameObject;
+
+            // The way the pvp scene drives it through the footer: its own content only.
             bar.AddContent(70, new PvpOpponentsUpdated("New opponents"));
             Assert.Equal(new Vector3(0f, -50f, 0f), go.transform.localPosition);
 
@@ -59,6 +70,27 @@ namespace Landetix.Tests
             // The content shows for three seconds, then the next poll slides the bar out.
             Run(4f);
             Assert.Equal(new Vector3(0f, -50f, 0f), go.transform.localPosition);
+        }
+
+        [Fact]
+        public void InformationBarSlidesInForANewNoticeOfTheCityWithNoContentOfItsOwn()
+        {
+            PlayerLoop.Reset();
+            using (new ModelJobTests.Heap(ModelJobTests.Player(), ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(100000)))
+            {
+                var user = ModelFacade.Get<UserModel>();
+                user.ResetData();
+                user.LatestInformationTime = user.LatestInformationTimeChecked + 1;
+                // The city's controller, whose present box knows of the new notice.
+                var city = new GameObject("City").AddComponent<CityController>();
+                typeof(CityController).GetField("presentBoxController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(city, city.gameObject.AddComponent<PresentBoxController>());
+                UILabel label;
+                var bar = InformationBar(out label);
+
+                Run(1.8f);
+                Assert.False(string.IsNullOrEmpty(label.text));
+                Assert.Equal(Vector3.zero, bar.transform.localPosition);
+            }
         }
 
         [Fact]

@@ -93,13 +93,13 @@ namespace Landetix.GameComponent.Hud
         }
 
         /// <summary>
-        /// Returns early when the content manager has no active content, even if the bar would show
-        /// a notification or survey text. Showing and SlidingIn need no work, because the tween is
-        /// already running or finished in that direction.
+        /// Returns early when there is nothing to show: the last poll found no notification, survey or
+        /// content, and the content manager has no active content. Showing and SlidingIn need no
+        /// work, because the tween is already running or finished in that direction.
         /// </summary>
         private void ShowProcess()
         {
-            if (this.forceHidden || this.contentManager.GetMostHighPriorityActiveContent() == null)
+            if (this.forceHidden || (this.informationState == CityInformationBar.EInformationState.None && this.contentManager.GetMostHighPriorityActiveContent() == null))
             {
                 return;
             }
