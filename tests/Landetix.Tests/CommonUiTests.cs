@@ -154,6 +154,25 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void BattlePowerRecoveryLabelShowsTheTimeLeftToTheNextPoint()
+        {
+            PlayerLoop.Reset();
+            using (new ModelJobTests.Heap(ModelJobTests.Player(), ModelJobTests.Ranks(), ModelJobTests.StaminaInterval(100000)))
+            {
+                // One point spent from full: the next comes back in half an hour.
+                var battlePower = Landetix.Model.ModelFacade.Get<Landetix.Model.UserModel>().BattlePower;
+                battlePower.RecoverFully();
+                battlePower.Reduce(1);
+                var label = new GameObject("Label").AddComponent<UILabel>();
+                label.gameObject.AddComponent<UIBattlePowerRecoveryTimeLabel>();
+                PlayerLoop.Step();
+
+                Assert.Matches("^あと (30:00|29:59)$", label.text);
+                battlePower.RecoverFully();
+            }
+        }
+
+        [Fact]
         public void CommonButtonTakesTheSpriteOfItsType()
         {
             PlayerLoop.Reset();

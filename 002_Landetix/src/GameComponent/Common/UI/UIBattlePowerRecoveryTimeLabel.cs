@@ -12,9 +12,11 @@ namespace Landetix.GameComponent.Common.UI
 
         public void UpdateView()
         {
-            // Shows the clock time of the next recovery, refreshed each second.
+            // Shows the time left to the next recovery as minutes and seconds, refreshed each second;
+            // a recovery time already passed shows 00:00.
             var nextRecoverTime = ModelFacade.Get<UserModel>().BattlePower.NextRecoverTime;
-            this.label.text = "あと " + DateUtil.UnixTimeToDateTime(nextRecoverTime).ToShortTimeString();
+            long remainTime = System.Math.Max(0L, nextRecoverTime - DateUtil.UnixTimeAsSecs());
+            this.label.text = "あと " + string.Format("{0:D2}:{1:D2}", remainTime / 60, remainTime % 60);
         }
         
         void Awake()
