@@ -90,5 +90,19 @@ namespace Landetix.Tests
             for (int i = 0; i < 30; i++) PlayerLoop.Step();
             Assert.Single(player.GetComponentsInChildren<ParticleSystemRenderer>(true), renderer => renderer.enabled);
         }
+
+        [Fact]
+        public void AnEffectFadedInEndsFullyOpaque()
+        {
+            PlayerLoop.Reset();
+            var prefab = (GameObject)Resources.Load("Prefabs/Battle/Effects/UIEffect/BattleTestsFadeIn", typeof(GameObject));
+            prefab.AddComponent<ParticleSystem>();
+            prefab.AddComponent<ParticleSystemRenderer>().material = new Material((Shader)null);
+            var player = new GameObject("Player").AddComponent<BattleUIParticlePlayer>();
+            player.fadeDuration = 0.5f;
+            player.Show("BattleTestsFadeIn");
+            for (int i = 0; i < 30; i++) PlayerLoop.Step();
+            Assert.Equal(1f, player.GetComponentInChildren<ParticleSystem>().startColor.a);
+        }
     }
 }

@@ -477,13 +477,16 @@ namespace Landetix.GameComponent.Battle
 
                 yield return null;
             }
-            // The loop stops before the factor reaches the end, so a fade-in stays just under 1
+            // The loop stops before the factor reaches the end, so a fade-in is set to 1 here
             // and a fade-out ends with the instances returned to the cache.
             if (!isFadeIn) {
                 if (particleManager != null) {
                     particleManager.StoreToCacheAll();
                 }
                 isFadeouting = false;
+            }
+            else {
+                FadeAlpha = 1.0f;
             }
         }
 
