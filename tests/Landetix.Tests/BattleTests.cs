@@ -104,5 +104,13 @@ namespace Landetix.Tests
             for (int i = 0; i < 30; i++) PlayerLoop.Step();
             Assert.Equal(1f, player.GetComponentInChildren<ParticleSystem>().startColor.a);
         }
+
+        [Fact]
+        public void TheDurationOfAPlayerWithNoEffectNameIsZero()
+        {
+            var player = new GameObject("Player").AddComponent<BattleUIParticlePlayer>();
+            player.Show(true);
+            Assert.Equal(0f, player.GetDuration());
+        }
     }
 }

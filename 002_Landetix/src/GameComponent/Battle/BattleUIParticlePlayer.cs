@@ -505,6 +505,7 @@ namespace Landetix.GameComponent.Battle
         /// <returns>時間</returns>
         public float GetDuration(string particleName) {
             // Only live instances are searched; an unknown name gives 0.
+            if (particleManager == null) return 0.0f;
             var inst = particleManager.UsingList.Find(x => x.key == particleName);
             if (inst != null) {
                 return inst.GetDuration();
