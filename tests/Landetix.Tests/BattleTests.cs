@@ -55,6 +55,20 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AnInstantMotionIsNotFinishedWhileItWaitsOutItsDelay()
+        {
+            PlayerLoop.Reset();
+            var pawn = new GameObject("Pawn");
+            pawn.AddComponent<Animation>();
+            pawn.AddComponent<BattlePawn>();
+            var action = pawn.AddComponent<BattlePawnActionInstantMotion>();
+            action.motionParam.AnimDelayTime = 1f;
+
+            for (int i = 0; i < 15; i++) PlayerLoop.Step();
+            Assert.False(action.IsFinished());
+        }
+
+        [Fact]
         public void AColourTweenShorterThanAFrameStillReachesItsColour()
         {
             PlayerLoop.Reset();

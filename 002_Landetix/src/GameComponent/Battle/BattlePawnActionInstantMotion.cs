@@ -34,6 +34,10 @@ namespace Landetix.GameComponent.Battle
 		/// The stop rotation angle threshold.
 		/// </summary>
 		private float stopRotationAngleTheshold = 1.0f;
+		/// <summary>
+		/// True once the delay and the rotation are over and the motion has been asked to play.
+		/// </summary>
+		private bool isSequenceDone = false;
 
 		/// <summary>
 		/// Overrided this function to start action.
@@ -90,6 +94,7 @@ namespace Landetix.GameComponent.Battle
 				PlayAttackSE(AttackSEParam.PlayTimming.OnBegin);
 				pawn.PlayAnimation(motionParam.AnimName, motionParam.AnimCrossFadeTime, motionParam.AnimStartTime, motionParam.AnimPlaybackSpeedRate * pawn.AttackSpeed);
 			}
+			isSequenceDone = true;
 		}
 		
 		/// <summary>
@@ -153,8 +158,8 @@ namespace Landetix.GameComponent.Battle
 		/// </summary>
 		public override bool IsFinished()
 		{
-			// The action finishes when the motion clip stops playing.
-			return isBegun && !GetComponent<Animation>().IsPlaying(motionParam.AnimName);
+			// The action finishes when the motion clip stops playing after the delay and rotation.
+			return isBegun && isSequenceDone && !GetComponent<Animation>().IsPlaying(motionParam.AnimName);
 		}
 
 		/// <summary>
