@@ -69,6 +69,14 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ABattleBankLoadOfNoBanksStillCallsItsFinish()
+        {
+            bool finished = false;
+            new GameObject("Sound").AddComponent<BattleAudioBankManager>().LoadBank(new List<string>(), () => finished = true);
+            Assert.True(finished);
+        }
+
+        [Fact]
         public void AColourTweenShorterThanAFrameStillReachesItsColour()
         {
             PlayerLoop.Reset();

@@ -28,13 +28,19 @@ namespace Landetix.GameComponent.Battle
             System.Action<string> loadFinishCallback = (_bankName) =>
                 {
                     waitLoadBankNames.Remove(_bankName);
-                    // An empty list never calls finishCallback. A list holding only empty names
-                    // finishes right away, because those call back synchronously.
+                    // A list holding only empty names finishes right away, because those call
+                    // back synchronously.
                     if (waitLoadBankNames.Count == 0 && finishCallback != null)
                     {
                         finishCallback();
                     }
                 };
+
+            // An empty list has no load to call back, so it finishes at once.
+            if (bankNames.Count == 0)
+            {
+                loadFinishCallback(string.Empty);
+            }
 
             foreach (var bankName in bankNames)
             {
