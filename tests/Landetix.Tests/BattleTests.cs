@@ -77,6 +77,15 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void ACameraClipPlayedBackwardsStartsAtItsEnd()
+        {
+            var camera = new GameObject("Camera");
+            camera.AddComponent<Animation>().AddClip(new AnimationClip { length = 3f }, "Zoom");
+            camera.AddComponent<BattleCamera>().PlayAnimation("Zoom", -1f);
+            Assert.Equal(3f, camera.GetComponent<Animation>()["Zoom"].time);
+        }
+
+        [Fact]
         public void AColourTweenShorterThanAFrameStillReachesItsColour()
         {
             PlayerLoop.Reset();

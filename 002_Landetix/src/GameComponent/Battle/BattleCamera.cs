@@ -485,8 +485,8 @@ namespace Landetix.GameComponent.Battle {
 				Debug.LogWarning("can't play animation named " + animName + ". Ignore.");
 				return;
 			}
-			// A negative time scale starts at 1 to play backwards from that point.
-			state.time = (0.0f < timeScale) ? 0.0f : 1.0f;
+			// A negative time scale starts at the clip's end to play it backwards.
+			state.time = (0.0f < timeScale) ? 0.0f : state.length;
 			state.speed = timeScale;
 			state.weight = 1.0f;
 			state.enabled = true;
