@@ -55,6 +55,37 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AnInstantMotionIsNotFinishedWhileItWaitsOutItsDelay()
+        {
+            PlayerLoop.Reset();
+            var pawn = new GameObject("Pawn");
+            pawn.AddComponent<Animation>();
+            pawn.AddComponent<BattlePawn>();
+            var action = pawn.AddComponent<BattlePawnActionInstantMotion>();
+            action.motionParam.AnimDelayTime = 1f;
+
+            for (int i = 0; i < 15; i++) PlayerLoop.Step();
+            Assert.False(action.IsFinished());
+        }
+
+        [Fact]
+        public void ABattleBankLoadOfNoBanksStillCallsItsFinish()
+        {
+            bool finished = false;
+            new GameObject("Sound").AddComponent<BattleAudioBankManager>().LoadBank(new List<string>(), () => finished = true);
+            Assert.True(finished);
+        }
+
+        [Fact]
+        public void ACameraClipPlayedBackwardsStartsAtItsEnd()
+        {
+            var camera = new GameObject("Camera");
+            camera.AddComponent<Animation>().AddClip(new AnimationClip { length = 3f }, "Zoom");
+            camera.AddComponent<BattleCamera>().PlayAnimation("Zoom", -1f);
+            Assert.Equal(3f, camera.GetComponent<Animation>()["Zoom"].time);
+        }
+
+        [Fact]
         public void AColourTweenShorterThanAFrameStillReachesItsColour()
         {
             PlayerLoop.Reset();
