@@ -403,15 +403,14 @@ public class ResidentsAI : GameBehaviour {
 	
 	public void PlayOneShotAction()
 	{
-		// Cleared only when the action finishes; a cancel leaves movement halted.
-		isPlayingOneShotAnimation = true;
+		// Cleared when the action finishes or is cancelled (by the next one-time action, such as
+		// the wait animation of doNothing); set after the call, as cancelling a running one-shot
+		// clears it.
 		residentAnimation.PlayOneTimeAction((bool isFinished) =>
 		{
-			if (isFinished)
-			{
-				isPlayingOneShotAnimation = false;
-			}
+			isPlayingOneShotAnimation = false;
 		}, false);
+		isPlayingOneShotAnimation = true;
 	}
 
 	#endregion

@@ -82,6 +82,24 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AResidentWhoseTapActionIsCancelledByItsIdlePauseWalksOnAfterwards()
+        {
+            PlayerLoop.Reset();
+            var ai = new GameObject("Resident").AddComponent<ResidentsAI>();
+            var animation = new GameObject("Sprite").AddComponent<ResidentAnimation>();
+            animation.enabled = false;
+            typeof(ResidentAnimation).GetField("oneTimeActions", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(animation, new[] { "bow" });
+            typeof(ResidentsAI).GetField("residentAnimation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ai, animation);
+            ai.MoveSpeed = 1f;
+            PlayerLoop.Step(0.1f);
+
+            // Tapped while idle: the tap's action cuts the pause short, and the next pause (no route here) cuts the action.
+            ai.PlayOneShotAction();
+            Run(3);
+            Assert.Equal(1f, ai.MoveSpeed);
+        }
+
+        [Fact]
         public void AFacilityPopupButtonTappedWhileTouchIsGuardedDoesNothing()
         {
             PlayerLoop.Reset();
