@@ -255,6 +255,28 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AWarFieldCellCallsBackFromDisplaySubItemWithNoGradeAndWhileItsClickPlays()
+        {
+            PlayerLoop.Reset();
+            foreach (var grade in new[] { WarFieldEvaluation.NotEvaluated, WarFieldEvaluation.S })
+            {
+                var go = new GameObject("WarFieldCell");
+                var anim = go.AddComponent<Animation>();
+                anim.AddClip(new AnimationClip { length = 1f }, "ShowSubItem");
+                anim.AddClip(new AnimationClip { length = 1f }, "WarFieldClicked");
+                anim.Play("WarFieldClicked");
+                var cell = go.AddComponent<Landetix.GameComponent.WorldMap.WarFieldCellController>();
+                cell.enabled = false;
+                var played = new Landetix.Model.WarField.UserWarFieldModel(new UserWarFieldDataEntry { MaxEval = (uint)grade });
+                var model = new Landetix.Model.WarField.WarFieldModel(null, null, played, null, null, null, null, null, null, default, null, null);
+                SetFields(cell, "viewModel", new Landetix.Model.WorldMap.Regular.RegularWarFieldViewModel(model), "anim", anim, "gradeBase", new GameObject("Grade"));
+                bool called = false;
+                cell.DisplaySubItem(() => called = true);
+                Assert.True(called);
+            }
+        }
+
+        [Fact]
         public void PvpBgmAskedForDuringAnotherOnesFadeGivesWayToTheLaterOneWhichStillStops()
         {
             PlayerLoop.Reset();

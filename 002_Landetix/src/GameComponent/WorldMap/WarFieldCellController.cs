@@ -246,16 +246,22 @@ namespace Landetix.GameComponent.WorldMap {
         }
 
         /// <summary>
-        /// When another animation is playing, the grade is shown immediately and the callback is
-        /// never invoked.
+        /// With no grade nothing is shown, and when another animation is playing the grade is
+        /// shown immediately; the callback is invoked in either case.
         /// </summary>
         IEnumerator GetDislpaySubItemIEnumerator(System.Action callback) {
             if (viewModel.GetCurrentEvaluation() == WarFieldEvaluation.NotEvaluated) {
+                if (callback != null) {
+                    callback();
+                }
                 yield break;
             }
 
             while (anim.isPlaying) {
                 DisplaySubItemImmediately();
+                if (callback != null) {
+                    callback();
+                }
                 yield break;
             }
 
