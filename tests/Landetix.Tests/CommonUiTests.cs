@@ -173,6 +173,20 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void FullBodyStillGivenANewSizeCentresTheFaceByThatSize()
+        {
+            using (TutorialJobTests.NewPlayer())
+            {
+                var still = new GameObject("Still").AddComponent<CharacterFullBodyStill>();
+                var texture = new GameObject("Texture").AddComponent<UITexture>();
+                typeof(CharacterFullBodyStill).GetField("characterTexture", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(still, texture);
+                // 10200022's face pivot is (0, 0), the image's lower left corner: half the new size away from the centre.
+                still.SetTexture(10200022, new Vector2(400f, 800f));
+                Assert.Equal(new Vector3(200f, -400f, 0f), texture.transform.localPosition);
+            }
+        }
+
+        [Fact]
         public void CommonButtonTakesTheSpriteOfItsType()
         {
             PlayerLoop.Reset();

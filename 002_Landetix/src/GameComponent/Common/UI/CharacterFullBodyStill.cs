@@ -33,10 +33,10 @@ namespace Landetix.GameComponent.Common.UI
 		/// <param name="characterID"></param>
 		public void SetTexture(uint characterID, Vector2 size, Vector2 facePosition)
 		{
-			// Order matters: SetTexture positions the image using the texture's current localSize.
-			// A later size change does not re-run that positioning.
-			SetTexture(characterID);
+			// Order matters: SetTexture positions the image using the texture's current localSize,
+			// so the size is set first.
 			SetTextureSize(size);
+			SetTexture(characterID);
 			SetFacePosition(facePosition);
 		}
 
@@ -47,8 +47,8 @@ namespace Landetix.GameComponent.Common.UI
 		/// <param name="size"></param>
 		public void SetTexture(uint characterID, Vector2 size)
 		{
-			SetTexture(characterID);
 			SetTextureSize(size);
+			SetTexture(characterID);
 		}
 
 		/// <summary>
