@@ -114,10 +114,10 @@ namespace Landetix.GameComponent.Battle
 			}
 			
 			// 最大回転速度を角度が大きい場合に制限してやる
-			RotationSpeed = Mathf.Min(angleToRotate*0.2f, RotationSpeed);
+			float rotationSpeed = Mathf.Min(angleToRotate*0.2f, RotationSpeed);
 			
 			// The rate is capped at angle * 0.2 radians per second; for example, 30 degrees gives
-			// 6. The field keeps the smaller value for later calls.
+			// 6. The cap holds for this rotation only; the field keeps its set speed.
 			while(true)
 			{
 				if(Vector3.Angle(this.transform.forward, targetLookAtDir) < stopRotationAngleTheshold)
@@ -128,7 +128,7 @@ namespace Landetix.GameComponent.Battle
 				else
 				{
 					float deltaTime = pawn.DeltaTime;
-					Vector3 lookAt = Vector3.RotateTowards(this.transform.forward, targetLookAtDir, RotationSpeed*deltaTime, 0);
+					Vector3 lookAt = Vector3.RotateTowards(this.transform.forward, targetLookAtDir, rotationSpeed*deltaTime, 0);
 					this.transform.rotation = Quaternion.LookRotation(lookAt);
 					
 					yield return null;

@@ -200,7 +200,7 @@ namespace Landetix.GameComponent.Common.Ranking
 					if (resultErrorID.HasValue) {
 						errorID = resultErrorID;
 					}
-					else if (!rankingPlayersPerPage.ContainsKey(currentPage)) {
+					else if (resultRankingPlayers != null && !rankingPlayersPerPage.ContainsKey(currentPage)) {
 						rankingPlayersPerPage.Add(currentPage, resultRankingPlayers);
 					}
 					waitCount--;
