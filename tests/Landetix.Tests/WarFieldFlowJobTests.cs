@@ -23,6 +23,7 @@ using Landetix.Model.Inventory;
 using Landetix.Model.Scenario;
 using Landetix.Model.SceneParameter;
 using Landetix.Model.WarField;
+using Landetix.Model.WarField.Loot;
 using Landetix.Model.WarFieldResult;
 using Landetix.Model.WorldMap;
 using Landetix.SceneRoot;
@@ -190,6 +191,25 @@ namespace Landetix.Tests
                 Choose(1, 2);
                 IWarField next = Start();
                 Assert.Equal(230102u, next.ID);
+            }
+        }
+
+        [Fact]
+        public void EachCapturableEnemyLeftUncapturedCountsItsOwnFailure()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                // War field 7's one unit holds two capturable enemies; the result has no capture loot.
+                var history = new UserEnemyCaptureHistoryData(new ArrayList());
+                using (new ModelJobTests.Heap(history,
+                    new WarFieldEnemyUnitMaster(new ArrayList { ModelJobTests.Row("id", 1, "war_field_id", 7, "enemy_map", ModelJobTests.Row("1", ModelJobTests.Row("id", 11, "lv", 1), "2", ModelJobTests.Row("id", 12, "lv", 1))) }),
+                    new WarFieldEnemyMaster(new ArrayList { ModelJobTests.Row("id", 11, "character_id", 10200022, "capture_rate", 10), ModelJobTests.Row("id", 12, "character_id", 10200023, "capture_rate", 10) })))
+                {
+                    new LootModelList(new List<ILootModel>(), null, null, null).SendHadoopLog(1, 1, 7, "", false);
+                    Assert.Equal(1u, history.FindByWarFieldEnemyID(11).CaptureFailCount);
+                    Assert.Equal(1u, history.FindByWarFieldEnemyID(12).CaptureFailCount);
+                }
             }
         }
 

@@ -94,7 +94,7 @@ namespace Landetix.Model.WarField.Loot {
                     // No capture loot for this enemy counts as a failed capture.
                     logInstance.Result = 1;
                     //nullの場合ローカルにデータが存在しないので、DBから取る
-                    var enemy = enemyUnits.GetCaptureEnemy();
+                    var enemy = enemyUnits.GetCaptureEnemy(characterID);
                     if (enemy != null) {
                         userEnemyCaptureHistoryModel = GetUserEnemyCaptureHistoryModel(warFieldID, enemy.EnemyID);
                     }

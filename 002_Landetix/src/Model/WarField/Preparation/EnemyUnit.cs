@@ -199,14 +199,14 @@ namespace Landetix.Model.WarField.Preparation
 		}
 		
 		/// <summary>
-		/// Gets the capture enemy.
+		/// Gets the capturable enemy of the given character.
 		/// </summary>
 		/// <returns>The capture enemy.</returns>
-		public Enemy GetCaptureEnemy()
+		public Enemy GetCaptureEnemy(uint characterID)
 		{
 			foreach(var kv in this.enemies) {
 				var enemy = kv.Value;
-				if (enemy.CanCapture()) {
+				if (enemy.CanCapture() && enemy.CharacterID == characterID) {
 					return enemy;
 				}
 			}

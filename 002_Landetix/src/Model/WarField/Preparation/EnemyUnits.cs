@@ -180,14 +180,15 @@ namespace Landetix.Model.WarField.Preparation
 		}
 		
 		/// <summary>
-		/// Gets the capture enemy.
+		/// Gets the capturable enemy of the given character.
 		/// </summary>
 		/// <returns>The capture enemy.</returns>
-		public Enemy GetCaptureEnemy()
+		public Enemy GetCaptureEnemy(uint characterID)
 		{
 			foreach(var unit in this.enemyUnits) {
-				if (unit.HasCaptureEnemy()) {
-					return unit.GetCaptureEnemy();
+				var enemy = unit.GetCaptureEnemy(characterID);
+				if (enemy != null) {
+					return enemy;
 				}
 			}
 			return null;
