@@ -195,6 +195,28 @@ namespace Landetix.Tests
         }
 
         [Fact]
+        public void AResultScreenOpenedAgainOnASessionItWasFinalizingFinishesItAndLeaves()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                ModelJobTests.OneCharacterInDeck(2);
+                Choose(0, 2);
+                TakeTheEnemysHome(Start());
+                var sessions = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>();
+                UserWarFieldSessionDataEntry session = sessions.GetFirstEntry<UserWarFieldSessionDataEntry>();
+                // The result was taken (the session left Finalizing), then the game stopped before it left.
+                new WarFieldResultModelBuilder().BuildBySession(session).Win();
+                Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.Finalizing, session.FinishStatus);
+
+                new GameObject("WarFieldResult").AddComponent<WarFieldResultRoot>();
+                ModelJobTests.Until(() => Application.loadedLevelName == "City", 3000);
+                Assert.Equal("City", Application.loadedLevelName);
+                Assert.Empty(sessions.Entries<UserWarFieldSessionDataEntry>());
+            }
+        }
+
+        [Fact]
         public void EachCapturableEnemyLeftUncapturedCountsItsOwnFailure()
         {
             ModelJobTests.NewPlayerOnServer();

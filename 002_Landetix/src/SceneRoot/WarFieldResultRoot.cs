@@ -98,6 +98,9 @@ namespace Landetix.SceneRoot
                 return;
             }
 
+            var warFieldResultModel = new WarFieldResultModelBuilder().BuildBySession(userWarFieldSessesionDataEntry);
+            this.warFieldResultModel = warFieldResultModel;
+
             // A session that is already finalized skips the result screen and goes straight to the
             // leave sequence, which then only finalizes and switches scene.
             if (userWarFieldSessesionDataEntry.FinishStatus != UserWarFieldSessionDataEntry.FinishStatusType.UnFinished)
@@ -105,9 +108,6 @@ namespace Landetix.SceneRoot
                 GotoWorldMap();
                 return;
             }
-
-            var warFieldResultModel = new WarFieldResultModelBuilder().BuildBySession(userWarFieldSessesionDataEntry);
-            this.warFieldResultModel = warFieldResultModel;
 
             // Lose and Timeout are treated alike; ResultType.None only logs and leaves the scene
             // with no way onward.
