@@ -9,7 +9,7 @@ using WarFieldCommand = Landetix.GameComponent.WarField.Model.Command;
 
 namespace Landetix.Tests
 {
-    // The war field's phases: the dispatcher runs a phase's commands through the invoker.
+    // The war field's phases: the dispatcher runs a phase's commands through the invoker; a battle's save data.
     [Collection("Engine loop")]
     public class WarFieldBattleTests
     {
@@ -59,6 +59,25 @@ namespace Landetix.Tests
             Assert.Equal(1, turns);
             Assert.False(quick);
             Assert.False(slow);
+        }
+
+        // A battle saved with its enemy battle log (its result set), loaded, keeps the result and saves the log again, on either war field.
+        [Fact]
+        public void ABattlesLogKeepsItsResultThroughALoadAndTheNextSave()
+        {
+            var battle = new WarFieldModel.Battle.Battle();
+            battle.EnemyBattleLog.result = 2;
+            var loaded = new WarFieldModel.Battle.Battle();
+            loaded.LoadSaveData(battle.ToSaveData(), null);
+            Assert.Equal(2, loaded.EnemyBattleLog.result);
+            Assert.True(loaded.ToSaveData().ContainsKey("Log"));
+
+            var npcBattle = new Landetix.GameComponent.NPCWarField.Model.Battle.Battle();
+            npcBattle.EnemyBattleLog.result = 1;
+            var npcLoaded = new Landetix.GameComponent.NPCWarField.Model.Battle.Battle();
+            npcLoaded.LoadSaveData(npcBattle.ToSaveData(), null);
+            Assert.Equal(1, npcLoaded.EnemyBattleLog.result);
+            Assert.True(npcLoaded.ToSaveData().ContainsKey("Log"));
         }
 
         [Fact]

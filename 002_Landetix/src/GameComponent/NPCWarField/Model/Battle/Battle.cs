@@ -306,6 +306,10 @@ namespace Landetix.GameComponent.NPCWarField.Model.Battle {
                 // A fresh instance replaces the old log here, unlike SetBattleResult, which copies
                 // into the existing one.
                 EnemyBattleLog = new BattleResultForEnemeyBattleLog();
+                // Saves made before the result was kept have no "result".
+                if (logDictionary.ContainsKey("result")) {
+                    EnemyBattleLog.result = int.Parse(logDictionary["result"].ToString());
+                }
                 EnemyBattleLog.attack_first_flag = int.Parse(logDictionary["attack_first_flag"].ToString());
                 EnemyBattleLog.passiveSkillIDNum = int.Parse(logDictionary["passiveSkillIDNum"].ToString());
                 EnemyBattleLog.resists1Num = int.Parse(logDictionary["resists1Num"].ToString());
@@ -450,6 +454,7 @@ namespace Landetix.GameComponent.NPCWarField.Model.Battle {
                 logDictionary["resists6Num"] = EnemyBattleLog.resists6Num;
                 logDictionary["killer1Num"] = EnemyBattleLog.killer1Num;
                 logDictionary["killer2Num"] = EnemyBattleLog.killer2Num;
+                logDictionary["result"] = EnemyBattleLog.result;
                 logDictionary["leaderSkill"] = EnemyBattleLog.leaderSkill;
                 logDictionary["specialAttackId"] = EnemyBattleLog.specialAttackId;
                 logDictionary["skillId11"] = EnemyBattleLog.skillId11;

@@ -348,13 +348,15 @@ namespace Landetix.GameComponent.WarField.Model.Battle {
 				this.randomSeed = int.MinValue;
 			}
 			
-			// Without "Log", EnemyBattleLog keeps whatever it held before the load. The log's
-			// result field is not restored.
+			// Without "Log", EnemyBattleLog keeps whatever it held before the load.
 			if (saveData.ContainsKey("Log")) {
 				Dictionary<string, object> resultLog = saveData["Log"] as Dictionary<string, object>;
 				this.EnemyBattleLog = new BattleResultForEnemeyBattleLog();
-				// Every listed key is required once "Log" exists; a missing one throws
-				// KeyNotFoundException.
+				// Every listed key but "result", which saves made before it was kept lack, is
+				// required once "Log" exists; a missing one throws KeyNotFoundException.
+				if (resultLog.ContainsKey("result")) {
+					this.EnemyBattleLog.result = int.Parse(resultLog["result"].ToString());
+				}
 				this.EnemyBattleLog.attack_first_flag = int.Parse(resultLog["attack_first_flag"].ToString());
 				this.EnemyBattleLog.passiveSkillIDNum = int.Parse(resultLog["passiveSkillIDNum"].ToString());
 				this.EnemyBattleLog.resists1Num = int.Parse(resultLog["resists1Num"].ToString());
@@ -492,6 +494,7 @@ namespace Landetix.GameComponent.WarField.Model.Battle {
 				resultLog["resists6Num"] = this.EnemyBattleLog.resists6Num;
 				resultLog["killer1Num"] = this.EnemyBattleLog.killer1Num;
 				resultLog["killer2Num"] = this.EnemyBattleLog.killer2Num;
+				resultLog["result"] = this.EnemyBattleLog.result;
 				resultLog["leaderSkill"] = this.EnemyBattleLog.leaderSkill;
 				resultLog["specialAttackId"] = this.EnemyBattleLog.specialAttackId;
 				resultLog["skillId11"] = this.EnemyBattleLog.skillId11;
