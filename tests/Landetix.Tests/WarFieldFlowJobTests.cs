@@ -23,6 +23,7 @@ using Landetix.Model.Inventory;
 using Landetix.Model.Scenario;
 using Landetix.Model.SceneParameter;
 using Landetix.Model.WarField;
+using Landetix.Model.WarField.Loot;
 using Landetix.Model.WarFieldResult;
 using Landetix.Model.WorldMap;
 using Landetix.SceneRoot;
@@ -190,6 +191,47 @@ namespace Landetix.Tests
                 Choose(1, 2);
                 IWarField next = Start();
                 Assert.Equal(230102u, next.ID);
+            }
+        }
+
+        [Fact]
+        public void AResultScreenOpenedAgainOnASessionItWasFinalizingFinishesItAndLeaves()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                ModelJobTests.OneCharacterInDeck(2);
+                Choose(0, 2);
+                TakeTheEnemysHome(Start());
+                var sessions = TeldaRel.Transaction.Dao.GetInstance<UserWarFieldSessionData>();
+                UserWarFieldSessionDataEntry session = sessions.GetFirstEntry<UserWarFieldSessionDataEntry>();
+                // The result was taken (the session left Finalizing), then the game stopped before it left.
+                new WarFieldResultModelBuilder().BuildBySession(session).Win();
+                Assert.Equal(UserWarFieldSessionDataEntry.FinishStatusType.Finalizing, session.FinishStatus);
+
+                new GameObject("WarFieldResult").AddComponent<WarFieldResultRoot>();
+                ModelJobTests.Until(() => Application.loadedLevelName == "City", 3000);
+                Assert.Equal("City", Application.loadedLevelName);
+                Assert.Empty(sessions.Entries<UserWarFieldSessionDataEntry>());
+            }
+        }
+
+        [Fact]
+        public void EachCapturableEnemyLeftUncapturedCountsItsOwnFailure()
+        {
+            ModelJobTests.NewPlayerOnServer();
+            using (new Login())
+            {
+                // War field 7's one unit holds two capturable enemies; the result has no capture loot.
+                var history = new UserEnemyCaptureHistoryData(new ArrayList());
+                using (new ModelJobTests.Heap(history,
+                    new WarFieldEnemyUnitMaster(new ArrayList { ModelJobTests.Row("id", 1, "war_field_id", 7, "enemy_map", ModelJobTests.Row("1", ModelJobTests.Row("id", 11, "lv", 1), "2", ModelJobTests.Row("id", 12, "lv", 1))) }),
+                    new WarFieldEnemyMaster(new ArrayList { ModelJobTests.Row("id", 11, "character_id", 10200022, "capture_rate", 10), ModelJobTests.Row("id", 12, "character_id", 10200023, "capture_rate", 10) })))
+                {
+                    new LootModelList(new List<ILootModel>(), null, null, null).SendHadoopLog(1, 1, 7, "", false);
+                    Assert.Equal(1u, history.FindByWarFieldEnemyID(11).CaptureFailCount);
+                    Assert.Equal(1u, history.FindByWarFieldEnemyID(12).CaptureFailCount);
+                }
             }
         }
 
